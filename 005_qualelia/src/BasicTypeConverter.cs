@@ -1,0 +1,9 @@
+using System.ComponentModel;
+
+public class BasicTypeConverter : TypeConverter
+{
+	public BasicTypeConverter()
+	{
+
+	}
+}

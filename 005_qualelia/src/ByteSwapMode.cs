@@ -1,0 +1,10 @@
+using System.ComponentModel;
+
+[TypeConverter(typeof(SwapModeConverter))]
+public enum ByteSwapMode
+{
+    NoSwap,
+    SwapOnDatatype,
+    Swap16Bit,
+    Swap8Bit
+}

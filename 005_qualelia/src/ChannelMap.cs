@@ -1,0 +1,13 @@
+/// <summary>
+/// Channel numbers per signal kind
+/// </summary>
+public class ChannelMap
+{
+    public int[] Analog;
+    public int[] Digital;
+    public int[] Complex;
+
+    public ChannelMap()
+    {
+    }
+}

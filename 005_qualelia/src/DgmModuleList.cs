@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Design.Serialization;
+using qualelia.Utility;
+
+[Serializable()]
+public class DgmModuleList : LinkBase
+{
+	public DgmModuleList(int linkNr, InterfaceNode interfaces)
+        : base(linkNr, interfaces, LinkDirection.Primary)
+	{
+        moduleLinks = new List<SignalLink>(3);
+	}
+
+    public override DeviceType[] GetModulesFor(int nr)
+	{
+        return GetModules();
+	}
+
+    public override DeviceType[] GetModules()
+	{
+        if (moduleLinks.Count >= LinkBase.MaxModulesPerLink)
+            return null;
+
+        List<DeviceType> cards = new List<DeviceType>(2);
+
+        cards.Add(DeviceType.DGM200P);
+        cards.Add(DeviceType.DGM200P_Dig512);
+        cards.Add(DeviceType.HPCiLiteDGM);
+
+        return a(cards);
+    }
+
+    public override bool _Deleted
+    {
+        get
+        {
+            return false;
+        }
+    }
+}

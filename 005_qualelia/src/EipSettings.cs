@@ -1,0 +1,58 @@
+using qualelia;
+using System;
+
+[Serializable]
+public class EipSettings : InterfaceNode
+{
+	protected uint baseMulticastAddress;
+
+	public EipSettings (ModuleHost Host, IoConfig Config) : base(Host, Config)
+	{
+		links = new System.Collections.ArrayList(1);
+		links.Add(new EipModule(0, this));
+		ConfigureEthernet();
+	}
+
+	public void ConfigureEthernet()
+	{
+		IoMap ioMap = null;
+		ioMap = IoConfig.SharedKeyProvider;
+		if (ioMap == null)
+		{
+			return;
+		}
+		ioMap.CreateSignalByHWType(ConnectionType.EthernetIP, 0);
+		return;
+	}
+
+	public int m_TimeToLive
+	{
+		get
+		{
+			int num = config.Find("EIP_TTL").value;
+			return num;
+		}
+		set
+		{
+			config.Find("EIP_TTL").value = Math.Max(1, Math.Min(255, value));
+		}
+	}
+
+	public uint m_BaseAddress
+	{
+		get
+		{
+			uint num = (uint)config.Find("EIP_BaseAddress").value;
+			return num;
+		}
+		set
+		{
+			byte num = (byte)(value & 255);
+			if (num >= 224 && num <= 239)
+			{
+				config.Find("EIP_BaseAddress").value = (int)value;
+			}
+			return;
+		}
+	}
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+
+[Serializable]
+public class HmiCaptureModule : LinkBase
+{
+    public HmiCaptureModule(int moduleNr, InterfaceNode parentPc) :
+        base(moduleNr, parentPc, LinkDirection.Primary)
+    {
+        moduleLinks = new List<SignalLink>(4);
+    }
+
+    public override bool _Deleted => false;
+
+    public override void SetDeleted(bool value)
+    {
+        // ignore, module can't be deleted
+        return;
+    }
+
+    public override DeviceType[] GetLinkTypes(int index)
+    {
+        // only allow adding more modules to a signal module when max is not exceeded
+        if (moduleLinks.Count >= 32)
+            return null;
+
+        List<DeviceType> moduleTypes = new List<DeviceType>(1);
+        moduleTypes.Add(DeviceType.qualeliaCaptureHMI);
+
+        DeviceType[] availiableModules = LinkBase.GetAvailableModulesTypesInSubrange(moduleTypes);
+
+        return availiableModules;
+    }
+};

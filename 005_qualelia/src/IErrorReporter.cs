@@ -1,0 +1,4 @@
+public interface IErrorReporter
+{
+    void ReportError(string message);
+}

@@ -1,0 +1,7 @@
+using System.Runtime;
+using System.Runtime.CompilerServices;
+
+public interface ILabeled
+{
+    string Label { get; }
+}

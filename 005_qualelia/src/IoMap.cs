@@ -1,0 +1,640 @@
+#pragma warning disable 108
+#pragma warning disable 114
+using System;
+using System.Collections;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Text;
+using qualelia.Capture;
+
+/// <summary>
+/// A managed wrapper around the native IOMap structure.
+/// </summary>
+public unsafe partial class IoMap : System.IDisposable
+{
+    public IoMapLayout* MapPointer;
+    public bool[] FirmwareLoaded = new bool[5];
+    public static string LastMessage;
+    private bool stateFlag;
+    private void* nativeHandle;
+    private bool activeFlag;
+    private DeviceRecord cachedRecord;
+    private long counter;
+    private int firstCount;
+    private int secondCount;
+    private object syncRoot;
+    private static Hashtable settings;
+
+    private void Release()
+    {
+        b(true);
+        Module1.UnmanageIoMap((void*) MapPointer);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public bool IsHandleValid()
+    {
+        bool flag;
+        if (new IntPtr(nativeHandle) != new IntPtr(-1))
+        {
+            flag = true;
+        }
+        else
+        {
+            flag = false;
+        }
+        byte num = flag ? ((byte) 1) : ((byte) 0);
+        return num != 0;
+    }
+
+    public string GetVersionString()
+    {
+        int num;
+        DeviceRecord iocompleteVersion = null;
+        iocompleteVersion = GetVersionInfo();
+        if (iocompleteVersion == null)
+        {
+            num = 8610;
+        }
+        else
+        {
+            num = (int) iocompleteVersion.Version;
+        }
+        string str = string.Format("{0}.{1}", (num / 100).ToString("d2"), (num % 100).ToString("d2"));
+        return str;
+    }
+
+    public long Counter
+    {
+        get
+        {
+            return this.counter;
+        }
+    }
+
+    public unsafe int RecordSize
+    {
+        get
+        {
+            return *((int*) ((byte*) MapPointer + 10));
+        }
+    }
+
+    public unsafe int MeasuringTime
+    {
+        get
+        {
+            return *((int*) ((byte*) MapPointer + 14)) * 10;
+        }
+    }
+
+    public unsafe j6* GetConfigTable()
+    {
+        return Module1.OntGetFdaV36Manual();
+    }
+
+    public unsafe byg* GetChannelTable()
+    {
+        return Module1.OntGetFobfPciManual();
+    }
+
+    public unsafe byte* GetStatusBuffer()
+    {
+        return Module1.OntGetL2bPciManual();
+    }
+
+    public unsafe byte* GetInputBuffer()
+    {
+        return Module1.OntGetRe2Manual();
+    }
+
+    public unsafe byte* GetOutputBuffer()
+    {
+        return Module1.OntGetPcLinkManual();
+    }
+
+    public unsafe t1* GetDescriptorTable()
+    {
+        return Module1.OntGetCiplinkSnmpManual();
+    }
+
+    public unsafe byte* GetFlagBuffer()
+    {
+        return Module1.OntGetFreewareManual();
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public bool IsPortAvailable(ConnectionType sensorType, int index)
+    {
+        DeviceRecord iocompleteVersion;
+        ScopeGuard fh;
+        bool flag = false;
+
+        iocompleteVersion = null;
+        fh = new ScopeGuard(syncRoot);
+        try
+        {
+            iocompleteVersion = GetVersionInfo();
+            if (iocompleteVersion == null)
+            {
+                return false;
+            }
+
+            switch (sensorType)
+            {
+                case ConnectionType.FOBF_PCI:
+                {
+                    flag = true;
+                    for (int fbfindex = 0; fbfindex < 4; fbfindex++)
+                    {
+                        if (iocompleteVersion.Guid[index*4 + fbfindex] == 1 && iocompleteVersion.Salt[index*4 + fbfindex] == 0)
+                        {
+                            flag = false;
+                            break;
+                        }
+                    }
+                    break;
+                }
+
+                case ConnectionType.L2B_PCI:
+                {
+                    flag = true;
+                    for (int l2bindex = 0; l2bindex < 2; l2bindex++)
+                    {
+                        if (iocompleteVersion.Extra[index*2 + l2bindex] == 1 && iocompleteVersion.Checksum[index*2 + l2bindex] == 0)
+                        {
+                            flag = false;
+                            break;
+                        }
+                    }
+                    break;
+                }
+
+                default:
+                {
+                    return false;
+                }
+            }
+            return flag;
+        }
+        finally
+        {
+            ((IDisposable) fh).Dispose();
+        }
+    }
+
+    public static void RegisterDriverService()
+    {
+        Microsoft.Win32.RegistryKey registryKey;
+        Microsoft.Win32.RegistryKey eventlogRegKey = null;
+        IDictionaryEnumerator hn = null;
+        SettingEntry ikeyvalue = null;
+        string username;
+        try
+        {
+            eventlogRegKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("SYSTEM\\CurrentControlSet\\Services\\EventLog\\System\\PdaDrv");
+            eventlogRegKey.SetValue("TypesSupported", 7);
+            eventlogRegKey.SetValue("EventMessageFile", Environment.ExpandEnvironmentVariables("%SystemRoot%\\System32\\Drivers\\PdaDrv.sys"));
+            eventlogRegKey.Close();
+            registryKey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey("SYSTEM\\CurrentControlSet\\Services\\PdaDrv");
+            if (registryKey != null)
+            {
+                registryKey.SetValue("Type", 1);
+                registryKey.SetValue("ErrorControl", 1);
+                registryKey.SetValue("Group", "Extended base");
+                hn = settings.GetEnumerator();
+                while (hn.MoveNext())
+                {
+                    ikeyvalue = (SettingEntry)hn.Value;
+                    if (ikeyvalue.numeric)
+                    {
+                        registryKey.SetValue(ikeyvalue.name, ikeyvalue.value);
+                    }
+                    else
+                    {
+                        registryKey.SetValue(ikeyvalue.name, ikeyvalue.str);
+                        if (ikeyvalue.data != null)
+                        {
+                            username = ikeyvalue.name.Substring(0, ikeyvalue.name.Length - 4);
+                            registryKey.SetValue(username, ikeyvalue.data);
+                        }
+                    }
+                }
+                registryKey.Close();
+            }
+        }
+        catch (Exception)
+        {
+        }
+    }
+
+    public static SettingEntry GetSetting(string k)
+    {
+        SettingEntry keyvalue = (SettingEntry)settings[k];
+        return keyvalue;
+    }
+
+    public static void MergeSettings(Hashtable hDefault)
+    {
+        SettingEntry hdef, key = null;
+        IDictionaryEnumerator hn = null;
+
+        hdef = null;
+        key = null;
+        hn = hDefault.GetEnumerator();
+        while (hn.MoveNext())
+        {
+            hdef = (SettingEntry)hn.Value;
+            key = IoMap.GetSetting(hdef.name);
+            if (key == null)
+            {
+                settings.Add(hdef.name, hdef);
+            }
+            else
+            {
+                key.value = hdef.value;
+                key.str = hdef.str;
+                key.data = hdef.data;
+            }
+        }
+    }
+
+    public static Hashtable GetSettings()
+    {
+        Hashtable hTable = settings;
+        return hTable;
+    }
+
+    public static Hashtable CloneSettings()
+    {
+        Hashtable hashs;
+        MemoryStream memoryStream = null;
+        BinaryFormatter binaryFormatter = null;
+        Hashtable hashDeepCopy = null;
+
+        memoryStream = new MemoryStream();
+        binaryFormatter = new BinaryFormatter();
+        binaryFormatter.Serialize(memoryStream, settings);
+        memoryStream.Flush();
+        memoryStream.Position = (long)0;
+        hashDeepCopy = (Hashtable)binaryFormatter.Deserialize(memoryStream);
+        hashs = hashDeepCopy;
+        return hashs;
+    }
+
+    public DeviceRecord GetVersionInfo()
+    {
+        DeviceRecord npgsqlVersion;
+
+        if (cachedRecord != null)
+        {
+            npgsqlVersion = cachedRecord;
+        }
+        else
+        {
+            npgsqlVersion = x();
+        }
+        return npgsqlVersion;
+    }
+
+    public unsafe ConfigEntry GetPcLinkInfo(int card)
+    {
+        ConfigEntry cardInfos = null;
+        int i;
+        a96* firmwareSection;
+        string path = null;
+
+        if (card < 0 || card >= 4)
+        {
+            return null;
+        }
+        cardInfos = new ConfigEntry();
+        cardInfos.IsEnabled = FirmwareLoaded[card];
+        if (cardInfos.IsEnabled)
+        {
+            int num3 = card;
+            cardInfos.Title = GetSetting("PCLink_FW" + num3.ToString()).str;
+        }
+        else
+        {
+            cardInfos.Title = Localizer.d("strNotLoaded");
+        }
+
+        path = ConfigLoader.c("PcLink");
+        if (Directory.Exists(path))
+        {
+            cardInfos.Tags = Directory.GetFiles(path, "*.ss3");
+            for (i = 0; i < cardInfos.Tags.Length; i++)
+            {
+                cardInfos.Tags[i] = Path.GetFileName(cardInfos.Tags[i]);
+            }
+        }
+        else
+        {
+            cardInfos.Tags = new string[0];
+        }
+        firmwareSection = (a96*) af(card);
+        if (firmwareSection != null)
+        {
+            cardInfos.Major = (sbyte) (*((short*) ((byte*) firmwareSection + 24)));
+            cardInfos.Minor = (sbyte) (*((ushort*) ((byte*) firmwareSection + 40)));
+            cardInfos.Patch = (short) (*((ushort*) ((byte*) firmwareSection + 58)));
+        }
+        return cardInfos;
+    }
+
+    public unsafe string DescribeMap()
+    {
+        object[] vobjectArrayValue = null;
+        int i;
+        StringBuilder xx = null;
+
+        vobjectArrayValue = new object[10];
+        xx = new StringBuilder();
+
+        string v_0;
+        string v_1;
+        uint num;
+        uint num2;
+        uint num3;
+        byte num4;
+        ushort num5;
+        uint num6;
+        ushort num8;
+        int num7;
+        double num9;
+        double num10;
+        uint num13;
+        vobjectArrayValue[0] = (*((short*) ((void*) (this.MapPointer)))).ToString();
+        num13 = *((uint*) ((byte*) MapPointer + 10));
+        vobjectArrayValue[1] = num13.ToString();
+        num10 = *((uint*) ((byte*) MapPointer + 14))/1000d;
+        vobjectArrayValue[2] = num10.ToString("g");
+        num9 = (*((uint*) ((byte*) MapPointer + 18)))/1000d;
+        vobjectArrayValue[3] = num9.ToString("g");
+        xx.Append("IOMap printout\r\n********************************************\r\n");
+        xx.AppendFormat("entries = {0}\trecordSize = {1}\tmeasuring time = {2}ms\ttickertime = {3}ms\r\n", vobjectArrayValue);
+        xx.Append("Entry  Region  Offset      CopyLength  Bit  SkipFactorInterrupt  SkipFactorSample  EntriesInMeasuringTime  Async  DMA\r\n");
+        for (i = 0; i < *((short*) ((void*) (this.MapPointer))); i++)
+        {
+            num7 = i;
+            vobjectArrayValue[0] = num7.ToString();
+            num8 = *((ushort*) ((byte*) MapPointer + 48 + num7*30));
+            vobjectArrayValue[1] = num8.ToString();
+            num6 = (*((uint*) ((byte*) MapPointer + 48 + num7*30 + 2)));
+            vobjectArrayValue[2] = num6.ToString("X8");
+            num5 = *((ushort*) ((byte*) MapPointer + 48 + num7*30 + 6));
+            vobjectArrayValue[3] = num5.ToString();
+            num4 = *((byte*) MapPointer + 48 + num7*30 + 8);
+            vobjectArrayValue[4] = num4.ToString();
+            num3 = (*((uint*) ((byte*) MapPointer + 48 + num7*30 + 10)));
+            vobjectArrayValue[5] = num3.ToString();
+            num2 = (*((uint*) ((byte*) MapPointer + 48 + num7*30 + 14)));
+            vobjectArrayValue[6] = num2.ToString();
+            num = (*((uint*) ((byte*) MapPointer + 48 + num7*30 + 18)));
+            vobjectArrayValue[7] = num.ToString();
+            if (*((int*) ((byte*) MapPointer + 48 + num7*30 + 22)) != 0)
+            {
+                v_1 = "1";
+            }
+            else
+            {
+                v_1 = "0";
+            }
+            vobjectArrayValue[8] = v_1;
+            if (*((int*) ((byte*) MapPointer + 48 + num7*30 + 26)) != 0)
+            {
+                v_0 = "1";
+            }
+            else
+            {
+                v_0 = "0";
+            }
+            vobjectArrayValue[9] = v_0;
+            xx.AppendFormat("{0,-5}  {1,-6}  0x{2}  {3, -10}  {4,-3}  {5,-19}  {6, -16}  {7, -22}  {8, -5}  {9}\r\n", vobjectArrayValue);
+        }
+        xx.Append("********************************************\r\n");
+        string ttoString = xx.ToString();
+        return ttoString;
+    }
+
+    public unsafe void* GetNativeHandle()
+    {
+        return nativeHandle;
+    }
+
+    private unsafe NativeSummary[] CreateSummaries(NativeHeader* deviceList)
+    {
+        int i;
+        NativeSummary[] afLink = null;
+        afLink = new NativeSummary[64];
+        for (i = 0; i < 64; i++)
+        {
+            afLink[i] = new NativeSummary((void*)((byte*) deviceList + i * 86));
+        }
+        return afLink;
+    }
+
+    static IoMap()
+    {
+        byte[] entear37;
+        byte[] buf = null;
+        entear37 = null;
+        settings = new Hashtable(150);
+        settings.Add("Start", new SettingEntry("Start", (uint) 3));
+        settings.Add("Int_Vector", new SettingEntry("Int_Vector", (uint) 5));
+        settings.Add("Int_InterfaceType", new SettingEntry("Int_InterfaceType", (uint) 5));
+        settings.Add("PCIInterruptSlotNr", new SettingEntry("PCIInterruptSlotNr", (uint) 0));
+        settings.Add("PCIInterruptBusNr", new SettingEntry("PCIInterruptBusNr", (uint) 1));
+        settings.Add("TickerTime", new SettingEntry("TickerTime", (uint) 1000));
+        settings.Add("InterruptBufferSize", new SettingEntry("InterruptBufferSize", (uint) 20));
+        settings.Add("FOBFPCI0IntMode", new SettingEntry("FOBFPCI0IntMode", (uint) 1));
+        settings.Add("FOBFPCI1IntMode", new SettingEntry("FOBFPCI1IntMode", (uint) 3));
+        settings.Add("FOBFPCI2IntMode", new SettingEntry("FOBFPCI2IntMode", (uint) 3));
+        settings.Add("FOBFPCI3IntMode", new SettingEntry("FOBFPCI3IntMode", (uint) 3));
+        settings.Add("FOBFPCI0_InUse", new SettingEntry("FOBFPCI0_InUse", (uint) 1));
+        settings.Add("FOBFPCI1_InUse", new SettingEntry("FOBFPCI1_InUse", (uint) 1));
+        settings.Add("FOBFPCI2_InUse", new SettingEntry("FOBFPCI2_InUse", (uint) 1));
+        settings.Add("FOBFPCI3_InUse", new SettingEntry("FOBFPCI3_InUse", (uint) 1));
+        settings.Add("FOBFPCI0SyncMode", new SettingEntry("FOBFPCI0SyncMode", (uint) 0));
+        settings.Add("FOBFPCI1SyncMode", new SettingEntry("FOBFPCI1SyncMode", (uint) 0));
+        settings.Add("FOBFPCI2SyncMode", new SettingEntry("FOBFPCI2SyncMode", (uint) 0));
+        settings.Add("FOBFPCI3SyncMode", new SettingEntry("FOBFPCI3SyncMode", (uint) 0));
+        settings.Add("FOBMPCICollectDataAsync", new SettingEntry("FOBMPCICollectDataAsync", (uint) 0));
+        settings.Add("FOBFPCIBUFCollectDataAsync", new SettingEntry("FOBFPCIBUFCollectDataAsync", (uint) 0));
+        settings.Add("L2BPCI0IntMode", new SettingEntry("L2BPCI0IntMode", (uint) 3));
+        settings.Add("L2BPCI1IntMode", new SettingEntry("L2BPCI1IntMode", (uint) 3));
+        settings.Add("L2BPCI2IntMode", new SettingEntry("L2BPCI2IntMode", (uint) 3));
+        settings.Add("L2BPCI3IntMode", new SettingEntry("L2BPCI3IntMode", (uint) 3));
+        settings.Add("L2BPCI0_InUse", new SettingEntry("L2BPCI0_InUse", (uint) 1));
+        settings.Add("L2BPCI1_InUse", new SettingEntry("L2BPCI1_InUse", (uint) 1));
+        settings.Add("L2BPCI2_InUse", new SettingEntry("L2BPCI2_InUse", (uint) 1));
+        settings.Add("L2BPCI3_InUse", new SettingEntry("L2BPCI3_InUse", (uint) 1));
+        settings.Add("FOBTDC0IntMode", new SettingEntry("FOBTDC0IntMode", (uint) 3));
+        settings.Add("FOBTDC1IntMode", new SettingEntry("FOBTDC1IntMode", (uint) 3));
+        settings.Add("FOBTDC2IntMode", new SettingEntry("FOBTDC2IntMode", (uint) 3));
+        settings.Add("FOBTDC3IntMode", new SettingEntry("FOBTDC3IntMode", (uint) 3));
+        settings.Add("FOBTDC0_InUse", new SettingEntry("FOBTDC0_InUse", (uint) 1));
+        settings.Add("FOBTDC1_InUse", new SettingEntry("FOBTDC1_InUse", (uint) 1));
+        settings.Add("FOBTDC2_InUse", new SettingEntry("FOBTDC2_InUse", (uint) 1));
+        settings.Add("FOBTDC3_InUse", new SettingEntry("FOBTDC3_InUse", (uint) 1));
+        settings.Add("FOBSDPCI0IntMode", new SettingEntry("FOBSDPCI0IntMode", (uint) 3));
+        settings.Add("FOBSDPCI1IntMode", new SettingEntry("FOBSDPCI1IntMode", (uint) 3));
+        settings.Add("FOBSDPCI2IntMode", new SettingEntry("FOBSDPCI2IntMode", (uint) 3));
+        settings.Add("FOBSDPCI3IntMode", new SettingEntry("FOBSDPCI3IntMode", (uint) 3));
+        settings.Add("FOBSDPCI0_InUse", new SettingEntry("FOBSDPCI0_InUse", (uint) 1));
+        settings.Add("FOBSDPCI1_InUse", new SettingEntry("FOBSDPCI1_InUse", (uint) 1));
+        settings.Add("FOBSDPCI2_InUse", new SettingEntry("FOBSDPCI2_InUse", (uint) 1));
+        settings.Add("FOBSDPCI3_InUse", new SettingEntry("FOBSDPCI3_InUse", (uint) 1));
+        settings.Add("CS22_BgtName", new SettingEntry("CS22_BgtName", "PDA001"));
+        settings.Add("SDLite_AutoDisable", new SettingEntry("SDLite_AutoDisable", (uint) 0));
+        settings.Add("TDC_BgtName", new SettingEntry("TDC_BgtName", "PDA001"));
+        settings.Add("TDCLite_AutoDisable", new SettingEntry("TDCLite_AutoDisable", (uint) 0));
+        settings.Add("RM_MaxLen", new SettingEntry("RM_MaxLen", (uint) 0x8000000));
+        settings.Add("RM_InUse", new SettingEntry("RM_InUse", (uint) 1));
+        settings.Add("RM_InUse1", new SettingEntry("RM_InUse1", (uint) 1));
+        settings.Add("RM_InUse2", new SettingEntry("RM_InUse2", (uint) 1));
+        settings.Add("RM_InUse3", new SettingEntry("RM_InUse3", (uint) 1));
+        settings.Add("RM_EnableStatusLed0", new SettingEntry("RM_EnableStatusLed0", (uint) 1));
+        settings.Add("RM_EnableStatusLed1", new SettingEntry("RM_EnableStatusLed1", (uint) 1));
+        settings.Add("RM_EnableStatusLed2", new SettingEntry("RM_EnableStatusLed2", (uint) 1));
+        settings.Add("RM_EnableStatusLed3", new SettingEntry("RM_EnableStatusLed3", (uint) 1));
+        settings.Add("PCMCIA_F", new SettingEntry("PCMCIA_F", (uint) 0));
+        settings.Add("FOBF_AcqAddress", new SettingEntry("FOBF_AcqAddress", (uint) 0xd000));
+        settings.Add("PCLink_InUse", new SettingEntry("PCLink_InUse", (uint) 1));
+        settings.Add("PCLink_InUse1", new SettingEntry("PCLink_InUse1", (uint) 1));
+        settings.Add("PCLink_InUse2", new SettingEntry("PCLink_InUse2", (uint) 1));
+        settings.Add("PCLink_InUse3", new SettingEntry("PCLink_InUse3", (uint) 1));
+        settings.Add("PCLink_FW0", new SettingEntry("PCLink_FW0", "renet.ss3"));
+        settings.Add("PCLink_FW1", new SettingEntry("PCLink_FW1", "renet.ss3"));
+        settings.Add("PCLink_FW2", new SettingEntry("PCLink_FW2", "renet.ss3"));
+        settings.Add("PCLink_FW3", new SettingEntry("PCLink_FW3", "renet.ss3"));
+        settings.Add("TCPAliveTime", new SettingEntry("TCPAliveTime", (uint) 10));
+        settings.Add("TCPClearOnDisconnect", new SettingEntry("TCPClearOnDisconnect", (uint) 0));
+        settings.Add("ModbusResponse", new SettingEntry("ModbusResponse", (uint) 0));
+        settings.Add("ModbusDigSwapping", new SettingEntry("ModbusDigSwapping", (uint) 0));
+        settings.Add("ModbusByteSwapping", new SettingEntry("ModbusByteSwapping", (uint) 1));
+        settings.Add("ModbusFloatSwapOnWord", new SettingEntry("ModbusFloatSwapOnWord", (uint) 0));
+        settings.Add("TCPIPModbus", new SettingEntry("TCPIPModbus", (uint) 0));
+        settings.Add("TCPIPSISTEAM_BUS", new SettingEntry("TCPIPSISTEAM_BUS", (uint) 0));
+        settings.Add("QualeliaLogicPortListen", new SettingEntry("QualeliaLogicPortListen", (uint) 0x9c40));
+        settings.Add("TCPIPQualeliaLogic", new SettingEntry("TCPIPQualeliaLogic", (uint) 0));
+        settings.Add("TCPIPVIP", new SettingEntry("TCPIPVIP", (uint) 0));
+        settings.Add("RawEther", new SettingEntry("RawEther", (uint) 0));
+        settings.Add("RE0_Active", new SettingEntry("RE0_Active", (uint) 0));
+        settings.Add("RE1_Active", new SettingEntry("RE1_Active", (uint) 0));
+        settings.Add("RE2_Active", new SettingEntry("RE2_Active", (uint) 0));
+        settings.Add("RE3_Active", new SettingEntry("RE3_Active", (uint) 0));
+        settings.Add("RE0_MulticastAddress", new SettingEntry("RE0_MulticastAddress", "010101010101"));
+        settings.Add("RE1_MulticastAddress", new SettingEntry("RE1_MulticastAddress", "010101010102"));
+        settings.Add("RE2_MulticastAddress", new SettingEntry("RE2_MulticastAddress", "010101010103"));
+        settings.Add("RE3_MulticastAddress", new SettingEntry("RE3_MulticastAddress", "010101010104"));
+        settings.Add("RE0_NdisAdapter", new SettingEntry("RE0_NdisAdapter", ""));
+        settings.Add("RE1_NdisAdapter", new SettingEntry("RE1_NdisAdapter", ""));
+        settings.Add("RE2_NdisAdapter", new SettingEntry("RE2_NdisAdapter", ""));
+        settings.Add("RE3_NdisAdapter", new SettingEntry("RE3_NdisAdapter", ""));
+        settings.Add("S7ResponseTimeout", new SettingEntry("S7ResponseTimeout", (uint) 10));
+        settings.Add("EthernetIP", new SettingEntry("EthernetIP", (uint) 0));
+        settings.Add("EIP_TTL", new SettingEntry("EIP_TTL", (uint) 1));
+        settings.Add("EIP_BaseAddress", new SettingEntry("EIP_BaseAddress", (uint) 1684301024));
+        settings.Add("EGD", new SettingEntry("EGD", (uint) 0));
+        settings.Add("EGDPortListen", new SettingEntry("EGDPortListen", (uint) 0x4746));
+        settings.Add("qualeliaCapture", new SettingEntry("qualeliaCapture", (uint) 0));
+
+        settings.Add("qualeliaCapturePortListen", new SettingEntry("qualeliaCapturePortListen", (uint) CaptureServerDefaults.PdaDataPortNr));
+
+        settings.Add("qualeliaCaptureCAM", new SettingEntry("qualeliaCaptureCAM", (uint) 0));
+        settings.Add("qualeliaCaptureCAMPortListen", new SettingEntry("qualeliaCaptureCAMPortListen", (uint) 0x23a1));
+        settings.Add("GENUDP", new SettingEntry("GENUDP", (uint) 0));
+        buf = new byte[128];
+        for (int port = 0; port < 8; port++)
+        {
+            buf[port * 2] = (byte) (0x92 + port);
+            buf[port * 2 + 1] = 0x13;
+        }
+        settings.Add("GENUDPPortList_str", new SettingEntry("GENUDPPortList_str", "5010-5017", buf));
+        settings.Add("S7TCPIP", new SettingEntry("S7TCPIP", (uint) 0));
+        settings.Add("S7TCPIPPortListen", new SettingEntry("S7TCPIPPortListen", (uint) 0x104a));
+        settings.Add("GCOM", new SettingEntry("GCOM", (uint) 0));
+        settings.Add("GCOM0_Active", new SettingEntry("GCOM0_Active", (uint) 0));
+        settings.Add("GCOM1_Active", new SettingEntry("GCOM1_Active", (uint) 0));
+        settings.Add("GCOM2_Active", new SettingEntry("GCOM2_Active", (uint) 0));
+        settings.Add("GCOM3_Active", new SettingEntry("GCOM3_Active", (uint) 0));
+        settings.Add("GCOM0_NdisAdapter", new SettingEntry("GCOM0_NdisAdapter", ""));
+        settings.Add("GCOM1_NdisAdapter", new SettingEntry("GCOM1_NdisAdapter", ""));
+        settings.Add("GCOM2_NdisAdapter", new SettingEntry("GCOM2_NdisAdapter", ""));
+        settings.Add("GCOM3_NdisAdapter", new SettingEntry("GCOM3_NdisAdapter", ""));
+        settings.Add("GCOM0_Mode", new SettingEntry("GCOM0_Mode", (uint) 0));
+        settings.Add("GCOM1_Mode", new SettingEntry("GCOM1_Mode", (uint) 0));
+        settings.Add("GCOM2_Mode", new SettingEntry("GCOM2_Mode", (uint) 0));
+        settings.Add("GCOM3_Mode", new SettingEntry("GCOM3_Mode", (uint) 0));
+        settings.Add("GCOM0_NetID", new SettingEntry("GCOM0_NetID", (uint) 11));
+        settings.Add("GCOM1_NetID", new SettingEntry("GCOM1_NetID", (uint) 11));
+        settings.Add("GCOM2_NetID", new SettingEntry("GCOM2_NetID", (uint) 11));
+        settings.Add("GCOM3_NetID", new SettingEntry("GCOM3_NetID", (uint) 11));
+        settings.Add("GCOM0_MasterNodeID", new SettingEntry("GCOM0_MasterNodeID", (uint) 11));
+        settings.Add("GCOM1_MasterNodeID", new SettingEntry("GCOM1_MasterNodeID", (uint) 11));
+        settings.Add("GCOM2_MasterNodeID", new SettingEntry("GCOM2_MasterNodeID", (uint) 11));
+        settings.Add("GCOM3_MasterNodeID", new SettingEntry("GCOM3_MasterNodeID", (uint) 11));
+        settings.Add("GCOM0_LoggerNodeID", new SettingEntry("GCOM0_LoggerNodeID", (uint) 12));
+        settings.Add("GCOM1_LoggerNodeID", new SettingEntry("GCOM1_LoggerNodeID", (uint) 12));
+        settings.Add("GCOM2_LoggerNodeID", new SettingEntry("GCOM2_LoggerNodeID", (uint) 12));
+        settings.Add("GCOM3_LoggerNodeID", new SettingEntry("GCOM3_LoggerNodeID", (uint) 12));
+        settings.Add("ANX_DCSNET", new SettingEntry("ANX_DCSNET", (uint) 0));
+        settings.Add("ANX_DCSNETPortListen", new SettingEntry("ANX_DCSNETPortListen", (uint) 0xbb30));
+        settings.Add("GENTCP", new SettingEntry("GENTCP", (uint) 0));
+        entear37 = new byte[128];
+        for (int port = 0; port < 8; port++)
+        {
+            entear37[port * 2] = (byte) (0x92 + port);
+            entear37[port * 2 + 1] = 0x13;
+        }
+        settings.Add("GENTCPPortList_str", new SettingEntry("GENTCPPortList_str", "5010-5017", entear37));
+        settings.Add("FOBD0_InUse", new SettingEntry("FOBD0_InUse", (uint) 1));
+        settings.Add("FOBD1_InUse", new SettingEntry("FOBD1_InUse", (uint) 1));
+        settings.Add("FOBD2_InUse", new SettingEntry("FOBD2_InUse", (uint) 1));
+        settings.Add("FOBD3_InUse", new SettingEntry("FOBD3_InUse", (uint) 1));
+        settings.Add("FOBD4_InUse", new SettingEntry("FOBD4_InUse", (uint) 1));
+        settings.Add("FOBD5_InUse", new SettingEntry("FOBD5_InUse", (uint) 1));
+        settings.Add("FOBD6_InUse", new SettingEntry("FOBD6_InUse", (uint) 1));
+        settings.Add("FOBD7_InUse", new SettingEntry("FOBD7_InUse", (uint) 1));
+        settings.Add("FOBD0IntMode", new SettingEntry("FOBD0IntMode", (uint) 3));
+        settings.Add("FOBD1IntMode", new SettingEntry("FOBD1IntMode", (uint) 3));
+        settings.Add("FOBD2IntMode", new SettingEntry("FOBD2IntMode", (uint) 3));
+        settings.Add("FOBD3IntMode", new SettingEntry("FOBD3IntMode", (uint) 3));
+        settings.Add("FOBD4IntMode", new SettingEntry("FOBD4IntMode", (uint) 1));
+        settings.Add("FOBD5IntMode", new SettingEntry("FOBD5IntMode", (uint) 3));
+        settings.Add("FOBD6IntMode", new SettingEntry("FOBD6IntMode", (uint) 3));
+        settings.Add("FOBD7IntMode", new SettingEntry("FOBD7IntMode", (uint) 3));
+        settings.Add("FOBD0_Watchdog", new SettingEntry("FOBD0_Watchdog", (uint) 0));
+        settings.Add("FOBD1_Watchdog", new SettingEntry("FOBD1_Watchdog", (uint) 0));
+        settings.Add("FOBD2_Watchdog", new SettingEntry("FOBD2_Watchdog", (uint) 0));
+        settings.Add("FOBD3_Watchdog", new SettingEntry("FOBD3_Watchdog", (uint) 0));
+        settings.Add("FOBD4_Watchdog", new SettingEntry("FOBD4_Watchdog", (uint) 0));
+        settings.Add("FOBD5_Watchdog", new SettingEntry("FOBD5_Watchdog", (uint) 0));
+        settings.Add("FOBD6_Watchdog", new SettingEntry("FOBD6_Watchdog", (uint) 0));
+        settings.Add("FOBD7_Watchdog", new SettingEntry("FOBD7_Watchdog", (uint) 0));
+        settings.Add("TDCTCPIP", new SettingEntry("TDCTCPIP", (uint) 0));
+        settings.Add("TDCTCPIPPortListen", new SettingEntry("TDCTCPIPPortListen", (uint) 0x104b));
+        j();
+        a();
+    }
+
+    #region IDisposable Members
+
+    protected virtual void Dispose2([MarshalAs(UnmanagedType.U1)] bool A_0)
+    {
+        if (A_0)
+        {
+            this.Release();
+        }
+    }
+
+    public void Dispose()
+    {
+        this.Dispose2(true);
+        System.GC.SuppressFinalize(this);
+    }
+    #endregion
+}

@@ -1,0 +1,5 @@
+using System.Collections.Generic;
+
+internal partial class ModuleComparer : IComparer<ModuleBase>
+{
+}

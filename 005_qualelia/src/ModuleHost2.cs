@@ -1,0 +1,17 @@
+using qualelia;
+using System;
+using System.Collections.Generic;
+
+[Serializable]
+public class ModuleHost2 : LinkBase
+{
+	public ModuleHost2 (int InitNr, InterfaceNode Config) : base(InitNr, Config, LinkDirection.Primary)
+	{
+		moduleLinks = new List<SignalLink>(0);
+	}
+
+	public override bool m_Deleted
+	{
+		get { return false; }
+	}
+}

@@ -1,0 +1,20 @@
+using System;
+
+[Serializable]
+public class ModuleLink6 : SignalLink
+{
+#region Constructors
+
+    public ModuleLink6(ModuleBase mod, string loc, LinkDirection region)
+        : base(mod, loc, region)
+    {
+    }
+#endregion
+
+    public override void ApplyWithIndex(LinkBase link, int index)
+    {
+        base.ApplyWithIndex(link, index);
+        if (this.bValid)
+            ((AnalogModule)module).SetModuleIndexIfUnset(index);
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+
+[Serializable]
+public class ModuleLinkEntry : LinkBase
+{
+  /// <summary>Create a link to a generic PC interface</summary>
+  /// <param name="ld">Index in the links arraylist</param>
+  /// <param name="bl">Whether the link is inputlink or outputlink</param>
+  public ModuleLinkEntry(int ld, InterfaceNode parent, LinkDirection bl)
+    : base(ld, parent, bl)
+  {
+    this.moduleLinks = new System.Collections.Generic.List<SignalLink>(4);
+  }
+
+  //no modules allowed on a pca
+  public override bool ValidateModule(SignalLink r3, ref string c4)
+  {
+    return this.g2(r3, 0, ref c4);
+  }
+
+  public override bool IsHardwareLink
+  {
+    get
+    {
+      return false;
+    }
+  }
+}

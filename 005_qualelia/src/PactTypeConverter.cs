@@ -1,0 +1,8 @@
+using System.ComponentModel;
+
+public class PactTypeConverter : System.ComponentModel.TypeConverter
+{
+	public PactTypeConverter()
+	{
+	}
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using qualelia;
+using qualelia.Utility;
+using qualelia.IoConfiguration;
+
+[Serializable]
+public class PcLinkSet : LinkBase
+{
+    public PcLinkSet(int ind, InterfaceNode par)
+        : base(ind, par, LinkDirection.Primary)
+    {
+        moduleLinks = new List<SignalLink>(3);
+    }
+
+    public override DeviceType[] GetLinkTypesForIndex(int slot)
+    {
+        return GetLinkTypes();
+    }
+
+    public override DeviceType[] GetLinkTypes()
+    {
+        if (moduleLinks.Count >= LinkBase.MaxModulesPerLink)
+            return null;
+
+        List<DeviceType> types = new List<DeviceType>(3);
+        types.Add(DeviceType.PcLinkInt);
+        types.Add(DeviceType.PcLinkDig512);
+        types.Add(DeviceType.PcLinkSymbol);
+        return LinkBase.PutEmptyForSlot(types);
+    }
+
+    public override bool IsRemovable
+    {
+        get
+        {
+            return false;
+        }
+    }
+}

@@ -1,0 +1,460 @@
+using System;
+using System.Text;
+using Core;
+
+[Serializable]
+public class PlcAddress
+{
+    public PlcAddress(string address)
+    {
+        this.Parse(address);
+    }
+
+    public PlcAddress()
+    {
+        this.Parse("");
+    }
+
+    public int GetTypeIndex()
+    {
+        int result = this.typeIndex;
+        return result;
+    }
+
+    public string GetFileName()
+    {
+        string result;
+        if (this.typeIndex < 0)
+        {
+            result = string.Empty;
+        }
+        else if (this.typeIndex < 3)
+        {
+            result = Plc5Addressing.AddressTypes[this.typeIndex].fileType;
+        }
+        else
+        {
+            int num = this.fileNr;
+            result = Plc5Addressing.AddressTypes[this.typeIndex].fileType + num.ToString();
+        }
+        return result;
+    }
+
+    public int GetFileNr()
+    {
+        int result = this.fileNr;
+        return result;
+    }
+
+    public int GetElement()
+    {
+        int result = this.element;
+        return result;
+    }
+
+    public int GetBitIndex()
+    {
+        int result = this.bitIndex;
+        return result;
+    }
+
+    public int GetWordCount()
+    {
+        int result;
+        if (this.typeIndex < 0)
+        {
+            result = 1;
+        }
+        else
+        {
+            result = Plc5Addressing.AddressTypes[this.typeIndex].size / 2;
+        }
+        return result;
+    }
+
+    public int GetOffset()
+    {
+        int result;
+        if (this.memberIndex < 0)
+        {
+            result = 0;
+        }
+        else
+        {
+            result = Plc5Addressing.AddressTypes[this.typeIndex].members[this.memberIndex].offset;
+        }
+        return result;
+    }
+
+    public int GetBit()
+    {
+        int result;
+        if (this.memberIndex < 0)
+        {
+            result = this.bitIndex;
+        }
+        else
+        {
+            result = Plc5Addressing.AddressTypes[this.typeIndex].members[this.memberIndex].bitNr;
+        }
+        return result;
+    }
+
+    public string GetMemberName()
+    {
+        Plc5Addressing.MemberInfo[] array = null;
+        string result;
+        if (this.typeIndex >= 0 && this.memberIndex >= 0)
+        {
+            array = Plc5Addressing.AddressTypes[this.typeIndex].members;
+            if (array != null && this.memberIndex < array.Length)
+            {
+                result = array[this.memberIndex].name;
+            }
+            else
+            {
+                result = string.Empty;
+            }
+        }
+        else
+        {
+            result = string.Empty;
+        }
+        return result;
+    }
+
+    public int GetMemberIndex()
+    {
+        int result = this.memberIndex;
+        return result;
+    }
+
+    public DataType GetDataType()
+    {
+        Plc5Addressing.MemberInfo[] array = null;
+        DataType result;
+        if (this.typeIndex < 0)
+        {
+            result = DataType.Integer;
+        }
+        else if (this.bitIndex != -1)
+        {
+            result = DataType.Digital;
+        }
+        else
+        {
+            array = Plc5Addressing.AddressTypes[this.typeIndex].members;
+            if (array != null && this.memberIndex < array.Length && this.memberIndex >= 0)
+            {
+                result = array[this.memberIndex].dataType;
+            }
+            else
+            {
+                result = Plc5Addressing.AddressTypes[this.typeIndex].type;
+            }
+        }
+        return result;
+    }
+
+    public bool IsEmpty()
+    {
+        bool result = this.invalid;
+        return result;
+    }
+
+    public bool Parse(string address)
+    {
+        bool result;
+        Plc5Addressing.AddressType addressType = null;
+        int i;
+        int j;
+        int n;
+        int num;
+        char[] array = null;
+        string text;
+        string text2 = null;
+        text = null;
+        this.invalid = true;
+        this.typeIndex = -1;
+        this.fileNr = 0;
+        this.element = 0;
+        this.memberIndex = -1;
+        this.bitIndex = -1;
+        address = address.ToUpper().Trim();
+        this.text = address;
+        addressType = null;
+        for (i = Plc5Addressing.AddressTypes.Length - 1; i >= 0; i--)
+        {
+            if (address.StartsWith(Plc5Addressing.AddressTypes[i].fileType))
+            {
+                this.typeIndex = i;
+                addressType = Plc5Addressing.AddressTypes[i];
+                break;
+            }
+        }
+        if (this.typeIndex < 0)
+        {
+            result = false;
+        }
+        else
+        {
+            address = address.Substring(addressType.fileType.Length);
+            array = new char[]
+            {
+                ':',
+                '/'
+            };
+            n = address.IndexOfAny(array);
+            if (n < 0)
+            {
+                if (address.Length == 0)
+                {
+                    result = false;
+                    return result;
+                }
+                n = address.Length;
+            }
+            if (this.typeIndex < 3)
+            {
+                this.fileNr = addressType.defaultFileNr;
+            }
+            else
+            {
+                text2 = address.Substring(0, n);
+                if (!int.TryParse(text2, out this.fileNr))
+                {
+                    result = false;
+                    return result;
+                }
+            }
+            if (n >= address.Length - 1)
+            {
+                result = false;
+            }
+            else
+            {
+                address = address.Substring(n + 1);
+                num = 0;
+                j = 0;
+                while (j < address.Length)
+                {
+                    if (address[j] == '.' || address[j] == '/')
+                    {
+                        break;
+                    }
+                    num++;
+                    j++;
+                }
+                if (num == 0)
+                {
+                    result = false;
+                }
+                else
+                {
+                    text = address.Substring(0, num);
+                    if (!int.TryParse(text, out this.element))
+                    {
+                        result = false;
+                    }
+                    else
+                    {
+                        if (addressType.octal)
+                        {
+                            try
+                            {
+                                this.element = Convert.ToInt32(text, 8);
+                            }
+                            catch (Exception)
+                            {
+                            }
+                        }
+                        address = address.Substring(num);
+                        if (address.Length == 0 && addressType.fileType == "B")
+                        {
+                            this.bitIndex = this.element % 16;
+                            this.element /= 16;
+                            this.invalid = false;
+                            result = true;
+                        }
+                        else if (addressType.members != null)
+                        {
+                            if (address.Length > 0 && address[0] == '.')
+                            {
+                                address = address.Substring(1);
+                                for (int k = 0; k < addressType.members.Length; k++)
+                                {
+                                    if (address == addressType.members[k].name)
+                                    {
+                                        this.memberIndex = k;
+                                        this.invalid = false;
+                                        this.text = this.Format();
+                                        result = true;
+                                        return result;
+                                    }
+                                }
+                            }
+                            result = false;
+                        }
+                        else if (address.Length > 0 && address[0] == '/')
+                        {
+                            address = address.Substring(1);
+                            if (!int.TryParse(address, out this.bitIndex))
+                            {
+                                result = false;
+                            }
+                            else
+                            {
+                                if (addressType.octal)
+                                {
+                                    try
+                                    {
+                                        this.bitIndex = Convert.ToInt32(address, 8);
+                                    }
+                                    catch (Exception)
+                                    {
+                                    }
+                                }
+                                this.invalid = false;
+                                result = true;
+                            }
+                        }
+                        else
+                        {
+                            this.invalid = false;
+                            this.text = this.Format();
+                            result = true;
+                        }
+                    }
+                }
+            }
+        }
+        return result;
+    }
+
+    public string Format()
+    {
+        StringBuilder stringBuilder = null;
+        Plc5Addressing.AddressType addressType = null;
+        string result;
+        if (this.typeIndex < 0)
+        {
+            result = string.Empty;
+        }
+        else
+        {
+            stringBuilder = new StringBuilder();
+            addressType = Plc5Addressing.AddressTypes[this.typeIndex];
+            stringBuilder.Append(addressType.fileType);
+            if (addressType.index > 2 && this.fileNr >= 0)
+            {
+                int num = this.fileNr;
+                stringBuilder.Append(num.ToString());
+            }
+            stringBuilder.Append(":");
+            if (addressType.octal)
+            {
+                stringBuilder.Append(Convert.ToString(this.element, 8));
+            }
+            else
+            {
+                int num2 = this.element;
+                stringBuilder.Append(num2.ToString());
+            }
+            if (addressType.members != null && this.memberIndex >= 0 && this.memberIndex < addressType.members.Length)
+            {
+                stringBuilder.Append("." + addressType.members[this.memberIndex].name);
+            }
+            if (this.bitIndex != -1)
+            {
+                if (addressType.octal)
+                {
+                    stringBuilder.Append("/" + Convert.ToString(this.bitIndex, 8));
+                }
+                else
+                {
+                    int num3 = this.bitIndex;
+                    stringBuilder.Append("/" + num3.ToString());
+                }
+            }
+            result = stringBuilder.ToString();
+        }
+        return result;
+    }
+
+    public override string ToString()
+    {
+        string result = this.text;
+        return result;
+    }
+
+    public void Advance(int nrElem)
+    {
+        if (!this.invalid && nrElem > 0)
+        {
+            if (this.typeIndex >= 0)
+            {
+                Plc5Addressing.MemberInfo[] array = Plc5Addressing.AddressTypes[this.typeIndex].members;
+                if (array != null)
+                {
+                    bool flag = array[this.memberIndex].dataType == DataType.Digital;
+                    for (; ; )
+                    {
+                        this.memberIndex++;
+                        if (this.memberIndex == array.Length)
+                        {
+                            if (this.element < Plc5Addressing.AddressTypes[this.typeIndex].maxElement - 1)
+                            {
+                                this.memberIndex = 0;
+                                this.element++;
+                            }
+                            else
+                            {
+                                this.memberIndex--;
+                            }
+                        }
+                        bool flag2 = array[this.memberIndex].dataType == DataType.Digital;
+                        if (flag == flag2)
+                        {
+                            break;
+                        }
+                    }
+                }
+                else if (this.bitIndex != -1)
+                {
+                    this.bitIndex++;
+                    if (this.bitIndex >= 16)
+                    {
+                        if (this.element < Plc5Addressing.AddressTypes[this.typeIndex].maxElement - 1)
+                        {
+                            this.bitIndex = 0;
+                            this.element++;
+                        }
+                        else
+                        {
+                            this.bitIndex--;
+                        }
+                    }
+                }
+                else if (this.element < Plc5Addressing.AddressTypes[this.typeIndex].maxElement - 1)
+                {
+                    this.element++;
+                }
+                this.text = this.Format();
+            }
+        }
+    }
+
+    private bool invalid;
+
+    private int typeIndex;
+
+    private int fileNr;
+
+    private int element;
+
+    private int memberIndex;
+
+    private int bitIndex;
+
+    private string text;
+}

@@ -1,0 +1,1 @@
+public delegate void ProgressHandler(int position, int total);

@@ -1,0 +1,132 @@
+using System;
+using System.Xml;
+using qualelia;
+using qualelia.Utility;
+
+    [Serializable]
+    public class RegisterSignal : ScaledSignal, IRegisterSignal
+    {
+        protected int dropNr;
+        protected int regNr;
+
+        #region construction/destruction
+
+        public RegisterSignal(SignalLink parent, int index, int dropNr, int registerNr)
+            : base(parent, index)
+        {
+            this.type = DataType.Int;
+            DropNr = dropNr;
+            RegisterNr = registerNr;
+        }
+
+        #endregion
+
+        #region properties
+
+        public virtual int DropNr
+        {
+            get
+            {
+                return this.dropNr;
+            }
+            set
+            {
+                this.dropNr = Math.Max(0, Math.Min(value, 55));
+            }
+        }
+
+        public virtual int RegisterNr
+        {
+            get
+            {
+                return this.regNr;
+            }
+            set
+            {
+                this.regNr = Math.Max(0, Math.Min(value, 63));
+            }
+        }
+
+        public string RawDataTypeString
+        {
+            get
+            {
+                switch (type)
+                {
+                    case DataType.Int:
+                        return "INT";
+                    case DataType.Float:
+                    case DataType.Double:
+                        return "FLOAT";
+                    case DataType.DWord:
+                        return "DWORD";
+                    case DataType.Word:
+                        return "WORD";
+                    case DataType.DInt:
+                        return "DINT";
+                    default:
+                        return type.ToString();
+                }
+            }
+            set
+            {
+                value = value.ToUpper();
+                if (String.Compare(value, "FLOAT") == 0)
+                    type = DataType.Float;
+                else if (String.Compare(value, "INT") == 0)
+                    type = DataType.Int;
+                else if (String.Compare(value, "WORD") == 0)
+                    type = DataType.Word;
+                else if (String.Compare(value, "DINT") == 0)
+                    type = DataType.DInt;
+                else if (String.Compare(value, "DWORD") == 0)
+                    type = DataType.DWord;
+                else
+                    type = DataType.Int;
+            }
+        }
+
+        #endregion
+
+        #region output
+
+        public override XmlElement CreateXmlElement(XmlDocument xmldocument, bool skipCalculated)
+        {
+            XmlElement el_Link = null;
+
+            el_Link = base.CreateXmlElement(xmldocument, skipCalculated);
+            XmlHelper.AddElement(el_Link, "DropNr", DropNr);
+            XmlHelper.AddElement(el_Link, "RegisterNr", RegisterNr);
+
+            return el_Link;
+        }
+
+        #endregion
+
+        #region input
+
+        public override void LoadXml(XmlNode el_Link, int ver, bool skipCalculated)
+        {
+            base.LoadXml(el_Link, ver, skipCalculated);
+
+            DropNr = XmlHelper.LoadElementInt(el_Link, "DropNr", DropNr);
+            RegisterNr = XmlHelper.LoadElementInt(el_Link, "RegisterNr", RegisterNr);
+        }
+
+        #endregion
+
+        internal override void SerializeSettings(bool bLoad, SignalSerializer brw)
+        {
+            string dataType = null;
+
+            base.SerializeSettings(bLoad, brw);
+            brw.SerializeInt(bLoad, 17, ref this.dropNr, this.dropNr, 0, 55);
+            brw.SerializeInt(bLoad, 18, ref this.regNr, this.regNr, 0, 63);
+            dataType = RawDataTypeString;
+            brw.SerializeString(bLoad, 102, ref dataType, dataType, 100);
+            if (bLoad)
+                RawDataTypeString = dataType;
+            int bitNr = 0;
+            brw.SerializeInt(bLoad, 19, ref bitNr, bitNr, 0, 15);
+        }
+    }

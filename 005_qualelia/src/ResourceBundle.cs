@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public class ResourceBundle
+{
+    public SampleTable Metadata;
+
+    public NativeSummary[] Entries;
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Xml;
+using qualelia.Logging;
+using qualelia.Utility;
+
+[Serializable]
+public class SignalInfo
+{
+    /// <summary>
+    /// Name of the bit or word
+    /// </summary>
+    public string Name;
+
+    /// <summary>
+    /// DataType of the bit or word, defaults to Int
+    /// </summary>
+    public qualelia.DataType dataType;
+
+    /// <summary>
+    /// Constructor from XmlNode
+    /// </summary>
+    /// <param name="fndp">the xml node</param>
+    public SignalInfo(XmlNode fndp)
+    {
+        Name = XmlHelper.LoadElementString(fndp, "Name");
+        dataType = (qualelia.DataType) XmlHelper.LoadElementInt(fndp, "DataType", (int) qualelia.DataType.Int);
+    }
+}

@@ -1,0 +1,6 @@
+public enum SignalKind
+{
+    Analog = 2,
+    Complex = 3,
+    Digital = 1
+}

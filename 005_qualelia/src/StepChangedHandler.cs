@@ -1,0 +1,1 @@
+public delegate void StepChangedHandler(int step, int total);

@@ -1,0 +1,19 @@
+using System;
+
+    [Serializable]
+    public class TextSignal : BitRegisterSignal, IRegisterSignal
+    {
+        public TextSignal(SignalLink parent, int index, int dropNr, int registerNr, int bitNr)
+            : base(parent, index, dropNr, registerNr, bitNr)
+        {
+        }
+
+        internal override void SerializeSettings(bool bLoad, SignalSerializer brw)
+        {
+            string dataType = null;
+
+            base.SerializeSettings(bLoad, brw);
+            dataType = String.Empty;
+            brw.SerializeString(bLoad, 102, ref dataType, dataType, 100);
+        }
+    }

@@ -1,0 +1,69 @@
+using System;
+
+namespace qualelia.IoConfiguration
+{
+    [Serializable]
+    [System.Reflection.Obfuscation]
+    public class MmcVariableEntry : IComparable<MmcVariableEntry>
+    {
+        //sort by name
+        public virtual int CompareTo(MmcVariableEntry ve)
+        {
+            int result;
+
+            result = this.name.CompareTo(ve.name);
+
+            return result;
+        }
+
+
+        //constructor
+        public MmcVariableEntry(string name, string programName)
+		{
+            this.name = name;
+            this.programName = programName;
+		}
+
+		public MmcVariableEntry()
+		{
+			string emptyProgramName;
+			string emptyName = string.Empty;
+
+			this.name = emptyName;
+			emptyProgramName = string.Empty;
+			this.programName = emptyProgramName;
+		}
+
+		public string Name
+		{
+			get
+            {
+                string result = this.name;
+                return result;
+            }
+			set
+			{
+				this.name = value;
+			}
+		}
+
+		public string ProgramName
+		{
+			get
+            {
+                string result = this.programName;
+                return result;
+            }
+			set
+			{
+				this.programName = value;
+			}
+		}
+
+
+		private string
+            name;
+		private string
+            programName;
+	}
+}

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+internal class ActiveChannelComparer : IComparer<AnalogChannel2>
+{
+	public virtual int Compare(AnalogChannel2 s1, AnalogChannel2 s2)
+	{
+		if (s1.IsActive() != s2.IsActive())
+		{
+			int num = -1;
+			if (!s1.IsActive())
+			{
+				num = -num;
+			}
+			return num;
+		}
+		if (s1.GetBitNumber() != s2.GetBitNumber())
+		{
+			return s1.GetBitNumber() - s2.GetBitNumber();
+		}
+		int num2 = s1.offset;
+		int num3 = s2.offset;
+		if (num2 != num3)
+		{
+			return num2 - num3;
+		}
+		return s1.mask - s2.mask;
+	}
+}

@@ -1,0 +1,128 @@
+using qualelia;
+using qualelia.Logging;
+using qualelia.Server.Archiver;
+using System;
+using System.Runtime.InteropServices;
+
+internal class ArchiveBase
+{
+	public RecordingFile Target;
+
+	public long FirstX;
+
+	public long LastX;
+
+	public long Position;
+
+	public bool IsEnabled;
+
+	protected ReportLevel Filter;
+
+	protected ArchiverLevel Source;
+
+	protected TimeSpan StartOffset;
+
+	protected TimeSpan Step;
+
+	protected TimeSpan Interval;
+
+	protected bool IsCompressed;
+
+	protected bool IsAbsolute;
+
+	protected int Multiplier;
+
+	protected bool IsTimeBased;
+
+	protected bool IsFiltering;
+
+	protected long FirstTime;
+
+	protected long LastTime;
+
+	public ReportLevel RealizedOutput
+	{
+		get
+		{
+			return this.Filter;
+		}
+		set
+		{
+			this.Filter = value;
+		}
+	}
+
+	public long StepWidth
+	{
+		get
+		{
+			return this.Interval.Ticks * (long)this.Multiplier;
+		}
+	}
+
+	public ArchiveBase(ArchiverLevel thread)
+	{
+		this.Source = thread;
+	}
+
+	public void SetRunning([MarshalAs(UnmanagedType.U1)] bool PlanningOnly)
+	{
+		RecordingFile target = this.Target;
+		if (target != null)
+		{
+			if (PlanningOnly)
+			{
+				target.Abort();
+			}
+			else
+			{
+				target.Close();
+			}
+		}
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public static bool NeedsFiltering(int UniformCombinedCycleTime, Profile profile)
+	{
+		bool flag;
+		if (profile.Compression && profile.Precision != 0)
+		{
+			flag = true;
+		}
+		else
+		{
+			flag = false;
+		}
+		bool flag1 = flag;
+		if (!profile.TimeBased || !profile.AbsoluteTimebase && !flag1)
+		{
+			return false;
+		}
+		if (profile.AbsoluteTimebase && profile.Timebase != UniformCombinedCycleTime)
+		{
+			if (profile.FilterMode == FilteringMode.None && !flag1 && profile.Timebase % UniformCombinedCycleTime == 0 && profile.Timebase <= TimeBounds.MaxTimebase)
+			{
+				return false;
+			}
+			return true;
+		}
+		if (flag1)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	protected bool IsFileTooLarge()
+	{
+		long length = (long)this.Target.GetLength();
+		if (length > 2044723200)
+		{
+			long num = length / (long)1048576;
+			qualeliaLogger.Log(Level.Exception, ResourceText.GetFormatted2("ErrFileTooLarge", this.Target.GetFileName(), num.ToString()));
+			return true;
+		}
+		return false;
+	}
+}

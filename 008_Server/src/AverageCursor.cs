@@ -1,0 +1,132 @@
+using System;
+
+using qualelia;
+using qualelia.Server.Archiver;
+
+internal class AverageCursor : FilterCursor
+{
+	public AverageCursor(IChannelIterator source, Profile profile) : base(source, profile)
+	{
+		if (profile.Compression)
+		{
+			this.precision = profile.Precision;
+		}
+		else
+		{
+			this.precision = 0.0;
+		}
+		this.sum = 0.0;
+		this.count = 0;
+	}
+
+	public override void Next()
+	{
+		long num = (long)this.timebase + this.position;
+		if (!this.source.IsEob())
+		{
+			while (this.source.CurrentX <= num)
+			{
+				this.sum = this.source.CurrentDouble + this.sum;
+				this.count++;
+				this.source.Next();
+				if (this.source.IsEob())
+				{
+					break;
+				}
+			}
+		}
+		if (this.source.CurrentX >= num && num < TimeBounds.End)
+		{
+			if (this.precision == 0.0)
+			{
+				this.currentValue = this.sum / (double)this.count;
+			}
+			else
+			{
+				double num2 = this.sum / (double)this.count;
+				double value = Math.Abs(num2 - this.currentValue);
+				if (value > this.precision)
+				{
+					this.currentValue = num2;
+				}
+			}
+			this.sum = 0.0;
+			this.count = 0;
+		}
+		this.position = num;
+	}
+
+	public override void GotoX(long x)
+	{
+		if (x == this.position)
+		{
+			this.source.GotoX(TimeBounds.Start);
+			if (!this.source.IsEob())
+			{
+				while (this.source.CurrentX <= x)
+				{
+					this.sum = this.source.CurrentDouble + this.sum;
+					this.count++;
+					this.source.Next();
+					if (this.source.IsEob())
+					{
+						break;
+					}
+				}
+			}
+			if (this.source.CurrentX >= x && x < TimeBounds.End)
+			{
+				if (this.precision == 0.0)
+				{
+					this.currentValue = this.sum / (double)this.count;
+				}
+				else
+				{
+					double num = this.sum / (double)this.count;
+					double value = Math.Abs(num - this.currentValue);
+					if (value > this.precision)
+					{
+						this.currentValue = num;
+					}
+				}
+				this.sum = 0.0;
+				this.count = 0;
+			}
+		}
+		else
+		{
+			this.source.GotoX(x);
+			this.currentValue = this.source.CurrentDouble;
+			this.position = this.source.CurrentX;
+			this.sum = 0.0;
+			this.count = 0;
+		}
+	}
+
+	public override void NextX(long x)
+	{
+		this.GotoX(x);
+	}
+
+	public override long EndX
+	{
+		get
+		{
+			return TimeBounds.End;
+		}
+	}
+
+	public override TimeRange TimeRange
+	{
+		get
+		{
+			return new TimeRange(TimeBounds.Start, TimeBounds.End);
+		}
+	}
+
+	private double precision;
+
+	private double sum;
+
+	private int count;
+}

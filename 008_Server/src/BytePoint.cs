@@ -1,0 +1,112 @@
+using qualelia;
+
+internal class BytePoint: IPointOperation
+{
+    // copy constructor to enable pattern to create good performing copy
+    // constructors on derived classes without enums, delegates or virtual
+    // functions
+    protected BytePoint(BytePoint x, int newStepWidth): base(x, newStepWidth)
+    {
+		this.m_scale = x.m_scale;
+		this.m_offset = x.m_offset;
+    }
+
+    // constructor
+    public BytePoint(qualelia.SignalId signal, int vectorSize, int stepWidth,
+		                      double scale, double offset)
+        : base(signal, vectorSize, stepWidth)
+    {
+		this.m_offset = offset;
+		this.m_scale = scale;
+	}
+
+    public override qualelia.DataType DataType
+    {
+        get { return qualelia.DataType.dtByte; }
+    }
+
+
+    public override float GetValue
+    {
+        get
+        {
+            unsafe
+            {
+                byte* p = GetSamplePointer();
+                return (float)(m_scale * (*p) + m_offset);
+            }
+        }
+    }
+
+    public override short GetValueAsShort
+    {
+        get
+        {
+            unsafe
+            {
+                byte* p = GetSamplePointer();
+                return *p;
+            }
+        }
+    }
+
+    public override bool GetValueAsBool
+    {
+        get
+        {
+            unsafe
+            {
+                byte* p = GetSamplePointer();
+                return (m_scale * (uint)(*p) + m_offset) != 0;
+            }
+        }
+    }
+
+    public override uint GetValueAsUint
+    {
+        get
+        {
+            unsafe
+            {
+                byte* p = GetSamplePointer();
+                return (uint)(m_scale * (uint)(*p) + m_offset);
+            }
+        }
+    }
+
+    public override double GetValueAsDouble
+    {
+        get
+        {
+            unsafe
+            {
+                byte* p = GetSamplePointer();
+                return (double)(m_scale * (uint)(*p) + m_offset);
+            }
+        }
+    }
+
+    public override long GetValueAsLong
+    {
+        get
+        {
+            unsafe
+            {
+                byte* p = GetSamplePointer();
+                return (long)(m_scale * (uint)(*p) + m_offset);
+            }
+        }
+    }
+
+    // returns the reduced signal
+    public override IChannelIterator AtIndex(int stepWidth)
+    {
+        if (stepWidth < this.ts)
+            return new ReplicatedSampleCursor(this, stepWidth);
+
+        return new BytePoint(this, stepWidth);
+    }
+
+    private double m_offset;
+    private double m_scale;
+}

@@ -1,0 +1,7 @@
+internal enum ConnectionResult
+{
+	Succeeded = 2,
+	Pending = 1,
+	Failed = 0,
+	TimedOut = -1
+}

@@ -1,0 +1,1 @@
+internal delegate void DataReceivedHandler(byte[] buf, int size);

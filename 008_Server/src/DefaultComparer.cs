@@ -1,0 +1,9 @@
+using Interop.LPBObjectDBAccessLib;
+using System.Collections;
+
+internal partial class DefaultComparer : IComparer
+{
+	public DefaultComparer()
+	{
+	}
+}

@@ -1,0 +1,6 @@
+internal enum DisplayMode
+{
+	Detailed = 2,
+	Compact = 1,
+	Hidden = 0
+}

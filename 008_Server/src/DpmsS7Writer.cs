@@ -1,0 +1,283 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+internal partial class DpmsS7Writer : IDisposable
+{
+	public unsafe void SendStartCommand()
+	{
+		byte* header = (byte*)adp.a(this.Buffer);
+		*(ushort*)header = Module1.b((ushort)16);
+		*(ushort*)(header + 4) = Module1.b((ushort)1);
+		*(short*)(header + 6) = 0;
+		*(short*)(header + 8) = 0;
+		this.a();
+		this.a(2);
+	}
+
+	public unsafe void SendStopCommand()
+	{
+		byte* header = (byte*)adp.a(this.Buffer);
+		*(ushort*)header = Module1.b((ushort)16);
+		*(ushort*)(header + 4) = Module1.b((ushort)2);
+		*(short*)(header + 6) = 0;
+		*(short*)(header + 8) = 0;
+		this.a();
+		this.a(2);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public unsafe bool WriteChannelConfig(afn applicationData, brw error)
+	{
+		if (!this.CheckSlave(applicationData, error))
+		{
+			return false;
+		}
+		byte* header = (byte*)adp.a(this.Buffer);
+		*(ushort*)(header + 4) = Module1.b((ushort)4);
+		*(short*)(header + 6) = 0;
+		*(ushort*)(header + 8) = Module1.b((ushort)applicationData.b());
+		apk* request = (apk*)(header + 16);
+		*(int*)request = (int)Module1.c((uint)(applicationData.gd() / 10000L));
+		he* entry = (he*)((byte*)request + 12);
+		int digitalCount = 0;
+		int analogCount = 0;
+		int first = ((BoardItem)applicationData).x() == ModuleType.type8 ? 1 : 0;
+		List<AnalogChannel2> requested = new List<AnalogChannel2>();
+		for (int i = first; i < 2; i++)
+		{
+			AnalogChannel2[] channels;
+			if (i == 0)
+			{
+				channels = ((BoardItem)applicationData).t()[0].Digital;
+			}
+			else
+			{
+				channels = applicationData.e();
+			}
+			int count = 0;
+			int j = 0;
+			while (j < channels.Length)
+			{
+				AnalogChannel2 channel = channels[j];
+				if (channel.t())
+				{
+					this.WriteOperand((channel as RequestEntry).Operand, entry);
+					entry = (he*)((byte*)entry + 8);
+					count++;
+					requested.Add(channel);
+				}
+				j++;
+			}
+			if (i == 0)
+			{
+				digitalCount = count;
+			}
+			else
+			{
+				analogCount = count;
+			}
+		}
+		ushort digital = (ushort)digitalCount;
+		*(ushort*)((byte*)request + 4) = Module1.b(digital);
+		*(ushort*)((byte*)request + 8) = Module1.b(digital);
+		ushort analog = (ushort)analogCount;
+		*(ushort*)((byte*)request + 6) = Module1.b(analog);
+		*(ushort*)((byte*)request + 10) = Module1.b(analog);
+		int total = digitalCount + analogCount;
+		*(ushort*)header = Module1.b((ushort)(total * 8 + 28));
+		this.a();
+		this.a(10);
+		byte* response = (byte*)iv.a(this.SharedMemory);
+		if (*(ushort*)(response + 8) != 0)
+		{
+			error.aa(qualelia.qualeliaMessageType.Error, GetErrorMessage(Module1.b(*(ushort*)(response + 8))));
+			return false;
+		}
+		bck* result = (bck*)(response + 16);
+		int analogReceived = Module1.b(*(ushort*)((byte*)result + 2));
+		int received = Module1.b(*(ushort*)result) + analogReceived;
+		if (received != total)
+		{
+			error.aa(qualelia.qualeliaMessageType.Warning, ResourceText.GetFormatted2("ErrDpmsS7NumberChannelMismatch", total, received));
+		}
+		bool failed = false;
+		sbyte* codes = (sbyte*)((byte*)result + 4);
+		int k = 0;
+		while (k < Math.Min(total, received))
+		{
+			sbyte code = codes[k];
+			if (code != 0)
+			{
+				string text = pw.b((int)code);
+				error.aa(qualelia.qualeliaMessageType.Error, string.Concat(new string[]
+				{
+					requested[k].x(),
+					" : ",
+					(requested[k] as RequestEntry).S7OperandName,
+					" : ",
+					text
+				}));
+				failed = true;
+			}
+			k++;
+		}
+		if (failed)
+		{
+			return false;
+		}
+		return true;
+	}
+
+	public static string GetErrorMessage(ushort num)
+	{
+		switch (num - 1)
+		{
+		case 0:
+			return "Error requesting local memory";
+		case 1:
+			return "Error requesting VPORT memory";
+		case 2:
+			return "Error reading cycle time";
+		case 3:
+			return "Error in DB address (<0x80000000)";
+		case 4:
+			return "Unknown command ID from qualeliaPda";
+		case 5:
+			return "Block B is not in the expected state";
+		case 6:
+			return "The cycle time of block B is 0 or larger than the cycle time of block A";
+		case 7:
+			return "DBT connector is not or incorrectly connected";
+		case 8:
+			return "DB too small (< 2112 bytes)";
+		case 11:
+			return "The number of requested signals is too large (> 512)";
+		case 14:
+			return "Unsupported data channel type";
+		case 15:
+			return "Unknown data channel type";
+		case 16:
+			return "Block B hasn't reported itself";
+		case 17:
+			return "No valid signals requested";
+		case 19:
+			return "Error reading own BGT name";
+		case 20:
+			return "Error reading own PN name";
+		case 31:
+			return "Error in command order";
+		case 33:
+			return "Addressbook buffer is full";
+		case 34:
+			return "Error in function call";
+		case 35:
+			return "Error in addressbook structure";
+		case 39:
+			return "Error in function sda_afpi_fp_name";
+		case 40:
+			return "Error in function sda_afpi_fb_anzahl_in_fp";
+		case 41:
+			return "Error in function sda_afpi_fp_handle_nach_fb_nr";
+		case 42:
+			return "Error in function sda_afpi_fb_name";
+		case 43:
+			return "Error in function sda_afpi_fbk_anzahl";
+		case 44:
+			return "Error in function sda_afpi_fbk_name";
+		case 45:
+			return "Error in function sda_afpi_fbk_kbs";
+		default:
+			break;
+		}
+		return "Unknown global error (" + num + ")";
+	}
+
+	private unsafe void WriteOperand(Operand dbOperand, he* entry)
+	{
+		byte* v = (byte*)entry;
+		*(sbyte*)v = (sbyte)dbOperand.k();
+		*(sbyte*)(v + 1) = (sbyte)OperandTypeTable.OperandTypes[dbOperand.c()].varType;
+		*(sbyte*)(v + 2) = (sbyte)Math.Max(0, dbOperand.f());
+		*(sbyte*)(v + 3) = 0;
+		if (OperandTypeTable.OperandTypes[dbOperand.c()].parent != null)
+		{
+			*(ushort*)(v + 4) = Module1.b((ushort)dbOperand.c(0));
+			*(ushort*)(v + 6) = Module1.b((ushort)dbOperand.c(1));
+			return;
+		}
+		*(short*)(v + 4) = 0;
+		*(ushort*)(v + 6) = Module1.b((ushort)dbOperand.c(0));
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	private unsafe bool CheckSlave(afn applicationData, brw error)
+	{
+		this.SendStopCommand();
+		byte* ptr = (byte*)iv.a(this.SharedMemory) + 16;
+		if (*(ushort*)(ptr + 24) > 0)
+		{
+			if (*(ushort*)(ptr + 28) == 0)
+			{
+				return true;
+			}
+			if (Module1.b(*(ushort*)(ptr + 28)) != applicationData.b())
+			{
+				error.aa(qualelia.qualeliaMessageType.Error, ResourceText.GetFormatted2("DpmsS7SlaveNrMismatch", Module1.b(*(ushort*)(ptr + 28)), applicationData.b()));
+				return false;
+			}
+			ushort num = Module1.b(*(ushort*)(ptr + 32));
+			ushort num2 = applicationData.a();
+			if (num2 > num)
+			{
+				error.aa(qualelia.qualeliaMessageType.Error, ResourceText.GetFormatted2("DpmsS7NotEnoughSpace", num2, num));
+				return false;
+			}
+		}
+		return true;
+	}
+
+	public void ResetState()
+	{
+	}
+
+	protected virtual void Dispose5([MarshalAs(UnmanagedType.U1)] bool disposing)
+	{
+		if (disposing)
+		{
+			try
+			{
+				((IDisposable)this.SharedMemory).Dispose();
+			}
+			finally
+			{
+				try
+				{
+					((IDisposable)this.Buffer).Dispose();
+				}
+				finally
+				{
+					((IDisposable)this.Connection).Dispose();
+				}
+			}
+		}
+	}
+
+	public void Dispose()
+	{
+		this.Dispose5(true);
+		GC.SuppressFinalize(this);
+	}
+
+	public readonly zc Connection;
+
+	public readonly adp Buffer;
+
+	public readonly iv SharedMemory;
+
+	private int reserved1;
+
+	private int reserved2;
+
+	private int reserved3;
+}

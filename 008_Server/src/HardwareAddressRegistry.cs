@@ -1,0 +1,208 @@
+using qualelia.Logging;
+using Microsoft.Win32;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+
+// handles adresses for avaiable modules
+// triggered by changes in hardware registry
+internal partial class HardwareAddressRegistry
+{
+  protected qualelia.Utility.RegistryMonitor registryMonitor;
+  protected Hashtable boardStates;
+  protected static string[] boardNames;
+  protected static string[] boardPrefixes;
+  protected static Dictionary<string, DeviceAddress> addressMap;
+
+  static HardwareAddressRegistry()
+  {
+    HardwareAddressRegistry.boardNames = new string[15]
+    {
+      "FOB-4i-PCI",
+      "FOB-TDC",
+      "L2B-PCI",
+      "FOB-SD-PCI",
+      "Reflective Memory VMIC",
+      "FOB-F PCMCIA",
+      "Reliance Automax interface SST 5136-RE2-PCI",
+      "Alstom Power Conversion DGM200P",
+      "Scramnet+ SC150 PCI",
+      "Siemens CP1616",
+      "FOB-4i-D",
+      "FOB-2io-D",
+      "FOB-2i-D",
+      "FOB-io-D",
+      "FOB-io-ExpressCard"
+    };
+    HardwareAddressRegistry.boardPrefixes = new string[15]
+    {
+      "FOBFPCI",
+      "FOBTDC",
+      "L2BPCI",
+      "FOBSDPCI",
+      "RM",
+      "PCMCIA",
+      "PCLINK",
+      "DGM",
+      "SCRAMNET",
+      "CP1616",
+      "FOBD",
+      "FOBD",
+      "FOBD",
+      "FOBD",
+      "FOBD"
+    };
+  }
+
+  public void StopMonitoring()
+  {
+    if (this.registryMonitor != null)
+    {
+      this.registryMonitor.Stop();
+      this.registryMonitor.RegChanged -= new EventHandler(this.OnRegistryChanged);
+    }
+    this.registryMonitor = (qualelia.Utility.RegistryMonitor) null;
+  }
+
+  public static void AssignAddresses(BoardContainer container)
+  {
+    if (HardwareAddressRegistry.addressMap == null)
+      HardwareAddressRegistry.LoadAddressMap();
+    using (List<InterfaceEntry>.Enumerator enumerator = container.Interfaces.GetEnumerator())
+    {
+      if (!enumerator.MoveNext())
+        return;
+      do
+      {
+        IAddressAssignable current = enumerator.Current as IAddressAssignable;
+        HardwareAddressRegistry.DeviceAddress address;
+        if (current != null && HardwareAddressRegistry.addressMap.TryGetValue(current.GetDeviceKey(), out address))
+        {
+          current.SetBusNumber(address.BusNumber);
+          current.SetSlotNumber(address.SlotNumber);
+        }
+      }
+      while (enumerator.MoveNext());
+    }
+  }
+
+  protected unsafe bool ReadBoardStates(RegistryKey key, bool* boardOk)
+  {
+    bool flag = false;
+    try
+    {
+      string[] subKeyNames = key.GetSubKeyNames();
+      for (int index = 0; index < subKeyNames.Length; ++index)
+      {
+        int num1 = 0;
+        RegistryKey registryKey = key.OpenSubKey(subKeyNames[index]);
+        object obj = registryKey.GetValue("BoardOk");
+        if (obj != null)
+          num1 = Module1.ToInt32(obj);
+        registryKey.Close();
+        object preValue = this.boardStates[(object) subKeyNames[index]];
+        if (preValue == null)
+        {
+          this.boardStates.Add((object) subKeyNames[index], (object) num1);
+          if (num1 == 1)
+          {
+            *boardOk = true;
+            flag = true;
+          }
+        }
+        else
+        {
+          int num2 = Module1.ToInt32(preValue);
+          if (num2 != num1)
+          {
+            this.boardStates[(object) subKeyNames[index]] = (object) num1;
+            flag = true;
+            int num3 = num1 == 1 ? 1 : 0;
+            *boardOk = num3 != 0;
+          }
+        }
+      }
+    }
+    catch (Exception ex)
+    {
+      Debug.WriteLine(ex.Message);
+    }
+    return flag;
+  }
+
+  protected static string GetResourceKeyPath()
+  {
+    return WindowsVersion.IsServer2003() ? "HARDWARE\\DEVICEMAP\\qualelia_2K3_Resources" : (WindowsVersion.IsVista() ? "HARDWARE\\DEVICEMAP\\qualelia_WLH_Resources" : (WindowsVersion.IsWindows7() ? "HARDWARE\\DEVICEMAP\\qualelia_W7_Resources" : "HARDWARE\\DEVICEMAP\\qualelia_XP_Resources"));
+  }
+
+  protected static void LoadAddressMap()
+  {
+    HardwareAddressRegistry.addressMap = new Dictionary<string, DeviceAddress>();
+    try
+    {
+      int[] numArray = new int[HardwareAddressRegistry.boardNames.Length];
+      string resourceSubKey = HardwareAddressRegistry.GetResourceKeyPath();
+      RegistryKey parent = Registry.LocalMachine.OpenSubKey(resourceSubKey);
+      if (parent != null)
+      {
+        string[] subKeyNames = parent.GetSubKeyNames();
+        Array.Sort<string>(subKeyNames);
+        foreach (string item1 in subKeyNames)
+        {
+          string[] parts = item1.Split(new char[1]
+          {
+            '_'
+          });
+          if (parts.Length != 3)
+            continue;
+          if (parts[0] != "Pci")
+            continue;
+          int result1;
+          if (!int.TryParse(parts[1], out result1))
+            continue;
+          int result2;
+          if (!int.TryParse(parts[2], out result2))
+            continue;
+          RegistryKey registryKey = parent.OpenSubKey(item1);
+          string str1 = registryKey.GetValue("DeviceDescription") as string;
+          registryKey.Close();
+          if (str1 == (string) null)
+            continue;
+          string str3 = str1.Trim();
+          string key = (string) null;
+          for (int index = 0; index < HardwareAddressRegistry.boardNames.Length; ++index)
+          {
+            if (str3.StartsWith(HardwareAddressRegistry.boardNames[index]))
+            {
+              int num = numArray[index];
+              key = HardwareAddressRegistry.boardPrefixes[index] + num.ToString();
+              ++numArray[index];
+              break;
+            }
+          }
+          if (key == (string) null)
+            continue;
+          HardwareAddressRegistry.addressMap.Add(key, new DeviceAddress(result1, result2));
+        }
+        parent.Close();
+      }
+    }
+    catch (Exception ex)
+    {
+      qualeliaLogger.DebugFormat("Error occurred when initializing device addresses from hardware registry key: {0}", (object) ex.ToString());
+    }
+  }
+
+  protected class DeviceAddress
+  {
+    public int BusNumber;
+    public int SlotNumber;
+
+    public DeviceAddress(int busNumber, int slotNumber)
+    {
+      this.BusNumber = busNumber;
+      this.SlotNumber = slotNumber;
+    }
+  }
+}

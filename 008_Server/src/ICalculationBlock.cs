@@ -1,0 +1,6 @@
+internal interface ICalculationBlock
+{
+	double Update();
+
+	double Evaluate();
+}

@@ -1,0 +1,6 @@
+using qualelia.Expressions.Data;
+
+internal interface IChannelIterator : IChannelDataIterator
+{
+	IChannelIterator AtIndex(int timeshift);
+}

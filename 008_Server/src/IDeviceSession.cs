@@ -1,0 +1,6 @@
+internal interface IDeviceSession : ITransportControl
+{
+	void Open();
+
+	void Close();
+}

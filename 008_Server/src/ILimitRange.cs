@@ -1,0 +1,11 @@
+using System.Runtime.InteropServices;
+
+internal interface ILimitRange
+{
+	void SetLowerLimit(float global_time);
+
+	void SetUpperLimit(float value);
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	bool IsWithinLimits();
+}

@@ -1,0 +1,6 @@
+using qualelia;
+
+internal interface ITimeRangeExporter
+{
+	unsafe byte[] ExportTimeRange(TimeRange* tr2);
+}

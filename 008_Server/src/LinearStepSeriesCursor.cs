@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+
+internal class LinearStepSeriesCursor : StepSeriesCursor
+{
+	public LinearStepSeriesCursor(List<float[]> segments, List<float> times, float interval) : base(segments, times, interval)
+	{
+	}
+
+	public override void SetUpperLimit(float limit)
+	{
+		double target = (double)limit;
+		if ((double)this.NextTime <= target)
+		{
+			while (this.SegmentIndex < this.Segments.Count)
+			{
+				float[] array = this.Segments[this.SegmentIndex];
+				if ((double)limit >= (double)(array.Length - this.SampleIndex) * (double)this.Interval + (double)this.NextTime)
+				{
+					this.SegmentIndex++;
+					if (this.SegmentIndex < this.Segments.Count)
+					{
+						this.NextTime = this.Times[this.SegmentIndex];
+					}
+					else
+					{
+						this.NextTime = (float)((double)(array.Length - this.SampleIndex) * (double)this.Interval + (double)this.NextTime);
+					}
+					this.SampleIndex = 0;
+				}
+				else
+				{
+					int steps = (int)(((double)limit - (double)this.NextTime) / (double)this.Interval);
+					int index = steps + this.SampleIndex;
+					this.SampleIndex = index;
+					float gridTime = (float)((double)this.Interval * (double)steps + (double)this.NextTime);
+					this.NextTime = gridTime;
+					if ((double)gridTime == (double)limit)
+					{
+						this.CurrentValue = array[index];
+						return;
+					}
+					float lower = array[index];
+					float span = this.Interval;
+					float upper;
+					if (index + 1 < array.Length)
+					{
+						upper = array[index + 1];
+					}
+					else
+					{
+						int nextSegment = this.SegmentIndex + 1;
+						if (nextSegment < this.Segments.Count && this.Segments[nextSegment].Length != 0)
+						{
+							upper = this.Segments[this.SegmentIndex + 1][0];
+							float nextTime = this.Times[this.SegmentIndex + 1];
+							if ((double)nextTime < (double)limit)
+							{
+								this.NextTime = nextTime;
+								this.SegmentIndex++;
+								this.SampleIndex = 0;
+								continue;
+							}
+							span = (float)((double)nextTime - (double)this.NextTime);
+						}
+						else
+						{
+							int sampleIndex = this.SampleIndex;
+							if (sampleIndex > 0)
+							{
+								upper = array[sampleIndex - 1];
+								span *= -1f;
+							}
+							else
+							{
+								int segmentIndex = this.SegmentIndex;
+								if (segmentIndex > 0)
+								{
+									float[] previous = this.Segments[segmentIndex - 1];
+									int previousLength = previous.Length;
+									if (previousLength > 0)
+									{
+										upper = previous[previousLength - 1];
+										span *= -1f;
+									}
+									else
+									{
+										upper = lower;
+									}
+								}
+								else
+								{
+									upper = lower;
+								}
+							}
+						}
+					}
+					this.CurrentValue = (float)(((double)limit - (double)this.NextTime) * ((double)upper - (double)lower) / (double)span + (double)lower);
+					return;
+				}
+				if ((double)this.NextTime > target)
+				{
+					return;
+				}
+			}
+			this.Finished = true;
+		}
+	}
+}

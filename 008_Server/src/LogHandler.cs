@@ -1,0 +1,1 @@
+internal delegate void LogHandler(int type, string channelName, object value);

@@ -1,0 +1,7 @@
+internal enum LogSeverity
+{
+	Critical = 3,
+	Warning = 2,
+	Info = 1,
+	Debug = 0
+}

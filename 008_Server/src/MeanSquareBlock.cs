@@ -1,0 +1,24 @@
+using System;
+using qualelia.Expressions.Data;
+
+internal class MeanSquareBlock : ICalculationBlock
+{
+	private AnalogDataBuffer iterator;
+	private double sum;
+	private int count;
+	private double result;
+
+	public virtual double Update()
+	{
+		this.sum += this.iterator.LastValue * this.iterator.LastValue;
+		return this.result;
+	}
+
+	public virtual double Evaluate()
+	{
+		double num = Math.Sqrt(this.sum / (double)this.count);
+		this.result = num;
+		this.sum = 0.0;
+		return num;
+	}
+}

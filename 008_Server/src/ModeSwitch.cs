@@ -1,0 +1,18 @@
+using qualelia.Server.Archiver;
+using qualelia.Server.ASDU;
+using System.Runtime.InteropServices;
+
+internal class ModeSwitch
+{
+	public static void SetMode([MarshalAs(UnmanagedType.U1)] bool Multiple)
+	{
+		if (!Multiple)
+		{
+			MPAPIFilterConfig.SetFilterMode(2147483648);
+		}
+		else
+		{
+			MPAPIFilterConfig.SetFilterMode(2147483649);
+		}
+	}
+}

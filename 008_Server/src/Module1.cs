@@ -1,0 +1,778 @@
+using System;
+using System.Collections;
+using System.Runtime.InteropServices;
+using System.Threading;
+using qualelia;
+using qualelia.IoConfiguration;
+using qualelia.Utility;
+
+internal class SignalRegistry
+{
+	private SignalNode root;
+
+	private Hashtable entries;
+
+	private int updateCount;
+
+	private ReaderWriterLock accessLock;
+
+	private IMessageSink client;
+
+	private bool silent;
+
+	public SignalRegistry()
+	{
+		this.accessLock = new ReaderWriterLock();
+		this.root = new SignalNode("qualeliaPDA", null);
+		this.updateCount = 0;
+		this.client = null;
+		this.entries = new Hashtable();
+	}
+
+	public SignalNode Root
+	{
+		get
+		{
+			return this.root;
+		}
+	}
+
+	private SignalNode FindChild(SignalNode parent, string node)
+	{
+		int num = 0;
+		while (num < parent.Children.Count)
+		{
+			SignalNode child = (SignalNode)parent.Children[num];
+			if (string.Compare(child.Name, node) == 0)
+			{
+				return child;
+			}
+			num++;
+		}
+		return null;
+	}
+
+	public SignalNode FindNode(string node)
+	{
+		char[] separators = new char[1];
+		separators[0] = '.';
+		string[] array = node.Split(separators);
+		SignalNode current = this.root;
+		int num = 0;
+		while (num < array.Length)
+		{
+			SignalNode child = this.FindChild(current, array[num]);
+			if (child == null)
+			{
+				return null;
+			}
+			current = child;
+			num++;
+		}
+		return current;
+	}
+
+	public SignalEntry FindEntry(string ItemID)
+	{
+		return this.entries[ItemID] as SignalEntry;
+	}
+
+	public bool LoadConfiguration(CIoConfig ioconfig, IMessageSink client, [MarshalAs(UnmanagedType.U1)] bool silent)
+	{
+		this.accessLock.AcquireWriterLock(-1);
+		this.client = client;
+		this.silent = silent;
+		string text = string.Empty;
+		string text2 = null;
+		bool result;
+		try
+		{
+			try
+			{
+				int num = this.updateCount;
+				this.updateCount = num + 1;
+				SortableList sortableList = new SortableList();
+				this.root.Children.Clear();
+				this.root.Entries.Clear();
+				this.entries.Clear();
+				SignalNode modulesNode = new SignalNode("Modules", this.root);
+				num = 0;
+				while (num < ioconfig.Modules.Length)
+				{
+					CModule CModule = ioconfig.Modules[num];
+					SignalNode moduleNode = new SignalNode(this.FormatFullModuleName(CModule), modulesNode);
+					bool bisECATFastModule = CModule.ModuleType == 64;
+					CStructuredModule cStructuredModule = CModule as CStructuredModule;
+					if (cStructuredModule == null)
+					{
+						SignalNode analogNode = new SignalNode("Analog", moduleNode);
+						text2 = analogNode.GetPath();
+						int num2 = 0;
+						while (num2 < CModule.Analog.Length)
+						{
+							CSignal p = CModule.Analog[num2];
+							if (p.Valid)
+							{
+								if (bisECATFastModule)
+								{
+									sortableList.Add(p);
+								}
+								this.AddSignalToGroup(analogNode, p, text2, bisECATFastModule);
+							}
+							num2++;
+						}
+						SignalNode digitalNode = new SignalNode("Digital", moduleNode);
+						text2 = digitalNode.GetPath();
+						int num3 = 0;
+						while (num3 < CModule.Digital.Length)
+						{
+							CSignal p2 = CModule.Digital[num3];
+							if (p2.Valid)
+							{
+								if (bisECATFastModule)
+								{
+									sortableList.Add(p2);
+								}
+								this.AddSignalToGroup(digitalNode, p2, text2, bisECATFastModule);
+							}
+							num3++;
+						}
+					}
+					else
+					{
+						int num4 = 0;
+						while (num4 < cStructuredModule.Connectors.Length)
+						{
+							CConnector CConnector = cStructuredModule.Connectors[num4];
+							SignalNode connectorNode = new SignalNode(this.GetConnectorName(CConnector), moduleNode);
+							text2 = connectorNode.GetPath();
+							int num5 = 0;
+							while (num5 < CConnector.Signals.Length)
+							{
+								CSignal p3 = CConnector.Signals[num5];
+								if (p3.Valid)
+								{
+									if (bisECATFastModule)
+									{
+										sortableList.Add(p3);
+									}
+									this.AddSignalToGroup(connectorNode, p3, text2, bisECATFastModule);
+								}
+								num5++;
+							}
+							num4++;
+						}
+					}
+					if (CModule.Analog.Length > 0)
+					{
+						text2 = moduleNode.GetPath();
+						ModuleEntry analogEntry = new ModuleEntry("analogs", CModule, false);
+						text = text2 + analogEntry.Name;
+						this.entries.Add(text, analogEntry);
+						moduleNode.Entries.Add(analogEntry);
+					}
+					if (CModule.Digital.Length > 0)
+					{
+						text2 = moduleNode.GetPath();
+						ModuleEntry digitalEntry = new ModuleEntry("digitals", CModule, true);
+						text = text2 + digitalEntry.Name;
+						this.entries.Add(text, digitalEntry);
+						moduleNode.Entries.Add(digitalEntry);
+					}
+					num++;
+				}
+				SignalNode groupsNode = new SignalNode("Groups", this.root);
+				num = 0;
+				while (num < ioconfig.Groups.Length)
+				{
+					CGroup cGroup = ioconfig.Groups[num];
+					SignalNode groupNode = new SignalNode(this.FormatFullModuleName(cGroup.Name), groupsNode);
+					text2 = groupNode.GetPath();
+					int num6 = 0;
+					while (num6 < cGroup.Signals.Length)
+					{
+						CSignal p4 = cGroup.Signals[num6];
+						if (p4.Valid)
+						{
+							bool bDisplayInLowerCase = sortableList.Contains(p4);
+							this.AddSignalToGroup(groupNode, p4, text2, bDisplayInLowerCase);
+						}
+						num6++;
+					}
+					num++;
+				}
+				SignalNode technostringsNode = new SignalNode("Technostrings", this.root);
+				ArrayList technostrings = ioconfig.TechnoConfig.Technostrings;
+				num = 0;
+				while (num < technostrings.Count)
+				{
+					CTechnostringConfig technostring = (CTechnostringConfig)technostrings[num];
+					SignalNode technostringNode = new SignalNode(technostring.Name, technostringsNode);
+					text2 = technostringNode.GetPath();
+					int num7 = 0;
+					while (num7 < technostring.Sections.Count)
+					{
+						CTechnostringConfig.CTechnostringSection section = (CTechnostringConfig.CTechnostringSection)technostring.Sections[num7];
+						TechnostringSectionEntry sectionEntry = new TechnostringSectionEntry(section.Name, technostring.Name + "." + section.Name);
+						text = text2 + sectionEntry.Name;
+						this.entries.Add(text, sectionEntry);
+						technostringNode.Entries.Add(sectionEntry);
+						num7++;
+					}
+					num++;
+				}
+			}
+			catch (ArgumentException)
+			{
+				client.aa(qualeliaMessageType.Error, ResourceText.GetFormatted1("OPCErrorDuplicateItem", text));
+				result = false;
+				return result;
+			}
+			result = true;
+			return result;
+		}
+		finally
+		{
+			this.client = null;
+			this.accessLock.ReleaseWriterLock();
+		}
+	}
+
+	public void LockForRead()
+	{
+		this.accessLock.AcquireReaderLock(-1);
+	}
+
+	public void UnlockForRead()
+	{
+		this.accessLock.ReleaseReaderLock();
+	}
+
+	public int LastUpdateCount
+	{
+		get
+		{
+			return this.updateCount;
+		}
+	}
+
+	private string FormatFullModuleName(string in_modName)
+	{
+		return in_modName.Replace('.', '_');
+	}
+
+	private string GetConnectorName(CConnector CConnector)
+	{
+		string result;
+		if (CConnector.Name.Length > 0)
+		{
+			result = CConnector.Name.Replace('.', '_');
+		}
+		else
+		{
+			result = CConnector.BaseId.SignalNr.ToString();
+		}
+		return result;
+	}
+
+	private string GetSignalName(CSignal CSignal)
+	{
+		string result;
+		if (CSignal.Name.Length == 0)
+		{
+			result = CSignal.Id.ToString();
+		}
+		else
+		{
+			result = CSignal.Name;
+		}
+		return result.Replace('.', '_');
+	}
+
+	private string FormatFullModuleName(CModule cModule)
+	{
+		if (cModule.Name.Length == 0)
+		{
+			int moduleNr = cModule.ModuleNr;
+			return ResourceText.GetFormatted1("StrModuleNr", moduleNr.ToString());
+		}
+		int moduleNr2 = cModule.ModuleNr;
+		return moduleNr2.ToString() + " " + cModule.Name.Replace('.', '_');
+	}
+
+	private void AddSignalToGroup(SignalNode node, CSignal CSignal, string text, [MarshalAs(UnmanagedType.U1)] bool bDisplayInLowerCase)
+	{
+		SignalEntry entry;
+		if (bDisplayInLowerCase)
+		{
+			string signalName;
+			if (CSignal.Name.Length == 0)
+			{
+				signalName = CSignal.Id.ToString();
+			}
+			else
+			{
+				signalName = CSignal.Name;
+			}
+			entry = new ExtendedSignalItem(signalName.Replace('.', '_'), CSignal);
+		}
+		else
+		{
+			string signalName;
+			if (CSignal.Name.Length == 0)
+			{
+				signalName = CSignal.Id.ToString();
+			}
+			else
+			{
+				signalName = CSignal.Name;
+			}
+			entry = new SignalItem(signalName.Replace('.', '_'), CSignal);
+		}
+		string text2 = text + entry.Name;
+		if (this.entries.Contains(text2))
+		{
+			string text3 = (text2 + " " + CSignal.Id.ToString()).Replace('.', '_');
+			if (!this.silent && this.client != null)
+			{
+				this.client.aa(qualeliaMessageType.Warning, ResourceText.GetFormatted2("OPCWarningDuplicateItem", text2, text3));
+			}
+			text2 = text3;
+		}
+		this.entries.Add(text2, entry);
+		node.Entries.Add(entry);
+	}
+}
+
+internal class SignalNode
+{
+	public string Name;
+
+	public SignalNode Parent;
+
+	public ArrayList Children;
+
+	public ArrayList Entries;
+
+	public SignalNode(string in_name, SignalNode in_parent)
+	{
+		this.Name = in_name;
+		this.Parent = in_parent;
+		this.Children = new ArrayList();
+		this.Entries = new ArrayList();
+		if (in_parent != null)
+		{
+			in_parent.Children.Add(this);
+		}
+	}
+
+	public bool IsRoot
+	{
+		[return: MarshalAs(UnmanagedType.U1)]
+		get
+		{
+			byte result = (byte)((this.Parent == null) ? 1 : 0);
+			return result != 0;
+		}
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public bool IsEmpty()
+	{
+		int result;
+		if (this.Children.Count == 0 && this.Entries.Count == 0)
+		{
+			result = 1;
+		}
+		else
+		{
+			result = 0;
+		}
+		return result != 0;
+	}
+
+	public string GetPath()
+	{
+		string result;
+		if (this.Parent != null)
+		{
+			result = this.Parent.GetPath() + this.Name + ".";
+		}
+		else
+		{
+			result = string.Empty;
+		}
+		return result;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public unsafe bool TryResolve(string ItemID, ref string ItemName, uint* ptrVal)
+	{
+		*(int*)ptrVal = 0;
+		SignalNode child = this.FindChild(ItemID);
+		if (child != null)
+		{
+			ItemName = this.GetPath() + child.Name;
+			if (!child.IsEmpty())
+			{
+				*(int*)ptrVal = 1;
+			}
+			return true;
+		}
+		SignalEntry entry = this.FindEntry(ItemID);
+		if (entry != null)
+		{
+			ItemName = this.GetPath() + entry.Name;
+			*(int*)ptrVal = 2;
+			return true;
+		}
+		return false;
+	}
+
+	public unsafe void CollectEntries(ArrayList ipStringsArray, SignalFilter* ipItemTrackArray)
+	{
+		string text;
+		if (this.Parent != null)
+		{
+			text = this.Parent.GetPath() + this.Name + ".";
+		}
+		else
+		{
+			text = string.Empty;
+		}
+		int num = 0;
+		if (0 < this.Entries.Count)
+		{
+			do
+			{
+				SignalEntry entry = (SignalEntry)this.Entries[num];
+				if (Module1.a(ipItemTrackArray, entry) != 0)
+				{
+					ipStringsArray.Add(text + entry.Name);
+				}
+				num++;
+			}
+			while (num < this.Entries.Count);
+		}
+		int num2 = 0;
+		if (0 < this.Children.Count)
+		{
+			do
+			{
+				((SignalNode)this.Children[num2]).CollectEntries(ipStringsArray, ipItemTrackArray);
+				num2++;
+			}
+			while (num2 < this.Children.Count);
+		}
+	}
+
+	private SignalNode FindChild(string node)
+	{
+		int num = 0;
+		while (num < this.Children.Count)
+		{
+			SignalNode child = (SignalNode)this.Children[num];
+			if (string.Compare(child.Name, node) == 0)
+			{
+				return child;
+			}
+			num++;
+		}
+		return null;
+	}
+
+	private SignalEntry FindEntry(string node)
+	{
+		int num = 0;
+		while (num < this.Entries.Count)
+		{
+			SignalEntry entry = (SignalEntry)this.Entries[num];
+			if (string.Compare(entry.Name, node) == 0)
+			{
+				return entry;
+			}
+			num++;
+		}
+		return null;
+	}
+}
+
+internal abstract class SignalEntry
+{
+	public string Name;
+
+	public SignalEntry(string in_name)
+	{
+		this.Name = in_name;
+	}
+
+	public abstract unsafe IBlockWriter CreateChannel(ChannelData* in_tag);
+
+	public abstract ushort GetTypeCode();
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public virtual bool UsesExtendedFlag()
+	{
+		return false;
+	}
+}
+
+internal partial class SignalItem : SignalEntry
+{
+	public CSignal Signal;
+
+	public override unsafe IBlockWriter CreateChannel(ChannelData* in_tag)
+	{
+		return new DigitalSignalChannel(this.Signal.Id, in_tag);
+	}
+
+	public override ushort GetTypeCode()
+	{
+		SignalTypeCode typeCode;
+		if (!this.Signal.Digital)
+		{
+			typeCode = SignalTypeCode.R4;
+		}
+		else
+		{
+			typeCode = SignalTypeCode.Bool;
+		}
+		return (ushort)typeCode;
+	}
+}
+
+internal partial class ExtendedSignalItem : SignalItem
+{
+	public override unsafe IBlockWriter CreateChannel(ChannelData* in_tag)
+	{
+		return new DigitalSignalStatus(this.Signal.Id, in_tag);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public override bool UsesExtendedFlag()
+	{
+		return true;
+	}
+}
+
+internal partial class ModuleEntry : SignalEntry
+{
+	public int ModuleIndex;
+	public int ChannelOffset;
+	public bool UseAlternateType;
+	public bool IsDigital;
+
+	public override unsafe IBlockWriter CreateChannel(ChannelData* in_tag)
+	{
+		if (this.IsDigital)
+		{
+			return new AnalogSignalStatus(this.ModuleIndex, this.UseAlternateType, this.ChannelOffset, in_tag);
+		}
+		return new AnalogChannelGroup(this.ModuleIndex, this.UseAlternateType, this.ChannelOffset, in_tag);
+	}
+
+	public override ushort GetTypeCode()
+	{
+		int typeCode;
+		if (!this.UseAlternateType)
+		{
+			typeCode = 8196;
+		}
+		else
+		{
+			typeCode = 8203;
+		}
+		return (ushort)typeCode;
+	}
+}
+
+internal partial class TechnostringSectionEntry : SignalEntry
+{
+	public string FullName;
+
+	public override unsafe IBlockWriter CreateChannel(ChannelData* in_tag)
+	{
+		return new StringChannel(this.FullName, in_tag);
+	}
+
+	public override ushort GetTypeCode()
+	{
+		return 8;
+	}
+}
+
+internal partial class DigitalSignalChannel : IBlockWriter
+{
+	private SignalId signalId;
+	private IChannelIterator iterator;
+	private unsafe ChannelData* data;
+
+	public unsafe DigitalSignalChannel(SignalId in_signalId, ChannelData* pInitStruct)
+	{
+		this.signalId = in_signalId;
+		this.data = pInitStruct;
+		this.iterator = null;
+		Module1.a((ChannelHeader2*)((byte*)pInitStruct + 22));
+		this.Initialize();
+	}
+
+	private unsafe void Initialize()
+	{
+		*(int*)((byte*)this.data + 32) = 1;
+		*(short*)((byte*)this.data + 30) = 28;
+		if (this.signalId.Digital)
+		{
+			*(short*)((byte*)this.data + 20) = 11;
+			*(short*)((byte*)this.data + 4) = 11;
+			*(short*)((byte*)this.data + 12) = 0;
+		}
+		else
+		{
+			*(short*)((byte*)this.data + 20) = 4;
+			*(short*)((byte*)this.data + 4) = 4;
+			*(float*)((byte*)this.data + 12) = 0f;
+		}
+	}
+}
+
+internal partial class AnalogChannelGroup : IBlockWriter
+{
+	private int moduleIndex;
+	private bool useAlternateType;
+	private IChannelIterator[] iterators;
+	private unsafe ChannelData* data;
+
+	public unsafe AnalogChannelGroup(int in_moduleIndex, [MarshalAs(UnmanagedType.U1)] bool in_useAlternateType, int in_offset, ChannelData* pInitStruct)
+	{
+		this.moduleIndex = in_moduleIndex;
+		this.useAlternateType = in_useAlternateType;
+		this.data = pInitStruct;
+		this.iterators = null;
+		*(int*)((byte*)pInitStruct + 32) = 1;
+		*(short*)((byte*)pInitStruct + 30) = 28;
+		*(int*)((byte*)pInitStruct + 12) = 0;
+		Module1.a((ChannelHeader2*)((byte*)pInitStruct + 22));
+		this.a(in_offset);
+	}
+}
+
+internal partial class StringChannel : IBlockWriter
+{
+	private string sectionName;
+	private long lastStamp;
+	private SignalBinding binding;
+	private unsafe ChannelData* data;
+
+	public unsafe StringChannel(string in_sectionName, ChannelData* pInitStruct)
+	{
+		this.sectionName = in_sectionName;
+		this.data = pInitStruct;
+		this.lastStamp = -1L;
+		this.binding = null;
+		Module1.a((ChannelHeader2*)((byte*)pInitStruct + 22));
+		*(int*)((byte*)pInitStruct + 12) = 0;
+		this.a();
+	}
+}
+
+internal partial class DigitalSignalStatus : IRecordWriter
+{
+	private SignalId signalId;
+	private unsafe ChannelData* data;
+
+	public unsafe DigitalSignalStatus(SignalId in_signalId, ChannelData* pInitStruct)
+	{
+		this.signalId = in_signalId;
+		this.data = pInitStruct;
+		Module1.a((ChannelHeader2*)((byte*)pInitStruct + 22));
+		this.UpdateState(true);
+	}
+
+	public virtual unsafe void WriteBlock(ChannelList list, void* buffer, [MarshalAs(UnmanagedType.U1)] bool bState)
+	{
+		this.UpdateState(bState);
+	}
+
+	private unsafe void UpdateState([MarshalAs(UnmanagedType.U1)] bool bState)
+	{
+		*(int*)((byte*)this.data + 32) = 3;
+		int quality;
+		if (!bState)
+		{
+			quality = 4;
+		}
+		else
+		{
+			quality = 192;
+		}
+		*(short*)((byte*)this.data + 30) = (short)quality;
+		if (this.signalId.Digital)
+		{
+			*(short*)((byte*)this.data + 20) = 11;
+			*(short*)((byte*)this.data + 4) = 11;
+		}
+		else
+		{
+			*(short*)((byte*)this.data + 20) = 4;
+			*(short*)((byte*)this.data + 4) = 4;
+		}
+		this.WriteRaw((void*)((byte*)this.data + 22), 0L);
+	}
+}
+
+internal partial class AnalogSignalStatus : IRecordWriter
+{
+	private int moduleIndex;
+	private int channelOffset;
+	private bool useAlternateType;
+	private unsafe ChannelData* data;
+
+	public unsafe AnalogSignalStatus(int in_moduleIndex, [MarshalAs(UnmanagedType.U1)] bool in_useAlternateType, int in_offset, ChannelData* pInitStruct)
+	{
+		this.moduleIndex = in_moduleIndex;
+		this.useAlternateType = in_useAlternateType;
+		this.data = pInitStruct;
+		this.channelOffset = in_offset;
+		*(int*)((byte*)pInitStruct + 12) = 0;
+		Module1.a((ChannelHeader2*)((byte*)pInitStruct + 22));
+		this.UpdateState(true);
+	}
+
+	public virtual unsafe void WriteBlock(ChannelList list, void* buffer, [MarshalAs(UnmanagedType.U1)] bool bState)
+	{
+		this.UpdateState(bState);
+	}
+
+	private unsafe void UpdateState([MarshalAs(UnmanagedType.U1)] bool bState)
+	{
+		*(int*)((byte*)this.data + 32) = 3;
+		int quality;
+		if (!bState)
+		{
+			quality = 4;
+		}
+		else
+		{
+			quality = 192;
+		}
+		*(short*)((byte*)this.data + 30) = (short)quality;
+		uint oldValue = (uint)(*(int*)((byte*)this.data + 12));
+		if (oldValue != 0u)
+		{
+			Module1.a(oldValue);
+		}
+		if (this.useAlternateType)
+		{
+			*(short*)((byte*)this.data + 20) = 8203;
+			*(short*)((byte*)this.data + 4) = 8203;
+			*(int*)((byte*)this.data + 12) = Module1.a((ushort)11, 0, (uint)this.channelOffset);
+		}
+		else
+		{
+			*(short*)((byte*)this.data + 20) = 8196;
+			*(short*)((byte*)this.data + 4) = 8196;
+			*(int*)((byte*)this.data + 12) = Module1.a((ushort)4, 0, (uint)this.channelOffset);
+		}
+		this.WriteRaw((void*)((byte*)this.data + 22), 0L);
+	}
+}

@@ -1,0 +1,20 @@
+using qualelia.Expressions.Data;
+
+internal class ProductBlock : ICalculationBlock
+{
+	private AnalogDataBuffer inputA;
+	private AnalogDataBuffer inputB;
+	private double result;
+
+	public virtual double Update()
+	{
+		return this.result;
+	}
+
+	public virtual double Evaluate()
+	{
+		double num = this.inputB.LastValue * this.inputA.LastValue;
+		this.result = num;
+		return num;
+	}
+}

@@ -1,0 +1,9 @@
+    class ProjectKey
+    {
+        private int nKey;
+
+        public ProjectKey(int key)
+        {
+            nKey = key;
+        }
+    }

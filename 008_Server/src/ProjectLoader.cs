@@ -1,0 +1,214 @@
+using qualelia.Logging;
+using qualelia.Utility;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Data.OleDb;
+using System.IO;
+using System.Text;
+using System.Threading;
+
+// functions for x-pact-import
+internal class ProjectLoader
+{
+  public bool QueueProjectLoad(qualelia.XPactLoadProjectArgs args)
+  {
+    return args != null && ThreadPool.QueueUserWorkItem(new WaitCallback(this.LoadProject), (object) args);
+  }
+
+  public string DownloadProjectIni(FtpProjectSettings settings)
+  {
+    if (settings == null)
+      return "";
+    string path = AppPaths.GetDataPath("XPact\\daqservr.ini");
+    try
+    {
+      if (File.Exists(path))
+        File.Delete(path);
+      FtpClient ftpClient = new FtpClient(settings.FtpIpAddr, settings.FtpUser, settings.FtpPass);
+      ftpClient.RemotePath = settings.FtpRemote;
+      ftpClient.Login();
+      ftpClient.Download("daqservr.ini", path);
+      ftpClient.Close();
+    }
+    catch (FtpClient.FtpException ex)
+    {
+      if (ex.Message == "ConnectError")
+        throw new Exception(ResourceText.GetFormatted1("FtpConnectError", (object) settings.FtpIpAddr));
+      throw ex;
+    }
+    return File.ReadAllText(path, Encoding.GetEncoding(1252));
+  }
+
+  public bool ConfigureDaqServer(ServerConfig config)
+  {
+    if (config == null)
+      return false;
+    FtpConfigSync ftpConfigSync = new FtpConfigSync(config.Settings);
+    ftpConfigSync.UploadIniFile(config.IniFile);
+    Thread.Sleep(2000);
+    ftpConfigSync.Restart(FilterMode.All);
+    return true;
+  }
+
+  private void LoadProject(object state)
+  {
+    qualelia.XPactLoadProjectArgs xpactLoadProjectArgs = (qualelia.XPactLoadProjectArgs) state;
+    XPactProject source = (XPactProject) xpactLoadProjectArgs.Project;
+    qualelia.IXPactProgressReporter progress = xpactLoadProjectArgs.Progress;
+    bool flag1 = false;
+    try
+    {
+      List<Configuration> configurations1 = source.Configurations;
+      source.Configurations = new List<Configuration>(configurations1.Count);
+      ProgressTracker tracker = new ProgressTracker(progress);
+      tracker.ReportStep(ResourceText.GetString("XPactOpeningProject"), 5f);
+      flag1 = this.ConnectShares(source);
+      if (!File.Exists(source.HardwareDb))
+        throw new Exception(ResourceText.GetFormatted1("FileDoesNotExist", (object) source.HardwareDb));
+      if (!File.Exists(source.ProjectDb))
+        throw new Exception(ResourceText.GetFormatted1("FileDoesNotExist", (object) source.ProjectDb));
+      using (ProjectDbAccess db = new ProjectDbAccess(progress))
+      {
+        db.Connect(source.ProjectDb);
+        List<DeviceRecord> recordList = new List<DeviceRecord>();
+        ResultSet resultSet = db.GetConfigurations();
+        while (resultSet.MoveNext())
+        {
+          string b1 = resultSet.GetString(1);
+          Configuration configuration = (Configuration) null;
+          for (int index = 0; index < configurations1.Count; ++index)
+          {
+            if (configurations1[index].Name == b1)
+            {
+              configuration = configurations1[index];
+              break;
+            }
+          }
+          if (configuration != null)
+            configuration.Boards.Clear();
+          else
+            configuration = new Configuration(b1);
+          source.Configurations.Add(configuration);
+          DeviceRecord record = new DeviceRecord(configuration, resultSet.GetInt(0));
+          record.LoadResources(db);
+          record.LoadNetworkAddresses(db);
+          recordList.Add(record);
+        }
+        tracker.ReportStep(ResourceText.GetString("XPactLoadingHWDB"), 5f);
+        DataSet dataSet = new DataSet();
+        string str;
+        try
+        {
+          str = string.Format("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=\"{0}\"", (object) source.HardwareDb);
+          using (OleDbConnection oleDbConnection = new OleDbConnection(str))
+          {
+            oleDbConnection.Open();
+            OleDbCommand selectCommand = new OleDbCommand("SELECT block_num, mem_type, type FROM shm_comp WHERE block_num > 0", oleDbConnection);
+            new OleDbDataAdapter(selectCommand).Fill(dataSet);
+          }
+        }
+        catch (Exception ex)
+        {
+          throw new Exception(ResourceText.GetFormatted2("XPactErrorHWDB", (object) source.HardwareDb, (object) ex.Message), ex);
+        }
+        int num1 = 0;
+        int rfmOffset = BoardInstance.RfmPositionOffset;
+        for (int index = 0; index < recordList.Count; ++index)
+        {
+          tracker.ReportStep(ResourceText.GetFormatted1("XPactLoadingHW", (object) recordList[index].Name), (float) (5.0 / (float) recordList.Count));
+          recordList[index].LoadHardware(db, ref num1, ref rfmOffset);
+        }
+        tracker.ReportStep(ResourceText.GetString("XPactLoadingGlobalVariables"), 20f);
+        StringPairMap map = new StringPairMap(db);
+        for (int index = 0; index < recordList.Count; ++index)
+        {
+          tracker.ReportStep(ResourceText.GetFormatted1("XPactCreatingAddressbook", (object) recordList[index].Name), (float) (65.0 / (float) recordList.Count));
+          recordList[index].CreateAddressBook(db, map, dataSet, tracker);
+        }
+        progress.Completed((object) source, (Exception) null);
+      }
+    }
+    catch (Exception ex)
+    {
+      try
+      {
+        qualeliaLogger.DebugFormat("Error during load of X-Pact project: {0}", (object) ex.ToString());
+        progress.ReportError(ex.Message);
+        progress.Completed((object) source, ex);
+      }
+      catch (Exception)
+      {
+      }
+    }
+    finally
+    {
+      if (flag1)
+        this.DisconnectShares(source);
+    }
+  }
+
+  private bool ConnectShares(XPactProject project)
+  {
+    if (!project.ProjectDb.StartsWith("\\\\") && !project.HardwareDb.StartsWith("\\\\"))
+      return false;
+    List<string> stringList = new List<string>();
+    if (project.ProjectDb.StartsWith("\\\\"))
+      stringList.Add(Path.GetPathRoot(project.ProjectDb));
+    if (project.HardwareDb.StartsWith("\\\\"))
+    {
+      string pathRoot = Path.GetPathRoot(project.HardwareDb);
+      if (stringList.Count == 0 || string.Compare(stringList[0], pathRoot, true) != 0)
+        stringList.Add(pathRoot);
+    }
+    for (int index = 0; index < stringList.Count; ++index)
+    {
+      string machineName = stringList[index];
+      int error = Shares.ConnectToComputer(machineName, project.UserName, project.Password);
+      if (error != 0)
+        throw new Exception(ResourceText.GetFormatted2("SharesError", (object) machineName, (object) new Win32Exception(error).Message));
+    }
+    return true;
+  }
+
+  private void DisconnectShares(XPactProject project)
+  {
+    List<string> stringList = new List<string>();
+    if (project.ProjectDb.StartsWith("\\\\"))
+      stringList.Add(Path.GetPathRoot(project.ProjectDb));
+    if (project.HardwareDb.StartsWith("\\\\"))
+    {
+      string pathRoot = Path.GetPathRoot(project.HardwareDb);
+      if (stringList.Count == 0 || string.Compare(stringList[0], pathRoot, true) != 0)
+        stringList.Add(pathRoot);
+    }
+    for (int index = 0; index < stringList.Count; ++index)
+      Shares.DisconnectFromComputer(stringList[index], false);
+  }
+
+  private void RemoveXPactBoards(BoardContainer container)
+  {
+    for (int index = ((List<BoardItem>) container.GetBoards()).Count - 1; index >= 0; --index)
+    {
+      BoardItem board = ((List<BoardItem>) container.GetBoards())[index];
+      if (board.GetModuleType() == ModuleType.XPactBoard || board.GetModuleType() == ModuleType.XPactNetwork)
+        container.RemoveBoard(board);
+    }
+  }
+
+  private bool IsConfigurationInUse(Configuration configuration, List<ConfigurationEntry> entries, bool skipMemory)
+  {
+    for (int index = 0; index < entries.Count; ++index)
+    {
+      BoardHolder holder = entries[index].GetBoard() as BoardHolder;
+      if (((BoardItem) holder).GetChannelCount() != 0 && (!skipMemory || ((BoardItem) holder).GetModuleType() != ModuleType.XPactMemory))
+      {
+        BoardInstance instance = holder.GetInstance();
+        if (instance != null && instance.Board.Configuration == configuration)
+          return true;
+      }
+    }
+    return false;
+  }
+}

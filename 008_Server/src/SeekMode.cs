@@ -1,0 +1,6 @@
+internal enum SeekMode
+{
+	FromEnd = 2,
+	FromCurrent = 1,
+	FromStart = 0
+}

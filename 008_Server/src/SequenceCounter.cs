@@ -1,0 +1,4 @@
+public class SequenceCounter : ScalingInfo
+{
+	public int Count;
+}

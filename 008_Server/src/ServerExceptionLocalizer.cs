@@ -1,0 +1,44 @@
+using System;
+using System.Reflection;
+using System.Resources;
+
+internal class ServerExceptionLocalizer : Belikov.GenuineChannels.IGenuineExceptionLocalizer
+{
+	private WeakReference resourceManagerRef;
+
+	public ServerExceptionLocalizer()
+	{
+		ResourceManager resourceManager;
+		Assembly assemblyFromHandle = Assembly.GetAssembly(typeof(ServerExceptionLocalizer));
+		resourceManager = new ResourceManager("qualeliaPDAServer.ServerResources", assemblyFromHandle);
+		this.resourceManagerRef = new WeakReference(resourceManager);
+	}
+
+	public virtual string Localize(string errorId, object[] messageParameters)
+	{
+		ResourceManager resourceManager;
+		string str;
+		if (this.resourceManagerRef.IsAlive)
+		{
+			resourceManager = (ResourceManager)this.resourceManagerRef.Target;
+		}
+		else
+		{
+			Assembly assemblyFromHandle = Assembly.GetAssembly(typeof(ServerExceptionLocalizer));
+			resourceManager = new ResourceManager("qualeliaPDAServer.ServerResources", assemblyFromHandle);
+			this.resourceManagerRef = new WeakReference(resourceManager);
+		}
+		str = resourceManager.GetString(errorId);
+		if (string.IsNullOrEmpty(str))
+		{
+			return null;
+		}
+		return string.Format(str, messageParameters);
+	}
+
+	private ResourceManager CreateResourceManager()
+	{
+		Assembly assemblyFromHandle = Assembly.GetAssembly(typeof(ServerExceptionLocalizer));
+		return new ResourceManager("qualeliaPDAServer.ServerResources", assemblyFromHandle);
+	}
+}

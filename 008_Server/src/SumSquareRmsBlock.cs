@@ -1,0 +1,28 @@
+using System;
+using qualelia.Expressions.Data;
+
+internal class SumSquareRmsBlock : ICalculationBlock
+{
+	private AnalogDataBuffer inputA;
+	private AnalogDataBuffer inputB;
+	private AnalogDataBuffer inputC;
+	private double sum;
+	private int count;
+	private double result;
+
+	public virtual double Update()
+	{
+		double partialSum = this.inputB.LastValue + this.inputA.LastValue;
+		double num = this.inputC.LastValue + partialSum;
+		this.sum += num * num;
+		return this.result;
+	}
+
+	public virtual double Evaluate()
+	{
+		double num = Math.Sqrt(this.sum / (double)this.count);
+		this.result = num;
+		this.sum = 0.0;
+		return num;
+	}
+}

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using qualelia;
+using qualelia.Server.Archiver;
+
+internal class TriggerScanner : IEventSink
+{
+	protected class TriggerEntry
+	{
+		public TriggerSignal Signal;
+
+		public IChannelIterator Cursor;
+
+		public bool PreviousState;
+
+		public TriggerEntry(TriggerSignal signal, IChannelIterator cursor)
+		{
+			Signal = signal;
+			Cursor = cursor;
+			PreviousState = true;
+		}
+	}
+
+	private TriggerEntry[] entries;
+
+	private bool edgeTrigger;
+
+	private int step;
+
+	private int maxNameLength;
+
+	private int maxCommentLength;
+
+	public int MaxNameLength => maxNameLength;
+
+	public int MaxCommentLength => maxCommentLength;
+
+	public TriggerScanner(TriggerPoolConfiguration configuration, BoardContainer boards, ChannelList signals)
+	{
+		edgeTrigger = !configuration.LevelTrigger;
+		step = int.MaxValue;
+		maxNameLength = 0;
+		maxCommentLength = 0;
+		List<TriggerEntry> list = new List<TriggerEntry>(configuration.Signals.Count);
+		foreach (SignalId signal in configuration.Signals)
+		{
+			TriggerSignal trigger = boards.FindSignal(signal) as TriggerSignal;
+			if (trigger != null && trigger.IsActive() && trigger.ModuleLink.GetModuleType() == ModuleType.TriggerModule)
+			{
+				IChannelIterator cursor = signals.GetChannel(signal);
+				list.Add(new TriggerEntry(trigger, cursor));
+				if (step == int.MaxValue)
+				{
+					step = cursor.xBase;
+				}
+				else
+				{
+					step = NativeMethods.CommonStep(step, cursor.xBase);
+				}
+				maxNameLength = Math.Max(maxNameLength, trigger.GetName().Length);
+				maxCommentLength = Math.Max(maxCommentLength, trigger.GetComment().Length);
+			}
+		}
+		entries = list.ToArray();
+	}
+
+	public virtual void Notify(long start, SampleBuffer buffer)
+	{
+		TriggerEntry[] array = entries;
+		int num = array.Length;
+		if (num == 0)
+		{
+			return;
+		}
+		long time = start;
+		for (int i = 0; i < array.Length; i++)
+		{
+			array[i].Cursor.GotoX(start);
+		}
+		if (start >= TimeBounds.End)
+		{
+			return;
+		}
+		while (true)
+		{
+			bool flag = false;
+			TriggerEntry[] array2 = entries;
+			for (int num2 = 0; num2 < array2.Length; num2++)
+			{
+				TriggerEntry entry = array2[num2];
+				IChannelIterator cursor = entry.Cursor;
+				cursor.NextX(time);
+				if (cursor.CurrentX != time)
+				{
+					continue;
+				}
+				bool currentBool = cursor.CurrentBool;
+				if (edgeTrigger)
+				{
+					if (!entry.PreviousState && currentBool && !flag)
+					{
+						buffer.Append(new SamplePoint(time, entry.Signal.GetName(), entry.Signal.GetComment()));
+						flag = true;
+					}
+					entry.PreviousState = currentBool;
+					continue;
+				}
+				if (currentBool)
+				{
+					buffer.Append(new SamplePoint(time, entry.Signal.GetName(), entry.Signal.GetComment()));
+					break;
+				}
+			}
+			time += step;
+			if (time >= TimeBounds.End)
+			{
+				break;
+			}
+		}
+	}
+}

@@ -1,0 +1,70 @@
+using qualelia;
+
+internal class UShortPoint: IPointOperation
+{
+    // copy constructor to enable pattern to create good performing copy
+    // constructors on derived classes without enums, delegates or virtual
+    // functions
+    protected UShortPoint(UShortPoint x, int newStepWidth): base(x, newStepWidth)
+    {
+		this.m_scale = x.m_scale;
+		this.m_offset = x.m_offset;
+    }
+
+    // constructor
+    public UShortPoint(qualelia.SignalId signal, int vectorSize, int stepWidth,
+		                      double scale, double offset)
+        : base(signal, vectorSize, stepWidth)
+    {
+		this.m_offset = offset;
+		this.m_scale = scale;
+	}
+
+    public override qualelia.DataType DataType
+    {
+        get { return qualelia.DataType.dtUshort; }
+    }
+
+
+    public override float GetValue
+    {
+        get { return (float)(ReadUInt16() * m_scale + m_offset); }
+    }
+
+    public override short GetValueAsShort
+    {
+        get { return (short)(ReadUInt16() - 0x8000); }
+    }
+
+    public override bool GetValueAsBool
+    {
+        get { return (ReadUInt16() * m_scale + m_offset) != 0; }
+    }
+
+    public override uint GetValueAsUint
+    {
+        get { return (uint)(ReadUInt16() * m_scale + m_offset); }
+    }
+
+    public override double GetValueAsDouble
+    {
+        get { return (double)(ReadUInt16() * m_scale + m_offset); }
+    }
+
+    public override long GetValueAsLong
+    {
+        get { return (long)(ReadUInt16() * m_scale + m_offset); }
+    }
+
+    // returns the reduced signal
+    public override IChannelIterator AtIndex(int stepWidth)
+    {
+        if (stepWidth < this.ts)
+            return new ReplicatedSampleCursor(this, stepWidth);
+
+        return new UShortPoint(this, stepWidth);
+    }
+
+    private double m_offset;
+    private double m_scale;
+}

@@ -1,0 +1,72 @@
+using System;
+using System.Threading;
+
+using qualelia;
+
+internal partial class DeviceTestDispatcher
+{
+    private object testLock;
+
+    public bool QueueFm458Test(S7AnaArgs args)
+    {
+        if (args == null)
+            return false;
+        ThreadPool.UnsafeQueueUserWorkItem(new WaitCallback(RunFm458Test), args);
+        return true;
+    }
+
+    public bool QueueS7Test(S7AnaArgs args)
+    {
+        if (args == null)
+            return false;
+        ThreadPool.UnsafeQueueUserWorkItem(new WaitCallback(RunS7Test), args);
+        return true;
+    }
+
+    public bool QueueAddressbookCreation(CFCCreateAddressbookArgs args)
+    {
+        if (args == null)
+            return false;
+        return ThreadPool.QueueUserWorkItem(new WaitCallback(CreateAddressbook), args);
+    }
+
+    /// <summary>
+    /// Tests the connection to a device, one test at a time.
+    /// </summary>
+    private void RunFm458Test(object state)
+    {
+        S7AnaArgs args = state as S7AnaArgs;
+        if (args == null)
+            return;
+
+        IQualeliaCallback callback = args.Callback;
+        using (LockScope scope = new LockScope(testLock, false))
+        {
+            if (!scope.HasLock())
+            {
+                MessageReporter2.ReportError(callback, ResourceText.GetString("FM458InUse"));
+                return;
+            }
+
+            MessageReporter2.Report(null, false, string.Format("Testing connection to device {0}", args.DeviceNr));
+            try
+            {
+                S7Config config = args.Config as S7Config;
+                ValidateConfig(config);
+                TestConnection(config, callback);
+            }
+            catch (Exception ex)
+            {
+                MessageReporter2.ReportError(callback, ex.Message);
+            }
+
+            if (callback != null)
+                callback.Finished();
+        }
+    }
+
+    private void ThrowAglinkError(int code, string context)
+    {
+        throw new Exception(ResourceText.GetFormatted3("AglinkError", code.ToString(), AnalyzerGroup.GetErrorText(code), context));
+    }
+}

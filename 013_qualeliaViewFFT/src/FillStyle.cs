@@ -1,0 +1,12 @@
+namespace qualelia.View.FFT
+{
+    /// <summary>
+    ///   Style of fill areas.
+    /// </summary>
+    enum FillStyle
+    {
+        None,
+        Opaque,
+        Trans,
+    }
+}

@@ -1,0 +1,7 @@
+namespace qualelia.View.FFT
+{
+    interface IMouseWheelHandler
+    {
+        void HandleMouseWheel(int delta);
+    }
+}

@@ -1,0 +1,11 @@
+namespace qualelia.View.FFT
+{
+    /// <summary>
+    /// Sprint position enumeration.
+    /// </summary>
+    enum Position
+    {
+        TopLeft,
+        BottomRight,
+    };
+}

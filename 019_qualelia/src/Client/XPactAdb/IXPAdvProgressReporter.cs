@@ -1,0 +1,8 @@
+namespace qualelia.Client.XPactAdb
+{
+    interface IXPAdvProgressReporter
+    {
+        void StartPhase(string phase, int phaseSize);
+        void UpdateProgress(int progress);
+    }
+}
