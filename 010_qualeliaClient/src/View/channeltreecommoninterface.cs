@@ -30,6 +30,30 @@ namespace qualelia.Client.View
         /// With no flags set beyond this, only analog and digital channels are listed.
         /// </summary>
         Default = Analog | Digital,
+        None = 0,
+        Writable = OnlyWriteable,
+        Cameras = Camera,
+        VectorChannel = Vector,
+        ShowDigital = Digital,
+        Numeric = 0x200,
+        NumericOnly = 0x400,
+        AnalogInputs = 0x800,
+        AnalogInputsAndExpressions = 0x1000,
+        DoubleFilter = 0x2000,
+        RealTime = 0x4000,
+        TextChannel = 0x8000,
+        ValueChannel = 0x10000,
+        NormalChannels = 0x20000,
+        AllClients = 0x40000,
+        ShowMeasurement = 0x80000,
+        Basic = 0x100000,
+        Secondary = 0x200000,
+        VoltageCurrent = 0x400000,
+        Binary = 0x800000,
+        Dynamic = 0x1000000,
+        OutputSignal = 0x2000000,
+        Source = 0x4000000,
+        Measurements = 0x8000000,
     }
 
     public interface IChannelTree

@@ -15,6 +15,19 @@ namespace qualelia.Client.View
         Grid,
         Axis,
         Custom,
+        ChartArea,
+        Marker,
+        BackAxis,
+        BackChart,
+        GridAxis,
+        LineAxis,
+        Selection,
+        StandardBackground,
+        Printing,
+        Profile,
+        PrintingEmphasize,
+        Background1,
+        Background2,
     }
     /// <summary>
     /// A preferences node that also lists the colours the view uses when printing.
