@@ -14,6 +14,7 @@ namespace ZenriTec
 		ANNO_REPLAYERROR	  	= 0x100,
 		ANNO_SITENAME_BOTTOM  	= 0x200,
 		ANNO_NO_RECORDS 		= 0x400,
+		ANNOTATION_ALL			= 0x7FF,
 		ANNO_END             	= -1
 	}
 }

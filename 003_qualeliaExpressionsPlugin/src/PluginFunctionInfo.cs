@@ -18,7 +18,16 @@ namespace qualelia.Expressions.Plugin
         /// <summary>
         /// The result does not depend on the x-axis at all
         /// </summary>
-        Invariant = 2
+        Invariant = 2,
+        /// <summary>
+        /// The result type follows the first argument
+        /// </summary>
+        Keep = 3,
+        /// <summary>
+        /// Older names of Analog and Digital
+        /// </summary>
+        AnalogValue = Analog,
+        DigitalValue = Digital
     }
 
     /// <summary>

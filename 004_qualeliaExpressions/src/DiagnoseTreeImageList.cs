@@ -21,7 +21,7 @@ namespace qualelia.Expressions
                 {
                     Assembly a = Assembly.GetAssembly(typeof(DiagnoseTreeImageList));
                     Stream s = a.GetManifestResourceStream("qualelia.Expressions.diagtree.bmp");
-                    Bitmap b = new Bitmap(s);
+                    Bitmap b = s != null ? new Bitmap(s) : new Bitmap(1184, 16); // blank when the image resource is absent
 
                     list = new ImageList();
                     list.TransparentColor = Color.Magenta;
@@ -41,7 +41,7 @@ namespace qualelia.Expressions
                 {
                     Assembly a = Assembly.GetAssembly(typeof(DiagnoseTreeImageList));
                     Stream s = a.GetManifestResourceStream("qualelia.Expressions.legenddiagtree.bmp");
-                    Bitmap b = new Bitmap(s);
+                    Bitmap b = s != null ? new Bitmap(s) : new Bitmap(128, 16); // blank when the image resource is absent
 
                     legendList = new ImageList();
                     legendList.TransparentColor = Color.Magenta;
@@ -61,7 +61,7 @@ namespace qualelia.Expressions
                 {
                     Assembly a = Assembly.GetAssembly(typeof(DiagnoseTreeImageList));
                     Stream s = a.GetManifestResourceStream("qualelia.Expressions.functionTree.bmp");
-                    Bitmap b = new Bitmap(s);
+                    Bitmap b = s != null ? new Bitmap(s) : new Bitmap(64, 16); // blank when the image resource is absent
 
                     functionList = new ImageList();
                     functionList.TransparentColor = Color.Magenta;

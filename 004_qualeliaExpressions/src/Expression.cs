@@ -143,6 +143,8 @@ namespace qualelia.Expressions
                 channelRef = channelRef.Trim();
                 if (channelRef == String.Empty)
                     throw new RawExpressionException(p);
+                if (manager.SearchChannel(channelRef) == null) // unknown channel
+                    throw new RawExpressionException(p);
                 items.Add(new ExpressionChannelRef(channelRef, manager));
                 p = c+1;
                 
@@ -150,8 +152,13 @@ namespace qualelia.Expressions
             else if (*p == '-')
             {
                 p = p + 1;
+                int index = items.Count;
                 ParseArgument(ref p);
-                function = FunctionTable.CreateFunction(FunctionTable.UnaryMinInfo);
+                // the negated argument becomes its own item, so a following operator cannot replace the unary minus
+                ArrayList subitems = new ArrayList(1);
+                subitems.Add(items[index]);
+                items.RemoveAt(index);
+                items.Add(new Expression(manager, subitems, FunctionTable.CreateFunction(FunctionTable.UnaryMinInfo)));
             }
             else 
             {

@@ -3,7 +3,6 @@ using System;
 using qualelia.Utility;
 using qualelia.Expressions.Data;
 using qualelia.Expressions.Plugin;
-using qualeliaPdaPluginInterface;
 
 
 namespace qualelia.Expressions

@@ -83,9 +83,9 @@ public class Ai100AModule : AnalogModuleBase
         this.ConfigureSignals(writer, true, false, true);
     }
 
-    protected override XmlElement WriteXml(XmlDocument doc, bool saveAll, bool attachOffsets)
+    protected override XmlElement SaveToXml(XmlDocument doc, bool saveAll, bool attachOffsets)
     {
-        XmlElement xmlModule = base.WriteXml(doc, saveAll, attachOffsets);
+        XmlElement xmlModule = base.SaveToXml(doc, saveAll, attachOffsets);
 
         bool show = this.bShowExtraSignals;
         XmlHelper.AddElement(xmlModule, "ShowExtraSignals", show);
@@ -93,20 +93,20 @@ public class Ai100AModule : AnalogModuleBase
         return xmlModule;
     }
 
-    protected override void ReadXml(XmlNode node, int version, bool isTemplate, bool loadDynamic)
+    protected override void LoadFromXml(XmlNode node, int version, bool isTemplate, bool loadDynamic)
     {
         bool bDef = this.bShowExtraSignals;
         this.ShowExtraSignals = XmlHelper.LoadElementBool(node, "ShowExtraSignals", bDef);
 
-        base.ReadXml(node, version, isTemplate, loadDynamic);
+        base.LoadFromXml(node, version, isTemplate, loadDynamic);
     }
 
-    internal override void SaveSettings(bool bWrite, SettingsSerializer info)
+    internal override void SerializeSettings(bool bWrite, SettingsSerializer info)
     {
-        base.SaveSettings(bWrite, info);
+        base.SerializeSettings(bWrite, info);
 
         bool m_bShowExtraSignals = this.bShowExtraSignals;
-        info.BindParameter(bWrite, InfoValueId.ScPadu3A1_00_ShowDebugSignals, ref m_bShowExtraSignals, m_bShowExtraSignals);
+        info.Exchange(bWrite, InfoValueId.ScPadu3A1_00_ShowDebugSignals, ref m_bShowExtraSignals, m_bShowExtraSignals);
 
         if (bWrite)
             this.ShowExtraSignals = m_bShowExtraSignals;

@@ -14,14 +14,14 @@
 			/// <summary>
 			/// Goes through the Address setter, so a negative offset is stored as 0.
 			/// </summary>
-			public AnalogChannel2(SignalLink signalLink, int num, int offset, Core.DataType type, string name, string unit) : base(signalLink, num)
+			public AnalogChannel2(SignalLink signalLink, int num, int offset, DataType type, string name, string unit) : base(signalLink, num)
 			{
 				this.Address = offset;
 				this.type = type;
 				this.name = name;
 				this.unit = unit;
 			}
-			public AnalogChannel2(SignalLink signalLink, int num, int offset, Core.DataType type) : base(signalLink, num)
+			public AnalogChannel2(SignalLink signalLink, int num, int offset, DataType type) : base(signalLink, num)
 			{
 				this.Address = offset;
 				this.type = type;
@@ -47,20 +47,20 @@
 					// turns FLOAT_S5 into FLOAT. Unlisted types fall back to their enum name.
 					switch (this.type)
 					{
-						case Core.DataType.Int: return "INT";
-						case Core.DataType.FLOAT_S5:
-						case Core.DataType.FLOAT: return "FLOAT";
-						case Core.DataType.DWORD: return "DWORD";
-						case Core.DataType.BYTE: return "BYTE";
-						case Core.DataType.WORD: return "WORD" ;
-						case Core.DataType.DINT: return "DINT";
-						case Core.DataType.INT_B: return "INT_B";
-						case Core.DataType.WORD_B: return "WORD_B";
-						case Core.DataType.DINT_B: return "DINT_B";
-						case Core.DataType.DWORD_B: return "DWORD_B";
-						case Core.DataType.FLOAT_B: return "FLOAT_B";
-						case Core.DataType.DOUBLE: return "DOUBLE";
-						case Core.DataType.FP_REAL: return "FP_REAL";
+						case DataType.Int: return "INT";
+						case DataType.FLOAT_S5:
+						case DataType.FLOAT: return "FLOAT";
+						case DataType.DWORD: return "DWORD";
+						case DataType.BYTE: return "BYTE";
+						case DataType.WORD: return "WORD" ;
+						case DataType.DINT: return "DINT";
+						case DataType.INT_B: return "INT_B";
+						case DataType.WORD_B: return "WORD_B";
+						case DataType.DINT_B: return "DINT_B";
+						case DataType.DWORD_B: return "DWORD_B";
+						case DataType.FLOAT_B: return "FLOAT_B";
+						case DataType.DOUBLE: return "DOUBLE";
+						case DataType.FP_REAL: return "FP_REAL";
 						default: return this.type.ToString();
 					}
 				}
@@ -70,20 +70,20 @@
 					// null value throws here. Any unknown name becomes FLOAT, and so does an enum
 					// name returned by the getter's default branch.
 					value = value.ToUpper();
-					if (string.Compare(value, "FLOAT") == 0) this.type = Core.DataType.FLOAT;
-					else if (string.Compare(value, "INT") == 0) this.type = Core.DataType.Int;
-					else if (string.Compare(value, "BYTE") == 0) this.type = Core.DataType.BYTE;
-					else if (string.Compare(value, "WORD") == 0) this.type = Core.DataType.WORD;
-					else if (string.Compare(value, "DINT") == 0) this.type = Core.DataType.DINT;
-					else if (string.Compare(value, "DWORD") == 0) this.type = Core.DataType.DWORD;
-					else if (string.Compare(value, "INT_B") == 0) this.type = Core.DataType.INT_B;
-					else if (string.Compare(value, "WORD_B") == 0) this.type = Core.DataType.WORD_B;
-					else if (string.Compare(value, "DINT_B") == 0) this.type = Core.DataType.DINT_B;
-					else if (string.Compare(value, "DWORD_B") == 0) this.type = Core.DataType.DWORD_B;
-					else if (string.Compare(value, "FLOAT_B") == 0) this.type = Core.DataType.FLOAT_B;
-					else if (string.Compare(value, "DOUBLE") == 0) this.type = Core.DataType.DOUBLE;
-					else if (string.Compare(value, "FP_REAL") == 0) this.type = Core.DataType.FP_REAL;
-					else this.type = Core.DataType.FLOAT;
+					if (string.Compare(value, "FLOAT") == 0) this.type = DataType.FLOAT;
+					else if (string.Compare(value, "INT") == 0) this.type = DataType.Int;
+					else if (string.Compare(value, "BYTE") == 0) this.type = DataType.BYTE;
+					else if (string.Compare(value, "WORD") == 0) this.type = DataType.WORD;
+					else if (string.Compare(value, "DINT") == 0) this.type = DataType.DINT;
+					else if (string.Compare(value, "DWORD") == 0) this.type = DataType.DWORD;
+					else if (string.Compare(value, "INT_B") == 0) this.type = DataType.INT_B;
+					else if (string.Compare(value, "WORD_B") == 0) this.type = DataType.WORD_B;
+					else if (string.Compare(value, "DINT_B") == 0) this.type = DataType.DINT_B;
+					else if (string.Compare(value, "DWORD_B") == 0) this.type = DataType.DWORD_B;
+					else if (string.Compare(value, "FLOAT_B") == 0) this.type = DataType.FLOAT_B;
+					else if (string.Compare(value, "DOUBLE") == 0) this.type = DataType.DOUBLE;
+					else if (string.Compare(value, "FP_REAL") == 0) this.type = DataType.FP_REAL;
+					else this.type = DataType.FLOAT;
 				}
 			}
 			public override System.Xml.XmlElement CreateXmlElement(System.Xml.XmlDocument xmlDocument, bool saveSignal)

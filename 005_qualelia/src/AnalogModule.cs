@@ -67,7 +67,7 @@ using qualelia.Utility;
 	}
 
 
-	public override ColumnDescriptor[] GetDetailColumns(LinkDirection direction)
+	public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
 	{
         if (!(links[0].Analog[0] is RangedSignal))
         {
@@ -91,7 +91,7 @@ using qualelia.Utility;
 		}
 	}
 
-	public override ColumnDescriptor[] GetSummaryColumns(LinkDirection direction)
+	public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
 	{
 		return new ColumnDescriptor[]{
 			   new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.86f),
@@ -119,9 +119,9 @@ using qualelia.Utility;
 		return props;
 	}
 
-	internal override void SyncModuleSettings(bool bRead, SettingsSerializer xfer)
+	internal override void SerializeSettings(bool bRead, SettingsSerializer xfer)
 	{
-		base.SyncModuleSettings (bRead, xfer);
+		base.SerializeSettings (bRead, xfer);
 		int nrAnas;
 		int index = ModuleIndex;
 		xfer.a(bRead, 22, ref index, index, 0, int.MaxValue);

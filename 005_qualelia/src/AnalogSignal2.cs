@@ -51,7 +51,7 @@ using qualelia.Utility;
 
         internal override void SerializeSettings(bool bLoad, SignalSerializer brw)
         {
-            brw.SerializeString(bLoad, 111, ref this.symbol, this.symbol, 1000);
+            brw.Exchange(bLoad, 111, ref this.symbol, this.symbol, 1000);
             base.SerializeSettings(bLoad, brw);
         }
     }

@@ -171,18 +171,18 @@ public class AnalogSignal3 : ScaledSignal
 
 		// Each field uses a fixed node number and a min..max range. On import, doNode fills the
 		// ref field directly, bypassing the setters.
-		header.doNode(import, 112, ref busNr, busNr, 0, 1);
-		header.doNode(import, 113, ref slaveNr, slaveNr, 0, 126);
-		header.doNode(import, 114, ref address, address, 0, 243);
+		header.Exchange(import, 112, ref busNr, busNr, 0, 1);
+		header.Exchange(import, 113, ref slaveNr, slaveNr, 0, 126);
+		header.Exchange(import, 114, ref address, address, 0, 243);
 		// The type goes through RawDataTypeString, so on import the name is parsed back into a
 		// DataType.
 		rawTypeString = RawDataTypeString;
-		header.doNode(import, 102, ref rawTypeString, rawTypeString, 100);
+		header.Exchange(import, 102, ref rawTypeString, rawTypeString, 100);
 		if(import)
 			RawDataTypeString = rawTypeString;
-		header.doNode(import, 115, ref dpDir, dpDir, 0, 10);
+		header.Exchange(import, 115, ref dpDir, dpDir, 0, 10);
 		// Only the placeholder 0 is exported. Any imported value is thrown away.
-		header.doNode(import, 116, ref unusedBitNr, 0, 0, 31);
+		header.Exchange(import, 116, ref unusedBitNr, 0, 0, 31);
 		if (import)
 		{
 			// This comes after the type is set, so the Address clamp uses the imported type.

@@ -7,8 +7,8 @@
  */
 using System;
 using System.Xml;
-using Core;
-using Core.Utility;
+using qualelia;
+using qualelia.Utility;
 
 [Serializable]
 public class AnalogSignal4 : AnalogChannel2
@@ -72,7 +72,7 @@ public class AnalogSignal4 : AnalogChannel2
         base.SerializeSettings(read, bs);
 
         //offset, max non-database range
-        bs.SerializeInt(read, 101, ref relOffset, this.relOffset, 0, Int32.MaxValue);
+        bs.Exchange(read, 101, ref relOffset, this.relOffset, 0, Int32.MaxValue);
 
         //datatype string
         string dType = this.RawDataTypeString;

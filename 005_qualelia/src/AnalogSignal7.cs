@@ -9,8 +9,8 @@ using System;
 using System.Xml;
 using System.Runtime.InteropServices;
 
-using Core;
-using Core.Utility;
+using qualelia;
+using qualelia.Utility;
 
 [Serializable()] 
 public class AnalogSignal7 : ScaledSignal, IDataItem
@@ -75,7 +75,7 @@ public class AnalogSignal7 : ScaledSignal, IDataItem
 	}
 
 	//holds RequestSignal.signalId
-	public override Core.SignalId DataId
+	public override qualelia.SignalId DataId
 	{
 		get 
 		{ 

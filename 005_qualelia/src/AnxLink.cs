@@ -13,7 +13,7 @@ public class AnxLink : LinkBase
     moduleLinks = new List<SignalLink>(8);
   }
 
-  public override bool _Deleted
+  public override bool IsDeletable
   {
     get
     {
@@ -22,7 +22,7 @@ public class AnxLink : LinkBase
     }
   }
 
-  public override DeviceType[] GetFunctions(int linkChannelCount)
+  public override DeviceType[] GetModuleTypes(int linkChannelCount)
   {
     List<DeviceType> types = null;
 

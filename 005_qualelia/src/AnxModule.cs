@@ -361,7 +361,7 @@ public partial class AnxModule : ModuleBase, IConfigurable, ISignalModule, IPers
             if (signal.RegisterNr + SignalBase.Incr[(int)signal.Type] / 2 > 64)
             {
                 signal.ErrorString = Localizer.GetString("InvalidRegister");
-                context.AddMessage(Core.qualeliaMessageType.Error, signal.IdString + " : " + signal.ErrorString);
+                context.AddMessage(qualelia.qualeliaMessageType.Error, signal.IdString + " : " + signal.ErrorString);
                 context.HasErrors = true;
                 val = false;
             }
@@ -377,13 +377,13 @@ public partial class AnxModule : ModuleBase, IConfigurable, ISignalModule, IPers
     internal override void SerializeSettings([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool load, SettingsSerializer serializer)
     {
         base.SerializeSettings(load, serializer);
-        serializer.Serialize(load, 35, ref anxSampleRate, anxSampleRate, 50000, 163830000);
+        serializer.Exchange(load, 35, ref anxSampleRate, anxSampleRate, 50000, 163830000);
     }
 
 
 
 
-    protected override void InitializeLinks()
+    protected override void CreateLinks()
     {
         links = new SignalLink[1];
         links[0] = new DeviceLink(this, string.Empty, LinkDirection.Primary);

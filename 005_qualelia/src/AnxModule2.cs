@@ -90,7 +90,7 @@ using qualelia.Utility;
             return modifiedDescriptors;
         }
 
-        public override ColumnDescriptor[] GetDetailColumns(LinkDirection direction)
+        public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
         {
             ColumnDescriptor[] configs = null;
 
@@ -105,7 +105,7 @@ using qualelia.Utility;
             return configs;
         }
 
-        public override ColumnDescriptor[] GetSummaryColumns(LinkDirection direction)
+        public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
         {
             ColumnDescriptor[] configs;
 
@@ -130,7 +130,7 @@ using qualelia.Utility;
 
         #endregion
 
-        protected override void InitializeLinks()
+        protected override void CreateLinks()
         {
             ModuleLink link = new ModuleLink(this, string.Empty, LinkDirection.Primary);
             link.Analog = new RegisterAnalogSignal[0];
@@ -140,11 +140,11 @@ using qualelia.Utility;
 
         #region xml Serialization
 
-        protected override XmlElement WriteXml(XmlDocument xmldoc, bool onlyParams, bool skipCalculated)
+        protected override XmlElement SaveToXml(XmlDocument xmldoc, bool onlyParams, bool skipCalculated)
         {
             XmlElement el_module = null, el_submodules = null;
 
-            el_module = base.WriteXml(xmldoc, onlyParams, skipCalculated);
+            el_module = base.SaveToXml(xmldoc, onlyParams, skipCalculated);
             XmlHelper.AddElement(el_module, "IpAddress", ipAddress);
             XmlHelper.AddElement(el_module, "AddressbookName", adbName);
 
@@ -163,7 +163,7 @@ using qualelia.Utility;
             return el_module;
         }
 
-        protected override void ReadXml(XmlNode el_module, int ver, bool skipCalculated, bool onlyParams)
+        protected override void LoadFromXml(XmlNode el_module, int ver, bool skipCalculated, bool onlyParams)
         {
             XmlNode el_submodules = null, el_m = null;
             System.Collections.IEnumerator en = null;
@@ -207,7 +207,7 @@ using qualelia.Utility;
 
             #endregion
 
-            base.ReadXml(el_module, ver, skipCalculated, onlyParams);
+            base.LoadFromXml(el_module, ver, skipCalculated, onlyParams);
         }
         #endregion
 
@@ -216,11 +216,11 @@ using qualelia.Utility;
             return false;
         }
 
-        internal override void SerializeState(bool bLoad, SettingsSerializer brw)
+        internal override void SerializeSettings(bool bLoad, SettingsSerializer brw)
         {
-            base.SerializeState(bLoad, brw);
+            base.SerializeSettings(bLoad, brw);
 
-            brw.SerializeString(bLoad, 56, ref this.ipAddress, this.ipAddress, 100);
-            brw.SerializeString(bLoad, 33, ref this.adbName, this.adbName, 100);
+            brw.Exchange(bLoad, 56, ref this.ipAddress, this.ipAddress, 100);
+            brw.Exchange(bLoad, 33, ref this.adbName, this.adbName, 100);
         }
     }

@@ -67,7 +67,7 @@ public class AnxSymbolModule : AnxModule, IModuleFactory
     }
 
 
-    protected override void InitializeLinks()
+    protected override void CreateLinks()
     {
         links = new SignalLink[1];
         links[0] = new DeviceLink(this, string.Empty, LinkDirection.Primary);

@@ -14,8 +14,6 @@ using System.Drawing.Design;
 using System.Security.Permissions;
 using System.Xml;
 
-using qualelia.Data;
-using qualelia.Processing;
 
 // a special link for debug signals
 [Serializable]
@@ -55,7 +53,7 @@ public class DebugModuleLink : LinkBase
 		moduleLinks = new List<SignalLink>(3);
 	}
 
-	public override bool CanDelete
+	public override bool IsDeletable
 	{
 		get
 		{
@@ -65,7 +63,7 @@ public class DebugModuleLink : LinkBase
 	}
 	
 	// a new module
-	public override DeviceType[] GetModules(int iChildNrK)
+	public override DeviceType[] GetModuleTypes(int iChildNrK)
 	{
 		// Returns null once the link holds the maximum module count, so no more can be added;
 		// otherwise offers only DebugMod.

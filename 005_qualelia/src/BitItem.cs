@@ -7,8 +7,8 @@
  */
 using System;
 using System.Xml;
-using Core.Utility;
-using Core;
+using qualelia.Utility;
+using qualelia;
 
 [Serializable]
 public class BitItem : SignalBase, IDataItem

@@ -6,8 +6,8 @@
  */
 using System;
 using System.Xml;
-using Core;
-using Core.Utility;
+using qualelia;
+using qualelia.Utility;
 
 [Serializable]
 public class BitSignal : SignalBase
@@ -83,7 +83,7 @@ public class BitSignal : SignalBase
 		base.SerializeSettings(read, bs);
 
 		//offset
-		bs.SerializeInt(read, 101, ref this.offset, this.offset, 0, 134217727);
+		bs.Exchange(read, 101, ref this.offset, this.offset, 0, 134217727);
 
 		//bit as int
 		bs.SerializeValue(read, 103, ref this.bitNr, this.bitNr, 0, 31);

@@ -147,7 +147,7 @@ public class SerialLink : LinkBase
         }
 	}
 
-	public override DeviceType[] GetCompatibleModuleTypes(int nr)
+	public override DeviceType[] GetModuleTypes(int nr)
     {
         if (moduleLinks.Count >= 256)
             return null; // 256 is max nr of modules per serial link
@@ -157,16 +157,16 @@ public class SerialLink : LinkBase
         return LinkBase.GetSubsetAllowed(allowed);
     }
 
-    public override XmlElement ToXmlElement(XmlDocument doc, bool onlyModules)
+    protected override XmlElement SaveToXml(XmlDocument doc, bool onlyModules)
     {
-        XmlElement node = base.ToXmlElement(doc, onlyModules);
+        XmlElement node = base.SaveToXml(doc, onlyModules);
         Settings.SaveToXml(node);
         return node;
     }
 
-    public override void LoadFromXmlNode(XmlNode node, int version, bool onlyModules)
+    protected override void LoadFromXml(XmlNode node, int version, bool onlyModules)
     {
-        base.LoadFromXmlNode(node, version, onlyModules);
+        base.LoadFromXml(node, version, onlyModules);
         Settings.LoadFromXml(node);
     }
 
@@ -311,7 +311,7 @@ public class ModbusSlaveModule : ModuleBase, ISignalModule, IConfigurable
         }
     }
 
-    public override ColumnDescriptor[] GetAnalogSignalColumns(LinkDirection direction)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
         ColumnDescriptor[] props = new ColumnDescriptor[8];
 
@@ -326,7 +326,7 @@ public class ModbusSlaveModule : ModuleBase, ISignalModule, IConfigurable
         return props;
     }
 
-    public override ColumnDescriptor[] GetDigitalSignalColumns(LinkDirection direction)
+    public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
     {
         ColumnDescriptor[] props = new ColumnDescriptor[4];
 
@@ -391,18 +391,18 @@ public class ModbusSlaveModule : ModuleBase, ISignalModule, IConfigurable
         base.SerializeSettings(write, top);
 
         //specific
-        top.Reflect(write, 31, ref slaveNr, 1, 0, 255);
+        top.Exchange(write, 31, ref slaveNr, 1, 0, 255);
         int reg = (int)regType;
-        top.Reflect(write, 67, ref reg, 0, 0, 255);
+        top.Exchange(write, 67, ref reg, 0, 0, 255);
         if (write)
             regType = (ModbusRegisterType)reg;
         int coil = (int)coilType;
-        top.Reflect(write, 68, ref coil, 0, 0, 255);
+        top.Exchange(write, 68, ref coil, 0, 0, 255);
         if (write)
             coilType = (ModbusCoilType)coil;
     }
 
-	protected override void InitializeLinks()
+	protected override void CreateLinks()
     {
         SignalLink ln = new SignalLink(this, string.Empty, LinkDirection.Primary);
         ModbusAnalogSignal[] analogs = new ModbusAnalogSignal[32];
@@ -418,11 +418,11 @@ public class ModbusSlaveModule : ModuleBase, ISignalModule, IConfigurable
         this.links[0] = ln;
     }
 
-    protected override XmlElement CreateXmlElement(XmlDocument doc, bool copy, bool onlyModules)
+    protected override XmlElement SaveToXml(XmlDocument doc, bool copy, bool onlyModules)
     {
         XmlElement node = null;
 
-        node = base.CreateXmlElement(doc, copy, false);
+        node = base.SaveToXml(doc, copy, false);
         XmlElement el;
         int val = this.slaveNr;
         XmlHelper.AddElement(node, "SlaveNr", val);
@@ -434,7 +434,7 @@ public class ModbusSlaveModule : ModuleBase, ISignalModule, IConfigurable
         return el;
     }
 
-    protected override void LoadFromXmlNode(XmlNode node, int version, bool copy, bool onlyModules)
+    protected override void LoadFromXml(XmlNode node, int version, bool copy, bool onlyModules)
     {
         int val = this.slaveNr;
         this.SlaveNr = XmlHelper.LoadElementInt(node, "SlaveNr", val);
@@ -443,7 +443,7 @@ public class ModbusSlaveModule : ModuleBase, ISignalModule, IConfigurable
         ModbusCoilType coilType = this.coilType;
         this.CoilType = (ModbusCoilType)XmlHelper.LoadElementInt(node, "CoilType", (int)coilType);
 
-        base.LoadFromXmlNode(node, version, copy, onlyModules);
+        base.LoadFromXml(node, version, copy, onlyModules);
     }
 
 
@@ -530,9 +530,9 @@ public class ModbusAnalogSignal : ScaledSignal
     {
         string type = null;
 
-        top.Reflect(write, 114, ref regNr, regNr, 0, 32767);
+        top.Exchange(write, 114, ref regNr, regNr, 0, 32767);
         type = RawDataTypeString;
-        top.Reflect(write, 102, ref type, type, 100);
+        top.Exchange(write, 102, ref type, type, 100);
         if (write)
             RawDataTypeString = type;
         base.SerializeSettings(write, top);
@@ -577,7 +577,7 @@ public class ModbusDigitalSignal : SignalBase
 
     internal override void SerializeSettings(bool write, SignalSerializer top)
     {
-        top.Reflect(write, 116, ref coilNr, coilNr, 0, 32767);
+        top.Exchange(write, 116, ref coilNr, coilNr, 0, 32767);
         base.SerializeSettings(write, top);
     }
 } // ModbusDigitalSignal

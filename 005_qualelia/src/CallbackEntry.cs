@@ -9,7 +9,7 @@ public class CallbackEntry
 
 	public bool IsActive;
 
-	public Core.IQualeliaCallback Callback;
+	public qualelia.IQualeliaCallback Callback;
 
 	public string Path;
 

@@ -11,9 +11,9 @@ public class CameraModule : LinkBase
         moduleLinks = new List<SignalLink>(4);
     }
 
-    public override bool _Deleted => false;
+    public override bool IsDeletable => false;
 
-    public override DeviceType[] GetLinkTypes(int index)
+    public override DeviceType[] GetModuleTypes(int index)
     {
         // only allow adding more modules to a signal module when max is not exceeded
         if (moduleLinks.Count >= 32)

@@ -29,7 +29,7 @@ public class CaptureConnection : ModuleBase
     public int CapturePortNr;
     public CaptureParameters Parameters;
 
-    public override ColumnDescriptor[] GetDisplayColumns(LinkDirection nDisplayLoc)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection nDisplayLoc)
     { 
         ColumnDescriptor[] retParDesc = null;
         retParDesc = new ColumnDescriptor[2];
@@ -38,7 +38,7 @@ public class CaptureConnection : ModuleBase
         return retParDesc; 
     }
 
-    public override ColumnDescriptor[] GetDetailColumns(LinkDirection nDisplayLoc)
+    public override ColumnDescriptor[] GetDigitalColumns(LinkDirection nDisplayLoc)
     {
         ColumnDescriptor[] retParDesc = null;
         retParDesc = new ColumnDescriptor[2];
@@ -47,7 +47,7 @@ public class CaptureConnection : ModuleBase
         return retParDesc;
     }
 
-    protected override void InitializeLinks()
+    protected override void CreateLinks()
     {
         SignalLink i_lpL = null;
         ScaledSignal[] chan = new ScaledSignal[5];
@@ -84,12 +84,12 @@ public class CaptureConnection : ModuleBase
         i_lpL.Digital = dig;
     }
 
-    protected override XmlElement WriteXml(XmlDocument docu, bool bExport, bool bWithCurrent)
+    protected override XmlElement SaveToXml(XmlDocument docu, bool bExport, bool bWithCurrent)
     {
         XmlElement el;
         XmlNode capParam;
 
-        el = base.WriteXml(docu, bExport, false);
+        el = base.SaveToXml(docu, bExport, false);
         XmlHelper.AddElement(el, "CaptureAddress", CaptureAddress);
         XmlHelper.AddElement(el, "CapturePortNr", CapturePortNr);
 
@@ -112,7 +112,7 @@ public class CaptureConnection : ModuleBase
         return el;
     }
 
-    protected override void ReadXml(XmlNode paramNode, int nType, bool bImport, bool bWithCurrent)
+    protected override void LoadFromXml(XmlNode paramNode, int nType, bool bImport, bool bWithCurrent)
     {
         XmlNode capParam;
         CaptureAddress = XmlHelper.LoadElementString(paramNode, "CaptureAddress", CaptureAddress);
@@ -132,6 +132,6 @@ public class CaptureConnection : ModuleBase
             Parameters.ScreenRegion = rctScrreg;
             Parameters.MonitorIndex = XmlHelper.LoadElementInt(capParam, "MonitorIndex", Parameters.MonitorIndex);
         }
-        base.ReadXml(paramNode, nType, bImport, bWithCurrent);
+        base.LoadFromXml(paramNode, nType, bImport, bWithCurrent);
     }
 } // end class CaptureConnection

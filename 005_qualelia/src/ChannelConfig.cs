@@ -25,7 +25,7 @@ public class ChannelConfig : ModuleBase
     /// The direction argument is ignored, so every direction gets the same seven columns; the float
     /// arguments add up to 1.0 (0.42+0.06+0.1+0.1+0.16+0.06+0.1).
     /// </summary>
-    public override ColumnDescriptor[] GetColumns(LinkDirection direction)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
         ColumnDescriptor[] ret = null;
 
@@ -42,7 +42,7 @@ public class ChannelConfig : ModuleBase
         return ret;
     }
 
-    protected override void InitializeChannels()
+    protected override void CreateLinks()
     {
         FobLinkModule XX = new LinkDefinition(this, string.Empty, LinkDirection.Primary);
         AnalogChannel4[] analogSigDesc = new AnalogChannel4[4];
@@ -51,7 +51,7 @@ public class ChannelConfig : ModuleBase
             // Each analog channel is bound to the link with its index 0 to 3 and then typed as
             // LWORD.
             analogSigDesc[i] = new AnalogChannel4(XX, i);
-            ((SignalBase)analogSigDesc[i]).Type = Core.DataType.LWORD;
+            ((SignalBase)analogSigDesc[i]).Type = DataType.LWORD;
         }
         var signDigDesc = new SignalBase[8];
         // The digital signals use indexes 0 to 7 on the same link.

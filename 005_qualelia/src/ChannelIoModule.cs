@@ -11,7 +11,7 @@ public class ChannelIoModule : AnalogModule
 	{
 	}
 
-	public override void AssignAddresses()
+	public override void UpdateSignalOffsets()
 	{
 		int num = Math.Max(0, modIndex);
 		// Index 3 gives 4736 and 4108.

@@ -139,9 +139,9 @@ public class HPCiAnalogSignal : ScaledSignal, IHpciSignal
 
     internal override void SerializeSettings(bool bWriting, SignalSerializer helper)
     {
-        helper.Process(bWriting, 111, ref hpciSymbol, hpciSymbol, 1000);
+        helper.Exchange(bWriting, 111, ref hpciSymbol, hpciSymbol, 1000);
         int i = 0;
-        helper.Process(bWriting, 116, ref i, i, 0, 31);
+        helper.Exchange(bWriting, 116, ref i, i, 0, 31);
         base.SerializeSettings(bWriting, helper);
     }
 }
@@ -283,9 +283,9 @@ public class HPCiDigitalSignal : SignalBase, IHpciSignal
 
     internal override void SerializeSettings(bool bWriting, SignalSerializer helper)
     {
-        helper.Process(bWriting, 111, ref hpciSymbol, hpciSymbol, 1000);
+        helper.Exchange(bWriting, 111, ref hpciSymbol, hpciSymbol, 1000);
         int i = this.BitNr;
-        helper.Process(bWriting, 116, ref i, i, 0, 31);
+        helper.Exchange(bWriting, 116, ref i, i, 0, 31);
         if (bWriting) this.BitNr = i;
         base.SerializeSettings(bWriting, helper);
     }

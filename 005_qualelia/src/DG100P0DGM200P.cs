@@ -19,7 +19,7 @@ public abstract class SignalSourceBase : ModuleBase, IDeviceSession
 		digitalList = new System.Collections.ArrayList();
 	}
 
-	public override bool Deleted {
+	public override bool IsDeletable {
 		[return: MarshalAs(UnmanagedType.U1)]
 		get { return true; }
 	}
@@ -95,10 +95,10 @@ public abstract class SignalSourceBase : ModuleBase, IDeviceSession
 		links[0].Digital = new DigitalSignal[0];
 	}
 
-	protected override System.Xml.XmlElement WriteLinkXml(System.Xml.XmlDocument doc, bool isTask, bool bStoreIDs)
+	protected override System.Xml.XmlElement SaveToXml(System.Xml.XmlDocument doc, bool isTask, bool bStoreIDs)
 	{
 		System.Xml.XmlElement e = null;
-		e = base.WriteLinkXml(doc, isTask, false);
+		e = base.SaveToXml(doc, isTask, false);
 		qualelia.Utility.XmlHelper.AddElement(e, "NrAnalogSignals"	, links[0].Analog.Length);
 		qualelia.Utility.XmlHelper.AddElement(e, "NrDigitalSignals"	, links[0].Digital.Length);
 		if (bStoreIDs)
@@ -106,14 +106,14 @@ public abstract class SignalSourceBase : ModuleBase, IDeviceSession
 		return e;
 	}
 
-	protected override void ReadLinkXml(System.Xml.XmlNode node, int version, bool loadIDs, bool IDsOnly)
+	protected override void LoadFromXml(System.Xml.XmlNode node, int version, bool loadIDs, bool IDsOnly)
 	{
 		int nrAnalogs		= qualelia.Utility.XmlHelper.LoadElementInt(node,	"NrAnalogSignals",			links[0].Analog.Length);
 		SetAnalogSignals(0, nrAnalogs);
 		int nrDigitals		= qualelia.Utility.XmlHelper.LoadElementInt(node,	"NrDigitalSignals",			links[0].Digital.Length);
 		SetDigitalSignals(0, nrDigitals);
 
-		base.ReadLinkXml (node, version, loadIDs, IDsOnly);
+		base.LoadFromXml (node, version, loadIDs, IDsOnly);
 	}
 
 	protected string FormatSignalId(uint registry)

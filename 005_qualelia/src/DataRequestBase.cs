@@ -36,7 +36,7 @@ public abstract class DataRequestBase : ModuleBase, IDataSource
         }
     }
 
-    public override ColumnDescriptor[] GetColumnsWithoutBit(LinkDirection direction)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
         ColumnDescriptor[] columns = null;
 
@@ -49,7 +49,7 @@ public abstract class DataRequestBase : ModuleBase, IDataSource
 
         return columns;
     }
-    public override ColumnDescriptor[] GetColumnsWithBit(LinkDirection direction)
+    public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
     {
         ColumnDescriptor[] columns = null;
 
@@ -109,7 +109,7 @@ public abstract class DataRequestBase : ModuleBase, IDataSource
 
     #region Overrides
 
-    protected override void CreateDefaultLinks()
+    protected override void CreateLinks()
     {
         this.links = new SignalLink[1];
         this.links[0] = new SignalLink(this, string.Empty, LinkDirection.Primary);
@@ -119,11 +119,11 @@ public abstract class DataRequestBase : ModuleBase, IDataSource
 
     #region Save/Load Modul Settings
 
-    protected override XmlElement SaveXml(XmlDocument xmlDoc, bool writeIDs, bool includesensorcalibration)
+    protected override XmlElement SaveToXml(XmlDocument xmlDoc, bool writeIDs, bool includesensorcalibration)
     {
         XmlElement retVal = null;
 
-        retVal = base.SaveXml(xmlDoc, writeIDs, false);
+        retVal = base.SaveToXml(xmlDoc, writeIDs, false);
 
         retVal.AddElement("NrAnalogSignals", links[0].Analog.Length);
         retVal.AddElement("NrDigitalSignals", links[0].Digital.Length);
@@ -134,7 +134,7 @@ public abstract class DataRequestBase : ModuleBase, IDataSource
         return retVal;
     }
 
-    protected override void LoadXml(XmlNode node, int application, bool loadDisplay, bool readIDs)
+    protected override void LoadFromXml(XmlNode node, int application, bool loadDisplay, bool readIDs)
     {
         int analogCount = node.LoadElementInt("NrAnalogSignals", links[0].Analog.Length);
         SetAnalogCount(0, analogCount);
@@ -142,7 +142,7 @@ public abstract class DataRequestBase : ModuleBase, IDataSource
         int digitalCount = node.LoadElementInt("NrDigitalSignals", links[0].Digital.Length);
         SetDigitalCount(0, digitalCount);
 
-        base.LoadXml(node, application, loadDisplay, readIDs);
+        base.LoadFromXml(node, application, loadDisplay, readIDs);
     }
 
     #endregion
@@ -279,7 +279,7 @@ public partial class Sm128DataRequest : DataRequestBase
     #region derived
 
 
-    public override ColumnDescriptor[] GetColumnsWithoutBit(LinkDirection direction)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
         ColumnDescriptor[] columns = null;
 
@@ -291,7 +291,7 @@ public partial class Sm128DataRequest : DataRequestBase
 
         return columns;
     }
-    public override ColumnDescriptor[] GetColumnsWithBit(LinkDirection direction)
+    public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
     {
         ColumnDescriptor[] columns = null;
 
@@ -355,7 +355,7 @@ public partial class Sm128DataRequest : DataRequestBase
     #endregion
     #region Overrides
 
-    protected override void CreateDefaultLinks()
+    protected override void CreateLinks()
     {
         this.links = new FobLinkModule[1];
         FobLinkModule link0 = new FobLinkModule(this, string.Empty, LinkDirection.Primary);

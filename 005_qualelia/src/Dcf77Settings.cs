@@ -1,6 +1,6 @@
 using System;
 using System.Xml;
-using Core;
+using qualelia;
 using qualelia.Utility;
 
 [Serializable]

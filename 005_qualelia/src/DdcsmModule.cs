@@ -1,4 +1,4 @@
-using Core;
+using qualelia;
 using qualelia.Utility;
 using System;
 using qualelia.IoConfiguration;
@@ -11,7 +11,7 @@ public class DdcsmModule : ModuleBase
 	{
 	}
 
-	public override ColumnDescriptor[] CreateColumns(LinkDirection dutype)
+	public override ColumnDescriptor[] GetAnalogColumns(LinkDirection dutype)
 	{
 		ColumnDescriptor[] rval = null;
 
@@ -28,7 +28,7 @@ public class DdcsmModule : ModuleBase
 		return rval;
 	}
 
-	public override ColumnDescriptor[] CreateSummaryColumns(LinkDirection dutype)
+	public override ColumnDescriptor[] GetDigitalColumns(LinkDirection dutype)
 	{
 		ColumnDescriptor[] rval = null;
 
@@ -42,7 +42,7 @@ public class DdcsmModule : ModuleBase
 		return rval;
 	}
 
-	protected override void CreateChannels()
+	protected override void CreateLinks()
 	{
 		FobLinkModule link = null;
 		ScaledSignal[]	analog = null;

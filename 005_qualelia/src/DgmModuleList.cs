@@ -12,12 +12,12 @@ public class DgmModuleList : LinkBase
         moduleLinks = new List<SignalLink>(3);
 	}
 
-    public override DeviceType[] GetModulesFor(int nr)
+    public override DeviceType[] GetModuleTypes(int nr)
 	{
         return GetModules();
 	}
 
-    public override DeviceType[] GetModules()
+    public override DeviceType[] GetModuleTypes()
 	{
         if (moduleLinks.Count >= LinkBase.MaxModulesPerLink)
             return null;
@@ -31,7 +31,7 @@ public class DgmModuleList : LinkBase
         return a(cards);
     }
 
-    public override bool _Deleted
+    public override bool IsDeletable
     {
         get
         {

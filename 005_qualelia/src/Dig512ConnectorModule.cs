@@ -40,9 +40,9 @@ public class Dig512ConnectorModule : DigitalModuleBase, IDig512ConnectorProvider
 		return res;
 	}
 
-	protected override XmlElement CreateXmlElement(XmlDocument doc, bool complete, bool all)
+	protected override XmlElement SaveToXml(XmlDocument doc, bool complete, bool all)
 	{
-		XmlElement node = base.CreateXmlElement(doc, complete, false);
+		XmlElement node = base.SaveToXml(doc, complete, false);
 		for (int i = 0; i < connectors.Length; ++i)
 			XmlHelper.AddElement(node, "ConnectorName" + i.ToString(), connectors[i].Name);
 

@@ -12,7 +12,7 @@ public class DigitalModuleBase : AnalogModule
     {
     }
 
-    public override void MapRegisters()
+    public override void UpdateSignalOffsets()
     {
         switch (modType)
         {

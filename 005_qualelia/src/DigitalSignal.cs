@@ -8,8 +8,8 @@ using System;
 using System.Xml;
 using System.Runtime.InteropServices;
 
-using Core;
-using Core.Utility;
+using qualelia;
+using qualelia.Utility;
 
 [Serializable()] 
 public class DigitalSignal : SignalBase, IDataItem
@@ -79,7 +79,7 @@ public class DigitalSignal : SignalBase, IDataItem
 	}
 
 	//holds RequestSignal.signalId
-	public override Core.SignalId DataId
+	public override qualelia.SignalId DataId
 	{
 		get 
 		{ 

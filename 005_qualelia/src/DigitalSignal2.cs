@@ -5,7 +5,7 @@
  * under 102.
  */
 using System;
-using Core;
+using qualelia;
 
 [Serializable]
 public class DigitalSignal2 : BitSignal
@@ -52,7 +52,7 @@ public class DigitalSignal2 : BitSignal
         base.SerializeSettings(read, bs);
 
         //address as offset
-        bs.SerializeInt(read, 101, ref this.relOffset, this.relOffset, 0, Int32.MaxValue);
+        bs.Exchange(read, 101, ref this.relOffset, this.relOffset, 0, Int32.MaxValue);
 
         //bit as int
         bs.SerializeValue(read, 103, ref this.bitNr, this.bitNr, 0, 31);

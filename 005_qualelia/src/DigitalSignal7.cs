@@ -96,17 +96,17 @@ public class DigitalSignal7 : SignalBase
 
 		// Bus, slave and address are filled in directly on import, so the setters run only where
 		// they are called afterwards.
-		header.doNode(import, 112, ref busNr, busNr, 0, 1);
-		header.doNode(import, 113, ref slaveNr, slaveNr, 0, 126);
-		header.doNode(import, 114, ref address, address, 0, 243);
-		header.doNode(import, 115, ref dpDir, dpDir, 0, 10);
+		header.Exchange(import, 112, ref busNr, busNr, 0, 1);
+		header.Exchange(import, 113, ref slaveNr, slaveNr, 0, 126);
+		header.Exchange(import, 114, ref address, address, 0, 243);
+		header.Exchange(import, 115, ref dpDir, dpDir, 0, 10);
 		if (import)
 			DPDirection = (DpDirection)dpDir;
 		// An empty type name is always exported. The value read on import is not stored.
 		rawTypeString = String.Empty;
-		header.doNode(import, 102, ref rawTypeString, rawTypeString, 100);
+		header.Exchange(import, 102, ref rawTypeString, rawTypeString, 100);
 		// bitNr is read straight into the field, limited by the 0..7 range given here.
-		header.doNode(import, 116, ref bitNr, bitNr, 0, 7);
+		header.Exchange(import, 116, ref bitNr, bitNr, 0, 7);
 		
 		if (import)
 		{

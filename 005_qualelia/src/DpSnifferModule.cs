@@ -327,11 +327,11 @@ public class DpSnifferModule : ModuleBase, IConfigurable3, IValidationRules
     /// Setup config args for automatic IO configuration on GINA devices
     /// </summary>
     /// <returns>config file args</returns>
-    public Core.GinaConfigArgs CreateConfigArgs()
+    public qualelia.GinaConfigArgs CreateConfigArgs()
     {
-        Core.GinaConfigArgs args = null;
+        qualelia.GinaConfigArgs args = null;
         string[] fNames = null;
-        args = new Core.GinaConfigArgs(0, ipAddress);
+        args = new qualelia.GinaConfigArgs(0, ipAddress);
         fNames = new string[3];
         fNames[0] = "DPMS_active_slave.csv";
         fNames[1] = "DPMS_analog.csv";
@@ -344,7 +344,7 @@ public class DpSnifferModule : ModuleBase, IConfigurable3, IValidationRules
         return args;
     }
 
-    public void ApplyConfigArgs(Core.GinaConfigArgs args, DeviceHost host)
+    public void ApplyConfigArgs(qualelia.GinaConfigArgs args, DeviceHost host)
     {
         ConfigWriter writer = null;
         if (args == null)
@@ -474,7 +474,7 @@ public class DpSnifferModule : ModuleBase, IConfigurable3, IValidationRules
     /// <summary>
     /// Initializes the links of the module
     /// </summary>
-    protected override void InitializeLinks()
+    protected override void CreateLinks()
     {
         DpmsLink lc = null;
         lc = new DpmsLink(this, String.Empty, LinkDirection.Primary);
@@ -833,23 +833,23 @@ public class DpSnifferModule : ModuleBase, IConfigurable3, IValidationRules
         return name;
     }
 
-    internal override void SyncSettings(bool fromFile, SettingsSerializer serializer)
+    internal override void SerializeSettings(bool fromFile, SettingsSerializer serializer)
     {
         int i;
         ushort scanTime, slaveTimeout;
-        base.SyncSettings(fromFile, serializer);
+        base.SerializeSettings(fromFile, serializer);
         bool upload = autoUpload;
-        serializer.Sync(fromFile, 76, ref upload, true);
+        serializer.Exchange(fromFile, 76, ref upload, true);
         if (fromFile)
             autoUpload = upload;
-        serializer.Sync(fromFile, 56, ref ipAddress, ipAddress, 100);
-        serializer.Sync(fromFile, 85, ref forceReset, false);
+        serializer.Exchange(fromFile, 56, ref ipAddress, ipAddress, 100);
+        serializer.Exchange(fromFile, 85, ref forceReset, false);
         for (i = 0; i < scanTimes.Length; i++)
         {
             scanTime = scanTimes[i];
-            serializer.Sync(fromFile, i + 81, ref scanTime, scanTime, 0, 65536);
+            serializer.Exchange(fromFile, i + 81, ref scanTime, scanTime, 0, 65536);
             slaveTimeout = slaveTimeouts[i];
-            serializer.Sync(fromFile, i + 83, ref slaveTimeout, slaveTimeout, 0, 65536);
+            serializer.Exchange(fromFile, i + 83, ref slaveTimeout, slaveTimeout, 0, 65536);
             if (fromFile)
             {
                 scanTimes[i] = scanTime;

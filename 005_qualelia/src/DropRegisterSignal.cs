@@ -51,10 +51,10 @@ public class DropRegisterSignal : RangedSignal {
     }
 
     internal override void SerializeSettings(bool bRead, SignalSerializer serializer) {
-        serializer.Serialize(bRead, 17, ref this.dropNr, this.dropNr, 0, 55);
-        serializer.Serialize(bRead, 18, ref this.regNr, this.regNr, 0, 63);
+        serializer.Exchange(bRead, 17, ref this.dropNr, this.dropNr, 0, 55);
+        serializer.Exchange(bRead, 18, ref this.regNr, this.regNr, 0, 63);
         int nr = 0;
-        serializer.Serialize(bRead, 19, ref nr, nr, 0, 15);
+        serializer.Exchange(bRead, 19, ref nr, nr, 0, 15);
         base.SerializeSettings(bRead, serializer);
     }
 }

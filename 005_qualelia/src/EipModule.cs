@@ -10,12 +10,12 @@ public class EipModule : LinkBase
 		moduleLinks = new List<SignalLink>(8);
 	}
 
-	public override bool m_Deleted
+	public override bool IsDeletable
 	{
 		get { return false; }
 	}
 
-	public override DeviceType[] GetAddresses(int nSelector)
+	public override DeviceType[] GetModuleTypes(int nSelector)
 	{
 		List<DeviceType> deviceTypes = null;
 		DeviceType[] deviceTypeArray;

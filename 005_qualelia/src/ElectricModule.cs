@@ -191,7 +191,7 @@ public class ElectricModule : ModuleBase
         }
     }
 
-    public override ColumnDescriptor[] GetColumns(LinkDirection direction)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
         ColumnDescriptor[] bdcArr = null;
         bdcArr = new ColumnDescriptor[5];
@@ -203,10 +203,10 @@ public class ElectricModule : ModuleBase
         return bdcArr;
     }
 
-    protected override XmlElement CreateXmlNode(XmlDocument doc, bool isQualeliaXPlorerRunning, bool bLink)
+    protected override XmlElement SaveToXml(XmlDocument doc, bool isQualeliaXPlorerRunning, bool bLink)
     {
         XmlElement elem = null;
-        elem = base.CreateXmlNode(doc, isQualeliaXPlorerRunning, false);
+        elem = base.SaveToXml(doc, isQualeliaXPlorerRunning, false);
         for (int i = 0; i < voltages.Length; ++i)
             XmlHelper.AddElement(elem, "U" + (i + 1) + "SignalId", voltages[i].CompactNr);
         for (int i = 0; i < currents.Length; ++i)
@@ -570,7 +570,7 @@ public class FastModule : ModuleBase, IConfigurable3
     {
     }
 
-    public override bool _Deleted
+    public override bool IsDeletable
     {
         get
         {
@@ -631,7 +631,7 @@ public class FobModule32 : FobLinkModule, IFobDevice
         this.modSignals = 32;
 	}
 
-    public override int _Deleted
+    public override int ChannelCount
     {
         get
         {
@@ -655,7 +655,7 @@ public class Lo5Module : ModuleBase
         
 	}
 
-    public override bool _Deleted
+    public override bool IsDeletable
     {
         get
         {

@@ -140,7 +140,7 @@ public class EndianModule : IoModule, IInitializable
     internal override void SerializeState(bool bLoad, SettingsSerializer su)
     {
         Int32 _endian = (Int32)this.endian;
-        su.Serialize(bLoad, 40, ref _endian, (Int32)this.endian, 0, 1);
+        su.Exchange(bLoad, 40, ref _endian, (Int32)this.endian, 0, 1);
         if (bLoad)
             endian = (Endianness)_endian;
         base.SerializeState(bLoad, su);

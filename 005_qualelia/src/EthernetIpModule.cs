@@ -261,7 +261,7 @@ public class EthernetIpModule : ModuleBase, IConfigurable, ISignalModule
         inputIEHeader.Exchange(import, 42, ref this.bIncludeHeaders, this.bIncludeHeaders);
     }
 
-    protected override void InitializeSignals()
+    protected override void CreateLinks()
     {
         links = new NamedModule[1];
         links[0] = new NamedModule(this, String.Empty, LinkDirection.Primary);
@@ -276,10 +276,10 @@ public class EthernetIpModule : ModuleBase, IConfigurable, ISignalModule
         }
     }
 
-    protected override XmlElement SaveXml(XmlDocument doc, bool export, bool grouping)
+    protected override XmlElement SaveToXml(XmlDocument doc, bool export, bool grouping)
     {
         XmlElement n = null;
-        n = base.SaveXml(doc, export, false);
+        n = base.SaveToXml(doc, export, false);
         {
             int instance = assemblyInstance;
             XmlHelper.AddElement(n, "AssemblyInstance", instance);

@@ -8,12 +8,6 @@ using System.Linq;
 using qualelia;
 using qualelia.Utility;
 using qualelia.Logging;
-using qualelia.IO;
-using qualelia.Exceptions;
-using qualelia.Processing;
-using qualelia.QualeliaPDOPlugin;
-using qualelia.Plugins;
-using qualelia.Data;
 
 // structure for groups of events
 [Serializable]

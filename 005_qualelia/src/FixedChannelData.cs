@@ -19,13 +19,13 @@ internal class FixedChannelData : IChannelData
 
   #region IChannelData Members
 
-  public virtual string Name
+  public virtual string Id
   {
     get { return id; }
     set {  }
   }
 
-  public virtual int TimeBase
+  public virtual int xBase
   {
     get { return xbase; }
     set {  }
@@ -36,7 +36,7 @@ internal class FixedChannelData : IChannelData
     get { return digital; }
   }
 
-  public virtual TimeRange AvailableTimeRange
+  public virtual TimeRange AvailableTime
   {
     get
     {

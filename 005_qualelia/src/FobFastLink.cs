@@ -20,7 +20,7 @@ public partial class FobFastLink : FobLink
 
     #region Property
 
-    public override DeviceType[] GetFeatures(int index)
+    public override DeviceType[] GetModuleTypes(int index)
     {
         DeviceType[] allTypes = null;
         List<DeviceType> adzDataTypes = null;
@@ -29,7 +29,7 @@ public partial class FobFastLink : FobLink
         {
             adzDataTypes = new List<DeviceType>();
 
-            allTypes = base.GetFeatures(index);
+            allTypes = base.GetModuleTypes(index);
             if (allTypes != null)
             {
                 for (int i = 0; i < allTypes.Length; i++ )
@@ -58,7 +58,7 @@ public partial class FobFastLink : FobLink
                 allTypes = lbLink.GetCompatibleModules(index);
             }
             else if (fastMode == MessageCycleTime.FobFMode)
-                allTypes = base.GetFeatures(index);
+                allTypes = base.GetModuleTypes(index);
             else
                 allTypes = null;
         }

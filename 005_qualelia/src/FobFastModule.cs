@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Xml;
 using System.Collections.Generic;
 using qualelia.Utility;
-using DataType = Core.DataType;
+using DataType = DataType;
 
 public class SignalTableBuilder
 {
@@ -431,10 +431,10 @@ public class GenericCanModule : ModuleBase, ChildModule, IConfigurable, ISignalM
     }
 
 
-    protected override System.Xml.XmlElement SaveModuleXml(XmlDocument doc, bool extended, bool encryptPasswords)
+    protected override System.Xml.XmlElement SaveToXml(XmlDocument doc, bool extended, bool encryptPasswords)
     {
         XmlElement node = null;
-        node = base.SaveModuleXml(doc, extended, encryptPasswords);
+        node = base.SaveToXml(doc, extended, encryptPasswords);
 
         XmlHelper.AddElement(node, "ExtendedCobNr", bExtendedCobNr);
         XmlHelper.AddElement(node, "DefaultValueOnTimeout", bDefaultOnTimeout);
@@ -442,7 +442,7 @@ public class GenericCanModule : ModuleBase, ChildModule, IConfigurable, ISignalM
         return node;
     }
 
-    protected override void LoadModuleXml(XmlNode node, int version, bool merging, bool overwriteIONr)
+    protected override void LoadFromXml(XmlNode node, int version, bool merging, bool overwriteIONr)
     {
         bool tmpbool;
         tmpbool = XmlHelper.LoadElementBool(node, "ExtendedCobNr", this.bExtendedCobNr);
@@ -450,15 +450,15 @@ public class GenericCanModule : ModuleBase, ChildModule, IConfigurable, ISignalM
         tmpbool = XmlHelper.LoadElementBool(node, "DefaultValueOnTimeout", this.bDefaultOnTimeout);
         this.bDefaultOnTimeout = tmpbool;
 
-        base.LoadModuleXml(node, version, merging, overwriteIONr);
+        base.LoadFromXml(node, version, merging, overwriteIONr);
     }
 
     internal override void RegisterParameters(bool load, SettingsSerializer serializer)
     {
         base.RegisterParameters(load, serializer);
 
-        serializer.Add(load, 102, ref bExtendedCobNr, bExtendedCobNr);
-        serializer.Add(load, 104, ref bDefaultOnTimeout, bDefaultOnTimeout);
+        serializer.Exchange(load, 102, ref bExtendedCobNr, bExtendedCobNr);
+        serializer.Exchange(load, 104, ref bDefaultOnTimeout, bDefaultOnTimeout);
     }
 
 }
@@ -675,23 +675,23 @@ public class AnalogSignal6 : ScaledSignal
 
         base.SerializeSettings(load, serializer);
 
-        serializer.Add(load, 112, ref busNr, busNr, 0, 1);
-        serializer.Add(load, 132, ref cobNr, cobNr, 0, 2047);
+        serializer.Exchange(load, 112, ref busNr, busNr, 0, 1);
+        serializer.Exchange(load, 132, ref cobNr, cobNr, 0, 2047);
 
         stmp = (int)access;
-        serializer.Add(load, 133, ref stmp, stmp, 0, 10);
+        serializer.Exchange(load, 133, ref stmp, stmp, 0, 10);
         if (load) this.Access = (SignalAccess)stmp;
 
-        serializer.Add(load, 114, ref address, address, 0, 0xfffff);
+        serializer.Exchange(load, 114, ref address, address, 0, 0xfffff);
 
         type_s = this.RawDataTypeString;
-        serializer.Add(load, 102, ref type_s, type_s, 100);
+        serializer.Exchange(load, 102, ref type_s, type_s, 100);
         if (load) this.RawDataTypeString = type_s;
 
         stmp = 0;//version
-        serializer.Add(load, 116, ref stmp, stmp, 0, 31);
+        serializer.Exchange(load, 116, ref stmp, stmp, 0, 31);
 
-        serializer.Add(load, 130, ref defaultVal, defaultVal, double.MinValue, double.MaxValue);
+        serializer.Exchange(load, 130, ref defaultVal, defaultVal, double.MinValue, double.MaxValue);
         if (load)
             this.Address = address;//restore constraints
     }
@@ -859,20 +859,20 @@ public class DigitalSignal6 : SignalBase
 
         base.SerializeSettings(load, serializer);
 
-        serializer.Add(load, 112, ref busNr, busNr, 0, 1);
-        serializer.Add(load, 132, ref cobNr, cobNr, 0, 2047);
+        serializer.Exchange(load, 112, ref busNr, busNr, 0, 1);
+        serializer.Exchange(load, 132, ref cobNr, cobNr, 0, 2047);
 
         stmp = (int)access;
-        serializer.Add(load, 133, ref stmp, stmp, 0, 10);
+        serializer.Exchange(load, 133, ref stmp, stmp, 0, 10);
         if (load) this.Access = (SignalAccess)stmp;
 
-        serializer.Add(load, 114, ref address, address, 0, 0xfffff);
+        serializer.Exchange(load, 114, ref address, address, 0, 0xfffff);
 
         type_s = string.Empty;
-        serializer.Add(load, 102, ref type_s, type_s, 100);
+        serializer.Exchange(load, 102, ref type_s, type_s, 100);
 
-        serializer.Add(load, 116, ref bitNr, bitNr, 0, 7);
-        serializer.Add(load, 130, ref defaultVal, defaultVal, double.MinValue, double.MaxValue);
+        serializer.Exchange(load, 116, ref bitNr, bitNr, 0, 7);
+        serializer.Exchange(load, 130, ref defaultVal, defaultVal, double.MinValue, double.MaxValue);
         if (load)
             this.Address = address;//restore constraints
 

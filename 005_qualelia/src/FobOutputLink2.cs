@@ -67,7 +67,7 @@ public class FobOutputLink2 : FobLink
     /// overridden; array with all possible kinds of data types
     /// </summary>
     /// <returns></returns>
-	public override DeviceType[] GetDefaultFeatures()
+	public override DeviceType[] GetModuleTypes()
     {
         return GetFeatures(0);
     }
@@ -78,7 +78,7 @@ public class FobOutputLink2 : FobLink
     /// </summary>
     /// <param name="i"></param>
     /// <returns></returns>
-    public override DeviceType[] GetFeatures(int i)
+    public override DeviceType[] GetModuleTypes(int i)
     {
         FobLink fobLink = null;
         DeviceType[] adzRet = null;

@@ -7,7 +7,7 @@
  */
 using System;
 using System.Collections;
-using Core.Utility;
+using qualelia.Utility;
 
 [Serializable]
 public class GcomDevice : InterfaceNode {

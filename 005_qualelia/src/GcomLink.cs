@@ -11,13 +11,13 @@ public class GcomLink : LinkBase {
     moduleLinks = new List<SignalLink>(4);
   }
 
-  public override int _Deleted {
+  public override int ImageIndex {
     get {
       return 43;
     }
   }
 
-  public override DeviceType[] GetFunctions(int linkChannelCount) {
+  public override DeviceType[] GetModuleTypes(int linkChannelCount) {
     List<DeviceType> types = null;
 
     // Once the link holds MaxModulesPerLink modules, null is returned and no type is offered.

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
-using Core;
+using qualelia;
 using qualelia.Utility;
 
 [Serializable]

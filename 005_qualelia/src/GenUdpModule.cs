@@ -283,7 +283,7 @@ public class GenUdpModule : ModuleBase, IConfigurable, ISignalModule
         return basePDs;
     }
 
-    public override void AssignOffsets()
+    public override void UpdateSignalOffsets()
     {
         this.links[0].region = 116;
 
@@ -333,7 +333,7 @@ public class GenUdpModule : ModuleBase, IConfigurable, ISignalModule
         }
     }
 
-    protected override void CreateSignals()
+    protected override void CreateLinks()
     {
 
         links = new SignalLink[1];

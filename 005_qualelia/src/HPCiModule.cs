@@ -96,7 +96,7 @@ public class HPCiModule : ModuleBase, IConfigurable, ISignalModule
     /// </summary>
     /// <param name="direction"></param>
     /// <returns></returns>
-    public override ColumnDescriptor[] GetSignalColumns(LinkDirection direction)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
         if (modType == DeviceType.HPCiRequest)
         {
@@ -130,7 +130,7 @@ public class HPCiModule : ModuleBase, IConfigurable, ISignalModule
     /// </summary>
     /// <param name="direction"></param>
     /// <returns></returns>
-    public override ColumnDescriptor[] GetBitColumns(LinkDirection direction)
+    public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
     {
         if (modType == DeviceType.HPCiRequest)
         {
@@ -193,7 +193,7 @@ public class HPCiModule : ModuleBase, IConfigurable, ISignalModule
     /// <summary>
     /// Initializes all links and signals of the module.
     /// </summary>
-    protected override void CreateSignals()
+    protected override void CreateLinks()
     {
         links = new SignalLink[1];
         links[0] = new SignalLink(this, String.Empty, LinkDirection.Primary);
@@ -211,25 +211,25 @@ public class HPCiModule : ModuleBase, IConfigurable, ISignalModule
 
     #region serialization
 
-    protected override XmlElement SerializeModule(XmlDocument doc, bool bFullConfig, bool bSignalsOnly)
+    protected override XmlElement SaveToXml(XmlDocument doc, bool bFullConfig, bool bSignalsOnly)
     {
-        XmlElement ModuleNode = base.SerializeModule(doc, bFullConfig, false);
+        XmlElement ModuleNode = base.SaveToXml(doc, bFullConfig, false);
         int timeclassValue = timeClass;
         XmlHelper.AddElement(ModuleNode, "TimeClass", timeclassValue);
         if (bSignalsOnly) SaveLinks(doc, bFullConfig, ModuleNode);
         return ModuleNode;
     }
 
-    protected override void DeserializeModule(XmlNode ModuleNode, int iVersion, bool bSignalsOnly, bool bChecking)
+    protected override void LoadFromXml(XmlNode ModuleNode, int iVersion, bool bSignalsOnly, bool bChecking)
     {
         timeClass = XmlHelper.LoadElementInt(ModuleNode, "TimeClass", timeClass);
-        base.DeserializeModule(ModuleNode, iVersion, bSignalsOnly, bChecking);
+        base.LoadFromXml(ModuleNode, iVersion, bSignalsOnly, bChecking);
     }
 
-    internal override void SerializeModuleFields(bool bWriting, SettingsSerializer helper)
+    internal override void SerializeSettings(bool bWriting, SettingsSerializer helper)
     {
-        base.SerializeModuleFields(bWriting, helper);
-        helper.Process(bWriting, 37, ref timeClass, timeClass, 1, 4);
+        base.SerializeSettings(bWriting, helper);
+        helper.Exchange(bWriting, 37, ref timeClass, timeClass, 1, 4);
     }
 
     #endregion

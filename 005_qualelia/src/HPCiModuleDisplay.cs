@@ -175,7 +175,7 @@ public class HPCiRequestLink : LinkBase
         return module_types;
     }
 
-    public override bool _Deleted
+    public override bool IsDeletable
     {
         get
         {

@@ -9,8 +9,8 @@
  */
 using System;
 using System.Xml;
-using Core;
-using Core.Utility;
+using qualelia;
+using qualelia.Utility;
 
 /// <summary>
 /// An analog signal whose second scale derives from the first scale through rangeFactor.
@@ -27,7 +27,7 @@ public class AnalogSignal5 : ScaledSignal, ISignalItem, IPersistable
     private int moduleSlot;
     private int dufOffset;
     protected string source;
-    protected Core.SignalId dataId;
+    protected qualelia.SignalId dataId;
     protected int timebase;
 
     /// <summary>
@@ -89,7 +89,7 @@ public class AnalogSignal5 : ScaledSignal, ISignalItem, IPersistable
         }
     }
 
-    public override Core.SignalId DataId
+    public override qualelia.SignalId DataId
     {
         get
         {
@@ -253,7 +253,7 @@ public class DigitalSignal5 : SignalBase, ISignalItem
     private int moduleSlot;
     private int dufOffset;
     protected string source;
-    protected Core.SignalId dataId;
+    protected qualelia.SignalId dataId;
     protected int timebase;
 
     /// <summary>
@@ -289,7 +289,7 @@ public class DigitalSignal5 : SignalBase, ISignalItem
         }
     }
 
-    public override Core.SignalId DataId
+    public override qualelia.SignalId DataId
     {
         get
         {

@@ -10,7 +10,7 @@ public class HmiCaptureModule : LinkBase
         moduleLinks = new List<SignalLink>(4);
     }
 
-    public override bool _Deleted => false;
+    public override bool IsDeletable => false;
 
     public override void SetDeleted(bool value)
     {
@@ -18,7 +18,7 @@ public class HmiCaptureModule : LinkBase
         return;
     }
 
-    public override DeviceType[] GetLinkTypes(int index)
+    public override DeviceType[] GetModuleTypes(int index)
     {
         // only allow adding more modules to a signal module when max is not exceeded
         if (moduleLinks.Count >= 32)

@@ -11,7 +11,7 @@ public class IcpModule : LinkedModuleBase
     {
     }
 
-    public override ColumnDescriptor[] GetColumns(LinkDirection networkClass)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection networkClass)
     {
         ColumnDescriptor[] ret = new ColumnDescriptor[5];
         ret[0] = new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.6f);
@@ -22,7 +22,7 @@ public class IcpModule : LinkedModuleBase
         return ret;
     }
 
-    protected override void CreateChannels()
+    protected override void CreateLinks()
     {
         SimpleTrigger modulelink = new SimpleTrigger(this, "", LinkDirection.Primary);
 

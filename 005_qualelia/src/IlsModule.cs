@@ -206,14 +206,14 @@ public class IlsModule : ModuleBase, IConfigurable, ISignalModule
         MessageSize = XmlHelper.LoadElementInt(node, "MessageSize", MessageSize);
     }
 
-    internal override void SerializeValues(bool importing, SettingsSerializer pLoader)
+    internal override void SerializeSettings(bool importing, SettingsSerializer pLoader)
     {
-        base.SerializeValues(importing, pLoader);
+        base.SerializeSettings(importing, pLoader);
         int msgSize;
         int msgTimebase = MessageTimebase;
         msgSize = MessageSize;
-        pLoader.Register(importing, 86, ref msgTimebase, msgTimebase, 100, 20000);
-        pLoader.Register(importing, 87, ref msgSize, msgSize, 0, 65536);
+        pLoader.Exchange(importing, 86, ref msgTimebase, msgTimebase, 100, 20000);
+        pLoader.Exchange(importing, 87, ref msgSize, msgSize, 0, 65536);
         if (importing)
         {
             MessageTimebase = msgTimebase;

@@ -340,13 +340,13 @@ public partial class IoConfig : ICloneable, IAcqIoConfig, IChannelDataStore
     public void AddSignalsToGroups(SignalBase[] signals)
     {
         for (int i = 0; i < Groups.Count; i++)
-            ((SignalGroup)Groups[i]).AddSignals(signals, 0, signals.Length);
+            ((SignalGroup)Groups[i]).AddSignalRange(signals, 0, signals.Length);
     }
 
     public void AttachGroups()
     {
         for (int i = 0; i < Groups.Count; i++)
-            ((SignalGroup)Groups[i]).Attach(this);
+            ((SignalGroup)Groups[i]).RemapSignals(this);
     }
 
     public void ResetConfiguration(bool active)
@@ -697,7 +697,7 @@ public partial class IoConfig : ICloneable, IAcqIoConfig, IChannelDataStore
         for (int i = 0; i < Groups.Count; i++)
         {
             SignalGroup dgNew = (SignalGroup)Groups[i];
-            gs.AppendChild(dgNew.SaveToXml(doc));
+            gs.AppendChild(dgNew.ToXml(doc));
         }
 
         return gs;
@@ -717,7 +717,7 @@ public partial class IoConfig : ICloneable, IAcqIoConfig, IChannelDataStore
             XmlNode nd = elNodes.Item(i);
             string Name = qualelia.Utility.XmlHelper.LoadElementString(nd, "Name");
             SignalGroup dgNew = new SignalGroup(Name);
-            dgNew.LoadFromXml(nd, this);
+            dgNew.LoadXml(nd, this);
             Groups.Add(dgNew);
         }
     }

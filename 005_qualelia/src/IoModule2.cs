@@ -77,7 +77,7 @@ public class IoModule2 : AnalogModule, ISignalModule, IConfigurable
 					
 					int count = links[0].Analog.Length;
 					for (i = links[0].Analog.Length; i < temp.Length; ++i)
-						temp[i] = new AnalogSignal4(links[0], i, offset + (i - count) * 2, Core.DataType.Real);
+						temp[i] = new AnalogSignal4(links[0], i, offset + (i - count) * 2, DataType.Real);
 				}
 
 				links[0].Analog = temp;
@@ -140,7 +140,7 @@ public class IoModule2 : AnalogModule, ISignalModule, IConfigurable
 	}
 	#endregion
 
-	public override ColumnDescriptor[] GetDetailColumns(LinkDirection direction)
+	public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
 	{
         ColumnDescriptor[] res = null;
 
@@ -157,7 +157,7 @@ public class IoModule2 : AnalogModule, ISignalModule, IConfigurable
 		return res;
 	}
 
-	public override ColumnDescriptor[] GetSummaryColumns(LinkDirection direction)
+	public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
 	{
         ColumnDescriptor[] res = null;
 
@@ -195,7 +195,7 @@ public class IoModule2 : AnalogModule, ISignalModule, IConfigurable
 		return resColl;
 	}
 
-	public override void UpdateOffsets()
+	public override void UpdateSignalOffsets()
 	{
 		if (HasLoadError()) return;
 
@@ -415,11 +415,11 @@ public class IoModule2 : AnalogModule, ISignalModule, IConfigurable
 	}
 	#endregion
 
-	internal override void SyncModuleSettings(bool isLoading, SettingsSerializer serializer)
+	internal override void SerializeSettings(bool isLoading, SettingsSerializer serializer)
 	{
-		base.SyncModuleSettings(isLoading, serializer);
+		base.SerializeSettings(isLoading, serializer);
 
-		serializer.Serialize(isLoading, 61, ref bSwapDigitals, bSwapDigitals);
+		serializer.Exchange(isLoading, 61, ref bSwapDigitals, bSwapDigitals);
 	}
 
 	// init links and signals
@@ -431,7 +431,7 @@ public class IoModule2 : AnalogModule, ISignalModule, IConfigurable
 
 		linkLocal.Analog = new AnalogSignal4[32];
 		for (int i = 0; i < 32; ++i)
-			linkLocal.Analog[i] = new AnalogSignal4(linkLocal, i, i * 2, Core.DataType.Real);
+			linkLocal.Analog[i] = new AnalogSignal4(linkLocal, i, i * 2, DataType.Real);
 
 		linkLocal.Digital = new DigitalSignal2[32];
 

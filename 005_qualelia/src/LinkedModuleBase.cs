@@ -398,19 +398,19 @@ public abstract class LinkedModuleBase : ModuleBase, IConfigurable2, IConfigurab
         }
     }
 
-    protected override XmlElement WriteXml(XmlDocument doc, [MarshalAs(UnmanagedType.U1)] bool bIncludeDynamicData, [MarshalAs(UnmanagedType.U1)] bool bIncludeDataInFile)
+    protected override XmlElement SaveToXml(XmlDocument doc, [MarshalAs(UnmanagedType.U1)] bool bIncludeDynamicData, [MarshalAs(UnmanagedType.U1)] bool bIncludeDataInFile)
     {
         XmlElement element = null;
-        element = base.WriteXml(doc, bIncludeDynamicData, bIncludeDataInFile);
+        element = base.SaveToXml(doc, bIncludeDynamicData, bIncludeDataInFile);
         XmlHelper.AddElement(element, "SlotNr", slotNr);
         XmlElement result = element;
         return result;
     }
 
-    protected override void ReadXml(XmlNode node, int version, [MarshalAs(UnmanagedType.U1)] bool bLoadStaticData, [MarshalAs(UnmanagedType.U1)] bool bLoadDynamicData)
+    protected override void LoadFromXml(XmlNode node, int version, [MarshalAs(UnmanagedType.U1)] bool bLoadStaticData, [MarshalAs(UnmanagedType.U1)] bool bLoadDynamicData)
     {
         slotNr = XmlHelper.LoadElementInt(node, "SlotNr", slotNr);
-        base.ReadXml(node, version, bLoadStaticData, bLoadDynamicData);
+        base.LoadFromXml(node, version, bLoadStaticData, bLoadDynamicData);
     }
 
     protected virtual ModuleData LoadModuleTemplate(string typeStr)
@@ -448,9 +448,9 @@ public abstract class LinkedModuleBase : ModuleBase, IConfigurable2, IConfigurab
     {
     }
 
-    internal override void WriteSettings([MarshalAs(UnmanagedType.U1)] bool bGet, SettingsSerializer pda)
+    internal override void SerializeSettings([MarshalAs(UnmanagedType.U1)] bool bGet, SettingsSerializer pda)
     {
-        base.WriteSettings(bGet, pda);
+        base.SerializeSettings(bGet, pda);
         pda.PdaString(bGet, 51, ref slotNr, -1, Int32.MinValue, Int32.MaxValue);
     }
 }

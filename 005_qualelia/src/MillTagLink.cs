@@ -7,7 +7,7 @@
  * lock descriptor driven by bLocked.
  */
 using System;
-using Core;
+using qualelia;
 
 [Serializable()]
 	public class MillTagLink : ModuleWithLinks

@@ -11,7 +11,7 @@ public class MmcLink : LinkBase
     }
 
     #region override Function
-    public override DeviceType[] GetRequestKinds(int linkNr)
+    public override DeviceType[] GetModuleTypes(int linkNr)
     {
         System.Collections.Generic.List<DeviceType> requestKinds = null;
 
@@ -27,7 +27,7 @@ public class MmcLink : LinkBase
     }
 
 
-    public override bool _Deleted
+    public override bool IsDeletable
     {
         get { return false;}
     }

@@ -97,7 +97,7 @@ public class MmcSignal : ScaledSignal, ISymbolBinder
         {
             this.Symbol = string.Empty;
             this.mmcAddress = 0;
-            this.type = Core.DataType.Int32;
+            this.type = DataType.Int32;
         }
         else
         {

@@ -109,7 +109,7 @@ public class MmcSignalModule : ModuleBase, ISignalModule
     /// <summary>
     /// Creates the link with its analog and digital signals.
     /// </summary>
-    protected override void CreateSignals()
+    protected override void CreateLinks()
     {
         this.links = new SignalLink[1];
         this.links[0] = new SignalLink(this, string.Empty, LinkDirection.Primary);

@@ -21,7 +21,7 @@ public class MmcSm64Module : ModuleBase
         occupiedDigSlots = new int[8];
     }
 
-    public override bool _Deleted
+    public override bool IsDeletable
     {
         get
         {
@@ -29,7 +29,7 @@ public class MmcSm64Module : ModuleBase
         }
     }
 
-    public override ColumnDescriptor[] GetColumnLayout(LinkDirection direction)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
         ColumnDescriptor[] columns = new ColumnDescriptor[3];
         columns[0] = new ColumnDescriptor("RequestSignalId", "ID", EditorKind.ReadOnlyTextEdit, 0.06f);
@@ -38,7 +38,7 @@ public class MmcSm64Module : ModuleBase
         return columns;
     }
 
-    public override ColumnDescriptor[] GetAlternateColumnLayout(LinkDirection direction)
+    public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
     {
         ColumnDescriptor[] columns = new ColumnDescriptor[3];
         columns[0] = new ColumnDescriptor("RequestSignalId", "ID", EditorKind.ReadOnlyTextEdit, 0.06f);
@@ -120,9 +120,9 @@ public class MmcSm64Module : ModuleBase
         links[0] = link;
     }
 
-    protected override XmlElement SaveXmlContent(XmlDocument doc, bool forExport, bool withLinks)
+    protected override XmlElement SaveToXml(XmlDocument doc, bool forExport, bool withLinks)
     {
-        XmlElement module = base.SaveXmlContent(doc, forExport, false);
+        XmlElement module = base.SaveToXml(doc, forExport, false);
         XmlHelper.AddElement(module, "NrAnalogSignals", links[0].Analog.Length);
         XmlHelper.AddElement(module, "NrDigitalSignals", links[0].Digital.Length);
         if (withLinks)
@@ -130,13 +130,13 @@ public class MmcSm64Module : ModuleBase
         return module;
     }
 
-    protected override void LoadXmlContent(XmlNode node, int version, bool forExport, bool withLinks)
+    protected override void LoadFromXml(XmlNode node, int version, bool forExport, bool withLinks)
     {
         int nrAnalog = XmlHelper.LoadElementInt(node, "NrAnalogSignals", links[0].Analog.Length);
         SetAnalogSignalCount(0, nrAnalog);
         int nrDigital = XmlHelper.LoadElementInt(node, "NrDigitalSignals", links[0].Digital.Length);
         SetDigitalSignalCount(0, nrDigital);
-        base.LoadXmlContent(node, version, forExport, withLinks);
+        base.LoadFromXml(node, version, forExport, withLinks);
     }
 }
 #endregion

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Net.Sockets;
 
 using qualelia.Utility;
-using qualelia.Data;
 using qualelia.IoConfiguration;
 
 #region MmcSymbolSignal
@@ -116,7 +115,7 @@ public class MmcSymbolSignal : SignalBase, ISymbolBinder
 
     internal override void SerializeSettings(bool serialize, SignalSerializer serializer)
     {
-        serializer.Serialize(serialize, 111, ref symbol, symbol, 1000);
+        serializer.Exchange(serialize, 111, ref symbol, symbol, 1000);
         base.SerializeSettings(serialize, serializer);
     }
 

@@ -9,7 +9,7 @@
 using System;
 using qualelia.Utility;
 using System.Xml;
-using Core;
+using qualelia;
 using qualelia.IoConfiguration;
 
 [Serializable]
@@ -60,7 +60,7 @@ public class XPactDataModule : ModuleBase
       digits[i] = new XPactDigitalSignal(srcLink, i, srcBits[i]);
     srcLink.Digital = digits;
   }
-  public override bool _Deleted
+  public override bool IsDeletable
   {
     get
     {
@@ -74,7 +74,7 @@ public class XPactDataModule : ModuleBase
   /// Ignores direction and chooses the layout only by modType; the width fractions sum to 1.00 in
   /// both layouts (0.27+0.40+0.10+0.08+0.15 and 0.35+0.50+0.15).
   /// </summary>
-  public override ColumnDescriptor[] GetListColumns(LinkDirection direction)
+  public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
   {
     ColumnDescriptor[] tableAn = null;
     ColumnDescriptor[] tableAnPConvert = null;
@@ -106,7 +106,7 @@ public class XPactDataModule : ModuleBase
   /// Returns the same layouts as GetListColumns, built as new arrays on each call, so changing one
   /// method does not change the other.
   /// </summary>
-  public override ColumnDescriptor[] GetSummaryColumns(LinkDirection direction)
+  public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
   {
     ColumnDescriptor[] tableBits = null;
     ColumnDescriptor[] tableBitsPConvert = null;
@@ -139,7 +139,7 @@ public class XPactDataModule : ModuleBase
   /// Always creates exactly one link with empty signal arrays, so later code can index links[0] and
   /// read Length without null checks.
   /// </summary>
-  protected override void InitializeLinks()
+  protected override void CreateLinks()
   {
     SignalLink emptyOpcLink = null;
 
@@ -162,13 +162,13 @@ public class XPactDataModule : ModuleBase
     this.links = new SignalLink[1];
     this.links[0] = emptyOpcLink;
   }
-  protected override XmlElement ToXmlElement(XmlDocument xmlDoc, bool bComplete, bool bState)
+  protected override XmlElement SaveToXml(XmlDocument xmlDoc, bool bComplete, bool bState)
   {
     XmlElement nodeModule = null;
 
     // The base element is built with bState false, so the issues node, when requested, is added
     // here after the signal counts.
-    nodeModule = base.ToXmlElement(xmlDoc, bComplete, false);
+    nodeModule = base.SaveToXml(xmlDoc, bComplete, false);
 
     // The counts saved here are what ReadXml uses to resize the link before the per-signal data is
     // loaded.
@@ -182,7 +182,7 @@ public class XPactDataModule : ModuleBase
     return nodeModule;
   }
 
-  protected override void ReadXml(XmlNode paramNode, int version, bool bIsForSD, bool bComplete)
+  protected override void LoadFromXml(XmlNode paramNode, int version, bool bIsForSD, bool bComplete)
   {
     int count;
 
@@ -195,7 +195,7 @@ public class XPactDataModule : ModuleBase
 
     // The arrays are resized before base.ReadXml runs, so they already have the saved sizes when
     // the base reads the rest.
-    base.ReadXml(paramNode, version, bIsForSD, bComplete);
+    base.LoadFromXml(paramNode, version, bIsForSD, bComplete);
   }
 }
 

@@ -10,7 +10,7 @@ public class ModuleHost2 : LinkBase
 		moduleLinks = new List<SignalLink>(0);
 	}
 
-	public override bool m_Deleted
+	public override bool IsDeletable
 	{
 		get { return false; }
 	}

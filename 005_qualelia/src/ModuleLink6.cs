@@ -11,7 +11,7 @@ public class ModuleLink6 : SignalLink
     }
 #endregion
 
-    public override void ApplyWithIndex(LinkBase link, int index)
+    public override void Apply(LinkBase link, int index)
     {
         base.ApplyWithIndex(link, index);
         if (this.bValid)

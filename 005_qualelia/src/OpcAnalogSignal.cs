@@ -183,7 +183,7 @@ public class OpcAnalogSignal : ScaledSignal, ISignalCommon
     internal override void SerializeSettings(bool storing, SignalSerializer sw)
     {
         string tag = ItemTag;
-        sw.Simple(storing, 110, ref tag, tag, 200);
+        sw.Exchange(storing, 110, ref tag, tag, 200);
         if (storing)
             ItemTag = tag;
         base.SerializeSettings(storing, sw);

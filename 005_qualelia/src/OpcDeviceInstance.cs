@@ -109,7 +109,7 @@ public class OpcModuleLink : LinkBase
      * Lieferung der für diesen HW-Bus erlaubten Modultypen.
      * Wird es hier nicht überschrieben, werden alle Modulltypen verwendet.
     */
-    public override DeviceType[] GetSupportedModules()
+    public override DeviceType[] GetModuleTypes()
     {
         List<DeviceType> allowed = null;
         if (moduleLinks.Count >= LinkBase.MaxModulesPerLink)
@@ -125,7 +125,7 @@ public class OpcModuleLink : LinkBase
         return LinkBase.DeviceTypeList(allowed);
     }
 
-    public override bool Deleted
+    public override bool IsDeletable
     {
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         get

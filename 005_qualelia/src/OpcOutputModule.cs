@@ -52,7 +52,7 @@ public class OpcOutputModule : OpcModule , IInitializable
 		return ret;
 	}
 
-	override public ColumnDescriptor [] GetFullColumns(LinkDirection mode)
+	override public ColumnDescriptor [] GetAnalogColumns(LinkDirection mode)
 	{
 		ColumnDescriptor [] propertyDescriptors = null;
 		propertyDescriptors = new ColumnDescriptor[4];
@@ -68,7 +68,7 @@ public class OpcOutputModule : OpcModule , IInitializable
 		return propertyDescriptors;
 	}
 	
-	override public ColumnDescriptor [] GetCompactColumns(LinkDirection mode)
+	override public ColumnDescriptor [] GetDigitalColumns(LinkDirection mode)
 	{
 		ColumnDescriptor [] propertyDescriptors = null;
 		propertyDescriptors = new ColumnDescriptor[4];
@@ -103,7 +103,7 @@ public class OpcOutputModule : OpcModule , IInitializable
 			Listener.Refresh();
 	}
 
-	protected override void CreateDefaultLink()
+	protected override void CreateLinks()
 	{
 		SignalLink link = new SignalLink(this, "", LinkDirection.O);		
 		link.Analog = new OpcAnalogSignal2[0];

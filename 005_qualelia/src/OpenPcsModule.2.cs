@@ -44,7 +44,7 @@ using System.ComponentModel;
             return collection;
         }
 
-        public override ColumnDescriptor[] GetDetailColumns(LinkDirection dir)
+        public override ColumnDescriptor[] GetAnalogColumns(LinkDirection dir)
         {
             ColumnDescriptor[] configs = null;
 
@@ -59,7 +59,7 @@ using System.ComponentModel;
             return configs;
         }
 
-        public override ColumnDescriptor[] GetSummaryColumns(LinkDirection dir)
+        public override ColumnDescriptor[] GetDigitalColumns(LinkDirection dir)
         {
             ColumnDescriptor[] configs = null;
 
@@ -71,7 +71,7 @@ using System.ComponentModel;
             return configs;
         }
 
-        protected override void InitializeLinks()
+        protected override void CreateLinks()
         {
             links = new SignalLink[1];
             links[0] = new SignalLink(this, string.Empty, LinkDirection.Primary);

@@ -107,7 +107,7 @@ public class OpenPcsModule2 : LinkBase
         moduleLinks = new List<SignalLink>(0);
     }
 
-    public override DeviceType[] GetProvidedModules()
+    public override DeviceType[] GetModuleTypes()
     {
         if (moduleLinks.Count >= LinkBase.MaxModulesPerLink)
             return null;
@@ -117,7 +117,7 @@ public class OpenPcsModule2 : LinkBase
         return LinkBase.FilterSupported(types);
     }
 
-    public override bool _Deleted
+    public override bool IsDeletable
     {
         get
         {

@@ -92,7 +92,7 @@ public class PaduSitCpuModule : LinkedModuleBase
 
   #region Initializing
 
-  protected override void CreateSignals()
+  protected override void CreateLinks()
   {
     SimpleTrigger link;
 
@@ -113,14 +113,14 @@ public class PaduSitCpuModule : LinkedModuleBase
   #endregion //Initializing
 
   #region Exporting
-  protected override XmlElement WriteXml(XmlDocument document,
+  protected override XmlElement SaveToXml(XmlDocument document,
     bool raw,
     bool bModuleIsCard)
   {
     XmlElement moduleElement;
 
     //get base stuff
-    moduleElement = base.WriteXml(document, raw, bModuleIsCard);
+    moduleElement = base.SaveToXml(document, raw, bModuleIsCard);
 
     bool bShow = bShowDebugSignals;
     XmlHelper.AddElement(moduleElement, "ShowDebugSignals", bShow);
@@ -146,24 +146,24 @@ public class PaduSitCpuModule : LinkedModuleBase
   #endregion //Exporting
 
   #region Settings
-  internal override void WriteSettings(bool bReading, SettingsSerializer serializer)
+  internal override void SerializeSettings(bool bReading, SettingsSerializer serializer)
   {
-    base.WriteSettings(bReading, serializer);
+    base.SerializeSettings(bReading, serializer);
 
     bool bShow = bShowDebugSignals;
-    serializer.iMark(bReading, 103, ref bShow, bShow);
+    serializer.Exchange(bReading, 103, ref bShow, bShow);
     if (bReading)
       ShowDebugSignals = bShow;
   }
   #endregion //Settings
 
   #region Reading
-  protected override void ReadXml(XmlNode node, int version, bool raw, bool bModuleIsCard)
+  protected override void LoadFromXml(XmlNode node, int version, bool raw, bool bModuleIsCard)
   {
     bool bShow = bShowDebugSignals;
     ShowDebugSignals = XmlHelper.LoadElementBool(node, "ShowDebugSignals", bShow);
 
-    base.ReadXml(node, version, raw, bModuleIsCard);
+    base.LoadFromXml(node, version, raw, bModuleIsCard);
   }
   #endregion //Reading
 

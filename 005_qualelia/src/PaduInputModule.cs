@@ -30,7 +30,7 @@ public class PaduInputModule : ModuleBase, IRangeModule
 	
 	// The Parameterlayout is the Parameter table you see when you add a module in the 
 	// IoConfiguration. You can include here all type of available controls.
-	public override ColumnDescriptor[] GetEditorColumns(LinkDirection direction) 
+	public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction) 
 	{
 		// Six columns whose widths add up to 1.0.
 		ColumnDescriptor[] rett = new ColumnDescriptor[6];
@@ -205,13 +205,13 @@ public class PaduInputModule : ModuleBase, IRangeModule
 		LinkProtocol = (FobLinkProtocolEnum)XmlHelper.LoadElementInt(xSingle, "LinkProtocol", (int)LinkProtocol);
 	}
 
-	internal override void TransferRange(bool get, SettingsSerializer sigmemento)
+	internal override void SerializeSettings(bool get, SettingsSerializer sigmemento)
 	{
 		double _rangeMin = RangeMin;
         double _rangeMax = RangeMax;
         // The current values are passed along with the limits -1E+35 and 1E+35.
-        sigmemento.Sync(get, 53, ref _rangeMin, _rangeMin, -1E+35, 1E+35);
-        sigmemento.Sync(get, 54, ref _rangeMax, _rangeMax, -1E+35, 1E+35);
+        sigmemento.Exchange(get, 53, ref _rangeMin, _rangeMin, -1E+35, 1E+35);
+        sigmemento.Exchange(get, 54, ref _rangeMax, _rangeMax, -1E+35, 1E+35);
 		if(get)
 		{
 			// Assigned through the setters so that signals on the old bounds move with the new
@@ -219,7 +219,7 @@ public class PaduInputModule : ModuleBase, IRangeModule
 			RangeMin = _rangeMin; 
 			RangeMax = _rangeMax;
 		}
-		base.TransferRange(get, sigmemento);
+		base.SerializeSettings(get, sigmemento);
 	}
 	#endregion events
 }

@@ -60,9 +60,9 @@ public class PcLinkBitSignal : BitRegisterSignal, IBindingBase {
     }
 
     internal override void SerializeSettings(bool bRead, SignalSerializer serializer) {
-        serializer.Serialize(bRead, 20, ref this.symbol, this.symbol, 1000);
+        serializer.Exchange(bRead, 20, ref this.symbol, this.symbol, 1000);
         int iType = ((int)(this.type));
-        serializer.Serialize(bRead, 102, ref iType, iType, "BOOL;INT;FLOAT;DWORD;BYTE;WORD;DINT");
+        serializer.Exchange(bRead, 102, ref iType, iType, "BOOL;INT;FLOAT;DWORD;BYTE;WORD;DINT");
         base.SerializeSettings(bRead, serializer);
     }
 }

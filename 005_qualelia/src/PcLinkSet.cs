@@ -14,12 +14,12 @@ public class PcLinkSet : LinkBase
         moduleLinks = new List<SignalLink>(3);
     }
 
-    public override DeviceType[] GetLinkTypesForIndex(int slot)
+    public override DeviceType[] GetModuleTypes(int slot)
     {
         return GetLinkTypes();
     }
 
-    public override DeviceType[] GetLinkTypes()
+    public override DeviceType[] GetModuleTypes()
     {
         if (moduleLinks.Count >= LinkBase.MaxModulesPerLink)
             return null;
@@ -31,7 +31,7 @@ public class PcLinkSet : LinkBase
         return LinkBase.PutEmptyForSlot(types);
     }
 
-    public override bool IsRemovable
+    public override bool IsDeletable
     {
         get
         {

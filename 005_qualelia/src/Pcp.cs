@@ -66,12 +66,12 @@ public class PnModuleLink : LinkBase
 		moduleLinks = new List<SignalLink>(3);
 	}
 
-	public override DeviceType[] GetModulesForSlot(int slot)
+	public override DeviceType[] GetModuleTypes(int slot)
 	{
 		return GetAllowedModules();
 	}
 
-	public override DeviceType[] GetAllowedModules()
+	public override DeviceType[] GetModuleTypes()
 	{
       if (moduleLinks.Count >= LinkBase.MaxModulesPerLink)
          return null;
@@ -83,7 +83,7 @@ public class PnModuleLink : LinkBase
       return LinkBase.a(types);
    }
 
-   public override bool _Deleted
+   public override bool IsDeletable
    {
       [return: MarshalAs(UnmanagedType.U1)]
       get
@@ -289,7 +289,7 @@ public class PnControllerModule : ModuleBase, ci, ISignalModule, IConfigurable
       return properties;
    }
 
-	protected override void CreateDefaultLinks()
+	protected override void CreateLinks()
 	{
 		links = new SignalLink[1];
 		links[0] = new SignalLink(this, string.Empty, LinkDirection.Primary);

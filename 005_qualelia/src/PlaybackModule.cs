@@ -158,7 +158,7 @@ public class PlaybackLink : LinkBase
         moduleLinks = new List<SignalLink>();
     }
 
-    public override bool _Deleted
+    public override bool IsDeletable
     {
         get
         {
@@ -166,7 +166,7 @@ public class PlaybackLink : LinkBase
         }
     }
 
-    public override DeviceType[] GetAvailableModules(int index)
+    public override DeviceType[] GetModuleTypes(int index)
     {
         return null;
     }
@@ -187,7 +187,7 @@ public class PlaybackModule : ModuleBase, ISignalModule
         fileModuleNr = 0;
     }
 
-    public override bool _Deleted
+    public override bool IsDeletable
     {
         get
         {
@@ -255,7 +255,7 @@ public class PlaybackModule : ModuleBase, ISignalModule
         }
     }
 
-    public override ColumnDescriptor[] GetColumnLayout(LinkDirection direction)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
         ColumnDescriptor[] columns = new ColumnDescriptor[5];
         columns[0] = new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.6f);
@@ -266,7 +266,7 @@ public class PlaybackModule : ModuleBase, ISignalModule
         return columns;
     }
 
-    public override ColumnDescriptor[] GetAlternateColumnLayout(LinkDirection direction)
+    public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
     {
         ColumnDescriptor[] columns = new ColumnDescriptor[2];
         columns[0] = new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.94f);
@@ -290,10 +290,10 @@ public class PlaybackModule : ModuleBase, ISignalModule
         return properties;
     }
 
-    internal override void SerializeModule(bool serialize, SettingsSerializer serializer)
+    internal override void SerializeSettings(bool serialize, SettingsSerializer serializer)
     {
-        serializer.Serialize(serialize, 78, ref fileModuleNr, fileModuleNr, 0, 65535);
-        base.SerializeModule(serialize, serializer);
+        serializer.Exchange(serialize, 78, ref fileModuleNr, fileModuleNr, 0, 65535);
+        base.SerializeSettings(serialize, serializer);
     }
 
     protected override void CreateLinks()
@@ -304,9 +304,9 @@ public class PlaybackModule : ModuleBase, ISignalModule
         links[0].Digital = new FileDigitalSignal[0];
     }
 
-    protected override XmlElement SaveXmlContent(XmlDocument doc, bool forExport, bool withLinks)
+    protected override XmlElement SaveToXml(XmlDocument doc, bool forExport, bool withLinks)
     {
-        XmlElement module = base.SaveXmlContent(doc, forExport, false);
+        XmlElement module = base.SaveToXml(doc, forExport, false);
         XmlHelper.AddElement(module, "FileModuleNr", fileModuleNr);
         XmlHelper.AddElement(module, "FileTimebase", fileMinTimebase);
         if (withLinks)
@@ -368,7 +368,7 @@ public class FileAnalogSignal : ScaledSignal, IFileSignal
 
     internal override void SerializeSettings(bool serialize, SignalSerializer serializer)
     {
-        serializer.Serialize(serialize, 129, ref fileSignalId, fileSignalId, 1000);
+        serializer.Exchange(serialize, 129, ref fileSignalId, fileSignalId, 1000);
         base.SerializeSettings(serialize, serializer);
     }
 }
@@ -426,7 +426,7 @@ public class FileDigitalSignal : SignalBase, IFileSignal
 
     internal override void SerializeSettings(bool serialize, SignalSerializer serializer)
     {
-        serializer.Serialize(serialize, 129, ref fileSignalId, fileSignalId, 1000);
+        serializer.Exchange(serialize, 129, ref fileSignalId, fileSignalId, 1000);
         base.SerializeSettings(serialize, serializer);
     }
 }

@@ -1,4 +1,4 @@
-using Core;
+using qualelia;
 
 public class Plc5Addressing
 {

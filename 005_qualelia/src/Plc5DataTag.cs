@@ -66,12 +66,12 @@ public class Plc5DataTag : SignalBase, IPlc5AddressSignal
         if (reading)
         {
             text = "";
-            serializer.Serialize(reading, 114, ref text, "", 100);
+            serializer.Exchange(reading, 114, ref text, "", 100);
             this.plc5Address.Parse(text);
             return;
         }
         text2 = this.Address;
-        serializer.Serialize(reading, 114, ref text2, "", 100);
+        serializer.Exchange(reading, 114, ref text2, "", 100);
     }
 
     protected PlcAddress plc5Address;

@@ -29,7 +29,7 @@ public class Plc5Link : LinkBase
 
 
 
-    public override bool IsRemovable
+    public override bool IsDeletable
     {
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         get

@@ -128,7 +128,7 @@ public partial class Plc5Module : ModuleBase, ISignalModule, IConfigurable
 
 
 
-    protected override void InitializeLinks()
+    protected override void CreateLinks()
     {
         SignalLink link = null;
         int j;
@@ -183,7 +183,7 @@ public partial class Plc5Module : ModuleBase, ISignalModule, IConfigurable
 
     internal override void SerializeSettings([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool load, SettingsSerializer serializer)
     {
-        serializer.Serialize(load, 56, ref ipAddress, ipAddress, 1000);
+        serializer.Exchange(load, 56, ref ipAddress, ipAddress, 1000);
         base.SerializeSettings(load, serializer);
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using Core;
+using qualelia;
 
 [Serializable]
 public class PlcAddress

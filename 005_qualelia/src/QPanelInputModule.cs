@@ -68,7 +68,7 @@ public class QPanelInputModule : ModuleBase , ISignalModule
 		}
 	}	
 	
-	protected override void InitializeLinks()
+	protected override void CreateLinks()
 	{
 		SignalLink link = new SignalLink(this,"",LinkDirection.Primary);
 		link.Analog = new DefaultAnalogSignal[32];

@@ -40,7 +40,7 @@ public class RawEthModule : ModuleBase, IConfigurable, ISignalModule
 					AnalogSignal last = (AnalogSignal)links[0].Analog[links[0].Analog.Length-1];
 					offset = last.Address + SignalBase.Incr[(int)last.Type];
 				}
-				Core.DataType type = bUseMeasurex ? Core.DataType.tFloatMeasureX : Core.DataType.tFloat;
+				DataType type = bUseMeasurex ? DataType.tFloatMeasureX : DataType.tFloat;
 				int startnr = links[0].Analog.Length;
 				for(int i=startnr ; i<newAnalog.Length ; i++ )
 					newAnalog[i] = new AnalogSignal(links[0], i, offset + (i-startnr)*4, type); 
@@ -100,13 +100,13 @@ public class RawEthModule : ModuleBase, IConfigurable, ISignalModule
 		set 
 		{ 
 			bUseMeasurex = value ;
-			Core.DataType type = bUseMeasurex ? Core.DataType.tFloatMeasureX : Core.DataType.tFloat;
+			DataType type = bUseMeasurex ? DataType.tFloatMeasureX : DataType.tFloat;
 			//change presentation type
 			ScaledSignal sig;
 			for(int i=0 ; i<links[0].Analog.Length ; i++ )
 			{
 				sig = (ScaledSignal)links[0].Analog[i];
-				if (sig.Type == Core.DataType.tFloat || sig.Type == Core.DataType.tFloatMeasureX)
+				if (sig.Type == DataType.tFloat || sig.Type == DataType.tFloatMeasureX)
 					sig.Type = type;
 			}
 		}
@@ -206,9 +206,9 @@ public class RawEthModule : ModuleBase, IConfigurable, ISignalModule
 		return myprops;
 	}
 
-	internal override void SerializeModuleState(bool bLoad, SettingsSerializer docSL)
+	internal override void SerializeSettings(bool bLoad, SettingsSerializer docSL)
 	{
-		base.SerializeModuleState(bLoad, docSL);
+		base.SerializeSettings(bLoad, docSL);
 		docSL.Element(bLoad, 55, ref bUseMeasurex, bUseMeasurex);
 		if (bLoad)
 		{
@@ -223,7 +223,7 @@ public class RawEthModule : ModuleBase, IConfigurable, ISignalModule
 		return;
 	}
 
-	protected override void InitializeSignals()
+	protected override void CreateLinks()
 	{
 		links = new SignalLink[1];
 		links[0] = new SignalLink(this, "", LinkDirection.Primary);
@@ -232,15 +232,15 @@ public class RawEthModule : ModuleBase, IConfigurable, ISignalModule
 		links[0].Digital = new DigitalSignal4[32];
 
 		for( int i=0 ; i<32 ; i++ ) 
-			links[0].Analog[i] = new AnalogSignal(links[0], i, i*4 + 16 , Core.DataType.tFloat);
+			links[0].Analog[i] = new AnalogSignal(links[0], i, i*4 + 16 , DataType.tFloat);
 		
 		for( int i=0 ; i<32 ; i++ )
 			links[0].Digital[i] = new DigitalSignal4(links[0], i, i/32*4 + 0x90, i%32 );
 	}
 
-	protected override XmlElement ToXmlElement(XmlDocument doc, bool bStore, bool bSaveSigs)
+	protected override XmlElement SaveToXml(XmlDocument doc, bool bStore, bool bSaveSigs)
 	{
-		XmlElement root = base.ToXmlElement (doc, bStore, false);
+		XmlElement root = base.SaveToXml (doc, bStore, false);
 		
 		bool val = bUseMeasurex;
 		XmlHelper.AddElement(root, "UseMeasurexFloats", val);

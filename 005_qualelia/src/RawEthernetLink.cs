@@ -23,7 +23,7 @@ public class RawEthernetLink : LinkBase
 		get { return 43; }
 	}
 
-	public override DeviceType[] AvailableModules(int nr)
+	public override DeviceType[] GetModuleTypes(int nr)
 	{
 		List<DeviceType> modules = null;
 		DeviceType[] result;

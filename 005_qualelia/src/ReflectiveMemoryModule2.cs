@@ -63,7 +63,7 @@ public class ReflectiveMemoryModule2 : ModuleBase, ISignalModule
     /// The direction is ignored, so every direction gets the same six columns; their widths add up
     /// to 1.00 (0.34+0.06+0.10+0.10+0.34+0.06).
     /// </summary>
-    public override ColumnDescriptor[] GetSignalColumns(LinkDirection direction)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
         ColumnDescriptor[] dd = null;
             dd = new ColumnDescriptor[6];
@@ -80,7 +80,7 @@ public class ReflectiveMemoryModule2 : ModuleBase, ISignalModule
     /// This is a shorter layout with only name, symbol and active flag, and its widths also add up
     /// to 1.00 (0.47+0.47+0.06).
     /// </summary>
-    public override ColumnDescriptor[] GetSummaryColumns(LinkDirection direction)
+    public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
     {
         ColumnDescriptor[] dd = null;
         dd = new ColumnDescriptor[3];

@@ -31,7 +31,7 @@ public class ReflectiveMemoryModule3 : SignalModule, ISignalModule
     }
 
     //module columns
-    public override ColumnDescriptor[] GetDetailColumns(LinkDirection deviceType)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection deviceType)
     {
         ColumnDescriptor[] columns = null;
         columns = new ColumnDescriptor[7];
@@ -46,7 +46,7 @@ public class ReflectiveMemoryModule3 : SignalModule, ISignalModule
         return columns;
     }
 
-    public override ColumnDescriptor[] GetSummaryColumns(LinkDirection deviceType)
+    public override ColumnDescriptor[] GetDigitalColumns(LinkDirection deviceType)
     {
         ColumnDescriptor[] columns = null;
         columns = new ColumnDescriptor[4];

@@ -120,13 +120,13 @@ using qualelia.Utility;
             string dataType = null;
 
             base.SerializeSettings(bLoad, brw);
-            brw.SerializeInt(bLoad, 17, ref this.dropNr, this.dropNr, 0, 55);
-            brw.SerializeInt(bLoad, 18, ref this.regNr, this.regNr, 0, 63);
+            brw.Exchange(bLoad, 17, ref this.dropNr, this.dropNr, 0, 55);
+            brw.Exchange(bLoad, 18, ref this.regNr, this.regNr, 0, 63);
             dataType = RawDataTypeString;
-            brw.SerializeString(bLoad, 102, ref dataType, dataType, 100);
+            brw.Exchange(bLoad, 102, ref dataType, dataType, 100);
             if (bLoad)
                 RawDataTypeString = dataType;
             int bitNr = 0;
-            brw.SerializeInt(bLoad, 19, ref bitNr, bitNr, 0, 15);
+            brw.Exchange(bLoad, 19, ref bitNr, bitNr, 0, 15);
         }
     }

@@ -73,20 +73,20 @@ public abstract class FobMModuleBase : ModuleBase
         return columns;
     }
 
-    protected override XmlElement CreateXmlElement(XmlDocument doc, bool copy, bool onlyModules)
+    protected override XmlElement SaveToXml(XmlDocument doc, bool copy, bool onlyModules)
     {
         XmlElement node = null;
 
-        node = base.CreateXmlElement(doc, copy, false);
+        node = base.SaveToXml(doc, copy, false);
         XmlHelper.AddElement(node, "DeviceAddress", DeviceAddress);
         if (onlyModules)
             AddChannelNodes(doc, copy, node);
         return node;
     }
 
-    protected override void LoadFromXmlNode(XmlNode node, int version, bool copy, bool onlyModules)
+    protected override void LoadFromXml(XmlNode node, int version, bool copy, bool onlyModules)
     {
-        base.LoadFromXmlNode(node, version, copy, onlyModules);
+        base.LoadFromXml(node, version, copy, onlyModules);
         DeviceAddress = XmlHelper.LoadElementInt(node, "DeviceAddress", this.DeviceAddress);
     }
 
@@ -94,8 +94,8 @@ public abstract class FobMModuleBase : ModuleBase
     {
         int nr = DeviceAddress;
         int reso = this.FobMTimebase;
-        top.Reflect(write, 15, ref nr, nr, 0, 65536);
-        top.Reflect(write, 35, ref reso, reso, 0, int.MaxValue);
+        top.Exchange(write, 15, ref nr, nr, 0, 65536);
+        top.Exchange(write, 35, ref reso, reso, 0, int.MaxValue);
         if (write)
         {
             DeviceAddress = nr;
@@ -173,7 +173,7 @@ public class Padu8MModule : FobMModuleBase, IRangeModule
 	/// <summary>
     /// Gets the column definitions. (Unit, range etc.)
 	/// </summary>
-	public override ColumnDescriptor[] GetAnalogSignalColumns(LinkDirection direction)
+	public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
         return new ColumnDescriptor[] 
         {
@@ -188,7 +188,7 @@ public class Padu8MModule : FobMModuleBase, IRangeModule
 
 	#endregion
 
-    protected override void InitializeLinks()
+    protected override void CreateLinks()
     {
         FobDevice link = new FobDevice(this, string.Empty, LinkDirection.Primary);
 
@@ -206,11 +206,11 @@ public class Padu8MModule : FobMModuleBase, IRangeModule
         this.links[0] = link;
     }
 
-    protected override XmlElement CreateXmlElement(XmlDocument doc, bool copy, bool onlyModules)
+    protected override XmlElement SaveToXml(XmlDocument doc, bool copy, bool onlyModules)
     {
         XmlElement node = null;
 
-        node = base.CreateXmlElement(doc, copy, false);
+        node = base.SaveToXml(doc, copy, false);
         XmlHelper.AddElement(node, "RangeMin", this.rangeMin);
         XmlHelper.AddElement(node, "RangeMax", this.rangeMax);
         if (onlyModules)
@@ -218,9 +218,9 @@ public class Padu8MModule : FobMModuleBase, IRangeModule
         return node;
     }
 
-    protected override void LoadFromXmlNode(XmlNode node, int version, bool copy, bool onlyModules)
+    protected override void LoadFromXml(XmlNode node, int version, bool copy, bool onlyModules)
     {
-        base.LoadFromXmlNode(node, version, copy, onlyModules);
+        base.LoadFromXml(node, version, copy, onlyModules);
         this.rangeMin = XmlHelper.LoadElementDouble(node, "RangeMin", this.rangeMin);
         this.rangeMax = XmlHelper.LoadElementDouble(node, "RangeMax", this.rangeMax);
     }
@@ -229,8 +229,8 @@ public class Padu8MModule : FobMModuleBase, IRangeModule
     {
         double tempMin = RangeMin;
         double tempMax = RangeMax;
-        top.Reflect(write, 53, ref tempMin, tempMin, -1e35, 1e35);
-        top.Reflect(write, 54, ref tempMax, tempMax, -1e35, 1e35);
+        top.Exchange(write, 53, ref tempMin, tempMin, -1e35, 1e35);
+        top.Exchange(write, 54, ref tempMax, tempMax, -1e35, 1e35);
         if (write)
         {
             RangeMin = tempMin;

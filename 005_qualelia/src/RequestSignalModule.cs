@@ -27,13 +27,13 @@ public class RequestSignalModule : ModuleBase
     /// <summary>
     /// Always reports true, whatever else the module's state is.
     /// </summary>
-    public override bool _Deleted
+    public override bool IsDeletable
     {
         get { return true; }
     }
 
     #region GridViewMembers
-    public override ColumnDescriptor[] GetDisplayColumns(LinkDirection direction)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
         ColumnDescriptor[] dd = null;
         ColumnDescriptor[] dd2 = null;
@@ -63,7 +63,7 @@ public class RequestSignalModule : ModuleBase
         return dd;
     }
 
-    public override ColumnDescriptor[] GetRequestColumns(LinkDirection direction)
+    public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
     {
         ColumnDescriptor[] dd = null;
         ColumnDescriptor[] dd2 = null;

@@ -16,7 +16,7 @@ public class S7AnalogLink : LinkBase
 
 	#region hw config main members
 
-	public override DeviceType[] AvailableModules(int nr)
+	public override DeviceType[] GetModuleTypes(int nr)
 	{
 		if (moduleLinks.Count >= 16)
 			return null;

@@ -141,8 +141,8 @@ public class S7CpuModule : IoModule, IRegistrable
 
     internal override void SerializeState(bool bLoad, SettingsSerializer su)
     {
-        su.Serialize(bLoad, 33, ref cpuName,cpuName,1000);
-        su.Serialize(bLoad, 17, ref blockConsistency,false);
+        su.Exchange(bLoad, 33, ref cpuName,cpuName,1000);
+        su.Exchange(bLoad, 17, ref blockConsistency,false);
         base.SerializeState(bLoad, su);
     }
     #endregion

@@ -148,7 +148,7 @@ public class S7CpuModule2 : ModuleBase, IRegistrable, ISignalModule
 
     #region overrides
 
-    protected override void InitLinks()
+    protected override void CreateLinks()
     {
         SignalLink mem = null;
         ScaledSignal[] analog = null;
@@ -176,14 +176,14 @@ public class S7CpuModule2 : ModuleBase, IRegistrable, ISignalModule
     #region hw config virtual members
     #region save
 
-    protected override XmlElement Save(XmlDocument d, [MarshalAs(UnmanagedType.U1)] bool bDongle, [MarshalAs(UnmanagedType.U1)] bool bCopy)
+    protected override XmlElement SaveToXml(XmlDocument d, [MarshalAs(UnmanagedType.U1)] bool bDongle, [MarshalAs(UnmanagedType.U1)] bool bCopy)
     {
         XmlElement node = null;
 		PccpConnectionParams pccp;
 		TcpConnectionParams tcp = null;
 		pccp = null;
 
-        node = base.Save(d, bDongle, false);
+        node = base.SaveToXml(d, bDongle, false);
 
         XmlHelper.AddElement(node, "CPUName", this.cpuName);
 		XmlHelper.AddElement(node, "UpdateTime", this.updateTime);
@@ -219,41 +219,41 @@ public class S7CpuModule2 : ModuleBase, IRegistrable, ISignalModule
 
     #region load
 
-    internal override void Serialize(bool bRead, SettingsSerializer serializer)
+    internal override void SerializeSettings(bool bRead, SettingsSerializer serializer)
     {
 		PccpConnectionParams pccp;
 		TcpConnectionParams tcp = null;
 		pccp = null;
         // base class
-        base.Serialize(bRead, serializer);
-		serializer.Serialize(bRead, 33, ref cpuName, cpuName, 1000);
+        base.SerializeSettings(bRead, serializer);
+		serializer.Exchange(bRead, 33, ref cpuName, cpuName, 1000);
 		
         // TCP params
 		tcp = (parameters as TcpConnectionParams);
 		if (tcp != null)
 		{
-			serializer.Serialize(bRead, 46, ref tcp.ConnTyp, tcp.ConnTyp, 0, 5);
-			serializer.Serialize(bRead, 32, ref tcp.Timeout, tcp.Timeout, 0, 100000);
-			serializer.Serialize(bRead, 49, ref tcp.Dest, tcp.Dest, 256);
-			serializer.Serialize(bRead, 50, ref tcp.Rack, tcp.Rack, 0, 100000);
-			serializer.Serialize(bRead, 51, ref tcp.Slot, tcp.Slot, 0, 100000);
+			serializer.Exchange(bRead, 46, ref tcp.ConnTyp, tcp.ConnTyp, 0, 5);
+			serializer.Exchange(bRead, 32, ref tcp.Timeout, tcp.Timeout, 0, 100000);
+			serializer.Exchange(bRead, 49, ref tcp.Dest, tcp.Dest, 256);
+			serializer.Exchange(bRead, 50, ref tcp.Rack, tcp.Rack, 0, 100000);
+			serializer.Exchange(bRead, 51, ref tcp.Slot, tcp.Slot, 0, 100000);
         }
 
         // PCCP params
 		pccp = (parameters as PccpConnectionParams);
 		if (pccp != null)
 		{
-			serializer.Serialize(bRead, 46, ref pccp.ConnTyp, pccp.ConnTyp, 0, 5);
-			serializer.Serialize(bRead, 32, ref pccp.Timeout, pccp.Timeout, 0, 100000);
-			serializer.Serialize(bRead, 47, ref pccp.AccessPoint, pccp.AccessPoint, 1024);
-			serializer.Serialize(bRead, 48, ref pccp.ProtType, pccp.ProtType, 0, 100000);
-			serializer.Serialize(bRead, 49, ref pccp.Dest, pccp.Dest, 256);
-			serializer.Serialize(bRead, 50, ref pccp.Rack, pccp.Rack, 0, 100000);
-			serializer.Serialize(bRead, 51, ref pccp.Slot, pccp.Slot, 0, 100000);
-			serializer.Serialize(bRead, 52, ref pccp.PLCNr, pccp.PLCNr, 0, 100000);
+			serializer.Exchange(bRead, 46, ref pccp.ConnTyp, pccp.ConnTyp, 0, 5);
+			serializer.Exchange(bRead, 32, ref pccp.Timeout, pccp.Timeout, 0, 100000);
+			serializer.Exchange(bRead, 47, ref pccp.AccessPoint, pccp.AccessPoint, 1024);
+			serializer.Exchange(bRead, 48, ref pccp.ProtType, pccp.ProtType, 0, 100000);
+			serializer.Exchange(bRead, 49, ref pccp.Dest, pccp.Dest, 256);
+			serializer.Exchange(bRead, 50, ref pccp.Rack, pccp.Rack, 0, 100000);
+			serializer.Exchange(bRead, 51, ref pccp.Slot, pccp.Slot, 0, 100000);
+			serializer.Exchange(bRead, 52, ref pccp.PLCNr, pccp.PLCNr, 0, 100000);
         }
 
-		serializer.Serialize(bRead, 105, ref updateTime, timebase / 10000, 1, int.MaxValue);
+		serializer.Exchange(bRead, 105, ref updateTime, timebase / 10000, 1, int.MaxValue);
     }
     #endregion
     #endregion

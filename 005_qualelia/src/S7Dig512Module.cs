@@ -23,12 +23,12 @@ public class S7Dig512Module : S7Module, IDig512ConnectorProvider
         return connectors;
     }
 
-    public override ColumnDescriptor[] GetDetailColumns(LinkDirection direction)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
         return new ColumnDescriptor[0];
     }
 
-    public override ColumnDescriptor[] GetSummaryColumns(LinkDirection direction)
+    public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
     {
         return new ColumnDescriptor[]{
                new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.92f),
@@ -72,7 +72,7 @@ public class S7Dig512Module : S7Module, IDig512ConnectorProvider
         return onClient.ToArray();
     }
 
-    protected override void CreateSignals()
+    protected override void CreateLinks()
     {
         links = new CpuLink[1];
         links[0] = new CpuLink(this, "", LinkDirection.Primary);

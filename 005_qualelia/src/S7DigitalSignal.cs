@@ -140,30 +140,30 @@ public class S7DigitalSignal : SignalBase, IOperand
 
         base.SerializeSettings(bRead, serializer);
 
-        serializer.Serialize(bRead, 14, ref this.s7Symbol, string.Empty, 200);
+        serializer.Exchange(bRead, 14, ref this.s7Symbol, string.Empty, 200);
         if (bRead)
         {
             tmp = String.Empty;
-            if (serializer.HasKey(16)) // read s7OperandName
+            if (serializer.Has(16)) // read s7OperandName
             {
-                serializer.Serialize(bRead, 16, ref tmp, string.Empty, 100);
+                serializer.Exchange(bRead, 16, ref tmp, string.Empty, 100);
             }
             else
             {
                 this.s7Symbol = String.Empty;
-                serializer.Serialize(bRead, 14, ref tmp, string.Empty, 100);
+                serializer.Exchange(bRead, 14, ref tmp, string.Empty, 100);
             }
             this.s7Operand.SetOperandText(tmp);
-            serializer.Serialize(bRead, 15, ref tmp, string.Empty, 10);
+            serializer.Exchange(bRead, 15, ref tmp, string.Empty, 10);
             this.s7Operand.SetDataTypeByName(tmp);
         }
         else
         {
             tmp2 = this.s7Operand.GetOperandText();
-            serializer.Serialize(bRead, 16, ref tmp2, string.Empty, 100);
+            serializer.Exchange(bRead, 16, ref tmp2, string.Empty, 100);
 
             tmp2 = this.s7Operand.GetDataTypeName();
-            serializer.Serialize(bRead, 15, ref tmp2, string.Empty, 10);
+            serializer.Exchange(bRead, 15, ref tmp2, string.Empty, 10);
         }
     }
 }

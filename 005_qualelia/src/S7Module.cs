@@ -271,7 +271,7 @@ public class S7Module : ModuleBase, ICpuModule, IConfigurable3, IRegistrable
         return analogs;
     }
 
-    protected override void CreateSignals()
+    protected override void CreateLinks()
     {
         links = new CpuLink[1];
         links[0] = new CpuLink(this, String.Empty, LinkDirection.Primary);

@@ -17,7 +17,7 @@ public class ScramNetLink : LinkBase
         moduleLinks = new System.Collections.Generic.List<SignalLink>(3);
     }
 
-    public override DeviceType[] ModuleTypes(int index)
+    public override DeviceType[] GetModuleTypes(int index)
     {
         DeviceType[] result;
 

@@ -1,4 +1,4 @@
-using Core;
+using qualelia;
 using qualelia.Utility;
 using System;
 using System.Xml;
@@ -44,7 +44,7 @@ public class Sd16Module : ModuleBase
 	}
 	#endregion
 
-	protected override void CreateChannels()
+	protected override void CreateLinks()
 	{
 		FobLinkModule link = null;
 		ScaledSignal[]	analog = null;
@@ -133,15 +133,15 @@ public class Sd16Module : ModuleBase
 	}
 
 	#region load/write properties
-	internal override void SyncState(bool bInit, SettingsSerializer helper)
+	internal override void SerializeSettings(bool bInit, SettingsSerializer helper)
 	{
 		int dataType = (int)sd16DataType;
-		helper.HandleStockValue(bInit, 18, ref dataType, 0,
+		helper.Exchange(bInit, 18, ref dataType, 0,
 							   "N2;N4;NF");
 		if (bInit)
 			SD16DataType = (Sd16DataType)dataType;
 
-		base.SyncState(bInit, helper);
+		base.SerializeSettings(bInit, helper);
 	}
 	#endregion
 }

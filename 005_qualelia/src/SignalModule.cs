@@ -52,7 +52,7 @@ public partial class SignalModule : ModuleBase
     }
 
     //module columns
-    public override ColumnDescriptor[] GetDetailColumns(LinkDirection deviceType)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection deviceType)
     {
         ColumnDescriptor[] columns = null;
         columns = new ColumnDescriptor[8];
@@ -68,7 +68,7 @@ public partial class SignalModule : ModuleBase
         return columns;
     }
 
-    public override ColumnDescriptor[] GetSummaryColumns(LinkDirection deviceType)
+    public override ColumnDescriptor[] GetDigitalColumns(LinkDirection deviceType)
     {
         ColumnDescriptor[] columns = null;
         columns = new ColumnDescriptor[5];
@@ -156,7 +156,7 @@ public partial class SignalModule : ModuleBase
         links[0] = item;
     }
 
-    protected override void LoadLinkXml(XmlNode node, int level, bool import, bool option)
+    protected override void LoadFromXml(XmlNode node, int level, bool import, bool option)
     {
         // A value of 0 means no link. In that case dataLink keeps whatever it held before.
         int linkId = XmlHelper.LoadElementInt(node, "DataLink", 0);
@@ -165,6 +165,6 @@ public partial class SignalModule : ModuleBase
             ModuleHost host = new ModuleHost((uint)linkId);
             dataLink = config.FindLink(host);
         }
-        base.LoadLinkXml(node, level, import, option);
+        base.LoadFromXml(node, level, import, option);
     }
 }

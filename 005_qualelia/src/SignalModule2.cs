@@ -88,7 +88,7 @@ public partial class SignalModule2 : ModuleBase, ISignalModule
 	/// GetColumns
 	/// The columns of the signal table
 	/// </summary>
-	public override ColumnDescriptor[] GetColumns(LinkDirection direction)
+	public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
 	{
 		ColumnDescriptor[] arrResult = null;
 
@@ -108,7 +108,7 @@ public partial class SignalModule2 : ModuleBase, ISignalModule
 	/// GetCompactColumns
 	/// The columns of the compact signal list
 	/// </summary>
-	public override ColumnDescriptor[] GetCompactColumns(LinkDirection direction)
+	public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
 	{
 		ColumnDescriptor[] arrResult = null;
 
@@ -125,7 +125,7 @@ public partial class SignalModule2 : ModuleBase, ISignalModule
 	/// CreateSignals
 	/// Creates the link with its analog and digital signals
 	/// </summary>
-	protected override void CreateSignals()
+	protected override void CreateLinks()
 	{
 		links = new SignalLink[1];
 		links[0] = new SignalLink(this, string.Empty, LinkDirection.Primary);

@@ -133,7 +133,7 @@ public class SignalSet : ModuleBase, IConfigurable
     /// The width fractions add up to 1.0. The spin editors limit drops to 0..55 and registers to
     /// 0..63.
     /// </summary>
-    public override ColumnDescriptor[] GetAnalogEditorColumns(LinkDirection link)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection link)
     {
         ColumnDescriptor[] Desc = new ColumnDescriptor[8];
         Desc[0] = new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.44f);
@@ -148,7 +148,7 @@ public class SignalSet : ModuleBase, IConfigurable
         return Desc;
     }
 
-    public override ColumnDescriptor[] GetDigitalEditorColumns(LinkDirection link)
+    public override ColumnDescriptor[] GetDigitalColumns(LinkDirection link)
     {
         // The widths again add up to 1.0. The bit column is limited to 0..15.
         ColumnDescriptor[] Desc = new ColumnDescriptor[6];
@@ -265,16 +265,16 @@ public class SignalSet : ModuleBase, IConfigurable
     /// go through the setters. The setters still ignore values above 1000 even though the
     /// serializer allows up to int.MaxValue.
     /// </summary>
-    internal override void SerializeSignalCounts(bool apply, SettingsSerializer serializer)
+    internal override void SerializeSettings(bool apply, SettingsSerializer serializer)
     {
-        base.SerializeSignalCounts(apply, serializer);
+        base.SerializeSettings(apply, serializer);
         if (apply)
         {
             int nrAnalog = links[0].Analog.Length;
-            serializer.Serialize(true, 4, ref nrAnalog, nrAnalog, 0, int.MaxValue);
+            serializer.Exchange(true, 4, ref nrAnalog, nrAnalog, 0, int.MaxValue);
             NrAnalogSignals = nrAnalog;
             int nrDigital = links[0].Digital.Length;
-            serializer.Serialize(true, 5, ref nrDigital, nrDigital, 0, int.MaxValue);
+            serializer.Exchange(true, 5, ref nrDigital, nrDigital, 0, int.MaxValue);
             NrDigitalSignals = nrDigital;
         }
     }
@@ -284,7 +284,7 @@ public class SignalSet : ModuleBase, IConfigurable
     /// drop 1 in registers 0..1. For example, digital index 20 gets register 20/16 = 1 and bit
     /// 20%16 = 4.
     /// </summary>
-    protected override void InitializeSignals()
+    protected override void CreateLinks()
     {
         links = new SignalLink[1];
         links[0] = new SignalLink(this, string.Empty, LinkDirection.Primary);

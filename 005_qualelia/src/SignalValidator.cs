@@ -28,7 +28,7 @@ public partial class SignalValidator : ModuleBase, ISignalModule
     /// <summary>
     /// The four widths add up to 1.0. The layout ignores the link direction.
     /// </summary>
-    public override ColumnDescriptor[] GetDetailedColumns(LinkDirection type)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection type)
     {
         ColumnDescriptor[] result = null;
         result = new ColumnDescriptor[4];
@@ -44,7 +44,7 @@ public partial class SignalValidator : ModuleBase, ISignalModule
     /// The unit column is dropped and its 0.1 goes to the expression column, so the widths still
     /// add up to 1.0.
     /// </summary>
-    public override ColumnDescriptor[] GetBasicColumns(LinkDirection type)
+    public override ColumnDescriptor[] GetDigitalColumns(LinkDirection type)
     {
         ColumnDescriptor[] result = null;
         result = new ColumnDescriptor[3];
@@ -242,7 +242,7 @@ public partial class SignalValidator : ModuleBase, ISignalModule
     /// <summary>
     /// Load the config from XmlNode
     /// </summary>
-    protected override void ReadXml(XmlNode defaults, int version, [MarshalAs(UnmanagedType.U1)] bool bVerify, [MarshalAs(UnmanagedType.U1)] bool skipSignals)
+    protected override void LoadFromXml(XmlNode defaults, int version, [MarshalAs(UnmanagedType.U1)] bool bVerify, [MarshalAs(UnmanagedType.U1)] bool skipSignals)
     {
         XmlElement node = null;
         XmlElement node1 = null;
@@ -252,7 +252,7 @@ public partial class SignalValidator : ModuleBase, ISignalModule
         nodeList = null;
         // Verification is turned off in the base call. It runs once at the end, after the signal
         // counts have been fixed up.
-        base.ReadXml(defaults, version, false, skipSignals);
+        base.LoadFromXml(defaults, version, false, skipSignals);
         // Files below version 3 only supply the counts. The count is the number of Signal elements
         // anywhere under the first Analog or Digital element. For example, five Signal elements
         // under Analog set NrAnalogSignals to 5. A missing element leaves that count unchanged.
@@ -283,7 +283,7 @@ public partial class SignalValidator : ModuleBase, ISignalModule
     /// Sets up exactly one primary link with empty, non-null arrays. The other members use links[0]
     /// and its array lengths with no null or bounds checks.
     /// </summary>
-    protected override void InitializeLinks()
+    protected override void CreateLinks()
     {
         SignalLink signal = null;
         signal = new SignalLink(this, string.Empty, LinkDirection.Primary);

@@ -32,7 +32,7 @@ public class SimotionModule : ModuleBase, ci
 
 	public virtual bool IsSimotion => true;
 
-	public override ColumnDescriptor[] GetFullEditColumns(LinkDirection direction)
+	public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
 	{
 		return new ColumnDescriptor[6]
 		{
@@ -45,7 +45,7 @@ public class SimotionModule : ModuleBase, ci
 		};
 	}
 
-	public override ColumnDescriptor[] GetShortEditColumns(LinkDirection direction)
+	public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
 	{
 		return new ColumnDescriptor[3]
 		{
@@ -66,7 +66,7 @@ public class SimotionModule : ModuleBase, ci
 		return properties;
 	}
 
-	protected override void InitializeLinks()
+	protected override void CreateLinks()
 	{
 		links = new SignalLink[1]
 		{
@@ -75,7 +75,7 @@ public class SimotionModule : ModuleBase, ci
 		AnalogSignal4[] array = new AnalogSignal4[8];
 		for (int i = 0; i < 8; i++)
 		{
-			array[i] = new AnalogSignal4(links[0], i, i * 2, Core.DataType.Analog);
+			array[i] = new AnalogSignal4(links[0], i, i * 2, DataType.Analog);
 			array[i].Name = Localizer.d("SimotionName" + i);
 			array[i].Unit = Localizer.d("SimotionUnit" + i);
 			array[i].Comment1 = Localizer.d("SimotionComment" + i);

@@ -12,7 +12,7 @@ public class SisteamIoModule : AnalogModule
 	{
 	}
 
-	public override void AssignAddresses()
+	public override void UpdateSignalOffsets()
 	{
 		switch (modType)
 		{

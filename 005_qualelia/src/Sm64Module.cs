@@ -1,4 +1,4 @@
-using Core;
+using qualelia;
 using qualelia.Utility;
 using System;
 using System.Xml;
@@ -28,7 +28,7 @@ public class Sm64Module : ModuleBase
 	/// <summary>
 	/// signal name columns to display
 	/// </summary>
-	public override ColumnDescriptor[] CreateColumns(LinkDirection dutype)
+	public override ColumnDescriptor[] GetAnalogColumns(LinkDirection dutype)
 	{
 		ColumnDescriptor[] props = null;
 		
@@ -46,7 +46,7 @@ public class Sm64Module : ModuleBase
 	/// <summary>
 	/// creates links for calculation
 	/// </summary>
-	protected override void CreateChannels()
+	protected override void CreateLinks()
 	{
 		ScaledSignal[] analog = null;
 		SignalBase[] digital = null;
@@ -97,14 +97,14 @@ public class Sm64Module : ModuleBase
 		this.LinkMode = (FobLinkModeEnum)XmlHelper.LoadElementInt(node, "LinkMode", (int)this.LinkMode);
 		base.LoadFromXml(node, iVersion, bSME, bManual);
 	}
-	internal override void SyncState(bool bInit, SettingsSerializer helper)
+	internal override void SerializeSettings(bool bInit, SettingsSerializer helper)
 	{
 		int mode = (int)LinkMode;
-		helper.HandleValue(bInit, 34, ref mode, mode, 0, int.MaxValue);
+		helper.Exchange(bInit, 34, ref mode, mode, 0, int.MaxValue);
 		if (bInit)
 			LinkMode = (FobLinkModeEnum)mode;
 
-		base.SyncState(bInit, helper);
+		base.SerializeSettings(bInit, helper);
 	}
 	#endregion
 

@@ -62,7 +62,7 @@ public class SwapIoModule : AnalogModule
 		}
 	}
 
-	public override void AssignAddresses()
+	public override void UpdateSignalOffsets()
 	{
 		switch (modType)
 		{
@@ -126,9 +126,9 @@ public class SwapIoModule : AnalogModule
 		return properties2;
 	}
 
-	internal override void SyncModuleSettings([MarshalAs(UnmanagedType.U1)] bool load, SettingsSerializer serializer)
+	internal override void SerializeSettings([MarshalAs(UnmanagedType.U1)] bool load, SettingsSerializer serializer)
 	{
-		base.SyncModuleSettings(load, serializer);
+		base.SerializeSettings(load, serializer);
 		serializer.a(load, 61, ref bSwapDigitals, bSwapDigitals);
 	}
 

@@ -9,7 +9,7 @@ public class TcpLinkModule : LinkBase
         this.moduleLinks = new List<SignalLink>(8);
     }
 
-    public override bool Deletable
+    public override bool IsDeletable
     {
         get
         {
@@ -18,7 +18,7 @@ public class TcpLinkModule : LinkBase
         }
     }
 
-    public override DeviceType[] GetAddableDeviceTypes(int index)
+    public override DeviceType[] GetModuleTypes(int index)
     {
         List<DeviceType> list = null;
         DeviceType[] result;

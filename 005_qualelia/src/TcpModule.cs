@@ -312,7 +312,7 @@ public class TcpModule : ModuleBase , IConfigurable, ISignalModule
 
 	}
 
-	public override void AssignOffsets()
+	public override void UpdateSignalOffsets()
 	{
 		SignalLink link = links[0];
 
@@ -337,18 +337,18 @@ public class TcpModule : ModuleBase , IConfigurable, ISignalModule
 		
 	}
 
-	internal override void SyncSettings(bool bstoring,SettingsSerializer ebw)
+	internal override void SerializeSettings(bool bstoring,SettingsSerializer ebw)
 	{
-		base.SyncSettings(bstoring, ebw);
+		base.SerializeSettings(bstoring, ebw);
 
-		ebw.AddParameter(bstoring, 61, ref bSwapDigitals, bSwapDigitals);
+		ebw.Exchange(bstoring, 61, ref bSwapDigitals, bSwapDigitals);
 
 
 		string tmpString = this.SourceAddressAsString;
-		ebw.AddParameter(bstoring, 74, ref  tmpString, tmpString, 100);
+		ebw.Exchange(bstoring, 74, ref  tmpString, tmpString, 100);
 
 		uint tmpUint = this.portNr;
-		ebw.AddParameter(bstoring, 73, ref tmpUint, tmpUint, 0, uint.MaxValue);
+		ebw.Exchange(bstoring, 73, ref tmpUint, tmpUint, 0, uint.MaxValue);
 
 		if (bstoring == false)
 		{
@@ -362,7 +362,7 @@ public class TcpModule : ModuleBase , IConfigurable, ISignalModule
 	/// <summary>
 	/// creates the data links
 	/// </summary>		
-	protected override void InitializeLinks()
+	protected override void CreateLinks()
 	{
 		links = new SignalLink[1];
 		links[0]   = new SignalLink(this,string.Empty,LinkDirection.Primary);
@@ -375,10 +375,10 @@ public class TcpModule : ModuleBase , IConfigurable, ISignalModule
 		}
 	}
 	
-	override protected XmlElement WriteXml(XmlDocument doc,  bool bShowSignals, bool bComplete)
+	override protected XmlElement SaveToXml(XmlDocument doc,  bool bShowSignals, bool bComplete)
 	{
 		XmlElement el = null;
-		el = base.WriteXml (doc, bShowSignals, false);
+		el = base.SaveToXml (doc, bShowSignals, false);
 
 		XmlHelper.AddElement(el,"SourceAddress",this.SourceAddressAsString);
 		uint tmp = this.portNr;
@@ -393,14 +393,14 @@ public class TcpModule : ModuleBase , IConfigurable, ISignalModule
 		return el;			
 	}
 
-	override protected void ReadXml(XmlNode el, int nVersion,  bool bComplete , bool bLinkToggle)
+	override protected void LoadFromXml(XmlNode el, int nVersion,  bool bComplete , bool bLinkToggle)
 	{	
 		this.SourceAddressAsString =  XmlHelper.LoadElementString(el,"SourceAddress",this.SourceAddressAsString);
 
 		uint tmp = this.portNr;
 		this.PortNr = XmlHelper.LoadElementUInt32(el,"PortNr",tmp);
 
-		base.ReadXml(el, nVersion, bComplete, bLinkToggle);
+		base.LoadFromXml(el, nVersion, bComplete, bLinkToggle);
 
 	}
 

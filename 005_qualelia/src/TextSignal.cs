@@ -14,6 +14,6 @@ using System;
 
             base.SerializeSettings(bLoad, brw);
             dataType = String.Empty;
-            brw.SerializeString(bLoad, 102, ref dataType, dataType, 100);
+            brw.Exchange(bLoad, 102, ref dataType, dataType, 100);
         }
     }

@@ -1,14 +1,14 @@
 using System;
 using System.Xml;
-using Core;
+using qualelia;
 using qualelia.Utility;
 
 [Serializable]
 public class TimeSyncSettings
 {
   public bool Active;
-  public Core.SignalId UnixTimeSignal;
-  public Core.SignalId MicrosecTimeSignal;
+  public qualelia.SignalId UnixTimeSignal;
+  public qualelia.SignalId MicrosecTimeSignal;
   public bool ConvertToLocal;
 
   public TimeSyncSettings()

@@ -26,7 +26,7 @@ public class UdpModule : LinkBase // start class UdpModule
     // MODULE PROPERTIES       //
     //*************************//
     #region MODULE PROPERTIES
-    public override bool _Deleted => false;    
+    public override bool IsDeletable => false;    
     #endregion MODULE PROPERTIES
 
     //***********************************//
@@ -34,7 +34,7 @@ public class UdpModule : LinkBase // start class UdpModule
     //***********************************//
     #region PUBLIC MODULE METHODS AND READERS
 
-    public override DeviceType[] GetLinkTypes(int index)
+    public override DeviceType[] GetModuleTypes(int index)
     {
         // only allow adding more modules to a signal module when max is not exceeded
         if (moduleLinks.Count >= 64)

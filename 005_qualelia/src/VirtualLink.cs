@@ -12,7 +12,7 @@ public class VirtualLink : LinkBase
   }
 
   //only bit-decoders and electric and special modules allowed for virtual pci
-  public override DeviceType[] GetSupportedModules(int nFirmwareVersion)
+  public override DeviceType[] GetModuleTypes(int nFirmwareVersion)
   {
     if (moduleLinks.Count >= LinkBase.MaxModulesPerLink)
       return null;

@@ -27,7 +27,7 @@ public class XPAdvLink : LinkBase
     /// <summary>
     /// GetSupportedTypes
 	/// </summary>
-    public override DeviceType[] GetSupportedTypes()
+    public override DeviceType[] GetModuleTypes()
     {
         List<DeviceType> arrX = null;
         DeviceType[] xReturn = null;
@@ -50,7 +50,7 @@ public class XPAdvLink : LinkBase
 	/// <summary>
 	/// _Deleted
 	/// </summary>
-	public override bool _Deleted
+	public override bool IsDeletable
 	{
 		[return: MarshalAs(UnmanagedType.U1)]
 		get

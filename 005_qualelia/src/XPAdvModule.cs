@@ -84,7 +84,7 @@ public class XPAdvModule : SignalModule2
 	/// </summary>
 	/// <param name="direction"></param>
 	/// <returns></returns>
-    public override ColumnDescriptor[] GetColumns(LinkDirection direction)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
 		ColumnDescriptor[] arrResult = null;
 
@@ -104,7 +104,7 @@ public class XPAdvModule : SignalModule2
 	/// GetCompactColumns
 	/// </summary>
 	/// <returns></returns>
-    public override ColumnDescriptor[] GetCompactColumns(LinkDirection direction)
+    public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
     {
         ColumnDescriptor[] arrResult = null;    // resulting columns (must comply with standard look)
 
@@ -143,9 +143,9 @@ public class XPAdvModule : SignalModule2
     /// WriteXmlWithRefresh
     /// Saves the module into an XmlElement
     /// </summary>
-    protected override XmlElement WriteXmlWithRefresh(XmlDocument doc, [MarshalAs(UnmanagedType.U1)] bool copy, [MarshalAs(UnmanagedType.U1)] bool save_links)
+    protected override XmlElement SaveToXml(XmlDocument doc, [MarshalAs(UnmanagedType.U1)] bool copy, [MarshalAs(UnmanagedType.U1)] bool save_links)
     {
-        XmlElement moduleNode = base.WriteXmlWithRefresh(doc, copy, false);	// save everything except links, because
+        XmlElement moduleNode = base.SaveToXml(doc, copy, false);	// save everything except links, because
         // something might have to be done before
         /// save serial values
         XmlHelper.AddElement(moduleNode, "RefreshTime", this.refreshTime);
@@ -161,24 +161,24 @@ public class XPAdvModule : SignalModule2
 	/// </summary>
 	/// <param name="moduleNode">XmlNode for loading the serial module values</param>
 	/// <param name="fileVersion">the version of the io configuration file</param>
-	protected override void ReadXmlWithRefresh(XmlNode moduleNode, int fileVersion, [MarshalAs(UnmanagedType.U1)] bool verbose, [MarshalAs(UnmanagedType.U1)] bool copy)
+	protected override void LoadFromXml(XmlNode moduleNode, int fileVersion, [MarshalAs(UnmanagedType.U1)] bool verbose, [MarshalAs(UnmanagedType.U1)] bool copy)
 	{
 		/// load serial values
         int tmp = this.refreshTime;
         this.RefreshTime = XmlHelper.LoadElementInt(moduleNode, "RefreshTime", tmp);
 
-		base.ReadXmlWithRefresh(moduleNode, fileVersion, verbose, copy);
+		base.LoadFromXml(moduleNode, fileVersion, verbose, copy);
     } // ReadXmlWithRefresh		        
     #endregion
 
     #endregion methods
 
     #region IryNet
-    internal override void Serialize([MarshalAs(UnmanagedType.U1)] bool bGetting, SettingsSerializer writer)
+    internal override void SerializeSettings([MarshalAs(UnmanagedType.U1)] bool bGetting, SettingsSerializer writer)
     {
         writer.SerializeVar(bGetting, 37, ref refreshTime, refreshTime, 10000, 10000000);
 
-        base.Serialize(bGetting, writer);
+        base.SerializeSettings(bGetting, writer);
     }
     #endregion
 } // class XPAdvModule

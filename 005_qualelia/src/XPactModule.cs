@@ -10,7 +10,7 @@ public class XPactModule : LinkBase
 		moduleLinks = new List<SignalLink>(0);
 	}
 
-	public override DeviceType[] GetSupportedTypes()
+	public override DeviceType[] GetModuleTypes()
 	{
 		List<DeviceType> protocols = new List<DeviceType>(2);
 		if(this.IndexOfDeviceType(DeviceType.XPact) >= 0)
@@ -21,7 +21,7 @@ public class XPactModule : LinkBase
 		return ret;
 	}
 
-	public override bool _Deleted
+	public override bool IsDeletable
 	{
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]get { return false; }
 	}

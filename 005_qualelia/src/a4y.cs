@@ -80,12 +80,12 @@ public class InputLinkGroup : LinkBase
     moduleLinks = new List<SignalLink>(3);
   }
 
-  public override DeviceType[] GetModules(int left_bus)
+  public override DeviceType[] GetModuleTypes(int left_bus)
   {
     return GetAvailableModules();
   }
 
-  public override DeviceType[] GetAvailableModules()
+  public override DeviceType[] GetModuleTypes()
   {
     List<DeviceType> descs = null;
     if (moduleLinks.Count >= MaxModulesPerLink) return null;
@@ -110,12 +110,12 @@ public class OutputLinkGroup : LinkBase
     moduleLinks = new List<SignalLink>(3);
   }
 
-  public override DeviceType[] GetModules(int left_bus)
+  public override DeviceType[] GetModuleTypes(int left_bus)
   {
     return GetAvailableModules();
   }
 
-  public override DeviceType[] GetAvailableModules()
+  public override DeviceType[] GetModuleTypes()
   {
     List<DeviceType> descs = null;
     if (moduleLinks.Count >= MaxModulesPerLink) return null;

@@ -68,9 +68,9 @@ public class BitRegisterSignal : SignalBase {
     }
 
     internal override void SerializeSettings(bool bRead, SignalSerializer serializer) {
-        serializer.Serialize(bRead, 17, ref this.dropNr, this.dropNr, 0, 55);
-        serializer.Serialize(bRead, 18, ref this.regNr, this.regNr, 0, 63);
-        serializer.Serialize(bRead, 19, ref this.bitNr, this.bitNr, 0, 15);
+        serializer.Exchange(bRead, 17, ref this.dropNr, this.dropNr, 0, 55);
+        serializer.Exchange(bRead, 18, ref this.regNr, this.regNr, 0, 63);
+        serializer.Exchange(bRead, 19, ref this.bitNr, this.bitNr, 0, 15);
         this.mask = 1 << this.bitNr;
         base.SerializeSettings(bRead, serializer);
     }
@@ -192,13 +192,13 @@ public class PcLinkSymbolSignal : ScaledSignal, IBindingBase {
     }
 
     internal override void SerializeSettings(bool bRead, SignalSerializer serializer) {
-        serializer.Serialize(bRead, 20, ref this.symbol, this.symbol, 1000);
-        serializer.Serialize(bRead, 17, ref this.dropNr, this.dropNr, 0, 55);
-        serializer.Serialize(bRead, 18, ref this.regNr, this.regNr, 0, 63);
+        serializer.Exchange(bRead, 20, ref this.symbol, this.symbol, 1000);
+        serializer.Exchange(bRead, 17, ref this.dropNr, this.dropNr, 0, 55);
+        serializer.Exchange(bRead, 18, ref this.regNr, this.regNr, 0, 63);
         int nr = 0;
-        serializer.Serialize(bRead, 19, ref nr, nr, 0, 15);
+        serializer.Exchange(bRead, 19, ref nr, nr, 0, 15);
         int iType = ((int)(this.type));
-        serializer.Serialize(bRead, 102, ref iType, iType, "BOOL;INT;FLOAT;DWORD;BYTE;WORD;DINT");
+        serializer.Exchange(bRead, 102, ref iType, iType, "BOOL;INT;FLOAT;DWORD;BYTE;WORD;DINT");
         if (bRead) {
             this.type = ((qualelia.DataType)(iType));
         }

@@ -89,7 +89,7 @@ public class LinkModule : LinkBase
 		}
 	}
 
-	public override DeviceType[] GetAllowedTypes(int tNr)
+	public override DeviceType[] GetModuleTypes(int tNr)
 	{
 		List<DeviceType> v = null;
 		DeviceType[] linkArray;
@@ -224,7 +224,7 @@ public class LinkModule : LinkBase
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	public override bool IsAllSet()
+	public override bool IsBitmaskSet()
 
 	{
 		bool b = bitmask.IsEmpty();
@@ -254,7 +254,7 @@ public class LinkModule : LinkBase
 		}
 	}
 
-	protected override int CountSetBits()
+	protected override int GetBitmaskValue()
 	{
 
 		int i = bitmask.GetFirstBitNr();

@@ -223,9 +223,9 @@ public class GainChannel : ScaledSignal
 		base.SerializeSettings (load, mem);
 		float gain = Gain;
 		float filt = Filter;
-		mem.Serialize(load, 0x5b, ref gain , gain,(float)Single.MinValue, (float)Single.MaxValue);
-		mem.Serialize(load, 0x5c, ref filt , filt,(float)Single.MinValue, (float)Single.MaxValue);
-		mem.Serialize(load, 0x79, ref sensitivity, sensitivity, double.NegativeInfinity, double.PositiveInfinity);
+		mem.Exchange(load, 0x5b, ref gain , gain,(float)Single.MinValue, (float)Single.MaxValue);
+		mem.Exchange(load, 0x5c, ref filt , filt,(float)Single.MinValue, (float)Single.MaxValue);
+		mem.Exchange(load, 0x79, ref sensitivity, sensitivity, double.NegativeInfinity, double.PositiveInfinity);
 		
 		if (load)
 		{

@@ -26,7 +26,7 @@ public class GainChannelsModule : FobMModuleBase
 	/// </summary>
 	/// <param name="direction"></param>
 	/// <returns></returns>
-	public override ColumnDescriptor[] GetColumns(LinkDirection direction)
+	public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
 	{
 		if(ShowActGainFilterColumns)
 		{
@@ -62,7 +62,7 @@ public class GainChannelsModule : FobMModuleBase
     /// <summary>
     /// Create the req signal links and add this to the supplied module link
     /// </summary>
-    protected override void BuildChannels()
+    protected override void CreateLinks()
     {
         FobDevice ml = new FobDevice(this, String.Empty, LinkDirection.Primary);
         ScaledSignal[] analog  = new GainChannel[8];
@@ -244,7 +244,7 @@ public class AnalogModule2 : FobMModuleBase
     /// </summary>
     /// <param name="direction"></param>
     /// <returns></returns>
-    public override ColumnDescriptor[] GetColumns(LinkDirection direction)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
         if(ShowActGainFilterColumns)
         {
@@ -305,7 +305,7 @@ public class AnalogModule2 : FobMModuleBase
     /// <summary>
     /// Create the req signal links and add this to the supplied module link
     /// </summary>
-    protected override void BuildChannels()
+    protected override void CreateLinks()
     {
         FobDevice[] hmls = new FobDevice[2];
 
@@ -373,9 +373,9 @@ public class AnalogModule2 : FobMModuleBase
     /// <param name="saveConfiguration"></param>
     /// <param name="checkOnly"></param>
     /// <returns></returns>
-    protected override XmlElement CreateXmlElement(XmlDocument doc, bool saveConfiguration, bool checkOnly)
+    protected override XmlElement SaveToXml(XmlDocument doc, bool saveConfiguration, bool checkOnly)
     {             
-        XmlElement el = base.CreateXmlElement(doc, saveConfiguration, false);
+        XmlElement el = base.SaveToXml(doc, saveConfiguration, false);
 
         XmlHelper.AddElement(el, "NrAnalogSignalsA", links[0].Analog.Length);
         XmlHelper.AddElement(el, "NrAnalogSignalsB", links[1].Analog.Length);
@@ -413,7 +413,7 @@ public class AnalogModule2 : FobMModuleBase
         for (int i = 0; i < links.Length; i++)
         {
             int nrAI = links[i].Analog.Length;
-            mem.Serialize(fromFile, 0x3f + i, ref nrAI, 0, 0, int.MaxValue);
+            mem.Exchange(fromFile, 0x3f + i, ref nrAI, 0, 0, int.MaxValue);
             if (fromFile)
                 ResizeChannels(i, nrAI);
         }
@@ -741,13 +741,13 @@ public class AnalogChannel3 : GainChannel, IChannel, IPersistable
     internal override void SerializeSettings(bool fromFile, SignalSerializer mem)
     {
         base.SerializeSettings(fromFile, mem);
-        mem.Serialize(fromFile, 0x77, ref rawMax, rawMax, double.MinValue, double.MaxValue);
-        mem.Serialize(fromFile, 0x78, ref rawMin, rawMin, double.MinValue, double.MaxValue);
-        mem.Serialize(fromFile, 0x7a, ref terminalType, terminalType, 100);
-        mem.Serialize(fromFile, 0x7b, ref physUnit, physUnit, 100);
-        mem.Serialize(fromFile, 0x7c, ref physRange, physRange, 0.0, double.MaxValue);
-        mem.Serialize(fromFile, 0x7d, ref range, range, 0.0, double.MaxValue);
-        mem.Serialize(fromFile, 0x7e, ref physRange2, physRange2, 0.0, double.MaxValue);
+        mem.Exchange(fromFile, 0x77, ref rawMax, rawMax, double.MinValue, double.MaxValue);
+        mem.Exchange(fromFile, 0x78, ref rawMin, rawMin, double.MinValue, double.MaxValue);
+        mem.Exchange(fromFile, 0x7a, ref terminalType, terminalType, 100);
+        mem.Exchange(fromFile, 0x7b, ref physUnit, physUnit, 100);
+        mem.Exchange(fromFile, 0x7c, ref physRange, physRange, 0.0, double.MaxValue);
+        mem.Exchange(fromFile, 0x7d, ref range, range, 0.0, double.MaxValue);
+        mem.Exchange(fromFile, 0x7e, ref physRange2, physRange2, 0.0, double.MaxValue);
         if (fromFile)
             PhysicalRange = physRange; // range changes phys range...
     }

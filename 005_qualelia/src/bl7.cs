@@ -601,7 +601,7 @@ public partial class PaduModule : ModuleBase, IConfigurable3, IValidationRules
 		return properties;
 	}
 
-	public override ColumnDescriptor[] CreateDetailColumns(LinkDirection direction)
+	public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
 	{
 		ColumnDescriptor[] columns = new ColumnDescriptor[4];
 		columns[0] = new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.78f);
@@ -611,7 +611,7 @@ public partial class PaduModule : ModuleBase, IConfigurable3, IValidationRules
 		return columns;
 	}
 
-	public override ColumnDescriptor[] CreateSummaryColumns(LinkDirection direction)
+	public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
 	{
 		ColumnDescriptor[] columns = new ColumnDescriptor[3];
 		columns[0] = new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.92f);
@@ -632,7 +632,7 @@ public partial class PaduModule : ModuleBase, IConfigurable3, IValidationRules
 		return "unknown";
 	}
 
-	protected override void CreateDefaultLinks()
+	protected override void CreateLinks()
 	{
 		ModuleLink2 link = new ModuleLink2(this, string.Empty, LinkDirection.Primary);
 		link.Analog = new AnalogSignal5[0];
@@ -641,9 +641,9 @@ public partial class PaduModule : ModuleBase, IConfigurable3, IValidationRules
 		links[0] = link;
 	}
 
-	protected override XmlElement ToXmlElement(XmlDocument doc, [MarshalAs(UnmanagedType.U1)] bool includeSignals, [MarshalAs(UnmanagedType.U1)] bool extended)
+	protected override XmlElement SaveToXml(XmlDocument doc, [MarshalAs(UnmanagedType.U1)] bool includeSignals, [MarshalAs(UnmanagedType.U1)] bool extended)
 	{
-		XmlElement element = base.ToXmlElement(doc, includeSignals, extended);
+		XmlElement element = base.SaveToXml(doc, includeSignals, extended);
 		XmlHelper.AddElement(element, "IpAddress", ipAddress);
 		if (includeSignals)
 		{
@@ -695,10 +695,10 @@ public partial class PaduModule : ModuleBase, IConfigurable3, IValidationRules
 		return false;
 	}
 
-	internal override void WriteSettings([MarshalAs(UnmanagedType.U1)] bool store, SettingsSerializer serializer)
+	internal override void SerializeSettings([MarshalAs(UnmanagedType.U1)] bool store, SettingsSerializer serializer)
 	{
-		base.WriteSettings(store, serializer);
-		serializer.Serialize(store, 56, ref ipAddress, ipAddress, 100);
+		base.SerializeSettings(store, serializer);
+		serializer.Exchange(store, 56, ref ipAddress, ipAddress, 100);
 	}
 }
 [Serializable]

@@ -163,7 +163,7 @@ public class SimolinkConfig : ModuleBase
     return filtered_cols;
   }
   
-  public override ColumnDescriptor[] GetAnalogLinkColumns(LinkDirection direction)
+  public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
   {
     ColumnDescriptor[] columns = new ColumnDescriptor[10];
     columns[0] = new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.32F);
@@ -181,7 +181,7 @@ public class SimolinkConfig : ModuleBase
     return columns;
   }
 
-  public override ColumnDescriptor[] GetDigitalLinkColumns(LinkDirection direction)
+  public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
   {
     ColumnDescriptor[] columns = new ColumnDescriptor[7];
     columns[0] = new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.62F);
@@ -232,11 +232,11 @@ public class SimolinkConfig : ModuleBase
     links[1].Digital = di;
   }
 
-  protected override XmlElement SaveXml(XmlDocument doc, bool bForDiff, bool bTemplateOnly)
+  protected override XmlElement SaveToXml(XmlDocument doc, bool bForDiff, bool bTemplateOnly)
   {
     XmlElement element = null;
     XmlElement el = null;
-    element = base.SaveXml(doc, bForDiff, false);
+    element = base.SaveToXml(doc, bForDiff, false);
     XmlHelper.AddElement(element, "FWIdentification", fwIdentification);
     XmlHelper.AddElement(element, "FWVersion", fwVersion);
     XmlHelper.AddElement(element, "FWDate", fwDate.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture));
@@ -273,7 +273,7 @@ public class SimolinkConfig : ModuleBase
     return element;
   }
 
-  protected override void LoadXml(XmlNode nd, int versionId, bool bRestoreIds, bool import)
+  protected override void LoadFromXml(XmlNode nd, int versionId, bool bRestoreIds, bool import)
   {
     XmlElement element = null;
     XmlNodeList nodeList = null;
@@ -314,7 +314,7 @@ public class SimolinkConfig : ModuleBase
         sim.max = XmlHelper.LoadElementInt(nodeNext, "Max", sim.max);
       }
     }
-    base.LoadXml(nd, versionId, bRestoreIds, import);
+    base.LoadFromXml(nd, versionId, bRestoreIds, import);
   }
   
   protected unsafe ushort ComputeChecksum(MemoryWindow* devPtr)

@@ -63,7 +63,7 @@ public class OpcAnalogSignal2 : OpcAnalogSignal, IExpressionSignal
 	internal override void SerializeSettings(bool bstoring, SignalSerializer serializer)
 	{
 		string expression = Expression;
-		serializer.AddParameter(bstoring, 109, ref expression, string.Empty, 1000);
+		serializer.Exchange(bstoring, 109, ref expression, string.Empty, 1000);
 		if (bstoring == false)
 			info = new ExpressionInfo(this, expression);
 		base.SerializeSettings(bstoring, serializer);
@@ -130,7 +130,7 @@ public class OpcDigitalSignal2 : OpcDigitalSignal, IExpressionSignal
 	internal override void SerializeSettings(bool bstoring, SignalSerializer serializer)
 	{
 		string expression = Expression;
-		serializer.AddParameter(bstoring, 109, ref expression, string.Empty, 1000);
+		serializer.Exchange(bstoring, 109, ref expression, string.Empty, 1000);
 		if (bstoring == false)
 			info = new ExpressionInfo(this, expression);
 		base.SerializeSettings(bstoring, serializer);

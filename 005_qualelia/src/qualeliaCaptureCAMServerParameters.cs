@@ -19,7 +19,7 @@ public class VideoServerConnection : ModuleBase
         Password = "";
     }
 
-    public override ColumnDescriptor[] GetDisplayColumns(LinkDirection nDisplayLoc)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection nDisplayLoc)
     {
 
         ColumnDescriptor[] retParDesc = null;
@@ -32,16 +32,16 @@ public class VideoServerConnection : ModuleBase
         return retParDesc;
     }
 
-    internal override void SerializeFields(bool bSave, SettingsSerializer pStorage)
+    internal override void SerializeSettings(bool bSave, SettingsSerializer pStorage)
     {            
-        pStorage.DoPreApply(bSave, 27, ref VideoServerAddress, VideoServerAddress, 256);
-        pStorage.DoPreApply(bSave, 73, ref VideoServerPortNr, VideoServerPortNr, 0, 65535);
-        pStorage.DoPreApply(bSave, 29, ref Username, Username, 100);
-        pStorage.DoPreApply(bSave, 30, ref Password, Password, 100);
-        base.SerializeFields(bSave, pStorage);
+        pStorage.Exchange(bSave, 27, ref VideoServerAddress, VideoServerAddress, 256);
+        pStorage.Exchange(bSave, 73, ref VideoServerPortNr, VideoServerPortNr, 0, 65535);
+        pStorage.Exchange(bSave, 29, ref Username, Username, 100);
+        pStorage.Exchange(bSave, 30, ref Password, Password, 100);
+        base.SerializeSettings(bSave, pStorage);
     }
 
-    protected override void InitializeLinks()
+    protected override void CreateLinks()
     {
         SignalLink i_lpL = null;
         links = new SignalLink[1];
@@ -61,10 +61,10 @@ public class VideoServerConnection : ModuleBase
         i_lpL.Digital = new SignalBase[0];
     }
 
-    protected override XmlElement WriteXml(XmlDocument docu, bool bExport, bool bWithCurrent)
+    protected override XmlElement SaveToXml(XmlDocument docu, bool bExport, bool bWithCurrent)
     {
         XmlElement el;
-        el = base.WriteXml(docu, bExport, false);
+        el = base.SaveToXml(docu, bExport, false);
 
         XmlHelper.AddElement(el, "VideoServerAddress", VideoServerAddress);
         XmlHelper.AddElement(el, "VideoServerPortNr", VideoServerPortNr);
@@ -77,13 +77,13 @@ public class VideoServerConnection : ModuleBase
         return el;
     }
 
-    protected override void ReadXml(XmlNode paramNode, int nType, bool bImport, bool bWithCurrent)
+    protected override void LoadFromXml(XmlNode paramNode, int nType, bool bImport, bool bWithCurrent)
     {
         VideoServerAddress = XmlHelper.LoadElementString(paramNode, "VideoServerAddress", VideoServerAddress);
         VideoServerPortNr = XmlHelper.LoadElementInt(paramNode, "VideoServerPortNr", VideoServerPortNr);
         Username = XmlHelper.LoadElementString(paramNode,"Username",Username);
         Password = Crypt.Decrypt(XmlHelper.LoadElementString(paramNode, "Password", ""));
-        base.ReadXml(paramNode, nType, bImport, bWithCurrent);
+        base.LoadFromXml(paramNode, nType, bImport, bWithCurrent);
     }
 
     protected override Boolean HasDigitalLinks()
@@ -142,7 +142,7 @@ public class CameraChannel : Int64Signal
     internal override void SerializeSettings(bool bSave, SignalSerializer pStorage)
     {
         base.SerializeSettings(bSave, pStorage);
-        pStorage.DoPreApply(bSave, 127, ref delay, delay, int.MinValue, int.MaxValue);
-        pStorage.DoPreApply(bSave, 128, ref camera, camera, 256);
+        pStorage.Exchange(bSave, 127, ref delay, delay, int.MinValue, int.MaxValue);
+        pStorage.Exchange(bSave, 128, ref camera, camera, 256);
     }
 }

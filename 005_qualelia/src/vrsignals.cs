@@ -35,7 +35,7 @@ public class DefaultAnalogSignal : ScaledSignal
 	internal override void SerializeSettings(bool bstoring, SignalSerializer serializer)
 	{
 		base.SerializeSettings(bstoring, serializer);
-		serializer.AddParameter(bstoring, 130, ref defValue, defValue, float.MinValue, float.MaxValue);
+		serializer.Exchange(bstoring, 130, ref defValue, defValue, float.MinValue, float.MaxValue);
 	}
 }
 
@@ -72,6 +72,6 @@ public class DefaultDigitalSignal : SignalBase
 	internal override void SerializeSettings(bool bstoring, SignalSerializer serializer)
 	{
 		base.SerializeSettings(bstoring, serializer);
-		serializer.AddParameter(bstoring, 130, ref defValue, defValue, 0f, 1f);
+		serializer.Exchange(bstoring, 130, ref defValue, defValue, 0f, 1f);
 	}
 }

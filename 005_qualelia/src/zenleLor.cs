@@ -21,7 +21,7 @@ public class AnalogModuleBase : LinkedModuleBase
     /// so changing one width means adjusting another to keep that total. The direction argument is
     /// not used.
     /// </summary>
-    public override ColumnDescriptor[] GetAnalogColumnDefinitions(LinkDirection direction)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
         ColumnDescriptor[] tmplItemCreators = new ColumnDescriptor[6];
 
@@ -52,7 +52,7 @@ public class AnalogModuleBase : LinkedModuleBase
     /// channels indexed from 0. Only the count, unit, terminal type and range values differ between
     /// device types.
     /// </summary>
-    protected override void CreateAnalogSignals()
+    protected override void CreateLinks()
     {
         AnalogInputChannel line;
         AnalogInputChannel slot;
@@ -181,7 +181,7 @@ public class DigitalModuleConfig : LinkedModuleBase
     /// Returns four columns whose width factors 0.6 + 0.18 + 0.16 + 0.06 sum to 1.0. As with the
     /// analog columns, the direction argument is not used.
     /// </summary>
-    public override ColumnDescriptor[] GetDigitalColumnDefinitions(LinkDirection direction)
+    public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
     {
         ColumnDescriptor[] tmplItemCreators = new ColumnDescriptor[4];
 
@@ -205,7 +205,7 @@ public class DigitalModuleConfig : LinkedModuleBase
     /// Every module type gets 16 debounced inputs except qualeliaMS_32_DI_24V, which gets 32. Any
     /// other modType, including unlisted ones, yields channels with indices 0 to 15.
     /// </summary>
-    protected override void CreateDigitalSignals()
+    protected override void CreateLinks()
     {
         SimpleTrigger term = null;
         DebouncedDigitalInput[] digital = null;

@@ -42,12 +42,12 @@ internal partial class AnalyzerGroup
 		return true;
 	}
 
-	public CycleStatistics2[] GetCycleStatistics()
+	public DeviceStatistics2[] GetCycleStatistics()
 	{
 		int i;
 		using (LockScope scope = new LockScope(syncRoot))
 		{
-			CycleStatistics2[] res = new CycleStatistics2[analyzers.Count];
+			DeviceStatistics2[] res = new DeviceStatistics2[analyzers.Count];
 			S7Analyzer analyzer;
 			for (i = 0; i < analyzers.Count ; ++i)
 			{
@@ -86,7 +86,7 @@ internal partial class AnalyzerGroup
 				try
 				{
 					object conn = State.Config;
-					TcpConfig tcpConn = conn as TcpConfig;
+					TcpConnectionParams tcpConn = conn as TcpConnectionParams;
 					if (tcpConn != null)
 					{
 						ConfigureDevice(State.DeviceNr, tcpConn);
@@ -94,7 +94,7 @@ internal partial class AnalyzerGroup
 					}
 					else 
 					{
-						ProtocolConfig pConn = conn as ProtocolConfig;
+						PccpConnectionParams pConn = conn as PccpConnectionParams;
 						if (pConn != null)
 						{
 							ConfigureDevice(State.DeviceNr, pConn);
@@ -354,9 +354,9 @@ internal partial class S7Analyzer
 		return analogOperands;            
 	}
 
-	public CycleStatistics2 GetStatistics()
+	public DeviceStatistics2 GetStatistics()
 	{
-		CycleStatistics2 res = new CycleStatistics2(device.GetName());
+		DeviceStatistics2 res = new DeviceStatistics2(device.GetName());
 		res.DeviceNr = deviceNr;
 		res.ReadErrors = readErrors;
 		res.ActCycle = (int) actCycle;

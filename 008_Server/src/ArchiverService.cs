@@ -57,7 +57,7 @@ internal class ArchiverService
 			qdrMan.ProcessSample(time);
 	}
 
-	public static bool ValidateLevel(ArchiverFileConfiguration config, BoardContainer ioConfig, IMessageSink messages, 
+	public static bool ValidateLevel(ArchiverFileConfiguration config, IoConfig ioConfig, IMessageSink messages, 
 		string levelName, List<Pair<string,string> > activeLevels, ref bool ok, List<string> compensatedPaths, ref bool ignorePath)
 	{
 		bool success = true;
@@ -650,7 +650,7 @@ internal class ArchiverService
 		return atLeastOneFieldsChanged;
 	}	
 
-	protected void CheckTriggerSignals(TriggerPoolConfiguration tpc, BoardContainer ioConfig, IMessageSink messages)
+	protected void CheckTriggerSignals(TriggerPoolConfiguration tpc, IoConfig ioConfig, IMessageSink messages)
 	{
 		foreach (qualelia.SignalId sid in tpc.Signals)
 		{

@@ -146,8 +146,8 @@ partial class CpuConnection2 : IDisposable
     protected DateTime discoveryStartedAt;
     protected int discoveryIndex;
     protected DateTime idleSince;
-    protected List<SignalEntry> requestSignals;
-    protected List<SignalEntry> responseSignals;
+    protected List<SignalEntry2> requestSignals;
+    protected List<SignalEntry2> responseSignals;
     protected int requestedSignalCount;
     protected bool stopAcked;
     protected bool stopPending;
@@ -366,7 +366,7 @@ partial class CpuConnection2 : IDisposable
         responseSignals.Clear();
     }
 
-    public void AddSignal(SignalEntry signal, bool isResponse)
+    public void AddSignal(SignalEntry2 signal, bool isResponse)
     {
         if (isResponse)
             responseSignals.Add(signal);
@@ -385,7 +385,7 @@ partial class CpuConnection2 : IDisposable
         bool disableAll = !(isConnected && isDiscoveryDone);
         for (int pass = 0; pass < 2; pass++)
         {
-            List<SignalEntry> list = pass == 0 ? requestSignals : responseSignals;
+            List<SignalEntry2> list = pass == 0 ? requestSignals : responseSignals;
             for (int i = 0; i < list.Count; i++)
             {
                 if (disableAll || list[i].GetErrorCode() != 0)
@@ -423,10 +423,10 @@ partial class CpuConnection2 : IDisposable
                 List<string> errors = new List<string>();
                 for (int pass = 0; pass < 2; pass++)
                 {
-                    List<SignalEntry> list = pass == 0 ? requestSignals : responseSignals;
+                    List<SignalEntry2> list = pass == 0 ? requestSignals : responseSignals;
                     for (int i = 0; i < list.Count; i++)
                     {
-                        SignalEntry entry = list[i];
+                        SignalEntry2 entry = list[i];
                         if (entry.GetErrorCode() != 0)
                             errors.Add(string.Format("{0} : {1}", ((HistoryVariable)entry).GetName(), SignalSourceItem.GetErrorText(entry.GetErrorCode())));
                     }
@@ -578,7 +578,7 @@ partial class CpuConnection2 : IDisposable
         }            
     }
 
-    protected int CompareSignals(SignalEntry sii1, SignalEntry sii2)
+    protected int CompareSignals(SignalEntry2 sii1, SignalEntry2 sii2)
     {
         int comp = sii1.GetOrderKey().CompareTo(sii2.GetOrderKey());
         if (comp == 0)

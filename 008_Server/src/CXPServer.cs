@@ -100,7 +100,7 @@ partial class AdvRequestHandler
         }
     }
 
-    public ISignalObject MapSignal(BoardContainer board, SignalDescriptor2 signal)
+    public ISignalObject MapSignal(IoConfig board, SignalDescriptor2 signal)
     {
         ISignalObject sobj = null;
         BoardItem item;
@@ -171,7 +171,7 @@ partial class AdvRequestHandler
         }
     }
 
-    private bool DataSourceConnected(BoardContainer board)
+    private bool DataSourceConnected(IoConfig board)
     {
         bool bOK;
 
@@ -239,7 +239,7 @@ partial class AdvRequestHandler
         return bStopped;
     }
 
-    private void RemoveMappedSignals(BoardContainer board)
+    private void RemoveMappedSignals(IoConfig board)
     {
         for (int i = board.GetItems().Count - 1; i >= 0; i--)
         {

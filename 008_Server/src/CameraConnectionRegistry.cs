@@ -11,7 +11,7 @@ internal class CameraConnectionRegistry
     settingsApplier = new AnalogSettingsApplier();
   }
 
-  public bool HasAnalogDevices(BoardContainer ioConfig)
+  public bool HasAnalogDevices(IoConfig ioConfig)
   {
     foreach (BoardItem modbase in ioConfig.GetModules())
     {

@@ -17,7 +17,7 @@ internal partial class CaptureManager
     m_statusLock = new object();
   }
 
-  public bool HasOnlineDevices(BoardContainer ioConfig)
+  public bool HasOnlineDevices(IoConfig ioConfig)
   {
     foreach (BoardItem modbase in ioConfig.GetModules())
     {

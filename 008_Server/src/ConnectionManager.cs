@@ -93,11 +93,11 @@ class ConnectionManager
     /// Gets the cycle statistics of all devices.
     /// </summary>
     /// <returns></returns>
-    public CycleStatistics[] GetStatistics()
+    public DeviceStatistics[] GetStatistics()
     {
         using (new LockScope(lock_object))
         {
-            CycleStatistics[] devinfo = new CycleStatistics[_devices.Count];
+            DeviceStatistics[] devinfo = new DeviceStatistics[_devices.Count];
 
             for (int len = 0; len < _devices.Count; ++len)
             {

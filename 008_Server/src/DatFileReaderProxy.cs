@@ -6,7 +6,7 @@ using System.Threading;
 
 using qualelia.IoConfiguration;
 
-internal class DatFileReaderProxy : MarshalByRefObject, qualelia.IPdaDatFileReader, IDisposable
+internal partial class DatFileReaderProxy : MarshalByRefObject, qualelia.IPdaDatFileReader, IDisposable
 {
 	protected ISponsor sponsor;
 	protected Thread workerThread;

@@ -701,7 +701,7 @@ internal partial class RecordingFile : IDisposable
         return channel;
     }
 
-    public VideoTriggerChannel AddVideoChannel(VideoTriggerChannelConfiguration configuration, BoardContainer boards, ChannelList list)
+    public VideoTriggerChannel AddVideoChannel(VideoTriggerChannelConfiguration configuration, IoConfig boards, ChannelList list)
     {
         VideoTriggerChannel channel = new VideoTriggerChannel(this, configuration, boards, list);
         channels.Add(channel);

@@ -184,9 +184,9 @@ partial class DeviceWorker
     /// Creates the cycle statistics.
     /// </summary>
     /// <returns></returns>
-    public CycleStatistics CreateStatistics()
+    public DeviceStatistics CreateStatistics()
     {
-        CycleStatistics _cycle_i = new CycleStatistics(device_.GetAddress());
+        DeviceStatistics _cycle_i = new DeviceStatistics(device_.GetAddress());
 
         _cycle_i.ReadErrors = read_errors;
         _cycle_i.ActCycle = (int)(double) cycle_ms;

@@ -1,4 +1,4 @@
-internal class ExportEntry
+internal partial class ExportEntry
 {
 	private qualelia.SignalId id;
 

@@ -5,7 +5,7 @@ using qualelia.Expressions.Data;
 
 internal partial class ExpressionChannelStore : IChannelDataStore
 {
-	protected BoardContainer source;
+	protected IoConfig source;
 
 	protected ChannelList signals;
 

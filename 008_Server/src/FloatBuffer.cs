@@ -1,4 +1,3 @@
-using qualeliaLogger.Connector;
 using System;
 using System.Runtime.InteropServices;
 

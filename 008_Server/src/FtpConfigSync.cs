@@ -7,7 +7,7 @@ using qualelia.Utility;
 	class FtpConfigSync
 	{
 		#region c-tors, d-tors
-		public FtpConfigSync(FtpProjectSettings cfg)
+		public FtpConfigSync(DaqServerConfig cfg)
 		{
             ftpConfig = cfg;
 		}
@@ -116,6 +116,6 @@ using qualelia.Utility;
 		#endregion
 
 		#region Datas
-		FtpProjectSettings ftpConfig = null;
+		DaqServerConfig ftpConfig = null;
 		#endregion
 	}

@@ -65,7 +65,7 @@ internal partial class HardwareAddressRegistry
     this.registryMonitor = (qualelia.Utility.RegistryMonitor) null;
   }
 
-  public static void AssignAddresses(BoardContainer container)
+  public static void AssignAddresses(IoConfig container)
   {
     if (HardwareAddressRegistry.addressMap == null)
       HardwareAddressRegistry.LoadAddressMap();

@@ -38,7 +38,7 @@ internal partial class HistoryCursor : IChannelIterator
 		}
 	}
 
-	public virtual DataType NativeDataType
+	public virtual qualelia.DataType NativeDataType
 	{
 		get
 		{

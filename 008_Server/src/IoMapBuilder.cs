@@ -13,7 +13,7 @@ internal class IoMapBuilder
 		channels = list;
 	}
 
-	public void BuildSignals(BoardContainer container)
+	public void BuildSignals(IoConfig container)
 	{
 		foreach (BoardItem current in (List<BoardItem>)container.GetItems())
 		{

@@ -92,7 +92,7 @@ partial class NetworkController
         return "??";
     }
 
-    public void DispatchEvent(BoardContainer param_map, ChannelList param_crib, IMessageSink param_altimeter)
+    public void DispatchEvent(IoConfig param_map, ChannelList param_crib, IMessageSink param_altimeter)
     {
         List<ControllerBase> _all = this.FindControllers(param_map, true, false);
 
@@ -119,9 +119,9 @@ partial class NetworkController
         }
     }
 
-    public bool CorrectPciInterruptLevels(IMessageSink param_context, BoardContainer param_param)
+    public bool CorrectPciInterruptLevels(IMessageSink param_context, IoConfig param_param)
     {
-        if (BoardContainer.Driver != null && BoardContainer.Driver.IsLoaded())
+        if (IoConfig.Driver != null && IoConfig.Driver.IsLoaded())
         {
             int _bus_nr = param_param.GetParameter("PCIInterruptBusNr").value;
             int _slot_nr = param_param.GetParameter("PCIInterruptSlotNr").value;
@@ -137,7 +137,7 @@ partial class NetworkController
                     PciInterfaceEntry _pci_entry = _entry as PciInterfaceEntry;
                     if (_pci_entry != null)
                     {
-                        BoardInterrupt _pci_board = new BoardInterrupt(_entry, BoardContainer.Driver.GetPciInfo(_entry.GetChannelInfo()));
+                        BoardInterrupt _pci_board = new BoardInterrupt(_entry, IoConfig.Driver.GetPciInfo(_entry.GetChannelInfo()));
                         _pci_boards.Add(_pci_board);
 
                         if (_pci_entry.GetBusNr() == _bus_nr && _pci_entry.GetSlotNr() == _slot_nr)
@@ -145,7 +145,7 @@ partial class NetworkController
                     }
                     else if (_entry.GetBoardType() == ResultCode.Cp1616)
                     {
-                        _cp1616_boards.Add(new BoardInterrupt(_entry, BoardContainer.Driver.GetPciInfo(_entry.GetChannelInfo())));
+                        _cp1616_boards.Add(new BoardInterrupt(_entry, IoConfig.Driver.GetPciInfo(_entry.GetChannelInfo())));
                     }
                 }
 

@@ -9,7 +9,7 @@ using qualelia.Utility;
 
 internal partial class NetworkWatchdog
 {
-	protected WatchdogConfig config;
+	protected TcpWatchdogSettings config;
 
 	protected Encoder encoder;
 
@@ -42,13 +42,13 @@ internal partial class NetworkWatchdog
 		encoder = encoding.GetEncoder();
 	}
 
-	public void SetConfig(WatchdogConfig newConfig)
+	public void SetConfig(TcpWatchdogSettings newConfig)
 	{
 		if (newConfig.Udp)
 		{
 			newConfig.ActiveNode = true;
 		}
-		WatchdogConfig current = config;
+		TcpWatchdogSettings current = config;
 		if (current == null || !current.a(newConfig))
 		{
 			StopWatchdog();
@@ -122,7 +122,7 @@ internal partial class NetworkWatchdog
 					{
 						activeSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 					}
-					WatchdogConfig current = config;
+					TcpWatchdogSettings current = config;
 					if (current.ActiveNode)
 					{
 						activeSocket.Connect(current.Address, current.PortNr);
@@ -270,7 +270,7 @@ internal partial class NetworkWatchdog
 			{
 				try
 				{
-					WatchdogConfig current = config;
+					TcpWatchdogSettings current = config;
 					udpClient = new UdpClient(current.Address, current.PortNr);
 				}
 				catch (Exception ex)

@@ -76,7 +76,7 @@ internal class OpcDiagnoseProvider : MarshalByRefObject, IOPCDiagnoseProvider2, 
 		host.Domain = userAccount.Domain;
 		host.UserName = userAccount.UserName;
 		host.Password = userAccount.Password;
-		hb hb = new hb(opcServerName, host, this);
+		OPCServerProxy hb = new OPCServerProxy(opcServerName, host, this);
 		hb.a(timeout);
 		using (new LockScope(syncRoot))
 		{
@@ -92,7 +92,7 @@ internal class OpcDiagnoseProvider : MarshalByRefObject, IOPCDiagnoseProvider2, 
 
 	public ISponsor Sponsor => sponsor;
 
-	public void RemoveConnection(hb connection)
+	public void RemoveConnection(OPCServerProxy connection)
 	{
 		using (new LockScope(syncRoot))
 		{

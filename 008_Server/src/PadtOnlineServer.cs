@@ -491,7 +491,7 @@ internal class PadtOnlineFacade
 	{
 	}
 
-	public Boolean TryRead( BoardContainer boards, ChannelList channels )
+	public Boolean TryRead( IoConfig boards, ChannelList channels )
 	{
 		PcsOnlineSession tmp = session;
 		if( tmp != null )

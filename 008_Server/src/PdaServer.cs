@@ -35,7 +35,7 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 	private string machineName;
 	private UnmanagedDeviceHandle deviceHandle;
 
-	private BoardContainer boards;
+	private IoConfig boards;
 	private ApplyContext applyContext;
 	private ArchiverService archiver;
 	private TimeBounds timeBounds;
@@ -111,8 +111,7 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 			technologies.LoadDrivers();
 
 			technologies.InitializeDrivers();
-			BoardContainer.Context = applyContext;
-			boards.Keys = ApplyContext.GetKeys();
+			global::IoConfig.Context = applyContext;
 		}
 		catch (Exception e)
 		{
@@ -125,6 +124,7 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 		TechnoManager manager = new TechnoManager();
 		technoManager = manager;
 		manager.Configure(boards.TechnoConfig, null);
+		CreateSubsystems();
 	}
 
 	public void Shutdown()
@@ -147,7 +147,7 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 		return Connect(keepAlive, ref clientName, liteMode, version, null, null);
 	}
 
-	public virtual IFileDownload DownloadInstaller(ref string fileName, ref long fileSize)
+	public virtual IFileDownload DownloadInstaller(out string fileName, out long fileSize)
 	{
 		string text = AppPaths.GetPath("installer");
 		if (!Directory.Exists(text))
@@ -229,7 +229,7 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 	{
 		if (!Monitor.TryEnter(ioConfigLock))
 		{
-			qualeliaLogger.Log(qualeliaMessageType.Warning, ResourceText.GetFormatted1("ErrMeasurementAlreadyStarting", "Remote config"));
+			qualeliaLogger.Log(Level.Warning, ResourceText.GetFormatted1("ErrMeasurementAlreadyStarting", "Remote config"));
 			return false;
 		}
 		bool result;
@@ -255,14 +255,14 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 				StopAcquisition("Remote config");
 				if (extension == ".io")
 				{
-					boards = BoardContainer.LoadFrom(projectName);
+					boards = global::IoConfig.LoadFromFile(projectName);
 					ValidationLog log = new ValidationLog(null);
 					ApplyIoConfiguration(ref boards, true, log);
 					log.Close();
 				}
 				else
 				{
-					boards.Load(projectName, false);
+					boards.ImportFile(projectName, false);
 				}
 				ServerConfiguration.Save(boards);
 				result = StartMeasurement("Remote config");
@@ -279,7 +279,7 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 	{
 		if (!Monitor.TryEnter(ioConfigLock))
 		{
-			qualeliaLogger.Log(qualeliaMessageType.Warning, ResourceText.GetFormatted1("ErrMeasurementAlreadyStarting", "Remote config"));
+			qualeliaLogger.Log(Level.Warning, ResourceText.GetFormatted1("ErrMeasurementAlreadyStarting", "Remote config"));
 			return false;
 		}
 		bool result;
@@ -288,7 +288,7 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 			Directory.CreateDirectory(Path.GetDirectoryName(ioConfig));
 			if (Path.GetExtension(ioConfig) == ".io")
 			{
-				result = boards.SaveIo(ioConfig, false);
+				result = boards.SaveToFile(ioConfig, false);
 			}
 			else
 			{
@@ -320,16 +320,16 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 			return applyContext;
 		}
 	}
-	internal BoardContainer Boards
+	internal IoConfig Boards
 	{
 		get
 		{
 			return boards;
 		}
 	}
-	internal BoardContainer CreateDefaultConfiguration()
+	internal IoConfig CreateDefaultConfiguration()
 	{
-		var container = new BoardContainer();
+		var container = new IoConfig();
 		container.ApplyLicense(deviceHandle.CreateSnapshot());
 		container.Keys = ApplyContext.GetKeys();
 		container.SetEditable(!IsRunning());
@@ -732,131 +732,131 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 			{
 				if (*(ptr + 114) != 0)
 				{
-					((ConfigEntry)hashtable["TCPIPModbus"]).value = 1;
+					((SettingEntry)hashtable["TCPIPModbus"]).value = 1;
 				}
 				else
 				{
-					((ConfigEntry)hashtable["TCPIPModbus"]).value = 0;
+					((SettingEntry)hashtable["TCPIPModbus"]).value = 0;
 				}
 				if (*(ptr + 115) != 0)
 				{
-					((ConfigEntry)hashtable["TCPIPVIP"]).value = 1;
+					((SettingEntry)hashtable["TCPIPVIP"]).value = 1;
 				}
 				else
 				{
-					((ConfigEntry)hashtable["TCPIPVIP"]).value = 0;
+					((SettingEntry)hashtable["TCPIPVIP"]).value = 0;
 				}
 				if (*(ptr + 100) != 0)
 				{
-					((ConfigEntry)hashtable["TCPIPSISTEAM_BUS"]).value = 1;
+					((SettingEntry)hashtable["TCPIPSISTEAM_BUS"]).value = 1;
 				}
 				else
 				{
-					((ConfigEntry)hashtable["TCPIPSISTEAM_BUS"]).value = 0;
+					((SettingEntry)hashtable["TCPIPSISTEAM_BUS"]).value = 0;
 				}
 				if (*(ptr + 103) != 0)
 				{
-					((ConfigEntry)hashtable["TCPIPQualeliaLogic"]).value = 1;
+					((SettingEntry)hashtable["TCPIPQualeliaLogic"]).value = 1;
 				}
 				else
 				{
-					((ConfigEntry)hashtable["TCPIPQualeliaLogic"]).value = 0;
+					((SettingEntry)hashtable["TCPIPQualeliaLogic"]).value = 0;
 				}
 				if (*(ptr + 113) != 0)
 				{
-					((ConfigEntry)hashtable["PCMCIA_F"]).value = 1;
+					((SettingEntry)hashtable["PCMCIA_F"]).value = 1;
 				}
 				else
 				{
-					((ConfigEntry)hashtable["PCMCIA_F"]).value = 0;
+					((SettingEntry)hashtable["PCMCIA_F"]).value = 0;
 				}
 				if (*(ptr + 131) != 0)
 				{
-					((ConfigEntry)hashtable["EthernetIP"]).value = 1;
+					((SettingEntry)hashtable["EthernetIP"]).value = 1;
 				}
 				else
 				{
-					((ConfigEntry)hashtable["EthernetIP"]).value = 0;
+					((SettingEntry)hashtable["EthernetIP"]).value = 0;
 				}
 				if (*(ptr + 107) != 0)
 				{
-					((ConfigEntry)hashtable["RawEther"]).value = 1;
+					((SettingEntry)hashtable["RawEther"]).value = 1;
 				}
 				else
 				{
-					((ConfigEntry)hashtable["RawEther"]).value = 0;
+					((SettingEntry)hashtable["RawEther"]).value = 0;
 				}
 				if (*(ptr + 142) != 0)
 				{
-					((ConfigEntry)hashtable["qualeliaCapture"]).value = 1;
+					((SettingEntry)hashtable["qualeliaCapture"]).value = 1;
 				}
 				else
 				{
-					((ConfigEntry)hashtable["qualeliaCapture"]).value = 0;
+					((SettingEntry)hashtable["qualeliaCapture"]).value = 0;
 				}
 				if (*(ptr + 139) != 0)
 				{
-					((ConfigEntry)hashtable["EGD"]).value = 1;
+					((SettingEntry)hashtable["EGD"]).value = 1;
 				}
 				else
 				{
-					((ConfigEntry)hashtable["EGD"]).value = 0;
+					((SettingEntry)hashtable["EGD"]).value = 0;
 				}
 				if (*(ptr + 125) != 0)
 				{
-					((ConfigEntry)hashtable["qualeliaCaptureCAM"]).value = 1;
+					((SettingEntry)hashtable["qualeliaCaptureCAM"]).value = 1;
 				}
 				else
 				{
-					((ConfigEntry)hashtable["qualeliaCaptureCAM"]).value = 0;
+					((SettingEntry)hashtable["qualeliaCaptureCAM"]).value = 0;
 				}
 				if (*(ptr + 124) != 0)
 				{
-					((ConfigEntry)hashtable["GENUDP"]).value = 1;
+					((SettingEntry)hashtable["GENUDP"]).value = 1;
 				}
 				else
 				{
-					((ConfigEntry)hashtable["GENUDP"]).value = 0;
+					((SettingEntry)hashtable["GENUDP"]).value = 0;
 				}
 				if (*(ptr + 123) != 0)
 				{
-					((ConfigEntry)hashtable["S7TCPIP"]).value = 1;
+					((SettingEntry)hashtable["S7TCPIP"]).value = 1;
 				}
 				else
 				{
-					((ConfigEntry)hashtable["S7TCPIP"]).value = 0;
+					((SettingEntry)hashtable["S7TCPIP"]).value = 0;
 				}
 				if (*(ptr + 122) != 0)
 				{
-					((ConfigEntry)hashtable["GCOM"]).value = 1;
+					((SettingEntry)hashtable["GCOM"]).value = 1;
 				}
 				else
 				{
-					((ConfigEntry)hashtable["GCOM"]).value = 0;
+					((SettingEntry)hashtable["GCOM"]).value = 0;
 				}
 				if (*(ptr + 153) != 0)
 				{
-					((ConfigEntry)hashtable["ANX_DCSNET"]).value = 1;
+					((SettingEntry)hashtable["ANX_DCSNET"]).value = 1;
 				}
 				else
 				{
-					((ConfigEntry)hashtable["ANX_DCSNET"]).value = 0;
+					((SettingEntry)hashtable["ANX_DCSNET"]).value = 0;
 				}
 				if (*(ptr + 155) != 0)
 				{
-					((ConfigEntry)hashtable["GENTCP"]).value = 1;
+					((SettingEntry)hashtable["GENTCP"]).value = 1;
 				}
 				else
 				{
-					((ConfigEntry)hashtable["GENTCP"]).value = 0;
+					((SettingEntry)hashtable["GENTCP"]).value = 0;
 				}
 				if (*(ptr + 156) != 0)
 				{
-					((ConfigEntry)hashtable["TDCTCPIP"]).value = 1;
+					((SettingEntry)hashtable["TDCTCPIP"]).value = 1;
 				}
 				else
 				{
-					((ConfigEntry)hashtable["TDCTCPIP"]).value = 0;
+					((SettingEntry)hashtable["TDCTCPIP"]).value = 0;
 				}
 			}
 		}

@@ -43,7 +43,7 @@ public partial class PdaServer2 : MarshalByRefObject, ISponsor, IPdaServerManage
 
 	private OpcDiagnoseProvider opcDiagnoseProvider;
 
-	private a9g ioDataProvider;
+	private ServerIoDataProvider ioDataProvider;
 
 	private int sequence;
 
@@ -234,33 +234,33 @@ public partial class PdaServer2 : MarshalByRefObject, ISponsor, IPdaServerManage
 
 	public virtual bool SetNewIOConfiguration(ref string newConfig, IValidateCallback cb)
 	{
-		BoardContainer container = BoardContainer.f(newConfig);
+		IoConfig container = IoConfig.FromXmlString(newConfig);
 		IAcqIoConfig newConfig2 = container;
 		bool result = SetNewIOConfiguration(ref newConfig2, cb);
-		newConfig = container.am();
+		newConfig = container.ToXmlString();
 		return result;
 	}
 
 	public virtual bool ValidateIOConfiguration(ref string newConfig, bool bLoading, IValidateCallback cb)
 	{
-		BoardContainer container = BoardContainer.f(newConfig);
+		IoConfig container = IoConfig.FromXmlString(newConfig);
 		IAcqIoConfig newConfig2 = container;
 		bool result = ValidateIOConfiguration(ref newConfig2, bLoading, cb);
-		newConfig = container.am();
+		newConfig = container.ToXmlString();
 		return result;
 	}
 
 	public virtual void AutoDetectOnInterface(ref string config, int itfId)
 	{
-		BoardContainer container = BoardContainer.f(config);
+		IoConfig container = IoConfig.FromXmlString(config);
 		IAcqIoConfig newConfig = container;
 		AutoDetectOnInterface(ref newConfig, itfId);
-		config = container.am();
+		config = container.ToXmlString();
 	}
 
 	public virtual void DeleteIoDataProvider()
 	{
-		a9g provider = this.ioDataProvider;
+		ServerIoDataProvider provider = this.ioDataProvider;
 		if (provider != null)
 		{
 			provider.Dispose();
@@ -380,7 +380,7 @@ public partial class PdaServer2 : MarshalByRefObject, ISponsor, IPdaServerManage
 
 	public virtual string AutoDetectIOConfigurationXml()
 	{
-		return (AutoDetectIOConfiguration() as BoardContainer).am();
+		return (AutoDetectIOConfiguration() as IoConfig).ToXmlString();
 	}
 
 	public virtual bool SetNewArchiverConfiguration(ref string newConfig, IValidateCallback cb)

@@ -6,7 +6,7 @@ using qualelia;
 internal class PlaybackSession
 {
     protected List<IBlockProcessor> channels;
-    protected BoardContainer settings;
+    protected IoConfig settings;
     protected IMessageSink playbackDevice;
     protected Exception lastError;
     protected long start;

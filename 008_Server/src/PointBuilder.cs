@@ -9,14 +9,14 @@ internal class PointBuilder
         _ids = new List<IPointOperation>();
     }
     
-    public unsafe void Build(BoardContainer ma)
+    public unsafe void Build(IoConfig ma)
     {
         _ids.Clear();
 
         if (ma.ac() != default(StatusCode))
         {
             // HW memory config pointer
-            MemoryHeader* c = (MemoryHeader*)BoardContainer.a.a;
+            MemoryHeader* c = (MemoryHeader*)IoConfig.a.a;
 
             // Variable array pointer
             int variableArray = c->varArray;

@@ -17,7 +17,7 @@ internal class ProjectLoader
     return args != null && ThreadPool.QueueUserWorkItem(new WaitCallback(this.LoadProject), (object) args);
   }
 
-  public string DownloadProjectIni(FtpProjectSettings settings)
+  public string DownloadProjectIni(DaqServerConfig settings)
   {
     if (settings == null)
       return "";
@@ -55,13 +55,13 @@ internal class ProjectLoader
   private void LoadProject(object state)
   {
     qualelia.XPactLoadProjectArgs xpactLoadProjectArgs = (qualelia.XPactLoadProjectArgs) state;
-    XPactProject source = (XPactProject) xpactLoadProjectArgs.Project;
+    ProjectData source = (ProjectData) xpactLoadProjectArgs.Project;
     qualelia.IXPactProgressReporter progress = xpactLoadProjectArgs.Progress;
     bool flag1 = false;
     try
     {
-      List<Configuration> configurations1 = source.Configurations;
-      source.Configurations = new List<Configuration>(configurations1.Count);
+      List<ProjectConfiguration> configurations1 = source.Configurations;
+      source.Configurations = new List<ProjectConfiguration>(configurations1.Count);
       ProgressTracker tracker = new ProgressTracker(progress);
       tracker.ReportStep(ResourceText.GetString("XPactOpeningProject"), 5f);
       flag1 = this.ConnectShares(source);
@@ -77,7 +77,7 @@ internal class ProjectLoader
         while (resultSet.MoveNext())
         {
           string b1 = resultSet.GetString(1);
-          Configuration configuration = (Configuration) null;
+          ProjectConfiguration configuration = (ProjectConfiguration) null;
           for (int index = 0; index < configurations1.Count; ++index)
           {
             if (configurations1[index].Name == b1)
@@ -89,7 +89,7 @@ internal class ProjectLoader
           if (configuration != null)
             configuration.Boards.Clear();
           else
-            configuration = new Configuration(b1);
+            configuration = new ProjectConfiguration(b1);
           source.Configurations.Add(configuration);
           DeviceRecord record = new DeviceRecord(configuration, resultSet.GetInt(0));
           record.LoadResources(db);
@@ -149,7 +149,7 @@ internal class ProjectLoader
     }
   }
 
-  private bool ConnectShares(XPactProject project)
+  private bool ConnectShares(ProjectData project)
   {
     if (!project.ProjectDb.StartsWith("\\\\") && !project.HardwareDb.StartsWith("\\\\"))
       return false;
@@ -172,7 +172,7 @@ internal class ProjectLoader
     return true;
   }
 
-  private void DisconnectShares(XPactProject project)
+  private void DisconnectShares(ProjectData project)
   {
     List<string> stringList = new List<string>();
     if (project.ProjectDb.StartsWith("\\\\"))
@@ -187,7 +187,7 @@ internal class ProjectLoader
       Shares.DisconnectFromComputer(stringList[index], false);
   }
 
-  private void RemoveXPactBoards(BoardContainer container)
+  private void RemoveXPactBoards(IoConfig container)
   {
     for (int index = ((List<BoardItem>) container.GetBoards()).Count - 1; index >= 0; --index)
     {
@@ -197,7 +197,7 @@ internal class ProjectLoader
     }
   }
 
-  private bool IsConfigurationInUse(Configuration configuration, List<ConfigurationEntry> entries, bool skipMemory)
+  private bool IsConfigurationInUse(ProjectConfiguration configuration, List<ConfigurationEntry> entries, bool skipMemory)
   {
     for (int index = 0; index < entries.Count; ++index)
     {

@@ -1,4 +1,3 @@
-using qualeliaLogger.Connector;
 using System;
 
 internal partial class RecordBuffer5 : IThresholdMonitor

@@ -174,7 +174,7 @@ partial class RequestContext
     /// that owns the signal's cell. Transmit signals are passed false and receive signals true.
     /// Returns true if at least one signal was assigned.
     /// </summary>
-    private bool AssignSignals(BoardContainer container)
+    private bool AssignSignals(IoConfig container)
     {
         using (new LockScope(this.syncRoot))
         {
@@ -253,7 +253,7 @@ partial class RequestContext
     /// Walks backwards so that removing an item does not shift the items still to be visited. It
     /// takes no lock itself and relies on the caller, AssignSignals, to hold syncRoot.
     /// </summary>
-    private void RemoveMappedSignals(BoardContainer container)
+    private void RemoveMappedSignals(IoConfig container)
     {
         for (int i = container.GetItems().Count - 1; i >= 0; i--)
         {
@@ -271,7 +271,7 @@ partial class RequestContext
     /// that pass and calls AssignSlots in that order, so the shared list keeps the
     /// CreateConnections order that GetSignal depends on.
     /// </summary>
-    private void MapSignals(BoardContainer container)
+    private void MapSignals(IoConfig container)
     {
         using (new LockScope(this.syncRoot))
         {

@@ -2,7 +2,7 @@ using System;
 
 // base for run-length encoded sample buffers
 // implemented by real, bool and int64 buffers
-internal abstract class RleSeriesBase : ITimeRangeExporter
+internal abstract partial class RleSeriesBase : ITimeRangeExporter
 {
   protected int interval;
   protected long startTime;

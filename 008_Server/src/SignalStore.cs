@@ -5,7 +5,7 @@ using System.Threading;
 using qualelia;
 using qualelia.Logging;
 
-internal class SignalStore
+internal partial class SignalStore
 {
 	protected Hashtable signalTable;
 

@@ -3,7 +3,7 @@
  */
 using System;
 
-internal class SnapshotBuilder : DeviceSnapshot
+internal partial class SnapshotBuilder : DeviceSnapshot
 {
     public SnapshotBuilder()
     {

@@ -70,7 +70,7 @@ internal partial class VideoTriggerChannel : ITransportControl
 	protected string ShortName;
 	protected string CameraCode;
 
-	public VideoTriggerChannel(RecordingFile context, VideoTriggerChannelConfiguration configuration, BoardContainer boards, ChannelList channels)
+	public VideoTriggerChannel(RecordingFile context, VideoTriggerChannelConfiguration configuration, IoConfig boards, ChannelList channels)
 	{
 		Context = context;
 		Configuration = configuration;

@@ -1,6 +1,6 @@
 using System.Collections;
 
-internal class StoreEntry
+internal partial class StoreEntry
 {
 	public qualelia.SignalId Signal;
 

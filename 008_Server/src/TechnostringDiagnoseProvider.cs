@@ -5,7 +5,7 @@ using qualelia.Logging;
 using qualelia.Server;
 using qualelia.Server.Diagnose;
 
-internal class TechnostringDiagnoseProvider : MarshalByRefObject, ITechnostringDiagnoseProvider
+internal partial class TechnostringDiagnoseProvider : MarshalByRefObject, ITechnostringDiagnoseProvider
 {
 	protected PdaServer2 server;
 

@@ -35,7 +35,7 @@ internal class TriggerScanner : IEventSink
 
 	public int MaxCommentLength => maxCommentLength;
 
-	public TriggerScanner(TriggerPoolConfiguration configuration, BoardContainer boards, ChannelList signals)
+	public TriggerScanner(TriggerPoolConfiguration configuration, IoConfig boards, ChannelList signals)
 	{
 		edgeTrigger = !configuration.LevelTrigger;
 		step = int.MaxValue;

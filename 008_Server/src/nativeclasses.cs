@@ -9,7 +9,7 @@ using qualelia.IoConfiguration;
 internal class DeviceRecord
 {
     public int Index;
-    private Configuration configuration;
+    private ProjectConfiguration configuration;
     private ResultSet resultSet;
     private static BoardModel[] boardModels = new BoardModel[]
     {
@@ -28,7 +28,7 @@ internal class DeviceRecord
     /// <summary>
     /// Constructor. 
     /// </summary>
-    public DeviceRecord(Configuration config, int index)
+    public DeviceRecord(ProjectConfiguration config, int index)
     {
         configuration = config;
         Index = index;

@@ -296,7 +296,12 @@ namespace qualelia
     ArchiverStarted = 0x1,
     ArchiverStopped = 0x2,
     ConfigChanged = 0x4,
-    All = 0x7
+    All = 0x7,
+
+    // names used by the server (008)
+    Started = ArchiverStarted,
+    Stopped = ArchiverStopped,
+    ConfigurationChanged = ConfigChanged
   }
 
   /// <summary>
@@ -610,6 +615,16 @@ namespace qualelia
     PartialDiscovered_NotInToc,
     Discovered_InToc,
     Discovered_NotInToc,
+
+    // names used by the server (008)
+    Ready = Discovered_InToc,
+    Discovering = PartialDiscovered_InToc,
+    Connected = Connected_InToc,
+    Disconnected = Disconnected_InToc,
+    ReadyInactive = Discovered_NotInToc,
+    DiscoveringInactive = PartialDiscovered_NotInToc,
+    ConnectedInactive = Connected_NotInToc,
+    DisconnectedInactive = Disconnected_NotInToc
   };
 
   [Serializable]
@@ -621,7 +636,16 @@ namespace qualelia
     Discovered,
     Requesting,
     RequestOK,
-    RequestError
+    RequestError,
+
+    // names used by the server (008)
+    NoSignals = Inactive,
+    NotConnected = Disconnected,
+    NotDiscovered = Discovering,
+    Ready = Discovered,
+    Running = Requesting,
+    Finished = RequestOK,
+    Failed = RequestError
   };
 
   [Serializable]
@@ -631,7 +655,12 @@ namespace qualelia
 
     DisableInvalidAndContinue,
 
-    Abort
+    Abort,
+
+    // names used by the server (008)
+    IgnoreError = Continue,
+    ErrorDisableSignals = DisableInvalidAndContinue,
+    ErrorCancel = Abort
   }
 
 
@@ -1084,7 +1113,16 @@ namespace qualelia
     MessageLogged = 0x8,
     AutoRestart = 0x10,
     ProjectChanged = 0x20,
-    All = 0x3f
+    All = 0x3f,
+
+    // names used by the server (008)
+    ServerStarted = Start,
+    ServerStopped = Stop,
+    ServerEvent = Shutdown,
+    AutoRestartStatusChanged = AutoRestart,
+    ProjectNameChanged = ProjectChanged,
+    CurrentSessionEndTimeChanged = 0x40,
+    CurrentSessionEndTimeChangedNoWarning = 0x80
   }
 
   /// <summary>

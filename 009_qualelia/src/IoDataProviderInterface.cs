@@ -95,7 +95,22 @@ namespace qualelia
 
     dtSCount4,
 
-    dtSCount8
+    dtSCount8,
+
+    // names used by the expression engine (004) and the server (008)
+    Analog = dtFloat,
+    Digital = dtBool,
+    Boolean = dtBool,
+    qualeliaFloat = dtFloat,
+    qualeliaBit = dtBool,
+    qualeliaFixedPoint = dtInt16,
+    qualeliaInt24 = dtInt24,
+    dtShort = dtInt16,
+    dtUshort = dtUInt16,
+    dtInt = dtInt32,
+    dtUint = dtUInt32,
+    LONGINT = dtInt64,
+    dtMoms = dtSCount8 + 1
   }
 
   [Serializable]
@@ -107,6 +122,14 @@ namespace qualelia
 
     Warning,
 
-    Error
+    Error,
+
+    // names used by the server (008)
+    Information = Info,
+    Informational = Info,
+    MsgInfo = Info,
+    MsgWarning = Warning,
+    MsgError = Error,
+    MsgOk = Error + 1
   }
 }

@@ -68,7 +68,7 @@ namespace qualelia.View.FFT
 				{
 					// add to the appropriate list
 					this.axes.Add(factorAxes[i]);
-					if (layManager.GetBasePos(this.factorAxes[i].Layout.Position) == Position.TOP_LEFT)
+					if (layManager.GetBasePos(this.factorAxes[i].Layout.Position) == Position.TopLeft)
 					{
 						this.topLeftAxes.Add(this.factorAxes[i]);
 					}
@@ -82,7 +82,7 @@ namespace qualelia.View.FFT
 			{
 				// add to the appropriate list
 				this.axes.Add(this.baseAxis);
-				if (layManager.GetBasePos(this.baseAxis.Layout.Position) == Position.TOP_LEFT)
+				if (layManager.GetBasePos(this.baseAxis.Layout.Position) == Position.TopLeft)
 				{
 					this.topLeftAxes.Add(this.baseAxis);
 				}
@@ -93,7 +93,7 @@ namespace qualelia.View.FFT
 			}
 			// add the tick axis, which is guaranteed to be present
 			this.axes.Add(this.tickAxis);
-			if (layManager.GetBasePos(this.tickAxis.Layout.Position) == Position.TOP_LEFT)
+			if (layManager.GetBasePos(this.tickAxis.Layout.Position) == Position.TopLeft)
 			{
 				this.topLeftAxes.Add(this.tickAxis);
 			}
@@ -152,7 +152,7 @@ namespace qualelia.View.FFT
 				this.UpdateAxisLists();
 				this.axesChanged = false;
 			}
-			if (axis.Layout.Position == Position.TOP_LEFT)
+			if (axis.Layout.Position == Position.TopLeft)
 			{
 				return this.TopLeftAxes.FindAll(delegate(Axis a) { return a.Control.Visible;	} ).Count == 1;
 			}
@@ -334,7 +334,7 @@ namespace qualelia.View.FFT
 				}
 			}
 			// only a linear scale starts at frequency 0, a log scale can't cope with 0
-			if (scale.Type == ScaleDoubleType.Linear)
+			if (scale.Type == ScaleType.Linear)
 			{
 				min = 0;
 			}

@@ -5,7 +5,6 @@ using System.Xml;
 
 using qualelia.FFT.Managed;
 using qualelia.Client;
-using qualelia.DA;
 using qualelia.Logging;
 using qualelia.Client.Data;
 
@@ -142,7 +141,7 @@ namespace qualelia.View.FFT
       foreach (Curve curve in curves)
       {
         channels.Add(curve.DataId);
-        if (manager.General.inputMode != FFTInputMode.Standard)
+        if (manager.General.inputMode != FFTInputMode.Time)
           channels.Add(curve.AdvanceId);
       }
     }
@@ -491,7 +490,7 @@ namespace qualelia.View.FFT
 			IChannelInfo[] infos = manager.View.Provider.AddReferences(dataIds.ToArray());
 			for (int i = 0; i < dataIds.Count && i < infos.Length; i++)
 				curves[i].DataChannel = infos[i];
-			if (manager.General.inputMode != FFTInputMode.Standard)
+			if (manager.General.inputMode != FFTInputMode.Time)
 			{
 				// add all advance channels
 				infos = manager.View.Provider.AddReferences(advanceIds.ToArray());

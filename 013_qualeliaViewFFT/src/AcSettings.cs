@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using qualelia.Utility;
 using qualelia.FFT.Managed;
-using qualelia.Processing;
 using qualelia.View.Utility;
 
 namespace qualelia.View.FFT

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Xml;
 
 using qualelia.Utility;
-using qualelia.Plugins;
 using qualelia.Client;
 using qualelia.Client.Data;
 using qualelia.View.Utility;
@@ -67,7 +66,7 @@ namespace qualelia.View.FFT
     {
       get
       {
-        if (inputMode != FFTInputMode.Standard)
+        if (inputMode != FFTInputMode.Time)
           return "1/" + lengthUnit;
         else
           return Properties.Resources.Hz;

@@ -9,7 +9,7 @@ namespace qualelia.View.FFT
     ///   Base control for axis displays.
     /// </summary>
     [ToolboxItem(false)]
-    abstract class AxisControl : Utility.CustomPrintControlChild, IMouseWheelHandler
+    abstract class AxisControl : qualelia.View.Utility.CustomPrintControlChild, IMouseWheelHandler
     {
         #region " Data what else "
 

@@ -27,9 +27,9 @@ namespace qualelia.View.FFT
         public void LoadFromRegistry()
         {
             Profiler prof = ViewPlugin.Profiler;
-            notation = (Notation)prof.ReadProfileInt(section, "notation", (int)Notation.Normal);
-            prefPosition = (Position)prof.ReadProfileInt(section, "position", (int)Position.MiddleOrBelowLeft);
-            mode = (ScalingMode)prof.ReadProfileInt(section, "mode", (int)ScalingMode.Fixed);
+            notation = (Notation)prof.ReadProfileInt(section, "notation", (int)Notation.Standard);
+            prefPosition = (Position)prof.ReadProfileInt(section, "position", (int)Position.TopLeft);
+            mode = (ScalingMode)prof.ReadProfileInt(section, "mode", (int)ScalingMode.Manual);
             min = prof.ReadProfileDouble(section, "min", DEF_MIN);
             max = prof.ReadProfileDouble(section, "max", DEF_MAX);
         }
@@ -122,10 +122,10 @@ namespace qualelia.View.FFT
                 }
             }
 
-            if (mode != s.mode || ((mode == ScalingMode.Fixed) && (s.min != scale.Min || s.max != scale.Max)))
+            if (mode != s.mode || ((mode == ScalingMode.Manual) && (s.min != scale.Min || s.max != scale.Max)))
             {
                 mode = s.mode;
-                if (mode == ScalingMode.Fixed)
+                if (mode == ScalingMode.Manual)
                     scale.SetRange(s.min, s.max);
                 else DynAutoScale(DateTime.Now.Ticks);
 
@@ -164,7 +164,7 @@ namespace qualelia.View.FFT
 
         public override bool AllowMouseEvents()
         {
-            return (mode == ScalingMode.Fixed) || IsZoomed();
+            return (mode == ScalingMode.Manual) || IsZoomed();
         }
 
         public override bool AutoScale()
@@ -191,7 +191,7 @@ namespace qualelia.View.FFT
             AxisValue av = new AxisValue(manager, 0);
             av.scale = ScaleDouble.Create(ScaleType.Linear, double.MinValue, double.MaxValue, s.min, s.max);
             av.mode = s.mode;
-            if (s.mode == ScalingMode.Fixed)
+            if (s.mode == ScalingMode.Manual)
                 av.firstDynScale = false;
             av.layout.Notation = s.notation;
             av.layout.Position = s.prefPosition;
@@ -233,7 +233,7 @@ namespace qualelia.View.FFT
                 return AutoScale();
             }
 
-            if (mode == ScalingMode.Fixed)
+            if (mode == ScalingMode.Manual)
                 return false;
 
             double prevMin = scale.Min;

@@ -31,8 +31,8 @@ namespace qualelia.View.FFT
         {
             Profiler prof = ViewPlugin.Profiler;
             unit = prof.ReadProfileString(section, "unit", "");
-            notation = (Notation)prof.ReadProfileInt(section, "notation", (int)Notation.Normal);
-            position = (Position)prof.ReadProfileInt(section, "position", (int)Position.OnTopOrRight);
+            notation = (Notation)prof.ReadProfileInt(section, "notation", (int)Notation.Standard);
+            position = (Position)prof.ReadProfileInt(section, "position", (int)Position.BottomRight);
         }
 
         public void SaveToRegistry()

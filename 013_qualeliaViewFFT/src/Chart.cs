@@ -62,18 +62,18 @@ namespace qualelia.View.FFT
 			pBackRight = pBack + new Size(bounds.Width, 0);
 			pFrontRight = pFront + new Size(bounds.Width, 0);
 
-			if (lm.PerspVerPos == Position.Left)
+			if (lm.PerspVerPos == Position.TopLeft)
 				pBackFar.X += bounds.Width;
-			if (lm.PerspVerPos == Position.Left)
+			if (lm.PerspVerPos == Position.TopLeft)
 				pFrontFar.X += bounds.Width;
-			if (lm.PerspVerPos != Position.Left)
+			if (lm.PerspVerPos != Position.TopLeft)
 				pFrontClose.X += bounds.Width;
 
-			if (lm.PerspHorPos == Position.Left)
+			if (lm.PerspHorPos == Position.TopLeft)
 				pBackFar.Y += bounds.Height;
-			if (lm.PerspHorPos == Position.Left)
+			if (lm.PerspHorPos == Position.TopLeft)
 				pFrontFar.Y += bounds.Height;
-			if (lm.PerspHorPos != Position.Left)
+			if (lm.PerspHorPos != Position.TopLeft)
 				pFrontClose.Y += bounds.Height;
 
 			if (lm.PerspHorPos == lm.PerspVerPos)
@@ -120,10 +120,10 @@ namespace qualelia.View.FFT
 					Position perspHorPos = lm.PerspHorPos;
 					Position perspVerPos = lm.PerspVerPos;
 
-					int nearBackX = perspVerPos == Position.Left ? pBack.X : pBack.X + planeSize.Width;
-					int nearBackY = perspHorPos == Position.Left ? pBack.Y : pBack.Y + planeSize.Height;
-					int nearFrontX = perspVerPos == Position.Left ? pFront.X : pFront.X + planeSize.Width;
-					int nearFrontY = perspHorPos == Position.Left ? pFront.Y : pFront.Y + planeSize.Height;
+					int nearBackX = perspVerPos == Position.TopLeft ? pBack.X : pBack.X + planeSize.Width;
+					int nearBackY = perspHorPos == Position.TopLeft ? pBack.Y : pBack.Y + planeSize.Height;
+					int nearFrontX = perspVerPos == Position.TopLeft ? pFront.X : pFront.X + planeSize.Width;
+					int nearFrontY = perspHorPos == Position.TopLeft ? pFront.Y : pFront.Y + planeSize.Height;
 
 					foreach (DoubleTick tick in verTickList.ticks)
 						gfx.DrawLine(gridPen, nearFrontX, pFront.Y + tick.pos, nearBackX, pBack.Y + tick.pos);
@@ -206,7 +206,7 @@ namespace qualelia.View.FFT
 					gfx.Transform = origMatrix;
 
 					//now paint using GDI due to limitations of GDI+ path
-					IntPtr hdc = gfx.GetHdc();
+					IntPtr hdc = Gdi32.GetHdc(gfx);
 
 					int state = Gdi32.SaveDC(hdc);
 					Gdi32.SetGraphicsMode(hdc, 2); //advanced graphics mode
@@ -215,7 +215,7 @@ namespace qualelia.View.FFT
 					c.Paint(hdc, plane);
 					Gdi32.RestoreDC(hdc, state);
 
-					gfx.ReleaseHdc(hdc);
+					Gdi32.ReleaseHdc(gfx, hdc);
 				}
 			}
 

@@ -37,7 +37,7 @@ namespace qualelia.View.FFT
                 {
                     case FFTWindow.Rectangular: fWin = new WindowFunction(Rectangular); break;
                     case FFTWindow.Bartlett: fWin = new WindowFunction(Bartlett); break;
-                    case FFTWindow.Blackmann: fWin = new WindowFunction(Blackmann); break;
+                    case FFTWindow.Blackman: fWin = new WindowFunction(Blackmann); break;
                     case FFTWindow.Hamming: fWin = new WindowFunction(Hamming); break;
                     default: fWin = new WindowFunction(Hanning); break;
                 }

@@ -39,7 +39,7 @@ namespace qualelia.View.FFT
             double oldMaxFreq = this.maxFreq;
             double oldDeltaFreq = this.deltaFreq;
 
-            if (this.settings.CalcSettings.InputMode == FFTInputMode.Signal)
+            if (this.settings.CalcSettings.InputMode == FFTInputMode.Time)
             {
                 if (this.IsActive())
                 {
@@ -79,7 +79,7 @@ namespace qualelia.View.FFT
             this.settings.CalcSettings.AveragingCount = this.settings.EnableAveraging ? Math.Max(2, this.settings.AverageCount) : 1;
             bool inputChanged = (oldSettings.DataId != this.settings.DataId) ||
                                 (oldSettings.CalcSettings.InputMode != this.settings.CalcSettings.InputMode) ||
-                                (this.settings.CalcSettings.InputMode != FFTInputMode.Signal &&
+                                (this.settings.CalcSettings.InputMode != FFTInputMode.Time &&
                                  oldSettings.AdvanceId != this.settings.AdvanceId);
             this.calculator.ApplySettings(this.settings.CalcSettings, inputChanged);
             if (oldSettings.CurveStyle != this.settings.CurveStyle)
@@ -158,7 +158,7 @@ namespace qualelia.View.FFT
             set
             {
                 this.settings.AdvanceId = value;
-                this.UpdateChannelInfo(ref iAdvance, this.settings.CalcSettings.InputMode == FFTInputMode.Signal ? "" : value);
+                this.UpdateChannelInfo(ref iAdvance, this.settings.CalcSettings.InputMode == FFTInputMode.Time ? "" : value);
                 if (iAdvance != null && iAdvance.Channel != null)
                     this.settings.CalcSettings.TbAdvance = iAdvance.Channel.Timebase;
             }
@@ -217,7 +217,7 @@ namespace qualelia.View.FFT
         public bool IsActive()
         {
             bool active = iData != null && iData.Valid;
-                    if (this.settings.CalcSettings.InputMode != FFTInputMode.Signal)
+                    if (this.settings.CalcSettings.InputMode != FFTInputMode.Time)
                         active = active && iAdvance != null && iAdvance.Valid;
                     return active;
         }
@@ -239,7 +239,7 @@ namespace qualelia.View.FFT
                     }
                 }
             }
-            if (this.settings.CalcSettings.InputMode != FFTInputMode.Signal &&
+            if (this.settings.CalcSettings.InputMode != FFTInputMode.Time &&
                 iAdvance != null && iAdvance.Valid)
             {
                 iter = iAdvance.Data.Read(ref range);
@@ -253,7 +253,7 @@ namespace qualelia.View.FFT
                     }
                 }
             }
-            if (settings.CalcSettings.InputMode == FFTInputMode.Signal)
+            if (settings.CalcSettings.InputMode == FFTInputMode.Time)
             {
                 if (sigData != null)
                     this.fctFill = this.calculator.AddTimeData(sigData);

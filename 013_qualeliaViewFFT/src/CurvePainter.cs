@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using qualelia.Controls;
 using qualelia.FFT.Managed;
 using qualelia.View.Utility;
 using System.Drawing;
@@ -553,7 +552,7 @@ namespace qualelia.View.FFT
         {
             if (colPolySet.Count > 0)
             {
-                IntPtr hollowBrush = Gdi32.GetStockObject(Gdi32.GetStockObjectType.NULL_BRUSH);
+                IntPtr hollowBrush = Gdi32.GetStockObject(Gdi32.NULL_BRUSH);
 
                 Color col = colPolySet.GetColor(0);
                 POINT[][] polys = colPolySet.GetPolys(0);

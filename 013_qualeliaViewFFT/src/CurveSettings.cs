@@ -88,7 +88,7 @@ namespace qualelia.View.FFT
             cs.calcSettings.Overlap = (float)p.ReadProfileDouble(CurveSettings.section, "overlap", (double)cs.calcSettings.Overlap);
             cs.calcSettings.AveragingType = (AveragingType)p.ReadProfileInt(CurveSettings.section, "averagingType", (int)cs.calcSettings.AveragingType);
 
-            cs.curveStyle = (CurveStyle)p.ReadProfileInt(CurveSettings.section, "style", (int)CurveStyle.All);
+            cs.curveStyle = (CurveStyle)p.ReadProfileInt(CurveSettings.section, "style", (int)CurveStyle.Curve);
             cs.fillStyle = (FillStyle)p.ReadProfileInt(CurveSettings.section, "fill", (int)FillStyle.None);
             cs.enableAveraging = p.ReadProfileBool(CurveSettings.section, "averaging", false);
             cs.averageCount = (int)p.ReadProfileInt(CurveSettings.section, "averageCount", 3);
@@ -144,7 +144,7 @@ namespace qualelia.View.FFT
 
             xmlOut.WriteStartElement("Channel");
             xmlOut.WriteAttributeString("Id", advanceId);
-            xmlOut.WriteAttributeString("Active", this.calcSettings.InputMode == FFTInputMode.Single ? "0" : "1");
+            xmlOut.WriteAttributeString("Active", this.calcSettings.InputMode == FFTInputMode.Time ? "0" : "1");
             xmlOut.WriteEndElement();
 
             XmlHelper.AddElement(xmlOut, "colorIndex", colorIndex);

@@ -227,7 +227,7 @@ namespace qualelia.View.FFT
         {
             if (colRectSet.Count > 0)
             {
-                IntPtr hollowBrush = Gdi32.GetStockObject(Gdi32.GetStockObjectType.NULL_BRUSH);
+                IntPtr hollowBrush = Gdi32.GetStockObject(Gdi32.NULL_BRUSH);
 
                 Color col = colRectSet.GetColor(0);
                 RECT[] rects = colRectSet.GetRects(0);

@@ -7,7 +7,6 @@ using System.Xml;
 using qualelia.View.Utility;
 using qualelia.Client.View;
 using qualelia.Client.Data;
-using qualelia.Client.Common;
 using qualelia.View.FFT.Dialogs;
 using qualelia.View.FFT.Properties;
 using System.Runtime.CompilerServices;
@@ -595,7 +594,7 @@ namespace qualelia.View.FFT
 			manager.MarkerManager.Update();
 		}
 
-		public InputMode InputMode { get { return manager.General.inputMode; } }
+		public InputMode InputMode { get { return (InputMode)manager.General.inputMode; } }
 
 		#region IObserverFFT Members
 		public bool HasObservers()

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using qualeliaManagedFFT;
 
 namespace qualelia.View.FFT
 {

@@ -3,7 +3,6 @@ using qualelia.Client.View;
 using qualelia.Client.Data;
 using qualelia.View.Utility;
 using System.Drawing;
-using qualelia.Client.Common;
 using System.Xml;
 namespace qualelia.View.FFT
 {

@@ -3,9 +3,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Xml;
-using qualelia.View.Interfaces.Data.FrontEnd;
-using DataBlock = qualelia.View.Interfaces.Data.FrontEnd.DataBlock;
-using qualelia.View.Interfaces.Data.FrontEnd.Status;
 using qualelia.Logging;
 using qualelia.View.Utility;
 

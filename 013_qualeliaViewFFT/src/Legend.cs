@@ -181,7 +181,7 @@ namespace qualelia.View.FFT
             Pen p = manager.ResManager.ManagedPen(manager.Res.colorPool[e.iColorAxis]);
 
             // lines left and right
-            if (e.node == LegendNode.None)
+            if (e.node == LegendNode.Single)
             {
                 gfx.DrawLine(p, r.X + 2, r.Y + r.Height / 2, r.Right - 2, r.Y + r.Height / 2);
             }

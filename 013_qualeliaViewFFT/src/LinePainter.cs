@@ -184,7 +184,7 @@ namespace qualelia.View.FFT
         {
             if (colRectSet.Count > 0)
             {
-                IntPtr stock = Gdi32.GetStockObject(Gdi32.StockObjects.NullBrush);
+                IntPtr stock = Gdi32.GetStockObject(Gdi32.NULL_BRUSH);
 
                 Color color = colRectSet.GetColor(0);
                 RECT[] rects = colRectSet.GetRects(0);

@@ -112,13 +112,13 @@ namespace qualelia.View.FFT
             AnchorStyles anchor = (AnchorStyles) profiler.ReadProfileInt(sectKey, "AxisPlacement", (int) (AnchorStyles.Bottom | AnchorStyles.Left));
             if (ls.baseAlign == Alignment.Vertical)
             {
-                avs.prefPosition = ((anchor & AnchorStyles.Top) != 0) ? Position.Near : Position.Far;
-                abs.Position = ((anchor & AnchorStyles.Left) != 0) ? Position.Near : Position.Far;
+                avs.prefPosition = ((anchor & AnchorStyles.Top) != 0) ? Position.TopLeft : Position.BottomRight;
+                abs.Position = ((anchor & AnchorStyles.Left) != 0) ? Position.TopLeft : Position.BottomRight;
             }
             else
             {
-                avs.prefPosition = ((anchor & AnchorStyles.Left) != 0) ? Position.Near : Position.Far;
-                abs.Position = ((anchor & AnchorStyles.Top) != 0) ? Position.Near : Position.Far;
+                avs.prefPosition = ((anchor & AnchorStyles.Left) != 0) ? Position.TopLeft : Position.BottomRight;
+                abs.Position = ((anchor & AnchorStyles.Top) != 0) ? Position.TopLeft : Position.BottomRight;
             }
 
             rs.fontAxis = profiler.ReadProfileFont(sectKey, "font", rs.fontAxis);
@@ -155,9 +155,9 @@ namespace qualelia.View.FFT
                 cs.CalcSettings.Overlap = profiler.ReadProfileInt(sectKey, "overlapValue", 50) * 0.01f;
             }
 
-            cs.CalcSettings.Component = (FFTComponent) profiler.ReadProfileInt(sectKey, "component", (int) FFTComponent.Phase);
+            cs.CalcSettings.Component = (FFTComponent) profiler.ReadProfileInt(sectKey, "component", (int) FFTComponent.Power);
             if (profiler.ReadProfileInt(sectKey, "AxisYType", 0) != 0)
-                cs.CalcSettings.Component = FFTComponent.Modulus;
+                cs.CalcSettings.Component = FFTComponent.Amplitude;
 
             avs.min = profiler.ReadProfileDouble(sectKey, "scaleYMin", avs.min);
             avs.max = profiler.ReadProfileDouble(sectKey, "scaleYMax", avs.max);
@@ -254,12 +254,12 @@ namespace qualelia.View.FFT
             if (lengthBased)
             {
                 gs.lengthUnit = XmlHelper.LoadElementString(lengthNode, "lengthUnit", "m");
-                gs.inputMode = XmlHelper.LoadElementBool(lengthNode, "useLengthBased", false) ? FFTInputMode.LengthBased : FFTInputMode.TimeBased;
+                gs.inputMode = XmlHelper.LoadElementBool(lengthNode, "useLengthBased", false) ? FFTInputMode.Length : FFTInputMode.Time;
             }
             else
             {
                 gs.lengthUnit = "m";
-                gs.inputMode = FFTInputMode.TimeBased;
+                gs.inputMode = FFTInputMode.Time;
             }
             ls.baseFlipped = XmlHelper.LoadElementBool(node, "FlipXScale", ls.baseFlipped);
             ls.valueFlipped = XmlHelper.LoadElementBool(node, "FlipYScale", ls.valueFlipped);
@@ -268,11 +268,11 @@ namespace qualelia.View.FFT
             AnchorStyles anchor = (AnchorStyles) XmlHelper.LoadElementInt(node, "AxisPlacement", (int) (AnchorStyles.Bottom | AnchorStyles.Left));
             if (ls.baseAlign == Alignment.Vertical)
             {
-                s.abSettings.axisSettingsList[0].Position = ((anchor & AnchorStyles.Left) != 0) ? Position.Near : Position.Far;
+                s.abSettings.axisSettingsList[0].Position = ((anchor & AnchorStyles.Left) != 0) ? Position.TopLeft : Position.BottomRight;
             }
             else
             {
-                s.abSettings.axisSettingsList[0].Position = ((anchor & AnchorStyles.Top) != 0) ? Position.Near : Position.Far;
+                s.abSettings.axisSettingsList[0].Position = ((anchor & AnchorStyles.Top) != 0) ? Position.TopLeft : Position.BottomRight;
             }
 
             rs.fontAxis = XmlHelper.LoadElementFont(node, "font", rs.fontAxis);
@@ -301,9 +301,9 @@ namespace qualelia.View.FFT
                 avs.max = XmlHelper.LoadElementDouble(node, "scaleYMax", avs.max);
                 avs.mode = (ScalingMode) XmlHelper.LoadElementInt(node, "scaleYMode", (int) avs.mode);
                 if (ls.baseAlign == Alignment.Vertical)
-                    avs.prefPosition = ((anchor & AnchorStyles.Top) != 0) ? Position.Near : Position.Far;
+                    avs.prefPosition = ((anchor & AnchorStyles.Top) != 0) ? Position.TopLeft : Position.BottomRight;
                 else
-                    avs.prefPosition = ((anchor & AnchorStyles.Left) != 0) ? Position.Near : Position.Far;
+                    avs.prefPosition = ((anchor & AnchorStyles.Left) != 0) ? Position.TopLeft : Position.BottomRight;
 
                 string xChannel = "";
                 if (lengthBased)
@@ -324,9 +324,9 @@ namespace qualelia.View.FFT
                 cs.CalcSettings.Window = (FFTWindow) XmlHelper.LoadElementInt(node, "win", (int) cs.CalcSettings.Window);
                 cs.CalcSettings.ValueMode = (FFTValueMode) XmlHelper.LoadElementInt(node, "yMode", (int) cs.CalcSettings.ValueMode);
                 cs.CalcSettings.AveragingType = (AveragingType) XmlHelper.LoadElementInt(node, "averagingType", (int) cs.CalcSettings.AveragingType);
-                cs.CalcSettings.Component = (FFTComponent) XmlHelper.LoadElementInt(node, "component", (int)FFTComponent.Phase); 
+                cs.CalcSettings.Component = (FFTComponent) XmlHelper.LoadElementInt(node, "component", (int)FFTComponent.Power); 
                 if (XmlHelper.LoadElementInt(node, "AxisYType", 0) != 0)
-                    cs.CalcSettings.Component = FFTComponent.Modulus;
+                    cs.CalcSettings.Component = FFTComponent.Amplitude;
 
                 if (lengthBased)
                 {
@@ -749,7 +749,7 @@ namespace qualelia.View.FFT
         }
         private void ProcessNewData(List<Curve> newDataCurves, List<Boolean> newDataCalc)
         {
-            if (generalSettings.modeZ == ZAxisMode.Scrolling || acManager.Curves.Count == 1) //geen check op spectogram
+            if ((ZAxisMode)generalSettings.modeZ == ZAxisMode.Scrolling || acManager.Curves.Count == 1) //geen check op spectogram
             {
                 for (int i = 0; i < newDataCurves.Count && i < newDataCalc.Count; ++i) //oplopend gesorteerd op Z
                 {
@@ -878,7 +878,7 @@ namespace qualelia.View.FFT
                             ObserverData data = new ObserverData();
                             c.FillObserverData(data);
                             LabelManager.FillObserverData(data);
-                            data.inputMode = generalSettings.inputMode;
+                            data.inputMode = (InputMode)generalSettings.inputMode;
                             ScaleDouble mm = acManager.GetValueAxis(c).Scale;
                             data.yMin = mm.Min;
                             data.yMax = mm.Max;

@@ -6,10 +6,7 @@ using System.Windows.Forms;
 using Drawing2D = System.Drawing.Drawing2D;
 using System.Xml;
 using qualelia.Utility;
-using qualelia.Controls;
 using qualelia.View.Utility;
-using qualelia.View.Interfaces;
-using qualelia.Processing;
 
 namespace qualelia.View.FFT
 {

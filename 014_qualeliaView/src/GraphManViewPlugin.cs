@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Client = qualelia.Client;
 using ViewInterface = qualelia.Client.View;
 using Data = qualelia.Client.Data;
-using Plugins = qualelia.Client.View.Plugins;
 using Resources = qualelia.View.Properties.Resources;
 using qualelia.Utility;
 

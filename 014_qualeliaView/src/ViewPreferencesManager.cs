@@ -140,7 +140,7 @@ namespace qualelia.View
                      "632.htm", true, host);
                 nGraphMan.Nodes.Add(nYAxis);
 
-                PrintPropertiesNode nPrint = new PrintPropertiesNode(
+                GraphMan.PrintPropertiesNode nPrint = new GraphMan.PrintPropertiesNode(
                     GraphManPropertiesTab.DisplayName,
                     GraphManPropertiesTab.Image,
                     Preferences.Print);

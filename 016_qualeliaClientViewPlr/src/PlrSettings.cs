@@ -127,8 +127,8 @@ namespace qualelia.Client.View.Plr
                 defaults = true;
 
                 printColors = new List<PrintColor>(1);
-                printColors.Add(new PrintColor(Resources.Background, ColorPurpose.BACKGROUND,
-                    PlrViewPlugin.Profiler.ReadProfileColor(section, ColorPurpose.BACKGROUND.ToString(), Color.White)));
+                printColors.Add(new PrintColor(Resources.Background, ColorPurpose.Background,
+                    PlrViewPlugin.Profiler.ReadProfileColor(section, ColorPurpose.Background.ToString(), Color.White)));
             }
 
             public override void SaveToRegistry()
@@ -145,7 +145,7 @@ namespace qualelia.Client.View.Plr
                 try
                 {
                     xmlIn = xmlIn["Printing"];
-                    printColors[0].Color = XmlHelper.LoadElementColor(xmlIn, ColorPurpose.BACKGROUND.ToString(), Color.White);
+                    printColors[0].Color = XmlHelper.LoadElementColor(xmlIn, ColorPurpose.Background.ToString(), Color.White);
                 }
                 catch (NullReferenceException)
                 { }
@@ -154,7 +154,7 @@ namespace qualelia.Client.View.Plr
             public void SaveToXml(XmlTextWriter xmlOut)
             {
                 xmlOut.WriteStartElement("Printing");
-                qualelia.View.Utility.XmlHelper.AddElement(xmlOut, ColorPurpose.BACKGROUND.ToString(), BackColor);
+                qualelia.View.Utility.XmlHelper.AddElement(xmlOut, ColorPurpose.Background.ToString(), BackColor);
                 xmlOut.WriteEndElement();
             }
         }

@@ -8,10 +8,8 @@ using qualelia.View.Utility;
 using qualelia.Client.View.Plr.ViewObjects;
 using qualelia.Client.View.Plr.Designer;
 using qualelia.Client.View.Plr.Properties;
-using qualelia.Client.Dialogs;
 using System.Collections.Generic;
 using System.ComponentModel;
-using TDP_Client.Dialogs;
 
 namespace qualelia.Client.View.Plr
 {

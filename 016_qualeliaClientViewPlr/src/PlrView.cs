@@ -3,7 +3,6 @@ using System.Xml;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using qualelia.View.Utility;
-using qualelia.Plugins;
 
 namespace qualelia.Client.View.Plr
 {

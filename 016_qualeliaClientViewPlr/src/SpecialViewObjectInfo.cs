@@ -2,7 +2,6 @@
  * Serializable ViewObjectInfo subtype that only forwards plugin type and view info to its base.
  */
 using System;
-using qualelia.Properties;
 
 namespace qualelia.Client.View.Plr
 {

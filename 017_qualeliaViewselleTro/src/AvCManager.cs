@@ -8,7 +8,6 @@ using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.BandedGrid;
 
-using qualelia.Data;
 using qualelia.Client.Data;
 using qualelia.Client.View;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-using OverlayWindow;
 
-using qualelia.Data;
 using qualelia.Client.View;
 using qualelia.Client;
 using qualelia.Client.Data;

@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Drawing.Drawing2D;
-using qualelia.Processing;
 using qualelia.View.Utility;
 
 namespace qualelia.View.selleTro

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 using System.ComponentModel;
-using qualelia.Plugins;
 using qualelia.Utility;
 
-using qualelia.Controls;
-using qualelia.Data;
 using qualelia.View;
 
 namespace qualelia.View.selleTro

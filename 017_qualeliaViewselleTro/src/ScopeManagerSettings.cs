@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using qualelia.Plugins;
 using qualelia.View.Utility;
 using DevExpress.Utils;
 

@@ -7,7 +7,6 @@ using System.Globalization;
 using qualelia;
 using qualelia.Utility;
 using qualelia.View.Utility;
-using qualelia.View.selleTro.OverlayWindow;
 using System.Xml;
 using System.ComponentModel;
 using System.Drawing.Text;

@@ -674,7 +674,7 @@ namespace qualelia.Expressions.Functions
         protected override void OnInitialize(long xBegin, IChannelDataInserter inserter, IChannelDataIterator[] arguments)
         {
             double limit = GetFirstVal(1, arguments, xBegin);
-            double dead = GetFirstVal(2, arguments, xBegin);
+            double dead = arguments.Length > 2 ? GetFirstVal(2, arguments, xBegin) : 0.0; // dead band and edge are optional
 
             low = limit - dead / 2;
             high = limit + dead / 2;
@@ -685,7 +685,7 @@ namespace qualelia.Expressions.Functions
                 high = tmp;
             }
 
-            double edgeD = GetFirstVal(3, arguments, xBegin);
+            double edgeD = arguments.Length > 3 ? GetFirstVal(3, arguments, xBegin) : 0.0;
 
             edgeType = 0;
             if (edgeD < 0)

@@ -12,7 +12,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Runtime.Serialization;
 using qualelia.Utility;
-using qualelia.IoConfiguration.Module7z20;
 
 namespace qualelia.IoConfiguration
 {

@@ -13,7 +13,6 @@ using System.Xml.Serialization;
 using System.Runtime.Serialization;
 using System.Collections;
 using qualelia.Utility;
-using qualelia.IoConfiguration.Module7z20;
 
 namespace qualelia.IoConfiguration
 {

@@ -5,7 +5,6 @@
  */
 using System;
 using System.Runtime.Serialization;
-using qualelia.IoConfiguration.Module7z20;
 using System.Collections.Generic;
 
 namespace qualelia.IoConfiguration

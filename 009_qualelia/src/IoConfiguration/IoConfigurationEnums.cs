@@ -61,6 +61,9 @@ namespace qualelia.IoConfiguration
     ScramNet,
     Eip,
     Custom,
-    QPanel
+    QPanel,
+
+    // names used by the server (008)
+    TechnoFrameLegacy
   }
 }

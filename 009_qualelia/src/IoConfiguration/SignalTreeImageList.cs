@@ -42,10 +42,12 @@ namespace qualelia.IoConfiguration
 
 			Assembly assembly = Assembly.GetAssembly(typeof(SignalTreeImageList));
 			Stream stream = assembly.GetManifestResourceStream("qualelia.SignalTreeImageList.bmp");
-			Bitmap bmp = new Bitmap(stream);
+			Bitmap bmp = stream != null ? new Bitmap(stream) : new Bitmap(16 * 128, 16); // blank when the image resource is absent
 			list.Images.AddStrip(bmp);
 
-			// set overlays
+			// set overlays (comctl32: Windows only)
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+				return;
 			ImageList_SetOverlayImage(list.Handle, 24, OverlayInvalid);
 			ImageList_SetOverlayImage(list.Handle, 25, OverlayDisabled);
 			ImageList_SetOverlayImage(list.Handle, 61, OverlayNew);

@@ -20,8 +20,10 @@ namespace qualelia.Utility
 	public sealed class PdaMulticastGroupSettings
 	{
 		public static readonly Guid ServerGuid = new Guid("6730B7EF-1760-4652-9460-B09B45024B53");
-		public static readonly IPAddress GroupAddress = IPAddress.Parse("226.254.92.220");
-		public static readonly int ServerPort = 12800;
+		// The group address and port come from the appSettings "DiscoveryGroupAddress" and
+		// "DiscoveryPort" (tests and tries point them at this machine); the defaults are the product's.
+		public static IPAddress GroupAddress = IPAddress.Parse(System.Configuration.ConfigurationManager.AppSettings["DiscoveryGroupAddress"] ?? "226.254.92.220");
+		public static int ServerPort = int.Parse(System.Configuration.ConfigurationManager.AppSettings["DiscoveryPort"] ?? "12800");
 	}
 
 	// service locator

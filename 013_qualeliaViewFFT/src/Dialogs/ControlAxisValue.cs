@@ -15,13 +15,14 @@ using System.Text;
 using System.Windows.Forms;
 
 using qualelia.Utility;
-using qualelia.Controls;
 using qualelia.View.Utility;
 
 using qualelia.View.FFT.Properties;
 
 namespace qualelia.View.FFT.Dialogs
 {
+    using Label = System.Windows.Forms.Label;
+
     internal class ControlAxisValue : UserControl, IViewPropertyControl
     {
         private IContainer components;
@@ -204,7 +205,7 @@ namespace qualelia.View.FFT.Dialogs
             // afterwards. Both branches add two items, so a saved 0 or 1 stays valid.
             int saveIndex = comboPosition.SelectedIndex;
             comboPosition.Items.Clear();
-            if (settings.layoutSettings.baseAlign == BaseDirection.Horizontal)
+            if (settings.layoutSettings.baseAlign == Alignment.Horizontal)
             {
                 comboPosition.Items.Add(Resources.Left);
                 comboPosition.Items.Add(Resources.Right);

@@ -910,7 +910,7 @@ namespace qualelia.View.FFT.Dialogs
             radioAmplitude.Checked = curveSettings.CalcSettings.Component == FFTComponent.Amplitude;
             radioDecibel.Checked = curveSettings.CalcSettings.Component == FFTComponent.Decibel;
             radioAbs.Checked = curveSettings.CalcSettings.ValueMode == FFTValueMode.Absolute;
-            radioNorm.Checked = curveSettings.CalcSettings.ValueMode == FFTValueMode.Normated;
+            radioNorm.Checked = curveSettings.CalcSettings.ValueMode == FFTValueMode.Normalized;
 
             // Setting udAverageCount first would let Average_Change copy the not-yet-loaded
             // checkbox and type back into curveSettings, so its events are muted until all three
@@ -923,11 +923,11 @@ namespace qualelia.View.FFT.Dialogs
             ignoreChange = false;
 
             // window
-            radioRect.Checked = curveSettings.CalcSettings.Window == FFTWindow.Rectangle;
+            radioRect.Checked = curveSettings.CalcSettings.Window == FFTWindow.Rectangular;
             radioBart.Checked = curveSettings.CalcSettings.Window == FFTWindow.Bartlett;
             radioBlack.Checked = curveSettings.CalcSettings.Window == FFTWindow.Blackman;
             radioHam.Checked = curveSettings.CalcSettings.Window == FFTWindow.Hamming;
-            radioHan.Checked = curveSettings.CalcSettings.Window == FFTWindow.Hann;
+            radioHan.Checked = curveSettings.CalcSettings.Window == FFTWindow.Hanning;
 
             // Refreshes the rate and frequency labels for the values just loaded.
             Calc();
@@ -960,14 +960,14 @@ namespace qualelia.View.FFT.Dialogs
             if (radioAbs.Checked)
                 this.curveSettings.CalcSettings.ValueMode = FFTValueMode.Absolute;
             else
-                this.curveSettings.CalcSettings.ValueMode = FFTValueMode.Normated;
+                this.curveSettings.CalcSettings.ValueMode = FFTValueMode.Normalized;
 
             this.curveSettings.CalcSettings.AveragingType = (AveragingType)comboAverageType.SelectedIndex;
             this.curveSettings.AverageCount = (int)udAverageCount.Value;
             this.curveSettings.EnableAveraging = checkAverage.Checked;
 
             if(radioRect.Checked)
-                this.curveSettings.CalcSettings.Window = FFTWindow.Rectangle;
+                this.curveSettings.CalcSettings.Window = FFTWindow.Rectangular;
             else if(radioBart.Checked)
                 this.curveSettings.CalcSettings.Window = FFTWindow.Bartlett;
             else if(radioBlack.Checked)
@@ -975,7 +975,7 @@ namespace qualelia.View.FFT.Dialogs
             else if(radioHam.Checked)
                 this.curveSettings.CalcSettings.Window = FFTWindow.Hamming;
             else
-                this.curveSettings.CalcSettings.Window = FFTWindow.Hann;
+                this.curveSettings.CalcSettings.Window = FFTWindow.Hanning;
 
             // Only default settings are persisted here.
             if (showingDefaults)
@@ -1091,7 +1091,7 @@ namespace qualelia.View.FFT.Dialogs
             else if (sender == radioAbs && radioAbs.Checked)
                 curveSettings.CalcSettings.ValueMode = FFTValueMode.Absolute;
             else if (sender == radioNorm && radioNorm.Checked)
-                curveSettings.CalcSettings.ValueMode = FFTValueMode.Normated;
+                curveSettings.CalcSettings.ValueMode = FFTValueMode.Normalized;
             else if (sender == checkSuppressDC)
                 curveSettings.CalcSettings.SurpressDc = checkSuppressDC.Checked;
         }
@@ -1119,7 +1119,7 @@ namespace qualelia.View.FFT.Dialogs
         private void radioWindow_CheckedChanged(object sender, EventArgs e)
         {
             if (sender == radioRect && radioRect.Checked)
-                curveSettings.CalcSettings.Window = FFTWindow.Rectangle;
+                curveSettings.CalcSettings.Window = FFTWindow.Rectangular;
             else if (sender == radioBart && radioBart.Checked)
                 curveSettings.CalcSettings.Window = FFTWindow.Bartlett;
             else if (sender == radioBlack && radioBlack.Checked)
@@ -1127,7 +1127,7 @@ namespace qualelia.View.FFT.Dialogs
             else if (sender == radioHam && radioHam.Checked)
                 curveSettings.CalcSettings.Window = FFTWindow.Hamming;
             else if (sender == radioHan && radioHan.Checked)
-                curveSettings.CalcSettings.Window = FFTWindow.Hann;
+                curveSettings.CalcSettings.Window = FFTWindow.Hanning;
             // Runs on every event, so the preview always shows the stored window after a switch.
             windowControl.Window = curveSettings.CalcSettings.Window;
         }

@@ -19,6 +19,8 @@ using qualelia.FFT.Managed;
 
 namespace qualelia.View.FFT.Dialogs
 {
+    using Label = System.Windows.Forms.Label;
+
     [ToolboxItem(false)]
     class ControlGeneral : UserControl, IViewPropertyControl
     {
@@ -51,7 +53,7 @@ namespace qualelia.View.FFT.Dialogs
             tbLengthUnit.Text           = settings.generalSettings.lengthUnit;
             // Unlike the spinners below, this value is not clamped, so startLength must already
             // lie within udLengthReset's range.
-            udLengthReset.Value         = settings.generalSettings.startLength;
+            udLengthReset.Value         = (decimal)settings.generalSettings.startLength;
             radioModeTime.Checked       = settings.generalSettings.inputMode == FFTInputMode.Time;
             radioModeSpeed.Checked      = settings.generalSettings.inputMode == FFTInputMode.Speed;
             radioModeLength.Checked     = settings.generalSettings.inputMode == FFTInputMode.Length;

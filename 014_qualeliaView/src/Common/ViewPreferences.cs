@@ -1,8 +1,5 @@
 using System.Windows.Forms;
 using qualelia.Client.View;
-using qualelia.Client.Win32;
-using qualelia.View.GraphMan.Utility;
-using qualelia.Client.View.Common;
 using qualelia.Client.View;
 
 

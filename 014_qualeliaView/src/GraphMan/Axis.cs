@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
-using qualelia.Data;
 using qualelia.Utility;
 using qualelia.View.Common;
 using qualelia.View.Utility;

@@ -959,7 +959,7 @@ namespace qualelia.View.GraphMan
                 }
                 else
                 {
-                    newScale = oldAxis.ScaleMode == ScaleMode.Manual ? oldAxis.ManualScale.Clone() : oldAxis.Zoomed.Clone();
+                    newScale = oldAxis.ScaleMode == ScaleModeEnum.Manual ? oldAxis.ManualScale.Clone() : oldAxis.Zoomed.Clone();
                 }
                 YAxis newAxis = new YAxis(newGraph, newScale);
                 newAxis.AddChannel(this, -1);

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using qualelia;
 using qualelia.Client.View;
-using qualelia.Client.View.GraphMan;
 using Crownwood.DotNetMagic.Common;
 using qualelia.View.GraphMan;
 using qualelia.View.Common;

@@ -1,5 +1,4 @@
 using qualelia.Client.Data;
-using qualelia.Client.DataAccess;
 
 namespace qualelia.View.GraphMan
 {

@@ -3,7 +3,6 @@ using qualelia.View.Utility;
 using qualelia.Client.Data;
 using System.Windows.Forms;
 using qualelia.Client.View;
-using qualelia.Data;
 using qualelia.Utility;
 using qualelia.View.Properties;
 

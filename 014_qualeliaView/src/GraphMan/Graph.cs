@@ -5,7 +5,6 @@ using System.Xml;
 using System.Windows.Forms;
 using qualelia.View.Utility;
 using qualelia.View.Common;
-using qualelia.View.Manager;
 using qualelia.Client;
 using qualelia.Client.Data;
 

@@ -261,7 +261,7 @@ namespace qualelia.View.GraphMan
                 return;
             }
 			RECT updaterRect = new RECT();
-			bool mustUpdate = User32.GetUpdateRect(Handle, ref updaterRect, false);
+			bool mustUpdate = Environment.OSVersion.Platform != PlatformID.Win32NT || User32.GetUpdateRect(Handle, ref updaterRect, false);
 			switch(_graph.manager.LayoutType)
 			{
 				case (LayoutType.RightToLeft):
@@ -303,7 +303,7 @@ namespace qualelia.View.GraphMan
 				return;
 			}
 			RECT updaterRect = new RECT();
-			bool mustUpdate = User32.GetUpdateRect(Handle, ref updaterRect, false);
+			bool mustUpdate = Environment.OSVersion.Platform != PlatformID.Win32NT || User32.GetUpdateRect(Handle, ref updaterRect, false);
 			if (mustUpdate)
 			{
 				this.Invalidate();

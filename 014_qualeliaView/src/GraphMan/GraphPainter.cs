@@ -143,7 +143,7 @@ namespace qualelia.View.GraphMan
                 //set smoothing mode
                 g.SmoothingMode = content.manager.SmoothingMode;
 
-                if (!((CustomPrintControlBase)content).Printing && content.manager.SmoothingMode != PaintMode.HighQuality)
+                if (!((CustomPrintControlBase)content).Printing && content.manager.SmoothingMode != PaintMode.HighQuality && Environment.OSVersion.Platform == PlatformID.Win32NT)
                     polyLine.UseGdi = true;
             }
 

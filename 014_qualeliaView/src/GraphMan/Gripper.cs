@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using qualelia.Data;
 using qualelia.View.Utility;
 
 namespace qualelia.View.GraphMan

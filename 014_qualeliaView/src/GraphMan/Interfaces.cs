@@ -1,7 +1,6 @@
 using System;
 using qualelia.Client.Data;
 using qualelia.Utility;
-using qualelia.Client.View.GraphMan;
 
 #pragma warning disable 108
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using qualelia.Client.Data;
-using qualelia.Client.View.GraphMan;
 using qualelia.View.GraphMan;
 
 namespace qualelia.View.GraphMan

@@ -25,7 +25,6 @@ using DevExpress.XtraGrid.Drawing;
 using qualelia.View;
 using qualelia.View.Utility;
 using qualelia.Client.View;
-using qualelia.Data;
 
 namespace qualelia.View.GraphMan
 {

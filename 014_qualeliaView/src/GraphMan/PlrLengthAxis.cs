@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using qualelia.View.Common;
 using qualelia.Client.Data;
-using qualeliaResources;
-using qualelia.View.Exceptions;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
@@ -66,7 +64,7 @@ namespace qualelia.View.GraphMan
                 IXScale xscale = ZoomedScale as IXScale;
                 if (xscale != null)
                     return xscale.LastPosition;
-                if (config.LengthScrollMode == PlrLengthScrollMode.Standard)
+                if (config.LengthScrollMode == PlrLengthScrollMode.Scroll)
                     return YTicks;
                 return cursorPos;
             }
@@ -104,7 +102,7 @@ namespace qualelia.View.GraphMan
                 SegmentedScaleLength scale = ZoomedScale as SegmentedScaleLength;
                 double diff = rangeValue.CurrentValue - scale.SpanSoll;
                 scale.SpanSoll = rangeValue.CurrentValue;
-                if (Config.LengthScrollMode != PlrLengthScrollMode.Standard)
+                if (Config.LengthScrollMode != PlrLengthScrollMode.Scroll)
                     scale.ReferenceLength += diff;
                 Unzoomed = scale;
             }
@@ -123,7 +121,7 @@ namespace qualelia.View.GraphMan
             double newSpan = ((SegmentedScaleLength)ManualScale).SpanSoll;
             double diff = newSpan - s.SpanSoll;
             s.SpanSoll = newSpan;
-            if (Config.LengthScrollMode != PlrLengthScrollMode.Standard)
+            if (Config.LengthScrollMode != PlrLengthScrollMode.Scroll)
                 s.ReferenceLength += diff;
             if (ZoomLevel > 0)
             {
@@ -376,8 +374,8 @@ namespace qualelia.View.GraphMan
             }
             finally
             {
-                iter.Dispose();
-                data.Dispose();
+                (iter as IDisposable)?.Dispose();
+                (data as IDisposable)?.Dispose();
             }
         }
         public override List<ScaleSegment> GetScaleSegments()
@@ -418,7 +416,7 @@ namespace qualelia.View.GraphMan
                 {
                     double diff = rangeValue.CurrentValue - scale.SpanSoll;
                     scale.SpanSoll = rangeValue.CurrentValue;
-                    if (Config.LengthScrollMode != PlrLengthScrollMode.Standard)
+                    if (Config.LengthScrollMode != PlrLengthScrollMode.Scroll)
                         scale.ReferenceLength += diff;
                     OnChange();
                     return;
@@ -490,7 +488,7 @@ namespace qualelia.View.GraphMan
                     //need to advance fixed
                     switch (config.LengthScrollMode)
                     {
-                        case PlrLengthScrollMode.Standard:
+                        case PlrLengthScrollMode.Scroll:
                             //cant happen?
                             break;
                         case PlrLengthScrollMode.FixedClear:
@@ -630,7 +628,7 @@ namespace qualelia.View.GraphMan
                         myData = null;
                         if (removeUnusedIndex < 0)
                         {
-                            if (config.LengthScrollMode == PlrLengthScrollMode.Standard)
+                            if (config.LengthScrollMode == PlrLengthScrollMode.Scroll)
                             {
                                 //current length span counts towards the remove index
                                 removeUnusedIndex = list.Count;

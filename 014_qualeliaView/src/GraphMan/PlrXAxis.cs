@@ -68,7 +68,7 @@ namespace qualelia.View.GraphMan
 			{
 				GraphManager gm = xAxis.manager;
 				PlrXAxis newXAxis;
-				if (newConfig.Mode == PrefPlrXAxisMode.TimeRecorded)
+				if (newConfig.Mode == PlrXAxisMode.Time)
 					newXAxis = new PlrXAxis(gm, new SegmentedScaleTime(TimeSpan.FromSeconds(newConfig.TimeRange.DefaultValue)));
 				else
 					newXAxis = new PlrLengthAxis(gm, new SegmentedScaleLength(newConfig.LengthRange.DefaultValue));

@@ -244,7 +244,7 @@ namespace qualelia.View.GraphMan
       SaveNodes(propTree.Nodes, ckPreferences.Checked);
 
       if (ckPreferences.Checked)
-        qualelia.Utility.Preferences.SaveToRegistry();
+        Preferences.SaveToRegistry();
       if (graphMan != null && !graphMan.IsDisposed)
       {
         // Assigning Config to itself runs the property's setter again once all pages have saved.

@@ -708,7 +708,7 @@ namespace qualelia.View.GraphMan
 			double deltaSpan = delta * 0.03 * spanSoll;
 			spanSoll += deltaSpan;
 			if (spanSoll < MinimumRange) spanSoll = MinimumRange;
-			if (axis.Config.LengthScrollMode != DataSources.PlrLengthScrollMode.EndOfPlr_Reference)
+			if (axis.Config.LengthScrollMode != PlrLengthScrollMode.Scroll)
 				refLength += deltaSpan;
 		}
 

@@ -3,9 +3,7 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using qualelia.Client;
-using qualelia.View.Interfaces;
 using qualelia.View.Common;
-using qualelia.Data.Interfaces;
 using qualelia.Client.Data;
 using qualelia.Client.View;
 

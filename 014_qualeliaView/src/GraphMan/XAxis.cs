@@ -75,16 +75,16 @@ namespace qualelia.View.GraphMan
 
         private long prevScaleRef;
 
-        protected qualelia.Client.Data.Scale manualScale;
+        protected Scale manualScale;
 
-        public XAxis(qualelia.Client.Data.Scale scale)
+        public XAxis(Scale scale)
             : this(null, scale)
         {
             controls = new List<AxisControl>();
             manualScale = scale.Clone();
         }
 
-        public XAxis(GraphManager manager, qualelia.Client.Data.Scale scale)
+        public XAxis(GraphManager manager, Scale scale)
             : base(scale)
         {
             _manager = manager;
@@ -293,7 +293,7 @@ namespace qualelia.View.GraphMan
                 OnChange();
         }
 
-        public qualelia.Client.Data.Scale ManualScale { get { return manualScale; } }
+        public Scale ManualScale { get { return manualScale; } }
 
         public virtual void RestoreManualScale()
         {

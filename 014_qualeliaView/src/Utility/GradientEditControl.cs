@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using System.Drawing.Text;
 using qualelia.View.Utility;
-using qualelia.Processing;
 using System.Collections.Generic;
 
 namespace qualelia.View.Utility

@@ -13,7 +13,6 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
-using qualelia.Plugins;
 using qualelia.Client.View.Plr.Properties;
 
 namespace qualelia.Client.View.Plr.Designer

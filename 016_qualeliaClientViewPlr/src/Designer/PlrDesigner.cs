@@ -35,6 +35,7 @@ namespace qualelia.Client.View.Plr.Designer
 		private System.ComponentModel.Design.MenuCommandService menuService;
 		private PlrUndoEngine undoEngine;
 		private PlrDesignerToolbar designToolBar;
+		private PlrLayoutCommands layoutCommands;
 
 		System.Windows.Forms.Control originalControl;
 		System.Windows.Forms.Control parentControl;
@@ -117,7 +118,8 @@ namespace qualelia.Client.View.Plr.Designer
 			System.Windows.Forms.Design.Behavior.BehaviorService behaviorService =
 				(System.Windows.Forms.Design.Behavior.BehaviorService)
 				dh.GetService(typeof(System.Windows.Forms.Design.Behavior.BehaviorService));
-			behaviorService.PushBehavior(
+			if (behaviorService != null)	// Mono's design surface has none; properties stay on the menus
+				behaviorService.PushBehavior(
 					new ShowPropertiesBehavior(behaviorService, menuService));
 
 			ShowToolbox();
@@ -229,6 +231,7 @@ namespace qualelia.Client.View.Plr.Designer
 			mc = new System.ComponentModel.Design.MenuCommand(OnToggleToolbox, PlrMenuCommands.ToggleToolbox);
 			mc.Checked = toolboxVisible;
 			menuService.AddCommand(mc);
+			layoutCommands = PlrLayoutCommands.AddMissing(menuService, dh);
 		}
 
 		private void RemoveMenuCommands()
@@ -241,6 +244,7 @@ namespace qualelia.Client.View.Plr.Designer
 			menuService.RemoveCommand(menuService.FindCommand(PlrMenuCommands.Copy));
 			menuService.RemoveCommand(menuService.FindCommand(PlrMenuCommands.Paste));
 			menuService.RemoveCommand(menuService.FindCommand(PlrMenuCommands.ShowProperties));
+			layoutCommands.Remove(menuService);
 		}
 
 		public void ToolPicked(System.Drawing.Design.ToolboxItem item)

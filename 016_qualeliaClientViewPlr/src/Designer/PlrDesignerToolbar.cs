@@ -212,7 +212,7 @@ namespace qualelia.Client.View.Plr.Designer
 
             foreach (Control control in selsvc.GetSelectedComponents())
             {
-                PlrView view = PlrSurface.GetViewFromControl(control);
+                IView view = PlrSurface.GetViewFromControl(control);
                 if (view != null) numRelevantSelected++;
             }
 

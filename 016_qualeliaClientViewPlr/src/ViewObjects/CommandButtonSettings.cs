@@ -5,8 +5,6 @@ namespace qualelia.Client.View.Plr.ViewObjects
     using System.Drawing;
     using System.Windows.Forms;
     using System.Xml;
-    using qualelia.Data;
-    using qualelia.Utility;
     using qualelia.View.Utility;
     using qualelia.Client.Data;
 

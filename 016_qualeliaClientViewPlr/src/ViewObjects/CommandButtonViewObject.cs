@@ -12,8 +12,6 @@ namespace qualelia.Client.View.Plr.ViewObjects
     using System.Threading;
     using System.Windows.Forms;
     using System.Xml;
-    using qualelia.Data;
-    using qualelia.Utility;
     using qualelia.Client.Data;
     using qualelia.View.Utility;
     using qualelia.Client.View.Plr.Utility;
@@ -305,7 +303,7 @@ namespace qualelia.Client.View.Plr.ViewObjects
                     break;
 
                 case CommandButtonType.SwitchLayout:
-                    command.DoCommand(HostCommand.ShowLayout, settings.Layout);
+                    command.DoCommand(HostCommand.SwitchLayout, settings.Layout);
                     break;
 
                 case CommandButtonType.CmdLine:

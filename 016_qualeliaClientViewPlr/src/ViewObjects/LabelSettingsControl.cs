@@ -46,7 +46,7 @@ namespace qualelia.Client.View.Plr.ViewObjects
             tbTextAlign.Parent = null;
 
             cbDynamic = new ChannelTreeCombobox(host as IViewHost2);
-            cbDynamic.Tree.Filter |= ChannelTreeFilter.NUMERIC_ONLY;//only numeric channels;
+            cbDynamic.Tree.Filter |= ChannelTreeFilter.NumericOnly;//only numeric channels;
             cbDynamic.Location = tbDynamic.Location;
             cbDynamic.Size = tbDynamic.Size;
             cbDynamic.Anchor = tbDynamic.Anchor;

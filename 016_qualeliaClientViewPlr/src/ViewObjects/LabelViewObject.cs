@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Xml;
 
 using qualelia.View.Utility;
-using qualelia.Data;
 using qualelia.Client.View.Plr.Properties;
 using System.Drawing.Printing;
 

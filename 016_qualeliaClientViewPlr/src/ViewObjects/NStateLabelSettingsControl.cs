@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using qualelia.Data;
 using qualelia.View;
 using qualelia.View.Utility;
 using qualelia.Client.View.Plr.Properties;

@@ -13,9 +13,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
 
-using qualelia.Properties;
 using qualelia.View.Utility;
-using qualelia.Plugins;
 using qualelia.Client.View.Plr.Properties;
 
 namespace qualelia.Client.View.Plr.ViewObjects

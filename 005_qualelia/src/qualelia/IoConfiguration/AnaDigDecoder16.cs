@@ -42,7 +42,7 @@ public class BitDecoderModule : ModuleBase
 		set { sourceSignalId = value; }
 	}
 
-    public override ColumnDescriptor[] GetSummaryColumns(LinkDirection direction)
+    public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
 	{
 		ColumnDescriptor[] mods = new ColumnDescriptor[]{
 			new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.94f),
@@ -94,9 +94,9 @@ public class BitDecoderModule : ModuleBase
 		sourceSignalId.CompactNr = XmlHelper.LoadElementUInt64(xmlmod, "SourceSignalId", sourceSignalId.CompactNr);
 	}
 	
-	internal override void SyncSourceSignal(bool read, SettingsSerializer xfer)
+	internal override void SerializeSettings(bool read, SettingsSerializer xfer)
 	{
-		base.SyncSourceSignal(read, xfer);
+		base.SerializeSettings(read, xfer);
         string sigStr = sourceSignalId.ToString();
         if (read)
         {

@@ -83,16 +83,16 @@ namespace qualelia.IoConfiguration
 		{
 			// The byte-order flag is the first node. The order of nodes is the same for import and
 			// export, so it must stay the same in both.
-			header.doNode(bImport, 131, ref bBigEndian, bBigEndian);
+			header.Exchange(bImport, 131, ref bBigEndian, bBigEndian);
 
 			int busNr = BusNr;
 			int slaveNr = SlaveNr;
 			int address = Address;
 			int dpDir = (int)DPDirection;
-			header.doNode(bImport, 112, ref busNr, busNr, 0, 1);
-			header.doNode(bImport, 113, ref slaveNr, slaveNr, 0, 126);
-			header.doNode(bImport, 114, ref address, address, 0, 243);
-			header.doNode(bImport, 115, ref dpDir, dpDir, 0, 10);
+			header.Exchange(bImport, 112, ref busNr, busNr, 0, 1);
+			header.Exchange(bImport, 113, ref slaveNr, slaveNr, 0, 126);
+			header.Exchange(bImport, 114, ref address, address, 0, 243);
+			header.Exchange(bImport, 115, ref dpDir, dpDir, 0, 10);
 			if (bImport)
 			{
 				// The imported values go back through the setters, which clamp them and spread

@@ -78,10 +78,10 @@ namespace qualelia.IoConfiguration
         {
         }
 
-        public override XmlElement CreateXmlNode(XmlDocument doc, bool isQualeliaXPlorerRunning)
+        protected override XmlElement SaveToXml(XmlDocument doc, bool isQualeliaXPlorerRunning)
         {
             XmlElement elem = null;
-            elem = base.CreateXmlNode(doc, isQualeliaXPlorerRunning);
+            elem = base.SaveToXml(doc, isQualeliaXPlorerRunning);
             XmlHelper.AddElement(elem, "OwnName", ownName);
             XmlHelper.AddElement(elem, "PartnerName", partnerName);
             XmlHelper.AddElement(elem, "SoftwareVersion", softwareVersion);
@@ -90,9 +90,9 @@ namespace qualelia.IoConfiguration
             return elem;
         }
 
-        public override void LoadXml(XmlNode node, int versionnumber, bool isQualeliaXPlorerRunning)
+        protected override void LoadFromXml(XmlNode node, int versionnumber, bool isQualeliaXPlorerRunning)
         {
-            base.LoadXml(node, versionnumber, isQualeliaXPlorerRunning);
+            base.LoadFromXml(node, versionnumber, isQualeliaXPlorerRunning);
 
             OwnName = XmlHelper.LoadElementString(node, "OwnName", OwnName);
             PartnerName = XmlHelper.LoadElementString(node, "PartnerName", PartnerName);

@@ -3,7 +3,7 @@
  * up the parent chain.
  */
 using qualeliaPdaPluginInterface;
-using Core;
+using qualelia;
 using qualelia.Utility;
 
 namespace qualelia.IoConfiguration

@@ -486,27 +486,27 @@ public class CanGatewayModule : ModuleBase, IConfigurable3, IValidationRules
     }
     #endregion
 
-    internal override void SerializeValues(bool importing, SettingsSerializer pLoader)
+    internal override void SerializeSettings(bool importing, SettingsSerializer pLoader)
     {
-        base.SerializeValues(importing, pLoader);
+        base.SerializeSettings(importing, pLoader);
         bool bAuto;
         bool tmp = autoUpload;
         bAuto = tmp;
-        pLoader.Register(importing, 76, ref bAuto, true);
+        pLoader.Exchange(importing, 76, ref bAuto, true);
         if (importing)
         {
             tmp = bAuto;
             autoUpload = tmp;
         }
-        pLoader.Register(importing, 56, ref ipAddress, ipAddress, 100);
+        pLoader.Exchange(importing, 56, ref ipAddress, ipAddress, 100);
         for (int i = 0; i < baudRates.Length; i++)
         {
             int baud = baudRates[i];
-            pLoader.Register(importing, 88 + i, ref baud, baud, 0, 1000000);
+            pLoader.Exchange(importing, 88 + i, ref baud, baud, 0, 1000000);
             ushort gtime = globalTimeouts[i];
-            pLoader.Register(importing, 83 + i, ref gtime, gtime, 0, 65536);
+            pLoader.Exchange(importing, 83 + i, ref gtime, gtime, 0, 65536);
             bool ack = acks[i];
-            pLoader.Register(importing, 90 + i, ref ack, ack);
+            pLoader.Exchange(importing, 90 + i, ref ack, ack);
             if (importing)
             {
                 baudRates[i] = baud;

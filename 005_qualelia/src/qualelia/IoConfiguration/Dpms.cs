@@ -62,7 +62,7 @@ public class DpmsModule : ModuleBase, IConfigurable, IConfigurable3, ISignalModu
         }
     } //Timebase
 
-    public override bool _Deleted
+    public override bool IsDeletable
     {
         get 
         {
@@ -447,18 +447,18 @@ public class DpmsModule : ModuleBase, IConfigurable, IConfigurable3, ISignalModu
         string activeSlaves0 = null;
         string activeSlaves1 = null;
 
-        pastedata.Handle(bCopy, 56, ref ipAddress, this.ipAddress, 100);
+        pastedata.Exchange(bCopy, 56, ref ipAddress, this.ipAddress, 100);
 
         activeSlaves0 = ActiveSlaves0;
         activeSlaves1 = ActiveSlaves1;
 
-        pastedata.Handle(bCopy, 57, ref activeSlaves0, activeSlaves0, 200);
-        pastedata.Handle(bCopy, 58, ref activeSlaves1, activeSlaves1, 200);
+        pastedata.Exchange(bCopy, 57, ref activeSlaves0, activeSlaves0, 200);
+        pastedata.Exchange(bCopy, 58, ref activeSlaves1, activeSlaves1, 200);
 
         if (bCopy)
         {
             int value = linkTimebase;
-            pastedata.Handle(bCopy, 35, ref value, value, 0, int.MaxValue);
+            pastedata.Exchange(bCopy, 35, ref value, value, 0, int.MaxValue);
             LinkTimebase = value;   // set via the property so that the timebase is adjusted as well
 
             ActiveSlaves0 = activeSlaves0;
@@ -466,14 +466,14 @@ public class DpmsModule : ModuleBase, IConfigurable, IConfigurable3, ISignalModu
         }
         else
         {
-            pastedata.Handle(bCopy, 35, ref linkTimebase, linkTimebase, 0, int.MaxValue);
+            pastedata.Exchange(bCopy, 35, ref linkTimebase, linkTimebase, 0, int.MaxValue);
         }
     } //SerializeSettings
 
     #endregion Copy&Paste methods
 
 
-    protected override void CreateSignalLinks()
+    protected override void CreateLinks()
     {
         ModuleDescriptor link = new ModuleDescriptor(this, string.Empty, LinkDirection.Primary);
         int count = 64;

@@ -353,7 +353,7 @@ public class OpcModule: ModuleBase, ISignalModule
 
 	// overrides from ModuleBase
 
-	public override ColumnDescriptor[] GetFullColumns(LinkDirection direction)
+	public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
 	{
 		ColumnDescriptor[] desc = null;
 		desc = new ColumnDescriptor[7];
@@ -367,7 +367,7 @@ public class OpcModule: ModuleBase, ISignalModule
 		return desc;
 	}
 
-	public override ColumnDescriptor[] GetCompactColumns(LinkDirection direction)
+	public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
 	{
 		ColumnDescriptor[] desc = null;
 		desc = new ColumnDescriptor[4];
@@ -540,9 +540,9 @@ public class OpcModule: ModuleBase, ISignalModule
 
 	// creates the IO definition in the current module
 	// adds module element to given node 
-	protected override XmlElement ToXmlElement(XmlDocument trafo, bool export, bool includeSignals)
+	protected override XmlElement SaveToXml(XmlDocument trafo, bool export, bool includeSignals)
 	{
-        XmlElement parent = base.ToXmlElement(trafo, export, false);
+        XmlElement parent = base.SaveToXml(trafo, export, false);
 
 		// signals are appended here after the module settings
 		XmlHelper.AddElement(parent, "ComputerName", computerName);
@@ -560,9 +560,9 @@ public class OpcModule: ModuleBase, ISignalModule
 	}
 
 	// read out property nodes from one XML element, append them to the given node
-	protected override void LoadFromXmlNode(XmlNode node, int version, bool loadSignals, bool onlyOnline)
+	protected override void LoadFromXml(XmlNode node, int version, bool loadSignals, bool onlyOnline)
 	{
-		base.LoadFromXmlNode(node, version, false, onlyOnline);
+		base.LoadFromXml(node, version, false, onlyOnline);
 
         computerName = XmlHelper.LoadElementString(node, "ComputerName", System.Environment.MachineName);
 		opcServerName = XmlHelper.LoadElementString(node, "OPCServer", String.Empty);
@@ -597,7 +597,7 @@ public class OpcModule: ModuleBase, ISignalModule
             LoadSignalDefinition(node, version, onlyOnline);
 	}
 
-	protected override void CreateDefaultLink()
+	protected override void CreateLinks()
 	{
 		SignalLink testLink = null;
 		testLink = new SignalLink(this, string.Empty, LinkDirection.Primary);
@@ -635,13 +635,13 @@ public class OpcModule: ModuleBase, ISignalModule
     internal override void SerializeSettings(bool storing, SettingsSerializer sw)
     {
         base.SerializeSettings(storing, sw);
-        sw.Simple(storing, 26, ref opcServerName, opcServerName, 100);
-        sw.Simple(storing, 27, ref computerName, computerName, 100);
-        sw.Simple(storing, 28, ref domainName, domainName, 100);
-        sw.Simple(storing, 29, ref userName, userName, 100);
-        sw.Simple(storing, 30, ref password, password, 100);
-        sw.Simple(storing, 45, ref groupName, groupName, 100);
-        sw.Simple(storing, 105, ref groupUpdateTime, timebase/10000, 1, int.MaxValue);
+        sw.Exchange(storing, 26, ref opcServerName, opcServerName, 100);
+        sw.Exchange(storing, 27, ref computerName, computerName, 100);
+        sw.Exchange(storing, 28, ref domainName, domainName, 100);
+        sw.Exchange(storing, 29, ref userName, userName, 100);
+        sw.Exchange(storing, 30, ref password, password, 100);
+        sw.Exchange(storing, 45, ref groupName, groupName, 100);
+        sw.Exchange(storing, 105, ref groupUpdateTime, timebase/10000, 1, int.MaxValue);
     }
     #endregion
 }

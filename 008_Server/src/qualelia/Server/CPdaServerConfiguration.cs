@@ -154,7 +154,7 @@ namespace qualelia.Server
     /// Saves the IO configuration to file
     /// </summary>
     /// <returns>true if succeeded</returns>
-    public bool Save(BoardContainer ioConfig, bool backup)
+    public bool Save(IoConfig ioConfig, bool backup)
     {
       string path = null;
       try
@@ -162,7 +162,7 @@ namespace qualelia.Server
         path = AppPaths.GetProgramDataPath(IoConfigBackupPath);
         if (backup)
           FileBackup.Backup(IoConfigPath, path, "IoConfig", 20);
-        ioConfig.SaveConfiguration(IoConfigPath, false);
+        ioConfig.SaveToFile(IoConfigPath, false);
         ioConfig.WriteIoConfigTxt();
       }
       catch (Exception ex)
@@ -174,7 +174,7 @@ namespace qualelia.Server
       return true;
     }
 
-    public bool Save(BoardContainer ioConfig)
+    public bool Save(IoConfig ioConfig)
     {
       return Save(ioConfig, true);
     }
@@ -210,11 +210,11 @@ namespace qualelia.Server
     /// Loads the IOConfiguration from file
     /// </summary>
     /// <returns>true=succeeded</returns>
-    public bool Load(ref BoardContainer ioConfig)
+    public bool Load(ref IoConfig ioConfig)
     {
       try
       {
-        ioConfig = BoardContainer.LoadFromXML(IoConfigPath);
+        ioConfig = IoConfig.LoadFromFile(IoConfigPath);
       }
       catch (Exception ex)
       {
@@ -224,7 +224,7 @@ namespace qualelia.Server
       return true;
     }
 
-    public void OpenProject(string projectName, ref BoardContainer ioConfig, ref Archiver.ArchiverConfiguration archConfig)
+    public void OpenProject(string projectName, ref IoConfig ioConfig, ref Archiver.ArchiverConfiguration archConfig)
     {
       // make sure file exists
       string projectPath = AppPaths.GetProgramDataPath("Projects\\" + projectName + ".zip");
@@ -261,7 +261,7 @@ namespace qualelia.Server
 
       try
       {
-        ioConfig = BoardContainer.LoadFromXML(Path.Combine(extractPath, "CurrentIoConfig.io"));
+        ioConfig = IoConfig.LoadFromFile(Path.Combine(extractPath, "CurrentIoConfig.io"));
       }
       catch (Exception ex)
       {
@@ -278,7 +278,7 @@ namespace qualelia.Server
       }
     }
 
-    public void SaveProject(string projectName, BoardContainer ioConfig, Archiver.ArchiverConfiguration archConfig)
+    public void SaveProject(string projectName, IoConfig ioConfig, Archiver.ArchiverConfiguration archConfig)
     {
       ZipOutputStream zip = null;
 
@@ -290,7 +290,7 @@ namespace qualelia.Server
         String ioConfName = Path.Combine(tempPath, "CurrentIoConfig.io");
         String dataStoreConfName = Path.Combine(tempPath, "CurrentDataStoreConfig.ds");
 
-        ioConfig.SaveConfiguration(ioConfName, false);
+        ioConfig.SaveToFile(ioConfName, false);
         String configTextFile = Path.Combine(tempPath, "IoConfig.txt");
         ioConfig.WriteIoConfigTxt(configTextFile);
         archConfig.SaveToXml(dataStoreConfName);

@@ -520,7 +520,7 @@ namespace qualelia.Server.Archiver
 			}
 			else
 			{
-				cleanupMode = XmlHelper.LoadElementBool(fileNode, "UseDiskQuota", true) ? CleanupModeEnum.Quota : CleanupModeEnum.MaxFiles;
+				cleanupMode = XmlHelper.LoadElementBool(fileNode, "UseDiskQuota", true) ? CleanupModeEnum.Quota : CleanupModeEnum.MaxNrFiles;
 				fileNaming = FileNamingEnum.Default;
 				if (XmlHelper.LoadElementBool(fileNode, "UseTechnoFileName", AddTechno))
 					fileNaming = FileNamingEnum.Techno;

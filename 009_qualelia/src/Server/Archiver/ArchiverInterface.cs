@@ -25,7 +25,13 @@ namespace qualelia.Server.Archiver
     /// <summary>
     /// Trigger when analog signal is below level
     /// </summary>
-    BelowLevel
+    BelowLevel,
+
+    // names used by the server (008)
+    Increasing = RisingEdge,
+    Decreasing = FallingEdge,
+    ValueGreater = AboveLevel,
+    ValueLess = BelowLevel
   }
 
   /// <summary>
@@ -67,7 +73,11 @@ namespace qualelia.Server.Archiver
 
     Default = (Base | Index),
 
-    None = 0x0
+    None = 0x0,
+
+    // names used by the server (008)
+    DateTime = 0x20,
+    DateDateTime = 0x40
   }
 
   [Serializable]
@@ -77,7 +87,11 @@ namespace qualelia.Server.Archiver
 
     MinFreeSpace,
 
-    MaxNrFiles
+    MaxNrFiles,
+
+    // names used by the server (008)
+    TimeBased = MinFreeSpace,
+    SizeBased = MaxNrFiles
   }
 
   [Serializable]
@@ -89,7 +103,12 @@ namespace qualelia.Server.Archiver
 
     Min,
 
-    Max
+    Max,
+
+    // names used by the server (008)
+    SamplingToLower = None,
+    Minimum = Min,
+    Maximum = Max
   }
 
   [Serializable]

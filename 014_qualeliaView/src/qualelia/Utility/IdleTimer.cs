@@ -23,8 +23,27 @@ namespace qualelia.Utility
         [DllImport("user32.dll")]
         static extern bool GetLastInputInfo(out LASTINPUTINFO plii);
 
+        // Without user32 (Mono on Linux) the last keyboard or mouse message seen by the application counts.
+        static int lastManagedInput = Environment.TickCount;
+        class InputFilter : System.Windows.Forms.IMessageFilter
+        {
+            public bool PreFilterMessage(ref System.Windows.Forms.Message m)
+            {
+                if ((m.Msg >= 0x100 && m.Msg <= 0x109) || (m.Msg >= 0x200 && m.Msg <= 0x20E))
+                    lastManagedInput = Environment.TickCount;
+                return false;
+            }
+        }
+        static IdleTimer()
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                System.Windows.Forms.Application.AddMessageFilter(new InputFilter());
+        }
+
         public static int GetIdleSeconds()
         {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                return (Environment.TickCount - lastManagedInput) / 1000;
             int idleTime = 0;
             LASTINPUTINFO lastInputInfo = new LASTINPUTINFO();
             // The API expects cbSize to hold the structure's marshaled size.

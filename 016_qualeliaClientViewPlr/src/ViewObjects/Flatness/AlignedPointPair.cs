@@ -1,6 +1,6 @@
 namespace qualelia.Client.View.Plr.ViewObjects.Flatness
 {
-	class AlignedPointPair : qualelia.Graph.PointPair
+	class AlignedPointPair : ZedGraph.PointPair
 	{
 		public AlignedPointPair(Alignment align)
 		{
@@ -29,14 +29,14 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
 
 		public double YAligned
 		{
-			get { if (align == Alignment.Vertical) return base.Y; else return base.X; }
-			set { if (align == Alignment.Vertical) base.Y = value; else base.X = value; }
+			get { if (align == Alignment.vertical) return base.Y; else return base.X; }
+			set { if (align == Alignment.vertical) base.Y = value; else base.X = value; }
 		}
 
 		public double XAligned
 		{
-			get { if (align == Alignment.Vertical) return base.X; else return base.Y; }
-			set { if (align == Alignment.Vertical) base.X = value; else base.Y = value; }
+			get { if (align == Alignment.vertical) return base.X; else return base.Y; }
+			set { if (align == Alignment.vertical) base.X = value; else base.Y = value; }
 		}
 
 		Alignment align;

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using qualelia.Client.Data;
-using qualelia.Client.View.Plr.Controls;
 using qualelia.View.Utility;
 using DevExpress.XtraGrid.Views.Layout;
 using DevExpress.XtraGrid.Columns;
@@ -225,7 +224,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
         {
             foreach (IControlSignalsEntry entry in dataRotors)
             {
-                (entry as SettingsRotor.Entry).IdMode = SettingsRotor.Modes.Off;
+                (entry as SettingsRotor.Entry).IdMode = 2;
                 (entry as SettingsRotor.Entry).IdParser = idParser;
             }
         }

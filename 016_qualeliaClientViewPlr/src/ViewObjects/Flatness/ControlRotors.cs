@@ -9,9 +9,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using qualelia.Data;
-using qualelia.Plugins;
-using qualelia.Utility;
 using qualelia.View.Utility;
 using qualelia.Client.Data;
 

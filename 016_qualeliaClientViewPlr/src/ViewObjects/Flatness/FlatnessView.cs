@@ -19,7 +19,7 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Printing;
 using System.Windows.Forms;
 using System.Xml;
-using qualelia.Graph;
+using ZedGraph;
 using qualelia.View.Utility;
 using qualelia.Logging;
 using System.Runtime.CompilerServices;
@@ -135,7 +135,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
             // geometry. Otherwise it is a plain numeric axis with its own step settings.
             if (settings.axes.baseRelative)
             {
-                a.Type = qualelia.Graph.AxisType.OrdinalBar;
+                a.Type = ZedGraph.AxisType.Linear;
                 a.Title.Text = axes.axisXName.Trim();
                 a.Scale.Format = "f0";
                 a.MinorTic.IsOutside = false;
@@ -160,16 +160,15 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
                 starts[count] = starts[count -1] + settings.rotor.entries[count - 1].Width;
 
                 // When scaleXRelGrid is set, -1 is passed instead of a step. The ordinal scale is
-                // then configured from starts, grid flags, centers and the divide flag, and the
-                // cast relies on the OrdinalBar type set above.
+                // then configured from starts, grid flags, centers and the divide flag.
                 int scaleStep = (axes.scaleXRelGrid) ? -1 : axes.scaleXRelStep;
                 bool divide = axes.bandWidthDivided;
 
-                (a.Scale as OrdinalBarScale).ApplySettings(starts, grid, centers, divide, scaleStep);
+                OrdinalBarScale.For(a).ApplySettings(starts, grid, centers, divide, scaleStep);
             }
             else
             {
-                a.Type = qualelia.Graph.AxisType.Normal;
+                a.Type = ZedGraph.AxisType.Linear; OrdinalBarScale.For(a).Enabled = false;
                 a.Title.Text = axes.axisXName.Trim();
                 // Appends the unit in parentheses only when it is not blank. For example, a name
                 // of "Width" with unit "mm" gives "Width (mm)", and an empty unit leaves "Width".
@@ -194,12 +193,12 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
             // a channel. Minor ticks may be shown only in the static case.
             if (settings.axes.scaleYMin.IsStatic() && settings.axes.scaleYMax.IsStatic())
             {
-                a.Type = qualelia.Graph.AxisType.Normal;
+                a.Type = ZedGraph.AxisType.Linear;
                 a.MinorTic.IsOutside = axes.showYMinorTick;
             }
             else
             {
-                a.Type = qualelia.Graph.AxisType.Linear;
+                a.Type = ZedGraph.AxisType.Linear;
                 a.MinorTic.IsOutside = false;
             }
             a.Title.Text = axes.axisYName.Trim();
@@ -513,7 +512,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
             // axes carry the segments and the X axes carry the values.
             if (settings.general.alignment == Alignment.horizontal)
             {
-                gp.BarSettings.Base = BarBase.XAxis; //Align horizontal
+                gp.BarSettings.Base = BarBase.X; //Align horizontal
                 primaryX = gp.XAxis;
                 secondaryX = gp.X2Axis;
                 primaryY = gp.YAxis;
@@ -521,7 +520,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
             }
             else
             {
-                gp.BarSettings.Base = BarBase.YAxis; //Align vertical
+                gp.BarSettings.Base = BarBase.Y; //Align vertical
                 primaryX = gp.YAxis;
                 secondaryX = gp.Y2Axis;
                 primaryY = gp.XAxis;

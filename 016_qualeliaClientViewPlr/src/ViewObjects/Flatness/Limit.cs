@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using qualelia.View.Utility;
-using qualelia.Graph;
+using ZedGraph;
 
 namespace qualelia.Client.View.Plr.ViewObjects.Flatness
 {
@@ -49,7 +49,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
             curve.Symbol.IsVisible = false;
             curve.Line.IsOptimizedDraw = false;
 
-            points = new PointPairList(2);
+            points = new PointPairList();
             points.AddReference(new AlignedPointPair(Alignment.horizontal));
             points.AddReference(new AlignedPointPair(Alignment.horizontal));
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using qualelia.Graph;
+using ZedGraph;
 using qualelia.View.Utility;
 using qualelia.Client.Data;
 

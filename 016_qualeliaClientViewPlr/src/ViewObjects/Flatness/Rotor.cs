@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using qualelia.Graph;
+using ZedGraph;
 using qualelia.Client.Data;
 using System.Drawing;
 
@@ -75,8 +75,8 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
         {
             this.view = view;
             this.index = index;
-            innerList = new PointPairList (1);
-            outerList = new PointPairList (1);
+            innerList = new PointPairList ();
+            outerList = new PointPairList ();
 
             double yValue = view.CalcRotorStartValue();
             double xValue = view.settings.GetRotorCenter(index);
@@ -150,12 +150,12 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
                     bar = new BarItem("");
                     bar.Bar.Border.IsVisible = false;
                     bar.Bar.Fill.Type = FillType.Solid;
-                    bar.Bar.Width = (float)view.settings.rotor.entries[index].Width;
+                    bar.Bar.SetWidth((float)view.settings.rotor.entries[index].Width);
                     innerCurve = bar;
                     bar = new BarItem("");
                     bar.Bar.Border.IsVisible = false;
                     bar.Bar.Fill.Type = FillType.Solid;
-                    bar.Bar.Width = (float)view.settings.rotor.entries[index].Width;
+                    bar.Bar.SetWidth((float)view.settings.rotor.entries[index].Width);
                     outerCurve = bar;
                     break;
 
@@ -478,7 +478,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
             {
                 if (!usingVector[i])
                 {
-                    view.provider.RemoveReferences(channels[i].Id);
+                    view.provider.RemoveReferences(new string[] { channels[i].Id });
                 }
                 channels[i] = null;
             }

@@ -101,7 +101,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
                     return;
                 }
 
-                provider.RemoveReferences(channels[i].Id);
+                provider.RemoveReferences(new string[] { channels[i].Id });
                 channels[i] = null;
             }
             
@@ -110,7 +110,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
                 rotor.SetChannel(null, false, i);
             }
 
-            IChannelInfo[] newChannel = provider.AddReferences(id);
+            IChannelInfo[] newChannel = provider.AddReferences(new string[] { id });
 
             if (newChannel.Length > 0)
             {

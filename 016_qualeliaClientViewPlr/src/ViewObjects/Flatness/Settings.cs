@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
 using qualelia.Client.View.Plr.Properties;
-using qualelia.Controls;
 using qualelia.View.Utility;
 using System.Collections.Generic;
 

@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 
-using qualelia.Graph;
+using ZedGraph;
 using qualelia.View.Utility;
 using qualelia.Client.Data;
-using qualelia.View.Data;
 
 namespace qualelia.Client.View.Plr.ViewObjects.Flatness
 {

@@ -54,7 +54,8 @@ namespace qualelia.Client.XPactAdb
             DisconnectDb();
             if (pInit != null)
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(pInit);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(pInit))
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(pInit);
                 pInit = null;
             }
             if (bDisposing) GC.SuppressFinalize(this);

@@ -26,7 +26,7 @@ namespace qualelia.Client.XPactAdb
                     // ignore duplicate columns
                 }
             }
-            fileSize = ((StreamReader)sr).BaseStream.Length;
+            fileSize = ((StreamReader)Reader).BaseStream.Length;
         }
 
         public int GetColumnIndex(string colName, bool bOptional)
@@ -41,7 +41,7 @@ namespace qualelia.Client.XPactAdb
 
         public bool IsEof()
         {
-            return ((StreamReader)sr).EndOfStream;
+            return ((StreamReader)Reader).EndOfStream;
         }
 
         public long FileSize

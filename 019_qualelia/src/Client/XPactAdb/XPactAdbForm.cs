@@ -159,7 +159,8 @@ namespace qualelia.Client.XPactAdb
         {
             base.OnLoad(e);
 
-            // Autocomplete for the textbox
+            // Autocomplete for the textbox (shlwapi exists on Windows only)
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT) return;
             SHAutoComplete(tbProjPath.Handle, SHAutoCompleteFlags.SHACF_FILESYS_ONLY |
                                             SHAutoCompleteFlags.SHACF_AUTOSUGGEST_FORCE_ON |
                                             SHAutoCompleteFlags.SHACF_AUTOAPPEND_FORCE_ON);

@@ -140,7 +140,7 @@ namespace qualelia.Client.XPactAdb.Properties {
         internal static System.Drawing.Bitmap XPAdvTree {
             get {
                 object obj = ResourceManager.GetObject("XPAdvTree", resourceCulture);
-                return ((System.Drawing.Bitmap)(obj));
+                return ((System.Drawing.Bitmap)(obj)) ?? new System.Drawing.Bitmap(16 * 24, 13);
             }
         }
     }

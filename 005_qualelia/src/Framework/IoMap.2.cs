@@ -1,0 +1,232 @@
+/*
+ * The missing half of IoMap and the native pieces it reaches. The IO map lives in the kernel
+ * driver "PdaDrv" and its PCI boards, a device not present here: this stand-in keeps the map in
+ * memory (zeroed native blocks), reports no boards (no version record) and keeps the UDP
+ * connection locks in a table.
+ */
+using System;
+using System.Collections;
+using System.Runtime.InteropServices;
+using System.Threading;
+
+public unsafe partial class IoMap
+{
+    private static readonly Hashtable udpLocks = new Hashtable();
+
+    public IoMap()
+    {
+        syncRoot = new object();
+        nativeHandle = (void*)-1;
+        MapPointer = (IoMapLayout*)Module1.ManageIoMap();
+    }
+
+    /// <summary>frees the connections this map has locked</summary>
+    public void Release(bool all)
+    {
+        b(all);
+    }
+
+    private void b(bool all)
+    {
+        lock (udpLocks)
+        {
+            if (all)
+                udpLocks.Clear();
+        }
+    }
+
+    /// <summary>reads the version record of the driver: no driver, no record</summary>
+    private DeviceRecord x()
+    {
+        return null;
+    }
+
+    /// <summary>the firmware section of a PCLink card: none without boards</summary>
+    private void* af(int card)
+    {
+        return null;
+    }
+
+    /// <summary>loads the driver keys stored with the driver service over the defaults</summary>
+    private static void j()
+    {
+        Microsoft.Win32.RegistryKey key = null;
+        try
+        {
+            key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\PdaDrv");
+            if (key == null)
+                return;
+            foreach (string name in key.GetValueNames())
+            {
+                SettingEntry entry = (SettingEntry)settings[name];
+                if (entry == null)
+                    continue;
+                object v = key.GetValue(name);
+                if (entry.numeric && v is int)
+                    entry.value = (int)v;
+                else if (!entry.numeric && v is string)
+                    entry.str = (string)v;
+            }
+        }
+        catch (Exception)
+        {
+        }
+        finally
+        {
+            if (key != null)
+                key.Close();
+        }
+    }
+
+    private static void a()
+    {
+        LastMessage = string.Empty;
+    }
+
+    /// <summary>locks a UDP source/port for one reader; returns its connection index or -1</summary>
+    public int LockUdpConnection(uint sourceAddr, int portNr, uint multicastAddr, uint[] localIps)
+    {
+        string k = sourceAddr.ToString("X8") + ":" + portNr.ToString() + ":" + multicastAddr.ToString("X8");
+        lock (udpLocks)
+        {
+            if (udpLocks.ContainsKey(k))
+                return -1;
+            int index = udpLocks.Count;
+            if (index >= 64)
+                return -1;
+            udpLocks[k] = index;
+            return index;
+        }
+    }
+
+    /// <summary>is a board slot of the given kind free: without boards no slot is</summary>
+    public bool CheckFreeMask(ConnectionType type, int index)
+    {
+        return IsPortAvailable(type, index);
+    }
+
+    public byte* GetStatusBuffer(int board)
+    {
+        if (board < 0 || board >= 4)
+            return null;
+        return GetStatusBuffer();
+    }
+}
+
+/// <summary>stand-in of the native driver interface: the map's buffers in zeroed memory</summary>
+internal static unsafe class Module1
+{
+    private const int BlockSize = 0x10000;
+    private static readonly IntPtr[] blocks = new IntPtr[8];
+    private static readonly object sync = new object();
+
+    private static byte* Block(int i)
+    {
+        lock (sync)
+        {
+            if (blocks[i] == IntPtr.Zero)
+            {
+                blocks[i] = Marshal.AllocHGlobal(BlockSize);
+                byte* p = (byte*)blocks[i];
+                for (int k = 0; k < BlockSize; k++)
+                    p[k] = 0;
+            }
+            return (byte*)blocks[i];
+        }
+    }
+
+    public static void* ManageIoMap() { return Block(0); }
+    public static void UnmanageIoMap(void* map) { }
+    public static j6* OntGetFdaV36Manual() { return (j6*)Block(1); }
+    public static byg* OntGetFobfPciManual() { return (byg*)Block(2); }
+    public static byte* OntGetL2bPciManual() { return Block(3); }
+    public static byte* OntGetRe2Manual() { return Block(4); }
+    public static byte* OntGetPcLinkManual() { return Block(5); }
+    public static t1* OntGetCiplinkSnmpManual() { return (t1*)Block(6); }
+    public static byte* OntGetFreewareManual() { return Block(7); }
+
+    /// <summary>waits the given number of milliseconds</summary>
+    public static void b(uint ms)
+    {
+        Thread.Sleep((int)ms);
+    }
+
+    /// <summary>true when the configuration table's link mode byte says real values</summary>
+    public static bool InByteRange(j6* table)
+    {
+        return (*(byte*)table & 1) != 0;
+    }
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 48)]
+public struct IoMapLayout
+{
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 86)]
+public struct NativeHeader
+{
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 256)]
+public struct j6
+{
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 256)]
+public struct byg
+{
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 256)]
+public struct t1
+{
+}
+
+[StructLayout(LayoutKind.Sequential, Size = 64)]
+public struct a96
+{
+}
+
+/// <summary>holds a lock for the lifetime of a using block</summary>
+public sealed class ScopeGuard : IDisposable
+{
+    private object lockObject;
+
+    public ScopeGuard(object lockObject)
+    {
+        this.lockObject = lockObject;
+        Monitor.Enter(lockObject);
+    }
+
+    public void Dispose()
+    {
+        if (lockObject != null)
+        {
+            Monitor.Exit(lockObject);
+            lockObject = null;
+        }
+    }
+}
+
+/// <summary>HPCi time-of-day (TOC) settings of the IO configuration</summary>
+[Serializable]
+public class TocSettings
+{
+    public bool TimeSync;
+
+    public void LoadDefault()
+    {
+        TimeSync = false;
+    }
+}
+
+namespace qualelia.Capture
+{
+    /// <summary>default ports of the capture servers</summary>
+    public static class CaptureServerDefaults
+    {
+        public const int PortNr = 9119;
+        public const int PdaDataPortNr = 9120;
+    }
+}

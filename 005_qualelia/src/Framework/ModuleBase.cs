@@ -1,0 +1,404 @@
+/*
+ * ModuleBase: the base of the 76 module classes (one per DeviceType). Written from its users:
+ * a module owns its signal links (links), carries its number, timebase, enable and lock state,
+ * creates its links in CreateLinks, saves/loads its XML and exchanges its settings with the
+ * SettingsSerializer. Subclasses override these slots under one name each.
+ */
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Xml;
+using qualelia;
+using qualelia.Utility;
+
+[Serializable]
+public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
+{
+    protected IoConfig config;
+    public SignalLink[] links;
+    protected bool bLocked;
+    protected DeviceType modType;
+    protected int timebase;
+    protected ByteSwapMode swapMode;
+    protected bool bEnabled;
+    protected int moduleNr;
+    protected string errorString;
+    protected string name;
+    protected bool bDeleted;
+
+    protected ModuleBase(IoConfig config, DeviceType type)
+    {
+        this.config = config;
+        modType = type;
+        bEnabled = true;
+        errorString = string.Empty;
+        name = type.ToString();
+        if (config != null)
+        {
+            timebase = config.DefaultTimebase;
+            moduleNr = config.GetNextModuleNr();
+        }
+        else
+            timebase = 1000;
+        links = new SignalLink[0];
+        CreateLinks();
+        UpdateSignalOffsets();
+    }
+
+    protected ModuleBase(DeviceType type)
+        : this(null, type)
+    {
+    }
+
+    // Properties -------------------------------------------------------------
+    [Browsable(false)]
+    public IoConfig Config
+    {
+        get { return config; }
+    }
+
+    [ValueName("Module.Name")]
+    public virtual string Name
+    {
+        get { return name; }
+        set { name = value; }
+    }
+
+    [Browsable(false)]
+    public DeviceType Type
+    {
+        get { return modType; }
+    }
+
+    [Browsable(false)]
+    public SignalLink[] Links
+    {
+        get { return links; }
+    }
+
+    [ValueName("Module.ModuleNr")]
+    public virtual int ModuleNr
+    {
+        get { return moduleNr; }
+        set
+        {
+            if (moduleNr == value)
+                return;
+            moduleNr = value;
+            AssignSignalIds();
+            if (config != null && config.Modules.Contains(this))
+                config.Modules.Sort();
+        }
+    }
+
+    [ValueName("Module.Timebase")]
+    public virtual int Timebase
+    {
+        get { return timebase; }
+        set { timebase = value; }
+    }
+
+    [Browsable(false)]
+    public virtual bool Locked
+    {
+        get { return bLocked; }
+        set { bLocked = value; }
+    }
+
+    [ValueName("Module.Enabled")]
+    public virtual bool Enabled
+    {
+        get { return bEnabled; }
+        set { bEnabled = value; }
+    }
+
+    [Browsable(false)]
+    public virtual bool IsDeleted
+    {
+        get { return bDeleted; }
+    }
+
+    [Browsable(false)]
+    public virtual bool IsDeletable
+    {
+        get { return !bLocked; }
+    }
+
+    [Browsable(false)]
+    public virtual string LastError
+    {
+        get { return errorString; }
+        set { errorString = value ?? string.Empty; }
+    }
+
+    [Browsable(false)]
+    public virtual int NrAnalogSignals
+    {
+        get { return links.Length > 0 ? links[0].Analog.Length : 0; }
+        set { }
+    }
+
+    [Browsable(false)]
+    public virtual int NrDigitalSignals
+    {
+        get { return links.Length > 0 ? links[0].Digital.Length : 0; }
+        set { }
+    }
+
+    public override string ToString()
+    {
+        return name;
+    }
+
+    public int CompareTo(object obj)
+    {
+        return moduleNr - ((ModuleBase)obj).moduleNr;
+    }
+
+    // Links and signals -------------------------------------------------------
+    protected virtual void CreateLinks()
+    {
+    }
+
+    public virtual void UpdateSignalOffsets()
+    {
+    }
+
+    public virtual void Initialize()
+    {
+        AssignSignalIds();
+    }
+
+    /// <summary>gives the signals of all links this module's number (keeping their signal numbers)</summary>
+    public void AssignSignalIds()
+    {
+        for (int l = 0; l < links.Length; l++)
+        {
+            SignalLink link = links[l];
+            if (link == null)
+                continue;
+            link.module = this;
+            for (int i = 0; i < link.Analog.Length; i++)
+                if (link.Analog[i] != null)
+                    link.Analog[i].signalId = new SignalId(moduleNr, (int)link.Analog[i].signalId.SignalNr, false);
+            for (int i = 0; i < link.Digital.Length; i++)
+                if (link.Digital[i] != null)
+                    link.Digital[i].signalId = new SignalId(moduleNr, (int)link.Digital[i].signalId.SignalNr, true);
+        }
+    }
+
+    public int GetActiveLinkCount()
+    {
+        int count = 0;
+        for (int i = 0; i < links.Length; i++)
+            if (links[i] != null && links[i].link != null)
+                count++;
+        return count;
+    }
+
+    public virtual SignalBase GetSignal(SignalId id)
+    {
+        SignalBase s = FindSignal(id);
+        return (s != null && s.Active) ? s : null;
+    }
+
+    public virtual SignalBase FindSignal(SignalId id)
+    {
+        for (int l = 0; l < links.Length; l++)
+        {
+            SignalLink link = links[l];
+            if (link == null)
+                continue;
+            SignalBase[] sigs = id.Digital ? link.Digital : (SignalBase[])link.Analog;
+            for (int i = 0; i < sigs.Length; i++)
+                if (sigs[i] != null && sigs[i].signalId == id)
+                    return sigs[i];
+        }
+        return null;
+    }
+
+    public virtual SignalBase FindSignalByName(string signalName)
+    {
+        for (int l = 0; l < links.Length; l++)
+        {
+            SignalLink link = links[l];
+            if (link == null)
+                continue;
+            for (int i = 0; i < link.Analog.Length; i++)
+                if (link.Analog[i] != null && link.Analog[i].Name == signalName)
+                    return link.Analog[i];
+            for (int i = 0; i < link.Digital.Length; i++)
+                if (link.Digital[i] != null && link.Digital[i].Name == signalName)
+                    return link.Digital[i];
+        }
+        return null;
+    }
+
+    // Columns of the editor grid ----------------------------------------------
+    public virtual ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
+    {
+        return new ColumnDescriptor[] {
+            new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.5f),
+            new ColumnDescriptor("Unit", "Unit", EditorKind.TextEdit, 0.2f),
+            new ColumnDescriptor("Active", "Active", EditorKind.CheckEdit, 0.1f)
+        };
+    }
+
+    public virtual ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
+    {
+        return new ColumnDescriptor[] {
+            new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.7f),
+            new ColumnDescriptor("Active", "Active", EditorKind.CheckEdit, 0.1f)
+        };
+    }
+
+    // XML ------------------------------------------------------------------
+    /// <summary>writes the module; with signals when bSignals is set</summary>
+    public XmlElement ModuleToXml(XmlDocument doc, bool bStore)
+    {
+        return SaveToXml(doc, bStore, true);
+    }
+
+    /// <summary>reads the module written by ModuleToXml</summary>
+    public void LoadFromXmlModule(XmlNode node, int version, bool bStore)
+    {
+        LoadFromXml(node, version, true, bStore);
+        AssignSignalIds();
+    }
+
+    protected virtual XmlElement SaveToXml(XmlDocument doc, bool bStore, bool bSignals)
+    {
+        XmlElement el = doc.CreateElement("Module");
+        el.SetAttribute("Type", ((int)modType).ToString());
+        el.SetAttribute("TypeName", modType.ToString());
+        XmlHelper.AddElement(el, "Name", name);
+        XmlHelper.AddElement(el, "ModuleNr", moduleNr);
+        XmlHelper.AddElement(el, "Timebase", timebase);
+        XmlHelper.AddElement(el, "Enabled", bEnabled);
+        XmlHelper.AddElement(el, "Locked", bLocked);
+        XmlHelper.AddElement(el, "SwapMode", (int)swapMode);
+        if (bSignals)
+            AppendSME(doc, bStore, el);
+        return el;
+    }
+
+    /// <summary>appends the links with their signals to a module element</summary>
+    protected void AppendSME(XmlDocument doc, bool bStore, XmlElement moduleNode)
+    {
+        a(doc, bStore, moduleNode);
+    }
+
+    protected void a(XmlDocument doc, bool bStore, XmlElement moduleNode)
+    {
+        XmlElement ls = doc.CreateElement("SignalLinks");
+        for (int l = 0; l < links.Length; l++)
+        {
+            SignalLink link = links[l];
+            XmlElement le = doc.CreateElement("SignalLink");
+            le.SetAttribute("Nr", l.ToString());
+            if (link != null)
+            {
+                XmlElement an = doc.CreateElement("Analog");
+                for (int i = 0; i < link.Analog.Length; i++)
+                    an.AppendChild(link.Analog[i].CreateXmlElement(doc, bStore));
+                le.AppendChild(an);
+                XmlElement di = doc.CreateElement("Digital");
+                for (int i = 0; i < link.Digital.Length; i++)
+                    di.AppendChild(link.Digital[i].CreateXmlElement(doc, bStore));
+                le.AppendChild(di);
+            }
+            ls.AppendChild(le);
+        }
+        moduleNode.AppendChild(ls);
+    }
+
+    protected virtual void LoadFromXml(XmlNode node, int version, bool bSignals, bool bStore)
+    {
+        name = XmlHelper.LoadElementString(node, "Name", name);
+        moduleNr = XmlHelper.LoadElementInt(node, "ModuleNr", moduleNr);
+        Timebase = XmlHelper.LoadElementInt(node, "Timebase", timebase);
+        bEnabled = XmlHelper.LoadElementBool(node, "Enabled", bEnabled);
+        bLocked = XmlHelper.LoadElementBool(node, "Locked", bLocked);
+        swapMode = (ByteSwapMode)XmlHelper.LoadElementInt(node, "SwapMode", (int)swapMode);
+        if (!bSignals)
+            return;
+        XmlNode ls = node["SignalLinks"];
+        if (ls == null)
+            return;
+        int l = 0;
+        foreach (XmlNode le in ls.ChildNodes)
+        {
+            if (le.Name != "SignalLink")
+                continue;
+            if (l >= links.Length)
+                break;
+            SignalLink link = links[l++];
+            if (link == null)
+                continue;
+            LoadSignals(le["Analog"], link.Analog, version, bStore);
+            LoadSignals(le["Digital"], link.Digital, version, bStore);
+        }
+    }
+
+    private static void LoadSignals(XmlNode parent, SignalBase[] signals, int version, bool bStore)
+    {
+        if (parent == null)
+            return;
+        int i = 0;
+        foreach (XmlNode sn in parent.ChildNodes)
+        {
+            if (i >= signals.Length)
+                break;
+            if (signals[i] != null)
+                signals[i].LoadXml(sn, version, bStore);
+            i++;
+        }
+    }
+
+    /// <summary>replaces the signal names of a written module by their encrypted form</summary>
+    protected void EncryptSignals(XmlDocument doc, bool bStore, XmlElement moduleNode)
+    {
+        foreach (XmlNode n in moduleNode.SelectNodes("SignalLinks/SignalLink/*/Signal/Name"))
+            n.InnerText = Crypt.Encrypt(n.InnerText);
+    }
+
+    // Settings exchange ------------------------------------------------------
+    internal virtual void SerializeSettings(bool load, SettingsSerializer serializer)
+    {
+        int tb = timebase;
+        serializer.Exchange(load, 1, ref tb, tb, 0, int.MaxValue);
+        if (load)
+            Timebase = tb;
+        bool en = bEnabled;
+        serializer.Exchange(load, 2, ref en, en);
+        if (load)
+            Enabled = en;
+    }
+
+    // Property grid ----------------------------------------------------------
+    public virtual PropertyDescriptorCollection GetProperties(Attribute[] attributes)
+    {
+        PropertyDescriptorCollection own = TypeDescriptor.GetProperties(this, attributes, true);
+        PropertyDescriptorCollection result = new PropertyDescriptorCollection(null);
+        string[] names = { "Name", "ModuleNr", "Timebase", "Enabled" };
+        foreach (string n in names)
+        {
+            PropertyDescriptor pd = own[n];
+            if (pd != null)
+                result.Add(new LockedPropertyDescriptor(pd, bLocked));
+        }
+        return result;
+    }
+
+    AttributeCollection ICustomTypeDescriptor.GetAttributes() { return TypeDescriptor.GetAttributes(this, true); }
+    string ICustomTypeDescriptor.GetClassName() { return TypeDescriptor.GetClassName(this, true); }
+    string ICustomTypeDescriptor.GetComponentName() { return TypeDescriptor.GetComponentName(this, true); }
+    TypeConverter ICustomTypeDescriptor.GetConverter() { return TypeDescriptor.GetConverter(this, true); }
+    EventDescriptor ICustomTypeDescriptor.GetDefaultEvent() { return TypeDescriptor.GetDefaultEvent(this, true); }
+    PropertyDescriptor ICustomTypeDescriptor.GetDefaultProperty() { return TypeDescriptor.GetDefaultProperty(this, true); }
+    public virtual object GetEditor(Type editorBaseType) { return TypeDescriptor.GetEditor(this, editorBaseType, true); }
+    EventDescriptorCollection ICustomTypeDescriptor.GetEvents() { return TypeDescriptor.GetEvents(this, true); }
+    EventDescriptorCollection ICustomTypeDescriptor.GetEvents(Attribute[] attributes) { return TypeDescriptor.GetEvents(this, attributes, true); }
+    PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties() { return GetProperties(null); }
+    object ICustomTypeDescriptor.GetPropertyOwner(PropertyDescriptor pd) { return this; }
+}

@@ -1,0 +1,107 @@
+// The rest of DiagnoseProvider: construction, the polling thread that answers the diagnosis requests, the board
+// memory access (through the driver, on the hardware stand-in) and the diagnosis commands.
+using System;
+using System.Collections;
+using System.Threading;
+using qualelia;
+using qualelia.Logging;
+
+public partial class DiagnoseProvider
+{
+	protected Hashtable o = new Hashtable();
+
+	internal DiagnoseProvider(PdaServer2 server)
+	{
+		pdaServer = server;
+		sponsor = new ServerSponsor(server);
+		driver = PdaServer.Instance.ApplyContext;
+		pollInterval = 1000;
+		requests = new ArrayList();
+		syncRoot = new object();
+		wakeEvent = new AutoResetEvent(false);
+		workerThread = new Thread(Poll);
+		workerThread.Name = "Diagnose " + server.SessionName;
+		workerThread.IsBackground = true;
+		workerThread.Start();
+	}
+
+	/// <summary>Sends the answers to the current requests every update time.</summary>
+	private void Poll()
+	{
+		while (!disposing)
+		{
+			wakeEvent.WaitOne(pollInterval);
+			if (disposing)
+			{
+				break;
+			}
+			DiagnoseRequest[] current;
+			int counter;
+			using (new LockScope(this))
+			{
+				current = (DiagnoseRequest[])requests.ToArray(typeof(DiagnoseRequest));
+				counter = updateCounter;
+			}
+			if (current.Length == 0 || diagnoseInfoHandlers == null)
+			{
+				continue;
+			}
+			try
+			{
+				object[] infos = new object[current.Length];
+				for (int i = 0; i < current.Length; i++)
+				{
+					infos[i] = ReadMemory(current[i].Id, current[i].Offset, current[i].Size);
+				}
+				diagnoseInfoHandlers(pdaServer.ServerName, counter, infos);
+			}
+			catch (Exception ex)
+			{
+				qualeliaLogger.DebugFormat("Error sending diagnose info : {0}", ex.Message);
+			}
+		}
+	}
+
+	public virtual byte[] ReadMemory(int id, int offset, int size)
+	{
+		if (driver == null)
+		{
+			throw new ServerException(ResourceText.GetString("ErrorLoadDriver"), false);
+		}
+		return driver.ReadMemory(new ChannelInfo((uint)id), offset, size);
+	}
+
+	public virtual void WriteMemory(int id, int offset, byte[] data)
+	{
+		if (driver == null)
+		{
+			throw new ServerException(ResourceText.GetString("ErrorLoadDriver"), false);
+		}
+		driver.WriteMemory(new ChannelInfo((uint)id), offset, data);
+	}
+
+	public virtual void ResetProcessor(int id)
+	{
+		if (driver == null)
+		{
+			throw new ServerException(ResourceText.GetString("ErrorLoadDriver"), false);
+		}
+		driver.Reset(new ChannelInfo((uint)id));
+	}
+
+	public virtual bool DoCommand(DiagCommandType command, object commandArgs)
+	{
+		object result = DoCommandEx(command, commandArgs);
+		return result is bool ? (bool)result : result != null;
+	}
+
+	/// <summary>Runs a diagnosis command on the driver; the result depends on the command.</summary>
+	public virtual object DoCommandEx(DiagCommandType command, object commandArgs)
+	{
+		if (driver == null)
+		{
+			throw new ServerException(ResourceText.GetString("ErrorLoadDriver"), false);
+		}
+		return driver.Execute(command, commandArgs);
+	}
+}

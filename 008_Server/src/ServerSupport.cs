@@ -1,0 +1,325 @@
+// Support classes of the server whose definitions were missing from this part (written from their callers).
+using System;
+using System.Configuration;
+using System.IO;
+using System.Threading;
+using qualelia;
+
+/// <summary>Holds a monitor lock on an object for the length of a using block.</summary>
+internal sealed class LockScope : IDisposable
+{
+	private object lockObject;
+
+	public LockScope(object lockObject)
+		: this(lockObject, true)
+	{
+	}
+
+	/// <summary>wait = false only tries to take the lock (see <see cref="HasLock"/>).</summary>
+	public LockScope(object lockObject, bool wait)
+	{
+		if (wait)
+		{
+			Monitor.Enter(lockObject);
+			HasLock = true;
+		}
+		else
+		{
+			HasLock = Monitor.TryEnter(lockObject);
+		}
+		this.lockObject = lockObject;
+	}
+
+	public bool HasLock { get; private set; }
+
+	public void Dispose()
+	{
+		if (HasLock)
+		{
+			HasLock = false;
+			Monitor.Exit(lockObject);
+		}
+	}
+}
+
+/// <summary>Folders of the server: the program folder and its data folder (appSetting "DataPath").</summary>
+internal static class AppPaths
+{
+	private static string Normalize(string relative)
+	{
+		return relative.Replace('\\', Path.DirectorySeparatorChar);
+	}
+
+	public static string ProgramFolder
+	{
+		get { return AppDomain.CurrentDomain.BaseDirectory; }
+	}
+
+	public static string DataFolder
+	{
+		get
+		{
+			string path = ConfigurationManager.AppSettings["DataPath"];
+			if (string.IsNullOrEmpty(path))
+			{
+				path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "qualeliaPDA");
+			}
+			return path;
+		}
+	}
+
+	/// <summary>A path below the program folder.</summary>
+	public static string GetPath(string relative)
+	{
+		return Path.Combine(ProgramFolder, Normalize(relative));
+	}
+
+	public static string GetAppPath(string relative)
+	{
+		return GetPath(relative);
+	}
+
+	public static string GetFullPath(string relative)
+	{
+		return GetPath(relative);
+	}
+
+	public static string c(string relative)
+	{
+		return GetPath(relative);
+	}
+
+	/// <summary>A path below the data folder.</summary>
+	public static string GetProgramDataPath(string relative)
+	{
+		return Path.Combine(DataFolder, Normalize(relative));
+	}
+
+	public static string GetDataPath(string relative)
+	{
+		return GetProgramDataPath(relative);
+	}
+
+	public static string GetDataFolder(string relative)
+	{
+		return GetProgramDataPath(relative);
+	}
+
+	public static string GetConfigurationFile(string relative)
+	{
+		return GetProgramDataPath(relative);
+	}
+
+	/// <summary>True when the path is a rooted path of this machine (no network share).</summary>
+	public static bool b(string path)
+	{
+		if (string.IsNullOrEmpty(path) || !Path.IsPathRooted(path))
+		{
+			return false;
+		}
+		return !path.StartsWith("\\\\") && !path.StartsWith("//");
+	}
+}
+
+/// <summary>
+/// Time frame of the acquisition (all values in DateTime ticks): the static members describe the running
+/// acquisition's data (Start..End), an instance is one measurement run of the server.
+/// </summary>
+internal partial class TimeBounds
+{
+	/// <summary>Finest time step of the acquisition: 1 ms.</summary>
+	public const int Resolution = 10000;
+
+	/// <summary>Base cycle of the acquisition.</summary>
+	public static long CycleTime = 10 * Resolution;
+
+	public const long MinValue = 0L;
+
+	public const long MaxValue = long.MaxValue;
+
+	public static long MaxTimebase = 1000 * Resolution;
+
+	public static long MaxInterval = 100 * Resolution;
+
+	/// <summary>Time the acquisition started.</summary>
+	public static long Start;
+
+	/// <summary>Time of the last acquired cycle.</summary>
+	public static long End;
+
+	/// <summary>Time axis origin of expression channels.</summary>
+	public static long Origin
+	{
+		get { return Start; }
+	}
+
+	public static long Current
+	{
+		get { return End; }
+	}
+
+	public static long CurrentTicks
+	{
+		get { return End; }
+	}
+
+	public static long Now
+	{
+		get { return DateTime.Now.Ticks; }
+	}
+
+	public static long acc
+	{
+		get { return Start; }
+	}
+
+	public static long ack
+	{
+		get { return End; }
+	}
+
+	public static int ach
+	{
+		get { return (int)((End - Start) / CycleTime) + 1; }
+	}
+
+	public static int acd
+	{
+		get { return (int)CycleTime; }
+	}
+
+	private static CancelledException pendingRestart;
+
+	/// <summary>Remembers the error that cancelled the run; the run restarts after the delay.</summary>
+	public static void Attach(CancelledException error, TimeSpan delay)
+	{
+		pendingRestart = error;
+		error.RestartDelay = delay;
+	}
+}
+
+/// <summary>An acquisition cancelled by an error; when restartable the run is started again after a delay.</summary>
+[Serializable]
+internal class CancelledException : ServerException
+{
+	public bool Restartable;
+
+	public TimeSpan RestartDelay;
+
+	public CancelledException(bool restartable, object eventLog, string errorID, params object[] args)
+		: base(errorID, args)
+	{
+		Restartable = restartable;
+	}
+}
+
+/// <summary>Receives the messages and questions of a start or a validation.</summary>
+internal interface IMessageSink
+{
+	void AddMessage(qualeliaMessageType type, string message);
+
+	void Report(qualeliaMessageType type, string message);
+
+	void aa(qualeliaMessageType type, string message);
+
+	bool SupportsProfibusValidation();
+
+	ContinueModeEnum ValidateProfibus(IProfibusInfoProvider provider);
+}
+
+/// <summary>Shows a step of a long operation in the progress of the sink while it lasts.</summary>
+internal sealed class ProgressScope : IDisposable
+{
+	private IMessageSink sink;
+
+	public ProgressScope(IMessageSink sink, bool report, string text, int percent)
+	{
+		this.sink = sink;
+		if (report && sink != null)
+		{
+			sink.Report(qualeliaMessageType.Info, text);
+		}
+	}
+
+	public void Dispose()
+	{
+		sink = null;
+	}
+}
+
+/// <summary>
+/// Collects the messages of a validation or a start, nested in groups, and passes them on to the client's callback.
+/// </summary>
+internal abstract class ValidationLogBase : IMessageSink
+{
+	public const int MaxValidationMessages = 100;
+
+	protected IValidateCallback m_oCallback;
+
+	protected int m_iLevel;
+
+	protected System.Collections.ArrayList m_oScopedMessages;
+
+	protected int m_error_count;
+
+	protected int m_warning_count;
+
+	protected qualeliaMessageType m_messageType;
+
+	protected qualeliaMessageType m_finalMessageType;
+
+	protected ValidationLogBase(IValidateCallback callback)
+	{
+		m_oCallback = callback;
+		m_oScopedMessages = new System.Collections.ArrayList();
+		m_messageType = qualeliaMessageType.MsgOk;
+		m_finalMessageType = qualeliaMessageType.MsgOk;
+	}
+
+	/// <summary>Worst message type reported so far.</summary>
+	public qualeliaMessageType FinalMessageType
+	{
+		get { return m_finalMessageType; }
+	}
+
+	public abstract void AddMessage(qualeliaMessageType type, string message, int line, bool retrieved);
+
+	public abstract void BeginGroup(bool scope_start, string message, int line);
+
+	public abstract void EndGroup();
+
+	public virtual void Finish()
+	{
+	}
+
+	public void Close()
+	{
+		Finish();
+		m_oCallback = null;
+	}
+
+	public void AddMessage(qualeliaMessageType type, string message)
+	{
+		AddMessage(type, message, -1, false);
+	}
+
+	public void Report(qualeliaMessageType type, string message)
+	{
+		AddMessage(type, message, -1, false);
+	}
+
+	public void aa(qualeliaMessageType type, string message)
+	{
+		AddMessage(type, message, -1, false);
+	}
+
+	public virtual bool SupportsProfibusValidation()
+	{
+		return m_oCallback is IProfibusValidateCallback;
+	}
+
+	public virtual ContinueModeEnum ValidateProfibus(IProfibusInfoProvider provider)
+	{
+		return ((IProfibusValidateCallback)m_oCallback).ShowProfibusValidateDialog(provider);
+	}
+}

@@ -1,0 +1,4 @@
+using System.Reflection;
+
+[assembly: AssemblyTitle("View.qualeliaGraphManager")]
+[assembly: qualelia.Client.View.ViewPluginClass(typeof(qualelia.View.GraphManViewPlugin))]

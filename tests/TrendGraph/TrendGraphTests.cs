@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+using qualelia.Client.View;
+using qualelia.View;
+using qualelia.View.GraphMan;
+using Xunit;
+
+namespace qualelia.Tests.TrendGraph
+{
+    public class TrendGraphTests
+    {
+        // The client finds the plug-in class through the assembly attribute, gives it the host and
+        // creates the view by its type name.
+        static IViewPlugin2 LoadPlugin(FakeHost host)
+        {
+            var attr = (ViewPluginClassAttribute)Attribute.GetCustomAttribute(typeof(GraphManViewPlugin).Assembly, typeof(ViewPluginClassAttribute));
+            var plugin = (IViewPlugin2)Activator.CreateInstance(attr.PluginType);
+            plugin.SetHost(host);
+            return plugin;
+        }
+
+        static FakeHost HostWithAnalog(string id, params float[] values)
+        {
+            var host = new FakeHost();
+            long now = DateTime.Now.Ticks;
+            var samples = new List<KeyValuePair<long, float>>();
+            for (int i = 0; i < values.Length; i++)
+                samples.Add(new KeyValuePair<long, float>(now - TimeSpan.FromSeconds(values.Length - i).Ticks, values[i]));
+            host.Samples[id] = samples;
+            return host;
+        }
+
+        static string Save(IView view)
+        {
+            var sw = new StringWriter();
+            var xmlOut = new XmlTextWriter(sw);
+            xmlOut.WriteStartElement("View");
+            view.SaveToXml(xmlOut);
+            xmlOut.WriteEndElement();
+            xmlOut.Flush();
+            return sw.ToString();
+        }
+
+        [Fact]
+        public void PluginCreatesTrendGraphView()
+        {
+            var host = new FakeHost();
+            IViewPlugin2 plugin = LoadPlugin(host);
+            Assert.Equal("TrendGraph", plugin.GetViews()[0].Type);
+            using (IView view = plugin.CreateView("TrendGraph", host))
+            {
+                Assert.Equal("TrendGraph", view.ViewType);
+                Assert.NotNull(view.MainControl);
+            }
+        }
+
+        [Fact]
+        public void AddedAnalogChannelScalesItsAxisToTheSamples()
+        {
+            var host = HostWithAnalog("A1", 5f, 12f, 25f, 7f);
+            using (var view = (GraphManager)LoadPlugin(host).CreateView("TrendGraph", host))
+            {
+                view.AddChannel("A1");
+                var channels = new List<string>();
+                view.GetChannels(channels);
+                Assert.Equal(new[] { "A1" }, channels);
+                Assert.Contains("A1", host.Referenced);
+                YAxis axis = view.Graphs[0].yAxises[0];
+                Assert.Equal(4.8, axis.X, 3);
+                Assert.Equal(25.2, axis.Y, 3);
+            }
+        }
+
+        [Fact]
+        public void LayoutIsSavedAsVersion7AndLoadedBack()
+        {
+            var host = HostWithAnalog("A1", 1f, 2f);
+            IViewPlugin2 plugin = LoadPlugin(host);
+            string xml;
+            using (IView view = plugin.CreateView("TrendGraph", host))
+            {
+                view.AddChannel("A1");
+                xml = Save(view);
+            }
+            var doc = new XmlDocument();
+            doc.LoadXml(xml);
+            Assert.Equal("7", doc.SelectSingleNode("View/Recorder/@Version").Value);
+            var ids = new List<string>();
+            plugin.GetChannels(doc.DocumentElement, ids);
+            Assert.Equal(new[] { "A1" }, ids);
+
+            using (IView loaded = plugin.CreateView("TrendGraph", host))
+            {
+                loaded.LoadFromXml(doc.DocumentElement);
+                var channels = new List<string>();
+                loaded.GetChannels(channels);
+                Assert.Equal(new[] { "A1" }, channels);
+            }
+        }
+
+        [Fact]
+        public void Version3LayoutWithNamedTypesAndFontStringsLoads()
+        {
+            var host = HostWithAnalog("A1", 1f, 2f);
+            IViewPlugin2 plugin = LoadPlugin(host);
+            var doc = new XmlDocument();
+            using (IView view = plugin.CreateView("TrendGraph", host))
+            {
+                view.AddChannel("A1");
+                doc.LoadXml(Save(view));
+            }
+            // Before version 4 enums were stored by name, before version 5 fonts as FontConverter text.
+            XmlNode rec = doc.SelectSingleNode("View/Recorder");
+            rec.Attributes["Version"].Value = "3";
+            rec["Orientation"].InnerText = "LeftToRight";
+            rec.SelectSingleNode("XAxis/Axis/@Type").Value = "Time";
+            rec.SelectSingleNode("Graphs/Graph/@Type").Value = "YT";
+            rec.SelectSingleNode("Graphs/Graph/YAxises/Axis/@Type").Value = "Y";
+            rec["GDI"]["AxisFont"].InnerText = "Arial, 9pt";
+            rec["GDI"]["LegendFont"].InnerText = "Arial, 8pt";
+
+            using (var loaded = (GraphManager)plugin.CreateView("TrendGraph", host))
+            {
+                loaded.LoadFromXml(doc.DocumentElement);
+                var channels = new List<string>();
+                loaded.GetChannels(channels);
+                Assert.Equal(new[] { "A1" }, channels);
+                Assert.Equal(LayoutType.LeftToRight, loaded.LayoutType);
+                Assert.Equal(9f, loaded.Config.AxisFont.Size);
+            }
+        }
+
+        [Fact]
+        public void PreferencesPageOfTheGraphOpensWithItsLayout()
+        {
+            var host = new FakeHost();
+            IViewPreferences prefs = LoadPlugin(host).GetPreferences(host);
+            prefs.LoadPreferences();
+            System.Windows.Forms.Control page = prefs.Nodes[0].PreferencesControl;
+            Assert.Equal("GraphManPropertiesTab", page.GetType().Name);
+            Assert.True(page.Height > 200);
+            prefs.Dispose();
+        }
+
+        [Fact]
+        public void ZoomInOnYAxisShowsThePartAndZoomOutRestores()
+        {
+            var host = HostWithAnalog("A1", 0f, 100f);
+            using (var view = (GraphManager)LoadPlugin(host).CreateView("TrendGraph", host))
+            {
+                view.AddChannel("A1");
+                YAxis axis = view.Graphs[0].yAxises[0];
+                double x = axis.X, range = axis.Y - axis.X;
+                axis.ZoomIn(0.25, 0.75);
+                Assert.Equal(x + range / 4, axis.X, 6);
+                Assert.Equal(x + range * 3 / 4, axis.Y, 6);
+                axis.ZoomOut();
+                Assert.Equal(x, axis.X, 6);
+            }
+        }
+    }
+}
