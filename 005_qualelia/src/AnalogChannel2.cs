@@ -14,14 +14,14 @@
 			/// <summary>
 			/// Goes through the Address setter, so a negative offset is stored as 0.
 			/// </summary>
-			public AnalogChannel2(SignalLink signalLink, int num, int offset, DataType type, string name, string unit) : base(signalLink, num)
+			public AnalogChannel2(SignalLink signalLink, int num, int offset, IoDataType type, string name, string unit) : base(signalLink, num)
 			{
 				this.Address = offset;
 				this.type = type;
 				this.name = name;
 				this.unit = unit;
 			}
-			public AnalogChannel2(SignalLink signalLink, int num, int offset, DataType type) : base(signalLink, num)
+			public AnalogChannel2(SignalLink signalLink, int num, int offset, IoDataType type) : base(signalLink, num)
 			{
 				this.Address = offset;
 				this.type = type;
@@ -47,20 +47,20 @@
 					// turns FLOAT_S5 into FLOAT. Unlisted types fall back to their enum name.
 					switch (this.type)
 					{
-						case DataType.Int: return "INT";
-						case DataType.FLOAT_S5:
-						case DataType.FLOAT: return "FLOAT";
-						case DataType.DWORD: return "DWORD";
-						case DataType.BYTE: return "BYTE";
-						case DataType.WORD: return "WORD" ;
-						case DataType.DINT: return "DINT";
-						case DataType.INT_B: return "INT_B";
-						case DataType.WORD_B: return "WORD_B";
-						case DataType.DINT_B: return "DINT_B";
-						case DataType.DWORD_B: return "DWORD_B";
-						case DataType.FLOAT_B: return "FLOAT_B";
-						case DataType.DOUBLE: return "DOUBLE";
-						case DataType.FP_REAL: return "FP_REAL";
+						case IoDataType.Int: return "INT";
+						case IoDataType.FLOAT_S5:
+						case IoDataType.FLOAT: return "FLOAT";
+						case IoDataType.DWORD: return "DWORD";
+						case IoDataType.BYTE: return "BYTE";
+						case IoDataType.WORD: return "WORD" ;
+						case IoDataType.DINT: return "DINT";
+						case IoDataType.INT_B: return "INT_B";
+						case IoDataType.WORD_B: return "WORD_B";
+						case IoDataType.DINT_B: return "DINT_B";
+						case IoDataType.DWORD_B: return "DWORD_B";
+						case IoDataType.FLOAT_B: return "FLOAT_B";
+						case IoDataType.DOUBLE: return "DOUBLE";
+						case IoDataType.FP_REAL: return "FP_REAL";
 						default: return this.type.ToString();
 					}
 				}
@@ -70,20 +70,20 @@
 					// null value throws here. Any unknown name becomes FLOAT, and so does an enum
 					// name returned by the getter's default branch.
 					value = value.ToUpper();
-					if (string.Compare(value, "FLOAT") == 0) this.type = DataType.FLOAT;
-					else if (string.Compare(value, "INT") == 0) this.type = DataType.Int;
-					else if (string.Compare(value, "BYTE") == 0) this.type = DataType.BYTE;
-					else if (string.Compare(value, "WORD") == 0) this.type = DataType.WORD;
-					else if (string.Compare(value, "DINT") == 0) this.type = DataType.DINT;
-					else if (string.Compare(value, "DWORD") == 0) this.type = DataType.DWORD;
-					else if (string.Compare(value, "INT_B") == 0) this.type = DataType.INT_B;
-					else if (string.Compare(value, "WORD_B") == 0) this.type = DataType.WORD_B;
-					else if (string.Compare(value, "DINT_B") == 0) this.type = DataType.DINT_B;
-					else if (string.Compare(value, "DWORD_B") == 0) this.type = DataType.DWORD_B;
-					else if (string.Compare(value, "FLOAT_B") == 0) this.type = DataType.FLOAT_B;
-					else if (string.Compare(value, "DOUBLE") == 0) this.type = DataType.DOUBLE;
-					else if (string.Compare(value, "FP_REAL") == 0) this.type = DataType.FP_REAL;
-					else this.type = DataType.FLOAT;
+					if (string.Compare(value, "FLOAT") == 0) this.type = IoDataType.FLOAT;
+					else if (string.Compare(value, "INT") == 0) this.type = IoDataType.Int;
+					else if (string.Compare(value, "BYTE") == 0) this.type = IoDataType.BYTE;
+					else if (string.Compare(value, "WORD") == 0) this.type = IoDataType.WORD;
+					else if (string.Compare(value, "DINT") == 0) this.type = IoDataType.DINT;
+					else if (string.Compare(value, "DWORD") == 0) this.type = IoDataType.DWORD;
+					else if (string.Compare(value, "INT_B") == 0) this.type = IoDataType.INT_B;
+					else if (string.Compare(value, "WORD_B") == 0) this.type = IoDataType.WORD_B;
+					else if (string.Compare(value, "DINT_B") == 0) this.type = IoDataType.DINT_B;
+					else if (string.Compare(value, "DWORD_B") == 0) this.type = IoDataType.DWORD_B;
+					else if (string.Compare(value, "FLOAT_B") == 0) this.type = IoDataType.FLOAT_B;
+					else if (string.Compare(value, "DOUBLE") == 0) this.type = IoDataType.DOUBLE;
+					else if (string.Compare(value, "FP_REAL") == 0) this.type = IoDataType.FP_REAL;
+					else this.type = IoDataType.FLOAT;
 				}
 			}
 			public override System.Xml.XmlElement CreateXmlElement(System.Xml.XmlDocument xmlDocument, bool saveSignal)
@@ -102,15 +102,15 @@
 				base.SerializeSettings(reading, serializer);
 				// This writes the base offset field directly, so the Address setter's clamp is not
 				// applied on this path.
-				serializer.b(reading, 101, ref this.offset, this.offset, 0, 134217727);
+				serializer.Exchange(reading, 101, ref this.offset, this.offset, 0, 134217727);
 				// The current type is read as text before the call, so when writing, the stored
 				// name reflects the live type.
 				s = this.RawDataTypeString;
-				serializer.a(reading, 102, ref s, s, 100);
+				serializer.Exchange(reading, 102, ref s, s, 100);
 				// Only when reading is the text parsed back into the type through the setter's
 				// mapping.
 				if (reading) this.RawDataTypeString = s;
 				int offs = 0;
-				serializer.a(reading, 103, ref offs, offs, 0, 31);
+				serializer.Exchange(reading, 103, ref offs, offs, 0, 31);
 			}
 		}

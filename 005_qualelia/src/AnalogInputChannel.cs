@@ -112,6 +112,6 @@ public class AnalogInputChannel : AnalogChannel3
     internal override void SerializeSettings([MarshalAs(UnmanagedType.U1)] bool bGet, SignalSerializer pda) 
     {
         base.SerializeSettings(bGet, pda);
-        pda.PdaString(bGet, 137, ref bAntiAliasFilter, bAntiAliasFilter);
+        pda.Exchange(bGet, 137, ref bAntiAliasFilter, bAntiAliasFilter);
     }
 }

@@ -109,7 +109,7 @@ using qualelia.Utility;
 		PropertyDescriptor propExist = oldProps["ModuleIndex"];
 		props.Add(new LockedPropertyDescriptor(propExist, bLocked));
 
-		if (!(this is IoModule2) && links[0].Analog.Length > 0 && links[0].Analog[0].Type == DataType.Real32)
+		if (!(this is IoModule2) && links[0].Analog.Length > 0 && links[0].Analog[0].Type == IoDataType.Real32)
 			if (modType != DeviceType.qualeliaLogic)
 			{
 				propExist = oldProps["NrSignals"];
@@ -124,12 +124,12 @@ using qualelia.Utility;
 		base.SerializeSettings (bRead, xfer);
 		int nrAnas;
 		int index = ModuleIndex;
-		xfer.a(bRead, 22, ref index, index, 0, int.MaxValue);
+		xfer.Exchange(bRead, 22, ref index, index, 0, int.MaxValue);
 		if (bRead)
 		{
 			ModuleIndex = index;
 			nrAnas = links[0].Analog.Length;
-			xfer.a(true, 4, ref nrAnas, nrAnas, 0, int.MaxValue);
+			xfer.Exchange(true, 4, ref nrAnas, nrAnas, 0, int.MaxValue);
 			NrSignals = nrAnas;
 		}
 	}
@@ -197,7 +197,7 @@ using qualelia.Utility;
 	{
 		XmlElement xmlmod = base.SaveToXml(xmldoc, full, false);
 
-		if (! (this is IoModule2) && links[0].Analog.Length > 0 && links[0].Analog[0].Type == DataType.Real32)
+		if (! (this is IoModule2) && links[0].Analog.Length > 0 && links[0].Analog[0].Type == IoDataType.Real32)
 			if (modType != DeviceType.qualeliaLogic)
 				XmlHelper.AddElement(xmlmod, "NrAnalogSignals", NrSignals);
 
@@ -212,7 +212,7 @@ using qualelia.Utility;
 	protected override void LoadFromXml(XmlNode xmlmod,
 		int bufVersion, bool lazy, bool extraData)
 	{
-		if (links[0].Analog.Length > 0 && links[0].Analog[0].Type == DataType.Real32)
+		if (links[0].Analog.Length > 0 && links[0].Analog[0].Type == IoDataType.Real32)
 			if (modType != DeviceType.qualeliaLogic)
 				NrSignals = XmlHelper.LoadElementInt(xmlmod, "NrAnalogSignals", NrSignals);
 

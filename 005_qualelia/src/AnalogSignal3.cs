@@ -30,7 +30,7 @@ public class AnalogSignal3 : ScaledSignal
 		slaveNr = i / slaveIOSize + 1;
 		dpDir = DpDirection.Out;
 		address = (i % slaveIOSize) * 4; //slaves are 4 byte aligned!!!!
-		type = DataType.FLOAT;
+		type = IoDataType.FLOAT;
 		Active = false;
 	}
 
@@ -76,30 +76,30 @@ public class AnalogSignal3 : ScaledSignal
 		{
 			switch (type)
 			{
-				case DataType.INT:
+				case IoDataType.INT:
 					return "INT";
-				case DataType.DINT:
+				case IoDataType.DINT:
 					return "DINT";
-				case DataType.DWORD:
+				case IoDataType.DWORD:
 					return "DWORD";
-				case DataType.BYTE:
+				case IoDataType.BYTE:
 					return "BYTE";
-				case DataType.WORD:
+				case IoDataType.WORD:
 					return "WORD";
-				case DataType.FLOAT:
+				case IoDataType.FLOAT:
 				// DOUBLE is shown as FLOAT. Writing that name back through the setter turns the
 				// type into FLOAT.
-				case DataType.DOUBLE:
+				case IoDataType.DOUBLE:
 					return "FLOAT";
-				case DataType.INT_big:
+				case IoDataType.INT_big:
 					return "INT_B";
-				case DataType.WORD_big:
+				case IoDataType.WORD_big:
 					return "WORD_B";
-				case DataType.DINT_big:
+				case IoDataType.DINT_big:
 					return "DINT_B";
-				case DataType.DWORD_big:
+				case IoDataType.DWORD_big:
 					return "DWORD_B";
-				case DataType.FLOAT_big:
+				case IoDataType.FLOAT_big:
 					return "FLOAT_B";
 				default:
 					return type.ToString();
@@ -111,29 +111,29 @@ public class AnalogSignal3 : ScaledSignal
 			// FLOAT.
 			value = value.ToUpper();
 			if (String.Compare(value, "FLOAT") == 0)
-				type = DataType.FLOAT;
+				type = IoDataType.FLOAT;
 			else if (String.Compare(value, "INT") == 0)
-				type = DataType.INT;
+				type = IoDataType.INT;
 			else if (String.Compare(value, "BYTE") == 0)
-				type = DataType.BYTE;
+				type = IoDataType.BYTE;
 			else if (String.Compare(value, "WORD") == 0)
-				type = DataType.WORD;
+				type = IoDataType.WORD;
 			else if (String.Compare(value, "DINT") == 0)
-				type = DataType.DINT;
+				type = IoDataType.DINT;
 			else if (String.Compare(value, "DWORD") == 0)
-				type = DataType.DWORD;
+				type = IoDataType.DWORD;
 			else if (String.Compare(value, "INT_B") == 0)
-				type = DataType.INT_big;
+				type = IoDataType.INT_big;
 			else if (String.Compare(value, "WORD_B") == 0)
-				type = DataType.WORD_big;
+				type = IoDataType.WORD_big;
 			else if (String.Compare(value, "DINT_B") == 0)
-				type = DataType.DINT_big;
+				type = IoDataType.DINT_big;
 			else if (String.Compare(value, "DWORD_B") == 0)
-				type = DataType.DWORD_big;
+				type = IoDataType.DWORD_big;
 			else if (String.Compare(value, "FLOAT_B") == 0)
-				type = DataType.FLOAT_big;
+				type = IoDataType.FLOAT_big;
 			else
-				type = DataType.FLOAT;
+				type = IoDataType.FLOAT;
 		}
 	}
 
@@ -175,7 +175,7 @@ public class AnalogSignal3 : ScaledSignal
 		header.Exchange(import, 113, ref slaveNr, slaveNr, 0, 126);
 		header.Exchange(import, 114, ref address, address, 0, 243);
 		// The type goes through RawDataTypeString, so on import the name is parsed back into a
-		// DataType.
+		// IoDataType.
 		rawTypeString = RawDataTypeString;
 		header.Exchange(import, 102, ref rawTypeString, rawTypeString, 100);
 		if(import)

@@ -17,7 +17,7 @@ public class AnalogSignal4 : AnalogChannel2
 	protected int relOffset;
 
 	//constructor
-	public AnalogSignal4(SignalLink parent, int index, int offset_, DataType dataType_)
+	public AnalogSignal4(SignalLink parent, int index, int offset_, IoDataType dataType_)
 		: base(parent, index, offset_, dataType_)
 
 	{

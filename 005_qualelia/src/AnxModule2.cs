@@ -189,7 +189,7 @@ using qualelia.Utility;
                     moduleType = XmlHelper.LoadElementInt(el_m, "ModuleType");
                     module = config.CreateModule((DeviceType)moduleType);
                     if (module == null) continue;
-                    module.LoadFromXmlModule(el_m, ver, onlyParams);
+                    module.LoadXml(el_m, ver, onlyParams);
                     CanApply(module);
                     config.AddModule(module);
                 }
@@ -211,7 +211,7 @@ using qualelia.Utility;
         }
         #endregion
 
-        protected override bool HasExtraState()
+        public override bool HasExtraState()
         {
             return false;
         }

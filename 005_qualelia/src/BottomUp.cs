@@ -429,7 +429,7 @@ public class ModbusSlaveModule : ModuleBase, ISignalModule, IConfigurable
         XmlHelper.AddElement(node, "RegisterType", (int)this.regType);
         XmlHelper.AddElement(node, "CoilType", (int)this.coilType);
         if (onlyModules)
-            AddChannelNodes(doc, copy, node);
+            AppendSME(doc, copy, node);
         el = node;
         return el;
     }
@@ -457,7 +457,7 @@ public class ModbusAnalogSignal : ScaledSignal
     public ModbusAnalogSignal(SignalLink link, int nr, int register)
         : base(link, nr)
     {
-        type = DataType.INT;
+        type = IoDataType.INT;
         this.regNr = register;
     }
 
@@ -467,17 +467,17 @@ public class ModbusAnalogSignal : ScaledSignal
         {
 			switch (type)
 			{
-				case DataType.INT:
+				case IoDataType.INT:
                     return "INT";
-				case DataType.FLOAT:
+				case IoDataType.FLOAT:
                     return "FLOAT";
-				case DataType.DWORD:
+				case IoDataType.DWORD:
                     return "DWORD";
-				case DataType.BYTE:
+				case IoDataType.BYTE:
                     return "BYTE";
-				case DataType.WORD:
+				case IoDataType.WORD:
                     return "WORD";
-				case DataType.DINT:
+				case IoDataType.DINT:
                     return "DINT";
 				default:
 					return type.ToString();
@@ -488,19 +488,19 @@ public class ModbusAnalogSignal : ScaledSignal
             value = value.ToUpper();
             
             if (String.Compare(value, "FLOAT") == 0) 
-                type = DataType.FLOAT;
+                type = IoDataType.FLOAT;
             else if (String.Compare(value, "INT") == 0) 
-                type = DataType.INT;
+                type = IoDataType.INT;
             else if (String.Compare(value, "BYTE") == 0) 
-                type = DataType.BYTE;
+                type = IoDataType.BYTE;
             else if (String.Compare(value, "WORD") == 0) 
-                type = DataType.WORD;
+                type = IoDataType.WORD;
             else if (String.Compare(value, "DINT") == 0) 
-                type = DataType.DINT;
+                type = IoDataType.DINT;
             else if (String.Compare(value, "DWORD") == 0) 
-                type = DataType.DWORD;
+                type = IoDataType.DWORD;
             else 
-                type = DataType.FLOAT;
+                type = IoDataType.FLOAT;
         }
     }
 

@@ -51,7 +51,7 @@ public class ChannelConfig : ModuleBase
             // Each analog channel is bound to the link with its index 0 to 3 and then typed as
             // LWORD.
             analogSigDesc[i] = new AnalogChannel4(XX, i);
-            ((SignalBase)analogSigDesc[i]).Type = DataType.LWORD;
+            ((SignalBase)analogSigDesc[i]).Type = IoDataType.LWORD;
         }
         var signDigDesc = new SignalBase[8];
         // The digital signals use indexes 0 to 7 on the same link.

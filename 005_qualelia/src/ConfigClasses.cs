@@ -77,7 +77,7 @@ public class HPCiAnalogSignal : ScaledSignal, IHpciSignal
         if (ReferenceSignal == null)
         {
             HPCiSymbol = string.Empty;
-            type = DataType.Double;
+            type = IoDataType.Double;
         }
         else
         {
@@ -248,7 +248,7 @@ public class HPCiDigitalSignal : SignalBase, IHpciSignal
             if (ReferenceSignal.IsLiteSignal)
             {
                 offset = ReferenceSignal.cc100Offset;
-                if (ReferenceSignal.Type == DataType.UnsignedInteger)
+                if (ReferenceSignal.Type == IoDataType.UnsignedInteger)
                     mask = (1 << ReferenceSignal.cc100BitNr);
             }
         }

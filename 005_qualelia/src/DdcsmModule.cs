@@ -58,7 +58,7 @@ public class DdcsmModule : ModuleBase
 		for (int i = 0; i < 64; ++i)
 		{
 			analog[i] = new ScaledAnalogChannel(link, i);
-			analog[i].Type = DataType.Integer;
+			analog[i].Type = IoDataType.Integer;
 			digital[i] = new DriveSignal(link, i);
 			switch (i % 8)
 			{

@@ -107,13 +107,13 @@ public class DebouncedDigitalInput : SignalBase
         DebounceFilterKind newFilter;
         DebounceFilterKind currentFilter = debounceFilter;
         filterValue = (int)currentFilter;
-        pda.PdaString(bGet, 135, ref filterValue, filterValue, 0, 10);
+        pda.Exchange(bGet, 135, ref filterValue, filterValue, 0, 10);
         if (bGet)
         {
             newFilter = (DebounceFilterKind)filterValue;
             debounceFilter = newFilter;
         }
-        pda.PdaString(bGet, 136, ref debounceTime, debounceTime, 0, Int32.MaxValue);
+        pda.Exchange(bGet, 136, ref debounceTime, debounceTime, 0, Int32.MaxValue);
     }
 
     static DebouncedDigitalInput()

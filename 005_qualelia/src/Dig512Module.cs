@@ -27,12 +27,12 @@ public class Dig512Module : IoModule, IDig512ConnectorProvider
 	
 	#region implementing abstract methods
 
-	public override ColumnDescriptor[] GetListColumns(LinkDirection d)
+	public override ColumnDescriptor[] GetAnalogColumns(LinkDirection d)
 	{
 		return new ColumnDescriptor[0];
 	}
 	
-	public override ColumnDescriptor[] GetDetailColumns(LinkDirection d)
+	public override ColumnDescriptor[] GetDigitalColumns(LinkDirection d)
 	{
 		ColumnDescriptor[] headersSummary = null;
 		headersSummary = new ColumnDescriptor[3];
@@ -42,7 +42,7 @@ public class Dig512Module : IoModule, IDig512ConnectorProvider
 		return headersSummary;
 	}
 	
-    protected override void BuildLinks()
+    protected override void CreateLinks()
     {
         links = new SignalLink[1];
         links[0] = new ModuleLink4(this, string.Empty, LinkDirection.Primary);

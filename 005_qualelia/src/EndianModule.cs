@@ -11,11 +11,11 @@ public class EndianModule : IoModule, IInitializable
 		endian = Endianness.BigEndian;
 	}
 	#region overrides from base
-	public override ColumnDescriptor[] GetListColumns(LinkDirection d)
+	public override ColumnDescriptor[] GetAnalogColumns(LinkDirection d)
 	{
 		ColumnDescriptor[] headersDetails = null;
 		if(d == LinkDirection.Primary)
-			headersDetails = base.GetListColumns(d);
+			headersDetails = base.GetAnalogColumns(d);
 		else
 		{
 			headersDetails = new ColumnDescriptor[3];
@@ -26,11 +26,11 @@ public class EndianModule : IoModule, IInitializable
 		return headersDetails;
 	}
 	
-	public override ColumnDescriptor[] GetDetailColumns(LinkDirection d)
+	public override ColumnDescriptor[] GetDigitalColumns(LinkDirection d)
 	{
 		ColumnDescriptor[] headersSummary = null;
 		if(d == LinkDirection.Primary)
-			headersSummary = base.GetDetailColumns(d);
+			headersSummary = base.GetAnalogColumns(d);
 		else
 		{
 			headersSummary = new ColumnDescriptor[3];
@@ -75,7 +75,7 @@ public class EndianModule : IoModule, IInitializable
 		return baseProperties;
 	}
 	
-	protected override void BuildLinks()
+	protected override void CreateLinks()
 	{
         IoLink inputLink = new IoLink(this, string.Empty, LinkDirection.Primary);
 		IoLink outputLink = new IoLink(this, string.Empty, LinkDirection.O);
@@ -137,13 +137,13 @@ public class EndianModule : IoModule, IInitializable
 		base.LoadFromXml(node, iUseChannelNumbers, bNoWatchDefinitions, bNoName);
 	}
 
-    internal override void SerializeState(bool bLoad, SettingsSerializer su)
+    internal override void SerializeSettings(bool bLoad, SettingsSerializer su)
     {
         Int32 _endian = (Int32)this.endian;
         su.Exchange(bLoad, 40, ref _endian, (Int32)this.endian, 0, 1);
         if (bLoad)
             endian = (Endianness)_endian;
-        base.SerializeState(bLoad, su);
+        base.SerializeSettings(bLoad, su);
     }       
 	
 	#endregion

@@ -54,7 +54,7 @@ public class EthernetIpModule : ModuleBase, IConfigurable, ISignalModule
 
                 for (int i = links[0].Analog.Length; i < tmps.Length; ++i)
                 {
-                    tmps[i] = new AnalogSignal4(links[0], i, address + (i - links[0].Analog.Length) * 4, DataType.RmDouble);
+                    tmps[i] = new AnalogSignal4(links[0], i, address + (i - links[0].Analog.Length) * 4, IoDataType.RmDouble);
                 }
             }
 
@@ -271,7 +271,7 @@ public class EthernetIpModule : ModuleBase, IConfigurable, ISignalModule
 
         for (int i = 0; i < 32; ++i)
         {
-            links[0].Analog[i] = new AnalogSignal4(links[0], i, i * 4, DataType.RmDouble);
+            links[0].Analog[i] = new AnalogSignal4(links[0], i, i * 4, IoDataType.RmDouble);
             links[0].Digital[i] = new DigitalSignal2(links[0], i, 0x80, i);
         }
     }

@@ -75,6 +75,6 @@ public class FobDevice : FobLinkModule, IFobDevice
 
     public override void ResetSignals()
     {
-        this.ApplyGains(false);
+        this.UpdateActualValues(null);
     }
 }

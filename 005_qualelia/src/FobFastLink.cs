@@ -190,7 +190,7 @@ public partial class FobFastLink : FobLink
         SetFob(MessageCycleTime.FobFMode, true);
     }
 
-    public override XmlElement SaveToXml(XmlDocument doc, bool forStorage)
+    protected override XmlElement SaveToXml(XmlDocument doc, bool forStorage)
     {
         XmlElement node = null;
 
@@ -200,7 +200,7 @@ public partial class FobFastLink : FobLink
         return node;
     }
 
-    public override void LoadFromXml(XmlNode node, int nVersion, bool forStorage)
+    protected override void LoadFromXml(XmlNode node, int nVersion, bool forStorage)
     {
         base.LoadFromXml(node, nVersion, forStorage);
     }

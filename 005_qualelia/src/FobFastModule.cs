@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Xml;
 using System.Collections.Generic;
 using qualelia.Utility;
-using DataType = DataType;
+using DataType = IoDataType;
 
 public class SignalTableBuilder
 {
@@ -252,9 +252,9 @@ public class GenericCanModule : ModuleBase, ChildModule, IConfigurable, ISignalM
         return basicDescriptors;
     }
 
-    public override bool IsAccepted(ValidationContext context, bool extended)
+    public override bool Validate(ValidationContext context, bool extended)
     {
-        return base.IsAccepted(context, extended);
+        return base.Validate(context, extended);
     }
 
     public virtual bool IsAddressField(string name)
@@ -453,9 +453,9 @@ public class GenericCanModule : ModuleBase, ChildModule, IConfigurable, ISignalM
         base.LoadFromXml(node, version, merging, overwriteIONr);
     }
 
-    internal override void RegisterParameters(bool load, SettingsSerializer serializer)
+    internal override void SerializeSettings(bool load, SettingsSerializer serializer)
     {
-        base.RegisterParameters(load, serializer);
+        base.SerializeSettings(load, serializer);
 
         serializer.Exchange(load, 102, ref bExtendedCobNr, bExtendedCobNr);
         serializer.Exchange(load, 104, ref bDefaultOnTimeout, bDefaultOnTimeout);
@@ -478,7 +478,7 @@ public class AnalogSignal6 : ScaledSignal
         cobNr = Index / 8;
         access = SignalAccess.IO;
         address = Index % 8;
-        this.type = DataType.E_UINT8;
+        this.type = IoDataType.E_UINT8;
         defaultVal = 0.0;
     }
 
@@ -519,7 +519,7 @@ public class AnalogSignal6 : ScaledSignal
 
             access = value;
             if (access == SignalAccess.Time)
-                type = DataType.E_UINT32;
+                type = IoDataType.E_UINT32;
             //recalculate address constraint
             Address = address;
         }
@@ -554,40 +554,40 @@ public class AnalogSignal6 : ScaledSignal
         {
             switch (type)
             {
-                case DataType.E_INT32:
+                case IoDataType.E_INT32:
                     return "INT";
 
-                case DataType.E_UINT32:
+                case IoDataType.E_UINT32:
                     return "DWORD";
 
-                case DataType.E_FLOAT32:
+                case IoDataType.E_FLOAT32:
                     return "FLOAT";
 
-                case DataType.E_UINT8:
+                case IoDataType.E_UINT8:
                     return "BYTE";
 
-                case DataType.E_UINT16:
+                case IoDataType.E_UINT16:
                     return "WORD";
 
-                case DataType.E_INT64:
+                case IoDataType.E_INT64:
                     return "DINT";
 
-                case DataType.E_FLOAT64:
+                case IoDataType.E_FLOAT64:
                     return "FLOAT";
 
-                case DataType.E_INT32_B:
+                case IoDataType.E_INT32_B:
                     return "INT_B";
 
-                case DataType.E_UINT16_B:
+                case IoDataType.E_UINT16_B:
                     return "WORD_B";
 
-                case DataType.E_INT64_B:
+                case IoDataType.E_INT64_B:
                     return "DINT_B";
 
-                case DataType.E_UINT32_B:
+                case IoDataType.E_UINT32_B:
                     return "DWORD_B";
 
-                case DataType.E_FLOAT32_B:
+                case IoDataType.E_FLOAT32_B:
                     return "FLOAT_B";
 
                 default:
@@ -599,29 +599,29 @@ public class AnalogSignal6 : ScaledSignal
         {
             value = value.ToUpper();
             if (string.Compare(value, "FLOAT") == 0)
-                type = DataType.E_FLOAT32;
+                type = IoDataType.E_FLOAT32;
             else if (string.Compare(value, "INT") == 0)
-                type = DataType.E_INT32;
+                type = IoDataType.E_INT32;
             else if (string.Compare(value, "BYTE") == 0)
-                type = DataType.E_UINT8;
+                type = IoDataType.E_UINT8;
             else if (string.Compare(value, "WORD") == 0)
-                type = DataType.E_UINT16;
+                type = IoDataType.E_UINT16;
             else if (string.Compare(value, "DINT") == 0)
-                type = DataType.E_INT64;
+                type = IoDataType.E_INT64;
             else if (string.Compare(value, "DWORD") == 0)
-                type = DataType.E_UINT32;
+                type = IoDataType.E_UINT32;
             else if (string.Compare(value, "INT_B") == 0)
-                type = DataType.E_INT32_B;
+                type = IoDataType.E_INT32_B;
             else if (string.Compare(value, "WORD_B") == 0)
-                type = DataType.E_UINT16_B;
+                type = IoDataType.E_UINT16_B;
             else if (string.Compare(value, "DINT_B") == 0)
-                type = DataType.E_INT64_B;
+                type = IoDataType.E_INT64_B;
             else if (string.Compare(value, "DWORD_B") == 0)
-                type = DataType.E_UINT32_B;
+                type = IoDataType.E_UINT32_B;
             else if (string.Compare(value, "FLOAT_B") == 0)
-                type = DataType.E_FLOAT32_B;
+                type = IoDataType.E_FLOAT32_B;
             else
-                type = DataType.E_FLOAT32;
+                type = IoDataType.E_FLOAT32;
         }
     }
 

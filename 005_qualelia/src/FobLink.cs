@@ -107,7 +107,7 @@ public class FobLink : LinkBase
     #endregion // Properties
 
     #region XML laden/speichern
-    public override XmlElement SaveToXml(XmlDocument doc, bool forStorage)
+    protected override XmlElement SaveToXml(XmlDocument doc, bool forStorage)
     {
         XmlElement node = null;
 
@@ -123,7 +123,7 @@ public class FobLink : LinkBase
         return node;
     }
 
-    public override void LoadFromXml(XmlNode node, int nVersion, bool forStorage)
+    protected override void LoadFromXml(XmlNode node, int nVersion, bool forStorage)
     {
         base.LoadFromXml(node, nVersion, forStorage);
 

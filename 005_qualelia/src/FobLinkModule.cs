@@ -50,11 +50,11 @@ public class FobLinkModule : SignalLink
         linkMode = mode;
         if (linkMode != FobLinkModeEnum.Auto)
         {
-            qualelia.DataType type = qualelia.DataType.Int;
+            IoDataType type = IoDataType.Int;
             if (linkMode == FobLinkModeEnum.Real)
-                type = qualelia.DataType.Real;
+                type = IoDataType.Real;
             else if (linkMode == FobLinkModeEnum.S5Real)
-                type = qualelia.DataType.S5Real;
+                type = IoDataType.S5Real;
 
             for (int i = 0; i < Analog.Length; i++)
                 Analog[i].Type = type;

@@ -63,7 +63,7 @@ public class GenUdpModule : ModuleBase, IConfigurable, ISignalModule
                     for (int i = this.links[0].Analog.Length; i < newAnalog.Length; ++i)
                     {
                         newAnalog[i] = new AnalogSignal4(this.links[0], i,
-                            address + (i - initial) * 4, DataType.Float);
+                            address + (i - initial) * 4, IoDataType.Float);
                     }
                 }
                 this.links[0].Analog = newAnalog;
@@ -346,7 +346,7 @@ public class GenUdpModule : ModuleBase, IConfigurable, ISignalModule
         for (int i = 0; i < 32; ++i)
         {
             links[0].Analog[i] = new AnalogSignal4(links[0], i,
-                i * 4, DataType.Float);
+                i * 4, IoDataType.Float);
             links[0].Digital[i] = new DigitalSignal2(links[0], i,
                 128, i);
         }

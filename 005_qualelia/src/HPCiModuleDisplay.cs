@@ -171,7 +171,7 @@ public class HPCiRequestLink : LinkBase
             return null;
         modules = new List<DeviceType>(1);
         modules.Add(DeviceType.HPCiRequest);
-        module_types = LinkBase.GetModuleArray(modules);
+        module_types = LinkBase.ToDeviceTypeArray(modules);
         return module_types;
     }
 

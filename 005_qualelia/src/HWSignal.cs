@@ -41,14 +41,14 @@ public class AnalogSignal5 : ScaledSignal, ISignalItem, IPersistable
     {
         // The copy's name joins the source's IdString and name with a space, e.g. "A12" and "Temp"
         // give "A12 Temp".
-        this.name = string.Format("{0} {1}", otherSignal.IdString, otherSignal.name);
+        this.name = string.Format("{0} {1}", otherSignal.IdString, otherSignal.Name);
         this.Comment1 = otherSignal.Comment1;
         this.Comment2 = otherSignal.Comment2;
-        this.unit = otherSignal.unit;
+        this.unit = otherSignal.Unit;
         this.source = source;
         this.dataId = otherSignal.signalId;
         this.timebase = otherSignal.Timebase;
-        this.type = otherSignal.type;
+        this.type = otherSignal.Type;
         this.scaleGain = otherSignal.ScaleGain;
         this.scaleOffset = otherSignal.ScaleOffset;
         this.Active = otherSignal.Active;
@@ -56,9 +56,9 @@ public class AnalogSignal5 : ScaledSignal, ISignalItem, IPersistable
         AnalogInputChannel inputChannel = null;
 
         // Only OPC sources get a computed factor, taken from the source's two physical ranges.
-        switch (otherSignal.type)
+        switch (otherSignal.Type)
         {
-            case DataType.OPC:
+            case IoDataType.OPC:
                 inputChannel = otherSignal as AnalogInputChannel;
                 // The factor is the second range over the first, e.g. PhysicalRange2 20 and
                 // PhysicalRange 10 give 2.0.
@@ -114,21 +114,21 @@ public class AnalogSignal5 : ScaledSignal, ISignalItem, IPersistable
         {
             switch (type)
             {
-                case DataType.BA16: return "INT";
-                case DataType.BA32: return "FLOAT";
-                case DataType.DDWa: return "DWORD";
-                case DataType.BIT: return "BYTE";
-                case DataType.WRD: return "WORD";
-                case DataType.DIN: return "DINT";
-                case DataType.BA1U: return "INT_B";
-                case DataType.WRDU: return "WORD_B";
-                case DataType.DINU: return "DINT_B";
-                case DataType.DDWU: return "DWORD_B";
-                case DataType.BA3U: return "FLOAT_B";
-                case DataType.BA64: return "DOUBLE";
+                case IoDataType.BA16: return "INT";
+                case IoDataType.BA32: return "FLOAT";
+                case IoDataType.DDWa: return "DWORD";
+                case IoDataType.BIT: return "BYTE";
+                case IoDataType.WRD: return "WORD";
+                case IoDataType.DIN: return "DINT";
+                case IoDataType.BA1U: return "INT_B";
+                case IoDataType.WRDU: return "WORD_B";
+                case IoDataType.DINU: return "DINT_B";
+                case IoDataType.DDWU: return "DWORD_B";
+                case IoDataType.BA3U: return "FLOAT_B";
+                case IoDataType.BA64: return "DOUBLE";
                 // OPC is the one type given the dual text, and it is the same type that gets a
                 // computed rangeFactor in the constructor.
-                case DataType.OPC: return "INT (dual)";
+                case IoDataType.OPC: return "INT (dual)";
                 default: return type.ToString();
 
             }
@@ -263,7 +263,7 @@ public class DigitalSignal5 : SignalBase, ISignalItem
     public DigitalSignal5(SignalLink set, int index, string source, SignalBase otherSignal)
         : base(set, index)
     {
-        this.name = string.Format("{0} {1}", otherSignal.IdString, otherSignal.name);
+        this.name = string.Format("{0} {1}", otherSignal.IdString, otherSignal.Name);
         this.Comment1 = otherSignal.Comment1;
         this.Comment2 = otherSignal.Comment2;
         this.Active = otherSignal.Active;

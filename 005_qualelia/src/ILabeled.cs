@@ -3,5 +3,5 @@ using System.Runtime.CompilerServices;
 
 public interface ILabeled
 {
-    string Label { get; }
+    string ConnectorName { get; }
 }

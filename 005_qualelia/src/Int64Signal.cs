@@ -12,7 +12,7 @@ public class Int64Signal : ScaledSignal
     public Int64Signal(SignalLink parent, int inNr)
 		: base(parent, inNr)
 	{
-		type = DataType.Int64;
+		type = IoDataType.Int64;
 	}
 
     public long CurrentInt64

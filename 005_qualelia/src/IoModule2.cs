@@ -77,7 +77,7 @@ public class IoModule2 : AnalogModule, ISignalModule, IConfigurable
 					
 					int count = links[0].Analog.Length;
 					for (i = links[0].Analog.Length; i < temp.Length; ++i)
-						temp[i] = new AnalogSignal4(links[0], i, offset + (i - count) * 2, DataType.Real);
+						temp[i] = new AnalogSignal4(links[0], i, offset + (i - count) * 2, IoDataType.Real);
 				}
 
 				links[0].Analog = temp;
@@ -431,7 +431,7 @@ public class IoModule2 : AnalogModule, ISignalModule, IConfigurable
 
 		linkLocal.Analog = new AnalogSignal4[32];
 		for (int i = 0; i < 32; ++i)
-			linkLocal.Analog[i] = new AnalogSignal4(linkLocal, i, i * 2, DataType.Real);
+			linkLocal.Analog[i] = new AnalogSignal4(linkLocal, i, i * 2, IoDataType.Real);
 
 		linkLocal.Digital = new DigitalSignal2[32];
 

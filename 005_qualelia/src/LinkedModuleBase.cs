@@ -344,7 +344,7 @@ public abstract class LinkedModuleBase : ModuleBase, IConfigurable2, IConfigurab
                 settings = new SettingsSerializer();
                 settings.SetTabString(s);
                 settings.SetString(s2);
-                this.WriteSettings(true, settings);
+                this.SerializeSettings(true, settings);
                 if (device != null)
                     device.Timebase = timebase;
             }
@@ -437,7 +437,7 @@ public abstract class LinkedModuleBase : ModuleBase, IConfigurable2, IConfigurab
         template = ModuleData.LoadFromFile(templateFile);
         template.ModuleInfo.UserText = this.Name;
         pda = new SettingsSerializer();
-        this.WriteSettings(false, pda);
+        this.SerializeSettings(false, pda);
         template.ModuleInfo.PdaText = pda.GetTabString();
         template.ModuleInfo.PdaText2 = pda.GetString();
         ModuleData result = template;
@@ -451,6 +451,6 @@ public abstract class LinkedModuleBase : ModuleBase, IConfigurable2, IConfigurab
     internal override void SerializeSettings([MarshalAs(UnmanagedType.U1)] bool bGet, SettingsSerializer pda)
     {
         base.SerializeSettings(bGet, pda);
-        pda.PdaString(bGet, 51, ref slotNr, -1, Int32.MinValue, Int32.MaxValue);
+        pda.Exchange(bGet, 51, ref slotNr, -1, Int32.MinValue, Int32.MaxValue);
     }
 }

@@ -16,7 +16,7 @@ public class Links32 : ModuleWithLinks
         bUse32bitMasks = true;
     }
 
-    protected override void BuildLinks()
+    protected override void CreateLinks()
     {
         int i;
         links = new SignalLink[1];

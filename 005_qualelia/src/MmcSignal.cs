@@ -97,7 +97,7 @@ public class MmcSignal : ScaledSignal, ISymbolBinder
         {
             this.Symbol = string.Empty;
             this.mmcAddress = 0;
-            this.type = DataType.Int32;
+            this.type = IoDataType.Int32;
         }
         else
         {
@@ -143,7 +143,7 @@ public class MmcSignal : ScaledSignal, ISymbolBinder
 
     internal override void SerializeSettings(bool isValid, SignalSerializer serializer)
     {
-        serializer.a(isValid, 111, ref this.symbol, this.symbol, 1000);
+        serializer.Exchange(isValid, 111, ref this.symbol, this.symbol, 1000);
 
         base.SerializeSettings(isValid, serializer);
     }

@@ -209,7 +209,7 @@ public class AnalogRequestSignal : ScaledSignal, IRequestSignal
     public void SetRequestSignal(MmcSignal signal)
     {
         requestSignal = signal;
-        DataType type = signal.type;
+        IoDataType type = signal.type;
         Type = type;
         scaleOffset = signal.ScaleOffset;
         scaleGain = signal.ScaleGain;

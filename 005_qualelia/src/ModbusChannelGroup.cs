@@ -5,8 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using qualeliaPdaPluginInterface;
-using qualeliaPdaServerInterfaces;
 
 [Serializable]
 public class ModbusChannelGroup : ModuleLinkBase
@@ -16,7 +14,7 @@ public class ModbusChannelGroup : ModuleLinkBase
 	{
 	}
 
-	public override DeviceType[] GetModbusDataTypes()
+	public override DeviceType[] GetModuleTypes()
 	{
 		List<DeviceType> list = null;
 		// At 63 links the sorted list is still returned, but at 64 or more the caller gets null

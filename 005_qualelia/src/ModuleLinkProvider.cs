@@ -12,7 +12,7 @@ public class ModuleLinkProvider : ModuleLinkBase
         : base(id, parent)
     {
     }
-    public override DeviceType[] GetModuleLinks()
+    public override DeviceType[] GetModuleTypes()
     {
         System.Collections.Generic.List<DeviceType> types = null;
         DeviceType[] result;
@@ -27,7 +27,7 @@ public class ModuleLinkProvider : ModuleLinkBase
             // A capacity of 1 fits the single type this method offers.
             types = new System.Collections.Generic.List<DeviceType>(1);
             types.Add(DeviceType.qualeliaLogic);
-            linkTypes = LinkBase.ToArray(types);
+            linkTypes = LinkBase.ToDeviceTypeArray(types);
             result = linkTypes;
         }
         return result;

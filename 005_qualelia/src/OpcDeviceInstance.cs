@@ -122,7 +122,7 @@ public class OpcModuleLink : LinkBase
         }
         else
             allowed.Add(DeviceType.OPCOut);
-        return LinkBase.DeviceTypeList(allowed);
+        return LinkBase.ToDeviceTypeArray(allowed);
     }
 
     public override bool IsDeletable

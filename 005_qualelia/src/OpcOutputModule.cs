@@ -31,10 +31,10 @@ public class OpcOutputModule : OpcModule , IInitializable
 		}
 	}
 	
-	override public bool ValidateSignals(ValidationContext mode, bool bReCalc)
+	override public bool Validate(ValidationContext mode, bool bReCalc)
 	{
 		SignalBase[]  signals;
-		bool ret = base.ValidateSignals(mode, bReCalc);
+		bool ret = base.Validate(mode, bReCalc);
 		foreach(int part in new int[]{0,1})
 		{
 			if (part == 0)

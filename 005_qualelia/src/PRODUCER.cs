@@ -188,17 +188,17 @@ public class PaduSitCpuModule : LinkedModuleBase
         ScaledSignal sampleTimeS = new ScaledSignal(link, 0);
         sampleTimeS.Name = "Sample time (seconds)";
         sampleTimeS.Unit = "s";
-        sampleTimeS.Type = DataType.Integer32;
+        sampleTimeS.Type = IoDataType.Integer32;
 
         ScaledSignal sampleTimeF = new ScaledSignal(link, 1);
         sampleTimeF.Name = "Sample time (fraction part)";
         sampleTimeF.Unit = "";
-        sampleTimeF.Type = DataType.Integer32;
+        sampleTimeF.Type = IoDataType.Integer32;
 
         ScaledSignal hexSwitch = new ScaledSignal(link, 2);
         hexSwitch.Name = "Hex switch";
         hexSwitch.Unit = "";
-        hexSwitch.Type = DataType.Integer8;
+        hexSwitch.Type = IoDataType.Integer8;
 
         link.Analog = new ScaledSignal[3] { sampleTimeS, sampleTimeF, hexSwitch };
         DebouncedDigitalInput[] buttonSignals = new DebouncedDigitalInput[debugSignalDigitalNames.Length+8];

@@ -110,7 +110,7 @@ public class PcLinkAddressBook
 		CPcLinkSymbol actualSymbol = null;
 		string actualDescription;
 		int i;
-		DataType partialType;
+		IoDataType partialType;
 		int register;
 
 		//see if path exists
@@ -171,47 +171,47 @@ public class PcLinkAddressBook
 					switch(i)
 					{
 						case 8: 
-							partialType = DataType.eF32;
+							partialType = IoDataType.eF32;
 							break;
 						case 16: 
-							partialType = DataType.eInt32;
+							partialType = IoDataType.eInt32;
 							break;
 						case 32: 
-							partialType = DataType.eInt16;
+							partialType = IoDataType.eInt16;
 							break;
 						case 64: 
-							partialType = DataType.eDigital;
+							partialType = IoDataType.eDigital;
 							break;
 						default: 
-							partialType = DataType.eUInt8;
+							partialType = IoDataType.eUInt8;
 							break;
 					}
 
 					switch(partialType)
 					{
-						case DataType.eF32:
-							actualSymbol.DType = DataType.eF32;
+						case IoDataType.eF32:
+							actualSymbol.DType = IoDataType.eF32;
 							actualSymbol.Name = tableMember.value.Trim();
 							break;
-						case DataType.eInt32:
-							actualSymbol.DType = DataType.eInt32;
+						case IoDataType.eInt32:
+							actualSymbol.DType = IoDataType.eInt32;
 							actualSymbol.Name = tableMember.value.Trim() + '!';
 							break;
-						case DataType.eInt16:
-							actualSymbol.DType = DataType.eInt16;
+						case IoDataType.eInt16:
+							actualSymbol.DType = IoDataType.eInt16;
 							actualSymbol.Name = tableMember.value.Trim() + '%';
 							break;
-						case DataType.eDigital:
-							actualSymbol.DType = DataType.eDigital;
+						case IoDataType.eDigital:
+							actualSymbol.DType = IoDataType.eDigital;
 							actualSymbol.Name = tableMember.value.Trim() + '@';
 							break;
 						default:
-							actualSymbol.DType = DataType.eUInt8;
+							actualSymbol.DType = IoDataType.eUInt8;
 							actualSymbol.Name = tableMember.value.Trim(); //just for symbolic purposes
 							break;
 					}
 
-					if(actualSymbol.DType == DataType.eUInt8) //symbolic struct, 
+					if(actualSymbol.DType == IoDataType.eUInt8) //symbolic struct, 
 						continue; //--> don't process
 
 					actualSymbol.Description = actualDescription = tableDescription.value.Trim();

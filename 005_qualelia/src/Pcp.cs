@@ -125,7 +125,7 @@ public class PnControllerModule : ModuleBase, ci, ISignalModule, IConfigurable
          else
          {
             int address = 0;
-            DataType type = DataType.REAL;
+            IoDataType type = IoDataType.REAL;
             if (links[0].Analog.Length > 0)
             {
                AnalogSignal4 last = links[0].Analog[links[0].Analog.Length - 1];
@@ -297,7 +297,7 @@ public class PnControllerModule : ModuleBase, ci, ISignalModule, IConfigurable
 		links[0].Digital = new ClampedBit[32];
       for (int i = 0; i < 32; ++i)
       {
-         links[0].Analog[i] = new AnalogSignal4(links[0], i, i * 4 + 16, DataType.REAL);
+         links[0].Analog[i] = new AnalogSignal4(links[0], i, i * 4 + 16, IoDataType.REAL);
          links[0].Digital[i] = new ClampedBit(links[0], i, i / 8 + 144, i % 8);
       }
 	}

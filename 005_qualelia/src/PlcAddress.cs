@@ -129,17 +129,17 @@ public class PlcAddress
         return result;
     }
 
-    public DataType GetDataType()
+    public IoDataType GetDataType()
     {
         Plc5Addressing.MemberInfo[] array = null;
-        DataType result;
+        IoDataType result;
         if (this.typeIndex < 0)
         {
-            result = DataType.Integer;
+            result = IoDataType.Integer;
         }
         else if (this.bitIndex != -1)
         {
-            result = DataType.Digital;
+            result = IoDataType.Digital;
         }
         else
         {
@@ -396,7 +396,7 @@ public class PlcAddress
                 Plc5Addressing.MemberInfo[] array = Plc5Addressing.AddressTypes[this.typeIndex].members;
                 if (array != null)
                 {
-                    bool flag = array[this.memberIndex].dataType == DataType.Digital;
+                    bool flag = array[this.memberIndex].dataType == IoDataType.Digital;
                     for (; ; )
                     {
                         this.memberIndex++;
@@ -412,7 +412,7 @@ public class PlcAddress
                                 this.memberIndex--;
                             }
                         }
-                        bool flag2 = array[this.memberIndex].dataType == DataType.Digital;
+                        bool flag2 = array[this.memberIndex].dataType == IoDataType.Digital;
                         if (flag == flag2)
                         {
                             break;

@@ -19,7 +19,7 @@ public class RangedSignal : ScaledSignal, IChannel
 		Max = max;            
 		rawMax = max;
 		rawMin = min;
-		this.type = DataType.Int;
+		this.type = IoDataType.Int;
 	}
 	public RangedSignal(SignalLink ml, int i)
 		: base(ml, i)
@@ -28,7 +28,7 @@ public class RangedSignal : ScaledSignal, IChannel
 		Max = 32767;
 		rawMax = 32767;
 		rawMin = -32768;
-		this.type = DataType.Int;
+		this.type = IoDataType.Int;
 	}
 	
 	public virtual double Min

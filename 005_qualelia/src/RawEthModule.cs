@@ -40,7 +40,7 @@ public class RawEthModule : ModuleBase, IConfigurable, ISignalModule
 					AnalogSignal last = (AnalogSignal)links[0].Analog[links[0].Analog.Length-1];
 					offset = last.Address + SignalBase.Incr[(int)last.Type];
 				}
-				DataType type = bUseMeasurex ? DataType.tFloatMeasureX : DataType.tFloat;
+				IoDataType type = bUseMeasurex ? IoDataType.tFloatMeasureX : IoDataType.tFloat;
 				int startnr = links[0].Analog.Length;
 				for(int i=startnr ; i<newAnalog.Length ; i++ )
 					newAnalog[i] = new AnalogSignal(links[0], i, offset + (i-startnr)*4, type); 
@@ -100,13 +100,13 @@ public class RawEthModule : ModuleBase, IConfigurable, ISignalModule
 		set 
 		{ 
 			bUseMeasurex = value ;
-			DataType type = bUseMeasurex ? DataType.tFloatMeasureX : DataType.tFloat;
+			IoDataType type = bUseMeasurex ? IoDataType.tFloatMeasureX : IoDataType.tFloat;
 			//change presentation type
 			ScaledSignal sig;
 			for(int i=0 ; i<links[0].Analog.Length ; i++ )
 			{
 				sig = (ScaledSignal)links[0].Analog[i];
-				if (sig.Type == DataType.tFloat || sig.Type == DataType.tFloatMeasureX)
+				if (sig.Type == IoDataType.tFloat || sig.Type == IoDataType.tFloatMeasureX)
 					sig.Type = type;
 			}
 		}
@@ -232,7 +232,7 @@ public class RawEthModule : ModuleBase, IConfigurable, ISignalModule
 		links[0].Digital = new DigitalSignal4[32];
 
 		for( int i=0 ; i<32 ; i++ ) 
-			links[0].Analog[i] = new AnalogSignal(links[0], i, i*4 + 16 , DataType.tFloat);
+			links[0].Analog[i] = new AnalogSignal(links[0], i, i*4 + 16 , IoDataType.tFloat);
 		
 		for( int i=0 ; i<32 ; i++ )
 			links[0].Digital[i] = new DigitalSignal4(links[0], i, i/32*4 + 0x90, i%32 );

@@ -97,7 +97,7 @@ public class ReflectiveMemoryModule2 : ModuleBase, ISignalModule
     /// <summary>
     /// The module holds no state to clear, so this override does nothing.
     /// </summary>
-    public override void ResetState()
+    public override void ClearState()
     {
     }
 

@@ -14,7 +14,7 @@ using qualelia.Utility;
         public RegisterSignal(SignalLink parent, int index, int dropNr, int registerNr)
             : base(parent, index)
         {
-            this.type = DataType.Int;
+            this.type = IoDataType.Int;
             DropNr = dropNr;
             RegisterNr = registerNr;
         }
@@ -53,16 +53,16 @@ using qualelia.Utility;
             {
                 switch (type)
                 {
-                    case DataType.Int:
+                    case IoDataType.Int:
                         return "INT";
-                    case DataType.Float:
-                    case DataType.Double:
+                    case IoDataType.Float:
+                    case IoDataType.Double:
                         return "FLOAT";
-                    case DataType.DWord:
+                    case IoDataType.DWord:
                         return "DWORD";
-                    case DataType.Word:
+                    case IoDataType.Word:
                         return "WORD";
-                    case DataType.DInt:
+                    case IoDataType.DInt:
                         return "DINT";
                     default:
                         return type.ToString();
@@ -72,17 +72,17 @@ using qualelia.Utility;
             {
                 value = value.ToUpper();
                 if (String.Compare(value, "FLOAT") == 0)
-                    type = DataType.Float;
+                    type = IoDataType.Float;
                 else if (String.Compare(value, "INT") == 0)
-                    type = DataType.Int;
+                    type = IoDataType.Int;
                 else if (String.Compare(value, "WORD") == 0)
-                    type = DataType.Word;
+                    type = IoDataType.Word;
                 else if (String.Compare(value, "DINT") == 0)
-                    type = DataType.DInt;
+                    type = IoDataType.DInt;
                 else if (String.Compare(value, "DWORD") == 0)
-                    type = DataType.DWord;
+                    type = IoDataType.DWord;
                 else
-                    type = DataType.Int;
+                    type = IoDataType.Int;
             }
         }
 

@@ -80,7 +80,7 @@ public abstract class FobMModuleBase : ModuleBase
         node = base.SaveToXml(doc, copy, false);
         XmlHelper.AddElement(node, "DeviceAddress", DeviceAddress);
         if (onlyModules)
-            AddChannelNodes(doc, copy, node);
+            AppendSME(doc, copy, node);
         return node;
     }
 
@@ -214,7 +214,7 @@ public class Padu8MModule : FobMModuleBase, IRangeModule
         XmlHelper.AddElement(node, "RangeMin", this.rangeMin);
         XmlHelper.AddElement(node, "RangeMax", this.rangeMax);
         if (onlyModules)
-            AddChannelNodes(doc, copy, node);
+            AppendSME(doc, copy, node);
         return node;
     }
 

@@ -94,7 +94,7 @@ public class RequestSignalModule : ModuleBase
     /// <summary>
     /// Every selection is accepted, whatever the context or the makeSelectedChild flag.
     /// </summary>
-    public override bool ValidateSelection(ValidationContext context, bool makeSelectedChild)
+    public override bool Validate(ValidationContext context, bool makeSelectedChild)
     {
         return true;
     }

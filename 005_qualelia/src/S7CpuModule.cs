@@ -58,7 +58,7 @@ public class S7CpuModule : IoModule, IRegistrable
 
     #region overrides from base
 
-    public override ColumnDescriptor[] GetListColumns(LinkDirection d)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection d)
     {
         ColumnDescriptor[] headers = null;
         if (!HasCpuName)
@@ -87,7 +87,7 @@ public class S7CpuModule : IoModule, IRegistrable
         return headers;
     }
 
-    public override ColumnDescriptor[] GetDetailColumns(LinkDirection d)
+    public override ColumnDescriptor[] GetDigitalColumns(LinkDirection d)
     {
         ColumnDescriptor[] headers = null;
         if (!HasCpuName)
@@ -107,7 +107,7 @@ public class S7CpuModule : IoModule, IRegistrable
         }
         return headers;
     }
-    protected override void BuildLinks()
+    protected override void CreateLinks()
     {
         ModuleLink4 inputLink = new ModuleLink4(this, string.Empty, LinkDirection.Primary);
         SignalBase[] inputDigital;
@@ -139,11 +139,11 @@ public class S7CpuModule : IoModule, IRegistrable
         base.LoadFromXml(node, iUseChannelNumbers, bNoWatchDefinitions, bNoName);
     }
 
-    internal override void SerializeState(bool bLoad, SettingsSerializer su)
+    internal override void SerializeSettings(bool bLoad, SettingsSerializer su)
     {
         su.Exchange(bLoad, 33, ref cpuName,cpuName,1000);
         su.Exchange(bLoad, 17, ref blockConsistency,false);
-        base.SerializeState(bLoad, su);
+        base.SerializeSettings(bLoad, su);
     }
     #endregion
 

@@ -33,14 +33,14 @@ public class S7Dig512Link : S7CpuModule, IDig512ConnectorProvider
     #endregion
 
     #region S7CpuModule Members
-    public override ColumnDescriptor[] GetListColumns(LinkDirection direction)
+    public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
         ColumnDescriptor[] items = new ColumnDescriptor[0];
 
         return (items);
     }
 
-    public override ColumnDescriptor[] GetDetailColumns(LinkDirection direction)
+    public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
     {
         ColumnDescriptor[] items = null;
 
@@ -52,7 +52,7 @@ public class S7Dig512Link : S7CpuModule, IDig512ConnectorProvider
     }
     #endregion
 
-    protected override void BuildLinks()
+    protected override void CreateLinks()
     {
         this.links = new SignalLink[1];
         this.links[0] = new ModuleLink4(this, String.Empty, LinkDirection.Primary);

@@ -183,9 +183,9 @@ public class S7Module : ModuleBase, ICpuModule, IConfigurable3, IRegistrable
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public override bool IsValid(ValidationContext context, [MarshalAs(UnmanagedType.U1)] bool isRunning)
+    public override bool Validate(ValidationContext context, [MarshalAs(UnmanagedType.U1)] bool isRunning)
     {
-        bool valid = base.IsValid(context, isRunning);
+        bool valid = base.Validate(context, isRunning);
         return valid;
     }
 

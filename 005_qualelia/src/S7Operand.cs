@@ -38,7 +38,7 @@ public class S7Operand
     /// <param name="db">address or DB number</param>
     /// <param name="addr">bit index for bit operands</param>
     /// <param name="dataType">data type</param>
-    public S7Operand(bool input, int db, int addr, DataType dataType)
+    public S7Operand(bool input, int db, int addr, IoDataType dataType)
     {
         OpAdr = new int[2];
 

@@ -132,7 +132,7 @@ public class ScaledSignal : SignalBase
 			{
 				if (p.Has(SignalType.Min))
 				{
-					if (type == DataType.Int || type == DataType.Word)
+					if (type == IoDataType.Int || type == IoDataType.Word)
 					{
 						double d  = 32767;
 						double d1 = -32768;

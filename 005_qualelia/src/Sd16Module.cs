@@ -56,7 +56,7 @@ public class Sd16Module : ModuleBase
 		for (int i = 0; i < 64; ++i)
 		{
 			analog[i] = new ScaledSignal(link, i);
-			analog[i].Type = DataType.Float;
+			analog[i].Type = IoDataType.Float;
 			digital[i] = new SignalBase(link, i);
 		}
 

@@ -1,7 +1,7 @@
 using System;
 using System.Xml;
 using qualelia.Utility;
-using qualelia.Utility.CommBase;
+using static qualelia.Utility.CommBase;
 
 
 #region Settings Class

@@ -3,7 +3,7 @@ using System;
 [Serializable()]
 public class AnalogSignal : AnalogChannel2
 {
-	public AnalogSignal(SignalLink link, int nr, int offset, DataType type) : base (link, nr, offset, type)
+	public AnalogSignal(SignalLink link, int nr, int offset, IoDataType type) : base (link, nr, offset, type)
 	{
 	}
 

@@ -51,28 +51,28 @@ public partial class SignalBase
 			unit = value;
 		}
 	}
-	public DataType Type
+	public IoDataType Type
 //NONVIRTUAL
 	{
 		get
 		{
-			DataType c;
+			IoDataType c;
 
 			c = type;
 			return c;
 		}
 		set
 		{
-			if ( (bDigital) && ((value != DataType.Bool) ))
+			if ( (bDigital) && ((value != IoDataType.Bool) ))
 			{
-				type = DataType.Bool;
+				type = IoDataType.Bool;
 			}
 			else 
 			{
-				if ( !bDigital && (value == DataType.Bool) )
+				if ( !bDigital && (value == IoDataType.Bool) )
 				{
-					if (type == DataType.Bool)
-						type = DataType.Real;
+					if (type == IoDataType.Bool)
+						type = IoDataType.Real;
 				}
 				else 
 				{
@@ -277,7 +277,7 @@ public partial class SignalBase
 	{
 
 		this.name = XmlHelper.LoadElementString(i, "Name");
-		Type = (DataType) XmlHelper.LoadElementInt(i, "DataType", (int) type);
+		Type = (IoDataType) XmlHelper.LoadElementInt(i, "DataType", (int) type);
 		offset = XmlHelper.LoadElementInt(i, "Offset");
 		Comment1 = XmlHelper.LoadElementString(i, "Comment1");
 		Comment2 = XmlHelper.LoadElementString(i, "Comment2");
@@ -340,7 +340,7 @@ public partial class SignalBase
 	protected string					name;
 	public SignalLink					ModuleLink;
 	protected string					unit;
-	protected DataType					type;
+	protected IoDataType					type;
 	public string						Comment1;
 	public string						Comment2;
 	protected bool						bDigital;

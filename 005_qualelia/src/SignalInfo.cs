@@ -12,7 +12,7 @@ public class SignalInfo
     public string Name;
 
     /// <summary>
-    /// DataType of the bit or word, defaults to Int
+    /// IoDataType of the bit or word, defaults to Int
     /// </summary>
     public qualelia.DataType dataType;
 

@@ -61,22 +61,22 @@ public class SignalItem : ScaledSignal, IDataItem
             string res;
             switch (reqSig.type)
             {
-                case DataType.Int:
+                case IoDataType.Int:
                     res = "INT";
                     break;
-                case DataType.Float:
+                case IoDataType.Float:
                     res = "FLOAT";
                     break;
-                case DataType.DWord:
+                case IoDataType.DWord:
                     res = "DWORD";
                     break;
-                case DataType.Byte:
+                case IoDataType.Byte:
                     res = "BYTE";
                     break;
-                case DataType.Word:
+                case IoDataType.Word:
                     res = "WORD";
                     break;
-                case DataType.DInt:
+                case IoDataType.DInt:
                     res = "DINT";
                     break;
                 // Types not listed fall back to this item's own type name rather than the

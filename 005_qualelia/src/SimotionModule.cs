@@ -75,7 +75,7 @@ public class SimotionModule : ModuleBase, ci
 		AnalogSignal4[] array = new AnalogSignal4[8];
 		for (int i = 0; i < 8; i++)
 		{
-			array[i] = new AnalogSignal4(links[0], i, i * 2, DataType.Analog);
+			array[i] = new AnalogSignal4(links[0], i, i * 2, IoDataType.Analog);
 			array[i].Name = Localizer.d("SimotionName" + i);
 			array[i].Unit = Localizer.d("SimotionUnit" + i);
 			array[i].Comment1 = Localizer.d("SimotionComment" + i);

@@ -5,8 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using qualeliaPdaPluginInterface;
-using qualeliaPdaServerInterfaces;
 
 [Serializable]
 public class SisteamChannelGroup : ModuleLinkBase
@@ -16,7 +14,7 @@ public class SisteamChannelGroup : ModuleLinkBase
 	{
 	}
 
-	public override DeviceType[] GetSisteamDataTypes()
+	public override DeviceType[] GetModuleTypes()
 	{
 		List<DeviceType> list = null;
 		// With 64 or more moduleLinks the method returns null before any list is built.

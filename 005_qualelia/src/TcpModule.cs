@@ -57,7 +57,7 @@ public class TcpModule : ModuleBase , IConfigurable, ISignalModule
 				}
 				int diffEnd = links[0].Analog.Length;
 				for (int i = links[0].Analog.Length;i<newAnalog.Length;i++)
-					newAnalog[i] = new AnalogSignal4(links[0],i,address+(i-diffEnd)*4,DataType.Float);
+					newAnalog[i] = new AnalogSignal4(links[0],i,address+(i-diffEnd)*4,IoDataType.Float);
 			}
 
 			links[0].Analog = newAnalog;
@@ -370,7 +370,7 @@ public class TcpModule : ModuleBase , IConfigurable, ISignalModule
 		links[0].Digital = new DigitalSignal2[32];
 		for (int i = 0;i<32;i++)
 		{
-			links[0].Analog[i]   = new AnalogSignal4(links[0],i,i*4,DataType.Float);
+			links[0].Analog[i]   = new AnalogSignal4(links[0],i,i*4,IoDataType.Float);
 			links[0].Digital[i]  = new DigitalSignal2(links[0],i,128,i);
 		}
 	}

@@ -65,7 +65,7 @@ public class TerminalDescriptor : IComparable
                 {
                     bit = new SignalInfo(fndpList.Item(i));
                     Inputs[i] = bit;
-                    if (bit.dataType == DataType.Bit)
+                    if (bit.dataType == IoDataType.Bit)
                         Size.digitalIn = (float) (Size.digitalIn + 0.125);
                     else
                         Size.analogIn = Size.analogIn + SignalBase.Incr[(int) bit.dataType];
@@ -87,7 +87,7 @@ public class TerminalDescriptor : IComparable
                 {
                     bitOut = new SignalInfo(fndpListOut.Item(i));
                     Outputs[i] = bitOut;
-                    if (bitOut.dataType == DataType.Bit)
+                    if (bitOut.dataType == IoDataType.Bit)
                         Size.digitalOut = (float) (Size.digitalOut + 0.125);
                     else
                         Size.analogOut = Size.analogOut + SignalBase.Incr[(int) bitOut.dataType];

@@ -19,7 +19,7 @@ public class TerminalRangedSignal : TerminalScaledSignal, IChannel
 		Max = 32767;
 		rawMax = 32767;
 		rawMin = -32768;
-		this.type = DataType.Int;
+		this.type = IoDataType.Int;
 	}
 	
 	public virtual double Min

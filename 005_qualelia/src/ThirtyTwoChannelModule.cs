@@ -27,7 +27,7 @@ public class ThirtyTwoChannelModule : ModuleWithLinks
 
         for (int i = 0; i < 32; ++i)
         {
-            l0.Analog[i] = new AnalogChannel2(l0, i, 16384 + i*4, DataType.Float);
+            l0.Analog[i] = new AnalogChannel2(l0, i, 16384 + i*4, IoDataType.Float);
             l0.Digital[i] = new NamedBitSignal(l0, i, 16512 + (i/32)*4, i%32);
         }
     }

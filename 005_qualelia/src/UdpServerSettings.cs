@@ -112,7 +112,7 @@ public class UdpServerSettings : InterfaceNode
         }
         catch (Exception)
         {
-            context._Deleted = true;
+            context.HasErrors = true;
             context.AddMessage(qualelia.qualeliaMessageType.Error, Localizer.GetString("InvalidPortList"));
         }
         return false;

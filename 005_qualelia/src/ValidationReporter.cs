@@ -92,7 +92,7 @@ public class ValidationReporter : ValidationContext
 		}
 	}
 
-	public virtual void Log(qualeliaMessageType type, string messageText, int boardID)
+	public override void Log(qualeliaMessageType type, string messageText, int boardID)
 	{
 		Emit(type, messageText, boardID, false);
 	}
@@ -158,7 +158,7 @@ public class ValidationReporter : ValidationContext
 		SectionMessageType = qualeliaMessageType.Informational;
 	}
 
-	public virtual bool _Deleted
+	public override bool HasErrors
 	{
 		[return: MarshalAs(UnmanagedType.U1)]
 		get

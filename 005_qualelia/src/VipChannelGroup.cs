@@ -5,8 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using qualeliaPdaPluginInterface;
-using qualeliaPdaServerInterfaces;
 
 [Serializable]
 public class VipChannelGroup : ModuleLinkBase
@@ -16,7 +14,7 @@ public class VipChannelGroup : ModuleLinkBase
 	{
 	}
 
-	public override DeviceType[] GetVipDataTypes()
+	public override DeviceType[] GetModuleTypes()
 	{
 		List<DeviceType> list = null;
 		// Callers must handle a null result here, because no empty array is ever returned.

@@ -278,7 +278,7 @@ public class XPAdvAnalogSignal : ScaledSignal, ISignal
         {
             /// no browse result is empty signal
             Symbol = String.Empty;
-            type = DataType.Double;
+            type = IoDataType.Double;
         }
         else
         {
@@ -288,7 +288,7 @@ public class XPAdvAnalogSignal : ScaledSignal, ISignal
             offset = var.RfmOffset;
 
             CXPactDataType dt = CXPactDataType.GetDatatype(var.Datatype);
-            if (dt != null) type = dt.Type; else type = DataType.Double;
+            if (dt != null) type = dt.Type; else type = IoDataType.Double;
 
             /// check if user wants a naming of the signal         
             if (bUseCommentField)

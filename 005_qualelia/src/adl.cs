@@ -235,7 +235,7 @@ public class LinkModule : LinkBase
 	{
 		get
 		{
-			int n = (IsAllSet() ? 4 : 7);
+			int n = (IsBitmaskSet() ? 4 : 7);
 			return n;
 		}
 	}

@@ -105,7 +105,7 @@ public class GainChannel : ScaledSignal
 	/// <param name="ch"></param>
 	public GainChannel(SignalLink ml, int ch) : base(ml, ch)
 	{
-		type = (DataType) ((int)DataType.FImpuls32);
+		type = (IoDataType) ((int)IoDataType.FImpuls32);
 		unit = "g";
 		Gain = 0.0f;
 		Sensitivity = 100.0;

@@ -381,7 +381,7 @@ public class AnalogModule2 : FobMModuleBase
         XmlHelper.AddElement(el, "NrAnalogSignalsB", links[1].Analog.Length);
 
         if (checkOnly)
-            StoreLinksInXmlNode(doc, saveConfiguration, el);
+            AppendSME(doc, saveConfiguration, el);
 
         return el;
     }
@@ -392,7 +392,7 @@ public class AnalogModule2 : FobMModuleBase
     /// <param name="version"></param>
     /// <param name="fromExtProg"></param>
     /// <param name="forceRangeSrc"></param>
-    protected override void LoadFromXmlNode(
+    protected override void LoadFromXml(
         XmlNode nodeParent, 
         int version,
         bool fromExtProg,
@@ -404,7 +404,7 @@ public class AnalogModule2 : FobMModuleBase
         nrAI = XmlHelper.LoadElementInt(nodeParent, "NrAnalogSignalsB", links[1].Analog.Length);
         ResizeChannels(1, nrAI);
 
-        base.LoadFromXmlNode(nodeParent, version, fromExtProg, forceRangeSrc);
+        base.LoadFromXml(nodeParent, version, fromExtProg, forceRangeSrc);
     }
 
     internal override void SerializeSettings(bool fromFile, SettingsSerializer mem)
@@ -602,9 +602,9 @@ public class AnalogChannel3 : GainChannel, IChannel, IPersistable
         {
             physRange2 = Math.Max(0.0, value);
             if ( physRange2 > 0)
-                type = DataType.PImpuls16;
+                type = IoDataType.PImpuls16;
             else
-                type = DataType.FImpuls32;
+                type = IoDataType.FImpuls32;
         }
     }
     /// <summary>
@@ -659,7 +659,7 @@ public class AnalogChannel3 : GainChannel, IChannel, IPersistable
     {
         get
         {
-            if (type == DataType.PImpuls16)
+            if (type == IoDataType.PImpuls16)
             {
                 short raw = (short)(int)rawValue;
 

@@ -10,7 +10,7 @@ using qualelia;
 using qualelia.Logging;
 using qualelia.Utility;
 
-internal class ScopeFileReader
+internal partial class ScopeFileReader
 {
 	private class ModuleSpec
 	{

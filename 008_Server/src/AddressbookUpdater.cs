@@ -8,7 +8,7 @@ public class AddressbookUpdater
 	[return: MarshalAs(UnmanagedType.U1)]
 	public static unsafe bool UpdateAddressbooks(IoRequest configSettings, [MarshalAs(UnmanagedType.U1)] bool shouldThrow)
 	{
-		InfoErrorLogger.LogInfo("Checking if addressbooks are up to date");
+		AppLog.LogInfo("Checking if addressbooks are up to date");
 		bool isRemote = configSettings.AddressbookPath.StartsWith("\\\\");
 		if (isRemote)
 		{
@@ -17,7 +17,7 @@ public class AddressbookUpdater
 				string pathRoot = Path.GetPathRoot(configSettings.AddressbookPath);
 				string userName = configSettings.AddressbookUserName;
 				string password = configSettings.AddressbookPassword;
-				InfoErrorLogger.LogInfo("Connecting to {0}", pathRoot);
+				AppLog.LogInfo("Connecting to {0}", pathRoot);
 				int num = qualelia.Utility.Shares.ConnectToComputer(pathRoot, userName, password);
 				if (num != 0)
 				{
@@ -26,10 +26,10 @@ public class AddressbookUpdater
 					{
 						throw new Exception(message);
 					}
-					InfoErrorLogger.LogError("Error accessing remote path {0} : {1}", configSettings.AddressbookPath, message);
+					AppLog.LogError("Error accessing remote path {0} : {1}", configSettings.AddressbookPath, message);
 					return false;
 				}
-				InfoErrorLogger.LogInfo("Successfully connected to {0}", pathRoot);
+				AppLog.LogInfo("Successfully connected to {0}", pathRoot);
 			}
 			catch (Exception ex)
 			{
@@ -37,7 +37,7 @@ public class AddressbookUpdater
 				{
 					throw;
 				}
-				InfoErrorLogger.LogError("Error accessing remote path {0} : {1}", configSettings.AddressbookPath, ex.Message);
+				AppLog.LogError("Error accessing remote path {0} : {1}", configSettings.AddressbookPath, ex.Message);
 				return false;
 			}
 		}
@@ -55,7 +55,7 @@ public class AddressbookUpdater
 				{
 					throw new Exception(ResourceText.GetString("ErrDirectoryDoesNotExist"));
 				}
-				InfoErrorLogger.LogError("Symbol directory {0} does not exist", text);
+				AppLog.LogError("Symbol directory {0} does not exist", text);
 				return false;
 			}
 			string[] directories = Directory.GetDirectories(text);
@@ -86,16 +86,16 @@ public class AddressbookUpdater
 					IntPtr intPtr3 = Marshal.StringToHGlobalAnsi(text6);
 					try
 					{
-						InfoErrorLogger.LogInfo("Creating addressbook for {0}", text5);
+						AppLog.LogInfo("Creating addressbook for {0}", text5);
 						int num2 = Module1.bve((sbyte*)intPtr2.ToPointer(), (sbyte*)intPtr3.ToPointer());
 						if (num2 != 0)
 						{
-							InfoErrorLogger.LogError("Error occurred when creating addressbook for " + text5 + " " + num2);
+							AppLog.LogError("Error occurred when creating addressbook for " + text5 + " " + num2);
 						}
 					}
 					catch (Exception ex2)
 					{
-						InfoErrorLogger.LogError("Generating addressbook {0} from {1} failed: {2}", text6, text5, ex2.ToString());
+						AppLog.LogError("Generating addressbook {0} from {1} failed: {2}", text6, text5, ex2.ToString());
 					}
 					finally
 					{
@@ -113,7 +113,7 @@ public class AddressbookUpdater
 			{
 				throw;
 			}
-			InfoErrorLogger.LogError("Error generating addressbooks: {0}", ex3.ToString());
+			AppLog.LogError("Error generating addressbooks: {0}", ex3.ToString());
 		}
 		finally
 		{
@@ -125,11 +125,11 @@ public class AddressbookUpdater
 		Module1.a2();
 		if (flag)
 		{
-			InfoErrorLogger.LogInfo("Addressbooks have changed");
+			AppLog.LogInfo("Addressbooks have changed");
 		}
 		else
 		{
-			InfoErrorLogger.LogInfo("No changes in addressbooks");
+			AppLog.LogInfo("No changes in addressbooks");
 		}
 		return flag;
 	}

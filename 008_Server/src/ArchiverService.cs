@@ -9,7 +9,7 @@ using qualelia.Utility;
 using qualelia.IoConfiguration;
 using qualelia.Server.Archiver;
 
-internal class ArchiverService
+internal partial class ArchiverService
 {
 	public ArchiverConfiguration Configuration;
 	public ArchiverLevel[] Levels;

@@ -4,7 +4,7 @@ using qualelia;
 /// <summary>
 /// Iterates a digital channel with a multiple of its sample interval.
 /// </summary>
-internal class BitResamplingIterator : IChannelIterator, IComparable
+internal partial class BitResamplingIterator : IChannelIterator, IComparable
 {
 	public BitResamplingIterator(DigitalChannel channel, int xBase)
 	{

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-internal class CameraConnectionRegistry
+internal partial class CameraConnectionRegistry
 {
   private Dictionary<string, CamConnection> cameraDevices;
   private AnalogSettingsApplier settingsApplier;

@@ -53,7 +53,7 @@ public class CspConnection
 		}
 		catch (Exception ex)
 		{
-			FormatLoggerAlt.LogError("Error connecting to {0}: {1}", this.host, ex.Message);
+			AppLog.LogError("Error connecting to {0}: {1}", this.host, ex.Message);
 			this.lastErrorText = ex.Message;
 			if (this.socket != null)
 			{
@@ -79,7 +79,7 @@ public class CspConnection
 		}
 		catch (Exception ex)
 		{
-			FormatLoggerAlt.LogError("Error closing socket to {0}: {1}", this.host, ex.Message);
+			AppLog.LogError("Error closing socket to {0}: {1}", this.host, ex.Message);
 			this.socket = null;
 		}
 	}

@@ -125,7 +125,7 @@ partial class DeviceWorker
     {
         if (main_thread_ != null)
         {
-            FormatLoggerAlt.LogInfo("Cleaning up connection with device {0} : {1}", device_.GetAddress(), ((BoardItem)device_).GetModule());
+            AppLog.LogInfo("Cleaning up connection with device {0} : {1}", device_.GetAddress(), ((BoardItem)device_).GetModule());
 
             thread_cancelled_ = true;
 
@@ -228,6 +228,6 @@ partial class DeviceWorker
         }
 
         _text.Append("********************************************\r\n");
-        FormatLoggerAlt.LogInfo(_text.ToString());
+        AppLog.LogInfo(_text.ToString());
     }
 }

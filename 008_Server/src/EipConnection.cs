@@ -3,7 +3,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 
-internal class EipConnection
+internal partial class EipConnection
 {
 	protected EthernetIpListener owner;
 

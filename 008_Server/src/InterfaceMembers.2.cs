@@ -63,9 +63,10 @@ internal partial class ExpressionChannel
         get { return m_isDigital ? qualelia.DataType.dtBool : qualelia.DataType.dtFloat; }
     }
 
+    /// <summary>Orders by signal id; compares with a SignalId too (ChannelList look-up).</summary>
     public int CompareTo(object obj)
     {
-        return m_id.CompareTo(((ExpressionChannel)obj).m_id);
+        return m_id.CompareTo(obj is SignalId ? (SignalId)obj : ((ExpressionChannel)obj).m_id);
     }
 }
 
@@ -137,4 +138,10 @@ internal partial class VideoTriggerChannel
     {
         return CurrentTime;
     }
+}
+
+internal partial class OpcDiagnoseProvider
+{
+	/// <summary>The sponsor of the proxies' leases (the provider's own).</summary>
+	internal System.Runtime.Remoting.Lifetime.ISponsor _Deleted => sponsor;
 }

@@ -2,12 +2,13 @@ using System;
 using System.Collections;
 using System.Runtime.Remoting.Lifetime;
 using OPC;
+using OPC;
 using OPC.Common;
 using qualelia;
 using qualelia.Logging;
 using qualelia.Server.Diagnose;
 
-internal class OpcDiagnoseProvider : MarshalByRefObject, IOPCDiagnoseProvider2, IDisposable
+internal partial class OpcDiagnoseProvider : MarshalByRefObject, IOPCDiagnoseProvider2, IDisposable
 {
 	protected ISponsor sponsor;
 

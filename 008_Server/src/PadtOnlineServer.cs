@@ -136,7 +136,7 @@ internal partial class PcsOnlineSession : IDisposable
 
 			Thread.Sleep( 1000 );
 
-			FormatLogger.LogInfo( "Adding variables to historical data session" );
+			AppLog.LogInfo( "Adding variables to historical data session" );
 			// add range
 			int ret_code				 = m_hist.AddRange( variables );
 			if( ret_code != 0 )
@@ -175,7 +175,7 @@ internal partial class PcsOnlineSession : IDisposable
 	#region private helpers
 	private void evt_thread()
 	{
-		FormatLogger.LogInfo( "Creating notification window" );
+		AppLog.LogInfo( "Creating notification window" );
 		m_evt_window			= new NotificationWindow( this );
 		m_session.SetNotifyWindow( (Int32) m_evt_window.Handle );
 		m_evt_window_created.Set();
@@ -186,7 +186,7 @@ internal partial class PcsOnlineSession : IDisposable
 		IDisposable window = m_evt_window;
 		if( window != null )
 			window.Dispose();
-		FormatLogger.LogInfo( "Notification window has been closed" );
+		AppLog.LogInfo( "Notification window has been closed" );
 	}
 
 	private void acquisition_ready()
@@ -295,7 +295,7 @@ internal partial class PcsOnlineSession : IDisposable
 			}
 			else
 			{
-				FormatLogger.LogInfo( "Starting acquisition" );
+				AppLog.LogInfo( "Starting acquisition" );
 
 				m_timer = new System.Windows.Forms.Timer();
 				m_timer.Interval = 500;
@@ -312,19 +312,19 @@ internal partial class PcsOnlineSession : IDisposable
 			switch( m.Msg - PADT_ONLINE_SERVER_NOTIFY_MESSAGE )
 			{
 				case PADT_ONLINE_SERVER_NOTIFY_STATUS_DATA:
-					FormatLogger.LogInfo( "Received notification: PADT_ONLINE_SERVER_NOTIFY_NEW_STATUS_DATA" );
+					AppLog.LogInfo( "Received notification: PADT_ONLINE_SERVER_NOTIFY_NEW_STATUS_DATA" );
 					m.Result = (IntPtr)1;
 					return;
 				case PADT_ONLINE_SERVER_NOTIFY_RELATIVE_POSITION:
 					m.Result = (IntPtr)1;
 					return;
 				case PADT_ONLINE_SERVER_NOTIFY_CRD_CHANGE:
-					FormatLogger.LogInfo( "Received notification: PADT_ONLINE_SERVER_NOTIFY_CRD_CHANGE" );
+					AppLog.LogInfo( "Received notification: PADT_ONLINE_SERVER_NOTIFY_CRD_CHANGE" );
 					clear_pending = false;
 					m.Result = (IntPtr)1;
 					return;
 				case PADT_ONLINE_SERVER_NOTIFY_LOST_CONNECTION:
-					FormatLogger.LogInfo( "Received notification: PADT_ONLINE_SERVER_NOTIFY_CONNECTION_INTERRUPTED" );
+					AppLog.LogInfo( "Received notification: PADT_ONLINE_SERVER_NOTIFY_CONNECTION_INTERRUPTED" );
 					m.Result = (IntPtr)1;
 					return;
 				case PADT_ONLINE_SERVER_NOTIFY_HIST_QUERY_FINISHED:
@@ -332,7 +332,7 @@ internal partial class PcsOnlineSession : IDisposable
 					m.Result = (IntPtr)1;
 					return;
 				case PADT_ONLINE_SERVER_NOTIFY_VARTAB_UPLOAD_FINISHED:
-					FormatLogger.LogInfo( "Received notification: PADT_ONLINE_SERVER_NOTIFY_VARTAB_UPLOAD_FINISHED" );
+					AppLog.LogInfo( "Received notification: PADT_ONLINE_SERVER_NOTIFY_VARTAB_UPLOAD_FINISHED" );
 					m_session.acquisition_ready();
 					m.Result = (IntPtr)1;
 					return;
@@ -375,13 +375,13 @@ internal partial class PcsOnlineSession : IDisposable
 						if( retcode != 0 )
 						{
 							clear_pending	= false;
-							FormatLogger.LogError( "Historical data GetRange returned errorcode " + retcode.ToString() );
+							AppLog.LogError( "Historical data GetRange returned errorcode " + retcode.ToString() );
 						}
 					}
 				}
 				catch( Exception ef )
 				{
-					FormatLogger.LogError( "Error retrieving historical data: " + ef.Message );
+					AppLog.LogError( "Error retrieving historical data: " + ef.Message );
 				}
 				m_timer.Enabled				= true;
 			}
@@ -400,21 +400,21 @@ internal partial class PcsOnlineSession : IDisposable
 
 					Byte[] arr	= retvalue as Byte[];
 					if( retcode != 0 )
-						FormatLogger.LogError( "Historical data GetData returned errorcode " + retcode.ToString() );
+						AppLog.LogError( "Historical data GetData returned errorcode " + retcode.ToString() );
 					else if( arr == null )
-						FormatLogger.LogError( "Historical data GetData returned NULL" );
+						AppLog.LogError( "Historical data GetData returned NULL" );
 					else
 						m_session.ProcessHistoryData( arr );
 				}
 				catch( Exception ex )
 				{
-					FormatLogger.LogError( "Historical data GetData has thrown an exception: " + ex.Message );
+					AppLog.LogError( "Historical data GetData has thrown an exception: " + ex.Message );
 				}
 				clear_pending = false;
 			}
 			else
 			{
-				FormatLogger.LogInfo( "Received PADT_ONLINE_SERVER_NOTIFY_HIST_QUERY_FINISHED when no transaction was busy!" );
+				AppLog.LogInfo( "Received PADT_ONLINE_SERVER_NOTIFY_HIST_QUERY_FINISHED when no transaction was busy!" );
 			}
 		}
 
@@ -482,7 +482,7 @@ internal class HistoryBlock : IDisposable
 	}
 }
 
-internal class PadtOnlineFacade
+internal partial class PadtOnlineFacade
 {
 	private PcsOnlineSession	session;
 	private Stopwatch			check_list;
@@ -563,7 +563,7 @@ internal class PadtOnlineFacade
 		}
 		catch( Exception e )
 		{
-			FormatLogger.LogError( "Error retrieving sessions: {0}", e.Message );
+			AppLog.LogError( "Error retrieving sessions: {0}", e.Message );
 		}
 
 		return conenctions.ToArray();
@@ -577,19 +577,19 @@ internal class PadtOnlineFacade
 			String configpath	=
 				AppPaths.GetConfigurationFile( Path.Combine( "OpenPCS", "addressbook.adr" ) );
 
-			FormatLogger.LogInfo( "Creating addressbook {0}", configpath );
+			AppLog.LogInfo( "Creating addressbook {0}", configpath );
 			using( PcsOnlineSession bind_to_index_share		= new PcsOnlineSession( sessionname ) )
 			{
 				bind_to_index_share.createnew_fvariable_set( configpath, update_config );
 
-				FormatLogger.LogInfo( "Successfully created addressbook {0}", configpath );
+				AppLog.LogInfo( "Successfully created addressbook {0}", configpath );
 
 				return "";
 			}
 		}
 		catch ( Exception ec )
 		{
-			FormatLogger.LogError( ec.Message );
+			AppLog.LogError( ec.Message );
 			return ec.Message;
 		}
 	}

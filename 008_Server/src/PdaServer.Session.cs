@@ -63,7 +63,7 @@ public partial class PdaServer
 		qualelia.Server.Archiver.ArchiverConfiguration archiverConfiguration = null;
 		if (!ServerConfiguration.Load(ref archiverConfiguration))
 		{
-			archiverConfiguration = new qualelia.Server.Archiver.ArchiverConfiguration();
+			archiverConfiguration = new qualelia.Server.Archiver.ArchiverConfiguration(boards.ToIoConfig());
 		}
 		bool restartRequired = false;
 		archiver.Apply(archiverConfiguration, boards, true, null, ref restartRequired);
@@ -493,7 +493,7 @@ public partial class PdaServer
 		foreach (Pair<SignalId, float> value in floatValues)
 		{
 			SignalBase signal = boards.FindSignal(value.First);
-			if (signal == null || signal.Direction != LinkDirection.Output)
+			if (signal == null || signal.Direction != LinkDirection.O)
 			{
 				throw new ServerException(ResourceText.GetFormatted1("ErrSignalNotWritable", value.First.ToString()), false);
 			}

@@ -120,7 +120,7 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 			qualeliaLogger.Log(Level.Exception, text);
 		}
 		boards = CreateDefaultConfiguration();
-		boards.Initialize();
+		boards.InitializeModules();
 		TechnoManager manager = new TechnoManager();
 		technoManager = manager;
 		manager.Configure(boards.TechnoConfig, null);
@@ -292,7 +292,7 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 			}
 			else
 			{
-				boards.Export(ioConfig);
+				boards.SaveToFile(ioConfig, true);
 				result = true;
 			}
 		}
@@ -1187,21 +1187,21 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 	[return: MarshalAs(UnmanagedType.U1)]
 	private bool UsesOnlyFreeModules()
 	{
-		if (boards.GetModules().HasLicensedModules())
+		if (boards.Modules.Exists(m => m.IsEnabled() && !boards.Dongle.IsDeviceLicensed(m.GetModuleType())))
 		{
 			return false;
 		}
-		if (boards.GetModules().Contains((ModuleType)82))
+		if (boards.Modules.Exists(m => m.GetModuleType() == (DeviceType)82))
 		{
 			return false;
 		}
-		if (boards.GetModules().Contains((ModuleType)1))
+		if (boards.Modules.Exists(m => m.GetModuleType() == (DeviceType)1))
 		{
 			return false;
 		}
-		foreach (BoardItem board in (List<BoardItem>)boards.GetBoards())
+		foreach (ModuleBase board in boards.Modules)
 		{
-			if (board.IsEnabled() && board.GetModuleType() != (ModuleType)98 && board.GetModuleType() != (ModuleType)5 && board.GetModuleType() != (ModuleType)90 && board.GetModuleType() != (ModuleType)111 && board.GetModuleType() != (ModuleType)115 && board.GetModuleType() != (ModuleType)119)
+			if (board.IsEnabled() && board.GetModuleType() != (DeviceType)98 && board.GetModuleType() != (DeviceType)5 && board.GetModuleType() != (DeviceType)90 && board.GetModuleType() != (DeviceType)111 && board.GetModuleType() != (DeviceType)115 && board.GetModuleType() != (DeviceType)119)
 			{
 				return false;
 			}

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using qualelia;
 
-internal class PlaybackSession
+internal partial class PlaybackSession
 {
     protected List<IBlockProcessor> channels;
     protected IoConfig settings;

@@ -1,7 +1,7 @@
 using System.Runtime.InteropServices;
 using qualelia.Server.Archiver;
 
-internal class PreWelderChannel
+internal partial class PreWelderChannel
 {
 	public ChannelWriter[] channelSignals;
 

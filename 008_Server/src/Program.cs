@@ -2,7 +2,7 @@
 // this machine and answers the network discovery; on stop (Enter, end of input, Ctrl+C or end of process)
 // it calls Shutdown.
 //   mono qualelia.Server.exe [/port:N] [/start] [/ioconfig:file.io] [/datastoreconfig:file.ds] [/qdrsim:N]
-// Settings (qualelia.Server.exe.config, appSettings): ServerPort, BindAddress, DiscoveryAddress, DiscoveryPort,
+// Settings (qualelia.Server.exe.config, appSettings): ServerPort, BindAddress, DiscoveryGroupAddress, DiscoveryPort,
 // DataPath, BoardInputFile, LogFile.
 using System;
 using System.Configuration;
@@ -49,8 +49,8 @@ internal static class Program
 			}
 		}
 		IPAddress bindAddress = Setting("BindAddress", IPAddress.Loopback);
-		IPAddress discoveryAddress = Setting("DiscoveryAddress", IPAddress.Loopback);
-		int discoveryPort = Setting("DiscoveryPort", qualelia.Utility.PdaMulticastGroupSettings.ServerPort);
+		IPAddress discoveryAddress = qualelia.Utility.PdaMulticastGroupSettings.GroupAddress;
+		int discoveryPort = qualelia.Utility.PdaMulticastGroupSettings.ServerPort;
 
 		server.Publish(port, bindAddress, discoveryAddress, discoveryPort);
 		Console.WriteLine("qualelia server listening on tcp://{0}:{1}/{2} (discovery {3}:{4}); press Enter to stop", bindAddress, port, PdaServer.ObjectUri, discoveryAddress, discoveryPort);

@@ -10,7 +10,7 @@ using System.Text;
 using System.Threading;
 
 // functions for x-pact-import
-internal class ProjectLoader
+internal partial class ProjectLoader
 {
   public bool QueueProjectLoad(qualelia.XPactLoadProjectArgs args)
   {

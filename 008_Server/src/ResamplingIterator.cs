@@ -4,7 +4,7 @@ using qualelia;
 /// <summary>
 /// Iterates an analog channel with a multiple of its sample interval.
 /// </summary>
-internal class ResamplingIterator : IChannelIterator, IComparable
+internal partial class ResamplingIterator : IChannelIterator, IComparable
 {
 	public ResamplingIterator(AnalogChannel channel, int xBase)
 	{

@@ -4,7 +4,7 @@ using System.Threading;
 
 using qualelia.Logging;
 
-internal class SequenceScheduler
+internal partial class SequenceScheduler
 {
   private object syncLock;
   private List<ChannelSequence> sequences;

@@ -40,6 +40,12 @@ internal sealed class LockScope : IDisposable
 			Monitor.Exit(lockObject);
 		}
 	}
+
+	/// <summary>Releases the lock before the end of the block.</summary>
+	public void c()
+	{
+		Dispose();
+	}
 }
 
 /// <summary>Folders of the server: the program folder and its data folder (appSetting "DataPath").</summary>
@@ -322,4 +328,55 @@ internal abstract class ValidationLogBase : IMessageSink
 	{
 		return ((IProfibusValidateCallback)m_oCallback).ShowProfibusValidateDialog(provider);
 	}
+}
+
+/// <summary>Keeps numbered backup copies of a configuration file in a folder.</summary>
+internal static class FileBackup
+{
+	/// <summary>Copies the file into the folder as name_yyyyMMdd_HHmmss with its extension; keeps the newest maxCount copies.</summary>
+	public static void Backup(string fileName, string folder, string name, int maxCount)
+	{
+		if (!File.Exists(fileName))
+		{
+			return;
+		}
+		Directory.CreateDirectory(folder);
+		string extension = Path.GetExtension(fileName);
+		string target = Path.Combine(folder, name + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + extension);
+		File.Copy(fileName, target, true);
+		string[] copies = Directory.GetFiles(folder, name + "_*" + extension);
+		Array.Sort(copies, StringComparer.Ordinal);
+		for (int i = 0; i < copies.Length - maxCount; i++)
+		{
+			File.Delete(copies[i]);
+		}
+	}
+}
+
+/// <summary>A log of a device subsystem (implemented by the protocol and diagnostic logs).</summary>
+internal interface ISignalLog
+{
+	void LogInfo(string format, object arg0, object arg1, object arg2, object arg3, object arg4);
+
+	void LogInfo(string format, object arg0, object arg1, object arg2, object arg3);
+
+	void LogInfo(string format, object arg0, object arg1, object arg2);
+
+	void LogInfo(string format, object arg0, object arg1);
+
+	void LogInfo(string format, object arg0);
+
+	void LogInfo(string format);
+
+	void LogError(string format, object arg0, object arg1, object arg2, object arg3, object arg4);
+
+	void LogError(string format, object arg0, object arg1, object arg2, object arg3);
+
+	void LogError(string format, object arg0, object arg1, object arg2);
+
+	void LogError(string format, object arg0, object arg1);
+
+	void LogError(string format, object arg0);
+
+	void LogError(string format);
 }

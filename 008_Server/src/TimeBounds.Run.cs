@@ -85,7 +85,7 @@ internal partial class TimeBounds
 				continue;
 			}
 			float value;
-			if (signal.Direction != LinkDirection.Output && qualeliaHW.BoardInputs.TryGetValue(id.ToString(), signal.Name, out value))
+			if (signal.Direction != LinkDirection.O && qualeliaHW.BoardInputs.TryGetValue(id.ToString(), signal.Name, out value))
 			{
 				signal.CurrentValue = value;
 			}

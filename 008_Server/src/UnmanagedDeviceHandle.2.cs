@@ -87,15 +87,14 @@ internal partial class SnapshotBuilder
   /// <summary>A snapshot of the licence block; without a dongle the DEMO snapshot.</summary>
   public unsafe DeviceSnapshot Build()
   {
-    DeviceSnapshot snapshot = CreateCopy();
-    snapshot.DongleFound = initialized;
+    this.DongleFound = initialized;
     if (initialized && block != null)
     {
-      snapshot.SerialNumber = new string((sbyte*)(block + 8), 0, 7);
-      snapshot.Customer = new string((sbyte*)(block + 15));
-      Marshal.Copy(new IntPtr(block + 88), snapshot.Licenses, 0, snapshot.Licenses.Length);
-      snapshot.Type = "DONGLE";
+      this.SerialNumber = new string((sbyte*)(block + 8), 0, 7);
+      this.Customer = new string((sbyte*)(block + 15));
+      Marshal.Copy(new IntPtr(block + 88), this.Licenses, 0, this.Licenses.Length);
+      this.Type = "DONGLE";
     }
-    return snapshot;
+    return CreateCopy();
   }
 }

@@ -44,11 +44,11 @@ internal partial class DeviceTestDispatcher
         {
             if (!scope.HasLock())
             {
-                MessageReporter2.ReportError(callback, ResourceText.GetString("FM458InUse"));
+                MessageReporter.ReportError(callback, ResourceText.GetString("FM458InUse"));
                 return;
             }
 
-            MessageReporter2.Report(null, false, string.Format("Testing connection to device {0}", args.DeviceNr));
+            MessageReporter.Report(null, false, string.Format("Testing connection to device {0}", args.DeviceNr));
             try
             {
                 S7Config config = args.Config as S7Config;
@@ -57,7 +57,7 @@ internal partial class DeviceTestDispatcher
             }
             catch (Exception ex)
             {
-                MessageReporter2.ReportError(callback, ex.Message);
+                MessageReporter.ReportError(callback, ex.Message);
             }
 
             if (callback != null)

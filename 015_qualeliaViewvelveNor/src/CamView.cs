@@ -722,8 +722,8 @@ namespace qualelia.View.velveNor {
                     dlg.InitialDirectory = CamViewPlugin.Profiler.ReadProfileString("", "saveDir", "");
                     dlg.ShowDialog(FindForm());
                 if (dlg.FileName != "") {
-                    string dir = dlg.FileName.Substring(0, dlg.FileName.LastIndexOf('\\'));
-                    string file = dlg.FileName.Substring(dlg.FileName.LastIndexOf('\\') + 1);
+                    string dir = System.IO.Path.GetDirectoryName(dlg.FileName);
+                    string file = System.IO.Path.GetFileName(dlg.FileName);
                     CamViewPlugin.Profiler.WriteProfileString("", "saveDir", dir);
                     sendCam.ExportToImage(dir, file);
                 }
@@ -744,8 +744,8 @@ namespace qualelia.View.velveNor {
                         dlg2.InitialDirectory = CamViewPlugin.Profiler.ReadProfileString("", "saveDir", "");
                         dlg2.ShowDialog(FindForm());
                     if (dlg2.FileName != "") {
-                        string dir = dlg2.FileName.Substring(0, dlg2.FileName.LastIndexOf('\\'));
-                        string file = dlg2.FileName.Substring(dlg2.FileName.LastIndexOf('\\') + 1);
+                        string dir = System.IO.Path.GetDirectoryName(dlg2.FileName);
+                        string file = System.IO.Path.GetFileName(dlg2.FileName);
                         CamViewPlugin.Profiler.WriteProfileString("", "saveDir", dir);
                         sendCam.ExportToVideo(dir, file, dlg.StartTime.ToFileTime(), dlg.StopTime.ToFileTime());
                     }
@@ -807,7 +807,7 @@ namespace qualelia.View.velveNor {
 
             foreach (string id in ids) {
                 ChannelType ct = parser.GetChannelType(id);
-                if (ct == ChannelType.Cam_Axis)
+                if (ct == ChannelType.Camera)
                     dragIds.Add(id);
                 else if (ct == ChannelType.Cam_Techno)
                     dragTechno = id;
@@ -1039,7 +1039,7 @@ namespace qualelia.View.velveNor {
 
         public void AddChannel(string id) {
             IChannelIdParser parser = ChannelParser;
-            if (parser.GetChannelType(id) == ChannelType.Cam_Axis)
+            if (parser.GetChannelType(id) == ChannelType.Camera)
                 InternalAddChannels(new string[] { id }, false);
         }
 

@@ -76,7 +76,7 @@ namespace qualelia.View.velveNor
 		//--------------------------------------------------------------------------
 		protected override void OnMouseEnter(EventArgs e)
 		{
-			this.Cursor = (group.Alignment == AAAlignment.Horizontal) ?
+			this.Cursor = (group.Alignment == Align.Horizontal) ?
 				Cursors.SizeWE : Cursors.SizeNS;
 		}
 
@@ -99,7 +99,7 @@ namespace qualelia.View.velveNor
 					this.Focus();
 				if (group.Separators.Count == 1)
 				{
-					if (group.Alignment == AAAlignment.Horizontal)
+					if (group.Alignment == Align.Horizontal)
 					{
 						min = group.Bounds.Left + SPACE;
 						max = group.Bounds.Right - SPACE;
@@ -112,7 +112,7 @@ namespace qualelia.View.velveNor
 				}
 				else if (thisIdx == 0)
 				{
-					if (group.Alignment == AAAlignment.Horizontal)
+					if (group.Alignment == Align.Horizontal)
 					{
 						min = group.Bounds.Left + SPACE;
 						max = group.Separators[thisIdx + 1].Bounds.Left - SPACE;
@@ -125,7 +125,7 @@ namespace qualelia.View.velveNor
 				}
 				else if (thisIdx == group.Separators.Count - 1)
 				{
-					if (group.Alignment == AAAlignment.Horizontal)
+					if (group.Alignment == Align.Horizontal)
 					{
 						min = group.Separators[thisIdx - 1].Bounds.Right + SPACE;
 						max = group.Bounds.Right - SPACE;
@@ -138,7 +138,7 @@ namespace qualelia.View.velveNor
 				}
 				else
 				{
-					if (group.Alignment == AAAlignment.Horizontal)
+					if (group.Alignment == Align.Horizontal)
 					{
 						min = group.Separators[thisIdx - 1].Bounds.Right + SPACE;
 						max = group.Separators[thisIdx + 1].Bounds.Left - SPACE;
@@ -163,7 +163,7 @@ namespace qualelia.View.velveNor
 		{
 			if (moving)
 			{
-				if (group.Alignment == AAAlignment.Horizontal)
+				if (group.Alignment == Align.Horizontal)
 				{
 					int left = Location.X + e.X - mouseDown.X;
 					if (left < min)
@@ -202,7 +202,7 @@ namespace qualelia.View.velveNor
 		{
 			if (moving)
 			{
-				if (group.Alignment == AAAlignment.Horizontal)
+				if (group.Alignment == Align.Horizontal)
 					sep.Percentage = (float)(Bounds.X - group.Bounds.X) / (float)group.Bounds.Width;
 				else
 					sep.Percentage = (float)(Bounds.Y - group.Bounds.Y) / (float)group.Bounds.Height;
@@ -217,7 +217,7 @@ namespace qualelia.View.velveNor
 		{
 			if (moving)
 			{
-				if (group.Alignment == AAAlignment.Horizontal)
+				if (group.Alignment == Align.Horizontal)
 					e.Graphics.FillRectangle(borderBrush, new Rectangle(0, 2, Width, Height - 4));
 				else
 					e.Graphics.FillRectangle(borderBrush, new Rectangle(2, 0, Width - 4, Height));

@@ -1,4 +1,3 @@
-using qualelia.Data;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -70,8 +69,8 @@ namespace qualelia.View.velveNor
         double ratio;
         long max;
         long span;
-        LineData[] data;
-        int[] order;
+        LineData[] data = new LineData[0];
+        int[] order = new int[0];
 
         TickCollection ticks;
 

@@ -4,9 +4,6 @@ using System.Xml;
 using System.Drawing;
 using System.Windows.Forms;
 
-using DevExpress.XtraGrid;
-using DevExpress.XtraGrid.Columns;
-using DevExpress.XtraGrid.Views.BandedGrid;
 
 using qualelia.Client.Data;
 using qualelia.Client.View;

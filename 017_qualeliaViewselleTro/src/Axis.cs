@@ -90,7 +90,7 @@ namespace qualelia.View.selleTro
 				return;
 
 			Pen gridPen = ScopeManager.Res.gridPen;
-			if (Layout.Align == ScopeAxisAlign.Horizontal)
+			if (Layout.Align == Alignment.Horizontal)
 			{
 				for (int i = 0; i < ticks.Length; i++)
 				{

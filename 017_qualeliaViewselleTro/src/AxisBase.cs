@@ -454,11 +454,11 @@ namespace qualelia.View.selleTro
 
                 //Valuemode and limits
                 if (oldSettings.valueMode != settings.valueMode ||
-                    (settings.valueMode == AxisValueMode.Fixed &&
+                    (settings.valueMode == AxisValueMode.Manual &&
                     (settings.valueMin != valueScale.Min ||
                     settings.valueMax != valueScale.Max)))
                 {
-                    if (settings.valueMode == AxisValueMode.Fixed)
+                    if (settings.valueMode == AxisValueMode.Manual)
                     {
                         valueScale.SetRange(settings.valueMin, settings.valueMax);
                         if (!IsZoomed)
@@ -733,7 +733,7 @@ namespace qualelia.View.selleTro
 
             long timeRefLocal = manager.Host.TimeSynchronizer.ServerToLocal(timeRef);
             if (Mode == AxisBaseMode.Value &&
-                settings.valueMode != AxisValueMode.Fixed && !IsZoomed &&
+                settings.valueMode != AxisValueMode.Manual && !IsZoomed &&
                 valueCurve.IsDrawable)
             {
                 if (settings.valueMode == AxisValueMode.DynAutoInc)

@@ -51,11 +51,11 @@ namespace qualelia.View.selleTro
 			zoom_x2_ver = new ImageList();
 			zoom_center = new ImageList();
 
-			zoom_ar_hor.Tag = Resources.zoom_ar_hor;
-			zoom_ar_ver.Tag = Resources.zoom_ar_ver;
-			zoom_x2_hor.Tag = Resources.zoom_x2_hor;
-			zoom_x2_ver.Tag = Resources.zoom_x2_ver;
-			zoom_center.Tag = Resources.zoom_center;
+			zoom_ar_hor.Tag = Properties.Resources.zoom_ar_hor;
+			zoom_ar_ver.Tag = Properties.Resources.zoom_ar_ver;
+			zoom_x2_hor.Tag = Properties.Resources.zoom_x2_hor;
+			zoom_x2_ver.Tag = Properties.Resources.zoom_x2_ver;
+			zoom_center.Tag = Properties.Resources.zoom_center;
 
 			Image img;
 			foreach (ImageList il in new ImageList[] { zoom_ar_hor, zoom_ar_ver, zoom_x2_ver, zoom_x2_hor, zoom_center })
@@ -87,7 +87,7 @@ namespace qualelia.View.selleTro
 		{
 			get
 			{
-				if (parentAxis.Layout.Align == ScopeAxisAlign.Horizontal)
+				if (parentAxis.Layout.Align == Alignment.Vertical)
 					if (!parentAxis.Layout.Flipped)
 						return ClientRectangle.Bottom - 1;
 					else
@@ -103,7 +103,7 @@ namespace qualelia.View.selleTro
 		{
 			get
 			{
-				if (parentAxis.Layout.Align == ScopeAxisAlign.Horizontal)
+				if (parentAxis.Layout.Align == Alignment.Vertical)
 					if (!parentAxis.Layout.Flipped)
 						return ClientRectangle.Top;
 					else
@@ -126,7 +126,7 @@ namespace qualelia.View.selleTro
 		{
 			get
 			{
-				if (parentAxis.Layout.Align == ScopeAxisAlign.Horizontal)
+				if (parentAxis.Layout.Align == Alignment.Vertical)
 					return ClientRectangle.Width;
 				return ClientRectangle.Height;
 			}
@@ -145,9 +145,9 @@ namespace qualelia.View.selleTro
 			
 			if (bZoom)
 			{
-				lZoom = (parentAxis.Layout.Align == ScopeAxisAlign.Horizontal) ? zoom_ar_hor : zoom_ar_ver;
-				lX2 = (parentAxis.Layout.Align == ScopeAxisAlign.Horizontal) ? zoom_x2_hor : zoom_x2_ver;
-				int ctr = (parentAxis.Layout.Align == ScopeAxisAlign.Horizontal) ? 0 : 2;
+				lZoom = (parentAxis.Layout.Align == Alignment.Horizontal) ? zoom_ar_hor : zoom_ar_ver;
+				lX2 = (parentAxis.Layout.Align == Alignment.Horizontal) ? zoom_x2_hor : zoom_x2_ver;
+				int ctr = (parentAxis.Layout.Align == Alignment.Horizontal) ? 0 : 2;
 
 				gfx.DrawImageUnscaled(lX2.Images[((bDiv2) ? 1 : 0)], rDiv2.Location);
 				gfx.DrawImageUnscaled(lZoom.Images[((bZoomOut) ? 1 : 0)], rZoomOut.Location);
@@ -160,7 +160,7 @@ namespace qualelia.View.selleTro
 		protected override void OnResize(EventArgs e)
 		{
 			int dim;
-			if (parentAxis.Layout.Align == ScopeAxisAlign.Horizontal)
+			if (parentAxis.Layout.Align == Alignment.Horizontal)
 			{
 				dim = (zoom_ar_hor.ImageSize.Width * 2) +
 								(zoom_x2_hor.ImageSize.Width * 2) +
@@ -286,7 +286,7 @@ namespace qualelia.View.selleTro
 					panGfx = this.CreateGraphics();
 					if (panning)
 					{
-						if (parentAxis.Layout.Align == ScopeAxisAlign.Horizontal)
+						if (parentAxis.Layout.Align == Alignment.Horizontal)
 						{
 							Cursor = Cursors.NoMoveHoriz;
 							pixFrom = e.X;
@@ -308,7 +308,7 @@ namespace qualelia.View.selleTro
 			if (panning)
 			{
 
-				pixTo = (parentAxis.Layout.Align == ScopeAxisAlign.Horizontal) ? e.X : e.Y;
+				pixTo = (parentAxis.Layout.Align == Alignment.Horizontal) ? e.X : e.Y;
 
 				bool dirty = parentAxis.CurrentScale.Pan(pixFrom, pixTo);
 				if (dirty)
@@ -372,7 +372,7 @@ namespace qualelia.View.selleTro
 				if (parentAxis is AxisBase)
 				{
 					AxisBase baseAxis = parentAxis as AxisBase;
-					tsmi = new ToolStripMenuItem(Resources.XYMode);
+					tsmi = new ToolStripMenuItem(Properties.Resources.XYMode);
 					tsmi.CheckState = (baseAxis.Mode == AxisBaseMode.Value) ? CheckState.Checked : CheckState.Unchecked;
 					if (!tsmi.Checked)
 						tsmi.Enabled = !String.IsNullOrEmpty(baseAxis.Settings.channelId);
@@ -382,19 +382,19 @@ namespace qualelia.View.selleTro
 					cms.Items.Add(new ToolStripSeparator());
 				}
 
-				tsmi = new ToolStripMenuItem(Resources.AutoScale, Resources.autoscale_small);
+				tsmi = new ToolStripMenuItem(Properties.Resources.AutoScale, Properties.Resources.autoscale_small);
 				tsmi.Enabled = !parentAxis.ScopeManager.View.Locked && parentAxis.IsAutoScaleable() && parentAxis.AllowMouseEvents;
 				tsmi.Click += new EventHandler(OnAutoScale);
 
 				cms.Items.Add(tsmi);
 
-				tsmi = new ToolStripMenuItem(Resources.RemoveAxis, Resources.remove_small);
+				tsmi = new ToolStripMenuItem(Properties.Resources.RemoveAxis, Properties.Resources.remove_small);
 				tsmi.Enabled = !parentAxis.ScopeManager.View.Locked ;
 				tsmi.Click += new EventHandler(OnRemoveAxis);
 				cms.Items.Add(tsmi);
 				cms.Items.Add(new ToolStripSeparator());
 
-				tsmi = new ToolStripMenuItem(Resources.Properties + "...", Resources.properties_small);
+				tsmi = new ToolStripMenuItem(Properties.Resources.Properties + "...", Properties.Resources.properties_small);
 				tsmi.Enabled = !parentAxis.ScopeManager.View.Locked ;
 				tsmi.Tag = parentAxis;
 				tsmi.Click += new EventHandler(parentAxis.ScopeManager.View.OnShowProperties);

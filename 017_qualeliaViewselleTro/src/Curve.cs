@@ -195,9 +195,23 @@ namespace qualelia.View.selleTro
             if (points == null) return;
             
             // paint color
-            if (manager.ScopeManager.BaseAxis.Mode == AxisBaseMode.Data
+            if (manager.ScopeManager.BaseAxis.Mode == AxisBaseMode.Time
                 && settings.Filled) 
                 g.FillPolygon( manager.Res.curveFillBrushes[ColorIndex], points );
+
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {   // gdi32 is not there under Mono: the same lines and dots drawn with System.Drawing
+                using (Pen mpen = new Pen(manager.Res.CurveColors[ColorIndex], settings.Width))
+                using (Brush mbrush = new SolidBrush(manager.Res.CurveColors[ColorIndex]))
+                    foreach (POINT[] parrList in gdiPoints)
+                    {
+                        Point[] pts = Array.ConvertAll(parrList, q => new Point(q.x, q.y));
+                        if (pts.Length > 1) g.DrawLines(mpen, pts);
+                        if (pixelsPerSample > DOT_R * 6) foreach (Point p in pts)
+                                g.FillEllipse(mbrush, p.X - DOT_R + 1, p.Y - DOT_R + 1, 2 * DOT_R - 1, 2 * DOT_R - 1);
+                    }
+                return;
+            }
 
             Rectangle clientRect = Rectangle.Round(g.ClipBounds);
             IntPtr hdc = g.GetHdc();
@@ -236,7 +250,7 @@ namespace qualelia.View.selleTro
             if (points == null) return;
             
             // paint color
-            if (manager.ScopeManager.BaseAxis.Mode == AxisBaseMode.Data
+            if (manager.ScopeManager.BaseAxis.Mode == AxisBaseMode.Time
                 && settings.Filled) 
                 g.FillPolygon( manager.Res.curveFillBrushes[ColorIndex], points );
             if (points.Length > 1) points[points.Length - 1] = points[points.Length - 2];

@@ -58,7 +58,7 @@ namespace qualelia.View.selleTro
 				s.filled = pr.ReadProfileBool(section, "analogFilled"
 					, false);
 			}
-			else if(cType == ChannelType.Binary)
+			else if(cType == ChannelType.Integer)
 			{
 				s.width = (int)pr.ReadProfileInt(section, "digitalWidth"
 					, 1);

@@ -484,7 +484,7 @@ namespace qualelia.View.selleTro
 		public Image GetImageTriggerMarker(Alignment al, Position pos, bool half)
 		{
 			int i = 0;
-			i += (al == Alignment.North) ? 0 : 4;
+			i += (al == Alignment.Horizontal) ? 0 : 4;
 			i += (pos == Position.BottomRight) ? 0 : 2;
 			return triggerMarkerImages.Images[half ? (i + 1) : i];
 		}
@@ -503,7 +503,7 @@ namespace qualelia.View.selleTro
 		{
 			if (type == qualelia.Client.Data.ChannelType.Analog)
 				return channelTypeImages.Images[0];
-			if (type == qualelia.Client.Data.ChannelType.Bool)
+			if (type == qualelia.Client.Data.ChannelType.Integer)
 				return channelTypeImages.Images[1];
 			return null;
 		}

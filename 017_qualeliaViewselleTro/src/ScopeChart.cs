@@ -113,7 +113,7 @@ namespace qualelia.View.selleTro
                     align = manager.ScopeManager.BaseAxis.Layout.Align;
                     if (shiftOnMouseDown)
                     {
-                        if (align == Alignment.LEFT)
+                        if (align == Alignment.Horizontal)
                         {
                             pMouseDown = new Point(e.X, 0);
                         }
@@ -135,7 +135,7 @@ namespace qualelia.View.selleTro
                 //if moving overlay around
                 if (leftMouseMode == 1)
                 {
-                    manager.ScopeManager.OverlayManager.MoveOverlay(olw, (align == Alignment.LEFT) ? e.X : e.Y, ModifierKeys);
+                    manager.ScopeManager.OverlayManager.MoveOverlay(olw, (align == Alignment.Horizontal) ? e.X : e.Y, ModifierKeys);
                 }
 
                 //if drawing zoomrect
@@ -150,7 +150,7 @@ namespace qualelia.View.selleTro
                     Point br;
                     if (shiftOnMouseDown)
                     {
-                        if (align == Alignment.LEFT)
+                        if (align == Alignment.Horizontal)
                         {
                             br = PointToScreen(new Point(e.X, Height));
                         }
@@ -228,7 +228,7 @@ namespace qualelia.View.selleTro
                         Point pMouseUp;
                         if (shiftOnMouseDown)
                         {
-                            if (align == Alignment.LEFT)
+                            if (align == Alignment.Horizontal)
                             {
                                 pMouseUp = new Point(e.X, Height);
                             }
@@ -239,7 +239,7 @@ namespace qualelia.View.selleTro
                             pMouseUp = e.Location;
                         }
 
-                        if (align == Alignment.LEFT)
+                        if (align == Alignment.Horizontal)
                         {
                             baseAxisCopy.Zoom(pMouseDown.X, pMouseUp.X);
                             foreach (AxisValue a in valueAxesCopy)

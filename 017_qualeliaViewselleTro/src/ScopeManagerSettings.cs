@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using qualelia.View.Utility;
-using DevExpress.Utils;
 
 namespace qualelia.View.selleTro
 {

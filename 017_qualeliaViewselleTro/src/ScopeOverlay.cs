@@ -291,7 +291,7 @@ namespace qualelia.View.selleTro
 			// calc triggerpoint
 			switch (baseAlign)
 			{
-				case Alignment.HorOnX:
+				case Alignment.Horizontal:
 				{
 					olwTrigPoint.Bounds = new Rectangle(
 						pixel_base - trigImage.Width/2, pixel_value - trigImage.Width/2,
@@ -318,7 +318,7 @@ namespace qualelia.View.selleTro
 				// test for overflow
 				switch (baseAlign)
 				{
-					case Alignment.HorOnX:
+					case Alignment.Horizontal:
 						overflow = pixel_base < chartRect.Left + trigOffset - 2 ||
 							pixel_base > chartRect.Right - trigOffset + 1;
 						break;
@@ -331,7 +331,7 @@ namespace qualelia.View.selleTro
 				// correct overflow
 				switch (baseAlign)
 				{
-					case Alignment.HorOnX:
+					case Alignment.Horizontal:
 						if (pixel_base < chartRect.Left + trigOffset - 2)
 							pixel_base = chartRect.Left + trigOffset - 2;
 						else if (pixel_base > chartRect.Right - trigOffset + 1)
@@ -350,13 +350,13 @@ namespace qualelia.View.selleTro
 
 				switch(baseAlign)
 				{
-					case Alignment.HorOnX:
+					case Alignment.Horizontal:
 						olwTrigBase.Bounds = new Rectangle(pixel_base - trigOffset,
-							basePos == Position.Neg1 ? chartRect.Top : chartRect.Bottom-trigMarkLength,
+							basePos == Position.TopLeft ? chartRect.Top : chartRect.Bottom-trigMarkLength,
 							trigMarkLength, trigMarkLength);
 						break;
 					default:
-						olwTrigBase.Bounds = new Rectangle(basePos == Position.Neg1 ? chartRect.Left : chartRect.Right - trigMarkLength, 
+						olwTrigBase.Bounds = new Rectangle(basePos == Position.TopLeft ? chartRect.Left : chartRect.Right - trigMarkLength, 
 							pixel_base - trigOffset,
 							trigMarkLength, trigMarkLength);
 						break;
@@ -373,7 +373,7 @@ namespace qualelia.View.selleTro
 				// test for overflow
 				switch (baseAlign)
 				{
-					case Alignment.HorOnX:
+					case Alignment.Horizontal:
 						overflow = pixel_value < chartRect.Top + trigOffset - 2 ||
 							pixel_value > chartRect.Bottom - trigOffset + 1;
 						break;
@@ -386,7 +386,7 @@ namespace qualelia.View.selleTro
 				// correct overflow
 				switch (baseAlign)
 				{
-					case Alignment.HorOnX:
+					case Alignment.Horizontal:
 						if (pixel_value < chartRect.Top + trigOffset - 2)
 							pixel_value = chartRect.Top + trigOffset - 2;
 						else if (pixel_value > chartRect.Bottom - trigOffset + 1)
@@ -409,15 +409,15 @@ namespace qualelia.View.selleTro
 
 				switch(baseAlign)
 				{
-					case Alignment.HorOnX:
+					case Alignment.Horizontal:
 						olwTrigValue.Bounds = new Rectangle(
-							trigValuePos == Position.Neg1 ? chartRect.Left : chartRect.Right-trigMarkLength,
+							trigValuePos == Position.TopLeft ? chartRect.Left : chartRect.Right-trigMarkLength,
 							pixel_value - trigOffset,
 							trigMarkLength, trigMarkLength);
 						break;
 					default:
 						olwTrigValue.Bounds = new Rectangle(pixel_value - trigOffset,
-							trigValuePos == Position.Neg1 ? chartRect.Top : chartRect.Bottom-trigMarkLength, 
+							trigValuePos == Position.TopLeft ? chartRect.Top : chartRect.Bottom-trigMarkLength, 
 							trigMarkLength, trigMarkLength);
 						break;
 				}
@@ -432,7 +432,7 @@ namespace qualelia.View.selleTro
 
 			switch (baseAlign)
 			{
-				case Alignment.HorOnX:
+				case Alignment.Horizontal:
 					markersBasePix[0] = CalcVertMarker(markersBase[0], markSettings.fctMarkBase1);
 					markersBasePix[1] = CalcVertMarker(markersBase[1], markSettings.fctMarkBase2);
 					break;
@@ -470,7 +470,7 @@ namespace qualelia.View.selleTro
 
 			switch(baseAlign)
 			{
-				case Alignment.HorOnX:
+				case Alignment.Horizontal:
 					olwMarkersBaseText.Bounds = new Rectangle(middle - (sizeMs.Width / 2),
 						cRect.Top + MARKER_HANDLE_HEIGHT, sizeMs.Width, sizeMs.Height);
 					break;
@@ -488,7 +488,7 @@ namespace qualelia.View.selleTro
 
 			switch (baseAlign)
 			{
-				case Alignment.HorOnX:
+				case Alignment.Horizontal:
 					markersValuePix[0] = CalcHorMarker(markersValue[0], markSettings.fctMarkValue1);
 					markersValuePix[1] = CalcHorMarker(markersValue[1], markSettings.fctMarkValue2);
 					break;
@@ -668,7 +668,7 @@ namespace qualelia.View.selleTro
 				{
 					switch(baseAlign)
 					{
-						case Alignment.HorOnX:
+						case Alignment.Horizontal:
 							return Cursors.SizeWE;
 						default:
 							return Cursors.SizeNS;
@@ -679,7 +679,7 @@ namespace qualelia.View.selleTro
 				{
 					switch(baseAlign)
 					{
-						case Alignment.HorOnX:
+						case Alignment.Horizontal:
 							return Cursors.SizeNS;
 						default:
 							return Cursors.SizeWE;
@@ -690,7 +690,7 @@ namespace qualelia.View.selleTro
 				{
 					switch(baseAlign)
 					{
-						case Alignment.HorOnX:
+						case Alignment.Horizontal:
 							return ResourcesSettings.MoveHorX1;
 						default:
 							return ResourcesSettings.MoveVertX1;
@@ -701,7 +701,7 @@ namespace qualelia.View.selleTro
 				{
 					switch(baseAlign)
 					{
-						case Alignment.HorOnX:
+						case Alignment.Horizontal:
 							return ResourcesSettings.MoveHorX2;
 						default:
 							return ResourcesSettings.MoveVertX2;
@@ -712,7 +712,7 @@ namespace qualelia.View.selleTro
 				{
 					switch(baseAlign)
 					{
-						case Alignment.HorOnX:
+						case Alignment.Horizontal:
 							return ResourcesSettings.MoveVertY1;
 						default:
 							return ResourcesSettings.MoveHorY1;
@@ -723,7 +723,7 @@ namespace qualelia.View.selleTro
 				{
 					switch(baseAlign)
 					{
-						case Alignment.HorOnX:
+						case Alignment.Horizontal:
 							return ResourcesSettings.MoveVertY2;
 						default:
 							return ResourcesSettings.MoveHorY2;
@@ -753,7 +753,7 @@ namespace qualelia.View.selleTro
 			
 			if (olw == markersBase[0].overlay || olw == markersBase[1].overlay)
 			{
-				int max = (baseAlign == Alignment.HorOnX) ?
+				int max = (baseAlign == Alignment.Horizontal) ?
 					scopeManager.Chart.Width : scopeManager.Chart.Height;
 
 				// correct overflow
@@ -817,7 +817,7 @@ namespace qualelia.View.selleTro
 			}
 			else if (olw == markersValue[0].overlay || olw == markersValue[1].overlay)
 			{
-				int max = (baseAlign == Alignment.HorOnX) ?
+				int max = (baseAlign == Alignment.Horizontal) ?
 					scopeManager.Chart.Height : scopeManager.Chart.Width;
 
 				// correct overflow

@@ -448,7 +448,7 @@ namespace qualelia.View.selleTro
             if (manager.FirstCurveAdded)
             {
               bool fixedAutoscale;
-              updateScope = updateScope || manager.AxisCurveManager.MemAutoScale(out fixedAutoscale);
+              updateScope = manager.AxisCurveManager.MemAutoScale(out fixedAutoscale) || updateScope;
               manager.FirstCurveAdded = !fixedAutoscale;
             }
             manager.CalcCurvePaintData(null, true);

@@ -5,15 +5,10 @@ using System.Windows.Forms;
 using Dundas.Gauges.WinControl;
 using System.Collections.Generic;
 using qualelia.Client.Data;
-using qualelia.Client.Utility;
 using qualelia.Client.View;
 using qualelia.Utility;
-using qualelia.Data;
 using qualelia.Logging;
-using qualelia.ViewUtility;
 using qualelia.View.Utility;
-using qualelia.TSPanel;
-using qualelia.ProcessInterface;
 
 namespace qualelia.View.Standard
 {

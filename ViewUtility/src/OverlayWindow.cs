@@ -8,8 +8,9 @@ namespace qualelia.Utility
 {
     /// <summary>
     /// A see-through area drawn over a host control by a paint handler (legends, markers,
-    /// trigger symbols). It is a child control with a transparent background, so the host shows
-    /// through; mouse input is passed on to the host, which does its own hit testing.
+    /// trigger symbols); bounds, invalidation and painting are in host client coordinates.
+    /// It is a child control with a transparent background, so the host shows through; mouse
+    /// input is passed on to the host, which does its own hit testing.
     /// </summary>
     public class OverlayWindow : Control
     {
@@ -52,8 +53,20 @@ namespace qualelia.Utility
         protected override void OnPaint(PaintEventArgs e)
         {
             // a hidden overlay may still get a queued paint (Mono); only a shown one is painted
-            if (paintHandler != null && shown && manager.Visible)
-                paintHandler(this, e);
+            if (paintHandler == null || !shown || !manager.Visible)
+                return;
+            // the handlers draw in host client coordinates
+            e.Graphics.TranslateTransform(-Left, -Top);
+            Rectangle clip = e.ClipRectangle;
+            clip.Offset(Left, Top);
+            paintHandler(this, new PaintEventArgs(e.Graphics, clip));
+        }
+
+        /// <summary>Invalidates a part of the overlay given in host client coordinates.</summary>
+        public new void Invalidate(Rectangle rc)
+        {
+            rc.Offset(-Left, -Top);
+            base.Invalidate(rc);
         }
 
         /// <summary>Hides the overlay and takes it from its host.</summary>

@@ -113,6 +113,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         private readonly Dictionary<long, string> errors = new Dictionary<long, string>();
         private int updateLock, lastFocused = GridControl.InvalidRowHandle, lastRowCount;
         private bool addingRow, rebuilding;
+        private int pendingNew = -1;
 
         public GridView()
         {
@@ -639,8 +640,18 @@ namespace DevExpress.XtraGrid.Views.Grid
                 string t;
                 if (errors.TryGetValue(((long)e.RowIndex << 16) | 0xFFFF, out t)) e.ErrorText = t;
             };
-            dgv.NewRowNeeded += (s, e) => AddItem();
-            dgv.CancelRowEdit += (s, e) => { };
+            dgv.NewRowNeeded += (s, e) => { int h = AddItem(); pendingNew = h >= 0 ? handles[h] : -1; };
+            dgv.RowValidated += (s, e) => pendingNew = -1;
+            dgv.CancelRowEdit += (s, e) =>
+            {
+                // Escape on a new row drops the row object again
+                if (pendingNew < 0 || list == null || pendingNew >= list.Count) return;
+                int index = pendingNew;
+                pendingNew = -1;
+                addingRow = true;
+                try { list.RemoveAt(index); } finally { addingRow = false; }
+                dgv.BeginInvoke(new Action(RefreshData));
+            };
             dgv.RowValidating += Dgv_RowValidating;
             dgv.DataError += (s, e) => { e.ThrowException = false; e.Cancel = true; };
             dgv.CurrentCellChanged += (s, e) => { if (!rebuilding) CheckFocusChange(); };
@@ -849,8 +860,13 @@ namespace DevExpress.XtraGrid.Views.Grid
         {
             GridColumn c = ColumnAt(e.ColumnIndex);
             if (c == null || e.RowIndex >= handles.Count) return;
-            RepositoryItemComboBox combo = GetRowCellRepositoryItem(e.RowIndex, c) as RepositoryItemComboBox;
-            SetRowCellValue(e.RowIndex, c, e.Value);
+            RepositoryItem item = GetRowCellRepositoryItem(e.RowIndex, c);
+            RepositoryItemComboBox combo = item as RepositoryItemComboBox;
+            object value = e.Value;
+            decimal d;
+            if (item is RepositoryItemSpinEdit && value != null && decimal.TryParse(value.ToString(), NumberStyles.Float, CultureInfo.CurrentCulture, out d))
+                value = ((RepositoryItemSpinEdit)item).Clamp(d);
+            SetRowCellValue(e.RowIndex, c, value);
             if (combo != null) combo.RaiseSelectedValueChanged(combo);
         }
 

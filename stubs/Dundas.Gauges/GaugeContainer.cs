@@ -139,7 +139,7 @@ namespace Dundas.Gauges.WinControl
 
         private static float FontSize(LabelStyle ls, float basis)
         {
-            float s = ls.FontUnit == FontUnit.Percent ? ls.Font.SizeInPoints * basis / 250f : ls.Font.SizeInPoints;
+            float s = ls.FontUnit == FontUnit.Percent ? ls.Font.SizeInPoints * basis / 600f : ls.Font.SizeInPoints;
             return Math.Max(5f, Math.Min(72f, s));
         }
 

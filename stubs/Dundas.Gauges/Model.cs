@@ -258,7 +258,7 @@ namespace Dundas.Gauges.WinControl
         public int BorderWidth { get; set; } = 1;
         public float ShadowOffset { get; set; }
         public Color BorderColor { get; set; } = Color.DimGray;
-        public Color FillColor { get; set; } = Color.White;
+        public Color FillColor { get; set; } = Color.OrangeRed;
         public Color FillGradientEndColor { get; set; } = Color.Red;
         public GradientType FillGradientType { get; set; }
         public bool Visible { get; set; } = true;

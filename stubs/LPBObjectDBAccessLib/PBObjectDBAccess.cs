@@ -13,7 +13,8 @@
 // Format: tab-separated, first line the column names, '#' lines are comments. A column whose name ends in '#'
 // holds integers (boxed int), the others strings. Columns whose name starts with '@' are keys: a call with a key
 // argument returns the rows whose key equals it, without the key columns. The list calls return object[rows, cols];
-// the single-row calls (GetDataType, GetVariable, GetObj) return the first matching row as object[], or null.
+// the single-row calls (GetDataType, GetVariable, GetObj) return the first matching row as object[], else GetDataType an
+// empty array and the others null.
 // Initialize fails when the database (the db folder with Configurations.txt) does not exist.
 // Paths are matched ignoring case and with '\' read as '/', as the callers build Windows paths.
 using System;
@@ -98,7 +99,7 @@ namespace LPBObjectDBAccessLib
         public Array GetDataTypeVarInfoList(string dataSourceName, string dataTypeName) { return List(dataSourceName, "DataTypeVarInfo.txt", dataTypeName); }
         public Array GetGlobalVariableList(string dataSourceName, int configurationId) { return List(dataSourceName, "GlobalVars.txt", configurationId); }
         public Array GetGlobalVariableInstList(string dataSourceName, int globalVariableId, int flags) { return List(dataSourceName, "GlobalVarInst.txt", globalVariableId); }
-        public Array GetDataType(string dataSourceName, string dataTypeName) { return Single(dataSourceName, "DataTypes.txt", dataTypeName); }
+        public Array GetDataType(string dataSourceName, string dataTypeName) { return Single(dataSourceName, "DataTypes.txt", dataTypeName) ?? new object[0]; }
         public object GetVariable(string dataSourceName, string variableName) { return Single(dataSourceName, "Variables.txt", variableName); }
         public object GetObj(string dataSourceName, int objectId) { return Single(dataSourceName, "Objects.txt", objectId); }
 

@@ -5,7 +5,8 @@
 // sub-folder holding the camera's frames (*.jpg, *.jpeg, *.png, *.bmp); a frame's timecode (FILETIME) is the file's
 // last-write time. Command "LIVE" shows the newest frame and follows new ones, "REPLAY" plays from GotoTimeCode at
 // ReplaySpeed; setting GotoTimeCode seeks. Without frames a blank placeholder is drawn. NetworkStatusChange fires when the
-// camera folder appears or goes away, NewImage for every frame shown.
+// camera folder appears or goes away, NewImage for every frame shown. Seek steps frame by frame, Zoom/SetZoomCenter show a
+// part of the frame enlarged, GetRecordSegments lists the recorded runs, SaveAVIFileRange writes frames as an MJPEG AVI.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -63,7 +64,78 @@ namespace AxZenriTec
         public bool KeyFrameOnly { get; set; }
         public ANNOTATIONTYPE Annotations { get; set; }
         public double ReplaySpeed { get; set; } = 1.0;
-        public double Zoom { get; set; } = 1.0;
+        private double zoom = 1.0;
+        private Point zoomCenter = new Point(-1, -1);
+
+        /// <summary>Magnification of the frame (1 = whole frame).</summary>
+        public double Zoom { get { return zoom; } set { zoom = Math.Max(1.0, value); Invalidate(); } }
+
+        /// <summary>Centre of the zoomed part, in image pixels.</summary>
+        public void SetZoomCenter(int x, int y)
+        {
+            zoomCenter = new Point(x, y);
+            Invalidate();
+        }
+
+        /// <summary>Moves the shown frame by displacement frames (negative = back).</summary>
+        public void Seek(int displacement)
+        {
+            Scan();
+            if (frames.Count == 0) return;
+            int target = Math.Max(0, Math.Min(frames.Count - 1, (current < 0 ? 0 : current) + displacement));
+            ShowFrame(target);
+            if (replaying) StartReplay();
+        }
+
+        /// <summary>Recorded runs within [startTime, endTime]: frames less than 5 s apart form one segment.</summary>
+        public void GetRecordSegments(long startTime, long endTime, out RECORD_SEGMENT[] segments)
+        {
+            const long MaxGap = 5L * 10000000L;
+            Scan();
+            List<RECORD_SEGMENT> list = new List<RECORD_SEGMENT>();
+            foreach (Frame f in frames)
+            {
+                if (f.Time < startTime || f.Time > endTime) continue;
+                if (list.Count > 0 && f.Time - list[list.Count - 1].End <= MaxGap)
+                {
+                    RECORD_SEGMENT last = list[list.Count - 1];
+                    last.End = f.Time;
+                    list[list.Count - 1] = last;
+                }
+                else
+                    list.Add(new RECORD_SEGMENT { start = f.Time, End = f.Time });
+            }
+            segments = list.ToArray();
+        }
+
+        /// <summary>Writes the frames with timecodes in [startTime, endTime] as a Motion-JPEG AVI; throws when there are none.</summary>
+        public void SaveAVIFileRange(string fileName, long startTime, long endTime)
+        {
+            Scan();
+            List<Frame> range = frames.FindAll(f => f.Time >= startTime && f.Time <= endTime);
+            if (range.Count == 0)
+                throw new InvalidOperationException("No recorded images between the given times.");
+            Size size;
+            using (FileStream fs = File.OpenRead(range[0].File))
+            using (Image first = Image.FromStream(fs))
+                size = first.Size;
+            List<byte[]> jpegs = new List<byte[]>();
+            foreach (Frame f in range)
+            {
+                using (FileStream fs = File.OpenRead(f.File))
+                using (Image img = Image.FromStream(fs))
+                using (Bitmap b = new Bitmap(size.Width, size.Height))
+                using (MemoryStream ms = new MemoryStream())
+                {
+                    using (Graphics g = Graphics.FromImage(b)) g.DrawImage(img, 0, 0, size.Width, size.Height);
+                    b.Save(ms, ImageFormat.Jpeg);
+                    jpegs.Add(ms.ToArray());
+                }
+            }
+            long span = range[range.Count - 1].Time - range[0].Time;
+            int usPerFrame = range.Count > 1 ? (int)Math.Max(33333, Math.Min(10000000, span / 10 / (range.Count - 1))) : 1000000;
+            MjpegAvi.Write(fileName, size, usPerFrame, jpegs);
+        }
         public bool OverlayVisible { get; private set; } = true;
 
         public void ShowOverlay(bool show, bool recompose)
@@ -257,7 +329,14 @@ namespace AxZenriTec
         {
             Graphics g = e.Graphics;
             g.Clear(BackColor);
-            if (image != null)
+            if (image != null && zoom > 1.0)
+            {
+                float w = (float)(image.Width / zoom), h = (float)(image.Height / zoom);
+                float cx = zoomCenter.X < 0 ? image.Width / 2f : zoomCenter.X, cy = zoomCenter.Y < 0 ? image.Height / 2f : zoomCenter.Y;
+                RectangleF src = new RectangleF(Math.Max(0, Math.Min(image.Width - w, cx - w / 2)), Math.Max(0, Math.Min(image.Height - h, cy - h / 2)), w, h);
+                g.DrawImage(image, ClientRectangle, src, GraphicsUnit.Pixel);
+            }
+            else if (image != null)
                 g.DrawImage(image, ClientRectangle);
             else
             {

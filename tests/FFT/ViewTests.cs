@@ -13,6 +13,7 @@ using Xunit;
 namespace qualelia.Tests.FFT
 {
     using TimeRange = qualelia.Client.Data.TimeRange;
+    using IChannel = qualelia.Client.Data.IChannel;
 
     // The FFT view as the client gets it: plug-in class from the assembly attribute, a small host
     // with one sine channel, results read through the view's observer interface.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Windows.Forms;
 using qualelia.Client.Data;
 using qualelia.Client.View;
@@ -8,9 +9,10 @@ namespace qualelia.Tests.TrendGraph
 {
     using TimeRange = qualelia.Client.Data.TimeRange;
 
-    // Test helper: the host side the client gives a view (data provider, time synchronizer).
+    // Test helper: the host side the client gives a view (data provider, time synchronizer,
+    // channel id parser and channel tree for the editors of the property pages).
     // Each channel id maps to a list of (timestamp, value) samples.
-    class FakeHost : IViewHost, IDataProvider, ITimeSynchronizer
+    class FakeHost : IViewHost3, IDataProvider, ITimeSynchronizer, IChannelIdParser
     {
         public readonly Dictionary<string, List<KeyValuePair<long, float>>> Samples = new Dictionary<string, List<KeyValuePair<long, float>>>();
         public readonly List<string> Referenced = new List<string>();
@@ -21,6 +23,13 @@ namespace qualelia.Tests.TrendGraph
         public string GetChannelIdFromClipboard(IDataObject dataObject) { return dataObject.GetData(DataFormats.Text) as string; }
         public void Style(object control) { }
         public string HelpNamespace { get { return ""; } }
+        public IChannelTree CreateChannelTree() { return new Tree(); }
+        public object GetService(Type t) { return t == typeof(IChannelIdParser) ? this : null; }
+
+        public ChannelType GetChannelType(string id) { return Samples.ContainsKey(id) ? ChannelType.Analog : ChannelType.Unknown; }
+        public string GetDisplayName(string id) { return id; }
+        public int GetChannelDimension(string id) { return 1; }
+        public Image GetImage(string id) { return new Bitmap(16, 16); }
 
         public IChannelInfo[] AddReferences(string[] ids)
         {
@@ -76,6 +85,22 @@ namespace qualelia.Tests.TrendGraph
             }
         }
 
+        class Tree : IChannelTree
+        {
+            readonly TreeView view = new TreeView();
+            public Control Control { get { return view; } }
+            public bool AllowDrag { get; set; }
+            public ChannelTreeFilter Filter { get; set; }
+            public string SelectedChannel { get; set; }
+            public bool MultiSelect { get; set; }
+            public string[] GetSelectedChannels() { return new string[0]; }
+            public void SelectChannels(string[] channels) { }
+            public string AddSpecialNode(string text, Image image) { return "{special}" + text; }
+            public event ChannelNodeEventHandler AfterSelect { add { } remove { } }
+            public event EventHandler AfterSelectionChanged { add { } remove { } }
+            public event ChannelNodeEventHandler DoubleClick { add { } remove { } }
+        }
+
         class Iterator : IChannelDataIterator
         {
             readonly List<KeyValuePair<long, float>> list; int pos;
@@ -84,7 +109,7 @@ namespace qualelia.Tests.TrendGraph
             public long CurrentX { get { return list[pos].Key; } }
             public float CurrentValue { get { return list[pos].Value; } }
             public bool CurrentBool { get { return list[pos].Value != 0; } }
-            public void GotoX(long x) { pos = Math.Max(0, list.FindIndex(s => s.Key >= x)); if (list.FindIndex(s => s.Key >= x) < 0) pos = list.Count; }
+            public void GotoX(long x) { int i = list.FindIndex(s => s.Key >= x); pos = i < 0 ? list.Count : i; }
             public void NextX(long x) { while (pos < list.Count && list[pos].Key < x) pos++; }
             public void Next() { pos++; }
             public void NextPoint() { pos++; }

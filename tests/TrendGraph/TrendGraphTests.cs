@@ -145,6 +145,95 @@ namespace qualelia.Tests.TrendGraph
         }
 
         [Fact]
+        public void RealtimeTickScrollsTheTimeAxisAndPauseHoldsIt()
+        {
+            var host = HostWithAnalog("A1", 1f, 2f);
+            using (var view = (GraphManager)LoadPlugin(host).CreateView("TrendGraph", host))
+            {
+                view.MainControl.Size = new System.Drawing.Size(800, 400);
+                view.AddChannel("A1");
+                long t = DateTime.Now.Ticks + TimeSpan.FromSeconds(2).Ticks;
+                view.AdvanceTime(t, false);
+                long tickPerPixel = (view.XAxis.YTicks - view.XAxis.XTicks) / view.XAxis.pixelRange;
+                Assert.InRange(view.XAxis.YTicks, t - tickPerPixel, t);
+
+                view.Realtime = false;
+                long end = view.XAxis.YTicks;
+                view.AdvanceTime(t + TimeSpan.FromSeconds(5).Ticks, false);
+                Assert.Equal(end, view.XAxis.YTicks);
+            }
+        }
+
+        [Fact]
+        public void PrintDrawsTheChannelCurveInItsColour()
+        {
+            var values = new float[30];
+            for (int i = 0; i < values.Length; i++) values[i] = i % 2 * 10f;
+            var host = HostWithAnalog("A1", values);
+            using (var view = (GraphManager)LoadPlugin(host).CreateView("TrendGraph", host))
+            {
+                view.MainControl.Size = new System.Drawing.Size(600, 300);
+                view.AddChannel("A1");
+                System.Drawing.Color curve = view.Config.SignalColors[view.Graphs[0].yAxises[0].channelRefs[0].ColorIndex];
+                var bmp = new System.Drawing.Bitmap(600, 300);
+                using (var g = System.Drawing.Graphics.FromImage(bmp))
+                    ((IPrintable)view.MainControl).Print(g, new System.Drawing.Rectangle(0, 0, 600, 300));
+                int hits = 0;
+                // the middle of the plot, away from legend and axes
+                for (int x = 150; x < 450; x++)
+                    for (int y = 60; y < 200; y++)
+                        if (bmp.GetPixel(x, y).ToArgb() == curve.ToArgb()) hits++;
+                Assert.True(hits > 20, "curve pixels: " + hits);
+            }
+        }
+
+        [Fact]
+        public void PropertiesDialogOpensEveryPageAndOkAppliesTheYAxisScaleMode()
+        {
+            var host = HostWithAnalog("A1", 1f, 2f);
+            using (var view = (GraphManager)LoadPlugin(host).CreateView("TrendGraph", host))
+            {
+                view.AddChannel("A1");
+                YAxis axis = view.Graphs[0].yAxises[0];
+                Type formType = typeof(GraphManager).Assembly.GetType("qualelia.View.GraphMan.PropertiesForm");
+                using (var form = (System.Windows.Forms.Form)Activator.CreateInstance(formType, true))
+                {
+                    formType.GetMethod("LoadDatasource").Invoke(form, new object[] { view, axis });
+                    var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                    var pages = new List<System.Windows.Forms.Control>();
+                    var nodes = new List<IViewPreferencesNode> { (IViewPreferencesNode)formType.GetField("baseNode", flags).GetValue(form) };
+                    for (int i = 0; i < nodes.Count; i++)
+                    {
+                        pages.Add(nodes[i].PreferencesControl);
+                        nodes.AddRange(nodes[i].Nodes);
+                    }
+                    Assert.Equal(5, pages.FindAll(p => p != null).Count);   // view, X axis, graph, Y axis, printing
+                    var yPage = pages.Find(p => p.GetType().Name == "YAxisPropertiesTab");
+                    ((System.Windows.Forms.RadioButton)yPage.Controls.Find("rbManualscale", true)[0]).Checked = true;
+                    formType.GetMethod("btOk_Click", flags).Invoke(form, new object[] { null, EventArgs.Empty });
+                }
+                Assert.Equal(ScaleModeEnum.Manual, axis.ScaleMode);
+            }
+        }
+
+        [Fact]
+        public void ChannelsDraggedFromTheTreeAreAddedOnDrop()
+        {
+            var host = HostWithAnalog("A1", 1f, 2f);
+            host.Samples["A2"] = host.Samples["A1"];
+            using (var view = (GraphManager)LoadPlugin(host).CreateView("TrendGraph", host))
+            {
+                view.MainControl.Size = new System.Drawing.Size(600, 300);
+                var data = new System.Windows.Forms.DataObject(typeof(ChannelDragObject).FullName, new ChannelDragObject(new[] { "A1", "A2" }));
+                var args = new System.Windows.Forms.DragEventArgs(data, 0, 10, 10, System.Windows.Forms.DragDropEffects.Copy, System.Windows.Forms.DragDropEffects.Copy);
+                typeof(GraphManager).GetMethod("OnDragDrop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(view, new object[] { args });
+                var channels = new List<string>();
+                view.GetChannels(channels);
+                Assert.Equal(new[] { "A1", "A2" }, channels);
+            }
+        }
+
+        [Fact]
         public void ZoomInOnYAxisShowsThePartAndZoomOutRestores()
         {
             var host = HostWithAnalog("A1", 0f, 100f);

@@ -1,10 +1,10 @@
 /*
- * Data types of the IO configuration model's signals (global namespace, so that 009's
- * qualelia.DataType imported by 'using qualelia;' no longer shadows it). The first 25 values
+ * Data types of the IO configuration model's signals, under their own name so that 009's
+ * qualelia.DataType imported by 'using qualelia;' no longer shadows it. The first 25 values
  * index SignalBase.Incr (their sizes in bytes); the rest are the per-protocol names the
  * symbol readers and modules use.
  */
-public enum DataType
+public enum IoDataType
 {
     Bool = 0,
     Integer = 1,

@@ -175,3 +175,17 @@ namespace qualelia.IoConfiguration
         Mb32Ils
     }
 }
+
+/// <summary>data type of an S7 operand (index into S7Tables.DataTypes; -1: none)</summary>
+public enum ConnectorDataType
+{
+    None = -1,
+    BOOL = 0,
+    BYTE = 1,
+    WORD = 2,
+    DWORD = 3,
+    INT = 4,
+    DINT = 5,
+    REAL = 6,
+    CHAR = 7
+}

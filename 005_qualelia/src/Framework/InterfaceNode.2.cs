@@ -57,6 +57,83 @@ public abstract partial class InterfaceNode
     return false;
   }
 
+  public virtual bool DmaSupported
+  {
+    get { return false; }
+  }
+
+  public virtual bool Used
+  {
+    get { return HasAnyActiveLink(); }
+    set { }
+  }
+
+  /// <summary>bit i set: input link i is active; complete adds the output links from bit 16</summary>
+  public virtual int GetValue(bool complete)
+  {
+    int mask = 0;
+    for (int i = 0; i < links.Count && i < 16; i++)
+      if (((LinkBase)links[i]).q())
+        mask |= 1 << i;
+    if (complete)
+      for (int i = 0; i < outputLinks.Count && i < 16; i++)
+        if (((LinkBase)outputLinks[i]).q())
+          mask |= 1 << (i + 16);
+    return mask;
+  }
+
+  public virtual bool IsReady()
+  {
+    return valid;
+  }
+
+  public virtual void Reset()
+  {
+    lastError = string.Empty;
+  }
+
+
+
+  public virtual bool IsFixedBoard
+  {
+    get { return false; }
+  }
+
+  public virtual int ImageIndex
+  {
+    get { return 0; }
+  }
+
+  protected virtual string DefaultName
+  {
+    get { return Name; }
+  }
+
+  public virtual bool HasLinkError()
+  {
+    foreach (LinkBase link in links)
+      foreach (SignalLink ml in link.moduleLinks)
+        if (!string.IsNullOrEmpty(ml.Error))
+          return true;
+    return false;
+  }
+
+  /// <summary>removes a link with its modules; bRenumber numbers the remaining links anew</summary>
+  public virtual void RemoveLink(LinkBase link, bool bRenumber)
+  {
+    foreach (SignalLink ml in link.moduleLinks.ToArray())
+      link.RemoveModule(ml);
+    links.Remove(link);
+    outputLinks.Remove(link);
+    if (bRenumber)
+    {
+      for (int i = 0; i < links.Count; i++)
+        ((LinkBase)links[i]).Renumber(i);
+      for (int i = 0; i < outputLinks.Count; i++)
+        ((LinkBase)outputLinks[i]).Renumber(i);
+    }
+  }
+
   public int CompareTo(object obj)
   {
     return id.CompareTo(((InterfaceNode)obj).id);

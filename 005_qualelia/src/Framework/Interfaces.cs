@@ -2,15 +2,19 @@
  * Marker interfaces of the model's module, link and signal kinds (implemented by the classes,
  * asked for by the configuration editor, which is not part of this tree).
  */
-public interface ISignalModule
+internal interface ISignalModule
 {
 }
 
-public interface IConfigurable
+internal interface IConfigurable2
 {
 }
 
-public interface IConfigurable3
+internal interface IConfigurable
+{
+}
+
+internal interface IConfigurable3
 {
 }
 
@@ -18,19 +22,19 @@ public interface IBindingBase
 {
 }
 
-public interface IRequestSignal
+internal interface IRequestSignal
 {
 }
 
-public interface IRegisterSignal
+internal interface IRegisterSignal
 {
 }
 
-public interface IDataItem
+internal interface IDataItem
 {
 }
 
-public interface IRegistrable
+internal interface IRegistrable
 {
 }
 
@@ -38,61 +42,83 @@ public interface IExpressionSignal
 {
 }
 
-public interface IChannel
+internal interface IChannel
 {
 }
 
-public interface ITerminalSignal
+internal interface ITerminalSignal
 {
 }
 
-public interface ISignalItem
+internal interface ISignalItem
 {
 }
 
-public interface ISignalCommon
+internal interface ISignalCommon
 {
 }
 
-public interface ISignal
+internal interface ISignal
 {
 }
 
-public interface IRangeModule
+internal interface IRangeModule
 {
 }
 
-public interface IPlc5AddressSignal
+internal interface IPlc5AddressSignal
 {
 }
 
-public interface IPersistable
+internal interface IPersistable
 {
 }
 
-public interface IPactItem
+internal interface IPactItem
 {
 }
 
-public interface IModuleFactory
+internal interface IModuleFactory
 {
 }
 
-public interface IHpciSignal
+internal interface IHpciSignal
 {
 }
 
-public interface IFobDevice
+internal interface IFobDevice
 {
 }
 
-public interface IFileSignal
+internal interface IFileSignal
 {
 }
 
 /// <summary>interfaces that run while acquisition is started</summary>
-public interface IStartStop
+internal interface IStartStop
 {
     void Start();
     void Stop();
+}
+
+internal interface IDataSource
+{
+}
+
+internal interface IPersistable2
+{
+}
+
+/// <summary>a CPU module that a Profibus sniffer can watch as its slave</summary>
+public interface ICpuModule
+{
+    ModuleBase MasterModule { get; set; }
+}
+
+/// <summary>a link between two SDC/TDC controllers (names of both ends, their software)</summary>
+public interface ISDCInterfaceLink
+{
+    string OwnName { get; }
+    string PartnerName { get; }
+    string SoftwareVersion { get; }
 }

@@ -290,7 +290,7 @@ public partial class IoConfig
 
         XmlElement mods = doc.CreateElement("Modules");
         foreach (ModuleBase m in modules)
-            mods.AppendChild(m.ModuleToXml(doc, true));
+            mods.AppendChild(m.CreateXmlElement(doc, true));
         root.AppendChild(mods);
 
         XmlElement itfs = doc.CreateElement("PcInterfaces");
@@ -336,9 +336,9 @@ public partial class IoConfig
             {
                 if (n.Name != "Module")
                     continue;
-                DeviceType type = (DeviceType)int.Parse(n.Attributes["Type"].Value, CultureInfo.InvariantCulture);
+                DeviceType type = (DeviceType)XmlHelper.LoadElementInt(n, "ModuleType", 0);
                 ModuleBase m = cfg.CreateModule(type);
-                m.LoadFromXmlModule(n, version, true);
+                m.LoadXml(n, version, true);
                 cfg.AddModule(m);
             }
         }
@@ -479,7 +479,7 @@ public partial class IoConfig
                 foreach (ScaledSignal s in ml.Analog)
                     if (s != null && (!onlyActive || s.Active))
                         analog.Add(new CScaledSignal(s.Id, s.Name, s.Unit, false, m.Timebase, s.Valid, s.TempDisabled,
-                            s.Comment1, s.Comment2, s.X1, s.X2));
+                            s.Comment1, s.Comment2, s.X2 * s.ScaleGain + s.ScaleOffset, s.X1 * s.ScaleGain + s.ScaleOffset));
                 foreach (SignalBase s in ml.Digital)
                     if (s != null && (!onlyActive || s.Active))
                         digital.Add(new CSignal(s.Id, s.Name, s.Unit, true, m.Timebase, s.Valid, s.TempDisabled,
@@ -524,6 +524,64 @@ public partial class IoConfig
         if (s == null)
             return null;
         return new DiagnosableChannelData(s);
+    }
+
+    // Server helpers -----------------------------------------------------------
+    /// <summary>editable: modules unlocked; not editable: all modules locked</summary>
+    public void SetEditable(bool editable)
+    {
+        foreach (ModuleBase m in modules)
+            m.Locked = !editable;
+    }
+
+    /// <summary>does the configuration use Profibus (DP) modules</summary>
+    public bool HasProfibus()
+    {
+        foreach (ModuleBase m in modules)
+        {
+            switch (m.Type)
+            {
+                case DeviceType.DPM64:
+                case DeviceType.OldDPMS:
+                case DeviceType.DpmsDevice:
+                case DeviceType.DpmsDig512:
+                case DeviceType.DpmsGen:
+                case DeviceType.DpmsS7Req:
+                case DeviceType.DpmsS7ReqDig512:
+                case DeviceType.FM458OnDPMS:
+                case DeviceType.TDCOnDPMS:
+                    return true;
+            }
+        }
+        return false;
+    }
+
+    /// <summary>writes a text listing of the modules and their active signals</summary>
+    public void WriteIoConfigTxt(string fileName)
+    {
+        using (StreamWriter w = new StreamWriter(fileName, false))
+        {
+            foreach (ModuleBase m in modules)
+            {
+                w.WriteLine("Module {0}\t{1}\t{2}\t{3}", m.ModuleNr, m.Type, m.Name, m.Enabled ? "enabled" : "disabled");
+                foreach (SignalLink ml in m.Links)
+                {
+                    if (ml == null)
+                        continue;
+                    foreach (SignalBase s in ml.Analog)
+                        if (s != null && s.Active)
+                            w.WriteLine("\t{0}\t{1}\t{2}", s.IdString, s.Name, s.Unit);
+                    foreach (SignalBase s in ml.Digital)
+                        if (s != null && s.Active)
+                            w.WriteLine("\t{0}\t{1}", s.IdString, s.Name);
+                }
+            }
+        }
+    }
+
+    public void WriteIoConfigTxt()
+    {
+        WriteIoConfigTxt(ConfigLoader.GetConfigFilePath("IoConfig.txt"));
     }
 
     // Licence ----------------------------------------------------------------

@@ -15,16 +15,16 @@ public abstract class LinkBase
 
     protected int nr;
     protected InterfaceNode itf;
-    protected LinkDirection direction;
+    protected LinkDirection dir;
     protected bool active;
     protected int timebase;
     public List<SignalLink> moduleLinks;
 
-    protected LinkBase(int nr, InterfaceNode itf, LinkDirection direction)
+    protected LinkBase(int nr, InterfaceNode itf, LinkDirection dir)
     {
         this.nr = nr;
         this.itf = itf;
-        this.direction = direction;
+        this.dir = dir;
         active = true;
         moduleLinks = new List<SignalLink>();
     }
@@ -34,6 +34,11 @@ public abstract class LinkBase
         get { return nr; }
     }
 
+    internal void Renumber(int newNr)
+    {
+        nr = newNr;
+    }
+
     public InterfaceNode Interface
     {
         get { return itf; }
@@ -41,7 +46,7 @@ public abstract class LinkBase
 
     public LinkDirection Direction
     {
-        get { return direction; }
+        get { return dir; }
     }
 
     public virtual int Timebase
@@ -109,11 +114,6 @@ public abstract class LinkBase
         return list.ToArray();
     }
 
-    public static DeviceType[] GetModuleArray(List<DeviceType> list)
-    {
-        return list.ToArray();
-    }
-
     public static DeviceType[] a(List<DeviceType> list)
     {
         return list.ToArray();
@@ -175,11 +175,29 @@ public abstract class LinkBase
         return true;
     }
 
-    public virtual void RemoveModule(SignalLink mod)
+    public virtual bool RemoveModule(SignalLink mod)
     {
-        moduleLinks.Remove(mod);
+        bool removed = moduleLinks.Remove(mod);
         if (mod.link == this)
             mod.Attach(null, -1);
+        return removed;
+    }
+
+    /// <summary>switches the link's state after a change of its settings</summary>
+    public virtual void ApplyLinkState(bool active)
+    {
+        this.active = active;
+    }
+
+    public virtual unsafe void ApplyPowerState(bool on, bool* changed)
+    {
+        if (changed != null)
+            *changed = active != on;
+        active = on;
+    }
+
+    public virtual void SetDeleted(bool deleted)
+    {
     }
 
     public virtual void OnSettingsChanged(bool flag)
@@ -211,7 +229,7 @@ public abstract class LinkBase
 
     protected virtual XmlElement SaveToXml(XmlDocument doc, bool bStore)
     {
-        XmlElement el = doc.CreateElement(direction == LinkDirection.Primary ? "Link" : "OutputLink");
+        XmlElement el = doc.CreateElement(dir == LinkDirection.Primary ? "Link" : "OutputLink");
         el.SetAttribute("Nr", nr.ToString());
         XmlHelper.AddElement(el, "Active", active);
         XmlHelper.AddElement(el, "Timebase", timebase);

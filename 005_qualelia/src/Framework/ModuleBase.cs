@@ -25,6 +25,7 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
     protected string errorString;
     protected string name;
     protected bool bDeleted;
+    protected bool useGlobalTimebase = true;
 
     protected ModuleBase(IoConfig config, DeviceType type)
     {
@@ -95,7 +96,11 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
     public virtual int Timebase
     {
         get { return timebase; }
-        set { timebase = value; }
+        set
+        {
+            timebase = value;
+            useGlobalTimebase = false;
+        }
     }
 
     [Browsable(false)]
@@ -169,6 +174,37 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
         AssignSignalIds();
     }
 
+    /// <summary>the signals of a link were added or removed: number and place them again</summary>
+    protected void OnChannelsChanged()
+    {
+        AssignSignalIds();
+        UpdateSignalOffsets();
+    }
+
+    /// <summary>sets the number of analog signals of a link (at most max); new signals are added at the end</summary>
+    protected void ResizeAnalogSignals(int link, int count, int max = int.MaxValue)
+    {
+        SignalLink ml = links[link];
+        count = Math.Max(0, Math.Min(count, max));
+        ScaledSignal[] old = ml.Analog;
+        ScaledSignal[] result = new ScaledSignal[count];
+        for (int i = 0; i < count; i++)
+            result[i] = i < old.Length ? old[i] : new ScaledSignal(ml, i);
+        ml.Analog = result;
+    }
+
+    /// <summary>sets the number of digital signals of a link (at most max)</summary>
+    protected void ResizeDigitalSignals(int link, int count, int max = int.MaxValue)
+    {
+        SignalLink ml = links[link];
+        count = Math.Max(0, Math.Min(count, max));
+        SignalBase[] old = ml.Digital;
+        SignalBase[] result = new SignalBase[count];
+        for (int i = 0; i < count; i++)
+            result[i] = i < old.Length ? old[i] : new SignalBase(ml, i);
+        ml.Digital = result;
+    }
+
     /// <summary>gives the signals of all links this module's number (keeping their signal numbers)</summary>
     public void AssignSignalIds()
     {
@@ -234,6 +270,145 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
         return null;
     }
 
+    // Kind and state ------------------------------------------------------------
+    [Browsable(false)]
+    public virtual int ImageIndex
+    {
+        get { return 0; }
+    }
+
+    [Browsable(false)]
+    public virtual bool IsDataRequest
+    {
+        get { return false; }
+    }
+
+    [Browsable(false)]
+    public virtual bool IsMasterModule
+    {
+        get { return false; }
+    }
+
+    [Browsable(false)]
+    public virtual bool HasOwnTimebase
+    {
+        get { return false; }
+    }
+
+    [Browsable(false)]
+    public virtual bool IsChildModule
+    {
+        get { return false; }
+    }
+
+    [Browsable(false)]
+    public virtual bool IsLinkedModule
+    {
+        get { return false; }
+    }
+
+    [Browsable(false)]
+    public virtual bool HasSubModules
+    {
+        get { return false; }
+    }
+
+    [Browsable(false)]
+    public virtual bool SupportsWriting
+    {
+        get { return false; }
+    }
+
+    /// <summary>may the module take another module as its sub module</summary>
+    public virtual bool CanApply(ModuleBase module)
+    {
+        return module != null && module != this && !module.Locked;
+    }
+
+    /// <summary>may a sub module be taken away again</summary>
+    public virtual bool CanRevert(ModuleBase module)
+    {
+        return module != null && !module.Locked;
+    }
+
+    public virtual bool HasExtraState()
+    {
+        return false;
+    }
+
+    protected virtual bool HasDigitalLinks()
+    {
+        return true;
+    }
+
+    public virtual bool IsReadOnly()
+    {
+        return bLocked;
+    }
+
+    protected virtual bool IsConfigurable()
+    {
+        return true;
+    }
+
+    protected virtual bool IsSimulated()
+    {
+        return false;
+    }
+
+    public virtual bool IsEnabled()
+    {
+        return bEnabled;
+    }
+
+    public DeviceType GetModuleType()
+    {
+        return modType;
+    }
+
+    /// <summary>resets the module's runtime state</summary>
+    public virtual void ClearState()
+    {
+        for (int i = 0; i < links.Length; i++)
+            if (links[i] != null)
+                links[i].ResetSignals();
+    }
+
+    /// <summary>checks the module; messages go to the context</summary>
+    public virtual bool Validate(ValidationContext context, bool report)
+    {
+        bool ok = true;
+        for (int l = 0; l < links.Length; l++)
+        {
+            SignalLink link = links[l];
+            if (link == null)
+                continue;
+            foreach (SignalBase s in link.Analog)
+                ok &= CheckSignal(context, s, report);
+            foreach (SignalBase s in link.Digital)
+                ok &= CheckSignal(context, s, report);
+        }
+        return ok;
+    }
+
+    private static bool CheckSignal(ValidationContext context, SignalBase s, bool report)
+    {
+        if (s == null || !s.Active || s.Valid)
+            return true;
+        if (report && context != null)
+        {
+            context.AddMessage(qualeliaMessageType.Error, s.IdString + " : " + s.ErrorString);
+            context.HasErrors = true;
+        }
+        return false;
+    }
+
+    /// <summary>locks the connections the module needs for acquisition</summary>
+    public virtual bool TryLockConnection(ValidationContext context)
+    {
+        return true;
+    }
+
     // Columns of the editor grid ----------------------------------------------
     public virtual ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
@@ -253,14 +428,14 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
     }
 
     // XML ------------------------------------------------------------------
-    /// <summary>writes the module; with signals when bSignals is set</summary>
-    public XmlElement ModuleToXml(XmlDocument doc, bool bStore)
+    /// <summary>writes the module with its signals</summary>
+    public XmlElement CreateXmlElement(XmlDocument doc, bool bStore)
     {
         return SaveToXml(doc, bStore, true);
     }
 
-    /// <summary>reads the module written by ModuleToXml</summary>
-    public void LoadFromXmlModule(XmlNode node, int version, bool bStore)
+    /// <summary>reads the module written by CreateXmlElement</summary>
+    public void LoadXml(XmlNode node, int version, bool bStore)
     {
         LoadFromXml(node, version, true, bStore);
         AssignSignalIds();
@@ -269,8 +444,7 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
     protected virtual XmlElement SaveToXml(XmlDocument doc, bool bStore, bool bSignals)
     {
         XmlElement el = doc.CreateElement("Module");
-        el.SetAttribute("Type", ((int)modType).ToString());
-        el.SetAttribute("TypeName", modType.ToString());
+        XmlHelper.AddElement(el, "ModuleType", (int)modType);
         XmlHelper.AddElement(el, "Name", name);
         XmlHelper.AddElement(el, "ModuleNr", moduleNr);
         XmlHelper.AddElement(el, "Timebase", timebase);
@@ -283,12 +457,12 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
     }
 
     /// <summary>appends the links with their signals to a module element</summary>
-    protected void AppendSME(XmlDocument doc, bool bStore, XmlElement moduleNode)
+    protected void a(XmlDocument doc, bool bStore, XmlElement moduleNode)
     {
-        a(doc, bStore, moduleNode);
+        AppendSME(doc, bStore, moduleNode);
     }
 
-    protected void a(XmlDocument doc, bool bStore, XmlElement moduleNode)
+    protected void AppendSME(XmlDocument doc, bool bStore, XmlElement moduleNode)
     {
         XmlElement ls = doc.CreateElement("SignalLinks");
         for (int l = 0; l < links.Length; l++)
@@ -316,7 +490,7 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
     {
         name = XmlHelper.LoadElementString(node, "Name", name);
         moduleNr = XmlHelper.LoadElementInt(node, "ModuleNr", moduleNr);
-        Timebase = XmlHelper.LoadElementInt(node, "Timebase", timebase);
+        timebase = XmlHelper.LoadElementInt(node, "Timebase", timebase);
         bEnabled = XmlHelper.LoadElementBool(node, "Enabled", bEnabled);
         bLocked = XmlHelper.LoadElementBool(node, "Locked", bLocked);
         swapMode = (ByteSwapMode)XmlHelper.LoadElementInt(node, "SwapMode", (int)swapMode);

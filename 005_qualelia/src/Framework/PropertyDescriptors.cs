@@ -35,10 +35,11 @@ public class LockedPropertyDescriptor : PropertyDescriptor
         readOnly = value;
     }
 
-    /// <summary>read-only when locked or when the mode says so</summary>
-    public void SetMode(bool locked, bool readOnlyMode)
+    /// <summary>mode 0: editable unless locked; other modes: read-only</summary>
+    public void SetMode(int mode)
     {
-        readOnly = locked || readOnlyMode || inner.IsReadOnly;
+        if (mode != 0)
+            readOnly = true;
     }
 
     public void ChangeCategory(string newCategory)

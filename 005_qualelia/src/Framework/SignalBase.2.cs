@@ -11,7 +11,7 @@ public partial class SignalBase
 	{
 		ModuleLink = ml;
 		bDigital = digital;
-		type = digital ? DataType.Bool : DataType.Real;
+		type = digital ? IoDataType.Bool : IoDataType.Real;
 		name = string.Empty;
 		unit = string.Empty;
 		Comment1 = string.Empty;

@@ -354,10 +354,7 @@ namespace qualelia.View.GraphMan
 
 			if (bApplyToPreferences && !bPreferences)
 			{
-				if (yAxis.manager.PlrMode)
-					Preferences.PlrYAxis = prefAxis.Clone();
-				else
-					Preferences.YAxis = prefAxis.Clone();
+				Preferences.ColorAxis = (PrefColorAxis)prefAxis.Clone();
 			}
 
 			if (yAxis != null && prefAxis.ScaleMode == ScaleModeEnum.Manual)

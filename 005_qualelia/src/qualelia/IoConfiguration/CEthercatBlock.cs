@@ -20,13 +20,13 @@ namespace qualelia.IoConfiguration
   public class CEthercatVar : CEthercatSymbolObject
   {
     public string DatatypeAsString;
-    public DataType Type;
+    public IoDataType Type;
     public string Comment;
     public uint Address;
     public int BitNr;
     public bool Output;
 
-    protected static Dictionary<string, DataType> DataTypes;
+    protected static Dictionary<string, IoDataType> DataTypes;
 
     public CEthercatVar(CSymbolObject parent, string name, string dataType, string comment, int address, int bitNr, bool output)
       : base(parent, name)
@@ -37,33 +37,33 @@ namespace qualelia.IoConfiguration
       Output = output;
       DatatypeAsString = dataType;
       if (!DataTypes.TryGetValue(dataType, out Type))
-        Type = DataType.Invalid;
+        Type = IoDataType.Invalid;
     }
 
     public bool IsDigital
     {
-      get { return Type == DataType.Digital; }
+      get { return Type == IoDataType.Digital; }
     }
 
     public bool IsSupported
     {
-      get { return Type != DataType.Invalid; }
+      get { return Type != IoDataType.Invalid; }
     }
 
     static CEthercatVar()
     {
-      DataTypes = new Dictionary<string, DataType>();
-      DataTypes["BOOL"] = DataType.Digital;
-      DataTypes["BYTE"] = DataType.Integer8;
-      DataTypes["SINT"] = DataType.Integer8;
-      DataTypes["USINT"] = DataType.Integer8;
-      DataTypes["INT"] = DataType.Integer;
-      DataTypes["UINT"] = DataType.Word;
-      DataTypes["WORD"] = DataType.Word;
-      DataTypes["DINT"] = DataType.DInt;
-      DataTypes["UDINT"] = DataType.Integer32;
-      DataTypes["DWORD"] = DataType.Integer32;
-      DataTypes["REAL"] = DataType.Real;
+      DataTypes = new Dictionary<string, IoDataType>();
+      DataTypes["BOOL"] = IoDataType.Digital;
+      DataTypes["BYTE"] = IoDataType.Integer8;
+      DataTypes["SINT"] = IoDataType.Integer8;
+      DataTypes["USINT"] = IoDataType.Integer8;
+      DataTypes["INT"] = IoDataType.Integer;
+      DataTypes["UINT"] = IoDataType.Word;
+      DataTypes["WORD"] = IoDataType.Word;
+      DataTypes["DINT"] = IoDataType.DInt;
+      DataTypes["UDINT"] = IoDataType.Integer32;
+      DataTypes["DWORD"] = IoDataType.Integer32;
+      DataTypes["REAL"] = IoDataType.Real;
     }
   }
 }

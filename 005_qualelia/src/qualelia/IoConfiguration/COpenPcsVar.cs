@@ -22,11 +22,11 @@ namespace qualelia.IoConfiguration
             }
         }
 
-        public DataType DataType
+        public IoDataType DataType
         {
             get
             {
-                DataType type = (DataType) PlcDataType.FromVarType(this.VarType).dataType;
+                IoDataType type = (IoDataType) PlcDataType.FromVarType(this.VarType).dataType;
                 return type;
             }
         }

@@ -5,14 +5,14 @@ namespace qualelia.IoConfiguration
 	[System.Reflection.Obfuscation(Exclude=true)]
 	public class CPcLinkSymbol : System.IComparable
 	{
-		public DataType DType;
+		public IoDataType DType;
 		protected string name, desc;
 		protected int dropNr, registerNr, bitNr;
 
 		public CPcLinkSymbol()
 		{
 			name = desc = string.Empty;
-			DType = DataType.eInt16;
+			DType = IoDataType.eInt16;
 			dropNr = registerNr = bitNr = -1;
 		}
 
@@ -53,13 +53,13 @@ namespace qualelia.IoConfiguration
 			{
 				switch(DType)
 				{
-					case DataType.eDigital:
+					case IoDataType.eDigital:
 						return "BOOL";
-					case DataType.eInt16:
+					case IoDataType.eInt16:
 						return "INT";
-					case DataType.eF32:
+					case IoDataType.eF32:
 						return "FLOAT";
-					case DataType.eInt32:
+					case IoDataType.eInt32:
 						return "DINT";
 				}
 				return "?";

@@ -2,7 +2,6 @@
  * Stores the symbol's name directly in the inherited field, and builds the full name by recursing
  * up the parent chain.
  */
-using qualeliaPdaPluginInterface;
 using qualelia;
 using qualelia.Utility;
 

@@ -9,7 +9,7 @@ namespace qualelia.IoConfiguration
 		private string name;
 		private int size;
 		private bool supported;
-		private DataType dType;
+		private IoDataType dType;
 
 		private static Dictionary<string, CXPactDataType> list;
 
@@ -52,7 +52,7 @@ namespace qualelia.IoConfiguration
 		/// <summary>
 		/// Gets the CPC datatype of this datatype.
 		/// </summary>
-		public DataType Type
+		public IoDataType Type
 		{
 			get { return dType; }
 		}
@@ -66,7 +66,7 @@ namespace qualelia.IoConfiguration
 		}
 
 
-		private CXPactDataType(string name, int size, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool supported, DataType type)
+		private CXPactDataType(string name, int size, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool supported, IoDataType type)
 		{
 			this.name = name;
 			this.size = size;
@@ -82,7 +82,7 @@ namespace qualelia.IoConfiguration
 			this.name = name;
 			this.size = size;
 			this.supported = false;
-			this.dType = DataType.eF32;
+			this.dType = IoDataType.eF32;
 		}
 
 		static CXPactDataType()
@@ -90,22 +90,22 @@ namespace qualelia.IoConfiguration
 
 			list = new Dictionary<string, CXPactDataType>();
 
-			list.Add("BOOL", new CXPactDataType("BOOL", 4, true, DataType.eDigital));
-			list.Add("BYTE", new CXPactDataType("BYTE", 1, true, DataType.eUInt8));
-			list.Add("SINT", new CXPactDataType("SINT", 1, true, DataType.eUInt8));
-			list.Add("USINT", new CXPactDataType("USINT", 1, true, DataType.eUInt8));
-			list.Add("INT", new CXPactDataType("INT", 2, true, DataType.eInt16));
-			list.Add("UINT", new CXPactDataType("UINT", 2, true, DataType.eOctet16));
-			list.Add("WORD", new CXPactDataType("WORD", 2, true, DataType.eOctet16));
-			list.Add("DINT", new CXPactDataType("DINT", 4, true, DataType.eInt32));
-			list.Add("UDINT", new CXPactDataType("UDINT", 4, true, DataType.eOctet32));
-			list.Add("DWORD", new CXPactDataType("DWORD", 4, true, DataType.eOctet32));
-			list.Add("REAL", new CXPactDataType("REAL", 4, true, DataType.eF32));
-			list.Add("LREAL", new CXPactDataType("LREAL", 8, true, DataType.eDecimal96));
-			list.Add("LINT", new CXPactDataType("LINT", 8, true, DataType.eDecimal96));
-			list.Add("ULINT", new CXPactDataType("ULINT", 8, true, DataType.eDecimal96));
-			list.Add("LWORD", new CXPactDataType("LWORD", 8, true, DataType.eDecimal96));
-            list.Add("STRING", new CXPactDataType("STRING", 128, false, DataType.eUInt8));
+			list.Add("BOOL", new CXPactDataType("BOOL", 4, true, IoDataType.eDigital));
+			list.Add("BYTE", new CXPactDataType("BYTE", 1, true, IoDataType.eUInt8));
+			list.Add("SINT", new CXPactDataType("SINT", 1, true, IoDataType.eUInt8));
+			list.Add("USINT", new CXPactDataType("USINT", 1, true, IoDataType.eUInt8));
+			list.Add("INT", new CXPactDataType("INT", 2, true, IoDataType.eInt16));
+			list.Add("UINT", new CXPactDataType("UINT", 2, true, IoDataType.eOctet16));
+			list.Add("WORD", new CXPactDataType("WORD", 2, true, IoDataType.eOctet16));
+			list.Add("DINT", new CXPactDataType("DINT", 4, true, IoDataType.eInt32));
+			list.Add("UDINT", new CXPactDataType("UDINT", 4, true, IoDataType.eOctet32));
+			list.Add("DWORD", new CXPactDataType("DWORD", 4, true, IoDataType.eOctet32));
+			list.Add("REAL", new CXPactDataType("REAL", 4, true, IoDataType.eF32));
+			list.Add("LREAL", new CXPactDataType("LREAL", 8, true, IoDataType.eDecimal96));
+			list.Add("LINT", new CXPactDataType("LINT", 8, true, IoDataType.eDecimal96));
+			list.Add("ULINT", new CXPactDataType("ULINT", 8, true, IoDataType.eDecimal96));
+			list.Add("LWORD", new CXPactDataType("LWORD", 8, true, IoDataType.eDecimal96));
+            list.Add("STRING", new CXPactDataType("STRING", 128, false, IoDataType.eUInt8));
 		}
 	}
 }

@@ -386,7 +386,7 @@ public class CanGatewayModule : ModuleBase, IConfigurable3, IValidationRules
         modelem.AppendChild(submodelem);
         foreach (ModuleBase m in subModules)
         {
-            submodelem.AppendChild(m.ModuleToXml(pDoc, bStore));
+            submodelem.AppendChild(m.CreateXmlElement(pDoc, bStore));
         }
         XmlElement toReturn = modelem;
         return (toReturn);
@@ -479,7 +479,7 @@ public class CanGatewayModule : ModuleBase, IConfigurable3, IValidationRules
         base.LoadFromXml(node, loadFullXml, bLoadSignals, bNoAddressChange);
     }
 
-    protected override bool IsReadOnly()
+    public override bool IsReadOnly()
     {
         bool toReturn = false;
         return (toReturn);

@@ -56,14 +56,14 @@ namespace qualelia.IoConfiguration
 			[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]get { return (String.Compare(dtype, "B1") == 0); }
 		}
 
-		public DataType Type
+		public IoDataType Type
 		{
 			get
 			{
 				for(int i=0;i<DataTypes.Length;++i)
 					if(dtype == DataTypes[i].name)
 						return DataTypes[i].type;
-				return DataType.eF32;
+				return IoDataType.eF32;
 			}
 		}
 
@@ -95,19 +95,19 @@ namespace qualelia.IoConfiguration
 		static SDConnector()
 		{
 			DataTypes = new DataTypeEntry[13] ;
-			DataTypes[ 0] = new DataTypeEntry( DataType.eDigital,		"B1", 1);
-			DataTypes[ 1] = new DataTypeEntry( DataType.eUInt8,		"V1", 1);
-			DataTypes[ 2] = new DataTypeEntry( DataType.eInt16,		"I2", 2);
-			DataTypes[ 3] = new DataTypeEntry( DataType.eOctet16,		"O2", 2);
-			DataTypes[ 4] = new DataTypeEntry( DataType.eOctet16,		"V2", 2);
-			DataTypes[ 5] = new DataTypeEntry( DataType.eInt16,		"N2", 2);
-			DataTypes[ 6] = new DataTypeEntry( DataType.eInt32,		"I4", 4);
-			DataTypes[ 7] = new DataTypeEntry( DataType.eOctet32,		"O4", 4);
-            DataTypes[ 8] = new DataTypeEntry(DataType.eOctet32, "V4", 4);
-            DataTypes[ 9] = new DataTypeEntry(DataType.eInt32, "N4", 4);
-			DataTypes[10] = new DataTypeEntry( DataType.eF32,			"NF", 4);
-			DataTypes[11] = new DataTypeEntry( DataType.eDecimal96,	"ND", 8);
-            DataTypes[12] = new DataTypeEntry(DataType.eF32, "TF", 4);
+			DataTypes[ 0] = new DataTypeEntry( IoDataType.eDigital,		"B1", 1);
+			DataTypes[ 1] = new DataTypeEntry( IoDataType.eUInt8,		"V1", 1);
+			DataTypes[ 2] = new DataTypeEntry( IoDataType.eInt16,		"I2", 2);
+			DataTypes[ 3] = new DataTypeEntry( IoDataType.eOctet16,		"O2", 2);
+			DataTypes[ 4] = new DataTypeEntry( IoDataType.eOctet16,		"V2", 2);
+			DataTypes[ 5] = new DataTypeEntry( IoDataType.eInt16,		"N2", 2);
+			DataTypes[ 6] = new DataTypeEntry( IoDataType.eInt32,		"I4", 4);
+			DataTypes[ 7] = new DataTypeEntry( IoDataType.eOctet32,		"O4", 4);
+            DataTypes[ 8] = new DataTypeEntry(IoDataType.eOctet32, "V4", 4);
+            DataTypes[ 9] = new DataTypeEntry(IoDataType.eInt32, "N4", 4);
+			DataTypes[10] = new DataTypeEntry( IoDataType.eF32,			"NF", 4);
+			DataTypes[11] = new DataTypeEntry( IoDataType.eDecimal96,	"ND", 8);
+            DataTypes[12] = new DataTypeEntry(IoDataType.eF32, "TF", 4);
 		}
 
 		/// <summary>
@@ -119,7 +119,7 @@ namespace qualelia.IoConfiguration
 			/// <summary>
 			/// datatype of the datapoint
 			/// </summary>
-			public DataType type;
+			public IoDataType type;
 			/// <summary>
 			/// datatype as string
 			/// </summary>
@@ -132,7 +132,7 @@ namespace qualelia.IoConfiguration
 			/// <summary>
 			/// Initializes a new instance of the DataTypeEntry class.
 			/// </summary>
-			public DataTypeEntry(DataType T, string n, int s)
+			public DataTypeEntry(IoDataType T, string n, int s)
 			{
 				type = T;
 				name = n;

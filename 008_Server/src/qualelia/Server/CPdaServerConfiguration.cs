@@ -340,6 +340,11 @@ namespace qualelia.Server
           return this.curProjectName;
         else return ResourceText.GetString("Untitled");
       }
+      set
+      {
+        this.curProjectName = value;
+        WriteCfg();
+      }
     }
 
     [XmlIgnore]

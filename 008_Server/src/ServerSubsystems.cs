@@ -1,0 +1,456 @@
+// Subsystems of the server that PdaServer names but whose classes were missing from this part, written from
+// their callers. The driver context runs on the hardware stand-in (qualeliaHW); the device-bound managers
+// (SDC logger host, addressbooks, TCP handler, extensions, service manager, device probe) are needed only when
+// the IO configuration holds their modules.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using qualelia;
+using qualelia.Driver;
+using qualelia.IoConfiguration;
+using qualelia.Logging;
+
+/// <summary>Kind of a channel id (the upper byte of a <see cref="ChannelInfo"/>).</summary>
+public enum ResultCode
+{
+	None = 0,
+	Analog = 1,
+	AnalogExtended = 2,
+	AnalogScaled = 3,
+	Digital = 4,
+	Configuration = 5,
+	Addressbook = 6,
+	LoggerConfiguration = 7,
+	Report = 8,
+	Sync = 9,
+	Cp1616 = 10
+}
+
+/// <summary>A packed channel id: kind (bits 24-31), identification (bits 16-23), index (bits 0-15).</summary>
+public class ChannelInfo
+{
+	private readonly uint value;
+
+	public ChannelInfo(uint value)
+	{
+		this.value = value;
+	}
+
+	public ResultCode GetKind()
+	{
+		return (ResultCode)(value >> 24);
+	}
+
+	public ResultCode GetInterfaceType()
+	{
+		return GetKind();
+	}
+
+	public uint GetIdentification()
+	{
+		return (value >> 16) & 0xFFu;
+	}
+
+	public uint GetIndex()
+	{
+		return value & 0xFFFFu;
+	}
+
+	public static int GetKey(ChannelInfo channel)
+	{
+		return (int)channel.value;
+	}
+}
+
+/// <summary>
+/// The driver context of the server: loads and initializes the acquisition driver (the hardware stand-in)
+/// and gives access to its boards.
+/// </summary>
+public class ApplyContext
+{
+	/// <summary>Last error of the driver.</summary>
+	public static string c = string.Empty;
+
+	private bool loaded;
+
+	private readonly Dictionary<uint, byte[]> memory = new Dictionary<uint, byte[]>();
+
+	public void LoadDrivers()
+	{
+		Module1.Initialize();
+		loaded = true;
+	}
+
+	public void InitializeDrivers()
+	{
+		if (!loaded)
+		{
+			c = "Driver not loaded";
+			throw new InvalidOperationException(c);
+		}
+	}
+
+	public void Release(bool force)
+	{
+		loaded = false;
+		memory.Clear();
+	}
+
+	/// <summary>The driver keys (settings) of the IO configuration.</summary>
+	public static Hashtable GetKeys()
+	{
+		return new Hashtable();
+	}
+
+	/// <summary>The interface options the licence switches (all off until a licence sets them).</summary>
+	public static Hashtable GetLicenseOptions()
+	{
+		Hashtable options = new Hashtable();
+		foreach (string name in new string[] { "TCPIPModbus", "TCPIPVIP", "TCPIPSISTEAM_BUS", "TCPIPQualeliaLogic", "PCMCIA_F", "EthernetIP", "RawEther", "qualeliaCapture", "EGD", "qualeliaCaptureCAM", "GENUDP", "S7TCPIP", "GCOM", "ANX_DCSNET", "GENTCP", "TDCTCPIP" })
+		{
+			options[name] = new SettingEntry(name, 0);
+		}
+		return options;
+	}
+
+	/// <summary>PCI information of a board (none on the stand-in).</summary>
+	public PciInfo g(ChannelInfo channel)
+	{
+		return null;
+	}
+
+	private byte[] BoardMemory(ChannelInfo channel, int size)
+	{
+		byte[] data;
+		if (!memory.TryGetValue(channel.GetIndex(), out data) || data.Length < size)
+		{
+			byte[] grown = new byte[Math.Max(size, 4096)];
+			if (data != null)
+			{
+				Array.Copy(data, grown, data.Length);
+			}
+			data = grown;
+			memory[channel.GetIndex()] = data;
+		}
+		return data;
+	}
+
+	public byte[] ReadMemory(ChannelInfo channel, int offset, int size)
+	{
+		lock (memory)
+		{
+			byte[] data = BoardMemory(channel, offset + size);
+			byte[] result = new byte[size];
+			Array.Copy(data, offset, result, 0, size);
+			return result;
+		}
+	}
+
+	public void WriteMemory(ChannelInfo channel, int offset, byte[] data)
+	{
+		lock (memory)
+		{
+			Array.Copy(data, 0, BoardMemory(channel, offset + data.Length), offset, data.Length);
+		}
+	}
+
+	public void Reset(ChannelInfo channel)
+	{
+		lock (memory)
+		{
+			memory.Remove(channel.GetIndex());
+		}
+	}
+
+	/// <summary>Runs a diagnosis command; the stand-in has no board that answers one.</summary>
+	public object Execute(DiagCommandType command, object args)
+	{
+		c = "No board answers " + command;
+		throw new ServerException(c, false);
+	}
+}
+
+/// <summary>Base of the device-bound subsystems: needed only when the IO configuration holds their modules.</summary>
+public abstract class DeviceSubsystem
+{
+	/// <summary>Module types the subsystem serves.</summary>
+	protected abstract DeviceType[] ModuleTypes { get; }
+
+	internal bool IsRequired(IoConfig boards)
+	{
+		foreach (ModuleBase module in boards.Modules)
+		{
+			if (module.Enabled && Array.IndexOf(ModuleTypes, module.Type) >= 0)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	internal virtual bool Start(IMessageSink sink, IoConfig boards)
+	{
+		return true;
+	}
+}
+
+/// <summary>Generic TCP/UDP interfaces (their connections are served by the connection manager).</summary>
+internal class TcpHandler : DeviceSubsystem
+{
+	protected override DeviceType[] ModuleTypes => new DeviceType[0];
+}
+
+/// <summary>Extension interfaces loaded from plug-ins.</summary>
+internal class ExtensionHandler : DeviceSubsystem
+{
+	protected override DeviceType[] ModuleTypes => new DeviceType[0];
+}
+
+/// <summary>Windows services the acquisition depends on.</summary>
+internal class ServiceManager : DeviceSubsystem
+{
+	protected override DeviceType[] ModuleTypes => new DeviceType[0];
+}
+
+/// <summary>Probes a network device of the configuration before the start.</summary>
+public class DeviceProbe : DeviceSubsystem
+{
+	private System.Net.Sockets.TcpClient client;
+
+	protected override DeviceType[] ModuleTypes => new DeviceType[0];
+
+	public int Connect(string address)
+	{
+		client = new System.Net.Sockets.TcpClient();
+		client.Connect(address, 502);
+		return 1;
+	}
+
+	public void Reset(int handle)
+	{
+	}
+
+	public byte[] ReadInfo(int handle)
+	{
+		return ReadBlock(handle, 0, 16);
+	}
+
+	public byte[] ReadBlock(int handle, int offset, int size)
+	{
+		byte[] data = new byte[size];
+		int read = client.GetStream().Read(data, 0, size);
+		Array.Resize(ref data, read);
+		return data;
+	}
+
+	public void Close()
+	{
+		if (client != null)
+		{
+			client.Close();
+			client = null;
+		}
+	}
+
+	internal void a()
+	{
+		Close();
+	}
+}
+
+/// <summary>Requests for the IO model run while the acquisition is stopped.</summary>
+public class IoRequest
+{
+	public object Settings;
+}
+
+internal class IoRequestHandler
+{
+	private readonly Queue<IoRequest> pending = new Queue<IoRequest>();
+
+	public void Submit(IoRequest request, bool immediate)
+	{
+		lock (pending)
+		{
+			pending.Enqueue(request);
+		}
+		if (immediate)
+		{
+			AddressbookUpdater.UpdateAddressbooks(request, true);
+		}
+	}
+}
+
+/// <summary>The technostring interfaces of the IO configuration and their diagnosis.</summary>
+internal class TechnoManager
+{
+	private CGlobalTechnostringConfig config;
+	private readonly Dictionary<int, CTechnostringInterfaceConfig> diagnoses = new Dictionary<int, CTechnostringInterfaceConfig>();
+	private int nextDiagnosisId = 1;
+	private DateTime lastKick = DateTime.Now;
+
+	public void Configure(CGlobalTechnostringConfig technoConfig, IMessageSink sink)
+	{
+		config = technoConfig;
+	}
+
+	public CTechnostringStatus GetStatus(int id)
+	{
+		return new CTechnostringStatus();
+	}
+
+	public int CreateDiagnosis(CTechnostringInterfaceConfig itfConfig, PdaServer2 client)
+	{
+		lock (diagnoses)
+		{
+			int id = nextDiagnosisId++;
+			diagnoses[id] = itfConfig;
+			return id;
+		}
+	}
+
+	public void DeleteDiagnosis(int id)
+	{
+		lock (diagnoses)
+		{
+			diagnoses.Remove(id);
+		}
+	}
+
+	public void KickWatchdog()
+	{
+		lastKick = DateTime.Now;
+	}
+}
+
+/// <summary>The SDC logger host and the configuration managers its commands reload.</summary>
+internal class LoggerHost
+{
+	private static readonly LoggerHost instance = new LoggerHost();
+
+	public ISignalLog Logger;
+
+	private object addressbook;
+
+	public static LoggerHost GetInstance()
+	{
+		return instance;
+	}
+
+	public void ApplyAddressbook(object settings)
+	{
+		addressbook = settings;
+	}
+
+	public bool Commit(bool wait)
+	{
+		return addressbook != null;
+	}
+
+	public void Reload()
+	{
+	}
+}
+
+internal static class LoggerHostFactory
+{
+	public static object Create()
+	{
+		return LoggerHost.GetInstance();
+	}
+
+	public static object GetHost()
+	{
+		return LoggerHost.GetInstance();
+	}
+}
+
+internal class OfflineManager
+{
+	private static readonly OfflineManager instance = new OfflineManager();
+
+	public static OfflineManager GetInstance()
+	{
+		return instance;
+	}
+
+	public void Reload()
+	{
+	}
+}
+
+internal class DataExporter
+{
+	private static readonly DataExporter instance = new DataExporter();
+
+	public static DataExporter GetInstance()
+	{
+		return instance;
+	}
+
+	public void Reload()
+	{
+	}
+}
+
+internal class ReportManager
+{
+	private static readonly ReportManager instance = new ReportManager();
+
+	public static ReportManager GetInstance()
+	{
+		return instance;
+	}
+
+	public void Reload()
+	{
+	}
+}
+
+internal class SyncManager
+{
+	private static readonly SyncManager instance = new SyncManager();
+
+	public static SyncManager GetInstance()
+	{
+		return instance;
+	}
+
+	public void Reload()
+	{
+	}
+}
+
+/// <summary>Addressbook settings sent by a client.</summary>
+internal class AddressbookArgs
+{
+	public int Id;
+
+	public object Settings;
+}
+
+internal class AddressbookSettings
+{
+}
+
+/// <summary>Answers the Profibus validation of the start with the state of the configured Profibus signals.</summary>
+internal class ProfibusInfoProvider : MarshalByRefObject, IProfibusInfoProvider
+{
+	private readonly IoConfig boards;
+	private readonly TimeSpan timeout;
+
+	public ProfibusInfoProvider(IoConfig boards, TimeSpan timeout)
+	{
+		this.boards = boards;
+		this.timeout = timeout;
+	}
+
+	public ProfibusInfo GetInfo()
+	{
+		return new ProfibusInfo();
+	}
+
+	public void DisableInvalidSignals()
+	{
+	}
+}

@@ -1,0 +1,158 @@
+// The start-chain members of the device subsystems that PdaServer calls (IsRequired/Start/Connect/Run): each
+// looks for its module types in the IO configuration. Their devices (SDC/TDC boards, XPact engineering
+// projects, capture servers and cameras, serial Modbus, FM458 and DPMS S7 tests, PADT online sessions) are
+// not on this machine: a configuration that holds them fails its start with the device's own error.
+using System;
+using qualelia;
+
+internal static class ModuleTypes
+{
+	/// <summary>True when an enabled module of one of the types is configured.</summary>
+	public static bool Has(IoConfig boards, params DeviceType[] types)
+	{
+		return boards.Modules.Exists(m => m.IsEnabled() && Array.IndexOf(types, m.GetModuleType()) >= 0);
+	}
+
+	/// <summary>The enabled modules of the types, by name.</summary>
+	public static string Names(IoConfig boards, params DeviceType[] types)
+	{
+		return string.Join(", ", boards.Modules.FindAll(m => m.IsEnabled() && Array.IndexOf(types, m.GetModuleType()) >= 0).ConvertAll(m => m.Name).ToArray());
+	}
+
+	/// <summary>Reports that the devices of the modules are not reachable and stops the start.</summary>
+	public static bool NotReachable(IMessageSink sink, IoConfig boards, params DeviceType[] types)
+	{
+		string text = ResourceText.GetFormatted1("ErrDeviceNotReachable", Names(boards, types));
+		if (sink != null)
+		{
+			sink.AddMessage(qualeliaMessageType.Error, text);
+		}
+		return false;
+	}
+}
+
+internal partial class SdcReportManager
+{
+	private DeviceType[] ModuleTypeSet => m_isTdc
+		? new DeviceType[] { DeviceType.TDC_Data, DeviceType.TDC_Lite, DeviceType.TDC_Request, DeviceType.TDCOnDPMS, DeviceType.TDCOnL2B }
+		: new DeviceType[] { DeviceType.SD_Data, DeviceType.SD_Lite, DeviceType.SD_Request };
+
+	public bool IsRequired(IoConfig boards)
+	{
+		return ModuleTypes.Has(boards, ModuleTypeSet);
+	}
+
+	public bool Start(IMessageSink sink, IoConfig boards)
+	{
+		return ModuleTypes.NotReachable(sink, boards, ModuleTypeSet);
+	}
+}
+
+internal partial class ProjectLoader
+{
+	private static readonly DeviceType[] XPactTypes = { DeviceType.XPact, DeviceType.XPactData, DeviceType.XPactRfm, DeviceType.XPactRfmData };
+
+	public bool IsRequired(IoConfig boards)
+	{
+		return ModuleTypes.Has(boards, XPactTypes);
+	}
+
+	public bool Start(IMessageSink sink, IoConfig boards)
+	{
+		return ModuleTypes.NotReachable(sink, boards, XPactTypes);
+	}
+}
+
+internal partial class CaptureManager
+{
+	/// <summary>Connects the capture servers of the configuration; returns whether the start has to wait for them.</summary>
+	public bool Connect(IoConfig boards, IMessageSink sink)
+	{
+		ModuleTypes.NotReachable(sink, boards, DeviceType.qualeliaCaptureHMI);
+		throw new CancelledException(false, null, "ErrDeviceNotReachable", ModuleTypes.Names(boards, DeviceType.qualeliaCaptureHMI));
+	}
+}
+
+internal partial class CameraConnectionRegistry
+{
+	public bool Connect(IoConfig boards, IMessageSink sink)
+	{
+		ModuleTypes.NotReachable(sink, boards, DeviceType.qualeliaCaptureCAM);
+		throw new CancelledException(false, null, "ErrDeviceNotReachable", ModuleTypes.Names(boards, DeviceType.qualeliaCaptureCAM));
+	}
+}
+
+internal partial class SequenceScheduler
+{
+	private static readonly DeviceType[] ModbusSerialTypes = { DeviceType.Modbus_Int, DeviceType.Modbus_Real, DeviceType.Modbus_Dig512, DeviceType.Modbus_Gen };
+
+	/// <summary>Starts polling the serial Modbus slaves of the configuration (none: nothing to do).</summary>
+	public bool Start(IoConfig boards, IMessageSink sink)
+	{
+		if (!ModuleTypes.Has(boards, ModbusSerialTypes))
+		{
+			return true;
+		}
+		return ModuleTypes.NotReachable(sink, boards, ModbusSerialTypes);
+	}
+}
+
+internal partial class DeviceTestDispatcher
+{
+	/// <summary>Runs the FM458 tests the configuration asks for before the start.</summary>
+	public bool Run(IoConfig boards, IMessageSink sink)
+	{
+		if (!ModuleTypes.Has(boards, DeviceType.FM458OnDPMS, DeviceType.FM458OnL2B))
+		{
+			return true;
+		}
+		return ModuleTypes.NotReachable(sink, boards, DeviceType.FM458OnDPMS, DeviceType.FM458OnL2B);
+	}
+}
+
+internal partial class DpmsS7TestDispatcher
+{
+	public bool Run(IoConfig boards, IMessageSink sink)
+	{
+		if (!ModuleTypes.Has(boards, DeviceType.DpmsS7Req, DeviceType.DpmsS7ReqDig512))
+		{
+			return true;
+		}
+		return ModuleTypes.NotReachable(sink, boards, DeviceType.DpmsS7Req, DeviceType.DpmsS7ReqDig512);
+	}
+}
+
+internal partial class PadtOnlineFacade
+{
+	public bool Start(IoConfig boards, IMessageSink sink)
+	{
+		if (!ModuleTypes.Has(boards, DeviceType.OpenPcs))
+		{
+			return true;
+		}
+		return ModuleTypes.NotReachable(sink, boards, DeviceType.OpenPcs);
+	}
+}
+
+internal partial class PlaybackSession
+{
+	/// <summary>Starts playing the recorded file of a playback module.</summary>
+	public void Start(IoConfig boards, IMessageSink sink)
+	{
+		settings = boards;
+		playbackDevice = sink;
+		if (ModuleTypes.Has(boards, DeviceType.Playback))
+		{
+			ModuleTypes.NotReachable(sink, boards, DeviceType.Playback);
+		}
+	}
+}
+
+internal partial class NetworkWatchdog
+{
+	/// <summary>The project name the watchdog telegrams carry.</summary>
+	public string ProjectName
+	{
+		get { return PdaServer.Instance.ServerConfiguration.ProjectName; }
+	}
+}

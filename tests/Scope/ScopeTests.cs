@@ -1,0 +1,319 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using qualelia.Client.Data;
+using qualelia.Client.View;
+using Xunit;
+
+namespace qualelia.Tests.Scope
+{
+    using TimeRange = qualelia.Client.Data.TimeRange;
+    using IChannel = qualelia.Client.Data.IChannel;
+
+    // The scope view as the client gets it: plug-in class from the assembly attribute, a small
+    // host with one channel "sig" whose value is a function of time (1 ms samples).
+    public class ScopeTests
+    {
+        const int Tb = 10000;   // 1 ms
+
+        class Data : IChannelData, IChannelDataIterator
+        {
+            public Func<long, float> F;
+            long x, end;
+            public IChannelDataIterator Read(ref TimeRange r)
+            {
+                long first = (r.Begin + Tb - 1) / Tb * Tb;
+                r = new TimeRange(first, r.End);
+                return new Data { F = F, x = first, end = r.End };
+            }
+            public int Timebase { get { return Tb; } }
+            public TimeRange AvailableTimeRange { get { return new TimeRange(0, long.MaxValue); } }
+            public float GetValue(long t) { return F(t); }
+            public long CurrentX { get { return x; } }
+            public float CurrentValue { get { return F(x); } }
+            public bool CurrentBool { get { return false; } }
+            public void GotoX(long nx) { x = nx; }
+            public void NextX(long nx) { x = nx; }
+            public void Next() { x += Tb; }
+            public void NextPoint() { x += Tb; }
+            public bool IsEob() { return x > end; }
+        }
+
+        class Sine : IChannel, IChannelInfo
+        {
+            public Data D = new Data();
+            public string Id { get { return "sig"; } }
+            public IChannel Channel { get { return this; } }
+            public bool Valid { get; set; } = true;
+            public IChannelData Data { get { return D; } }
+            public IChannelData CloneData() { return D; }
+            public string IdString { get { return "sig"; } }
+            public string Name { get { return "sig"; } }
+            public string Unit { get { return "V"; } }
+            public bool Digital { get { return false; } }
+            public int ImageIndex { get { return 0; } }
+            public int Timebase { get { return Tb; } }
+            public string Comment1 { get { return ""; } }
+            public string Comment2 { get { return ""; } }
+            public int DataType { get { return 0; } }
+        }
+
+        // the client's channel tree as far as the properties pages use it
+        class Tree : IChannelTree
+        {
+            readonly TreeView view = new TreeView();
+            public Control Control { get { return view; } }
+            public bool AllowDrag { get; set; }
+            public ChannelTreeFilter Filter { get; set; }
+            public string SelectedChannel { get; set; }
+            public bool MultiSelect { get; set; }
+            public string[] GetSelectedChannels() { return new string[0]; }
+            public void SelectChannels(string[] channels) { }
+            public string AddSpecialNode(string text, Image image) { return text; }
+            public event ChannelNodeEventHandler AfterSelect { add { } remove { } }
+            public event EventHandler AfterSelectionChanged { add { } remove { } }
+            public event ChannelNodeEventHandler DoubleClick { add { } remove { } }
+        }
+
+        class Host : IViewHost3, IDataProvider, IChannelIdParser, ITimeSynchronizer
+        {
+            public Sine Sig = new Sine();
+            public ITimeSynchronizer TimeSynchronizer { get { return this; } }
+            public IDataProvider DataProvider { get { return this; } }
+            public ImageList GetChannelImageList() { return new ImageList(); }
+            public string GetChannelIdFromClipboard(IDataObject dataObject) { return null; }
+            public void Style(object control) { }
+            public string HelpNamespace { get { return ""; } }
+            public IChannelTree CreateChannelTree() { return new Tree(); }
+            public object GetService(Type type) { return type == typeof(IChannelIdParser) ? this : null; }
+            public IChannelInfo[] AddReferences(string[] ids) { return ids.Where(i => i == "sig").Select(i => (IChannelInfo)Sig).ToArray(); }
+            public void RemoveReferences(string[] ids) { }
+            public bool IsDigital(string id) { return false; }
+            public ChannelType GetChannelType(string id) { return ChannelType.Analog; }
+            public string GetDisplayName(string id) { return id; }
+            public int GetChannelDimension(string id) { return 1; }
+            public Image GetImage(string id) { return null; }
+            public TimeRange LocalToServer(TimeRange t) { return t; }
+            public long LocalToServer(long t) { return t; }
+            public TimeRange ServerToLocal(TimeRange t) { return t; }
+            public long ServerToLocal(long t) { return t; }
+        }
+
+        static IViewPlugin2 Plugin(Host host)
+        {
+            var asm = System.Reflection.Assembly.Load("View.selleTro");
+            var att = (ViewPluginClassAttribute)asm.GetCustomAttributes(typeof(ViewPluginClassAttribute), false)[0];
+            var plugin = (IViewPlugin2)Activator.CreateInstance(att.PluginType);   // as the client creates it
+            plugin.SetHost(host);
+            return plugin;
+        }
+
+        static string Save(IView view)
+        {
+            var sw = new StringWriter();
+            var w = new XmlTextWriter(sw);
+            w.WriteStartElement("View");
+            view.SaveToXml(w);
+            w.WriteEndElement();
+            w.Flush();
+            return sw.ToString();
+        }
+
+        static XmlDocument Doc(string xml)
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(xml);
+            return doc;
+        }
+
+        static void Set(XmlDocument doc, string path, string value) { doc.SelectSingleNode(path).InnerText = value; }
+
+        static void Pump(int ms)
+        {
+            DateTime until = DateTime.Now.AddMilliseconds(ms);
+            while (DateTime.Now < until) { Application.DoEvents(); System.Threading.Thread.Sleep(10); }
+        }
+
+        // A scope on "sig" shown in a form, its layout edited by the given action and loaded back.
+        static IView Scope(Host host, Form form, Action<XmlDocument> edit)
+        {
+            IViewPlugin2 plugin = Plugin(host);
+            XmlDocument doc;
+            using (IView first = plugin.CreateView("ScopeView", host))
+            {
+                first.AddChannel("sig");
+                doc = Doc(Save(first));
+            }
+            edit(doc);
+            IView view = plugin.CreateView("ScopeView", host);
+            view.MainControl.Dock = DockStyle.Fill;
+            form.Controls.Add(view.MainControl);
+            form.Show();
+            view.LoadFromXml(doc.DocumentElement);
+            Application.DoEvents();
+            return view;
+        }
+
+        static void Run(IView view, long fromMs, long toMs)
+        {
+            for (long t = fromMs; t <= toMs; t += 20)
+            {
+                view.AdvanceTime(t * 10000L, false);
+                Application.DoEvents();
+            }
+        }
+
+        // 0 until 2000 ms, then a 100 ms ramp up to 1: crosses 0.5 once, rising, at 2050 ms
+        static float Ramp(long t)
+        {
+            double ms = t / 10000.0 - 2000;
+            return (float)Math.Max(0, Math.Min(1, ms / 100));
+        }
+
+        [Fact]
+        public void SignalCrossingTheTriggerLevelStartsASweepAtTheCrossing()
+        {
+            var host = new Host();
+            host.Sig.D.F = Ramp;
+            using (var form = new Form { Size = new Size(800, 600) })
+            using (IView view = Scope(host, form, doc =>
+            {
+                Set(doc, "//FixedTriggerSettings/mode", "0");       // Normal
+                Set(doc, "//FixedTriggerSettings/value", "0.5");
+                Set(doc, "//MarkerSettings/showBaseMarkers", "True");
+                Set(doc, "//MarkerSettings/fctMarkBase1", "0.5");   // base marker on the trigger position
+            }))
+            {
+                view.Realtime = true;
+                Run(view, 0, 4000);
+                form.Refresh();
+                Pump(400);
+
+                var grid = All(view.MainControl).OfType<DataGridView>().Single();
+                object item = grid.Rows[0].DataBoundItem;
+                string fx1 = (string)System.ComponentModel.TypeDescriptor.GetProperties(item)["FX1"].GetValue(item);
+                Assert.InRange(float.Parse(fx1, System.Globalization.CultureInfo.CurrentCulture), 0.45f, 0.55f);
+            }
+        }
+
+        [Theory]
+        [InlineData("0", false)]   // Rising: the ramp fires the single shot, which stops the scope
+        [InlineData("1", true)]    // Falling: the rising ramp does not fire, the scope keeps running
+        public void SingleModeStopsAfterACrossingOfItsSlope(string slope, bool running)
+        {
+            var host = new Host();
+            host.Sig.D.F = Ramp;
+            using (var form = new Form { Size = new Size(800, 600) })
+            using (IView view = Scope(host, form, doc =>
+            {
+                Set(doc, "//FixedTriggerSettings/mode", "1");       // Single
+                Set(doc, "//FixedTriggerSettings/slope", slope);
+                Set(doc, "//FixedTriggerSettings/value", "0.5");
+            }))
+            {
+                view.Realtime = true;
+                Run(view, 0, 4000);
+                Assert.Equal(running, view.Realtime);
+            }
+        }
+
+        [Fact]
+        public void DelayedTriggerIsNotSupported()
+        {
+            var host = new Host();
+            using (var form = new Form())
+                Assert.Throws<NotSupportedException>(() => Scope(host, form, doc => Set(doc, "//TriggerSettings/activeType", "1")));
+        }
+
+        [Fact]
+        public void LayoutRoundTripKeepsSignalsAndSettings()
+        {
+            var host = new Host();
+            host.Sig.D.F = Ramp;
+            using (var form = new Form { Size = new Size(800, 600) })
+            using (IView view = Scope(host, form, doc =>
+            {
+                Set(doc, "//FixedTriggerSettings/value", "0.25");
+                Set(doc, "//FixedTriggerSettings/slope", "3");
+                Set(doc, "//MarkerSettings/showValueMarkers", "True");
+                Set(doc, "//AxisValueSettings/max", "2");
+            }))
+            {
+                string xml = Save(view);
+                using (IView copy = Plugin(host).CreateView("ScopeView", host))
+                {
+                    copy.LoadFromXml(Doc(xml).DocumentElement);
+                    var channels = new List<string>();
+                    copy.GetChannels(channels);
+                    Assert.Equal(new[] { "sig" }, channels);
+                    Assert.Equal(xml, Save(copy));
+                    XmlDocument saved = Doc(xml);
+                    Assert.Equal("0.25", saved.SelectSingleNode("//FixedTriggerSettings/value").InnerText);
+                    Assert.Equal("3", saved.SelectSingleNode("//FixedTriggerSettings/slope").InnerText);
+                    Assert.Equal("True", saved.SelectSingleNode("//MarkerSettings/showValueMarkers").InnerText);
+                    Assert.Equal("2", saved.SelectSingleNode("//AxisValueSettings/max").InnerText);
+                }
+            }
+        }
+
+        [Fact]
+        public void PreferencesPagesSetTheDefaultsOfNewViews()
+        {
+            var host = new Host();
+            IViewPlugin2 plugin = Plugin(host);
+            Func<string, string> defaultMode = mode =>
+            {
+                IViewPreferences prefs = plugin.GetPreferences(host);
+                prefs.LoadPreferences();
+                Control trigger = prefs.Nodes[0].Nodes.Single(n => n.NodeName == "Trigger").PreferencesControl;
+                All(trigger).OfType<ComboBox>().ElementAt(1).SelectedIndex = int.Parse(mode);   // trigger mode
+                prefs.SavePreferences();
+                prefs.Dispose();
+                using (IView view = plugin.CreateView("ScopeView", host))
+                    return Doc(Save(view)).SelectSingleNode("//FixedTriggerSettings/mode").InnerText;
+            };
+            try
+            {
+                Assert.Equal("1", defaultMode("1"));   // Single
+                Assert.Equal("3", defaultMode("3"));   // AutoLevel
+            }
+            finally
+            {
+                defaultMode("2");                      // back to the program's default, Auto
+            }
+        }
+
+        [Fact]
+        public void PrintingDrawsTheCurve()
+        {
+            var host = new Host();
+            host.Sig.D.F = t => (float)Math.Sin(2 * Math.PI * t / 1e7 * 3);
+            using (var form = new Form { Size = new Size(800, 600) })
+            using (IView view = Scope(host, form, doc => Set(doc, "//AxisValueSettings/min", "-2")))
+            {
+                view.Realtime = true;
+                Run(view, 0, 3000);
+                Color curve = Color.FromArgb(85, 85, 255);   // first curve colour
+                using (var bmp = new Bitmap(1000, 800))
+                {
+                    using (Graphics g = Graphics.FromImage(bmp))
+                    {
+                        g.Clear(Color.White);
+                        ((IPrintable)view).Print(g, new Rectangle(0, 0, 1000, 800));
+                    }
+                    int n = 0;
+                    for (int x = 300; x < 700; x++)           // the chart's middle: no axis labels, no grid text
+                        for (int y = 0; y < 600; y++)
+                            if (bmp.GetPixel(x, y).ToArgb() == curve.ToArgb()) n++;
+                    Assert.True(n > 100, n + " curve pixels");
+                }
+            }
+        }
+
+        static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+    }
+}
