@@ -30,6 +30,25 @@ namespace qualelia.Client
         public int DataType { get { return (int)(signal.Digital ? ChannelDataType.Bool : ChannelDataType.Float); } }
         public double Min { get { return signal is CScaledSignal s ? s.Min : 0.0; } }
         public double Max { get { return signal is CScaledSignal s ? s.Max : (signal.Digital ? 1.0 : 100.0); } }
+
+        public static ClientChannel Create(CSignal signal)
+        {
+            CCameraSignal camera = signal as CCameraSignal;
+            return camera != null ? new ClientCameraChannel(camera) : new ClientChannel(signal);
+        }
+    }
+
+    /// <summary>A camera of the server's configuration: its image server and camera name.</summary>
+    public class ClientCameraChannel : ClientChannel, ICameraChannel
+    {
+        public ClientCameraChannel(CCameraSignal signal) : base(signal)
+        {
+            Camera = signal.Camera;
+            VideoServer = signal.VideoServer;
+        }
+
+        public string Camera { get; private set; }
+        public string VideoServer { get; private set; }
     }
 
     /// <summary>The samples of one channel that the server sent, oldest first, up to a maximum count.</summary>

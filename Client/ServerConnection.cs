@@ -60,12 +60,17 @@ namespace qualelia.Client
             IIoManager io = manager.GetIoManager();
             CIoConfig config = io.IoConfiguration;
             foreach (CModule module in config.Modules ?? new CModule[0])
-                foreach (CSignal[] list in new[] { module.Analog, module.Digital })
+            {
+                List<CSignal[]> lists = new List<CSignal[]> { module.Analog, module.Digital };
+                if (module is CStructuredModule structured)
+                    lists.AddRange((structured.Connectors ?? new CConnector[0]).Select(c => c.Signals));
+                foreach (CSignal[] list in lists)
                     foreach (CSignal signal in list ?? new CSignal[0])
                     {
-                        ClientChannel channel = new ClientChannel(signal);
+                        ClientChannel channel = ClientChannel.Create(signal);
                         channels[channel.IdString] = channel;
                     }
+            }
             ioData = io.CreateIoDataProvider(TimeSpan.FromMilliseconds(100));
             ioData.Advise(this);
         }

@@ -68,7 +68,7 @@ namespace qualelia.Client
         public ChannelType GetChannelType(string id)
         {
             ClientChannel c = connection.Find(id);
-            return c == null ? ChannelType.InvalidId : c.Digital ? ChannelType.Digital : ChannelType.Analog;
+            return c == null ? ChannelType.InvalidId : c is ICameraChannel ? ChannelType.Camera : c.Digital ? ChannelType.Digital : ChannelType.Analog;
         }
 
         public string GetDisplayName(string id) { ClientChannel c = connection.Find(id); return c == null ? id : c.Name; }

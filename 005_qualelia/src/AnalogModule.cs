@@ -39,7 +39,7 @@ using qualelia.Utility;
 					for (int i = links[0].Analog.Length; i < newAnas.Length; ++i)
 						newAnas[i] = new ScaledSignal(links[0], i);
                 links[0].Analog = newAnas;
-				UpdateOffsets();
+				UpdateSignalOffsets();
 			}
 		}
 	}
@@ -55,7 +55,7 @@ using qualelia.Utility;
 			if (value < 0 || value >= 64)
 				return;
             modIndex = value;
-			UpdateOffsets();
+			UpdateSignalOffsets();
 		}
 	}
 
@@ -124,12 +124,12 @@ using qualelia.Utility;
 		base.SerializeSettings (bRead, xfer);
 		int nrAnas;
 		int index = ModuleIndex;
-		xfer.Exchange(bRead, 22, ref index, index, 0, int.MaxValue);
+		xfer.a(bRead, 22, ref index, index, 0, int.MaxValue);
 		if (bRead)
 		{
 			ModuleIndex = index;
 			nrAnas = links[0].Analog.Length;
-			xfer.Exchange(true, 4, ref nrAnas, nrAnas, 0, int.MaxValue);
+			xfer.a(true, 4, ref nrAnas, nrAnas, 0, int.MaxValue);
 			NrSignals = nrAnas;
 		}
 	}

@@ -78,11 +78,11 @@ public class AnalogSignal4 : AnalogChannel2
         string dType = this.RawDataTypeString;
         //dummy bitnr
         int bitNr = 0;
-        bs.SerializeValue(read, 102, ref dType, RawDataTypeString, 100);
+        bs.Exchange(read, 102, ref dType, RawDataTypeString, 100);
         // The data type is only assigned back on read; on write dType just carries the current
         // string out.
         if (read) this.RawDataTypeString = dType;
         // The bit value read here lands in a local and is dropped, and zero is always written.
-        bs.SerializeValue(read, 103, ref bitNr, 0, 0, 31);
+        bs.Exchange(read, 103, ref bitNr, 0, 0, 31);
     }
 }

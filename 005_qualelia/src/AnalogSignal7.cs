@@ -90,7 +90,7 @@ public class AnalogSignal7 : ScaledSignal, IDataItem
 	public AnalogSignal7(SignalLink parent, int fileIndex, XPAdvAnalogSignal reqsig) : base(parent, fileIndex) 
 	{
 		requestSignal = reqsig;
-		Type = reqsig.type;
+		Type = reqsig.Type;
 		ScaleOffset = reqsig.ScaleOffset;
 		ScaleGain = reqsig.ScaleGain;
 		Active = true;

@@ -32,7 +32,7 @@ public class AnxLink : LinkBase
       return null;
     types = new List<DeviceType>(1);
     types.Add(DeviceType.AnxDevice);
-    DeviceType[] actualized = LinkBase.ActualizedEmptyModuleArray(types);
+    DeviceType[] actualized = LinkBase.ToDeviceTypeArray(types);
     return actualized;
   }
 

@@ -36,7 +36,7 @@ public partial class AnxModule : ModuleBase, IConfigurable, ISignalModule, IPers
             {
                 for (j = 0; j < config.Groups.Count; j++)
                 {
-                    ((SignalGroup)config.Groups[j]).RemoveSignals((SignalBase[])links[0].Analog, value, nr);
+                    ((SignalGroup)config.Groups[j]).RemoveSignalRange((SignalBase[])links[0].Analog, value, nr);
                 }
             }
             else
@@ -103,7 +103,7 @@ public partial class AnxModule : ModuleBase, IConfigurable, ISignalModule, IPers
             {
                 for (k = 0; k < config.Groups.Count; k++)
                 {
-                    ((SignalGroup)config.Groups[k]).RemoveSignals(links[0].Digital, value, nr);
+                    ((SignalGroup)config.Groups[k]).RemoveSignalRange(links[0].Digital, value, nr);
                 }
             }
             else
@@ -346,7 +346,7 @@ public partial class AnxModule : ModuleBase, IConfigurable, ISignalModule, IPers
 
 
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-    public virtual bool Validate(ValidationContext context, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool verbose)
+    public override bool Validate(ValidationContext context, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool verbose)
     {
         RegisterSignal signal;
         int i;

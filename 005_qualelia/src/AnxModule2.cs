@@ -158,7 +158,7 @@ using qualelia.Utility;
             el_submodules = xmldoc.CreateElement("SubModules");
             el_module.AppendChild(el_submodules);
             foreach (ModuleBase m in this.subModules)
-                el_submodules.AppendChild(m.AddModuleXml(xmldoc, onlyParams));
+                el_submodules.AppendChild(m.CreateXmlElement(xmldoc, onlyParams));
 
             return el_module;
         }
@@ -199,10 +199,10 @@ using qualelia.Utility;
             {
                 // memory size parameters
                 int nrAnalog = XmlHelper.LoadElementInt(el_module, "NrAnalogSignals", this.links[0].Analog.Length);
-                this.SetNrAnalogSignals(0, nrAnalog, 10000);
+                this.ResizeAnalogSignals(0, nrAnalog, 10000);
                 // NrDigital
                 int nrDigital = XmlHelper.LoadElementInt(el_module, "NrDigitalSignals", this.links[0].Digital.Length);
-                SetNrDigitalSignals(0, nrDigital, 10000);
+                ResizeDigitalSignals(0, nrDigital, 10000);
             }
 
             #endregion

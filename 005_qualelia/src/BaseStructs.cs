@@ -122,7 +122,7 @@ public class SwapDevice : ModuleWithLinks
 		// 20 and digital offset 128, bit 5.
 		for (int li = 0; li < 32; ++li)
 		{
-			links[0].Analog[li] = new AnalogChannel2(links[0], li, li * 4, qualelia.DataType.LONG);
+			links[0].Analog[li] = new AnalogChannel2(links[0], li, li * 4, IoDataType.LONG);
 			links[0].Digital[li] = new NamedBitSignal(links[0], li, (li / 32) * 4 + 128, li % 32);
 		}
 	}

@@ -86,11 +86,11 @@ public class BitSignal : SignalBase
 		bs.Exchange(read, 101, ref this.offset, this.offset, 0, 134217727);
 
 		//bit as int
-		bs.SerializeValue(read, 103, ref this.bitNr, this.bitNr, 0, 31);
+		bs.Exchange(read, 103, ref this.bitNr, this.bitNr, 0, 31);
         this.BitNr = this.bitNr;
 
 		//empty string
 		string empty = string.Empty;
-		bs.SerializeValue(read, 102, ref empty, empty, 100);
+		bs.Exchange(read, 102, ref empty, empty, 100);
 	}
 }

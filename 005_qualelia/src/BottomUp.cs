@@ -154,7 +154,7 @@ public class SerialLink : LinkBase
 
         List<DeviceType> allowed = new List<DeviceType>(1);
         allowed.Add(DeviceType.ModbusSlave);
-        return LinkBase.GetSubsetAllowed(allowed);
+        return LinkBase.ToDeviceTypeArray(allowed);
     }
 
     protected override XmlElement SaveToXml(XmlDocument doc, bool onlyModules)
@@ -213,7 +213,7 @@ public class ModbusSlaveModule : ModuleBase, ISignalModule, IConfigurable
             if (incr > 0)
             {
                 for (int i = 0; i < config.Groups.Count; i++)
-                    ((SignalGroup)config.Groups[i]).RemoveSignals((SignalBase[])links[0].Analog, value, incr);
+                    ((SignalGroup)config.Groups[i]).RemoveSignalRange((SignalBase[])links[0].Analog, value, incr);
             }
             else
             {
@@ -249,7 +249,7 @@ public class ModbusSlaveModule : ModuleBase, ISignalModule, IConfigurable
             if (incr > 0)
             {
                 for (int i = 0; i < this.config.Groups.Count; i++)
-                    ((SignalGroup)this.config.Groups[i]).RemoveSignals(links[0].Digital, value, incr);
+                    ((SignalGroup)this.config.Groups[i]).RemoveSignalRange(links[0].Digital, value, incr);
             }
             else
             {

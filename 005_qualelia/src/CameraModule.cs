@@ -22,7 +22,7 @@ public class CameraModule : LinkBase
         List<DeviceType> moduleTypes = new List<DeviceType>(1);
         moduleTypes.Add(DeviceType.qualeliaCaptureCAM);
 
-        DeviceType[] availiableModules = LinkBase.GetAvailableModulesTypesInSubrange(moduleTypes);
+        DeviceType[] availiableModules = LinkBase.ToDeviceTypeArray(moduleTypes);
 
         return availiableModules;
     }

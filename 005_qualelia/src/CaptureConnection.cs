@@ -55,19 +55,19 @@ public class CaptureConnection : ModuleBase
         links[0] = new SignalLink(this, string.Empty, LinkDirection.Primary);
         i_lpL = links[0];
         chan[0] = new ScaledSignal(i_lpL, 0);
-        chan[0].Type = qualelia.DataType.DInt;
+        chan[0].Type = IoDataType.DInt;
         chan[0].Name = "Marker ID";
         chan[1] = new ScaledSignal(i_lpL, 1);
-        chan[1].Type = qualelia.DataType.DInt;
+        chan[1].Type = IoDataType.DInt;
         chan[1].Name = "File ID";
         chan[2] = new ScaledSignal(i_lpL, 2);
-        chan[2].Type = qualelia.DataType.DInt;
+        chan[2].Type = IoDataType.DInt;
         chan[2].Name = "Directory ID";
         chan[3] = new ScaledSignal(i_lpL, 3);
-        chan[3].Type = qualelia.DataType.Int;
+        chan[3].Type = IoDataType.Int;
         chan[3].Name = "Mouse X-position";
         chan[4] = new ScaledSignal(i_lpL, 4);
-        chan[4].Type = qualelia.DataType.Int;
+        chan[4].Type = IoDataType.Int;
         chan[4].Name = "Mouse Y-position";
         i_lpL.Analog = chan;
 

@@ -71,7 +71,7 @@ public class DpmsLink : FobLinkItem, ComponentBase2
         arrX.Add(DeviceType.TDCOnDPMS);
       
         // result
-        xReturn = LinkBase.getLocalAndMultiModuleTypes(arrX);
+        xReturn = LinkBase.ToDeviceTypeArray(arrX);
 		return (xReturn);
 	} // GetSupportedTypes
 

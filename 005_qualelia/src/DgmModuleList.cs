@@ -14,7 +14,7 @@ public class DgmModuleList : LinkBase
 
     public override DeviceType[] GetModuleTypes(int nr)
 	{
-        return GetModules();
+        return GetModuleTypes();
 	}
 
     public override DeviceType[] GetModuleTypes()

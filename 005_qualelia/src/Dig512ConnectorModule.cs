@@ -47,7 +47,7 @@ public class Dig512ConnectorModule : DigitalModuleBase, IDig512ConnectorProvider
 			XmlHelper.AddElement(node, "ConnectorName" + i.ToString(), connectors[i].Name);
 
         if (all)
-            SaveGroups(doc, complete, node);
+            AppendSME(doc, complete, node);
 
 		return node;
 	}
@@ -59,6 +59,6 @@ public class Dig512ConnectorModule : DigitalModuleBase, IDig512ConnectorProvider
 			connectors[i].Name = XmlHelper.LoadElementString(node, "ConnectorName" + i.ToString(), String.Empty);
 
         if (all)
-            LoadGroups(node, indent, complete); 
+            ReadSME(node, indent, complete); 
 	}
 }

@@ -64,7 +64,7 @@ public class Dig512Module : IoModule, IDig512ConnectorProvider
             XmlHelper.AddElement(outer, "ConnectorName" + connectorNumber.ToString(), connectors[i].Name);
         }
 		if(bWDsOnly)
-			SaveWatchDefinitionsToXml(doc, bHeaderOnly, outer);
+			AppendSME(doc, bHeaderOnly, outer);
 		return outer;
 	}
 	
@@ -77,7 +77,7 @@ public class Dig512Module : IoModule, IDig512ConnectorProvider
             connectors[i].Name = XmlHelper.LoadElementString(node, "ConnectorName" + connectorNumber.ToString(), string.Empty);
 		}
 		if(bNoWatchDefinitions)
-			LoadWatchDefinitionsFromXml(node, iUseChannelNumbers, bNoName);
+			ReadSME(node, iUseChannelNumbers, bNoName);
 	}
 	#endregion
 	

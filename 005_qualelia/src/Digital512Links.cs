@@ -14,7 +14,7 @@ public class Digital512Links : DigitalModuleBase2
     {
     }
 
-    protected override void BuildLinks()
+    protected override void CreateLinks()
     {
         int i;
         links = new SignalLink[1];

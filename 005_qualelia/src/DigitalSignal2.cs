@@ -55,13 +55,13 @@ public class DigitalSignal2 : BitSignal
         bs.Exchange(read, 101, ref this.relOffset, this.relOffset, 0, Int32.MaxValue);
 
         //bit as int
-        bs.SerializeValue(read, 103, ref this.bitNr, this.bitNr, 0, 31);
+        bs.Exchange(read, 103, ref this.bitNr, this.bitNr, 0, 31);
         // Passes the bit through the inherited BitNr setter, since this override only supplies the
         // getter.
         this.BitNr = this.bitNr;
 
         //empty string
         string empty = string.Empty;
-        bs.SerializeValue(read, 102, ref empty, empty, 100);
+        bs.Exchange(read, 102, ref empty, empty, 100);
     }
 }

@@ -24,7 +24,7 @@ public class EipModule : LinkBase
 		{
 			deviceTypes = new List<DeviceType>(1);
 			deviceTypes.Add(DeviceType.Eip);
-			deviceTypeArray1 = GenerateModuleLinksPossible(deviceTypes);
+			deviceTypeArray1 = ToDeviceTypeArray(deviceTypes);
 			deviceTypeArray = deviceTypeArray1;
 		}
 		else

@@ -21,7 +21,7 @@ public class EipSettings : InterfaceNode
 		{
 			return;
 		}
-		ioMap.CreateSignalByHWType(ConnectionType.EthernetIP, 0);
+		ioMap.CheckFreeMask(ConnectionType.EthernetIP, 0);
 		return;
 	}
 

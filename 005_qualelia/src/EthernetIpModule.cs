@@ -41,14 +41,14 @@ public class EthernetIpModule : ModuleBase, IConfigurable, ISignalModule
             if (difference > 0)
             {
                 for (int i = 0; i < config.Groups.Count; ++i)
-                    ((SignalGroup)config.Groups[i]).RemoveSignals((SignalBase[])links[0].Analog, value, difference);
+                    ((SignalGroup)config.Groups[i]).RemoveSignalRange((SignalBase[])links[0].Analog, value, difference);
             }
             else
             {
                 address = 0;
                 if (links[0].Analog.Length > 0)
                 {
-                    AnalogSignal4 current = links[0].Analog[links[0].Analog.Length - 1];
+                    AnalogSignal4 current = (AnalogSignal4)links[0].Analog[links[0].Analog.Length - 1];
                     address = current.Address + SignalBase.Incr[(int)current.Type];
                 }
 
@@ -89,7 +89,7 @@ public class EthernetIpModule : ModuleBase, IConfigurable, ISignalModule
             if (difference > 0)
             {
                 for (int i = 0; i < config.Groups.Count; ++i)
-                    ((SignalGroup)config.Groups[i]).RemoveSignals(links[0].Digital, value, difference);
+                    ((SignalGroup)config.Groups[i]).RemoveSignalRange(links[0].Digital, value, difference);
             }
             else
             {
@@ -98,7 +98,7 @@ public class EthernetIpModule : ModuleBase, IConfigurable, ISignalModule
 
                 if (links[0].Digital.Length > 0)
                 {
-                    d = links[0].Digital[links[0].Digital.Length - 1];
+                    d = (DigitalSignal2)links[0].Digital[links[0].Digital.Length - 1];
                     address = d.Address;
                     bitnr = d.BitNr;
 
@@ -131,7 +131,7 @@ public class EthernetIpModule : ModuleBase, IConfigurable, ISignalModule
             if (val == assemblyInstance)
                 return;
             assemblyInstance = val;
-            OnConfigDataChanged();
+            OnChannelsChanged();
         }
     }
 
@@ -144,7 +144,7 @@ public class EthernetIpModule : ModuleBase, IConfigurable, ISignalModule
             if (bIncludeHeaders == value)
                 return;
             bIncludeHeaders = value;
-            OnConfigDataChanged();
+            OnChannelsChanged();
         }
     }
 
@@ -194,7 +194,7 @@ public class EthernetIpModule : ModuleBase, IConfigurable, ISignalModule
         {
             DigitalSignal2[] digs;
             DigitalSignal2 digital = null;
-            digs = links[0].Digital;
+            digs = (DigitalSignal2[])links[0].Digital;
             int index = Array.IndexOf(digs, sig);
             if (index < 0)
                 return;
@@ -220,7 +220,7 @@ public class EthernetIpModule : ModuleBase, IConfigurable, ISignalModule
             AnalogSignal4[] sigs;
             AnalogSignal4 s = null;
 
-            sigs = links[0].Analog;
+            sigs = (AnalogSignal4[])links[0].Analog;
             int index = Array.IndexOf(sigs, sig);
             if (index < 0)
                 return;
@@ -289,7 +289,7 @@ public class EthernetIpModule : ModuleBase, IConfigurable, ISignalModule
             XmlHelper.AddElement(n, "IncludeHeaders", incHeaders);
         }
         if (grouping)
-            WriteGroups(doc, export, n);
+            AppendSME(doc, export, n);
         return n;
     }
 

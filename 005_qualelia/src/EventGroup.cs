@@ -11,7 +11,7 @@ using qualelia.Logging;
 
 // structure for groups of events
 [Serializable]
-public class SignalGroup
+public partial class SignalGroup
 {
     private bool bVector;
     protected List<SignalBase> signals;

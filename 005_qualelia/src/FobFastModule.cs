@@ -82,7 +82,7 @@ public class ChannelLink : SignalLink
         get
         {
             CanGatewayModule gateway = (module as ChildModule).DeviceParent;
-            if (gateway == null || gateway.IsDisabled())
+            if (gateway == null || !gateway.Enabled)
                 return false;
             else
                 return true;
@@ -164,8 +164,8 @@ public class GenericCanModule : ModuleBase, ChildModule, IConfigurable, ISignalM
         set
         {
             value = Math.Min(512, Math.Max(value, 0));
-            ChangeNrAnalog(0, value);
-            Layout();
+            ResizeAnalogSignals(0, value);
+            UpdateSignalOffsets();
         }
     }
 
@@ -176,8 +176,8 @@ public class GenericCanModule : ModuleBase, ChildModule, IConfigurable, ISignalM
         set
         {
             value = Math.Min(512, Math.Max(value, 0));
-            ChangeNrDigital(0, value);
-            Layout();
+            ResizeDigitalSignals(0, value);
+            UpdateSignalOffsets();
         }
     }
 

@@ -46,7 +46,7 @@ public class GenTcpDevice : InterfaceNode
 
 	public List<ushort> GetPortNumbers()
 	{
-		List<ushort> result = PortListParser.ToList(base.config.FindDriverKey("GENTCPPortList_str").str);
+		List<ushort> result = PortListParser.ToPortList(base.config.FindDriverKey("GENTCPPortList_str").str);
 		return result;
 	}
 
@@ -126,6 +126,6 @@ public class GenTcpDevice : InterfaceNode
 		{
 			return;
 		}
-		ioMap.RegisterPorts(ConnectionType.GenTcp, 0);
+		ioMap.CheckFreeMask(ConnectionType.GenTcp, 0);
 	}
 }

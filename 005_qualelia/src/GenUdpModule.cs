@@ -48,7 +48,7 @@ public class GenUdpModule : ModuleBase, IConfigurable, ISignalModule
                 if (diff > 0)
                 {
                     for (int i = 0; i < config.Groups.Count; i++)
-                        ((SignalGroup)config.Groups[i]).RemoveSignals(this.links[0].Analog, value, diff);
+                        ((SignalGroup)config.Groups[i]).RemoveSignalRange(this.links[0].Analog, value, diff);
                 }
                 else
                 {
@@ -92,7 +92,7 @@ public class GenUdpModule : ModuleBase, IConfigurable, ISignalModule
                 if (diff > 0)
                 {
                     for (int i = 0; i < config.Groups.Count; i++)
-                        ((SignalGroup)config.Groups[i]).RemoveSignals(this.links[0].Digital, value, diff);
+                        ((SignalGroup)config.Groups[i]).RemoveSignalRange(this.links[0].Digital, value, diff);
                 }
                 else
                 {
@@ -320,11 +320,11 @@ public class GenUdpModule : ModuleBase, IConfigurable, ISignalModule
     internal override void SerializeSettings(bool load, SettingsSerializer calcReadWrite)
     {
         base.SerializeSettings(load, calcReadWrite);
-        calcReadWrite.hasOffsetWriteValues(load, 61, ref bSwapDigitals, bSwapDigitals);
+        calcReadWrite.Exchange(load, 61, ref bSwapDigitals, bSwapDigitals);
         string sourceAddressAsString = SourceAddressAsString;
-        calcReadWrite.hasOffsetWriteValues(load, 74, ref sourceAddressAsString, sourceAddressAsString, 100);
+        calcReadWrite.Exchange(load, 74, ref sourceAddressAsString, sourceAddressAsString, 100);
         uint portNr = this.portNr;
-        calcReadWrite.hasOffsetWriteValues(load, 73, ref portNr, portNr, 0, UInt32.MaxValue);
+        calcReadWrite.Exchange(load, 73, ref portNr, portNr, 0u, UInt32.MaxValue);
         // deal with loading
         if (load)
         {
@@ -477,7 +477,7 @@ public class GenUdpMulticastModule : GenUdpModule
     {
         base.SerializeSettings(load, calcReadWrite);
         string multicastAddressAsString = MulticastAddressAsString;
-        calcReadWrite.hasOffsetWriteValues(load, 94, ref multicastAddressAsString, multicastAddressAsString, 100);
+        calcReadWrite.Exchange(load, 94, ref multicastAddressAsString, multicastAddressAsString, 100);
         // deal with loading
         if (load)
         {

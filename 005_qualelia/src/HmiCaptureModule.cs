@@ -27,7 +27,7 @@ public class HmiCaptureModule : LinkBase
         List<DeviceType> moduleTypes = new List<DeviceType>(1);
         moduleTypes.Add(DeviceType.qualeliaCaptureHMI);
 
-        DeviceType[] availiableModules = LinkBase.GetAvailableModulesTypesInSubrange(moduleTypes);
+        DeviceType[] availiableModules = LinkBase.ToDeviceTypeArray(moduleTypes);
 
         return availiableModules;
     }

@@ -132,7 +132,7 @@ public class IlsModule : ModuleBase, IConfigurable, ISignalModule
         }
         if (mod.Digital)
         {
-            modsD = links[0].Digital;
+            modsD = (DigitalSignal2[])links[0].Digital;
             index = Array.IndexOf(modsD, mod);
             if (index < 0)
             {
@@ -155,7 +155,7 @@ public class IlsModule : ModuleBase, IConfigurable, ISignalModule
         }
         else
         {
-            modsA = links[0].Analog;
+            modsA = (AnalogSignal4[])links[0].Analog;
             index = Array.IndexOf(modsA, mod);
             if (index < 0)
             {
@@ -189,7 +189,7 @@ public class IlsModule : ModuleBase, IConfigurable, ISignalModule
         XmlHelper.AddElement(modelem, "MessageSize", MessageSize);
         if (bWithSignals)
         {
-            WriteSignals(pDoc, bStore, modelem);
+            AppendSME(pDoc, bStore, modelem);
         }
         XmlElement toReturn = modelem;
         return(toReturn);
@@ -247,14 +247,14 @@ public class IlsModule : ModuleBase, IConfigurable, ISignalModule
         set
         {
             int before = NrAnalogSignals;
-            SetSize(0, value);
+            ResizeAnalogSignals(0, value);
             if (value > before)
             {
                 if (before > 0)
                 {
                     ShiftSignalAddresses("Address", links[0].Analog[before - 1]);
                 }
-                OnModuleChanged();
+                OnChannelsChanged();
             }
         }
     }
@@ -269,14 +269,14 @@ public class IlsModule : ModuleBase, IConfigurable, ISignalModule
         set
         {
             int before = NrDigitalSignals;
-            this.SetBSize(0, value);
+            this.ResizeDigitalSignals(0, value);
             if (value > before)
             {
                 if (before > 0)
                 {
                     this.ShiftSignalAddresses("Address", links[0].Digital[before - 1]);
                 }
-                this.OnModuleChanged();
+                this.OnChannelsChanged();
             }
         }
     }

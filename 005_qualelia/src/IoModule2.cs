@@ -64,7 +64,7 @@ public class IoModule2 : AnalogModule, ISignalModule, IConfigurable
 				if (links[0].Analog.Length - value > 0)
 				{
 					for (i = 0; i < config.Groups.Count; ++i)
-						(config.Groups[i] as SignalGroup).RemoveSignals(links[0].Analog, value, links[0].Analog.Length - value);
+						(config.Groups[i] as SignalGroup).RemoveSignalRange(links[0].Analog, value, links[0].Analog.Length - value);
 				}
 				else
 				{
@@ -81,7 +81,7 @@ public class IoModule2 : AnalogModule, ISignalModule, IConfigurable
 				}
 
 				links[0].Analog = temp;
-				UpdateOffsets();
+				UpdateSignalOffsets();
 			}
 		}
 	}
@@ -104,7 +104,7 @@ public class IoModule2 : AnalogModule, ISignalModule, IConfigurable
 				{
 					// remove signals inside groups
 					for (i = 0; i < config.Groups.Count; ++i)
-						(config.Groups[i] as SignalGroup).RemoveSignals(links[0].Digital, value, links[0].Digital.Length - value);
+						(config.Groups[i] as SignalGroup).RemoveSignalRange(links[0].Digital, value, links[0].Digital.Length - value);
 				}
 				else
 				{
@@ -134,7 +134,7 @@ public class IoModule2 : AnalogModule, ISignalModule, IConfigurable
 				}
 
 				links[0].Digital = temp;
-				UpdateOffsets();
+				UpdateSignalOffsets();
 			}
 		}
 	}

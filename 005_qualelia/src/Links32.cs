@@ -25,7 +25,7 @@ public class Links32 : ModuleWithLinks
         links[0].Digital = new NamedBitSignal[32];
         for (i = 0; i < 32; i = i + 1)
         {
-            links[0].Analog[i] = new AnalogChannel2(links[0], i, 16384 + i * 4, global::qualelia.DataType.Int32);
+            links[0].Analog[i] = new AnalogChannel2(links[0], i, 16384 + i * 4, IoDataType.Int32);
             links[0].Digital[i] = new NamedBitSignal(links[0], i, 16512 + i / 32 * 4, i % 32);
         }
     }

@@ -126,16 +126,16 @@ public class MmcSm64Module : ModuleBase
         XmlHelper.AddElement(module, "NrAnalogSignals", links[0].Analog.Length);
         XmlHelper.AddElement(module, "NrDigitalSignals", links[0].Digital.Length);
         if (withLinks)
-            AddLinksXml(doc, forExport, module);
+            AppendSME(doc, forExport, module);
         return module;
     }
 
     protected override void LoadFromXml(XmlNode node, int version, bool forExport, bool withLinks)
     {
         int nrAnalog = XmlHelper.LoadElementInt(node, "NrAnalogSignals", links[0].Analog.Length);
-        SetAnalogSignalCount(0, nrAnalog);
+        ResizeAnalogSignals(0, nrAnalog);
         int nrDigital = XmlHelper.LoadElementInt(node, "NrDigitalSignals", links[0].Digital.Length);
-        SetDigitalSignalCount(0, nrDigital);
+        ResizeDigitalSignals(0, nrDigital);
         base.LoadFromXml(node, version, forExport, withLinks);
     }
 }
@@ -209,7 +209,7 @@ public class AnalogRequestSignal : ScaledSignal, IRequestSignal
     public void SetRequestSignal(MmcSignal signal)
     {
         requestSignal = signal;
-        IoDataType type = signal.type;
+        IoDataType type = signal.Type;
         Type = type;
         scaleOffset = signal.ScaleOffset;
         scaleGain = signal.ScaleGain;

@@ -25,7 +25,7 @@ public class ModuleLink3 : FobLinkItem, ComponentBase2
     {
         List<DeviceType> list = new List<DeviceType>(1);
         list.Add(DeviceType.CanGen);
-        DeviceType[] templates = LinkBase.CreateArrayWithCorrectOrder(list);
+        DeviceType[] templates = LinkBase.ToDeviceTypeArray(list);
         DeviceType[] toReturn = templates;
         return (toReturn);
     }

@@ -13,8 +13,8 @@ public class ModuleLink6 : SignalLink
 
     public override void Apply(LinkBase link, int index)
     {
-        base.ApplyWithIndex(link, index);
-        if (this.bValid)
+        base.Apply(link, index);
+        if (this.link != null)
             ((AnalogModule)module).SetModuleIndexIfUnset(index);
     }
 }

@@ -87,7 +87,7 @@ public class ModuleTerminal
                 int digitalInCount = 0;
                 foreach (SignalInfo info in descriptor.Inputs)
                 {
-                    if (info.dataType == qualelia.DataType.Bit)
+                    if (info.dataType == IoDataType.Bit)
                         digitalInCount++;
                     else
                         analogInCount++;
@@ -96,7 +96,7 @@ public class ModuleTerminal
                 int digitalOutCount = 0;
                 foreach (SignalInfo info in descriptor.Outputs)
                 {
-                    if (info.dataType == qualelia.DataType.Bit)
+                    if (info.dataType == IoDataType.Bit)
                         digitalOutCount++;
                     else
                         analogOutCount++;
@@ -116,13 +116,13 @@ public class ModuleTerminal
                 int digitalNr = Module.Links[0].Digital.Length;
                 foreach (SignalInfo info in descriptor.Inputs)
                 {
-                    if (info.dataType == qualelia.DataType.Int)
+                    if (info.dataType == IoDataType.Int)
                     {
                         TerminalRangedSignal signal = new TerminalRangedSignal(Module.Links[0], analogNr++, this);
                         signal.Name = info.Name;
                         AnalogIn[analogInCount++] = signal;
                     }
-                    else if (info.dataType == qualelia.DataType.Bit)
+                    else if (info.dataType == IoDataType.Bit)
                     {
                         TerminalSignal signal = new TerminalSignal(Module.Links[0], digitalNr++, this);
                         signal.Name = info.Name;
@@ -143,14 +143,14 @@ public class ModuleTerminal
                     int digitalOutNr = Module.Links[1].Digital.Length;
                     foreach (SignalInfo info in descriptor.Outputs)
                     {
-                        if (info.dataType == qualelia.DataType.Int)
+                        if (info.dataType == IoDataType.Int)
                         {
                             TerminalRangedSignal signal = new TerminalRangedSignal(Module.Links[1], analogOutNr++, this);
                             signal.Name = info.Name;
                             signal.direction = LinkDirection.O;
                             AnalogOut[analogOutCount++] = signal;
                         }
-                        else if (info.dataType == qualelia.DataType.Bit)
+                        else if (info.dataType == IoDataType.Bit)
                         {
                             TerminalSignal signal = new TerminalSignal(Module.Links[1], digitalOutNr++, this);
                             signal.Name = info.Name;

@@ -23,7 +23,7 @@ public class OpcAnalogSignal : ScaledSignal, ISignalCommon
 		itemID = string.Empty;
 		arrayIndex = -1;
 		itemErrorCode = 0;
-		type = qualelia.DataType.Double;
+		type = IoDataType.Double;
 	}
 
     public virtual string ItemTag

@@ -20,7 +20,7 @@ using System.ComponentModel;
             }
             set
             {
-                SetNrAnalogSolid(0, value);
+                ResizeAnalogSignals(0, value);
             }
         }
 
@@ -34,7 +34,7 @@ using System.ComponentModel;
             }
             set
             {
-                SetNrDigitalSolid(0, value);
+                ResizeDigitalSignals(0, value);
             }
         }
 

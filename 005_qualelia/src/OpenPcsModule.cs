@@ -114,7 +114,7 @@ public class OpenPcsModule2 : LinkBase
 
         List<DeviceType> types = new List<DeviceType>(1);
         types.Add(DeviceType.OpenPcs);
-        return LinkBase.FilterSupported(types);
+        return LinkBase.ToDeviceTypeArray(types);
     }
 
     public override bool IsDeletable

@@ -145,9 +145,9 @@ public class PactIoVariable : ScaledSignal, IPactItem
 	/// </summary>
 	internal override void SerializeSettings(bool IsSerialize, SignalSerializer AIBaXml)
 	{
-        AIBaXml.AddProperty(IsSerialize, 111, ref symbol, this.symbol, 1000);
-        AIBaXml.AddProperty(IsSerialize, 117, ref resource, this.resource, 1000);
-        AIBaXml.AddProperty(IsSerialize, 118, ref updateTime, this.updateTime, 1, 10000);
+        AIBaXml.Exchange(IsSerialize, 111, ref symbol, this.symbol, 1000);
+        AIBaXml.Exchange(IsSerialize, 117, ref resource, this.resource, 1000);
+        AIBaXml.Exchange(IsSerialize, 118, ref updateTime, this.updateTime, 1, 10000);
 		
 		base.SerializeSettings(IsSerialize, AIBaXml);
 	}

@@ -111,8 +111,8 @@ public class PaduInputModule : ModuleBase, IRangeModule
 	[ValueName("PaduModule.LinkProtocol")]
 	public FobLinkProtocolEnum LinkProtocol
 	{
-		get {return ((FobLinkModule)links[0])._Deleted;}
-		set {((FobLinkModule)links[0])._Deleted = value;}
+		get {return ((FobLinkModule)links[0]).LinkProtocol;}
+		set {((FobLinkModule)links[0]).LinkProtocol = value;}
 	}
 	#endregion get/set
 
@@ -156,9 +156,9 @@ public class PaduInputModule : ModuleBase, IRangeModule
 
 		// Padu16 and Padu32 start with Auto, while Padu8 and Padu8I start with Mb3.
 		if (modType == DeviceType.Padu16 || modType == DeviceType.Padu32)
-			link._Deleted = FobLinkProtocolEnum.Auto;
+			link.LinkProtocol = FobLinkProtocolEnum.Auto;
 		else
-			link._Deleted = FobLinkProtocolEnum.Mb3;
+			link.LinkProtocol = FobLinkProtocolEnum.Mb3;
 		// Set to 32 for every type, even when only 8 or 16 signals are built.
 		link.modSignals = 32;
 		link.Analog = wfs;
@@ -180,7 +180,7 @@ public class PaduInputModule : ModuleBase, IRangeModule
 		XmlHelper.AddElement(xSingle, "LinkProtocol", (int)LinkProtocol);
 
 		if (extSig)
-			this.SaveSignalNames(xmldoc, cleanUp, xSingle);
+			this.AppendSME(xmldoc, cleanUp, xSingle);
 		return xSingle;
 	}
 

@@ -16,7 +16,7 @@ public class PcLinkSet : LinkBase
 
     public override DeviceType[] GetModuleTypes(int slot)
     {
-        return GetLinkTypes();
+        return GetModuleTypes();
     }
 
     public override DeviceType[] GetModuleTypes()
@@ -28,7 +28,7 @@ public class PcLinkSet : LinkBase
         types.Add(DeviceType.PcLinkInt);
         types.Add(DeviceType.PcLinkDig512);
         types.Add(DeviceType.PcLinkSymbol);
-        return LinkBase.PutEmptyForSlot(types);
+        return LinkBase.ToDeviceTypeArray(types);
     }
 
     public override bool IsDeletable

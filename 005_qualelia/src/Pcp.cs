@@ -68,7 +68,7 @@ public class PnModuleLink : LinkBase
 
 	public override DeviceType[] GetModuleTypes(int slot)
 	{
-		return GetAllowedModules();
+		return GetModuleTypes();
 	}
 
 	public override DeviceType[] GetModuleTypes()
@@ -128,7 +128,7 @@ public class PnControllerModule : ModuleBase, ci, ISignalModule, IConfigurable
             IoDataType type = IoDataType.REAL;
             if (links[0].Analog.Length > 0)
             {
-               AnalogSignal4 last = links[0].Analog[links[0].Analog.Length - 1];
+               AnalogSignal4 last = (AnalogSignal4)links[0].Analog[links[0].Analog.Length - 1];
                address = last.Address + SignalBase.Incr[(int) last.Type];
                type = last.Type;
             }
@@ -170,7 +170,7 @@ public class PnControllerModule : ModuleBase, ci, ISignalModule, IConfigurable
             int bitNr = 0;
             if (links[0].Digital.Length > 0)
             {
-               DigitalSignal2 last = links[0].Digital[links[0].Digital.Length - 1];
+               DigitalSignal2 last = (DigitalSignal2)links[0].Digital[links[0].Digital.Length - 1];
                address = last.Address;
                bitNr = last.BitNr;
                if (bitNr == 7)
@@ -242,7 +242,7 @@ public class PnControllerModule : ModuleBase, ci, ISignalModule, IConfigurable
 
       if (signal.Digital)
       {
-         DigitalSignal2[] digital = links[0].Digital;
+         DigitalSignal2[] digital = (DigitalSignal2[])links[0].Digital;
          int index = Array.IndexOf(digital, signal);
          if (index < 0)
             return;
@@ -264,7 +264,7 @@ public class PnControllerModule : ModuleBase, ci, ISignalModule, IConfigurable
       }
       else
       {
-         AnalogSignal4[] analog = links[0].Analog;
+         AnalogSignal4[] analog = (AnalogSignal4[])links[0].Analog;
          int index = Array.IndexOf(analog, signal);
          if (index < 0)
             return;

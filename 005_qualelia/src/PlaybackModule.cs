@@ -238,7 +238,7 @@ public class PlaybackModule : ModuleBase, ISignalModule
         }
         set
         {
-            SetAnalogSignalCount(0, value, 32768);
+            ResizeAnalogSignals(0, value, 32768);
         }
     }
 
@@ -251,7 +251,7 @@ public class PlaybackModule : ModuleBase, ISignalModule
         }
         set
         {
-            SetDigitalSignalCount(0, value, 32768);
+            ResizeDigitalSignals(0, value, 32768);
         }
     }
 
@@ -310,7 +310,7 @@ public class PlaybackModule : ModuleBase, ISignalModule
         XmlHelper.AddElement(module, "FileModuleNr", fileModuleNr);
         XmlHelper.AddElement(module, "FileTimebase", fileMinTimebase);
         if (withLinks)
-            AddLinksXml(doc, forExport, module);
+            AppendSME(doc, forExport, module);
         return module;
     }
 }

@@ -21,7 +21,7 @@ public class Plc5Link : LinkBase
         }
         typeList = new List<DeviceType>(1);
         typeList.Add(DeviceType.Plc5);
-        types = LinkBase.ToTypeArray(typeList);
+        types = LinkBase.ToDeviceTypeArray(typeList);
         result = types;
         return result;
     }

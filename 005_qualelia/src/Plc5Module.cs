@@ -39,7 +39,7 @@ public partial class Plc5Module : ModuleBase, ISignalModule, IConfigurable
         }
         set
         {
-            SetAnalogSignalCount(0, value);
+            ResizeAnalogSignals(0, value);
         }
     }
 
@@ -54,7 +54,7 @@ public partial class Plc5Module : ModuleBase, ISignalModule, IConfigurable
         }
         set
         {
-            SetDigitalSignalCount(0, value);
+            ResizeDigitalSignals(0, value);
         }
     }
 
@@ -165,7 +165,7 @@ public partial class Plc5Module : ModuleBase, ISignalModule, IConfigurable
         qualelia.Utility.XmlHelper.AddElement(val, "IpAddress", ipAddress);
         if (includeSignals)
         {
-            AppendSignals(doc, full, val);
+            AppendSME(doc, full, val);
         }
         return val;
     }

@@ -31,7 +31,7 @@ public class RawEthModule : ModuleBase, IConfigurable, ISignalModule
 			if (diff > 0)
 				//delete signals
 				for (int i=0 ; i<config.Groups.Count ; i++)
-					((SignalGroup)config.Groups[i]).DeleteSignals((SignalBase[])links[0].Analog, value , diff);
+					((SignalGroup)config.Groups[i]).RemoveSignalRange((SignalBase[])links[0].Analog, value , diff);
 			else // add signals
 			{
 				offset = 0;
@@ -66,7 +66,7 @@ public class RawEthModule : ModuleBase, IConfigurable, ISignalModule
 			if (diff > 0)
 				//delete signals
 				for (int i=0 ; i<config.Groups.Count ; i++)
-					((SignalGroup)config.Groups[i]).DeleteSignals(links[0].Digital, value , diff);
+					((SignalGroup)config.Groups[i]).RemoveSignalRange(links[0].Digital, value , diff);
 			else // add signals
 			{
 				int offset=0, bit=0;
@@ -209,15 +209,15 @@ public class RawEthModule : ModuleBase, IConfigurable, ISignalModule
 	internal override void SerializeSettings(bool bLoad, SettingsSerializer docSL)
 	{
 		base.SerializeSettings(bLoad, docSL);
-		docSL.Element(bLoad, 55, ref bUseMeasurex, bUseMeasurex);
+		docSL.Exchange(bLoad, 55, ref bUseMeasurex, bUseMeasurex);
 		if (bLoad)
 		{
 			int val = links[0].Analog.Length;
-			docSL.Element(true, 4, ref val, val, 0, int.MaxValue);
+			docSL.Exchange(true, 4, ref val, val, 0, int.MaxValue);
 			NrAnalogSignals = val;
 
 			val = links[0].Digital.Length;
-			docSL.Element(true, 5, ref val, val, 0, int.MaxValue);
+			docSL.Exchange(true, 5, ref val, val, 0, int.MaxValue);
 			NrDigitalSignals = val;
 		}
 		return;
@@ -246,7 +246,7 @@ public class RawEthModule : ModuleBase, IConfigurable, ISignalModule
 		XmlHelper.AddElement(root, "UseMeasurexFloats", val);
 		
 		if (bSaveSigs)
-			XmlSetSignalSettings(doc, bStore, root);
+			AppendSME(doc, bStore, root);
 		return root;
 	}
 	

@@ -36,7 +36,7 @@ public class RawEthernetLink : LinkBase
 		{
 			modules = new List<DeviceType>(1);
 			modules.Add(DeviceType.RawEth);
-			res = ToArray(modules);
+			res = ToDeviceTypeArray(modules);
 			result = res;
 		}
 		return result;

@@ -26,7 +26,7 @@ public class RawEthernetModule : InterfaceNode
         if (licLink == null)return;
         for (int i = 0; i < 4; i++)
             if (licLink.Offset[i] != 0)
-                hw.RemoveLink(ConnectionType.RawEthernet, i);
+                hw.CheckFreeMask(ConnectionType.RawEthernet, i);
         
     }
 

@@ -19,7 +19,7 @@ public class ReflectiveMemoryModule3 : SignalModule, ISignalModule
         // The count is read from the link's array, so it reflects whatever SetAnalogCount last
         // built. Before that, it is the 64 that CreateLinks makes.
         get { return links[0].Analog.Length; }
-        set { SetAnalogCount(0, value); }
+        set { ResizeAnalogSignals(0, value); }
     }
 
     [ValueName("ReflMemModule.NrDigitalSignals")]
@@ -27,7 +27,7 @@ public class ReflectiveMemoryModule3 : SignalModule, ISignalModule
     {
         get { return links[0].Digital.Length; }
         // Link 0 is the only link. The count comes from the length of its digital array.
-        set { SetDigitalCount(0, value); }
+        set { ResizeDigitalSignals(0, value); }
     }
 
     //module columns

@@ -99,7 +99,7 @@ public class RequestInputBinding : SignalBase, IRequestSignal
 			}
 			else
 			{
-				empty = requestSignal.name;
+				empty = requestSignal.Name;
 			}
 			string cSD = empty;
 			return cSD;

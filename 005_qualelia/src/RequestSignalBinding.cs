@@ -104,7 +104,7 @@ public class RequestSignalBinding : ScaledSignal, IRequestSignal
 			}
 			else
 			{
-				empty = requestSignal.name;
+				empty = requestSignal.Name;
 			}
 			string cSD = empty;
 			return cSD;

@@ -24,7 +24,7 @@ public class S7AnalogLink : LinkBase
 		List<DeviceType> modules = new List<DeviceType>(2);
 		modules.Add(DeviceType.S7AnaTcp);
 		modules.Add(DeviceType.S7AnaPCCP);
-		return ToArray(modules);
+		return ToDeviceTypeArray(modules);
 	}
 
 	public override bool Enabled

@@ -129,7 +129,7 @@ public class S7CpuModule : IoModule, IRegistrable
         XmlHelper.AddElement(outer, "BlockConsistency", blockConsistency);
         XmlHelper.AddElement(outer, "CPUName", cpuName);
         if (bWDsOnly)
-            SaveWatchDefinitionsToXml(doc, bHeaderOnly, outer);
+            AppendSME(doc, bHeaderOnly, outer);
         return outer;
     }
     protected override void LoadFromXml(XmlNode node, int iUseChannelNumbers, bool bNoWatchDefinitions, bool bNoName)

@@ -38,14 +38,14 @@ public class S7CpuModule2 : ModuleBase, IRegistrable, ISignalModule
     public virtual int NrAnalogSignals
     {
 		get { return links[0].Analog.Length; }
-		set { SetNrAnalog(0, value); }
+		set { ResizeAnalogSignals(0, value); }
     }
 
     [ValueName("ReflMemModule.NrDigitalSignals")]
     public virtual int NrDigitalSignals
     {
 		get { return links[0].Digital.Length; }
-		set { SetNrDigital(0, value); }
+		set { ResizeDigitalSignals(0, value); }
     }
 
     [ValueName("S7AnalyzerModule.UpdateTime")]

@@ -76,7 +76,7 @@ public class S7Dig512Link : S7CpuModule, IDig512ConnectorProvider
         }
         if (bStoreComments)
         {
-            SerializeComments(xmlDoc, bStoreDefault, xmlEle);
+            AppendSME(xmlDoc, bStoreDefault, xmlEle);
         }
 
         return xmlEle;
@@ -91,7 +91,7 @@ public class S7Dig512Link : S7CpuModule, IDig512ConnectorProvider
         }
         if (bLoadComments)
         {
-            DeserializeComments(nodeHW, version, bStoreComments);
+            ReadSME(nodeHW, version, bStoreComments);
         }
     }
 }

@@ -44,7 +44,7 @@ public class ScramNetLink : LinkBase
             types = new System.Collections.Generic.List<DeviceType>(2);
             types.Add(DeviceType.ScramNet);
             types.Add(DeviceType.ScramNet_Dig512);
-            available = global::LinkBase.GetAvailableTypes(types);
+            available = LinkBase.ToDeviceTypeArray(types);
             result = available;
         }
         return result;

@@ -24,14 +24,14 @@ public class AnalogSignal : AnalogChannel2
 
 		if (!bLoad)
 			return;
-		if (!docSL.ElementVersion(106))
+		if (!docSL.Has(106))
 			return;
 
-		docSL.Element(bLoad, 104, ref this.scaleGain, this.scaleGain, -1e+35f, 1e+35f);
-		docSL.Element(bLoad, 105, ref this.scaleOffset, this.scaleOffset, -1e+35f, 1e+35f);
-		docSL.Element(bLoad, 106, ref this.offset, this.offset, 0, 1514);
+		docSL.Exchange(bLoad, 104, ref this.scaleGain, this.scaleGain, -1e+35f, 1e+35f);
+		docSL.Exchange(bLoad, 105, ref this.scaleOffset, this.scaleOffset, -1e+35f, 1e+35f);
+		docSL.Exchange(bLoad, 106, ref this.offset, this.offset, 0, 1514);
 		val = this.RawDataTypeString;
-		docSL.Element(bLoad, 107, ref val, val, 100);
+		docSL.Exchange(bLoad, 107, ref val, val, 100);
 		this.RawDataTypeString = val;
 	}
 
@@ -60,11 +60,11 @@ public class DigitalSignal4 : NamedBitSignal
 
 		if (!bLoad)
 			return;
-		if (!docSL.ElementVersion(106))
+		if (!docSL.Has(106))
 			return;
 
-		docSL.Element(bLoad, 106, ref this.offset, this.offset, 0, 1514);
-		docSL.Element(bLoad, 108, ref this.bitNr, this.bitNr, 0, 31);
+		docSL.Exchange(bLoad, 106, ref this.offset, this.offset, 0, 1514);
+		docSL.Exchange(bLoad, 108, ref this.bitNr, this.bitNr, 0, 31);
 		this.mask = 1<<this.bitNr;
 	}
 

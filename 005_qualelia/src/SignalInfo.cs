@@ -14,7 +14,7 @@ public class SignalInfo
     /// <summary>
     /// IoDataType of the bit or word, defaults to Int
     /// </summary>
-    public qualelia.DataType dataType;
+    public IoDataType dataType;
 
     /// <summary>
     /// Constructor from XmlNode
@@ -23,6 +23,6 @@ public class SignalInfo
     public SignalInfo(XmlNode fndp)
     {
         Name = XmlHelper.LoadElementString(fndp, "Name");
-        dataType = (qualelia.DataType) XmlHelper.LoadElementInt(fndp, "DataType", (int) qualelia.DataType.Int);
+        dataType = (IoDataType) XmlHelper.LoadElementInt(fndp, "DataType", (int) IoDataType.Int);
     }
 }

@@ -36,7 +36,7 @@ public partial class SignalModule2 : ModuleBase, ISignalModule
 		}
 		set
 		{
-			this.SetNrAnalogSignals(0, value);
+			this.ResizeAnalogSignals(0, value);
 		}
 	} // NrAnalogSignals
 
@@ -52,7 +52,7 @@ public partial class SignalModule2 : ModuleBase, ISignalModule
 		}
 		set
 		{
-			this.SetNrDigitalSignals(0, value);
+			this.ResizeDigitalSignals(0, value);
 		}
 	} // NrDigitalSignals
 

@@ -311,7 +311,7 @@ public class SignalSet : ModuleBase, IConfigurable
 
         if (fW)
         {
-            SaveWorkingData(doc, fP, el);
+            AppendSME(doc, fP, el);
         }
 
         return el;
@@ -343,7 +343,7 @@ public class SignalSet : ModuleBase, IConfigurable
         {
             listOfInactive.Add(i);
             int ii = i;
-            logger.AddLine(qualelia.qualeliaMessageType.Warning, Localizer.GetString("WarningInactiveDrop", ii.ToString()));
+            logger.AddMessage(qualelia.qualeliaMessageType.Warning, Localizer.GetString("WarningInactiveDrop", ii.ToString()));
         }
         return false;
     }

@@ -191,7 +191,7 @@ public partial class SignalValidator : ModuleBase, ISignalModule
         {
             // Resizing is passed to SetNumAnalogSignals with 0 and the requested count. ReadXml
             // uses this setter for older files.
-            SetNumAnalogSignals(0, value);
+            ResizeAnalogSignals(0, value);
         }
     }
 
@@ -208,7 +208,7 @@ public partial class SignalValidator : ModuleBase, ISignalModule
         set
         {
             // Passes 0 and the requested count to SetNumDigitalSignals, like the analog setter.
-            this.SetNumDigitalSignals(0, value);
+            this.ResizeDigitalSignals(0, value);
         }
     }
 
@@ -274,7 +274,7 @@ public partial class SignalValidator : ModuleBase, ISignalModule
         // Runs last, so it sees the signal arrays after they have been resized.
         if (bVerify)
         {
-            this.Verify(defaults, version, skipSignals);
+            this.ReadSME(defaults, version, skipSignals);
         }
 
     } // end method

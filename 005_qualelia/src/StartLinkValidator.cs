@@ -5,7 +5,7 @@
 using System;
 using System.Security.Permissions;
 using System.Windows.Forms;
-using qualeliaLogger;
+using qualelia.Logging;
 
 [Serializable]
 public class StartLinkValidator : InterfaceNode

@@ -62,7 +62,7 @@ public class SymbolSignal : ScaledSignal, IBindingBase
 
 	internal override void SerializeSettings(bool isLoading, SignalSerializer visitor)
 	{
-		visitor.Visit(isLoading, 12, ref symbol, symbol, 1000);
+		visitor.Exchange(isLoading, 12, ref symbol, symbol, 1000);
 		base.SerializeSettings(isLoading, visitor);
 		return;
 	}

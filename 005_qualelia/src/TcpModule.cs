@@ -348,7 +348,7 @@ public class TcpModule : ModuleBase , IConfigurable, ISignalModule
 		ebw.Exchange(bstoring, 74, ref  tmpString, tmpString, 100);
 
 		uint tmpUint = this.portNr;
-		ebw.Exchange(bstoring, 73, ref tmpUint, tmpUint, 0, uint.MaxValue);
+		ebw.Exchange(bstoring, 73, ref tmpUint, tmpUint, 0u, uint.MaxValue);
 
 		if (bstoring == false)
 		{
@@ -387,7 +387,7 @@ public class TcpModule : ModuleBase , IConfigurable, ISignalModule
 
 		if (bComplete)
 		{
-			this.AppendSignals(doc,bShowSignals,el);
+			this.AppendSME(doc,bShowSignals,el);
 		}
 
 		return el;			

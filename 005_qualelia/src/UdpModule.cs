@@ -44,7 +44,7 @@ public class UdpModule : LinkBase // start class UdpModule
         moduleTypes.Add(DeviceType.GenUdp);
         moduleTypes.Add(DeviceType.GenUdpMulti);
 
-        DeviceType[] availiableModules = LinkBase.GetAvailableModulesTypesInSubrange(moduleTypes);
+        DeviceType[] availiableModules = LinkBase.ToDeviceTypeArray(moduleTypes);
 
         return availiableModules;
     }

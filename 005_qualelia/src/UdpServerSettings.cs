@@ -27,7 +27,7 @@ public class UdpServerSettings : InterfaceNode
         IoMap map = IoConfig.SharedKeyProvider;
         if (map != null)
         {
-            map.UpdatePorts(ConnectionType.GenUdp, 0);
+            map.CheckFreeMask(ConnectionType.GenUdp, 0);
         }
     }
 

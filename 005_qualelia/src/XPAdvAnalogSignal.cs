@@ -354,7 +354,7 @@ public class XPAdvAnalogSignal : ScaledSignal, ISignal
     #region IryNet
     internal override void SerializeSettings([MarshalAs(UnmanagedType.U1)] bool bGetting, SignalSerializer writer)
     {
-        writer.SerializeVar(bGetting, 111, ref symbol, this.symbol, 1000);
+        writer.Exchange(bGetting, 111, ref symbol, this.symbol, 1000);
         /// let base save its stuff
         base.SerializeSettings(bGetting, writer);
     }

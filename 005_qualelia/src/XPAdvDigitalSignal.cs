@@ -349,7 +349,7 @@ public class XPAdvDigitalSignal : SignalBase, ISignal
     #region IryNet
     internal override void SerializeSettings([MarshalAs(UnmanagedType.U1)] bool bGetting, SignalSerializer writer)
     {
-        writer.SerializeVar(bGetting, 111, ref symbol, this.symbol, 1000);
+        writer.Exchange(bGetting, 111, ref symbol, this.symbol, 1000);
 
         /// let base save its stuff
         base.SerializeSettings(bGetting, writer);

@@ -43,7 +43,7 @@ public class XPAdvLink : LinkBase
         arrX.Add(DeviceType.XPAdv);
 
         // result
-        xReturn = LinkBase.getLocalAndMultiModuleTypes(arrX);
+        xReturn = LinkBase.ToDeviceTypeArray(arrX);
         return (xReturn);
     } // GetSupportedTypes
 

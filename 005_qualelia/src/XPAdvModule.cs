@@ -151,7 +151,7 @@ public class XPAdvModule : SignalModule2
         XmlHelper.AddElement(moduleNode, "RefreshTime", this.refreshTime);
 
         // and save it
-        if (save_links) SaveModuleLinksToXml(doc, copy, moduleNode);
+        if (save_links) AppendSME(doc, copy, moduleNode);
 		return (moduleNode);
 	} // WriteXmlWithRefresh
 
@@ -176,7 +176,7 @@ public class XPAdvModule : SignalModule2
     #region IryNet
     internal override void SerializeSettings([MarshalAs(UnmanagedType.U1)] bool bGetting, SettingsSerializer writer)
     {
-        writer.SerializeVar(bGetting, 37, ref refreshTime, refreshTime, 10000, 10000000);
+        writer.Exchange(bGetting, 37, ref refreshTime, refreshTime, 10000, 10000000);
 
         base.SerializeSettings(bGetting, writer);
     }

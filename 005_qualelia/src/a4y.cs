@@ -82,7 +82,7 @@ public class InputLinkGroup : LinkBase
 
   public override DeviceType[] GetModuleTypes(int left_bus)
   {
-    return GetAvailableModules();
+    return GetModuleTypes();
   }
 
   public override DeviceType[] GetModuleTypes()
@@ -95,7 +95,7 @@ public class InputLinkGroup : LinkBase
     descs.Add(DeviceType.RM_Dig512);
     descs.Add(DeviceType.XPAdvLite);
 
-    return UpdateDescs(descs);
+    return ToDeviceTypeArray(descs);
   }
   
   public override bool IsDeletable { get { return false; } }
@@ -112,7 +112,7 @@ public class OutputLinkGroup : LinkBase
 
   public override DeviceType[] GetModuleTypes(int left_bus)
   {
-    return GetAvailableModules();
+    return GetModuleTypes();
   }
 
   public override DeviceType[] GetModuleTypes()
@@ -123,7 +123,7 @@ public class OutputLinkGroup : LinkBase
     descs = new List<DeviceType>(3);
     descs.Add(DeviceType.RMOutput);
 
-    return UpdateDescs(descs);
+    return ToDeviceTypeArray(descs);
   }
   
   public override bool IsDeletable { get { return false; } }

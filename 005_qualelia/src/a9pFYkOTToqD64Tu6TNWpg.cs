@@ -115,7 +115,7 @@ public class PcLinkSymbolSignal : ScaledSignal, IBindingBase {
     public PcLinkSymbolSignal(SignalLink link, int signalNr) : 
             base(link, signalNr) {
         this.Symbol = string.Empty;
-        this.type = qualelia.DataType.INT;
+        this.type = IoDataType.INT;
         this.dropNr = 1;
     }
 
@@ -200,7 +200,7 @@ public class PcLinkSymbolSignal : ScaledSignal, IBindingBase {
         int iType = ((int)(this.type));
         serializer.Exchange(bRead, 102, ref iType, iType, "BOOL;INT;FLOAT;DWORD;BYTE;WORD;DINT");
         if (bRead) {
-            this.type = ((qualelia.DataType)(iType));
+            this.type = ((IoDataType)(iType));
         }
         base.SerializeSettings(bRead, serializer);
     }

@@ -22,7 +22,7 @@ public class LinkManager : InterfaceNode
 		IoMap map = IoConfig.SharedKeyProvider;
 		if ( map == null)
 			return;
-		map.AddDelPorts(ConnectionType.Pcmcia, 0 );
+		map.CheckFreeMask(ConnectionType.Pcmcia, 0 );
 
 		this.UpdateLinkModes();
 	}
@@ -83,7 +83,7 @@ public class LinkModule : LinkBase
 		for(i = 0; i < moduleLinks.Capacity; i++)
 		{
 			ModuleLinkEntry2 it = new ModuleLinkEntry2(i, LinkDirection.Primary);
-			it.Links[0].ConnectTo(this, i);
+			it.Links[0].Attach(this, i);
 			moduleLinks.Add(it.Links[0]);
 		
 		}
@@ -218,7 +218,7 @@ public class LinkModule : LinkBase
 			}
 		}
 
-		linkTypes = LinkBase.LinkTypeVectorToArray(v);
+		linkTypes = LinkBase.ToDeviceTypeArray(v);
 		linkArray = linkTypes;
 		return linkArray;
 	}

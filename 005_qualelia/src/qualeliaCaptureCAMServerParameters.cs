@@ -72,7 +72,7 @@ public class VideoServerConnection : ModuleBase
         XmlHelper.AddElement(el, "Password", Crypt.Encrypt(Password));
 
         if (bWithCurrent)
-            AddCurrent(docu, bExport, el);
+            AppendSME(docu, bExport, el);
 
         return el;
     }
@@ -117,7 +117,7 @@ public class CameraChannel : Int64Signal
         set { if (String.IsNullOrEmpty(value)) camera = ""; else camera = value; }
     }
 
-    public String VideoServer { get { return ((VideoServerConnection)linkParam).VideoServerAddress; } }
+    public String VideoServer { get { return ((VideoServerConnection)ModuleLink.module).VideoServerAddress; } }
 
     public override XmlElement CreateXmlElement(XmlDocument docu, bool bExport)
     {

@@ -1,7 +1,7 @@
 using System;
 using qualelia.Logging;
 
-internal class AcquisitionLog
+internal partial class AcquisitionLog
 {
 	private static Logger logger;
 

@@ -264,11 +264,11 @@ internal partial class S7Analyzer
 				{
 					if (j == 0)
 					{
-						name = device.GetModules()[0].Analog[i].GetSignalId().ToString();                        
+						name = device.GetModules()[0].Analog[i].Id.ToString();                        
 					}
 					else
 					{
-						name = device.GetModules()[0].Digital[i].GetSignalId().ToString();                        
+						name = device.GetModules()[0].Digital[i].Id.ToString();                        
 					}
 
 					OperandRequest operand = operands[i];
@@ -534,9 +534,9 @@ internal class RequestComparer : System.Collections.IComparer
 		RequestEntry entry2 = o2 as RequestEntry;
 		AnalogChannel2 channel1 = entry1 as AnalogChannel2;
 		AnalogChannel2 channel2 = entry2 as AnalogChannel2;
-		if (channel1.IsActive() == channel2.IsActive())
+		if (channel1.Active == channel2.Active)
 		{
-			if (channel1.IsActive())
+			if (channel1.Active)
 			{
 				Operand operand1 = entry1.Operand;
 				Operand operand2 = entry2.Operand;
@@ -567,37 +567,37 @@ internal class RequestComparer : System.Collections.IComparer
 				{
 					return bitDiff;
 				}
-				if (channel1.IsDigital() != channel2.IsDigital())
+				if (channel1.Digital != channel2.Digital)
 				{
 					int digitalOrder = 1;
-					if (!channel1.IsDigital())
+					if (!channel1.Digital)
 					{
 						digitalOrder = -digitalOrder;
 					}
 					return digitalOrder;
 				}
-				SignalId operandId1 = channel1.GetSignalId();
-				SignalId operandId2 = channel2.GetSignalId();
+				SignalId operandId1 = channel1.Id;
+				SignalId operandId2 = channel2.Id;
 				return (int)(operandId1.SignalNr - operandId2.SignalNr);
 
 			}
 
-			if (channel1.IsDigital() != channel2.IsDigital())
+			if (channel1.Digital != channel2.Digital)
 			{
 				int result = 1;
-				if (!channel1.IsDigital())
+				if (!channel1.Digital)
 				{
 					result = -result;
 				}
 				return result;
 			}
-			SignalId id1 = channel1.GetSignalId();
-			SignalId id2 = channel2.GetSignalId();
+			SignalId id1 = channel1.Id;
+			SignalId id2 = channel2.Id;
 			return (int)(id1.SignalNr - id2.SignalNr);
 
 		}
 		int order = 1;
-		if (!channel1.IsActive())
+		if (!channel1.Active)
 		{
 			order = -order;
 		}

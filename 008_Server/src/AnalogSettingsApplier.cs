@@ -25,10 +25,10 @@ internal partial class AnalogSettingsApplier
       AnalogSignal2[] signals = device.GetChannels()[0].Analog as AnalogSignal2[];
       for (int s = 0; s < signals.Length; s++)
       {
-        if (!string.IsNullOrEmpty(signals[s].GetName()))
+        if (!string.IsNullOrEmpty(signals[s].Name))
         {
           value = signals[s].GetSetting();
-          string key = device.VideoServerAddress + "\\" + signals[s].GetName();
+          string key = device.VideoServerAddress + "\\" + signals[s].Name;
           if (this.settings.TryGetValue(key, out value))
             signals[s].SetSetting(value);
         }

@@ -4,7 +4,7 @@ using qualelia.Server.Archiver;
 using System;
 using System.Runtime.InteropServices;
 
-internal class ArchiveBase
+internal partial class ArchiveBase
 {
 	public RecordingFile Target;
 

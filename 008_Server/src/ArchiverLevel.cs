@@ -304,16 +304,16 @@ internal partial class ArchiverLevel
 
         switch(archiverConfig.SubDirOrg)
         {
-            case SubDirOrg.Hour_InDay_InMonth_InYear  :
+            case SubdirectoryOrganization.Hour  :
                 timeSpec = timeTag.ToString(yearFormatSpec + "'~'MM'~'dd'~'HH");
                 break;
-            case SubDirOrg.Day_InMonth_InYear:
+            case SubdirectoryOrganization.Day:
                 timeSpec = timeTag.ToString(yearFormatSpec + "'~'MM'~'dd");
                 break;
-            case SubDirOrg.Month_InYear:
+            case SubdirectoryOrganization.Month:
                 timeSpec = timeTag.ToString(yearFormatSpec + "'~'MM");
                 break;
-            case SubDirOrg.Week_InYear:
+            case SubdirectoryOrganization.Week:
                 TimeSpan startOfDay = archiverConfig.StartOfDay;
 
                 WeekCalculator weekCalc = new WeekCalculator(archiverConfig.WeekRule, archiverConfig.FirstDayOfWeek, startOfDay);

@@ -2,6 +2,7 @@
 // stop and manual trigger of the archive levels with the acquisition.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using qualelia;
 using qualelia.Logging;
 using qualelia.Server.Archiver;
@@ -56,7 +57,15 @@ internal partial class ArchiverService
 				}
 			}
 			Levels = levels.ToArray();
+			foreach (ArchiverLevel level in Levels)
+			{
+				level.Prepare(boards, store, Configuration);
+			}
 			running = true;
+			cycleThread = new Thread(RunLevels);
+			cycleThread.Name = "Archiver";
+			cycleThread.IsBackground = true;
+			cycleThread.Start();
 		}
 		PdaServer.Instance.RaiseArchiverEvent(ArchiverEventFlag.Started, new object[] { PdaServer.Instance.MachineName });
 	}
@@ -67,9 +76,19 @@ internal partial class ArchiverService
 		lock (stateLock)
 		{
 			wasRunning = running;
+			running = false;
+		}
+		if (cycleThread != null)
+		{
+			cycleThread.Join(TimeSpan.FromSeconds(5.0));
+			cycleThread = null;
+		}
+		lock (stateLock)
+		{
 			foreach (ArchiverLevel level in Levels)
 			{
 				level.StopWriters(false, null);
+				level.Release();
 			}
 			Levels = new ArchiverLevel[0];
 			running = false;
@@ -89,14 +108,32 @@ internal partial class ArchiverService
 			{
 				throw new ArgumentOutOfRangeException("levelIndex");
 			}
-			if (start)
+			Levels[levelIndex].Trigger(start);
+		}
+	}
+
+	private Thread cycleThread;
+
+	/// <summary>Writes what the acquisition appended into the levels' files, every 100 ms.</summary>
+	private void RunLevels()
+	{
+		while (running)
+		{
+			lock (stateLock)
 			{
-				Levels[levelIndex].ResumeWriters();
+				foreach (ArchiverLevel level in Levels)
+				{
+					try
+					{
+						level.Cycle();
+					}
+					catch (Exception ex)
+					{
+						qualeliaLogger.Log(Level.Exception, ResourceText.GetFormatted2("ArchiverLevelStoppedOnError", level.Configuration.Name, ex.Message));
+					}
+				}
 			}
-			else
-			{
-				Levels[levelIndex].PauseWriters();
-			}
+			Thread.Sleep(100);
 		}
 	}
 }

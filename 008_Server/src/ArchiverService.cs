@@ -62,7 +62,7 @@ internal partial class ArchiverService
 	{
 		bool success = true;
 
-		if (ioConfig.ac() != StatusCode.Ok && !config.UseSystemTime)
+		if (ioConfig.GetTimeSyncSource() == TimeSource.None && !config.UseSystemTime)
 			messages.aa(qualeliaMessageType.Warning, ResourceText.GetString("WarningUseSystemTime"));
 
 		if (config.FileNaming == FileNamingEnum.Date ||
@@ -654,8 +654,8 @@ internal partial class ArchiverService
 	{
 		foreach (qualelia.SignalId sid in tpc.Signals)
 		{
-			AnalogChannel2 sig = ioConfig.b(sid);
-			if (sig == null || !sig.t() || sig.ModuleLink.f() != ModuleType.MODULE_ATL_TYPE)
+			AnalogChannel2 sig = ioConfig.FindSignal(sid) as AnalogChannel2;
+			if (sig == null || !sig.Active || sig.ModuleLink.module.GetModuleType() != DeviceType.TriggerMod)
 			{
 				messages.aa(qualeliaMessageType.Warning, ResourceText.GetFormatted1("TriggerPoolUnavailableSignal", sid));
 			}

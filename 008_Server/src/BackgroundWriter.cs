@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Threading;
 
-internal class BackgroundWriter : IDisposable
+internal partial class BackgroundWriter : IDisposable
 {
 	private void ReleaseAll()
 	{

@@ -136,7 +136,7 @@ partial class CpuConnection2 : IDisposable
     protected int cpuId;
     protected DateTime lastActivity;
     protected Socket socket;
-    protected CHPCiMessageDiag diagnostics;
+    protected CMmcMessageDiag diagnostics;
     protected uint sendSequence;
     protected uint recvSequence;
     protected readonly NativeBlock2 nativeBlock;
@@ -216,7 +216,7 @@ partial class CpuConnection2 : IDisposable
             
             isConnected = true;
             
-            diagnostics = new CHPCiMessageDiag();
+            diagnostics = new CMmcMessageDiag();
             sendSequence = 0;
             recvSequence = (uint)(*(int*)((byte*)MChdr + 8));
             stopPending = false;
@@ -389,7 +389,7 @@ partial class CpuConnection2 : IDisposable
             for (int i = 0; i < list.Count; i++)
             {
                 if (disableAll || list[i].GetErrorCode() != 0)
-                    (list[i] as AnalogChannel2).SetDisabled(true);
+                    (list[i] as AnalogChannel2).TempDisabled = true;
             }
         }
     }
@@ -583,8 +583,8 @@ partial class CpuConnection2 : IDisposable
         int comp = sii1.GetOrderKey().CompareTo(sii2.GetOrderKey());
         if (comp == 0)
         {
-            SignalId id2 = ((AnalogChannel2)sii2).GetSignalId();
-            SignalId id1 = ((AnalogChannel2)sii1).GetSignalId();
+            SignalId id2 = ((AnalogChannel2)sii2).Id;
+            SignalId id1 = ((AnalogChannel2)sii1).Id;
             return id1.CompareTo(id2);
         }
         return comp;

@@ -103,7 +103,7 @@ partial class AdvRequestHandler
     public ISignalObject MapSignal(IoConfig board, SignalDescriptor2 signal)
     {
         ISignalObject sobj = null;
-        BoardItem item;
+        ModuleBase item;
         ChannelInfo channel = signal.SignalType;
 
         int defVal = ChannelInfo.GetKey(channel);
@@ -140,7 +140,7 @@ partial class AdvRequestHandler
             }
 
             SdcDevice device = board.GetDevice(channel);
-            if (!device.CanMap(item.GetChannels()[0]))
+            if (!device.CanMap(item.Links[0]))
             {
                 string cpuName = device.Interface.Name;
                 if (device.IsMultiCpu())
@@ -192,7 +192,7 @@ partial class AdvRequestHandler
                     RequestSignal[] requests = badsrc.GetRequestSignals(ItemFilter.Used, false);
                     for (int i = 0; i < requests.Length; i++)
                     {
-                        if (((AnalogChannel2)requests[i]).IsActive())
+                        if (((AnalogChannel2)requests[i]).Active)
                         {
                             FindConnection(XPAdvService.GetCpuName(requests[i].GetName())).AddSignal(requests[i], false);
                             bOK = true;
@@ -202,7 +202,7 @@ partial class AdvRequestHandler
                     ResponseSignal[] responses = badsrc.GetResponseSignals(ItemFilter.Used, false);
                     for (int j = 0; j < responses.Length; j++)
                     {
-                        if (((AnalogChannel2)responses[j]).IsActive())
+                        if (((AnalogChannel2)responses[j]).Active)
                         {
                             FindConnection(XPAdvService.GetCpuName(responses[j].GetName())).AddSignal(responses[j], true);
                             bOK = true;

@@ -1,3 +1,4 @@
+using CaptureDevice = VideoServerConnection;
 using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
@@ -47,9 +48,8 @@ internal partial class CamConnection
       ProcessCameraStatus(bConfirmation, sink);
       ResetThread();
 
-      ChannelInterface channelInterface = videoServer.GetChannels()[0].GetSignal().Interface as ChannelInterface;
-      ChannelInfo channelInfo = videoServer.GetChannels()[0].GetInfo();
-      SendStreamSetup(true, (int)channelInfo.GetIndex(), channelInterface.GetAddress());
+      CameraChannel channel = (CameraChannel)videoServer.GetChannels()[0].Analog[0];
+      SendStreamSetup(true, (int)channel.Id.SignalNr, channel.Camera);
 
       // successfully connected
       return true;

@@ -1,3 +1,4 @@
+using CaptureDevice = VideoServerConnection;
 using System.Collections.Generic;
 
 internal partial class CameraConnectionRegistry
@@ -13,7 +14,7 @@ internal partial class CameraConnectionRegistry
 
   public bool HasAnalogDevices(IoConfig ioConfig)
   {
-    foreach (BoardItem modbase in ioConfig.GetModules())
+    foreach (ModuleBase modbase in ioConfig.Modules)
     {
       CaptureDevice capt = modbase as CaptureDevice;
       if (capt != null)

@@ -1,3 +1,4 @@
+using DeviceItem = ModuleBase;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -19,7 +20,7 @@ internal partial class CaptureManager
 
   public bool HasOnlineDevices(IoConfig ioConfig)
   {
-    foreach (BoardItem modbase in ioConfig.GetModules())
+    foreach (ModuleBase modbase in ioConfig.Modules)
     {
       DeviceItem capt = modbase as DeviceItem;
       if (capt != null)

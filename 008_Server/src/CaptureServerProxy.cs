@@ -87,7 +87,7 @@ public partial class CaptureServerProxy: MarshalByRefObject, qualelia.Capture.IC
 	{
 		ICaptureServer cs = m_chnsrv;
 		if (cs == null) return null;
-		TransportContext.HostInformation hostInfo = GenuineUtility.FetchHostInformationFromMbr(cs as MarshalByRefObject);
+		Belikov.GenuineChannels.Connection.TransportContext.HostInformation hostInfo = GenuineUtility.FetchHostInformationFromMbr(cs as MarshalByRefObject);
 		if (hostInfo == null) return null;
 		IPEndPoint ep = hostInfo.LocalPhysicalAddress as IPEndPoint;
 		if (ep == null) return null;

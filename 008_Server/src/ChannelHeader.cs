@@ -56,7 +56,7 @@ internal partial class ChannelHeader
 	public virtual void WriteHeader(TextStreamWriter writer)
 	{
 		writer.WriteFormatted(this.HeaderText);
-		writer.WriteFormatted("channel_offset:{0}\r\n", FileChannel.EncodeSignalId(this.FirstRecord));
+		writer.WriteFormatted("channel_offset:{0}\r\n", FileChannel.EncodeOffset(this.FirstRecord));
 		if (this.XOffset != 0f)
 		{
 			writer.WriteFormatted("xoffset:{0}\r\n", this.XOffset.ToString(RecordingFile.numberFormat));

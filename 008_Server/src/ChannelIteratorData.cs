@@ -5,14 +5,31 @@ internal class ChannelIteratorData : IChannelData
 {
 	protected IChannelIterator Channel;
 
-	public virtual string Name
+	public virtual string Id
 	{
+		get
+		{
+			return string.Empty;
+		}
 		set
 		{
 		}
 	}
 
-	public virtual int XBase => Channel.xBase;
+	public virtual int xBase
+	{
+		get
+		{
+			return Channel.xBase;
+		}
+		set
+		{
+		}
+	}
+
+	public virtual bool Digital => Channel.NativeDataType == qualelia.DataType.dtBool;
+
+	public virtual TimeRange AvailableTime => new TimeRange(TimeBounds.Start, TimeBounds.End);
 
 	public ChannelIteratorData(IChannelIterator signal)
 	{

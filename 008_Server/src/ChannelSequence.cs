@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using qualelia.Logging;
 
-internal class ChannelSequence
+internal partial class ChannelSequence
 {
     public ChannelSequence(ModbusSettings settings)
     {

@@ -300,7 +300,7 @@ internal partial class PreWelderChannel
 	public void Setup(ChainedMeasurementLine owner, RecordingFile record, ChannelList signals)
 	{
 		line = owner;
-		cursor = signals.FindChannel(configuration.Id);
+		cursor = signals.FindChannel(configuration.ML_Active);
 		reader = new SeriesBuilder(cursor);
 	}
 }
@@ -407,5 +407,256 @@ internal partial class BitResamplingIterator
 	public int CompareTo(object obj)
 	{
 		return Id.CompareTo(obj is SignalId ? (SignalId)obj : ((BitResamplingIterator)obj).Id);
+	}
+}
+
+internal partial class FtpConfigSync
+{
+	/// <summary>Fetches the DAQ server's configuration again (backup kept) for the given part.</summary>
+	public void Restart(FilterMode mode)
+	{
+		if (mode == FilterMode.NoneMode)
+		{
+			return;
+		}
+		string file = System.IO.Path.GetTempFileName();
+		DownloadIniFile(file);
+		UploadIniFile(file);
+		System.IO.File.Delete(file);
+	}
+}
+
+internal static unsafe partial class Module1
+{
+	private static System.IO.StreamWriter addressbookLog;
+
+	/// <summary>Opens the log of the addressbook generator.</summary>
+	public static void d(sbyte* logFile)
+	{
+		a2();
+		addressbookLog = new System.IO.StreamWriter(new string(logFile), true);
+	}
+
+	/// <summary>Closes the log of the addressbook generator.</summary>
+	public static void a2()
+	{
+		if (addressbookLog != null)
+		{
+			addressbookLog.Close();
+			addressbookLog = null;
+		}
+	}
+
+	/// <summary>Generates an MMC addressbook from a source file; the generator library is not here: error 2 (not found).</summary>
+	public static int bve(sbyte* source, sbyte* target)
+	{
+		if (addressbookLog != null)
+		{
+			addressbookLog.WriteLine("{0:s} addressbook generator not available for {1}", DateTime.Now, new string(source));
+		}
+		return 2;
+	}
+
+	public static int ToInt32(object value)
+	{
+		return Convert.ToInt32(value);
+	}
+
+	/// <summary>Shared memory of the PADT history (a zeroed block here).</summary>
+	public static byte* qualeliaPdaPIAlloc(uint size)
+	{
+		return (byte*)NativeMethods.Alloc((int)size);
+	}
+
+	public static void qualeliaPdaPIUnmapView(void* view)
+	{
+		NativeMethods.FreeMemory(view);
+	}
+}
+
+/// <summary>A signal of a generic TCP device: its state and last value.</summary>
+internal class Signal
+{
+	public SignalId Id;
+
+	public bool Active;
+
+	public float Value;
+}
+
+/// <summary>An interface board that takes its PCI bus and slot number from the driver's resource map.</summary>
+internal interface IAddressAssignable
+{
+	string GetDeviceKey();
+
+	void SetBusNumber(int busNumber);
+
+	void SetSlotNumber(int slotNumber);
+}
+
+/// <summary>The Windows version the driver's registry keys depend on.</summary>
+internal static class WindowsVersion
+{
+	private static Version Version => Environment.OSVersion.Version;
+
+	private static bool IsWindows => Environment.OSVersion.Platform == PlatformID.Win32NT;
+
+	public static bool IsServer2003()
+	{
+		return IsWindows && Version.Major == 5 && Version.Minor == 2;
+	}
+
+	public static bool IsVista()
+	{
+		return IsWindows && Version.Major == 6 && Version.Minor == 0;
+	}
+
+	public static bool IsWindows7()
+	{
+		return IsWindows && ((Version.Major == 6 && Version.Minor >= 1) || Version.Major > 6);
+	}
+}
+
+internal partial class HardwareAddressRegistry
+{
+	/// <summary>Event of the driver's registry key: re-reads the board states and logs a board that came or went.</summary>
+	private unsafe void OnRegistryChanged(object sender, EventArgs e)
+	{
+		using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(GetResourceKeyPath()))
+		{
+			if (key == null)
+			{
+				return;
+			}
+			bool boardOk = false;
+			if (ReadBoardStates(key, &boardOk))
+			{
+				qualelia.Logging.qualeliaLogger.Log(qualelia.Logging.Level.Info, ResourceText.GetString(boardOk ? "BoardDetected" : "BoardRemoved"));
+			}
+		}
+	}
+}
+
+/// <summary>A block of board memory read for a diagnosis session.</summary>
+public class Block
+{
+	public int Id;
+
+	private byte[] data;
+
+	public Block(int id, byte[] data)
+	{
+		Id = id;
+		this.data = data;
+	}
+
+	public byte[] GetData()
+	{
+		return data;
+	}
+
+	public byte[] GetRange(int offset, int length)
+	{
+		if (data == null || offset < 0 || offset >= data.Length)
+		{
+			return new byte[0];
+		}
+		length = Math.Min(length, data.Length - offset);
+		byte[] range = new byte[length];
+		Array.Copy(data, offset, range, 0, length);
+		return range;
+	}
+
+	public void Release()
+	{
+		data = null;
+	}
+}
+
+public partial class BlockStore
+{
+	/// <summary>Keeps a block; returns its id.</summary>
+	public int AddBlock(byte[] data)
+	{
+		using (new LockScope(blockLock))
+		{
+			Block block = new Block(++counter, data);
+			blocks.Add(block);
+			return block.Id;
+		}
+	}
+
+	private Block FindBlock(int id)
+	{
+		using (new LockScope(blockLock))
+		{
+			return blocks.Find(b => b.Id == id);
+		}
+	}
+}
+
+/// <summary>The slaves of a serial Modbus line with their registers and coils.</summary>
+internal class ChannelData2
+{
+	public readonly ChannelBuffer[] Slaves;
+
+	public ChannelData2(ChannelBuffer[] slaves)
+	{
+		Slaves = slaves;
+	}
+}
+
+internal partial class ChannelSequence
+{
+	public ChannelData2 GetData()
+	{
+		using (new LockScope(_lockObj))
+		{
+			return new ChannelData2(_slaves.ToArray());
+		}
+	}
+}
+
+partial class DeviceWorker
+{
+	/// <summary>
+	/// The polling thread of an EtherNet/IP (PCCC) device: connects to its port 44818 and registers a session
+	/// each cycle until stopped; a device that does not answer counts as a read error.
+	/// </summary>
+	private void Run()
+	{
+		HiResTimer timer = new HiResTimer();
+		while (!thread_cancelled_)
+		{
+			timer.Start();
+			try
+			{
+				using (System.Net.Sockets.TcpClient client = new System.Net.Sockets.TcpClient())
+				{
+					client.Connect(device_.GetAddress(), 44818);
+					byte[] register = new byte[28];
+					register[0] = 0x65;
+					register[2] = 4;
+					register[24] = 1;
+					System.Net.Sockets.NetworkStream stream = client.GetStream();
+					stream.Write(register, 0, register.Length);
+					byte[] reply = new byte[28];
+					if (stream.Read(reply, 0, reply.Length) < 24 || BitConverter.ToUInt32(reply, 8) != 0)
+					{
+						read_errors++;
+					}
+				}
+			}
+			catch (Exception)
+			{
+				read_errors++;
+			}
+			timer.Stop();
+			cycle_ms = (float)timer.ElapsedTimeSpan.TotalMilliseconds;
+			cycle_ms_avg = cycle_ms_avg == 0f ? cycle_ms : (cycle_ms_avg * 9f + cycle_ms) / 10f;
+			cycle_ms_min = cycle_ms_min == 0f ? cycle_ms : Math.Min(cycle_ms_min, cycle_ms);
+			cycle_ms_max = Math.Max(cycle_ms_max, cycle_ms);
+			pause_.WaitOne(1000);
+		}
 	}
 }

@@ -79,7 +79,7 @@ class ConnectionManager
         {
             foreach (DeviceWorker _worker_local in _devices)
             {
-                if (((BoardItem)_worker_local.Device).GetModuleId() == _id_param)
+                if (((ModuleBase)_worker_local.Device).ModuleNr == _id_param)
                 {
                     return _worker_local.GetSignals(_tolerance_param);
                 }

@@ -195,16 +195,16 @@ internal partial class FileChannel : IDeviceSession
         return true;
     }
 
-    public static void AppendDescription(StringBuilder text, AnalogChannel2 channel)
+    public static void AppendDescription(StringBuilder text, SignalBase channel)
     {
-        text.AppendFormat("name:{0}\r\n", channel.GetName());
-        if(channel.IsDigital())
+        text.AppendFormat("name:{0}\r\n", channel.Name);
+        if(channel.Digital)
         {
             text.Append("digchannel:\r\n");
         }
         else
         {
-            text.AppendFormat("unit:{0}\r\n", channel.GetUnit());
+            text.AppendFormat("unit:{0}\r\n", channel.Unit);
         }
         if(channel.Comment1.Length > 0)
         {
@@ -231,7 +231,7 @@ internal partial class FileChannel : IDeviceSession
         {
             text.AppendFormat("$PDA_symbol:{0}\r\n", variable.GetSymbol());
         }
-        ExpressionChannel expression = channel as ExpressionChannel;
+        ExpressionChannel expression = (object)channel as ExpressionChannel;
         if(expression != null)
         {
             text.AppendFormat("$PDA_expression:{0}\r\n", expression.GetExpression());
@@ -246,17 +246,17 @@ internal partial class FileChannel : IDeviceSession
         {
             float frequency = filter.GetFilterFrequency();
             text.AppendFormat("$PDA_filter:{0} Hz\r\n", frequency.ToString(RecordingFile.numberFormat));
-            if(channel.ModuleLink.GetModuleType() == ModuleType.Icp)
+            if(channel.ModuleLink.module.GetModuleType() == DeviceType.Padu8ICP)
             {
                 float gain = filter.GetGain();
                 text.AppendFormat("$PDA_gain:{0} dB\r\n", gain.ToString(RecordingFile.numberFormat));
                 text.AppendFormat("$PDA_Sensitivity:{0}\r\n", filter.GetSensitivity());
             }
         }
-        AnalogSignal2 camera = channel as AnalogSignal2;
+        CameraChannel camera = (object)channel as CameraChannel;
         if(camera != null)
         {
-            text.AppendFormat("$PDA_Camera:{0}\r\n", camera.GetCamera());
+            text.AppendFormat("$PDA_Camera:{0}\r\n", camera.Camera);
         }
     }
 
@@ -315,7 +315,7 @@ internal partial class FileChannel : IDeviceSession
 ///////////////////////////////////////////////////////////////////////////
 // Text value that is written into the file header
 
-internal class TextValue
+internal partial class TextValue
 {
     protected string labelText;
     protected string valueText;
@@ -506,7 +506,7 @@ internal partial class RecordingFile : IDisposable
     protected ArchiverLevel fileNamer;
     protected IRecordIndex catalogStore;
     protected List<ITransportControl> channels;
-    protected List<BoardItem> sources;
+    protected List<ModuleBase> sources;
     protected List<ChannelWriter2> modules;
     protected ITransportControl activeChannel;
     protected int frameCount;
@@ -688,12 +688,12 @@ internal partial class RecordingFile : IDisposable
         return channel;
     }
 
-    public FileChannel AddSignalChannel(ArchiverSignal signal, AnalogChannel2 analog, IChannelIterator reader)
+    public FileChannel AddSignalChannel(ArchiverSignal signal, SignalBase analog, IChannelIterator reader)
     {
         frameLength = Math.Min(frameLength, reader.xBase);
         FileChannel channel = new FileChannel(signal, analog, reader, this);
         channels.Add(channel);
-        BoardItem board = analog.ModuleLink.GetBoard();
+        ModuleBase board = analog.ModuleLink.module;
         if(!sources.Contains(board))
         {
             sources.Add(board);
@@ -863,7 +863,7 @@ internal partial class RecordingFile : IDisposable
             IDeviceSession session = channel as IDeviceSession;
             if(session != null)
             {
-                session.Open();
+                session.Close();
             }
         }
         isPaused = true;
@@ -876,7 +876,7 @@ internal partial class RecordingFile : IDisposable
             IDeviceSession session = channel as IDeviceSession;
             if(session != null)
             {
-                session.Close();
+                session.Open();
             }
         }
         isPaused = false;

@@ -125,7 +125,7 @@ partial class DeviceWorker
     {
         if (main_thread_ != null)
         {
-            AppLog.LogInfo("Cleaning up connection with device {0} : {1}", device_.GetAddress(), ((BoardItem)device_).GetModule());
+            AppLog.LogInfo("Cleaning up connection with device {0} : {1}", device_.GetAddress(), ((ModuleBase)device_).ModuleNr);
 
             thread_cancelled_ = true;
 
@@ -210,7 +210,7 @@ partial class DeviceWorker
     {
         StringBuilder _text = new StringBuilder();
         _text.Append("Printout of data requests\r\n********************************************\r\n");
-        _text.AppendFormat("IP Address = {0}\tModule = {1}\tentries = {2}\r\n", device_.GetAddress(), ((BoardItem)device_).GetModule(), requests_.Length);
+        _text.AppendFormat("IP Address = {0}\tModule = {1}\tentries = {2}\r\n", device_.GetAddress(), ((ModuleBase)device_).ModuleNr, requests_.Length);
 
         object[] _params = new object[5];
 

@@ -4,11 +4,9 @@ using System.Runtime.Remoting.Lifetime;
 using System.Threading;
 using Belikov.GenuineChannels.Security;
 using qualelia;
-using qualelia.Data;
 using qualelia.Driver;
 using qualelia.Logging;
 using qualelia.Server;
-using qualelia.Server.Diagnose;
 
 public partial class DiagnoseProvider : MarshalByRefObject, IDiagnoseProvider3, IDisposable
 {
@@ -32,7 +30,7 @@ public partial class DiagnoseProvider : MarshalByRefObject, IDiagnoseProvider3, 
 
 	protected object syncRoot;
 
-	protected bjl diagnoseSource;
+	protected object diagnoseSource;
 
 	protected BlockStore ioSession;
 

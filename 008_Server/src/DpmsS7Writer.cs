@@ -42,14 +42,14 @@ internal partial class DpmsS7Writer : IDisposable
 		he* entry = (he*)((byte*)request + 12);
 		int digitalCount = 0;
 		int analogCount = 0;
-		int first = ((BoardItem)applicationData).x() == ModuleType.type8 ? 1 : 0;
+		int first = ((ModuleBase)applicationData).x() == ModuleType.type8 ? 1 : 0;
 		List<AnalogChannel2> requested = new List<AnalogChannel2>();
 		for (int i = first; i < 2; i++)
 		{
 			AnalogChannel2[] channels;
 			if (i == 0)
 			{
-				channels = ((BoardItem)applicationData).t()[0].Digital;
+				channels = ((ModuleBase)applicationData).t()[0].Digital;
 			}
 			else
 			{

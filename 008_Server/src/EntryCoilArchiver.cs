@@ -171,7 +171,7 @@ internal partial class EntryCoilArchiver : ArchiverLevel, IRecordIndex
     {
         if (calibrator == null)
         {
-            MLConfiguration config = levelConfig;
+            MLConfiguration config = (MLConfiguration)levelConfig;
             IChannelIterator coil = channels.Find(config.CoilId);
             IChannelIterator output = channels.Find(config.L_Out);
             calibrator = new SignalPairBuilder(output, coil, Gain);

@@ -19,9 +19,20 @@ internal partial class ExpressionChannelData : IChannelData
 		NumberFormat.NumberGroupSeparator = string.Empty;
 	}
 
-	public virtual string Name
+	public virtual string Id
 	{
 		get { return ChannelName; }
+		set { }
+	}
+
+	public virtual bool Digital
+	{
+		get { return false; }
+	}
+
+	public virtual int xBase
+	{
+		get { return Iterator.xBase; }
 		set { }
 	}
 
@@ -35,7 +46,7 @@ internal partial class ExpressionChannelData : IChannelData
 		get { return false; }
 	}
 
-	public virtual TimeRange Range
+	public virtual TimeRange AvailableTime
 	{
 		get { return new TimeRange(TimeBounds.MinValue, TimeBounds.MaxValue); }
 	}

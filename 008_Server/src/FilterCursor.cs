@@ -138,6 +138,27 @@ internal abstract partial class FilterCursor : IChannelIterator
 		return source;
 	}
 
+	public abstract void Next();
+
+	public abstract void GotoX(long x);
+
+	public abstract void NextX(long x);
+
+	public virtual long EndX
+	{
+		get { return TimeBounds.End; }
+	}
+
+	public virtual TimeRange TimeRange
+	{
+		get { return new TimeRange(TimeBounds.Start, TimeBounds.End); }
+	}
+
+	public virtual DataType NativeDataType
+	{
+		get { return DataType.qualeliaFloat; }
+	}
+
 	protected IChannelIterator source;
 
 	protected int timebase;

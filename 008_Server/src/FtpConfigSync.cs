@@ -4,7 +4,7 @@ using qualelia.Logging;
 using qualelia.Utility;
 
 
-	class FtpConfigSync
+	partial class FtpConfigSync
 	{
 		#region c-tors, d-tors
 		public FtpConfigSync(DaqServerConfig cfg)

@@ -69,7 +69,7 @@ internal partial class HardwareAddressRegistry
   {
     if (HardwareAddressRegistry.addressMap == null)
       HardwareAddressRegistry.LoadAddressMap();
-    using (List<InterfaceEntry>.Enumerator enumerator = container.Interfaces.GetEnumerator())
+    using (List<InterfaceNode>.Enumerator enumerator = container.Interfaces.GetEnumerator())
     {
       if (!enumerator.MoveNext())
         return;

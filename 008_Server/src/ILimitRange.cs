@@ -8,4 +8,6 @@ internal interface ILimitRange
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	bool IsWithinLimits();
+
+	float CurrentSample { get; }
 }

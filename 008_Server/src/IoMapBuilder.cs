@@ -15,7 +15,7 @@ internal class IoMapBuilder
 
 	public void BuildSignals(IoConfig container)
 	{
-		foreach (BoardItem current in (List<BoardItem>)container.GetItems())
+		foreach (ModuleBase current in (List<ModuleBase>)container.GetItems())
 		{
 			if (!current.IsEnabled() || !current.IsUsed())
 			{
@@ -78,7 +78,7 @@ internal class IoMapBuilder
 		IPointOperation.Resolution = context.GetResolution();
 	}
 
-	private void AddExpressionSignals(BoardItem pro, [MarshalAs(UnmanagedType.U1)] bool isDigitisedData)
+	private void AddExpressionSignals(ModuleBase pro, [MarshalAs(UnmanagedType.U1)] bool isDigitisedData)
 	{
 		object obj = pro.GetSignals(ItemFilter.Active, false);
 		AnalogSignal[] array = obj as AnalogSignal[];

@@ -49,7 +49,7 @@ internal partial class NetworkWatchdog
 			newConfig.ActiveNode = true;
 		}
 		TcpWatchdogSettings current = config;
-		if (current == null || !current.a(newConfig))
+		if (current == null || !current.IsEqualTo(newConfig))
 		{
 			StopWatchdog();
 			config = newConfig;

@@ -6,7 +6,6 @@ using OPC;
 using OPC.Common;
 using qualelia;
 using qualelia.Logging;
-using qualelia.Server.Diagnose;
 
 internal partial class OpcDiagnoseProvider : MarshalByRefObject, IOPCDiagnoseProvider2, IDisposable
 {

@@ -1,7 +1,7 @@
 // Starts the acquisition server: creates PdaServer, initializes it, publishes it on the remoting transport of
 // this machine and answers the network discovery; on stop (Enter, end of input, Ctrl+C or end of process)
 // it calls Shutdown.
-//   mono qualelia.Server.exe [/port:N] [/start] [/ioconfig:file.io] [/datastoreconfig:file.ds] [/qdrsim:N]
+//   mono qualelia.Server.exe [/port:N] [/discoveryport:N] [/start] [/ioconfig:file.io] [/datastoreconfig:file.ds] [/qdrsim:N]
 // Settings (qualelia.Server.exe.config, appSettings): ServerPort, BindAddress, DiscoveryGroupAddress, DiscoveryPort,
 // DataPath, BoardInputFile, LogFile.
 using System;
@@ -38,7 +38,7 @@ internal static class Program
 
 		PdaServer server = PdaServer.Instance;
 		server.Initialize();
-		server.ParseCommandLine(Array.FindAll(args, a => !a.ToLower().StartsWith("/port:")));
+		server.ParseCommandLine(Array.FindAll(args, a => !a.ToLower().StartsWith("/port:") && !a.ToLower().StartsWith("/discoveryport:")));
 
 		int port = Setting("ServerPort", server.ServerConfiguration.ServerPortNr);
 		foreach (string arg in args)
@@ -51,6 +51,13 @@ internal static class Program
 		IPAddress bindAddress = Setting("BindAddress", IPAddress.Loopback);
 		IPAddress discoveryAddress = qualelia.Utility.PdaMulticastGroupSettings.GroupAddress;
 		int discoveryPort = qualelia.Utility.PdaMulticastGroupSettings.ServerPort;
+		foreach (string arg in args)
+		{
+			if (arg.ToLower().StartsWith("/discoveryport:"))
+			{
+				discoveryPort = int.Parse(arg.Substring(15));
+			}
+		}
 
 		server.Publish(port, bindAddress, discoveryAddress, discoveryPort);
 		Console.WriteLine("qualelia server listening on tcp://{0}:{1}/{2} (discovery {3}:{4}); press Enter to stop", bindAddress, port, PdaServer.ObjectUri, discoveryAddress, discoveryPort);

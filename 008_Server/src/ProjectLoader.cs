@@ -189,11 +189,11 @@ internal partial class ProjectLoader
 
   private void RemoveXPactBoards(IoConfig container)
   {
-    for (int index = ((List<BoardItem>) container.GetBoards()).Count - 1; index >= 0; --index)
+    for (int index = ((List<ModuleBase>) container.Modules).Count - 1; index >= 0; --index)
     {
-      BoardItem board = ((List<BoardItem>) container.GetBoards())[index];
-      if (board.GetModuleType() == ModuleType.XPactBoard || board.GetModuleType() == ModuleType.XPactNetwork)
-        container.RemoveBoard(board);
+      ModuleBase board = ((List<ModuleBase>) container.Modules)[index];
+      if (board.GetModuleType() == DeviceType.XPact || board.GetModuleType() == DeviceType.XPactRfm)
+        container.Modules.Remove(board);
     }
   }
 
@@ -202,7 +202,7 @@ internal partial class ProjectLoader
     for (int index = 0; index < entries.Count; ++index)
     {
       BoardHolder holder = entries[index].GetBoard() as BoardHolder;
-      if (((BoardItem) holder).GetChannelCount() != 0 && (!skipMemory || ((BoardItem) holder).GetModuleType() != ModuleType.XPactMemory))
+      if (((ModuleBase) holder).GetChannelCount() != 0 && (!skipMemory || ((ModuleBase) holder).GetModuleType() != DeviceType.XPactData))
       {
         BoardInstance instance = holder.GetInstance();
         if (instance != null && instance.Board.Configuration == configuration)

@@ -29,14 +29,14 @@ internal partial class ScanScheduler
 
         /// <summary>
         /// ToArray with a type throws if a list holds an element of another type. The owner must
-        /// also be a BoardItem, or reading the rate fails.
+        /// also be a ModuleBase, or reading the rate fails.
         /// </summary>
         public ReadGroup(ReadOwner owner, ArrayList expressionList, ArrayList tagList)
         {
             this.owner = owner;
             this.expressions = (ExpressionChannel[])expressionList.ToArray(typeof(ExpressionChannel));
             this.tags = (AnalogChannel2[])tagList.ToArray(typeof(AnalogChannel2));
-            this.rate = (owner as BoardItem).GetRate();
+            this.rate = (owner as ModuleBase).GetRate();
         }
     }
 }

@@ -1,4 +1,4 @@
-internal class SequenceRequest
+internal partial class SequenceRequest
 {
   protected byte[] payload;
   protected LogHandler callback;

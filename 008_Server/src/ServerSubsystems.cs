@@ -262,6 +262,13 @@ public class DeviceProbe : DeviceSubsystem
 public class IoRequest
 {
 	public object Settings;
+
+	/// <summary>Folder of the MMC addressbooks (local or \\server\share) and its account.</summary>
+	public string AddressbookPath = string.Empty;
+
+	public string AddressbookUserName = string.Empty;
+
+	public string AddressbookPassword = string.Empty;
 }
 
 internal class IoRequestHandler
@@ -282,7 +289,7 @@ internal class IoRequestHandler
 }
 
 /// <summary>The technostring interfaces of the IO configuration and their diagnosis.</summary>
-internal class TechnoManager
+internal partial class TechnoManager
 {
 	private CGlobalTechnostringConfig config;
 	private readonly Dictionary<int, CTechnostringInterfaceConfig> diagnoses = new Dictionary<int, CTechnostringInterfaceConfig>();

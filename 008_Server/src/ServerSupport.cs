@@ -21,22 +21,27 @@ internal sealed class LockScope : IDisposable
 		if (wait)
 		{
 			Monitor.Enter(lockObject);
-			HasLock = true;
+			locked = true;
 		}
 		else
 		{
-			HasLock = Monitor.TryEnter(lockObject);
+			locked = Monitor.TryEnter(lockObject);
 		}
 		this.lockObject = lockObject;
 	}
 
-	public bool HasLock { get; private set; }
+	private bool locked;
+
+	public bool HasLock()
+	{
+		return locked;
+	}
 
 	public void Dispose()
 	{
-		if (HasLock)
+		if (locked)
 		{
-			HasLock = false;
+			locked = false;
 			Monitor.Exit(lockObject);
 		}
 	}
@@ -46,9 +51,19 @@ internal sealed class LockScope : IDisposable
 	{
 		Dispose();
 	}
+
+	/// <summary>Takes the lock again after <see cref="c"/>.</summary>
+	public void d()
+	{
+		if (!locked)
+		{
+			Monitor.Enter(lockObject);
+			locked = true;
+		}
+	}
 }
 
-/// <summary>Folders of the server: the program folder and its data folder (appSetting "DataPath").</summary>
+/// <summary>Folders of the server: the program folder and its data folder (appSetting "DataPath", else the environment variable QUALELIA_DATA_PATH).</summary>
 internal static class AppPaths
 {
 	private static string Normalize(string relative)
@@ -66,6 +81,10 @@ internal static class AppPaths
 		get
 		{
 			string path = ConfigurationManager.AppSettings["DataPath"];
+			if (string.IsNullOrEmpty(path))
+			{
+				path = Environment.GetEnvironmentVariable("QUALELIA_DATA_PATH");
+			}
 			if (string.IsNullOrEmpty(path))
 			{
 				path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "qualeliaPDA");
@@ -206,7 +225,7 @@ internal partial class TimeBounds
 
 /// <summary>An acquisition cancelled by an error; when restartable the run is started again after a delay.</summary>
 [Serializable]
-internal class CancelledException : ServerException
+internal partial class CancelledException : ServerException
 {
 	public bool Restartable;
 
@@ -231,6 +250,12 @@ internal interface IMessageSink
 	bool SupportsProfibusValidation();
 
 	ContinueModeEnum ValidateProfibus(IProfibusInfoProvider provider);
+
+	/// <summary>True when the failing part may be disabled and the start go on.</summary>
+	bool CanDisable();
+
+	/// <summary>Disables the failing part, reporting why.</summary>
+	void DisableWithMessage(string message);
 }
 
 /// <summary>Shows a step of a long operation in the progress of the sink while it lasts.</summary>
@@ -319,6 +344,20 @@ internal abstract class ValidationLogBase : IMessageSink
 		AddMessage(type, message, -1, false);
 	}
 
+	/// <summary>Parts disabled during the start, with the reason.</summary>
+	public System.Collections.Generic.List<string> DisabledParts = new System.Collections.Generic.List<string>();
+
+	public virtual bool CanDisable()
+	{
+		return true;
+	}
+
+	public virtual void DisableWithMessage(string message)
+	{
+		DisabledParts.Add(message);
+		AddMessage(qualeliaMessageType.Warning, message);
+	}
+
 	public virtual bool SupportsProfibusValidation()
 	{
 		return m_oCallback is IProfibusValidateCallback;
@@ -379,4 +418,31 @@ internal interface ISignalLog
 	void LogError(string format, object arg0);
 
 	void LogError(string format);
+}
+
+/// <summary>A stopwatch for cycle times.</summary>
+internal class HiResTimer
+{
+	private readonly System.Diagnostics.Stopwatch watch = new System.Diagnostics.Stopwatch();
+
+	public void Start()
+	{
+		watch.Reset();
+		watch.Start();
+	}
+
+	public void Stop()
+	{
+		watch.Stop();
+	}
+
+	public TimeSpan ElapsedTimeSpan
+	{
+		get { return watch.Elapsed; }
+	}
+
+	public long ElapsedMicroseconds
+	{
+		get { return watch.Elapsed.Ticks / 10; }
+	}
 }

@@ -81,16 +81,16 @@ internal partial class VideoTriggerChannel : ITransportControl
 		header.Append("$PDA_Typ:video\r\n");
 
 		SignalId cameraId = new SignalId((int)configuration.Id.ModuleNr, Configuration.CameraIndex, false);
-		AnalogSignal2 camera = boards.FindSignal(cameraId) as AnalogSignal2;
+		CameraChannel camera = boards.FindSignal(cameraId) as CameraChannel;
 		CameraCursor = camera != null ? channels.FindChannel(cameraId) : null;
 		if (CameraCursor == null)
 			throw new Exception("Invalid camera synchronization signal for " + Configuration.Name);
 
-		header.AppendFormat("$PDA_Camera:{0}\r\n", camera.GetCameraName());
-		float timeBase = camera.GetTimeBase() / 1e7f;
+		header.AppendFormat("$PDA_Camera:{0}\r\n", camera.Camera);
+		float timeBase = camera.Timebase / 1e7f;
 		header.AppendFormat("$PDA_Tbase:{0}\r\n", timeBase.ToString(RecordingFile.numberFormat));
 		CameraHeader = header.ToString();
-		CameraCode = camera.GetCameraCode();
+		CameraCode = camera.Camera;
 
 		IChannelIterator startCursor = channels.FindChannel(Configuration.StartTrigger.TriggerSignal);
 		if (startCursor == null)

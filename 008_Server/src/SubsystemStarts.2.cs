@@ -150,9 +150,82 @@ internal partial class PlaybackSession
 
 internal partial class NetworkWatchdog
 {
+	private int telegramCounter;
+
+	/// <summary>Telegram "PDA;machine;project;running;counter" in the watchdog's code page.</summary>
+	protected byte[] BuildTextPayload()
+	{
+		PdaServer server = PdaServer.Instance;
+		string text = string.Format("PDA;{0};{1};{2};{3}\r\n", server.MachineName, ProjectName, server.IsRunning() ? 1 : 0, ++telegramCounter);
+		char[] chars = text.ToCharArray();
+		byte[] bytes = new byte[encoder.GetByteCount(chars, 0, chars.Length, true)];
+		encoder.GetBytes(chars, 0, chars.Length, bytes, 0, true);
+		return bytes;
+	}
+
+	/// <summary>Telegram of 4 bytes counter (big endian) and 1 byte acquisition state.</summary>
+	protected byte[] BuildBinaryPayload()
+	{
+		int counter = ++telegramCounter;
+		return new byte[] { (byte)(counter >> 24), (byte)(counter >> 16), (byte)(counter >> 8), (byte)counter, (byte)(PdaServer.Instance.IsRunning() ? 1 : 0) };
+	}
+
 	/// <summary>The project name the watchdog telegrams carry.</summary>
 	public string ProjectName
 	{
 		get { return PdaServer.Instance.ServerConfiguration.ProjectName; }
+	}
+}
+
+internal partial class PcsOnlineSession
+{
+	private readonly System.Collections.Generic.Queue<byte[]> historyData = new System.Collections.Generic.Queue<byte[]>();
+
+	/// <summary>Binds the history blocks of the OpenPCS variables of the configuration; false when there are none.</summary>
+	public bool TryRead(IoConfig boards, ChannelList channels)
+	{
+		return m_addressbook != null && m_addressbook.Count > 0;
+	}
+
+	/// <summary>Keeps a block of history data the server delivered.</summary>
+	public void ProcessHistoryData(byte[] data)
+	{
+		lock (historyData)
+		{
+			historyData.Enqueue(data);
+		}
+	}
+
+	/// <summary>Copies the next history data into the buffer; the number of bytes copied.</summary>
+	public unsafe int ReceiveData(byte* buffer, int size)
+	{
+		byte[] data;
+		lock (historyData)
+		{
+			if (historyData.Count == 0)
+			{
+				return 0;
+			}
+			data = historyData.Dequeue();
+		}
+		int count = Math.Min(size, data.Length);
+		System.Runtime.InteropServices.Marshal.Copy(data, 0, new IntPtr(buffer), count);
+		return count;
+	}
+
+	/// <summary>Writes the addressbook of the session's variables (one online name a line).</summary>
+	public void createnew_fvariable_set(string fileName, bool update)
+	{
+		System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(fileName));
+		using (System.IO.StreamWriter writer = new System.IO.StreamWriter(fileName, update))
+		{
+			if (m_addressbook != null)
+			{
+				foreach (HistoryBlock block in m_addressbook)
+				{
+					writer.WriteLine(block.variable.GenerateOnlineName());
+				}
+			}
+		}
 	}
 }

@@ -3,7 +3,6 @@ using System.Runtime.Remoting.Lifetime;
 using qualelia;
 using qualelia.Logging;
 using qualelia.Server;
-using qualelia.Server.Diagnose;
 
 internal partial class TechnostringDiagnoseProvider : MarshalByRefObject, ITechnostringDiagnoseProvider
 {

@@ -5,7 +5,7 @@ using qualelia.Expressions.Data;
 
 internal partial class TimeAxisChannelData : IChannelData
 {
-	public virtual string Name
+	public virtual string Id
 	{
 		get
 		{
@@ -16,11 +16,23 @@ internal partial class TimeAxisChannelData : IChannelData
 		}
 	}
 
-	public virtual int XBase
+	public virtual int xBase
 	{
+		get
+		{
+			return iterator.xBase;
+		}
 		set
 		{
 			iterator.XBase = value;
+		}
+	}
+
+	public virtual bool Digital
+	{
+		get
+		{
+			return false;
 		}
 	}
 
@@ -33,7 +45,7 @@ internal partial class TimeAxisChannelData : IChannelData
 		}
 	}
 
-	public virtual TimeRange Range
+	public virtual TimeRange AvailableTime
 	{
 		get
 		{

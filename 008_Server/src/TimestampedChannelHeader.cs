@@ -11,7 +11,7 @@ internal class TimestampedChannelHeader : ChannelHeader
 	{
 		writer.WriteFormatted(this.HeaderText);
 		writer.WriteFormatted("$QDR_channel_start:{0}\r\n", this.StartTime.ToString("dd.MM.yyyy HH:mm:ss.fff"));
-		writer.WriteFormatted("channel_offset:{0}\r\n", FileChannel.EncodeSignalId(this.FirstRecord));
+		writer.WriteFormatted("channel_offset:{0}\r\n", FileChannel.EncodeOffset(this.FirstRecord));
 		if (this.XOffset != 0f)
 		{
 			writer.WriteFormatted("xoffset:{0}\r\n", this.XOffset.ToString(RecordingFile.numberFormat));

@@ -1,7 +1,7 @@
 using qualelia.Server.Archiver;
 using System;
 
-internal class TimestampedSample
+internal partial class TimestampedSample
 {
 	protected DateTime StampTime;
 

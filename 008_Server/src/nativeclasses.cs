@@ -6,7 +6,7 @@ using System.Data;
 
 using qualelia.IoConfiguration;
 
-internal class DeviceRecord
+internal partial class DeviceRecord
 {
     public int Index;
     private ProjectConfiguration configuration;

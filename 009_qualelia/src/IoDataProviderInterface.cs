@@ -110,7 +110,20 @@ namespace qualelia
     dtInt = dtInt32,
     dtUint = dtUInt32,
     LONGINT = dtInt64,
-    dtMoms = dtSCount8 + 1
+    dtMoms = dtSCount8 + 1,
+    BOOLEAN = dtBool,
+    BOOL = dtBool,
+    INT16 = dtInt16,
+    FLOAT = dtFloat,
+    UINT32 = dtUInt32,
+    UINT16 = dtUInt16,
+    INT32 = dtInt32,
+    UINT8 = dtByte,
+    SINT8 = dtMoms + 1,
+    BIT1,
+    BYTE,
+    CHAR,
+    STRING
   }
 
   [Serializable]

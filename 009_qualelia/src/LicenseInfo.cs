@@ -24,11 +24,6 @@ namespace qualelia
 		public DateTime ConnectTime;
 	}
 
-	/// <summary>State of an HPCi request shown by the validate dialog.</summary>
-	[Serializable]
-	public class CHPCiRequestInfo
-	{
-	}
 
 	/// <summary>State of the Profinet validation shown by the validate dialog.</summary>
 	[Serializable]

@@ -1136,6 +1136,7 @@ namespace qualelia.View.velveNor {
             backBrush = null;
         }
 
+#if false // older second copy of PrintSettings.cs (2 colours, unused): the view prints with PrintSettings.cs
         internal class PrintSettings : PrintColorSettings {
             private const string section = "Printing";
 
@@ -1179,6 +1180,7 @@ namespace qualelia.View.velveNor {
                 xmlOut.WriteEndElement();
             }
         }
+#endif
         #endregion
 
         #region Order changed

@@ -61,7 +61,8 @@ namespace qualelia.View.velveNor
         public void GetChannels(XmlNode parentNode, List<string> channels)
         {
             foreach (XmlNode node in parentNode.SelectNodes("descendant::ChannelId"))
-                channels.Add(node.InnerText);
+                if (node.InnerText.Length > 0)
+                    channels.Add(node.InnerText);
         }
 
         public IViewPreferences GetPreferences()

@@ -28,17 +28,17 @@ namespace qualelia.View.velveNor
             picker.Format = DateTimePickerFormat.Custom;
             picker.CustomFormat = "dd/MM/yyyy HH:mm:ss";
             picker.ShowUpDown = true;
-            picker.Bounds = new Rectangle(0, 0, 140, 20);
+            picker.Bounds = new Rectangle(0, 0, 160, 20);
             picker.KeyDown += delegate(object s, KeyEventArgs e) { if (e.KeyCode == Keys.Enter) OnValueUpdated(); };
 
             btnGo = new Button();
             btnGo.Text = ">";
-            btnGo.Bounds = new Rectangle(141, 0, 20, 20);
+            btnGo.Bounds = new Rectangle(161, 0, 20, 20);
             btnGo.Click += delegate { OnValueUpdated(); };
 
             btnDrop = new Button();
             btnDrop.Text = "v";
-            btnDrop.Bounds = new Rectangle(162, 0, 20, 20);
+            btnDrop.Bounds = new Rectangle(182, 0, 20, 20);
             btnDrop.Click += new EventHandler(btnDrop_Click);
 
             timeLine = new TimeLine();
@@ -60,7 +60,7 @@ namespace qualelia.View.velveNor
             Controls.Add(picker);
             Controls.Add(btnGo);
             Controls.Add(btnDrop);
-            Size = new Size(183, 20);
+            Size = new Size(203, 20);
         }
 
         private DateTime ClampToPicker(DateTime dt)

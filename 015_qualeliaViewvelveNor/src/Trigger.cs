@@ -88,14 +88,15 @@ namespace qualelia.View.velveNor
     }
 
     /// <summary>
-    /// Watches its signal and reports the times at which it crossed the level on the set flank.
-    /// The signal is sampled at every time step of the view.
+    /// Watches its signal and reports the times of the samples at which it crossed the level on the
+    /// set flank, reading all samples since the previous time step.
     /// </summary>
     internal class Trigger : TwoPassProvidable
     {
         private TriggerSettings settings;
         private IChannelInfo info;
         private double prevValue;
+        private long prevTime;
 
         public Trigger()
         {
@@ -118,17 +119,24 @@ namespace qualelia.View.velveNor
             if (info == null || !info.Valid || info.Data == null)
                 return fired;
 
-            double value = info.Data.GetValue(timeRef);
-            if (double.IsNaN(value))
-                return fired;
-            if (!double.IsNaN(prevValue))
+            if (double.IsNaN(prevValue) || timeRef < prevTime)
+                prevValue = info.Data.GetValue(timeRef);
+            else
             {
-                bool up = prevValue < settings.Level && value >= settings.Level;
-                bool down = prevValue > settings.Level && value <= settings.Level;
-                if ((up && (settings.Flank & Flank.Up) != 0) || (down && (settings.Flank & Flank.Down) != 0))
-                    fired.Add(new DateTime(timeRef));
+                TimeRange range = new TimeRange(prevTime + 1, timeRef);
+                IChannelDataIterator it = info.Data.Read(ref range);
+                for (; !it.IsEob(); it.Next())
+                {
+                    double value = it.CurrentValue;
+                    bool up = prevValue < settings.Level && value >= settings.Level;
+                    bool down = prevValue > settings.Level && value <= settings.Level;
+                    if ((up && (settings.Flank & Flank.Up) != 0) || (down && (settings.Flank & Flank.Down) != 0))
+                        fired.Add(new DateTime(it.CurrentX));
+                    if (!double.IsNaN(value))
+                        prevValue = value;
+                }
             }
-            prevValue = value;
+            prevTime = timeRef;
             return fired;
         }
 

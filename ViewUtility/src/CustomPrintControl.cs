@@ -89,5 +89,22 @@ namespace qualelia.View.Utility
         {
             get { return printParent != null && printParent.Printing; }
         }
+
+        /// <summary>
+        /// While printing, the control's rectangle in the coordinates of the printing parent (all
+        /// children paint on its one print Graphics); otherwise the usual client rectangle.
+        /// </summary>
+        public new Rectangle ClientRectangle
+        {
+            get
+            {
+                Rectangle rc = base.ClientRectangle;
+                if (!Printing)
+                    return rc;
+                for (Control c = this; c != null && c != printParent; c = c.Parent)
+                    rc.Offset(c.Left, c.Top);
+                return rc;
+            }
+        }
     }
 }

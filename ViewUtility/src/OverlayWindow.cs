@@ -45,9 +45,8 @@ namespace qualelia.Utility
 
         internal void ApplyVisible()
         {
-            bool v = shown && manager.Visible;
-            if (base.Visible != v)
-                base.Visible = v;
+            // set always: the getter reads false while the host is hidden
+            base.Visible = shown && manager.Visible;
         }
 
         protected override void OnPaint(PaintEventArgs e)

@@ -27,7 +27,7 @@ namespace Dundas.Gauges.WinControl
             Printing = new GaugePrinting(this);
             Size = new Size(300, 300);
             refreshTimer.Interval = 33;
-            refreshTimer.Tick += (s, e) => { if (dirty) { dirty = false; Invalidate(); } };
+            refreshTimer.Tick += (s, e) => { if (dirty) { dirty = false; lastInvalidate = DateTime.UtcNow; Invalidate(); } else refreshTimer.Stop(); };
         }
 
         private ValueCollection values;
@@ -71,9 +71,19 @@ namespace Dundas.Gauges.WinControl
             foreach (LinearGauge g in LinearGauges) foreach (LinearPointer p in g.Pointers) yield return p;
         }
 
+        private DateTime lastInvalidate = DateTime.MinValue;
+
+        /// <summary>Repaints after a change at most RefreshRate times a second (later changes wait for the timer).</summary>
         internal void OnElementChanged()
         {
             if (!IsHandleCreated) return;
+            if ((DateTime.UtcNow - lastInvalidate).TotalMilliseconds >= refreshTimer.Interval)
+            {
+                lastInvalidate = DateTime.UtcNow;
+                dirty = false;
+                Invalidate();
+                return;
+            }
             dirty = true;
             if (!refreshTimer.Enabled) refreshTimer.Start();
         }

@@ -54,6 +54,8 @@ namespace Dundas.Gauges.WinControl
 
         public void Load(Stream stream)
         {
+            // a stream just written by Save is read from its start
+            if (stream.CanSeek && stream.Position == stream.Length) stream.Position = 0;
             XmlDocument doc = new XmlDocument();
             doc.Load(stream);
             Load(doc.DocumentElement);

@@ -1,9 +1,7 @@
 // Stand-in for the contract of the video capture server (qualeliaCapture), a separate product that is not here.
-// It holds only what the acquisition server calls: the capture server interface, its error callback and the
-// discovery defaults (the group address comes from the appSetting "CaptureDiscoveryAddress", default this machine).
+// It holds only what the acquisition server calls: the capture server interface and its error callback
+// (the defaults, qualelia.Capture.CaptureServerDefaults, live in qualelia.IoConfiguration).
 using System;
-using System.Configuration;
-using System.Net;
 using System.Runtime.Remoting;
 
 namespace qualelia.Capture
@@ -45,27 +43,4 @@ namespace qualelia.Capture
 		}
 	}
 
-	/// <summary>Discovery settings of capture servers.</summary>
-	public static class CaptureServerDefaults
-	{
-		public static readonly Guid ServerGuid = new Guid("0C2D7A4E-5B1F-4E7A-9C3D-2B8E6F1A4D90");
-
-		public static IPAddress GroupAddress
-		{
-			get
-			{
-				string text = ConfigurationManager.AppSettings["CaptureDiscoveryAddress"];
-				return string.IsNullOrEmpty(text) ? IPAddress.Loopback : IPAddress.Parse(text);
-			}
-		}
-
-		public static int GroupServerPort
-		{
-			get
-			{
-				string text = ConfigurationManager.AppSettings["CaptureDiscoveryPort"];
-				return string.IsNullOrEmpty(text) ? 12801 : int.Parse(text);
-			}
-		}
-	}
 }

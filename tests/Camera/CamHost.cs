@@ -103,7 +103,29 @@ namespace qualelia.Tests.Camera
                     foreach (var s in l) if (s.Key <= ts) v = s.Value;
                 return v;
             }
-            public IChannelDataIterator Read(ref TimeRange range) { throw new NotSupportedException(); }
+            public IChannelDataIterator Read(ref TimeRange range)
+            {
+                var list = new List<KeyValuePair<long, float>>();
+                SortedList<long, float> l;
+                if (host.Signals.TryGetValue(id, out l))
+                    foreach (var s in l) if (s.Key >= range.Begin && s.Key <= range.End) list.Add(s);
+                return new Iterator(list);
+            }
+        }
+
+        class Iterator : IChannelDataIterator
+        {
+            readonly List<KeyValuePair<long, float>> list; int pos;
+            public Iterator(List<KeyValuePair<long, float>> list) { this.list = list; }
+            public int Timebase { get { return 10000; } }
+            public long CurrentX { get { return list[pos].Key; } }
+            public float CurrentValue { get { return list[pos].Value; } }
+            public bool CurrentBool { get { return list[pos].Value != 0; } }
+            public void GotoX(long x) { }
+            public void NextX(long x) { }
+            public void Next() { pos++; }
+            public void NextPoint() { pos++; }
+            public bool IsEob() { return pos >= list.Count; }
         }
 
         class Tree : IChannelTree

@@ -2,138 +2,190 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using qualelia.Client.View;
-using qualelia.View.Utility;
 using qualelia.View.velveNor;
 using Xunit;
 
 namespace qualelia.Tests.Camera
 {
+    // The camera view's jobs driven through its own handlers (toolbar, drop, context menu, pages).
     public class CameraJobTests
     {
         static object Call(object o, string name, params object[] args)
         {
-            MethodInfo m = o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
-            return m.Invoke(o, args);
+            return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
         }
         static T Field<T>(object o, string name)
         {
             return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
-        static IView NewView(CamHost host)
+        static CamView NewView(CamHost host, params string[] cameras)
         {
-            IViewPlugin plugin = new CamViewPlugin("PLR");
-            IView view = ((IViewPlugin2)plugin).CreateView("CamView", host);
-            view.MainControl.Size = new Size(640, 480);
+            CamView view = (CamView)new CamViewPlugin("PLR").CreateView("CamView", host);
+            view.Size = new Size(640, 480);
+            foreach (string c in cameras)
+                view.AddChannel(c);
             return view;
         }
 
+        static List<CamControl> Cams(CamView view) { return Field<List<CamControl>>(view, "cams"); }
+
         [Fact]
-        public void Scratch()
+        public void DroppedCamerasBecomeTilesSideBySide()
+        {
+            CamHost host = new CamHost();
+            host.AddCamera("cam1", 1);
+            host.AddCamera("cam2", 1);
+            CamView view = NewView(host);
+            DragEventArgs e = new DragEventArgs(new DataObject(new ChannelDragObject(new[] { "cam1", "cam2", "nocam" })), 0, 5, 5, DragDropEffects.Copy, DragDropEffects.Copy);
+            AATreeControl tree = Field<AATreeControl>(view, "aaTree");
+
+            Call(view, "aaTree_DragEnter", tree, e);
+            Call(view, "aaTree_DragDrop", tree, e);
+
+            List<CamControl> cams = Cams(view);
+            Assert.Equal(2, cams.Count);
+            Assert.Equal(new List<Control> { cams[0], cams[1] }, tree.OrderedControls);
+            Assert.True(cams[1].Parent.Left > cams[0].Parent.Right - 1);
+        }
+
+        [Fact]
+        public void RecordedPlaybackStartsInSyncJumpsAndSteps()
         {
             CamHost host = new CamHost();
             host.AddCamera("cam1", 5);
             host.AddCamera("cam2", 5);
-            host.Signals["sig"] = new SortedList<long, float> { { 0, 3.5f } };
-            IView view = NewView(host);
-            Form f = new Form();
-            f.Size = new Size(700, 560);
-            view.MainControl.Dock = DockStyle.Fill;
-            f.Controls.Add(view.MainControl);
-            f.Show();
-            Application.DoEvents();
+            CamView view = NewView(host, "cam1", "cam2");
+            Field<AATreeControl>(view, "aaTree").ForcedSelectAll = true;
+            Call(view, "aaTree_SelectionChanged", null, EventArgs.Empty);
+            List<CamControl> cams = Cams(view);
 
-            // drag and drop of two cameras
-            DataObject data = new DataObject(new qualelia.Client.View.ChannelDragObject(new[] { "cam1", "cam2" }));
-            AATreeControl tree = Field<AATreeControl>(view, "aaTree");
-            DragEventArgs de = new DragEventArgs(data, 0, 10, 10, DragDropEffects.Copy, DragDropEffects.Copy);
-            Call(view, "aaTree_DragEnter", tree, de);
-            Call(view, "aaTree_DragDrop", tree, de);
-            List<CamControl> cams = Field<List<CamControl>>(view, "cams");
-            Console.WriteLine("cams " + cams.Count + " states " + cams[0].State + "," + cams[1].State);
-
-            // selection
-            tree.ForcedSelectAll = true;
-            Call(view, "aaTree_SelectionChanged", tree, EventArgs.Empty);
-            Console.WriteLine("selected " + Field<List<CamControl>>(view, "selectedCams").Count);
-
-            // offline, speed, prev/next, jump
             Call(view, "BtnOffline_Click", null, EventArgs.Empty);
-            Console.WriteLine("offline " + cams[0].State + " t=" + cams[0].CurrentTime.ToString("HH:mm:ss.fff") + " speed " + cams[0].ReplaySpeed);
-            cams[0].PrevImage();
-            Console.WriteLine("prev t=" + cams[0].CurrentTime.ToString("HH:mm:ss.fff"));
-            cams[0].NextImage();
-            Console.WriteLine("next t=" + cams[0].CurrentTime.ToString("HH:mm:ss.fff"));
-            DateTime jump = DateTime.Now.AddSeconds(-4);
-            Call(view, "SelectionJump", jump);
-            Console.WriteLine("jump to " + jump.ToString("HH:mm:ss.fff") + " -> " + cams[0].CurrentTime.ToString("HH:mm:ss.fff") + " speed " + cams[0].ReplaySpeed);
+            Assert.All(cams, c => Assert.Equal(CamControl.CamState.Replay, c.State));
+            Assert.All(cams, c => Assert.Equal(0, c.ReplaySpeed));
+
+            DateTime last = cams[1].CurrentTime;
+            Call(view, "SelectionJump", last.AddSeconds(-2.5));
+            Assert.Equal(last.AddSeconds(-3), cams[1].CurrentTime);
+            cams[1].NextImage();
+            Assert.Equal(last.AddSeconds(-2), cams[1].CurrentTime);
+
             Call(view, "BtnLive_Click", null, EventArgs.Empty);
-            Console.WriteLine("live " + cams[0].State);
+            Assert.All(cams, c => Assert.Equal(CamControl.CamState.Live, c.State));
+        }
 
-            // timeline docked
-            Call(view, "OnLineDockChanged", null, EventArgs.Empty);
-            LineData ld = cams[0].VideoSegments;
-            Console.WriteLine("segments " + ld.TotalRange.Begin.ToString("HH:mm:ss") + ".." + ld.TotalRange.End.ToString("HH:mm:ss") + " line visible " + Field<TimeLine>(view, "timeLine").Visible);
+        [Fact]
+        public void TimelineShowsTheRecordedSpan()
+        {
+            CamHost host = new CamHost();
+            host.AddCamera("cam1", 4);
+            CamView view = NewView(host, "cam1");
+            CamControl cc = Cams(view)[0];
+            LineData line = cc.VideoSegments;
+            Assert.Equal(cc.CurrentTime, line.TotalRange.End);
+            Assert.Equal(cc.CurrentTime.AddSeconds(-3), line.TotalRange.Begin);
+        }
 
-            // info and keyframes
-            ToolStripMenuItem item = new ToolStripMenuItem() { Tag = CamViewSettings.KEYALL };
-            Call(view, "ContextMenuClick", item, EventArgs.Empty);
-            Console.WriteLine("keyframes " + cams[0].KeyFramesOnly);
+        [Fact]
+        public void KeyFrameOptionOfTheContextMenuReachesAllCameras()
+        {
+            CamHost host = new CamHost();
+            host.AddCamera("cam1", 1);
+            host.AddCamera("cam2", 1);
+            CamView view = NewView(host, "cam1", "cam2");
+            Call(view, "ContextMenuClick", new ToolStripMenuItem() { Tag = CamViewSettings.KEYALL }, EventArgs.Empty);
+            Assert.All(Cams(view), c => Assert.True(c.KeyFramesOnly));
+        }
 
-            // overlay
-            cams[0].SetOverlay("sig", new Point(20, 30));
-            view.AdvanceTime(10, false);
-            Console.WriteLine("overlay inside " + cams[0].InsideOverlay(new Point(22, 32))); using (Bitmap sc = new Bitmap(f.Width, f.Height)) { f.DrawToBitmap(sc, new Rectangle(0, 0, f.Width, f.Height)); sc.Save("/tmp/camscreen.png"); }
+        [Fact]
+        public void VideoExportWritesAnAviOfTheRange()
+        {
+            CamHost host = new CamHost();
+            host.AddCamera("cam1", 3);
+            CamView view = NewView(host, "cam1");
+            ExportForm dlg = new ExportForm(Cams(view)[0].SourceAddress, Cams(view)[0].SourceName);
+            Cams(view)[0].ExportToVideo(host.Root, "clip.avi", dlg.StartTime.ToFileTime(), DateTime.Now.ToFileTime());
+            byte[] head = new byte[12];
+            using (FileStream fs = File.OpenRead(Path.Combine(host.Root, "clip.avi")))
+                fs.Read(head, 0, 12);
+            Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(head, 0, 4));
+            Assert.Equal("AVI ", System.Text.Encoding.ASCII.GetString(head, 8, 4));
+        }
 
-            // AVI
-            string avi = Path.Combine(host.Root, "clip.avi");
-            cams[0].ExportToVideo(host.Root, "clip.avi", DateTime.Now.AddMinutes(-1).ToFileTime(), DateTime.Now.ToFileTime());
-            Console.WriteLine("avi " + new FileInfo(avi).Length);
+        [Fact]
+        public void TextOverlayShowsTheSignalValue()
+        {
+            CamHost host = new CamHost();
+            host.AddCamera("cam1", 1);
+            host.Signals["sig"] = new SortedList<long, float> { { 0, 1f }, { 100, 3.5f } };
+            CamView view = NewView(host, "cam1");
+            CamControl cc = Cams(view)[0];
+            cc.SetOverlay("sig", new Point(40, 50));
+            view.AdvanceTime(200, false);
+            Assert.True(cc.InsideOverlay(new Point(42, 52)));
+            Assert.Contains(cc.Controls[0].Controls.Cast<Control>(), c => c.Text == "3.5 bar");
+        }
 
-            // export form
-            ExportForm ef = new ExportForm(cams[0].SourceAddress, cams[0].SourceName);
-            ef.Show();
-            Application.DoEvents();
-            Console.WriteLine("exportform " + ef.StartTime + " .. " + ef.StopTime);
-            ef.Close();
-
-            // print
+        [Fact]
+        public void PrintDrawsTheCameraPictures()
+        {
+            CamHost host = new CamHost();
+            host.AddCamera("cam1", 1);
+            CamView view = NewView(host, "cam1");
             using (Bitmap b = new Bitmap(640, 480))
             using (Graphics g = Graphics.FromImage(b))
             {
-                ((IPrintable)view).Print(g, new Rectangle(0, 0, 640, 480));
-                Console.WriteLine("print pixel " + b.GetPixel(160, 240) + b.GetPixel(100, 100)); b.Save("/tmp/camprint.png");
+                view.Print(g, new Rectangle(0, 0, 640, 480));
+                Assert.Equal(Color.FromArgb(0, 100, 200).ToArgb(), b.GetPixel(320, 300).ToArgb());
             }
+        }
 
-            // overlay dialog
-            var fo = new qualelia.View.velveNor.Dialogs.FormOverlay(host);
-            fo.Show(); Application.DoEvents(); Console.WriteLine("formoverlay " + fo.ClientSize); fo.Close();
-
-            // properties pages
-            CamViewSettings s = new CamViewSettings();
-            ControlGeneral cg = new ControlGeneral(s, true, false);
-            cg.LoadProperties(); cg.SaveProperties();
-            ScenarioSettings ss = new ScenarioSettings();
-            ss.Layouts.Add(ControlLayout.Presets[3]);
-            ControlLayout cl = new ControlLayout(ss, 1.3f); cl.LoadProperties();
-            ControlRules cr = new ControlRules(host, ss); cr.LoadProperties();
-            GenericViewProperties props = new GenericViewProperties();
-            props.AddNode("a", null, cg, null);
-            Form pf = new Form(); pf.Controls.Add(cg); pf.Controls.Add(cl); pf.Controls.Add(cr); pf.Show(); Application.DoEvents(); pf.Close();
-            FormLayout fl = new FormLayout(ControlLayout.Presets[3], new List<string>(), ControlLayout.Presets, 1.3f, new LayoutPaintArgs() { Font = SystemFonts.DefaultFont, ForePen = Pens.Black, SidePen = Pens.Gray, BackBrush = Brushes.White, ForeBrush = Brushes.Black }, new LayoutPaintArgs() { Font = SystemFonts.DefaultFont, ForePen = Pens.Black, SidePen = Pens.Gray, BackBrush = Brushes.White, ForeBrush = Brushes.Black });
-            fl.Show(); Application.DoEvents(); Console.WriteLine("formlayout leaves " + fl.SelectedLayout.LeafCount); fl.Close();
+        [Fact]
+        public void DialogsOpenFromTheirResources()
+        {
+            CamHost host = new CamHost();
+            ScenarioSettings s = new ScenarioSettings();
+            s.Layouts.Add(ControlLayout.Presets[3]);
             ScenarioLog log = new ScenarioLog();
-            ControlRules logView = new ControlRules(host, ss, log.Entries);
-            Form lf = new Form(); lf.Controls.Add(logView); lf.Show(); Application.DoEvents(); lf.Close();
+            log.Log(new LogEntry(new Rule(), DateTime.Now, Color.White, "fired"));
+            log.Flush();
+            using (Form f = new Form())
+            {
+                f.Controls.Add(new ControlGeneral(new CamViewSettings(), false, true));
+                f.Controls.Add(new ControlRules(host, s));
+                f.Controls.Add(new ControlRules(host, s, log.Entries));
+                f.Controls.Add(new ControlLayout(s, 1.3f));
+                f.Show();
+                Application.DoEvents();
+            }
+            using (var overlay = new qualelia.View.velveNor.Dialogs.FormOverlay(host))
+                Assert.Equal(new Size(310, 232), overlay.ClientSize);
+            LayoutPaintArgs a = new LayoutPaintArgs() { Font = SystemFonts.DefaultFont, ForePen = Pens.Black, SidePen = Pens.Gray, BackBrush = Brushes.White, ForeBrush = Brushes.Black };
+            using (FormLayout fl = new FormLayout(ControlLayout.Presets[3], new List<string>(), ControlLayout.Presets, 1.3f, a, a))
+                Assert.Equal(4, fl.SelectedLayout.LeafCount);
+        }
 
-            // save/load
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
-            using (var w = new System.Xml.XmlTextWriter(new StringWriter(sb))) { w.WriteStartElement("V"); view.SaveToXml(w); w.WriteEndElement(); }
-            Console.WriteLine(sb.ToString());
-            f.Close();
+        [Fact]
+        public void DefaultsPageWritesTheRegistryDefaults()
+        {
+            CamViewSettings old = new CamViewSettings();
+            try
+            {
+                CamViewSettings s = old.Clone();
+                s.lineDocked = !old.lineDocked;
+                ControlGeneral page = new ControlGeneral(s, true, false);
+                page.LoadProperties();
+                page.SaveProperties();
+                Assert.Equal(!old.lineDocked, new CamViewSettings().lineDocked);
+            }
+            finally
+            {
+                old.SaveToRegistry();
+            }
         }
     }
 }

@@ -32,6 +32,11 @@ namespace qualelia.Tests.Camera
             return (List<CamControl>)typeof(CamView).GetField("cams", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
         }
 
+        static ScenarioPlayer Player(IView view)
+        {
+            return (ScenarioPlayer)typeof(CamView).GetField("scenario", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+        }
+
         static string Save(IView view)
         {
             StringBuilder sb = new StringBuilder();
@@ -80,6 +85,13 @@ namespace qualelia.Tests.Camera
             IView view = CreateView(host);
             view.AddChannel("cam1");
             view.AddChannel("cam2");
+            ScenarioSettings s = new ScenarioSettings();
+            s.Layouts.Add(new Layout("grid", ControlLayout.Presets[3].Root));
+            RuleSettings rs = new RuleSettings(new TriggerSettings() { Id = "sig", Flank = Flank.Down, Level = 2 });
+            rs.Layout = "grid";
+            rs.Commands.Add(new CommandSettings() { CamId = "cam2", KeyFrameOnly = true });
+            s.Rules.Add(rs);
+            Player(view).ApplySettings(s);
             string xml = Save(view);
 
             IView view2 = CreateView(host);
@@ -89,6 +101,7 @@ namespace qualelia.Tests.Camera
             view2.GetChannels(channels);
             Assert.Equal(new[] { "cam1", "cam2" }, channels);
             Assert.Equal(xml, Save(view2));
+            Assert.Contains("<Rule>", xml);
         }
 
         [Fact]
@@ -97,7 +110,7 @@ namespace qualelia.Tests.Camera
             CamHost host = new CamHost();
             host.AddCamera("cam1", 1);
             host.AddCamera("cam2", 1);
-            host.Signals["sig"] = new SortedList<long, float> { { 100, 0f }, { 300, 1f } };
+            host.Signals["sig"] = new SortedList<long, float> { { 100, 0f }, { 300, 1f }, { 350, 0f } };
             IView view = CreateView(host);
 
             // a scenario: two tiles, a rule "sig rising over 0.5" showing cam1 and cam2 live
@@ -111,11 +124,11 @@ namespace qualelia.Tests.Camera
             rs.Commands.Add(new CommandSettings() { CamId = "cam1" });
             rs.Commands.Add(new CommandSettings() { CamId = "cam2" });
             s.Rules.Add(rs);
-            ScenarioPlayer player = (ScenarioPlayer)typeof(CamView).GetField("scenario", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+            ScenarioPlayer player = Player(view);
             player.ApplySettings(s);
 
             view.AdvanceTime(200, false); // below the level
-            view.AdvanceTime(400, false); // crossed: the rule fires, the view prepares its cameras
+            view.AdvanceTime(400, false); // a pulse at 300: the rule fires, the view prepares its cameras
             view.AdvanceTime(500, false);
             DateTime until = DateTime.Now.AddSeconds(3);
             while (Cams(view).Count < 2 && DateTime.Now < until)
@@ -128,7 +141,7 @@ namespace qualelia.Tests.Camera
             view.GetChannels(channels);
             Assert.Equal(new[] { "cam1", "cam2" }, channels);
             player.Logger.Flush();
-            Assert.Contains(player.Logger.Entries, e => e.Message == qualelia.View.velveNor.Properties.Resources.RuleFired && e.Stamp == new DateTime(400));
+            Assert.Contains(player.Logger.Entries, e => e.Message == qualelia.View.velveNor.Properties.Resources.RuleFired && e.Stamp == new DateTime(300));
             Assert.Contains(player.Logger.Entries, e => e.Message == qualelia.View.velveNor.Properties.Resources.RuleActivated);
         }
 

@@ -38,8 +38,12 @@ internal interface IRegistrable
 {
 }
 
+/// <summary>a signal computed from an expression (virtual module)</summary>
 public interface IExpressionSignal
 {
+    string Info { get; set; }
+
+    string GetExpression();
 }
 
 internal interface IChannel
@@ -121,4 +125,9 @@ public interface ISDCInterfaceLink
     string OwnName { get; }
     string PartnerName { get; }
     string SoftwareVersion { get; }
+}
+
+/// <summary>a PROFINET/Simotion controller module</summary>
+internal interface ci
+{
 }

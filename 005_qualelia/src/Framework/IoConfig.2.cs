@@ -212,6 +212,8 @@ public partial class IoConfig
         if (!moduleClasses.TryGetValue(type, out className))
             throw new ConfigException("ErrUnknownModuleType", type.ToString());
         Type t = typeof(IoConfig).Assembly.GetType(className);
+        if (t == null)
+            throw new ConfigException("ErrUnknownModuleType", type.ToString());
         if (t.GetConstructor(new Type[] { typeof(IoConfig), typeof(DeviceType) }) != null)
             return (ModuleBase)Activator.CreateInstance(t, this, type);
         return (ModuleBase)Activator.CreateInstance(t, this);
@@ -261,11 +263,10 @@ public partial class IoConfig
         modules.Remove(module);
     }
 
-    /// <summary>signal by id text or, failing that, by name</summary>
-    public SignalBase Find(string text)
+    /// <summary>the driver key of the given name</summary>
+    public SettingEntry Find(string name)
     {
-        SignalBase s = GetSignalByName(text);
-        return s ?? FindSignalInModules(text);
+        return FindDriverKey(name);
     }
 
     // XML ------------------------------------------------------------------

@@ -84,7 +84,7 @@ public unsafe partial class IoMap
     }
 
     /// <summary>locks a UDP source/port for one reader; returns its connection index or -1</summary>
-    public int LockUdpConnection(uint sourceAddr, int portNr, uint multicastAddr, uint[] localIps)
+    public int LockUdpConnection(uint sourceAddr, uint portNr, uint multicastAddr, System.Collections.Generic.List<uint> localIps)
     {
         string k = sourceAddr.ToString("X8") + ":" + portNr.ToString() + ":" + multicastAddr.ToString("X8");
         lock (udpLocks)
@@ -103,6 +103,11 @@ public unsafe partial class IoMap
     public bool CheckFreeMask(ConnectionType type, int index)
     {
         return IsPortAvailable(type, index);
+    }
+
+    public bool b(ConnectionType type, int index)
+    {
+        return CheckFreeMask(type, index);
     }
 
     public byte* GetStatusBuffer(int board)
@@ -223,10 +228,32 @@ public class TocSettings
 
 namespace qualelia.Capture
 {
-    /// <summary>default ports of the capture servers</summary>
+    /// <summary>defaults of the capture servers: ports, service id and discovery address
+    /// (appSettings "CaptureDiscoveryAddress"/"CaptureDiscoveryPort"; default this machine)</summary>
     public static class CaptureServerDefaults
     {
         public const int PortNr = 9119;
         public const int PdaDataPortNr = 9120;
+        public static readonly System.Guid ServerGuid = new System.Guid("6f1d2c44-8a3b-4e57-9c2d-3b7e5a1f0c21");
+
+        public static System.Net.IPAddress GroupAddress
+        {
+            get
+            {
+                string s = System.Configuration.ConfigurationManager.AppSettings["CaptureDiscoveryAddress"];
+                System.Net.IPAddress a;
+                return (s != null && System.Net.IPAddress.TryParse(s, out a)) ? a : System.Net.IPAddress.Loopback;
+            }
+        }
+
+        public static int GroupServerPort
+        {
+            get
+            {
+                string s = System.Configuration.ConfigurationManager.AppSettings["CaptureDiscoveryPort"];
+                int p;
+                return (s != null && int.TryParse(s, out p)) ? p : 12801;
+            }
+        }
     }
 }

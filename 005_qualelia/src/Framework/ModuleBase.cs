@@ -26,6 +26,7 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
     protected string name;
     protected bool bDeleted;
     protected bool useGlobalTimebase = true;
+    protected bool bSwapDigitals;
 
     protected ModuleBase(IoConfig config, DeviceType type)
     {
@@ -101,6 +102,20 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
             timebase = value;
             useGlobalTimebase = false;
         }
+    }
+
+    [ValueName("Module.SwapMode")]
+    public virtual ByteSwapMode SwapMode
+    {
+        get { return swapMode; }
+        set { swapMode = value; }
+    }
+
+    [ValueName("Module.SwapDigitals")]
+    public virtual bool SwapDigitals
+    {
+        get { return bSwapDigitals; }
+        set { bSwapDigitals = value; }
     }
 
     [Browsable(false)]
@@ -181,28 +196,34 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
         UpdateSignalOffsets();
     }
 
-    /// <summary>sets the number of analog signals of a link (at most max); new signals are added at the end</summary>
+    /// <summary>sets the number of analog signals of a link (at most max); new signals, of the
+    /// kind the link holds, are added at the end</summary>
     protected void ResizeAnalogSignals(int link, int count, int max = int.MaxValue)
     {
         SignalLink ml = links[link];
-        count = Math.Max(0, Math.Min(count, max));
-        ScaledSignal[] old = ml.Analog;
-        ScaledSignal[] result = new ScaledSignal[count];
-        for (int i = 0; i < count; i++)
-            result[i] = i < old.Length ? old[i] : new ScaledSignal(ml, i);
-        ml.Analog = result;
+        ml.Analog = (ScaledSignal[])Resize(ml, ml.Analog, typeof(ScaledSignal), count, max);
+        OnChannelsChanged();
     }
 
     /// <summary>sets the number of digital signals of a link (at most max)</summary>
     protected void ResizeDigitalSignals(int link, int count, int max = int.MaxValue)
     {
         SignalLink ml = links[link];
+        ml.Digital = (SignalBase[])Resize(ml, ml.Digital, typeof(SignalBase), count, max);
+        OnChannelsChanged();
+    }
+
+    private static Array Resize(SignalLink ml, Array old, Type defaultType, int count, int max)
+    {
         count = Math.Max(0, Math.Min(count, max));
-        SignalBase[] old = ml.Digital;
-        SignalBase[] result = new SignalBase[count];
+        Type elementType = old.GetType().GetElementType();
+        Type signalType = old.Length > 0 && old.GetValue(old.Length - 1) != null ? old.GetValue(old.Length - 1).GetType() : elementType;
+        if (signalType.IsAbstract || signalType.GetConstructor(new Type[] { typeof(SignalLink), typeof(int) }) == null)
+            signalType = defaultType;
+        Array result = Array.CreateInstance(elementType, count);
         for (int i = 0; i < count; i++)
-            result[i] = i < old.Length ? old[i] : new SignalBase(ml, i);
-        ml.Digital = result;
+            result.SetValue(i < old.Length ? old.GetValue(i) : Activator.CreateInstance(signalType, ml, i), i);
+        return result;
     }
 
     /// <summary>gives the signals of all links this module's number (keeping their signal numbers)</summary>
@@ -366,6 +387,35 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
         return modType;
     }
 
+    /// <summary>the analog signals of the first link of a direction</summary>
+    public ScaledSignal[] AnalogSignals(LinkDirection direction, bool all)
+    {
+        foreach (SignalLink link in links)
+            if (link != null && link.direction == direction)
+                return all ? link.Analog : Array.FindAll(link.Analog, s => s.Active);
+        return new ScaledSignal[0];
+    }
+
+    /// <summary>the digital signals of the first link of a direction</summary>
+    public SignalBase[] DigitalSignals(LinkDirection direction, bool all)
+    {
+        foreach (SignalLink link in links)
+            if (link != null && link.direction == direction)
+                return all ? link.Digital : Array.FindAll(link.Digital, s => s.Active);
+        return new SignalBase[0];
+    }
+
+    /// <summary>did loading the module fail (an error text is set)</summary>
+    protected bool HasLoadError()
+    {
+        return !string.IsNullOrEmpty(errorString);
+    }
+
+    protected bool w()
+    {
+        return HasLoadError();
+    }
+
     /// <summary>resets the module's runtime state</summary>
     public virtual void ClearState()
     {
@@ -403,12 +453,6 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
         return false;
     }
 
-    /// <summary>locks the connections the module needs for acquisition</summary>
-    public virtual bool TryLockConnection(ValidationContext context)
-    {
-        return true;
-    }
-
     // Columns of the editor grid ----------------------------------------------
     public virtual ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
@@ -428,10 +472,10 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
     }
 
     // XML ------------------------------------------------------------------
-    /// <summary>writes the module with its signals</summary>
+    /// <summary>writes the module; with its signals when bStore is set</summary>
     public XmlElement CreateXmlElement(XmlDocument doc, bool bStore)
     {
-        return SaveToXml(doc, bStore, true);
+        return SaveToXml(doc, bStore, false);
     }
 
     /// <summary>reads the module written by CreateXmlElement</summary>
@@ -451,7 +495,8 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
         XmlHelper.AddElement(el, "Enabled", bEnabled);
         XmlHelper.AddElement(el, "Locked", bLocked);
         XmlHelper.AddElement(el, "SwapMode", (int)swapMode);
-        if (bSignals)
+        XmlHelper.AddElement(el, "SwapDigitals", bSwapDigitals);
+        if (bStore || bSignals)
             AppendSME(doc, bStore, el);
         return el;
     }
@@ -464,6 +509,8 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
 
     protected void AppendSME(XmlDocument doc, bool bStore, XmlElement moduleNode)
     {
+        if (moduleNode["SignalLinks"] != null)
+            return;
         XmlElement ls = doc.CreateElement("SignalLinks");
         for (int l = 0; l < links.Length; l++)
         {
@@ -494,8 +541,13 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
         bEnabled = XmlHelper.LoadElementBool(node, "Enabled", bEnabled);
         bLocked = XmlHelper.LoadElementBool(node, "Locked", bLocked);
         swapMode = (ByteSwapMode)XmlHelper.LoadElementInt(node, "SwapMode", (int)swapMode);
-        if (!bSignals)
-            return;
+        bSwapDigitals = XmlHelper.LoadElementBool(node, "SwapDigitals", bSwapDigitals);
+        ReadSME(node, version, bStore);
+    }
+
+    /// <summary>reads the signals written by AppendSME</summary>
+    protected void ReadSME(XmlNode node, int version, bool bStore)
+    {
         XmlNode ls = node["SignalLinks"];
         if (ls == null)
             return;
@@ -509,6 +561,13 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
             SignalLink link = links[l++];
             if (link == null)
                 continue;
+            // links of a variable size take the number of signals stored
+            int nA = le["Analog"] != null ? le["Analog"].ChildNodes.Count : link.Analog.Length;
+            int nD = le["Digital"] != null ? le["Digital"].ChildNodes.Count : link.Digital.Length;
+            if (nA != link.Analog.Length)
+                link.Analog = (ScaledSignal[])Resize(link, link.Analog, typeof(ScaledSignal), nA, int.MaxValue);
+            if (nD != link.Digital.Length)
+                link.Digital = (SignalBase[])Resize(link, link.Digital, typeof(SignalBase), nD, int.MaxValue);
             LoadSignals(le["Analog"], link.Analog, version, bStore);
             LoadSignals(le["Digital"], link.Digital, version, bStore);
         }
@@ -575,4 +634,15 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
     EventDescriptorCollection ICustomTypeDescriptor.GetEvents(Attribute[] attributes) { return TypeDescriptor.GetEvents(this, attributes, true); }
     PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties() { return GetProperties(null); }
     object ICustomTypeDescriptor.GetPropertyOwner(PropertyDescriptor pd) { return this; }
+}
+
+/// <summary>byte order helpers</summary>
+internal static class hr
+{
+    /// <summary>the 32-bit value with its bytes in reverse order</summary>
+    public static int c(int value)
+    {
+        uint v = (uint)value;
+        return (int)((v >> 24) | ((v >> 8) & 0xFF00) | ((v << 8) & 0xFF0000) | (v << 24));
+    }
 }

@@ -20,7 +20,7 @@ namespace qualelia.IoConfiguration
 {
 	[System.ComponentModel.DefaultProperty("Item")]
     [System.Reflection.Obfuscation]
-    public class CAddressBook : IDisposable
+    public partial class CAddressBook : IDisposable
 	{
 		/// <summary>
 		/// line number (starts with 0) of the file at the moment
@@ -161,6 +161,9 @@ namespace qualelia.IoConfiguration
 				t = streamReader.GetType();
 				fiCharPos = t.GetField("charPos", BindingFlags.Instance | BindingFlags.NonPublic);
 				fiCharLen = t.GetField("charLen", BindingFlags.Instance | BindingFlags.NonPublic);
+				// Mono's StreamReader names these fields with a leading underscore
+				fiCharPos = fiCharPos ?? t.GetField("_charPos", BindingFlags.Instance | BindingFlags.NonPublic);
+				fiCharLen = fiCharLen ?? t.GetField("_charLen", BindingFlags.Instance | BindingFlags.NonPublic);
 				Reader = streamReader;
 			}
 			else

@@ -79,13 +79,13 @@ namespace qualelia.IoConfiguration
 			// root
 			reg = new RegistryStore("Software\\qualelia\\qualeliaPDA\\IoConfiguration");
 
-			this.Enable                      = reg.GetValueBool("XPAdv", "Enable", false);
-			this.Timeout                     = reg.GetValueInt("XPAdv", "Timeout", 60);
-			this.IgnoreSignalsOnDeadCpus     = reg.GetValueBool("XPAdv", "IgnoreSignalsOnDeadCpus", false);
-			this.EnableCpuReconnectDetection = reg.GetValueBool("XPAdv", "EnableCpuReconnectDetection", false);
-			this.MulticastAddress            = IPAddress.Parse(reg.GetValueString("XPAdv", "MulticastAddress", this.MulticastAddress.ToString()));
-			this.MulticastPortNr             = reg.GetValueInt("XPAdv", "MulticastPortNr", 17477);
-			this.ProjectPath                 = reg.GetValueString("XPAdv", "ProjectPath", string.Empty);
+			this.Enable                      = reg.ReadBool("XPAdv", "Enable", false);
+			this.Timeout                     = reg.ReadInt("XPAdv", "Timeout", 60);
+			this.IgnoreSignalsOnDeadCpus     = reg.ReadBool("XPAdv", "IgnoreSignalsOnDeadCpus", false);
+			this.EnableCpuReconnectDetection = reg.ReadBool("XPAdv", "EnableCpuReconnectDetection", false);
+			this.MulticastAddress            = IPAddress.Parse(reg.ReadString("XPAdv", "MulticastAddress", this.MulticastAddress.ToString()));
+			this.MulticastPortNr             = reg.ReadInt("XPAdv", "MulticastPortNr", 17477);
+			this.ProjectPath                 = reg.ReadString("XPAdv", "ProjectPath", string.Empty);
 		} // LoadFromRegistry
 
 		/// <summary>
@@ -99,13 +99,13 @@ namespace qualelia.IoConfiguration
 			// root
 			reg = new RegistryStore("Software\\qualelia\\qualeliaPDA\\IoConfiguration");
 
-			reg.SetValue("XPAdv", "Enable", this.Enable);
-			reg.SetValue("XPAdv", "Timeout", this.Timeout);
-			reg.SetValue("XPAdv", "IgnoreSignalsOnDeadCpus", this.IgnoreSignalsOnDeadCpus);
-			reg.SetValue("XPAdv", "EnableCpuReconnectDetection", this.EnableCpuReconnectDetection);
-			reg.SetValue("XPAdv", "MulticastAddress", this.MulticastAddress.ToString());
-			reg.SetValue("XPAdv", "MulticastPortNr", this.MulticastPortNr);
-			reg.SetValue("XPAdv", "ProjectPath", this.ProjectPath);
+			reg.Write("XPAdv", "Enable", this.Enable);
+			reg.Write("XPAdv", "Timeout", this.Timeout);
+			reg.Write("XPAdv", "IgnoreSignalsOnDeadCpus", this.IgnoreSignalsOnDeadCpus);
+			reg.Write("XPAdv", "EnableCpuReconnectDetection", this.EnableCpuReconnectDetection);
+			reg.Write("XPAdv", "MulticastAddress", this.MulticastAddress.ToString());
+			reg.Write("XPAdv", "MulticastPortNr", this.MulticastPortNr);
+			reg.Write("XPAdv", "ProjectPath", this.ProjectPath);
 		} // SaveToRegistry
 
 		/// <summary>

@@ -309,7 +309,7 @@ public class CanGatewayModule : ModuleBase, IConfigurable3, IValidationRules
         {
             return (false);
         }
-        pcm.ParentModule = this;
+        pcm.DeviceParent = this;
         subModules.Sort();
         int index = subModules.BinarySearch(pbe3Module);
         if (index < 0)
@@ -330,7 +330,7 @@ public class CanGatewayModule : ModuleBase, IConfigurable3, IValidationRules
             return (false);
         }
         pcm = pbe3Module as ChildModule;
-        pcm.ParentModule = null;
+        pcm.DeviceParent = null;
         return (true);
     }
 

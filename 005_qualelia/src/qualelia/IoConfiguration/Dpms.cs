@@ -116,7 +116,7 @@ public class DpmsModule : ModuleBase, IConfigurable, IConfigurable3, ISignalModu
         set
         {
                 value = Math.Min(512, Math.Max(value, 0));
-                SetNrAnalogSignals(0, value);
+                ResizeAnalogSignals(0, value);
                 NotifySubscribers();
         }
     }
@@ -131,7 +131,7 @@ public class DpmsModule : ModuleBase, IConfigurable, IConfigurable3, ISignalModu
         set
         {
                 value = Math.Min(512, Math.Max(value, 0));
-                SetNrDigitalSignals(0, value);
+                ResizeDigitalSignals(0, value);
                 NotifySubscribers();
         }
     }

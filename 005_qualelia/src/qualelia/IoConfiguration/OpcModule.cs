@@ -144,10 +144,10 @@ namespace qualelia.IoConfiguration
 			account.UserName = myHost.UserName;
 			account.Password = myHost.Password;
 
-            useracc usr = new useracc();
-            usr._Deleted = account;
+            EditAccountForm usr = new EditAccountForm();
+            usr.Account = account;
 			usr.ShowDialog(Form.ActiveForm);
-            account = usr._Deleted;
+            account = usr.Account;
 
 			newHost = new Host();
 			newHost.HostName = myHost.HostName;

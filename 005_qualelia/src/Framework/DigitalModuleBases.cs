@@ -1,0 +1,22 @@
+/*
+ * Bases of the Dig512 modules on DGM200P (buc) and ScramNet (DigitalModuleBase2) boards.
+ */
+using System;
+
+[Serializable]
+public abstract class buc : ModuleBase
+{
+    protected buc(IoConfig config, DeviceType type)
+        : base(config, type)
+    {
+    }
+}
+
+[Serializable]
+public abstract class DigitalModuleBase2 : ModuleBase
+{
+    protected DigitalModuleBase2(IoConfig config, DeviceType type)
+        : base(config, type)
+    {
+    }
+}
