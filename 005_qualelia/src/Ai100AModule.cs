@@ -78,7 +78,7 @@ public class Ai100AModule : AnalogModuleBase
         return pdc;
     }
 
-    public override void InitializeDefaults(DeviceConfig writer)
+    public override void ConfigureModule(DeviceConfig writer)
     {
         this.ConfigureSignals(writer, true, false, true);
     }

@@ -107,7 +107,7 @@ public class CaptureConnection : ModuleBase
         XmlHelper.AddElement(capParam, "MonitorIndex", Parameters.MonitorIndex);
 
         if (bWithCurrent)
-            AddCurrent(docu, bExport, el);
+            AppendSME(docu, bExport, el);
 
         return el;
     }

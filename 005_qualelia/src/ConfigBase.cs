@@ -105,7 +105,7 @@ public class ConfigBase
 			j = 1;
 		}
 		bLoaded=true;
-		bool cpusChanged = this.LoadCpus();
+		bool cpusChanged = this.Load();
 		return ((cpusChanged || (j != 0)) ? 1 : 0) != 0;
 	}
 
@@ -492,6 +492,11 @@ public class ConfigBase
 	/// file or timestamp, or when a controller was removed; a file that fails to parse is logged
 	/// and skipped.
 	/// </summary>
+	protected virtual bool Load()
+	{
+		return this.LoadCpus();
+	}
+
 	protected bool LoadCpus()
 	{
 		bool changed = false;

@@ -35,6 +35,12 @@ public class DpSnifferModule : ModuleBase, IConfigurable3, IValidationRules
 
     #endregion Fields
 
+    public DpSnifferModule(IoConfig config)
+        : base(config, DeviceType.DpmsDevice)
+    {
+        Timebase = linkTimebase;
+    }
+
     #region Properties
 
     /// <summary>
@@ -425,8 +431,8 @@ public class DpSnifferModule : ModuleBase, IConfigurable3, IValidationRules
             mod = modI;
             if (mod.Enabled && (mod.GetNrOfSignals() > 0))
             {
-                if ((mod.modType == DeviceType.DpmsGen)
-                    || (mod.modType == DeviceType.DpmsDig512))
+                if ((mod.Type == DeviceType.DpmsGen)
+                    || (mod.Type == DeviceType.DpmsDig512))
                 {
                     ret = ret || autoUpload;
                 }
@@ -519,7 +525,7 @@ public class DpSnifferModule : ModuleBase, IConfigurable3, IValidationRules
         foreach (ModuleBase s in subModules)
         {
             subModule = s;
-            subNode.AppendChild(subModule.WriteConfigToXMLNode(doc, fulldata));
+            subNode.AppendChild(subModule.CreateXmlElement(doc, fulldata));
         }
 
         return me;
@@ -552,10 +558,10 @@ public class DpSnifferModule : ModuleBase, IConfigurable3, IValidationRules
             foreach (XmlNode subModuleNode in subModulesNode.ChildNodes)
             {
                 int modType = XmlHelper.LoadElementInt(subModuleNode, "ModuleType");
-                subModule = config.CreateNewModule((DeviceType)modType);
+                subModule = config.CreateModule((DeviceType)modType);
                 if (subModule == null)
                     continue;
-                subModule.LoadConfigFromXMLNode(subModuleNode, version, fulldata);
+                subModule.LoadXml(subModuleNode, version, fulldata);
                 CanApply(subModule);
                 config.AddModule(subModule);
             }
@@ -564,9 +570,9 @@ public class DpSnifferModule : ModuleBase, IConfigurable3, IValidationRules
         if (fulldata)
         {
             forceReset = XmlHelper.LoadElementBool(node, "ForceReset", forceReset);
-            SetNrOfAnalogSignals(0, XmlHelper.LoadElementInt(node, "NrAnalogSignals", links[0].Analog.Length),
+            ResizeAnalogSignals(0, XmlHelper.LoadElementInt(node, "NrAnalogSignals", links[0].Analog.Length),
                 10000);
-            SetNrOfDigitalSignals(0, XmlHelper.LoadElementInt(node, "NrDigitalSignals", links[0].Digital.Length),
+            ResizeDigitalSignals(0, XmlHelper.LoadElementInt(node, "NrDigitalSignals", links[0].Digital.Length),
                 10000);
         }
         base.LoadFromXml(node, version, serverConfig, fulldata);
@@ -847,9 +853,9 @@ public class DpSnifferModule : ModuleBase, IConfigurable3, IValidationRules
         for (i = 0; i < scanTimes.Length; i++)
         {
             scanTime = scanTimes[i];
-            serializer.Exchange(fromFile, i + 81, ref scanTime, scanTime, 0, 65536);
+            serializer.Exchange(fromFile, i + 81, ref scanTime, scanTime, (ushort)0, ushort.MaxValue);
             slaveTimeout = slaveTimeouts[i];
-            serializer.Exchange(fromFile, i + 83, ref slaveTimeout, slaveTimeout, 0, 65536);
+            serializer.Exchange(fromFile, i + 83, ref slaveTimeout, slaveTimeout, (ushort)0, ushort.MaxValue);
             if (fromFile)
             {
                 scanTimes[i] = scanTime;

@@ -44,7 +44,7 @@ public class EndianModule : IoModule, IInitializable
 	public virtual void Initialize()
 	{
 		IoLink analog = (IoLink)links[1];
-		analog.UpdateValues();
+		analog.UpdateSignals();
 	}
 	#region properties
 	
@@ -127,7 +127,7 @@ public class EndianModule : IoModule, IInitializable
 		outer = base.SaveToXml(doc, bHeaderOnly, false);
 		XmlHelper.AddElement(outer, "EndianMode", (int)endian);
 		if(bWDsOnly)
-			SaveWatchDefinitionsToXml(doc, bHeaderOnly, outer);
+			AppendSME(doc, bHeaderOnly, outer);
 		return outer;
 	}
 	

@@ -7,7 +7,7 @@ using qualelia.Utility;
 using qualelia.IoConfiguration;
 
 [Serializable]
-public class HPCiModule : ModuleBase, IConfigurable, ISignalModule
+public partial class HPCiModule : ModuleBase, IConfigurable, ISignalModule
 {
     protected int timeClass;
 
@@ -33,7 +33,7 @@ public class HPCiModule : ModuleBase, IConfigurable, ISignalModule
         }
         set
         {
-            SetNrAnalog(0, value);
+            ResizeAnalogSignals(0, value);
         }
     }
 
@@ -50,7 +50,7 @@ public class HPCiModule : ModuleBase, IConfigurable, ISignalModule
         }
         set
         {
-            SetNrDigital(0, value);
+            ResizeDigitalSignals(0, value);
         }
     }
     #endregion
@@ -216,7 +216,7 @@ public class HPCiModule : ModuleBase, IConfigurable, ISignalModule
         XmlElement ModuleNode = base.SaveToXml(doc, bFullConfig, false);
         int timeclassValue = timeClass;
         XmlHelper.AddElement(ModuleNode, "TimeClass", timeclassValue);
-        if (bSignalsOnly) SaveLinks(doc, bFullConfig, ModuleNode);
+        if (bSignalsOnly) AppendSME(doc, bFullConfig, ModuleNode);
         return ModuleNode;
     }
 

@@ -35,11 +35,11 @@ public class XPactDataModule : ModuleBase
     digits = null;
 
     this.Timebase = m.Timebase;
-    int k = m.moduleNr;
+    int k = m.ModuleNr;
     // For a source named "Pump" with moduleNr 3, the second argument is "Pump (3)".
     this.Name = Localizer.Format("XPactData", m.Name + " (" + k.ToString() + ")");
 
-    this.swapMode = m.swapMode;
+    this.swapMode = m.SwapMode;
     this.bAsyncMode = m.bAsyncMode;
 
     // The signals are attached to this module's own link, not to the source module's link, though
@@ -177,7 +177,7 @@ public class XPactDataModule : ModuleBase
 
     if (bState)
     {
-      this.AddIssuesNode(xmlDoc, bComplete, nodeModule, links[0]);
+      this.AppendSME(xmlDoc, bComplete, nodeModule);
     }
     return nodeModule;
   }
@@ -189,9 +189,9 @@ public class XPactDataModule : ModuleBase
     // The current length is passed as the fallback, so a missing element leaves that array's size
     // unchanged.
     count = XmlHelper.LoadElementInt(paramNode, "NrAnalogSignals", this.links[0].Analog.Length);
-    SetNrAnTo(0,count);
+    ResizeAnalogSignals(0,count);
     count = XmlHelper.LoadElementInt(paramNode,"NrDigitalSignals",this.links[0].Digital.Length);
-    SetNrBinTo(0,count);
+    ResizeDigitalSignals(0,count);
 
     // The arrays are resized before base.ReadXml runs, so they already have the saved sizes when
     // the base reads the rest.
@@ -221,13 +221,13 @@ public class XPactAnalogSignal : ScaledSignal
     this.ScaleGain = s.ScaleGain;
     this.Active = s.Active;
     this.offset = s.offset;
-    this.type = s.type;
+    this.type = s.Type;
 
     resource = "";
     updateTime = "";
     if (Active)
     {
-      name = s.name;
+      name = s.Name;
       symbol = s.Symbol;
       if (!s.Reserved)
       {
@@ -360,7 +360,7 @@ public class XPactDigitalSignal : SignalBase
     this.mask = s.mask;
     if (Active)
     {
-      name = s.name;
+      name = s.Name;
       symbol = s.Symbol;
       if (!s.Reserved)
       {

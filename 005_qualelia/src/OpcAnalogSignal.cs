@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 
 using qualelia;
 using qualelia.Utility;
-using qualelia.Processing;
 
 [Serializable]
 public class OpcAnalogSignal : ScaledSignal, ISignalCommon

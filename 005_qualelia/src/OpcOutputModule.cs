@@ -19,7 +19,7 @@ public class OpcOutputModule : OpcModule , IInitializable
 	{
 		set 
 		{
-			ChangeAnalogSignalCount(0,value,10000);
+			ResizeAnalogSignals(0,value,10000);
 		}
 	}
 	
@@ -27,7 +27,7 @@ public class OpcOutputModule : OpcModule , IInitializable
 	{
 		set 
 		{
-			ChangeDigitalSignalCount(0,value,10000);
+			ResizeDigitalSignals(0,value,10000);
 		}
 	}
 	

@@ -48,7 +48,7 @@ public class PcLinkDig512Module : PcLinkModuleBase, IDig512ConnectorProvider
         return origCol;
     }
 
-    protected override void InitializeSignals()
+    protected override void CreateLinks()
     {
         links = new SignalLink[1];
         links[0] = new SignalLink(this, string.Empty, LinkDirection.Primary);
@@ -58,17 +58,17 @@ public class PcLinkDig512Module : PcLinkModuleBase, IDig512ConnectorProvider
             links[0].Digital[i] = new ConnectorSubSignal(links[0], i, 1, i / 16, i % 16);
     }
 
-    protected override XmlElement SaveXml(XmlDocument doc, bool export, bool grouping)
+    protected override XmlElement SaveToXml(XmlDocument doc, bool export, bool grouping)
     {
         XmlElement n = null;
-        n = base.SaveXml(doc, export, false);
+        n = base.SaveToXml(doc, export, false);
         for (int i = 0; i < connectors.Length; ++i)
         {
             int x = i;
             XmlHelper.AddElement(n, string.Concat("ConnectorName", x.ToString()), connectors[i].Name);
         }
         if (grouping)
-            WriteGroups(doc, export, n);
+            AppendSME(doc, export, n);
         return n;
     }
 
@@ -82,7 +82,7 @@ public class PcLinkDig512Module : PcLinkModuleBase, IDig512ConnectorProvider
             connectors[i].Name = XmlHelper.LoadElementString(node, string.Concat("ConnectorName", x.ToString()), String.Empty);				
         }
         if (import)
-            ReadGroups(node, dataversion, grouping);
+            ReadSME(node, dataversion, grouping);
     }
 
 }

@@ -16,7 +16,7 @@ public class PcLinkSymbolModule : PcLinkModuleBase, IModuleFactory
     {
         set
         {
-            ResizeLinkSignals(0, value);
+            ResizeAnalogSignals(0, value);
         }
     }
 
@@ -24,7 +24,7 @@ public class PcLinkSymbolModule : PcLinkModuleBase, IModuleFactory
     {
         set
         {
-            ResizeLinkDigitals(0, value);
+            ResizeDigitalSignals(0, value);
         }
     }
 
@@ -62,7 +62,7 @@ public class PcLinkSymbolModule : PcLinkModuleBase, IModuleFactory
         return arr;
     }
 
-    protected override void InitializeSignals()
+    protected override void CreateLinks()
     {
         links = new SignalLink[1];
         links[0] = new SignalLink(this, string.Empty, LinkDirection.Primary);

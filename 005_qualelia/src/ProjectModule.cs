@@ -45,7 +45,7 @@ public class ProjectModule : InterfaceNode
     public override void LoadFromXml(System.Xml.XmlNode node, int pos, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool flag)
     {
         base.LoadFromXml(node, pos, flag);
-        project.LoadFromXml(node);
+        project.Load(node);
     }
 
 	public ProjectData Project

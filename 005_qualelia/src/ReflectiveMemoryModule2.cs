@@ -42,7 +42,7 @@ public class ReflectiveMemoryModule2 : ModuleBase, ISignalModule
         }
         // Passes the analog aspect and link index 0, so only the single primary link is ever
         // resized.
-        set { VariableNrOfSignalsSet(SymbolSignal.aspectString, 0, value); }
+        set { ResizeAnalogSignals(0, value); }
     }
 
     [ValueName("ReflMemModule.NrDigitalSignals")]
@@ -55,7 +55,7 @@ public class ReflectiveMemoryModule2 : ModuleBase, ISignalModule
         }
         // Uses the input-signal aspect, so this resizes the digital array of link 0 rather than
         // the analog one.
-        set { VariableNrOfSignalsSet(SymbolInputSignal.aspectString, 0, value); }
+        set { ResizeDigitalSignals(0, value); }
     }
 
     #region GridViewMembers

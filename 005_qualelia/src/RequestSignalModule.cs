@@ -16,7 +16,7 @@ using System.Xml;
 /// CSD module with signals from all channels
 /// </summary>
 [Serializable]
-public class RequestSignalModule : ModuleBase
+public partial class RequestSignalModule : ModuleBase
 {
     public RequestSignalModule(IoConfig config, DeviceType parent)
         : base(config, parent)
@@ -194,7 +194,7 @@ public class RequestSignalModule : ModuleBase
         // This runs only after all channels are rebuilt, so the child selection sees the complete
         // links array.
         if (selectDeselect)
-            SelectBaseModuleChilds(node);
+            ReadSME(node, cpuNr, selectDeselect);
     }
 
     #endregion

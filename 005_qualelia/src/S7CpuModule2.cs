@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 using qualelia.IoConfiguration;
 
 [Serializable]
-public class S7CpuModule2 : ModuleBase, IRegistrable, ISignalModule
+public partial class S7CpuModule2 : ModuleBase, IRegistrable, ISignalModule
 {
     #region private fields
     protected string cpuName;
@@ -211,7 +211,7 @@ public class S7CpuModule2 : ModuleBase, IRegistrable, ISignalModule
             XmlHelper.AddElement(node, "PCCP_PLCNr", pccp.PLCNr);
         }
 
-        if (bCopy) SaveToConfiguration(d, bDongle, node);
+        if (bCopy) AppendSME(d, bDongle, node);
         return node;
     }
 

@@ -40,7 +40,7 @@ public class S7Dig512Module : S7Module, IDig512ConnectorProvider
         if (device == null)
             return;
 
-        links[0].region = info._Deleted;
+        links[0].region = info.MobyList;
         string mod = "(" + moduleNr.ToString() + ") " + Name;
         int plcOffset = 8;
         foreach (CS7Dig512Connector conn in connectors)
@@ -89,7 +89,7 @@ public class S7Dig512Module : S7Module, IDig512ConnectorProvider
         for (int i = 0; i < connectors.Length; i++)
             XmlHelper.AddElement(xmlMod, "ConnectorName" + i.ToString(), connectors[i].Name);
         if (extraData)
-            a(xmldoc, full, xmlMod);
+            AppendSME(xmldoc, full, xmlMod);
         return xmlMod;
     }
 
@@ -100,6 +100,6 @@ public class S7Dig512Module : S7Module, IDig512ConnectorProvider
         for (int i = 0; i < connectors.Length; i++)
             connectors[i].Name = XmlHelper.LoadElementString(xmlMod, "ConnectorName" + i.ToString(), String.Empty);
         if (extraData)
-            a(xmlMod, bufVersion, lazy);
+            ReadSME(xmlMod, bufVersion, lazy);
     }
 }

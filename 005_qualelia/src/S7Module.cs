@@ -203,6 +203,12 @@ public class S7Module : ModuleBase, ICpuModule, IConfigurable3, IRegistrable
         set { device = value; }
     }
 
+    public virtual ModuleBase MasterModule
+    {
+        get { return device; }
+        set { device = (DpSnifferModule)value; }
+    }
+
     public virtual void RegisterSignals(ConfigWriter header)
     {
         if (device == null) return;
@@ -239,7 +245,7 @@ public class S7Module : ModuleBase, ICpuModule, IConfigurable3, IRegistrable
             header.AddMOByIfMapping(portPrefix, asig, this.busNr, slaveNr, 1, asig.offset);
         }
     }
-    public virtual int[] GetSlaveNrsOnBus(int busNr)
+    public virtual int[] GetActiveSlaves(int busNr)
     {
         int[] response = null;
         if (busNr == this.busNr)

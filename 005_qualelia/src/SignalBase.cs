@@ -358,8 +358,10 @@ public partial class SignalBase
 	
 	static SignalBase()
 	{
-		int i = 25;
+		int i = 84;
 		Incr = new int[i];
+		// sizes of the per-protocol IoDataType names (values 25..83, Framework/DataType.cs)
+		new int[] { 1, 1, 4, 4, 2, 2, 4, 4, 1, 2, 4, 1, 12, 4, 2, 2, 2, 4, 4, 1, 1, 4, 8, 4, 4, 1, 2, 4, 4, 8, 4, 2, 4, 4, 8, 4, 2, 2, 4, 4, 4, 4, 4, 4, 4, 4, 2, 2, 4, 4, 8, 8, 1, 3, 2, 4, 8, 1, 4 }.CopyTo(Incr, 25);
 		Incr[0] = 4;
 		Incr[1] = 2;
 		Incr[2] = 4;

@@ -22,7 +22,7 @@ public class SignalItem : ScaledSignal, IDataItem
 	public SignalItem (SignalLink configuration, int index, HPCiAnalogSignal sig) : base(configuration, index)
 	{
         requestSignal = sig;
-		Type = sig.type;
+		Type = sig.Type;
         ScaleOffset = sig.ScaleOffset;
         ScaleGain = sig.ScaleGain;
         Active = true;
@@ -59,7 +59,7 @@ public class SignalItem : ScaledSignal, IDataItem
         {
             HPCiAnalogSignal reqSig = requestSignal;
             string res;
-            switch (reqSig.type)
+            switch (reqSig.Type)
             {
                 case IoDataType.Int:
                     res = "INT";

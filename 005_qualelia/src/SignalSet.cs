@@ -14,7 +14,7 @@ using System.Xml;
 using qualelia.Utility;
 
 [Serializable()]
-public class SignalSet : ModuleBase, IConfigurable
+public partial class SignalSet : ModuleBase, IConfigurable
 {
     public SignalSet(IoConfig config, DeviceType type)
       : base(config, type)

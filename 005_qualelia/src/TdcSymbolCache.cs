@@ -21,7 +21,7 @@ public class TdcSymbolCache : ConfigBase
 	[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 	protected override bool Load()
 	{
-        LoadSymbols();
+        LoadCpus();
 		return false;
 	}
 }

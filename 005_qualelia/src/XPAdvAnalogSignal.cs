@@ -103,7 +103,7 @@ public class XPAdvAnalogSignal : ScaledSignal, ISignal
             else
             {
                 // calculate the resource
-                this.resName = SymbolNormalizer.getResNameFromIrmSymbol(this.symbol).ToUpper();
+                this.resName = SymbolNormalizer.GetSecondSegment(this.symbol).ToUpper();
             }
 		}
 	}
@@ -115,9 +115,9 @@ public class XPAdvAnalogSignal : ScaledSignal, ISignal
     {
         get 
         { 
-            Debug.Assert(parent != null);
-            Debug.Assert(parent.Parent != null);
-            XPAdvModule module = (parent.Parent as XPAdvModule);
+            Debug.Assert(ModuleLink != null);
+            Debug.Assert(ModuleLink.module != null);
+            XPAdvModule module = (ModuleLink.module as XPAdvModule);
             Debug.Assert(module != null);
             return module.RefreshTime;
         }

@@ -103,7 +103,7 @@ public class XPAdvDigitalSignal : SignalBase, ISignal
             else
             {
                 // calculate the resource
-                this.resName = SymbolNormalizer.getResNameFromIrmSymbol(this.symbol).ToUpper();
+                this.resName = SymbolNormalizer.GetSecondSegment(this.symbol).ToUpper();
             }
         }
 	}
@@ -114,9 +114,9 @@ public class XPAdvDigitalSignal : SignalBase, ISignal
     {
         get
         {
-            Debug.Assert(parent != null);
-            Debug.Assert(parent.Parent != null);
-            XPAdvModule module = (parent.Parent as XPAdvModule);
+            Debug.Assert(ModuleLink != null);
+            Debug.Assert(ModuleLink.module != null);
+            XPAdvModule module = (ModuleLink.module as XPAdvModule);
             Debug.Assert(module != null);
             return module.RefreshTime;
         }

@@ -1,3 +1,4 @@
+using CaptureDevice = VideoServerConnection;
 using System;
 using System.Collections.Generic;
 using System.Xml;
@@ -22,7 +23,7 @@ internal partial class AnalogSettingsApplier
 
     if (this.settings.Count != 0)
     {
-      AnalogSignal2[] signals = device.GetChannels()[0].Analog as AnalogSignal2[];
+      CameraChannel[] signals = device.GetChannels()[0].Analog as CameraChannel[];
       for (int s = 0; s < signals.Length; s++)
       {
         if (!string.IsNullOrEmpty(signals[s].Name))

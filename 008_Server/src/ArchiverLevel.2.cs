@@ -31,10 +31,31 @@ internal partial class ArchiverLevel
 			writers[i].Target = CreateFile();
 		}
 		currentDirectory = levelConfig.FileConfig.BaseDirectory;
+		writers[0].FirstX = TimeBounds.End;
 		if (levelConfig.UnconditionalStart)
 		{
 			Trigger(true);
 		}
+		else
+		{
+			PrimaryStream = new SampleBuffer();
+			PrimaryTarget = CreateTrigger(levelConfig.StartTrigger);
+		}
+		if (!levelConfig.UnconditionalStop)
+		{
+			SecondaryStream = new SampleBuffer();
+			SecondaryTarget = CreateTrigger(levelConfig.StopTrigger);
+		}
+	}
+
+	/// <summary>A signal trigger (the value of the trigger signal crossing the level); null for the other trigger kinds.</summary>
+	protected IEventSink CreateTrigger(TriggerConfiguration trigger)
+	{
+		if (trigger == null || trigger.UsePeriodicTrigger || trigger.UseTechno || trigger.UseTriggerPool)
+		{
+			return null;
+		}
+		return new ThresholdTrigger(trigger.Type, trigger.Level, new StoreCursor(trigger.TriggerSignal, signalStore, signalStore.Register(trigger.TriggerSignal, this)));
 	}
 
 	protected RecordingFile CreateFile()
@@ -65,6 +86,11 @@ internal partial class ArchiverLevel
 	/// <summary>A start trigger opens a file and records into it; a stop trigger closes the file.</summary>
 	public void Trigger(bool start)
 	{
+		Trigger(start, TimeBounds.End);
+	}
+
+	protected void Trigger(bool start, long position)
+	{
 		if (!isRunning)
 		{
 			return;
@@ -76,7 +102,6 @@ internal partial class ArchiverLevel
 			{
 				return;
 			}
-			long position = TimeBounds.End;
 			writer.Target.Open(position);
 			writer.Target.SetBasePosition(position);
 			writer.Target.Record();
@@ -92,6 +117,7 @@ internal partial class ArchiverLevel
 			writer.Process();
 			writer.IsEnabled = false;
 			writer.Target.Close();
+			writer.FirstX = position;
 			Cleanup();
 		}
 	}
@@ -103,7 +129,24 @@ internal partial class ArchiverLevel
 		{
 			return;
 		}
+		long now = TimeBounds.End;
 		RunCycle();
+		ArchiveBase writer = writers[0];
+		if (!writer.IsEnabled && PrimaryStream != null)
+		{
+			if (PrimaryStream.HasSampleAtOrAfter(writer.FirstX))
+			{
+				Trigger(true, PrimaryStream.TakeAtOrAfter(writer.FirstX).Time);
+			}
+			else
+			{
+				writer.FirstX = now;
+			}
+		}
+		else if (writer.IsEnabled && SecondaryStream != null && SecondaryStream.HasSampleAtOrAfter(writer.FirstX))
+		{
+			Trigger(false, now);
+		}
 		TimeSpan maxTime = levelConfig.MaxRecordTime;
 		if (writers[0].IsEnabled && maxTime > TimeSpan.Zero && TimeBounds.End - recordStart >= maxTime.Ticks)
 		{
@@ -123,6 +166,8 @@ internal partial class ArchiverLevel
 		{
 			signalStore.Unregister(signal.SignalId, this);
 		}
+		signalStore.Unregister(levelConfig.StartTrigger.TriggerSignal, this);
+		signalStore.Unregister(levelConfig.StopTrigger.TriggerSignal, this);
 	}
 
 	/// <summary>
@@ -185,6 +230,7 @@ internal class StoreCursor : IChannelIterator, IComparable
 	protected float[] values;
 	protected long begin;
 	protected int index;
+	protected float last;
 
 	public StoreCursor(SignalId id, SignalStore store, ITimeRangeExporter exporter)
 	{
@@ -204,14 +250,15 @@ internal class StoreCursor : IChannelIterator, IComparable
 		get { return begin + index * TimeBounds.CycleTime; }
 	}
 
+	/// <summary>The sample at the cursor; past the acquired samples the last one acquired.</summary>
 	public virtual double CurrentDouble
 	{
-		get { return values[index]; }
+		get { return index < values.Length ? values[index] : last; }
 	}
 
 	public virtual bool CurrentBool
 	{
-		get { return values[index] != 0f; }
+		get { return CurrentDouble != 0.0; }
 	}
 
 	public virtual qualelia.DataType NativeDataType
@@ -247,6 +294,10 @@ internal class StoreCursor : IChannelIterator, IComparable
 		{
 			values = new float[bytes.Length / 4];
 			Buffer.BlockCopy(bytes, 0, values, 0, values.Length * 4);
+		}
+		if (values.Length > 0)
+		{
+			last = values[values.Length - 1];
 		}
 	}
 

@@ -95,17 +95,17 @@ internal partial class ArchiverService
 			backupPath = config.BaseDirectory;
 			config.BackupDirectory = backupPath;
 		}
-		if (!backupPath.EndsWith("\\"))
+		if (!backupPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
 		{
-			backupPath = backupPath + "\\";
+			backupPath = backupPath + Path.DirectorySeparatorChar;
 			config.BackupDirectory = backupPath;
 		}
 
 		config.BaseDirectory = config.BaseDirectory.Trim();
 		string basePath = config.BaseDirectory;
-		if (!basePath.EndsWith("\\"))
+		if (!basePath.EndsWith(Path.DirectorySeparatorChar.ToString()))
 		{
-			basePath = basePath + "\\";
+			basePath = basePath + Path.DirectorySeparatorChar;
 			config.BaseDirectory = basePath;
 		}
 

@@ -190,5 +190,5 @@ internal partial class BufferCursor : IChannelIterator, IComparable
 
 	private int timebase;
 
-	private AnalogDataBuffer.AnalogDataBufferIterator iterator;
+	private IChannelDataIterator iterator;
 }

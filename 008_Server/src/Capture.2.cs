@@ -111,3 +111,11 @@ internal partial class AnalogSettingsApplier
 	/// <summary>The settings file of the analog camera inputs, read again when it changes.</summary>
 	private System.Xml.XmlDocument settingsDocument;
 }
+
+internal static class CameraChannelSettings
+{
+	/// <summary>The setting a camera channel carries: the camera it records.</summary>
+	public static string GetSetting(this CameraChannel channel) { return channel.Camera; }
+
+	public static void SetSetting(this CameraChannel channel, string value) { channel.Camera = value; }
+}

@@ -22,7 +22,7 @@ internal partial class CaptureManager
   {
     foreach (ModuleBase modbase in ioConfig.Modules)
     {
-      DeviceItem capt = modbase as DeviceItem;
+      DeviceItem capt = modbase.GetModuleType() == DeviceType.qualeliaCaptureHMI ? modbase : null;
       if (capt != null)
         if (capt.IsEnabled() && !capt.IsCameraDevice())
           return true;

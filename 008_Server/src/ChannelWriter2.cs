@@ -18,6 +18,11 @@ internal class ChannelWriter2
 
 	protected long lastTime;
 
+	protected long messageCount;
+
+	/// <summary>Whether complete technostrings go on to the TechnoManager (not for a diagnosis receiver).</summary>
+	public bool Forward = true;
+
 	public ChannelWriter2(CTechnostringConfig config)
 	{
 		cti = config;
@@ -35,6 +40,12 @@ internal class ChannelWriter2
 	public long LastTime
 	{
 		get { lock (pending) { return lastTime; } }
+	}
+
+	/// <summary>The number of complete technostrings received.</summary>
+	public long MessageCount
+	{
+		get { lock (pending) { return messageCount; } }
 	}
 
 	/// <summary>Takes received bytes; complete = the bytes are one whole technostring.</summary>
@@ -82,10 +93,11 @@ internal class ChannelWriter2
 	{
 		lastText = text;
 		lastTime = time;
+		messageCount++;
 		PdaServer server = PdaServer.Instance;
-		if (server != null && server.TechnoManager != null)
+		if (Forward && server.TechnoManager != null)
 		{
-			server.TechnoManager.Receive(text, time);
+			server.TechnoManager.Receive(cti, text, time);
 		}
 	}
 }

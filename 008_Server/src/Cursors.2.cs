@@ -18,6 +18,12 @@ internal partial class ArrayCursor
 
 internal partial class BitCursor
 {
+	/// <summary>The source cursor (the name its nested nodes use).</summary>
+	protected IChannelIterator b
+	{
+		get { return source; }
+	}
+
 	/// <summary>The bit of the source value (the whole value while no bit is selected).</summary>
 	public virtual bool CurrentBool
 	{
@@ -45,5 +51,47 @@ internal partial class BitMaskCursor
 	public int CompareTo(object obj)
 	{
 		return signalId.CompareTo(obj is SignalId ? (SignalId)obj : ((BitMaskCursor)obj).signalId);
+	}
+}
+
+internal partial class SignalCursor
+{
+	/// <summary>The cursor of the same signal at a coarser step.</summary>
+	protected SignalCursor(SignalCursor other, int timebase)
+		: this(other.signalId, other.available, timebase, other.state)
+	{
+	}
+
+	public virtual DataType NativeDataType
+	{
+		get { return signalId.Digital ? DataType.BOOL : DataType.qualeliaFloat; }
+	}
+
+	public int CompareTo(object obj)
+	{
+		return signalId.CompareTo(obj is SignalId ? (SignalId)obj : ((SignalCursor)obj).signalId);
+	}
+}
+
+internal partial class BufferCursor
+{
+	/// <summary>The cursor over the same buffer at a coarser step.</summary>
+	protected BufferCursor(BufferCursor other, int timebase)
+	{
+		signalId = other.signalId;
+		this.timebase = timebase;
+		block = other.block;
+		analogData = other.analogData;
+		iterator = analogData.CreateIterator(new TimeRange(-1L, -1L));
+	}
+
+	public virtual void GotoX(long x)
+	{
+		iterator.GotoX(x);
+	}
+
+	public int CompareTo(object obj)
+	{
+		return signalId.CompareTo(obj is SignalId ? (SignalId)obj : ((BufferCursor)obj).signalId);
 	}
 }

@@ -51,7 +51,7 @@ public partial class DiagnoseProvider
 				object[] infos = new object[current.Length];
 				for (int i = 0; i < current.Length; i++)
 				{
-					infos[i] = ReadMemory(current[i].Id, current[i].Offset, current[i].Size);
+					infos[i] = Answer(current[i]);
 				}
 				diagnoseInfoHandlers(pdaServer.ServerName, counter, infos);
 			}
@@ -59,6 +59,26 @@ public partial class DiagnoseProvider
 			{
 				qualeliaLogger.DebugFormat("Error sending diagnose info : {0}", ex.Message);
 			}
+		}
+	}
+
+	/// <summary>
+	/// The answer to one request: the interrupt counter is the number of acquisition cycles of the running
+	/// measurement (its cycle interrupts), the CPU usage that of the server process in percent; the memory
+	/// requests read the board memory.
+	/// </summary>
+	protected object Answer(DiagnoseRequest request)
+	{
+		switch (request.RequestType)
+		{
+			case DiagnoseRequestType.InterruptCounter:
+				return PdaServer.Instance.IsRunning() ? (TimeBounds.End - TimeBounds.Start) / TimeBounds.CycleTime : 0L;
+			case DiagnoseRequestType.CpuUsage:
+				System.Diagnostics.Process process = System.Diagnostics.Process.GetCurrentProcess();
+				double elapsed = (DateTime.Now - process.StartTime).TotalMilliseconds * Environment.ProcessorCount;
+				return elapsed > 0.0 ? (float)(process.TotalProcessorTime.TotalMilliseconds * 100.0 / elapsed) : 0f;
+			default:
+				return ReadMemory(request.Id, request.Offset, request.Size);
 		}
 	}
 

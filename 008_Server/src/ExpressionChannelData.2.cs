@@ -7,12 +7,23 @@ using qualelia.Expressions.Data;
 /// </summary>
 internal partial class ExpressionChannelData : IChannelData
 {
+	protected ChannelIterator Iterator;
+
+	/// <summary>The section text of the last technostring as a number; NaN when there is none.</summary>
+	protected float Evaluate()
+	{
+		float value;
+		if (Descriptor != null && float.TryParse(Descriptor.Label, System.Globalization.NumberStyles.Float, NumberFormat, out value))
+			return value;
+		return float.NaN;
+	}
+
 	protected class ChannelIterator : IChannelDataIterator
 	{
 		public ChannelIterator(ExpressionChannelData owner)
 		{
 			m_owner = owner;
-			m_xBase = Math.Max(1000000, TimeBounds.MaxInterval);
+			m_xBase = (int)Math.Max(1000000, TimeBounds.MaxInterval);
 			m_value = float.NaN;
 			m_lastStart = -1L;
 		}
@@ -29,9 +40,24 @@ internal partial class ExpressionChannelData : IChannelData
 			}
 		}
 
+		public int BufferSize
+		{
+			set
+			{
+			}
+		}
+
 		public virtual void Next()
 		{
 			m_currentX = m_xBase + m_currentX;
+		}
+
+		public virtual DataType NativeDataType
+		{
+			get
+			{
+				return DataType.Analog;
+			}
 		}
 
 		public virtual bool IsEob()

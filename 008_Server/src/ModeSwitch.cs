@@ -1,5 +1,4 @@
 using qualelia.Server.Archiver;
-using qualelia.Server.ASDU;
 using System.Runtime.InteropServices;
 
 internal class ModeSwitch

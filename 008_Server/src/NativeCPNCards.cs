@@ -95,14 +95,14 @@ internal unsafe class RequestBuffer : IDisposable
     }
 }
 
-internal unsafe class DataBuffer : IDisposable
+internal unsafe class ResponseBuffer : IDisposable
 {
     /// <summary>
     /// The largest block, 64448 bytes, freed once in the same way as the other buffers.
     /// </summary>
     private DataBlock* m_block = (DataBlock*)Marshal.AllocHGlobal(64448).ToPointer();
 
-    ~DataBuffer()
+    ~ResponseBuffer()
     {
         Release(false);
     }
@@ -117,12 +117,12 @@ internal unsafe class DataBuffer : IDisposable
         }
     }
 
-    public static DataBlock* GetBuffer(DataBuffer buffer)
+    public static DataBlock* GetBuffer(ResponseBuffer buffer)
     {
         return buffer.m_block;
     }
 
-    public static DataBlock* GetBufferHandle(DataBuffer buffer)
+    public static DataBlock* GetBufferHandle(ResponseBuffer buffer)
     {
         return buffer.m_block;
     }
@@ -234,7 +234,7 @@ internal partial class DeviceSession : IDisposable
     /// </summary>
     public readonly ControlBlockBuffer ControlBuffer;
     public readonly RequestBuffer RequestPayload;
-    public readonly DataBuffer ResponseData;
+    public readonly ResponseBuffer ResponseData;
     private int m_requestCount;
     private int m_responseCount;
     private int m_flags;

@@ -438,7 +438,7 @@ internal partial class OPCServerProxy : MarshalByRefObject, IOPCServerProxy, IDi
 			// 24727 and also makes the group name distinct.
 			int clientHandle = new Random().Next(10000) + 14728;
 			ItemGroup = Server.AddGroup("OPCDiagnoseGroup " + clientHandle.ToString(),
-				false, System.Math.Max(MinimumTimebase, 500), clientHandle, out rc);
+				true, System.Math.Max(MinimumTimebase, 500), clientHandle, out rc);
 			if (HRESULTS.Succeeded(rc))
 			{
 				int localeID = 0;

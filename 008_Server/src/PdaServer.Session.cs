@@ -479,7 +479,7 @@ public partial class PdaServer
 		}
 	}
 
-	/// <summary>Writes client values to output signals of the IO configuration.</summary>
+	/// <summary>Writes client values to output signals and to the signals of client input (QPanel input) modules.</summary>
 	internal void WriteSignalValues(Pair<SignalId, float>[] floatValues, Pair<string, string>[] textValues)
 	{
 		if (!IsRunning())
@@ -493,7 +493,8 @@ public partial class PdaServer
 		foreach (Pair<SignalId, float> value in floatValues)
 		{
 			SignalBase signal = boards.FindSignal(value.First);
-			if (signal == null || signal.Direction != LinkDirection.O)
+			ModuleBase module = boards.GetModule((int)value.First.ModuleNr);
+			if (signal == null || (signal.Direction != LinkDirection.O && (module == null || module.GetModuleType() != DeviceType.QPanelInput)))
 			{
 				throw new ServerException(ResourceText.GetFormatted1("ErrSignalNotWritable", value.First.ToString()), false);
 			}

@@ -99,7 +99,7 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 		machineName = System.Environment.MachineName;
 		clients = new System.Collections.ArrayList();
 		deviceHandle = new UnmanagedDeviceHandle();
-		ServerConfiguration = new qualelia.Server.CPdaServerConfiguration();
+		ServerConfiguration = qualelia.Server.CPdaServerConfiguration.ReadCfg();
 
 		this.ApplyLicenseOptions(ApplyContext.GetLicenseOptions());
 

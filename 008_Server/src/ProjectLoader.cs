@@ -8,6 +8,9 @@ using System.Data.OleDb;
 using System.IO;
 using System.Text;
 using System.Threading;
+using BoardHolder = ModuleBase;
+using BoardInstance = ModuleLink5;
+using ConfigurationEntry = SignalLink;
 
 // functions for x-pact-import
 internal partial class ProjectLoader
@@ -41,7 +44,7 @@ internal partial class ProjectLoader
     return File.ReadAllText(path, Encoding.GetEncoding(1252));
   }
 
-  public bool ConfigureDaqServer(ServerConfig config)
+  public bool ConfigureDaqServer(ServerSettingsFile config)
   {
     if (config == null)
       return false;
@@ -56,6 +59,7 @@ internal partial class ProjectLoader
   {
     qualelia.XPactLoadProjectArgs xpactLoadProjectArgs = (qualelia.XPactLoadProjectArgs) state;
     ProjectData source = (ProjectData) xpactLoadProjectArgs.Project;
+    ProjectLoader.CurrentProject = source;
     qualelia.IXPactProgressReporter progress = xpactLoadProjectArgs.Progress;
     bool flag1 = false;
     try

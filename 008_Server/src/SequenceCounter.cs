@@ -1,4 +1,4 @@
-public class SequenceCounter : ScalingInfo
+internal class SequenceCounter : ScalingInfo
 {
 	public int Count;
 }

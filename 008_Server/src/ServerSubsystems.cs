@@ -292,42 +292,6 @@ internal class IoRequestHandler
 internal partial class TechnoManager
 {
 	private CGlobalTechnostringConfig config;
-	private readonly Dictionary<int, CTechnostringInterfaceConfig> diagnoses = new Dictionary<int, CTechnostringInterfaceConfig>();
-	private int nextDiagnosisId = 1;
-	private DateTime lastKick = DateTime.Now;
-
-	public void Configure(CGlobalTechnostringConfig technoConfig, IMessageSink sink)
-	{
-		config = technoConfig;
-	}
-
-	public CTechnostringStatus GetStatus(int id)
-	{
-		return new CTechnostringStatus();
-	}
-
-	public int CreateDiagnosis(CTechnostringInterfaceConfig itfConfig, PdaServer2 client)
-	{
-		lock (diagnoses)
-		{
-			int id = nextDiagnosisId++;
-			diagnoses[id] = itfConfig;
-			return id;
-		}
-	}
-
-	public void DeleteDiagnosis(int id)
-	{
-		lock (diagnoses)
-		{
-			diagnoses.Remove(id);
-		}
-	}
-
-	public void KickWatchdog()
-	{
-		lastKick = DateTime.Now;
-	}
 }
 
 /// <summary>The SDC logger host and the configuration managers its commands reload.</summary>

@@ -88,7 +88,7 @@ internal partial class SignalCursor : IChannelIterator, IComparable
 	{
 		get
 		{
-			return this.state.Value;
+			return this.state.Retval;
 		}
 	}
 
@@ -96,7 +96,7 @@ internal partial class SignalCursor : IChannelIterator, IComparable
 	{
 		get
 		{
-			return (short)(int)this.state.Value;
+			return (short)(int)this.state.Retval;
 		}
 	}
 
@@ -105,7 +105,7 @@ internal partial class SignalCursor : IChannelIterator, IComparable
 		[return: MarshalAs(UnmanagedType.U1)]
 		get
 		{
-			return this.state.Value == 1f;
+			return this.state.Retval == 1f;
 		}
 	}
 
@@ -113,7 +113,7 @@ internal partial class SignalCursor : IChannelIterator, IComparable
 	{
 		get
 		{
-			return (uint)this.state.Value;
+			return (uint)this.state.Retval;
 		}
 	}
 
@@ -121,7 +121,7 @@ internal partial class SignalCursor : IChannelIterator, IComparable
 	{
 		get
 		{
-			return this.state.Value;
+			return this.state.Retval;
 		}
 	}
 
@@ -129,7 +129,7 @@ internal partial class SignalCursor : IChannelIterator, IComparable
 	{
 		get
 		{
-			return (long)this.state.Value;
+			return (long)this.state.Retval;
 		}
 	}
 

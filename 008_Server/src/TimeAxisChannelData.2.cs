@@ -6,8 +6,24 @@ using qualelia.Expressions.Data;
 /// </summary>
 internal partial class TimeAxisChannelData : IChannelData
 {
+	protected TimeAxisIterator iterator;
+
 	protected class TimeAxisIterator : IChannelDataIterator
 	{
+		public TimeAxisIterator(TimeAxisChannelData owner)
+		{
+			m_xBase = (int)TimeBounds.CycleTime;
+			m_currentX = TimeBounds.Start;
+		}
+
+		public int XBase
+		{
+			set
+			{
+				m_xBase = value;
+			}
+		}
+
 		public virtual int xBase
 		{
 			get

@@ -3,8 +3,11 @@
 // configuration and appends them to the signal store, which clients and recorders read.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Threading;
 using qualelia;
+using qualelia.Expressions;
+using qualelia.Expressions.Data;
 using qualelia.Logging;
 
 internal partial class TimeBounds
@@ -14,12 +17,17 @@ internal partial class TimeBounds
 	private SignalTable table;
 	private Thread thread;
 	private volatile bool active;
+	private CycleChannels cycleChannels;
+	private ExpressionManager expressions;
+	private readonly Dictionary<SignalId, ExpressionChannel> expressionChannels = new Dictionary<SignalId, ExpressionChannel>();
 
 	public TimeBounds(IoConfig boards, SignalStore store, SignalTable table)
 	{
 		this.boards = boards;
 		this.store = store;
 		this.table = table;
+		cycleChannels = new CycleChannels(boards);
+		expressions = new ExpressionManager(cycleChannels);
 	}
 
 	public bool IsActive()
@@ -76,12 +84,18 @@ internal partial class TimeBounds
 	private Hashtable ReadInputs()
 	{
 		Hashtable values = new Hashtable();
+		List<SignalBase> computed = new List<SignalBase>();
 		foreach (SignalId id in store.GetSignalIds())
 		{
 			SignalBase signal = boards.FindSignal(id);
 			ModuleBase module = boards.GetModule((int)id.ModuleNr);
 			if (signal == null || module == null || !module.Enabled || !signal.Active)
 			{
+				continue;
+			}
+			if (signal is IExpressionSignal && ((IExpressionSignal)signal).GetExpression().Length != 0)
+			{
+				computed.Add(signal);
 				continue;
 			}
 			float value;
@@ -91,6 +105,113 @@ internal partial class TimeBounds
 			}
 			values[id] = (double)signal.CurrentValue;
 		}
+		if (computed.Count != 0)
+		{
+			TimeRange range = new TimeRange(TimeBounds.End, TimeBounds.End + CycleTime);
+			cycleChannels.Fill(range);
+			foreach (SignalBase signal in computed)
+			{
+				double result;
+				if (Compute(signal, range, out result))
+				{
+					signal.CurrentValue = (float)result;
+				}
+				values[signal.DataId] = (double)signal.CurrentValue;
+			}
+		}
 		return values;
+	}
+
+	/// <summary>Computes an expression signal (virtual module) through 004 over the values of this cycle.</summary>
+	private bool Compute(SignalBase signal, TimeRange range, out double result)
+	{
+		result = 0.0;
+		SignalId id = signal.DataId;
+		ExpressionChannel channel;
+		if (!expressionChannels.TryGetValue(id, out channel))
+		{
+			channel = new ExpressionChannel(id, ((IExpressionSignal)signal).GetExpression(), signal.Digital, (int)CycleTime);
+			channel.Buffer = new AnalogDataBuffer(id.ToString(), (int)CycleTime);
+			try
+			{
+				channel.CompileExpression(expressions);
+			}
+			catch (Exception ex)
+			{
+				qualeliaLogger.DebugFormat("Expression of signal {0} : {1}", signal.Name, ex.Message);
+				channel = null;
+			}
+			expressionChannels[id] = channel;
+		}
+		if (channel == null)
+		{
+			return false;
+		}
+		IChannelDataIterator iterator = channel.OpenRange(range);
+		iterator.GotoX(range.Begin);
+		result = iterator.CurrentDouble;
+		return true;
+	}
+
+	/// <summary>
+	/// The signals expressions name (by id "1:0" or by name), as 004 channel data holding the
+	/// one sample of the current cycle: inputs from the boards, other signals their current value.
+	/// </summary>
+	private class CycleChannels : IChannelDataStore
+	{
+		private readonly IoConfig boards;
+		private readonly Dictionary<SignalBase, AnalogDataBuffer> buffers = new Dictionary<SignalBase, AnalogDataBuffer>();
+
+		public CycleChannels(IoConfig boards)
+		{
+			this.boards = boards;
+		}
+
+		public IChannelData SearchChannel(string id)
+		{
+			bool parsed;
+			SignalId signalId = SignalId.Parse(id, out parsed, false);
+			SignalBase signal = parsed ? boards.FindSignal(signalId) : null;
+			for (int i = 0; signal == null && i < boards.Modules.Count; i++)
+			{
+				signal = boards.Modules[i].FindSignalByName(id);
+			}
+			if (signal == null)
+			{
+				return null;
+			}
+			AnalogDataBuffer buffer;
+			if (!buffers.TryGetValue(signal, out buffer))
+			{
+				buffer = new AnalogDataBuffer(id, (int)CycleTime);
+				buffers[signal] = buffer;
+			}
+			return buffer;
+		}
+
+		public IChannelData GetTimeChannel()
+		{
+			return null;
+		}
+
+		public IChannelData SearchTechnostring(string technostring, string section, string functionName)
+		{
+			return null;
+		}
+
+		public void Fill(TimeRange range)
+		{
+			foreach (KeyValuePair<SignalBase, AnalogDataBuffer> entry in buffers)
+			{
+				SignalBase signal = entry.Key;
+				float value;
+				if (signal.Direction != LinkDirection.O && qualeliaHW.BoardInputs.TryGetValue(signal.DataId.ToString(), signal.Name, out value))
+				{
+					signal.CurrentValue = value;
+				}
+				entry.Value.Initialize(range);
+				entry.Value.Add((double)signal.CurrentValue);
+			}
+		}
 	}
 }

@@ -835,7 +835,7 @@ internal partial class OpcDaConnection : IInterfaceController
                 err = this.Server.Connect(host, OpcSettings.OPCServerId);
             }
 
-            if (OPC.HRESULTS.Failed(err))
+            if (HRESULTS.Failed(err))
             {
                 StatusText = ResourceText.GetFormatted3("OPCConnectFailed", OpcSettings.OPCServerId, OpcSettings.ComputerName, ErrorText2.resultToString(err));
                 InError = true;
@@ -860,7 +860,7 @@ internal partial class OpcDaConnection : IInterfaceController
             // add read item
             int result = Group.Add(ItemName);
 
-            if (OPC.HRESULTS.Failed(result))
+            if (HRESULTS.Failed(result))
             {
                 StatusText = ResourceText.GetFormatted2("OPCItemError", this.ItemName, ErrorText2.resultToString(result));
                 InError = true;
@@ -965,7 +965,7 @@ internal partial class OpcDaConnection : IInterfaceController
                     try
                     {
                         OPCDA.SrvStatus pOPCServerStatus;
-                        if (OPC.HRESULTS.Failed(this.Server.GetStatus(out pOPCServerStatus)))
+                        if (HRESULTS.Failed(this.Server.GetStatus(out pOPCServerStatus)))
                             Disconnect(true);
                     }
                     catch (Exception)

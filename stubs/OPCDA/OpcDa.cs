@@ -44,6 +44,12 @@ namespace OPCDA
 		OPC_FLAT = 3
 	}
 
+	/// <summary>Status of an OPC server: eServerState 1 = running (the only state a reachable stand-in server has).</summary>
+	public class SrvStatus
+	{
+		public int eServerState;
+	}
+
 	public enum OPCBROWSEDIRECTION
 	{
 		OPC_BROWSE_UP = 1,
@@ -319,6 +325,16 @@ namespace OPCDA.NET
 			return HRESULTS.S_OK;
 		}
 
+		/// <summary>S_OK and state running while connected to a server the item file names; E_FAIL otherwise.</summary>
+		public int GetStatus(out OPCDA.SrvStatus status)
+		{
+			status = new OPCDA.SrvStatus();
+			if (progId == null || ItemSource.Items(progId) == null)
+				return HRESULTS.E_FAIL;
+			status.eServerState = 1;
+			return HRESULTS.S_OK;
+		}
+
 		public void Disconnect()
 		{
 			foreach (OpcGroup group in groups.ToArray())
@@ -590,6 +606,53 @@ namespace OPCDA.NET
 				timer = null;
 			}
 			server.RemoveGroup(this);
+		}
+	}
+
+	public delegate void RefreshEventHandler(object sender, RefreshEventArgs e);
+
+	public class RefreshEventArgs : EventArgs
+	{
+		public OPCItemState[] items;
+	}
+
+	/// <summary>An active group that reports, every updateRate ms, the items whose value changed (first time: all).</summary>
+	public class RefreshGroup : IDisposable
+	{
+		private readonly OpcGroup group;
+		private readonly RefreshEventHandler handler;
+		private int nextHandle = 1;
+
+		public RefreshGroup(OpcServer server, int updateRate, RefreshEventHandler handler)
+		{
+			int result;
+			this.handler = handler;
+			group = server.AddGroup("Refresh", true, updateRate, 0, out result);
+			if (HRESULTS.Failed(result))
+				throw new OPCException(result, "AddGroup failed");
+			group.DataChanged += OnDataChanged;
+			group.AdviseIOPCDataCallback();
+		}
+
+		/// <summary>Adds an item; the item's error code (OPC_E_UNKNOWNITEMID for one the server does not have).</summary>
+		public int Add(string itemId)
+		{
+			OPCItemResult[] results;
+			int result = group.AddItems(new OPCItemDef[] { new OPCItemDef(itemId, true, nextHandle++, VarEnum.VT_EMPTY) }, out results);
+			if (HRESULTS.Failed(result) && (results == null || results.Length == 0))
+				return result;
+			return results[0].Error;
+		}
+
+		private void OnDataChanged(object sender, DataChangeEventArgs e)
+		{
+			handler(this, new RefreshEventArgs { items = e.sts });
+		}
+
+		public void Dispose()
+		{
+			group.DataChanged -= OnDataChanged;
+			group.Remove(false);
 		}
 	}
 }

@@ -111,6 +111,32 @@ namespace qualelia.Tests.IoConfig
         }
 
         [Fact]
+        public void ImportScopeSetupFile_AddsModulesAndChannelTexts()
+        {
+            global::IoConfig cfg = new global::IoConfig();
+            string file = Path.Combine(Path.GetTempPath(), "iocfg_" + Guid.NewGuid().ToString("N") + ".setup");
+            File.WriteAllText(file, "[General]\nselleTro Version 5\nDevice_1=3\t6\tMill\t1\t1\t100\n"
+                + "Channel 3:5=Speed\tmain drive\t100\t0\t100\t0\t100\t0\t0\t0\trpm\n");
+            try
+            {
+                cfg.ImportFile(file, false);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+            ModuleBase m = cfg.GetModule(3);
+            Assert.IsType<Sm64Module>(m);
+            Assert.Equal("Mill", m.Name);
+            Assert.Equal(1000, m.Timebase);
+            ScaledSignal s = m.Links[0].Analog[5];
+            Assert.Equal("Speed", s.Name);
+            Assert.Equal("main drive", s.Comment1);
+            Assert.Equal("rpm", s.Unit);
+            Assert.Equal(100.0, s.X1);
+        }
+
+        [Fact]
         public void ImportCsv_WithoutIdColumn_Fails()
         {
             ModuleBase sm64, opc;

@@ -60,9 +60,10 @@ namespace qualelia.Tests.IoConfig
             global::IoConfig cfg = new global::IoConfig();
             SignalValidator v = (SignalValidator)cfg.CreateModule(DeviceType.Virtual);
             IExpressionSignal a = v.AddSignal(true);
-            a.Info = "[0:1] * 2";
+            a.Info = new ExpressionInfo((SignalBase)a, "[0:1] * 2");
             ((SignalBase)a).Name = "Double";
-            v.AddSignal(false).Info = "[0:1] > 5";
+            IExpressionSignal d = v.AddSignal(false);
+            d.Info = new ExpressionInfo((SignalBase)d, "[0:1] > 5");
             cfg.AddModule(v);
 
             global::IoConfig back = global::IoConfig.FromXmlString(cfg.ToXmlString());
@@ -183,6 +184,32 @@ namespace qualelia.Tests.IoConfig
             {
                 File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void RegistryMonitor_ReportsAChangedValue()
+        {
+            string path = "Software\\qualelia\\Tests\\" + Guid.NewGuid().ToString("N");
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(path))
+            {
+                key.SetValue("Bias", 60);
+                RegistryMonitor monitor = new RegistryMonitor(key);
+                monitor.Interval = 50;
+                System.Threading.ManualResetEvent changed = new System.Threading.ManualResetEvent(false);
+                monitor.RegChanged += delegate { changed.Set(); };
+                monitor.Start();
+                try
+                {
+                    Assert.False(changed.WaitOne(200));
+                    key.SetValue("Bias", 120);
+                    Assert.True(changed.WaitOne(3000));
+                }
+                finally
+                {
+                    monitor.Stop();
+                }
+            }
+            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(path);
         }
 
         [Fact]

@@ -8,6 +8,7 @@ using System.Runtime.Remoting.Channels;
 using System.Threading;
 using Belikov.GenuineChannels.GenuineTcp;
 using qualelia;
+using qualelia.Utility;
 using Xunit;
 
 namespace qualelia.Tests.Server
@@ -18,9 +19,9 @@ namespace qualelia.Tests.Server
 		public readonly string DataFolder;
 		public readonly string BoardFile;
 		public readonly int Port;
+		public readonly int DiscoveryPort;
 		public readonly IPdaServer4 Server;
 		private readonly Process process;
-		private static bool channelRegistered;
 
 		private static int FreePort()
 		{
@@ -38,21 +39,26 @@ namespace qualelia.Tests.Server
 			BoardFile = Path.Combine(DataFolder, "boards.txt");
 			File.WriteAllText(BoardFile, "# board inputs\n");
 			Port = FreePort();
-			string exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(ServerProcess).Assembly.Location), "..", "..", "bin", "qualelia.Server.exe"));
-			ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + exe + "\" /port:" + Port + " /discoveryport:" + FreePort());
+			string exe = Environment.GetEnvironmentVariable("QUALELIA_SERVER_EXE")
+				?? Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(ServerProcess).Assembly.CodeBase).LocalPath), "..", "..", "bin", "qualelia.Server.exe"));
+			DiscoveryPort = FreePort();
+			ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + exe + "\" /port:" + Port + " /discoveryport:" + DiscoveryPort);
 			start.UseShellExecute = false;
 			start.RedirectStandardInput = true;
 			start.RedirectStandardOutput = true;
 			start.EnvironmentVariables["QUALELIA_DATA_PATH"] = DataFolder;
 			start.EnvironmentVariables["QUALELIA_BOARD_INPUTS"] = BoardFile;
+			start.EnvironmentVariables["QUALELIA_OPC_ITEMS"] = Path.Combine(DataFolder, "opc.txt");
 			start.EnvironmentVariables["MONO_EVENTLOG_TYPE"] = "local:" + Path.Combine(DataFolder, "eventlog");
 			process = Process.Start(start);
 			process.StandardOutput.ReadLine(); // "listening on ..." once published
 
-			if (!channelRegistered)
+			lock (typeof(ServerProcess))
 			{
-				ChannelServices.RegisterChannel(new GenuineTcpChannel(new Hashtable { { "port", 0 } }, null, null), false);
-				channelRegistered = true;
+				if (ChannelServices.GetChannel("gtcp") == null)
+				{
+					ChannelServices.RegisterChannel(new GenuineTcpChannel(new Hashtable { { "port", 0 } }, null, null), false);
+				}
 			}
 			Server = (IPdaServer4)Activator.GetObject(typeof(IPdaServer4), "tcp://127.0.0.1:" + Port + "/PdaServer");
 		}
@@ -117,6 +123,9 @@ namespace qualelia.Tests.Server
 
 			Assert.Throws<QualeliaLoginException>(() => server.Connect("admin", "wrong"));
 			Assert.Throws<QualeliaLoginException>(() => server.Connect("nobody", ""));
+
+			ServiceLocator.HostResponse[] found = ServiceLocator.LocateService(PdaMulticastGroupSettings.ServerGuid, IPAddress.Loopback, server.DiscoveryPort, 500);
+			Assert.Contains(found, r => (int)r.EndpointProperties["Port"] == server.Port && (string)r.EndpointProperties["ObjectUri"] == "PdaServer");
 		}
 
 		[Fact]
@@ -130,6 +139,14 @@ namespace qualelia.Tests.Server
 				Assert.False(info.LicenseOk);
 				Assert.Equal(1024, manager.LicensedSignals);
 				Assert.False(((IPdaLicenseManager)manager).AcquireLicense(3));
+
+				// a module that needs a licence option does not start without a dongle
+				global::IoConfig config = new global::IoConfig();
+				config.AddModule(config.CreateModule(DeviceType.Padu8));
+				string xml = config.ToXmlString();
+				((IIoManagerXml)manager).SetNewIOConfiguration(ref xml, new Validation());
+				Assert.False(manager.Start(new Validation()));
+				Assert.False(manager.IsRunning());
 			}
 			finally
 			{
@@ -173,12 +190,141 @@ namespace qualelia.Tests.Server
 			IPdaServerManager4 manager = server.Connect("admin", "");
 			try
 			{
+				string xml = ConfigWithInputModule((IIoManagerXml)manager);
+				Assert.True(((IIoManagerXml)manager).SetNewIOConfiguration(ref xml, new Validation()));
 				Assert.True(manager.Start(null));
 				Assert.True(manager.IsRunning());
 				manager.Stop();
 				Assert.False(manager.IsRunning());
 				// the start and the stop are in the event history
 				Assert.True(manager.GetEventHistory().Count >= 2);
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		/// <summary>The server's IO configuration with a client input (QPanel input) module.</summary>
+		private static string ConfigWithInputModule(IIoManagerXml io)
+		{
+			global::IoConfig config = new global::IoConfig();
+			config.AddModule(config.CreateModule(DeviceType.QPanelInput));
+			return config.ToXmlString();
+		}
+
+		/// <summary>The analog and digital signal ids of the input module of the server's configuration.</summary>
+		private static SignalId[] InputSignals(IIoManagerXml io)
+		{
+			global::IoConfig config = global::IoConfig.FromXmlString(io.GetIoConfigXml());
+			ModuleBase module = config.Modules.Find(m => m.GetModuleType() == DeviceType.QPanelInput);
+			return new[] { module.Links[0].Analog[0].Id, module.Links[0].Digital[0].Id, module.Links[0].Analog[1].Id };
+		}
+
+		[Fact]
+		public void IoConfigurationIsValidatedAndApplied()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				IIoManagerXml io = (IIoManagerXml)manager;
+				string xml = ConfigWithInputModule(io);
+				Validation validation = new Validation();
+				Assert.True(io.ValidateIOConfiguration(ref xml, false, validation));
+				Assert.True(io.SetNewIOConfiguration(ref xml, validation));
+				global::IoConfig applied = global::IoConfig.FromXmlString(io.GetIoConfigXml());
+				Assert.True(applied.Modules.Find(m => m.GetModuleType() == DeviceType.QPanelInput).IsEnabled());
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		[Fact]
+		public void LiveValuesComeFromTheBoardFileAndFromWrites()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				IIoManagerXml io = (IIoManagerXml)manager;
+				string xml = ConfigWithInputModule(io);
+				Assert.True(io.SetNewIOConfiguration(ref xml, new Validation()));
+				SignalId[] ids = InputSignals(io);
+				File.WriteAllText(server.BoardFile, ids[0] + " = 3.5\n" + ids[1] + " = 1\n");
+				Assert.True(manager.Start(new Validation()));
+
+				LiveData live = new LiveData();
+				IIoDataProvider provider = ((IIoManager)manager).CreateIoDataProvider(TimeSpan.FromMilliseconds(100));
+				provider.Advise(live);
+				provider.Clear();
+				SignalRequest[] requests = { new SignalRequest(ids[0]), new SignalRequest(ids[1]), new SignalRequest(ids[2]), new SignalRequest(SignalId.Parse("99:9")) };
+				int requestId = provider.AddChannels(ref requests);
+				Assert.True(requests[0].valid && requests[1].valid && requests[2].valid);
+				Assert.False(requests[3].valid);
+
+				((IPdaSignalWriter)manager).WriteSignalValues(new[] { new Pair<SignalId, float>(ids[2], 7.25f) }, null);
+				Thread.Sleep(1500);
+
+				IoDataMessage last;
+				lock (live.Messages)
+				{
+					Assert.NotEmpty(live.Messages);
+					last = live.Messages[live.Messages.Count - 1];
+				}
+				Assert.Equal(requestId, last.requestId);
+				float[] analog = (float[])last.data[0];
+				Assert.NotEmpty(analog);
+				Assert.Equal(3.5f, analog[analog.Length - 1]);
+				Assert.True(((bool[])last.data[1])[0]);
+				float[] written = (float[])last.data[2];
+				Assert.Equal(7.25f, written[written.Length - 1]);
+				Assert.True(last.timeRange.End > last.timeRange.Begin);
+
+				provider.Unadvise(live);
+				((IIoManager)manager).DeleteIoDataProvider();
+				manager.Stop();
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		[Fact]
+		public void ExpressionSignalIsComputedFromTheInputs()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				IIoManagerXml io = (IIoManagerXml)manager;
+				global::IoConfig config = new global::IoConfig();
+				ModuleBase input = config.CreateModule(DeviceType.QPanelInput);
+				config.AddModule(input);
+				SignalValidator virtualModule = (SignalValidator)config.CreateModule(DeviceType.Virtual);
+				config.AddModule(virtualModule);
+				IExpressionSignal computed = virtualModule.AddSignal(true);
+				computed.Info = new ExpressionInfo((SignalBase)computed, "[" + input.Links[0].Analog[0].Id + "] * 2 + 1");
+				string xml = config.ToXmlString();
+				Assert.True(io.SetNewIOConfiguration(ref xml, new Validation()));
+				File.WriteAllText(server.BoardFile, input.Links[0].Analog[0].Id + " = 3.5\n");
+				Assert.True(manager.Start(new Validation()));
+
+				LiveData live = new LiveData();
+				IIoDataProvider provider = ((IIoManager)manager).CreateIoDataProvider(TimeSpan.FromMilliseconds(100));
+				provider.Advise(live);
+				SignalRequest[] requests = { new SignalRequest(((SignalBase)computed).Id) };
+				provider.AddChannels(ref requests);
+				Assert.True(requests[0].valid);
+				Thread.Sleep(1500);
+				lock (live.Messages)
+				{
+					float[] values = (float[])live.Messages[live.Messages.Count - 1].data[0];
+					Assert.Equal(8f, values[values.Length - 1]);
+				}
+				provider.Unadvise(live);
+				((IIoManager)manager).DeleteIoDataProvider();
+				manager.Stop();
 			}
 			finally
 			{
@@ -215,6 +361,41 @@ namespace qualelia.Tests.Server
 			{
 				manager.Disconnect();
 			}
+		}
+	}
+
+	/// <summary>Receives the live data messages of the server.</summary>
+	public class LiveData : MarshalByRefObject, IIoDataEventHandler
+	{
+		public readonly System.Collections.Generic.List<IoDataMessage> Messages = new System.Collections.Generic.List<IoDataMessage>();
+
+		public void OnNewIoData(string serverName, IoDataMessage newData)
+		{
+			lock (Messages)
+			{
+				Messages.Add(newData);
+			}
+		}
+
+		public override object InitializeLifetimeService()
+		{
+			return null;
+		}
+	}
+
+	/// <summary>Collects the validation messages of a start or a configuration.</summary>
+	public class Validation : MarshalByRefObject, IValidateCallback
+	{
+		public readonly System.Collections.Generic.List<ValidationMessage> Messages = new System.Collections.Generic.List<ValidationMessage>();
+
+		public void Report(ValidationMessage[] messages)
+		{
+			Messages.AddRange(messages);
+		}
+
+		public override object InitializeLifetimeService()
+		{
+			return null;
 		}
 	}
 

@@ -15,7 +15,7 @@ using Xunit;
 namespace qualelia.Tests.XPactAdb
 {
     /// <summary>
-    /// Runs XPactAdb's jobs as the user does (Load button, Create via the progress dialog) on a small
+    /// Runs XPactAdb's jobs as the user does (Load button, Create through the progress dialog's worker) on a small
     /// project folder (data/proj1: db tables for the database stand-in, one resource's RTNameSF_PDA.csv),
     /// then reads the written address books back through 005's SymbolNormalizer.
     /// </summary>
@@ -127,9 +127,10 @@ namespace qualelia.Tests.XPactAdb
                 CXPAdvProject project = Field<CXPAdvProject>(form, "project");
                 CXPAdvConfig cfg1 = project.Configurations[0];
                 bool[] success = new bool[2];
+                // the dialog's worker, run on this thread: no message loop or second UI thread under Mono
                 using (XPAdvProgressForm progress = new XPAdvProgressForm(project, new List<CXPAdvResource>(cfg1.Resources),
                     new List<CXPAdvRfmVars> { cfg1.RfmVars }, dest, zip, success))
-                    progress.ShowDialog();
+                    progress.GetType().GetMethod("CreateAddressbooks", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(progress, new object[] { null });
                 Assert.Equal(new[] { true, true }, success);
             }
 

@@ -1,5 +1,6 @@
 /*
- * ConfigException: an error of the IO configuration, named by a resource key with arguments.
+ * ConfigException: an error of the IO configuration, named by a resource key with arguments; fcq
+ * holds the text (derived errors add to it).
  */
 using System;
 
@@ -7,18 +8,23 @@ using System;
 public class ConfigException : Exception
 {
     private string key;
-    private string[] args;
+    protected string fcq;
 
-    public ConfigException(string key, params string[] args)
-        : base(Localizer.GetString(key, args))
+    protected ConfigException()
+    {
+        fcq = string.Empty;
+    }
+
+    public ConfigException(string key, params object[] args)
     {
         this.key = key;
-        this.args = args;
+        fcq = Localizer.GetString(key, args);
     }
 
     protected ConfigException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
         : base(info, context)
     {
+        fcq = base.Message;
     }
 
     public string Key
@@ -26,8 +32,13 @@ public class ConfigException : Exception
         get { return key; }
     }
 
+    public override string Message
+    {
+        get { return fcq; }
+    }
+
     public string GetErrorText()
     {
-        return Message;
+        return fcq;
     }
 }

@@ -1,7 +1,7 @@
 /*
  * Data types of the IO configuration model's signals, under their own name so that 009's
- * qualelia.DataType imported by 'using qualelia;' no longer shadows it. The first 25 values
- * index SignalBase.Incr (their sizes in bytes); the rest are the per-protocol names the
+ * qualelia.DataType imported by 'using qualelia;' no longer shadows it. Every value
+ * indexes SignalBase.Incr (its size in bytes); values from 25 on are the per-protocol names the
  * symbol readers and modules use.
  */
 public enum IoDataType

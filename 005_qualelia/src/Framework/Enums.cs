@@ -189,3 +189,9 @@ public enum ConnectorDataType
     REAL = 6,
     CHAR = 7
 }
+
+/// <summary>keys of module settings exchanged with the settings serializer by name</summary>
+public enum InfoValueId
+{
+    ScPadu3A1_00_ShowDebugSignals = 200
+}

@@ -9,81 +9,77 @@ using qualelia.Utility;
 [Serializable]
 public class LinkAnalogPoint : ScaledSignal, IExpressionSignal
 {
-    protected string expression = string.Empty;
+    protected ExpressionInfo info;
 
     public LinkAnalogPoint(SignalLink link, int nr)
         : base(link, nr)
     {
     }
 
-    public string Info
+    public ExpressionInfo Info
     {
-        get { return expression; }
-        set { expression = value ?? string.Empty; }
-    }
-
-    public string GetExpression()
-    {
-        return expression;
+        get { return info ?? (info = new ExpressionInfo(this, string.Empty)); }
+        set { info = value; }
     }
 
     public override XmlElement CreateXmlElement(XmlDocument doc, bool isForTemplate)
     {
         XmlElement e = base.CreateXmlElement(doc, isForTemplate);
-        XmlHelper.AddElement(e, "Expression", expression);
+        XmlHelper.AddElement(e, "Expression", Info._Deleted);
         return e;
     }
 
     public override void LoadXml(XmlNode node, int version, bool b)
     {
         base.LoadXml(node, version, b);
-        expression = XmlHelper.LoadElementString(node, "Expression", expression);
+        Info = new ExpressionInfo(this, XmlHelper.LoadElementString(node, "Expression", Info._Deleted));
     }
 
     internal override void SerializeSettings(bool load, SignalSerializer p)
     {
         base.SerializeSettings(load, p);
+        string expression = Info._Deleted;
         p.Exchange(load, 109, ref expression, expression, 1000);
+        if (load)
+            Info = new ExpressionInfo(this, expression);
     }
 }
 
 [Serializable]
 public class LinkDigitalPointOut : SignalBase, IExpressionSignal
 {
-    protected string expression = string.Empty;
+    protected ExpressionInfo info;
 
     public LinkDigitalPointOut(SignalLink link, int nr)
         : base(link, nr, true)
     {
     }
 
-    public string Info
+    public ExpressionInfo Info
     {
-        get { return expression; }
-        set { expression = value ?? string.Empty; }
-    }
-
-    public string GetExpression()
-    {
-        return expression;
+        get { return info ?? (info = new ExpressionInfo(this, string.Empty)); }
+        set { info = value; }
     }
 
     public override XmlElement CreateXmlElement(XmlDocument doc, bool isForTemplate)
     {
         XmlElement e = base.CreateXmlElement(doc, isForTemplate);
-        XmlHelper.AddElement(e, "Expression", expression);
+        XmlHelper.AddElement(e, "Expression", Info._Deleted);
         return e;
     }
 
     public override void LoadXml(XmlNode node, int version, bool b)
     {
         base.LoadXml(node, version, b);
-        expression = XmlHelper.LoadElementString(node, "Expression", expression);
+        Info = new ExpressionInfo(this, XmlHelper.LoadElementString(node, "Expression", Info._Deleted));
     }
 
     internal override void SerializeSettings(bool load, SignalSerializer p)
     {
         base.SerializeSettings(load, p);
+        string expression = Info._Deleted;
         p.Exchange(load, 109, ref expression, expression, 1000);
+        if (load)
+            Info = new ExpressionInfo(this, expression);
     }
 }

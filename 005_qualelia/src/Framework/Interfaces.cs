@@ -38,12 +38,19 @@ internal interface IRegistrable
 {
 }
 
-/// <summary>a signal computed from an expression (virtual module)</summary>
+/// <summary>a signal computed from an expression (virtual module, OPC output module)</summary>
 public interface IExpressionSignal
 {
-    string Info { get; set; }
+    ExpressionInfo Info { get; set; }
+}
 
-    string GetExpression();
+public static class ExpressionSignalExtensions
+{
+    /// <summary>the expression text of the signal</summary>
+    public static string GetExpression(this IExpressionSignal signal)
+    {
+        return signal.Info == null ? string.Empty : signal.Info._Deleted;
+    }
 }
 
 internal interface IChannel
@@ -117,6 +124,8 @@ internal interface IPersistable2
 public interface ICpuModule
 {
     ModuleBase MasterModule { get; set; }
+    /// <summary>the slave numbers this CPU answers on the given bus segment</summary>
+    int[] GetActiveSlaves(int busNr);
 }
 
 /// <summary>a link between two SDC/TDC controllers (names of both ends, their software)</summary>

@@ -40,6 +40,20 @@ public partial class IoConfig
         { DeviceType.Sisteam_Real, "SisteamIoModule" },
         { DeviceType.GenUdp, "GenUdpModule" },
         { DeviceType.Modbus_Dig512, "DigitalModuleBase" },
+        { DeviceType.DpmsS7Req, "S7Module" },
+        { DeviceType.L2BS7Req, "S7CpuModule" },
+        { DeviceType.S7AnaTcp, "S7CpuModule2" },
+        { DeviceType.S7AnaPCCP, "S7CpuModule2" },
+        { DeviceType.HPCiDataOnDGM, "HPCiModule" },
+        { DeviceType.HPCiDataOnRM, "HPCiModule" },
+        { DeviceType.HPCiDataSM128, "HPCiModule" },
+        { DeviceType.HPCiLiteDGM, "HPCiModule" },
+        { DeviceType.XPact, "SignalModule" },
+        { DeviceType.XPactRfm, "ReflectiveMemoryModule3" },
+        { DeviceType.XPactData, "XPactDataModule" },
+        { DeviceType.XPactRfmData, "XPactDataModule" },
+        { DeviceType.XPAdvLite, "SignalModule2" },
+        { DeviceType.SD_Request, "RequestSignalModule" },
     };
     private static readonly Dictionary<ConnectionType, string> interfaceClasses = new Dictionary<ConnectionType, string>
     {
@@ -75,6 +89,26 @@ public partial class IoConfig
         { ConnectionType.TcpIp_S7, "PortListenLink" },
         { ConnectionType.S7Analyzer, "StartLinkValidator" },
     };
+
+    /// <summary>raised when a module changed what the configuration holds (signals, timebases)</summary>
+    [field: NonSerialized]
+    public event EventHandler Changed;
+
+    [NonSerialized]
+    private bool changedSinceSave;
+
+    public bool IsChanged
+    {
+        get { return changedSinceSave; }
+    }
+
+    public void ConfigurationXDocumentChanged(bool changed)
+    {
+        changedSinceSave |= changed;
+        EventHandler h = Changed;
+        if (changed && h != null)
+            h(this, EventArgs.Empty);
+    }
 
     // Settings --------------------------------------------------------------
     /// <summary>reads the general settings last saved by SaveSettingsToRegistry</summary>

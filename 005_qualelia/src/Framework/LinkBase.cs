@@ -125,6 +125,32 @@ public abstract class LinkBase
         return list.ToArray();
     }
 
+    /// <summary>the kind of the interface this link belongs to</summary>
+    public ConnectionType GetConnectionType()
+    {
+        return itf != null && itf.Id != null ? itf.Id.Type : ConnectionType.UnMapped;
+    }
+
+    /// <summary>does the link take the module: its type must be one the link offers on an
+    /// interface of the given kind</summary>
+    protected bool Adjust_IEannex(SignalLink mod, ConnectionType type)
+    {
+        if (mod == null || mod.module == null || type != GetConnectionType())
+            return false;
+        DeviceType[] types = GetModuleTypes();
+        return types != null && Array.IndexOf(types, mod.module.Type) >= 0;
+    }
+
+    /// <summary>the position a module of the given type takes on this link; -1 when the link
+    /// already holds one of that type</summary>
+    public int IndexOfDeviceType(DeviceType type)
+    {
+        foreach (SignalLink ml in moduleLinks)
+            if (ml.module != null && ml.module.Type == type)
+                return -1;
+        return moduleLinks.Count;
+    }
+
     protected virtual int GetModuleCount()
     {
         return moduleLinks.Count;

@@ -19,6 +19,7 @@ public static class Localizer
         { "DpmsNoMoreDigitalRoom", "No more room for digital signal {0}" },
         { "Drive", "Drive" },
         { "EmptySlot", "Empty slot" },
+        { "DriverStatus", "Driver status 0x{0}" },
         { "ErrCreateIndexFile", "Error creating the index file of {0}: {1}" },
         { "ErrIELockedModule", "Module {0} ({1}) is locked" },
         { "ErrIEImport", "Error importing {0} at line {1}: {2}" },

@@ -27,6 +27,8 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
     protected bool bDeleted;
     protected bool useGlobalTimebase = true;
     protected bool bSwapDigitals;
+    /// <summary>set when the module's data is read asynchronously (copied by XPactDataModule from its source)</summary>
+    protected internal bool bAsyncMode;
 
     protected ModuleBase(IoConfig config, DeviceType type)
     {
@@ -189,6 +191,13 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
         AssignSignalIds();
     }
 
+    /// <summary>tells the configuration that this module changed</summary>
+    public void NotifySubscribers()
+    {
+        if (config != null)
+            config.ConfigurationXDocumentChanged(true);
+    }
+
     /// <summary>the signals of a link were added or removed: number and place them again</summary>
     protected void OnChannelsChanged()
     {
@@ -242,6 +251,24 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
                 if (link.Digital[i] != null)
                     link.Digital[i].signalId = new SignalId(moduleNr, (int)link.Digital[i].signalId.SignalNr, true);
         }
+    }
+
+    /// <summary>number of active signals on all links</summary>
+    public int GetNrOfSignals()
+    {
+        int n = 0;
+        foreach (SignalLink ml in links)
+        {
+            if (ml == null)
+                continue;
+            foreach (SignalBase s in ml.Analog)
+                if (s != null && s.Active)
+                    n++;
+            foreach (SignalBase s in ml.Digital)
+                if (s != null && s.Active)
+                    n++;
+        }
+        return n;
     }
 
     public int GetActiveLinkCount()

@@ -47,6 +47,12 @@ public class LockedPropertyDescriptor : PropertyDescriptor
         category = newCategory;
     }
 
+    /// <summary>moves the property to the numbered category (Localizer key "Category" + index)</summary>
+    public void ChangeCategory(int index)
+    {
+        category = Localizer.GetString("Category" + index.ToString());
+    }
+
     public void SetVisibility(bool value)
     {
         visible = value;

@@ -15,6 +15,8 @@ public class SignalLink
     public SignalBase[] Digital;
     public int region;
     public int InterfacePos;
+    /// <summary>set while a Profibus sniffer (DpSnifferModule) watches this module link</summary>
+    public bool IsSniffed;
     protected string error;
 
     public SignalLink(ModuleBase module, string name, LinkDirection direction)

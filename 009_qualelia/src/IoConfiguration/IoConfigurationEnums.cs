@@ -33,6 +33,8 @@ namespace qualelia.IoConfiguration
     Analog = 0,
     Digital = 1,
     Group = 2,
+    Unused = 3,
+    SymVar = 4,
     Error = 23,
     TechnoString = 46,
     TechnoSection = 48,

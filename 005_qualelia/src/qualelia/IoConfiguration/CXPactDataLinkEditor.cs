@@ -52,7 +52,7 @@ namespace qualelia.IoConfiguration
 					if (!object.ReferenceEquals(signal, itfLink))
 					{
 						value = signal;
-						module._Deleted = signal;
+						module.DataLink = signal;
 					}
 
 					tree.AfterSelect -= new TreeViewEventHandler(OnTreeGotFocus);
@@ -72,7 +72,7 @@ namespace qualelia.IoConfiguration
 
 		public override void PaintValue(PaintValueEventArgs e)
 		{
-			int imageIndex = (int)SignalTreeImage.Unused;
+			int imageIndex = (int)SignalTreeImages.Unused;
 			LinkBase signal = null;
 
 			Rectangle rect = e.Bounds; 
@@ -81,7 +81,7 @@ namespace qualelia.IoConfiguration
 
 			signal = e.Value as LinkBase;
 			if (signal != null)
-				imageIndex = (int)SignalTreeImage.SymVar;
+				imageIndex = (int)SignalTreeImages.SymVar;
 
 			e.Graphics.DrawImageUnscaled(SignalTreeImageList.List.Images[imageIndex], e.Bounds.X + 2, e.Bounds.Y + 1 );
 		}

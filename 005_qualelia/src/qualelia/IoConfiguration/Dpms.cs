@@ -223,7 +223,7 @@ public class DpmsModule : ModuleBase, IConfigurable, IConfigurable3, ISignalModu
         pdc.Add(new LockedPropertyDescriptor(pd, bLocked));
 
         for(int i = 0; i < pdc.Count; i ++)
-            ((LockedPropertyDescriptor)(pdc[i])).SetVisibility(1);
+            ((LockedPropertyDescriptor)(pdc[i])).SetVisibility(true);
 
         pd = pdcnew["ActiveSlaves0"];
         pdc.Add(new LockedPropertyDescriptor(pd, bLocked));
@@ -509,7 +509,7 @@ public class DpmsModule : ModuleBase, IConfigurable, IConfigurable3, ISignalModu
 
         if (bHolding)
         {
-            GenerateXmlModuleRef(doc, refxml, el);
+            AppendSME(doc, refxml, el);
         }
 
         return el;

@@ -54,7 +54,7 @@ namespace qualelia.IoConfiguration
                     else
                         editor.Items.Add((string)Localizer.GetString("NoAddressbookLoaded"));
 
-                    ListBoxSizer.Adjust(editor);
+                    ListBoxHelper.AdjustHeight(editor);
 
                     editor.SelectedValueChanged += new EventHandler(_edguiOnClicked);
                     edSvc.DropDownControl(editor);

@@ -205,7 +205,7 @@ namespace qualelia.IoConfiguration
                 partIndex = 0;
                 while (partIndex < parts.Length)
                 {
-                    if (symbol.children == null)
+                    if (symbol.Children == null)
                     {
                         return null;
                     }
@@ -219,7 +219,7 @@ namespace qualelia.IoConfiguration
                         int index = part.LastIndexOf('[');
                         int arrayIndex = int.Parse(part.Substring(index + 1, (part.Length - index) - 2));
                         part = part.Substring(0, index);
-                        symbol = MmcSymbol.a(symbol.children, part);
+                        symbol = MmcSymbol.FindByName(symbol.Children, part);
                         if (symbol == null)
                         {
                             return null;
@@ -228,7 +228,7 @@ namespace qualelia.IoConfiguration
                     }
                     else
                     {
-                        symbol = MmcSymbol.a(symbol.children, part);
+                        symbol = MmcSymbol.FindByName(symbol.Children, part);
                         if (symbol == null)
                         {
                             return null;

@@ -9,7 +9,6 @@ using System.Reflection;
 using System.ServiceProcess;
 using System.Globalization;
 
-using qualelia.Processing;
 using qualelia.Utility;
 using qualelia;
 using OPC;
@@ -212,6 +211,17 @@ public class OpcModule: ModuleBase, ISignalModule
     [NonSerialized]
     protected string[] cachedServerList = null;
 
+    public OpcModule(IoConfig config) : this(config, DeviceType.OPC)
+    {
+    }
+
+    public OpcModule(IoConfig config, DeviceType type) : base(config, type)
+    {
+        computerName = System.Environment.MachineName;
+        opcServerName = string.Empty;
+        groupUpdateTime = Math.Max(1, timebase / 10000);
+    }
+
 
 
 	[Editor(typeof(qualelia.IoConfiguration.ComputerBrowserEditor), typeof(System.Drawing.Design.UITypeEditor))]
@@ -339,14 +349,14 @@ public class OpcModule: ModuleBase, ISignalModule
     public virtual int NrAnalogSignals
     {
         get { return links[0].Analog.Length; }
-        set { CheckCreateAnalogSignals(0, value, 10000); }
+        set { ResizeAnalogSignals(0, value, 10000); }
     }
 
     [ValueName("ReflMemModule.NrDigitalSignals")]
     public virtual int NrDigitalSignals
     {
         get { return links[0].Digital.Length; }
-        set { CheckCreateDigitalSignals(0, value, 10000); }
+        set { ResizeDigitalSignals(0, value, 10000); }
     }
 
     public override void ClearState() { }
@@ -554,7 +564,7 @@ public class OpcModule: ModuleBase, ISignalModule
 		XmlHelper.AddElement(parent, "GroupUpdateTime", groupUpdateTime);
 
         if (includeSignals)
-            SaveSignalDefinition(trafo, export, parent);
+            AppendSME(trafo, export, parent);
 
 		return parent;
 	}
@@ -594,7 +604,7 @@ public class OpcModule: ModuleBase, ISignalModule
 
 
         if (loadSignals)
-            LoadSignalDefinition(node, version, onlyOnline);
+            ReadSME(node, version, onlyOnline);
 	}
 
 	protected override void CreateLinks()

@@ -28,7 +28,7 @@ namespace qualelia.IoConfiguration
 		/// <summary>
 		/// Initializes a new instance of the SDConnector class.
 		/// </summary>
-		public SDConnector(Fieldbus fb, CAddressBook ip)
+		public SDConnector(FunctionBlock fb, CAddressBook ip)
 			: base(fb, ip[0])
 		{
             if (ip.NrSegments > 2)
@@ -74,8 +74,8 @@ namespace qualelia.IoConfiguration
                 if (parent == null)
                     return string.Empty;
 
-				CpuInfo Cpu = parent.parent.parent;
-				return CpuInfo.GetBgtName(Cpu.Name);
+				CpuInfo Cpu = (CpuInfo) parent.Parent.Parent;
+				return CpuInfo.GetFieldPointName(Cpu.Name);
 			}
 		}
 
@@ -86,7 +86,7 @@ namespace qualelia.IoConfiguration
                 if (parent == null)
                     return string.Empty;
 
-				CpuInfo Cpu = parent.parent.parent;
+				CpuInfo Cpu = (CpuInfo) parent.Parent.Parent;
 				return CpuInfo.GetCpuName(Cpu.Name);
 			}
 		}

@@ -63,7 +63,7 @@ namespace qualelia.IoConfiguration
             if (this.addressbookAttached && string.Compare(book.FileName, this.fileName, true) != 0)
             {
                 this.addressbookAttached = false;
-                throw new ConfigException("ErrDoubleAddressbook", new object[] { this.Name, this.fileName, book.FileName });
+                throw new ConfigException("ErrDoubleAddressbook", new string[] { this.Name, this.fileName, book.FileName });
             }
             this.addressbookAttached = true;
             if ((string.Compare(book.FileName, this.fileName, true) == 0) && (book.FileTime == this.fileTime))
@@ -113,7 +113,7 @@ namespace qualelia.IoConfiguration
                     this.filePosition = 0;
                     if (book.FileTime != this.fileTime)
                     {
-                        throw new ConfigException("ErrInvalidFile", new object[] { this.fileName });
+                        throw new ConfigException("ErrInvalidFile", new string[] { this.fileName });
                     }
                     // The index file name is the book file name with its last character replaced
                     // by '6': "plant.adr" becomes "plant.ad6".
@@ -411,7 +411,7 @@ namespace qualelia.IoConfiguration
                     DateTime cpuFileTime = cpu.FileTime;
                     if (book.FileTime != cpuFileTime)
                     {
-                        throw new ConfigException("ErrInvalidFile", new object[] { book.FileName });
+                        throw new ConfigException("ErrInvalidFile", new string[] { book.FileName });
                     }
                     // The "SYMBOL" program becomes one unnamed block whose connector count is the
                     // program's block count, read straight from the following lines.

@@ -1,0 +1,350 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using qualelia;
+using qualelia.IoConfiguration;
+using qualelia.Server.Archiver;
+using qualelia.Tests.Server;
+using Xunit;
+
+namespace qualelia.Tests.Server2
+{
+	[CollectionDefinition("Server2", DisableParallelization = true)]
+	public class Server2Collection : ICollectionFixture<ServerProcess>
+	{
+	}
+
+	/// <summary>Archiver, recorded files, diagnosis and OPC of the server, called as a client calls them.</summary>
+	[Collection("Server2")]
+	public class Server2Tests
+	{
+		private readonly ServerProcess server;
+
+		public Server2Tests(ServerProcess server)
+		{
+			this.server = server;
+		}
+
+		// one QPanel input module (a free module type) as module 1; its analog input 1:0 reads 2.5 from the board stand-in
+		private static void SetInput(IPdaServerManager4 manager, ServerProcess server)
+		{
+			File.WriteAllText(server.BoardFile, "1:0 = 2.5\n");
+			global::IoConfig config = new global::IoConfig();
+			ModuleBase module = config.CreateModule(DeviceType.QPanelInput);
+			module.ModuleNr = 1;
+			config.AddModule(module);
+			string xml = config.ToXmlString();
+			Assert.True(((IIoManagerXml)manager).SetNewIOConfiguration(ref xml, null));
+		}
+
+		// level 0 records signal 1:0 into a new folder; it starts and stops only by a trigger
+		private string ConfigureLevel(IPdaServerManager4 manager, Action<ArchiverConfiguration, ArchiverLevelConfiguration> adjust)
+		{
+			IArchiver archiver = (IArchiver)manager;
+			ArchiverConfiguration config = archiver.ArchiverConfig;
+			ArchiverLevelConfiguration level = config.Levels[0];
+			level.Active = true;
+			level.UnconditionalStart = false;
+			level.UnconditionalStop = false;
+			level.Signals.Clear();
+			level.Signals.Add(new ArchiverSignal(new SignalId(1, 0, false), (Profile)config.Profiles[0]));
+			string folder = Path.Combine(server.DataFolder, "dat" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+			level.FileConfig.BaseDirectory = folder;
+			level.FileConfig.BackupDirectory = folder;
+			adjust(config, level);
+			Assert.True(archiver.SetNewArchiverConfiguration(ref config, null));
+			return folder;
+		}
+
+		[Fact]
+		public void RecordsBySignalTriggerAndReadsTheFileBack()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				SetInput(manager, server);
+				// 1:1 rising above 0.5 starts the file, falling below 0.5 stops it
+				string folder = ConfigureLevel(manager, (config, level) =>
+				{
+					level.StartTrigger.TriggerSignal = new SignalId(1, 1, false);
+					level.StartTrigger.Type = TriggerType.ValueGreater;
+					level.StartTrigger.Level = 0.5;
+					level.StopTrigger.TriggerSignal = new SignalId(1, 1, false);
+					level.StopTrigger.Type = TriggerType.ValueLess;
+					level.StopTrigger.Level = 0.5;
+				});
+				Assert.True(manager.Start(null));
+				Thread.Sleep(500);
+				File.WriteAllText(server.BoardFile, "1:0 = 2.5\n1:1 = 1.0\n");
+				Thread.Sleep(1000);
+				File.WriteAllText(server.BoardFile, "1:0 = 2.5\n1:1 = 0\n");
+				Thread.Sleep(500);
+				manager.Stop();
+				string[] files = Directory.GetFiles(folder, "*.dat");
+				Assert.Single(files);
+
+				IPdaDatFileReader reader = (IPdaDatFileReader)((IIoManager2)manager).CreateProvider(typeof(IPdaDatFileReader));
+				reader.Open(files[0], "", "");
+				long timebase, offset;
+				float[] values = reader.ReadSignal("1:0", out timebase, out offset);
+				Assert.Equal(10L, timebase);
+				Assert.InRange(values.Length, 70, 130);
+				Assert.All(values, v => Assert.Equal(2.5f, v));
+				Assert.Equal(1, reader.GetConfig().Modules.Length);
+				Assert.InRange(reader.GetTimeRange().Range.TotalMilliseconds, values.Length * 10 - 1, values.Length * 10 + 1);
+				reader.Close();
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		[Fact]
+		public void ManualTriggerStatusAndCleanup()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				SetInput(manager, server);
+				string folder = ConfigureLevel(manager, (config, level) =>
+				{
+					level.FileConfig.AutoCleanup = true;
+					level.FileConfig.CleanupMode = CleanupModeEnum.SizeBased;
+					level.FileConfig.MaxFiles = 1;
+				});
+				IArchiver archiver = (IArchiver)manager;
+				Assert.True(manager.Start(null));
+				archiver.ManualTrigger(0, true);
+				Thread.Sleep(300);
+				ArchStatus status = archiver.ArchiverStatus;
+				Assert.True(status.Running);
+				Assert.True(status.Levels[0].Active);
+				string first = status.Levels[0].Files[0].FileName;
+				Assert.StartsWith(folder, first);
+				archiver.ManualTrigger(0, false);
+				archiver.ManualTrigger(0, true);
+				Thread.Sleep(300);
+				archiver.ManualTrigger(0, false);
+				manager.Stop();
+				// the cleanup keeps only the newest file
+				string[] files = Directory.GetFiles(folder, "*.dat");
+				Assert.Single(files);
+				Assert.NotEqual(first, files[0]);
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		[Fact]
+		public void ProfileFiltersToItsTimebase()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				SetInput(manager, server);
+				// averages of 100 ms instead of the 10 ms samples
+				string folder = ConfigureLevel(manager, (config, level) =>
+				{
+					Profile average = new Profile("Average100", true);
+					average.AbsoluteTimebase = true;
+					average.Timebase = 1000000;
+					average.FilterMode = FilteringMode.Average;
+					config.Profiles.Add(average);
+					((ArchiverSignal)level.Signals[0]).Profile = average;
+				});
+				IArchiver archiver = (IArchiver)manager;
+				Assert.True(manager.Start(null));
+				archiver.ManualTrigger(0, true);
+				Thread.Sleep(1000);
+				archiver.ManualTrigger(0, false);
+				manager.Stop();
+
+				IPdaDatFileReader reader = (IPdaDatFileReader)((IIoManager2)manager).CreateProvider(typeof(IPdaDatFileReader));
+				reader.Open(Directory.GetFiles(folder, "*.dat")[0], "", "");
+				long timebase, offset;
+				float[] values = reader.ReadSignal("1:0", out timebase, out offset);
+				reader.Close();
+				Assert.Equal(100L, timebase);
+				Assert.InRange(values.Length, 7, 13);
+				Assert.All(values, v => Assert.Equal(2.5f, v));
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		[Fact]
+		public void DiagnosisCountsTheCyclesOfTheRunningAcquisition()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				SetInput(manager, server);
+				IDiagnoseProvider diagnosis = ((IIoManager)manager).CreateDiagnoseProvider();
+				DiagnoseHandler handler = new DiagnoseHandler();
+				diagnosis.Advise(handler);
+				Assert.True(manager.Start(null));
+				diagnosis.SetRequests(new[] { new DiagnoseRequest { RequestType = DiagnoseRequestType.InterruptCounter } }, 200);
+				for (int i = 0; i < 30 && handler.Last == null; i++)
+				{
+					Thread.Sleep(100);
+				}
+				long first = (long)handler.Last[0];
+				Thread.Sleep(600);
+				long second = (long)handler.Last[0];
+				manager.Stop();
+				Assert.True(first > 0 && second > first);
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		// a TCP technostring interface the server listens on (loopback port); a technostring ends with CR
+		private static CTechnostringInterfaceConfig TcpInterface()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			CTechnostringInterfaceConfig itf = new CTechnostringInterfaceConfig(TechnostringInterfaceType.TCPIP);
+			itf.PortNr = port;
+			itf.Active = false;
+			itf.Terminator = 13;
+			return itf;
+		}
+
+		// sends the technostrings and waits until the status of the id counts them
+		private static CTechnostringStatus SendTechnostrings(IPdaServerManager4 manager, int port, int id, string text, int count)
+		{
+			using (TcpClient sender = new TcpClient())
+			{
+				sender.Connect(IPAddress.Loopback, port);
+				byte[] bytes = System.Text.Encoding.ASCII.GetBytes(text);
+				sender.GetStream().Write(bytes, 0, bytes.Length);
+				CTechnostringStatus status = null;
+				for (int i = 0; i < 30; i++)
+				{
+					Thread.Sleep(100);
+					status = ((IIoManager)manager).GetTechnostringStatus(id);
+					if (status.MessageCounter == count)
+					{
+						break;
+					}
+				}
+				return status;
+			}
+		}
+
+		[Fact]
+		public void ConfiguredTechnostringIsReceived()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				global::IoConfig config = new global::IoConfig();
+				CTechnostringInterfaceConfig itf = TcpInterface();
+				config.TechnoConfig.Technostrings.Add(new CTechnostringConfig("Coil", itf));
+				string xml = config.ToXmlString();
+				Assert.True(((IIoManagerXml)manager).SetNewIOConfiguration(ref xml, null));
+				// the status of a configured technostring goes by its place in the configuration
+				CTechnostringStatus status = SendTechnostrings(manager, itf.PortNr, 0, "COIL4711\r", 1);
+				Assert.Equal(1L, status.MessageCounter);
+				Assert.Equal("COIL4711", status.CurrentString);
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		[Fact]
+		public void TechnostringDiagnosisReceivesOverTcp()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				CTechnostringInterfaceConfig itf = TcpInterface();
+				ITechnostringDiagnoseProvider diagnosis = ((IIoManager)manager).CreateTechnostringDiagnoseProvider();
+				int id = diagnosis.CreateDiagTechnostring(itf);
+				CTechnostringStatus status = SendTechnostrings(manager, itf.PortNr, id, "COIL4711\rCOIL4712\r", 2);
+				Assert.Equal(2L, status.MessageCounter);
+				Assert.Equal("COIL4712", status.CurrentString);
+				diagnosis.DeleteDiagTechnostring(id);
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		[Fact]
+		public void OpcItemsAreReadThroughTheStandIn()
+		{
+			File.WriteAllText(Path.Combine(server.DataFolder, "opc.txt"), "Sim.Server.1/Line1.Speed = 12.5\n");
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				IOPCDiagnoseProvider opc = ((IIoManager)manager).CreateOPCDiagnoseProvider();
+				Assert.Contains("Sim.Server.1", opc.BrowseOPCServers("localhost", new UserAccount()));
+				IOPCServerProxy proxy = opc.Connect("Sim.Server.1", "localhost", new UserAccount());
+				OpcHandler handler = new OpcHandler();
+				proxy.Advise(OPCEventFlag.DataChange, handler);
+				OPCItemInfo[] items = proxy.AddItems(new[] { "Line1.Speed" });
+				for (int i = 0; i < 30 && handler.Last == null; i++)
+				{
+					Thread.Sleep(100);
+				}
+				proxy.Disconnect();
+				Assert.Equal(items[0].ClientHandle, handler.Last[0].ClientHandle);
+				Assert.Equal(12.5, Convert.ToDouble(handler.Last[0].DataValue));
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+	}
+
+	public class DiagnoseHandler : MarshalByRefObject, IDiagnoseEventHandler
+	{
+		public object[] Last;
+
+		public void OnNewDiagnoseInfo(string serverName, int requestId, object[] info)
+		{
+			Last = info;
+		}
+
+		public override object InitializeLifetimeService()
+		{
+			return null;
+		}
+	}
+
+	public class OpcHandler : MarshalByRefObject, IOPCEventHandler
+	{
+		public OPCItemData[] Last;
+
+		public void OnOPCShutdown(object sender, EventArgs e)
+		{
+		}
+
+		public void OnOPCDataChange(object sender, OPCItemData[] itemData)
+		{
+			Last = itemData;
+		}
+
+		public override object InitializeLifetimeService()
+		{
+			return null;
+		}
+	}
+}
