@@ -108,7 +108,7 @@ public class SerialPortHost : InterfaceNode
 
 
 [Serializable]
-public class SerialLink : LinkBase
+public partial class SerialLink : LinkBase
 {
 	public ModbusSettings Settings;
 
@@ -174,7 +174,7 @@ public class SerialLink : LinkBase
 
 
 [Serializable]
-public class ModbusSlaveModule : ModuleBase, ISignalModule, IConfigurable
+public partial class ModbusSlaveModule : ModuleBase, ISignalModule, IConfigurable
 {
 	protected int slaveNr;
 	protected ModbusRegisterType regType;

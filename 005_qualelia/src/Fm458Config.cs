@@ -44,9 +44,9 @@ public class Fm458Config : ConfigBase
 
     #region IDeviceCollection Members
 
-    public override bool ApplyChanges(bool reloadAddressbook)
+    public override bool ReloadAddressbooks(bool reloadAddressbook)
     {
-        bool result = base.ApplyChanges(reloadAddressbook);
+        bool result = base.ReloadAddressbooks(reloadAddressbook);
 
         if (result)
         {
@@ -67,7 +67,7 @@ public class Fm458Config : ConfigBase
         for (int i = 0; i < arCpus.Count; i++)
         {
             buf = ((CpuInfo)arCpus[i]);
-            shortName = CpuInfo.GetShortName(buf.Name);
+            shortName = CpuInfo.GetCpuName(buf.Name);
             slCpus.Add(shortName, buf);                      // short names for internal calculating and storage in memory
             FM458CpuNameEditor.Cpus[i] = shortName;  // short names for displaying on the screen
 
@@ -88,9 +88,9 @@ public class Fm458Config : ConfigBase
 
     #region Overrides
 
-    protected override bool ValidateConfig()
+    protected override bool Load()
     {
-        this.RefreshCpus();
+        this.LoadCpus();
         return false;
     }
 

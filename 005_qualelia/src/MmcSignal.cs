@@ -102,7 +102,7 @@ public class MmcSignal : ScaledSignal, ISymbolBinder
         else
         {
             this.Symbol = sSymbol;
-            this.mmcAddress = symbol.e();
+            this.mmcAddress = symbol.GetAbsoluteAddress();
             this.type = SignalTypes.Types[(int)symbol.Type].DataType;
         }
     }

@@ -24,7 +24,7 @@ public class MmcSignalModule : ModuleBase, ISignalModule
         }
         set
         {
-            this.s(0, value);
+            this.ResizeAnalogSignals(0, value);
         }
     }
 
@@ -37,7 +37,7 @@ public class MmcSignalModule : ModuleBase, ISignalModule
         }
         set
         {
-            this.v(0, value);
+            this.ResizeDigitalSignals(0, value);
         }
     }
 

@@ -86,7 +86,7 @@ public class MmcSymbolSignal : SignalBase, ISymbolBinder
             return;
         }
         Symbol = symb;
-        mmcAddress = s.Addr;
+        mmcAddress = s.GetAbsoluteAddress();
         mmcDataSize = s.Size;
     }
 

@@ -11,7 +11,7 @@ using qualelia.IoConfiguration;
 /// Siemens S7
 /// </summary>
 [Serializable]
-public class S7Module : ModuleBase, ICpuModule, IConfigurable3, IRegistrable
+public partial class S7Module : ModuleBase, ICpuModule, IConfigurable3, IRegistrable
 {
     #region Variables
 

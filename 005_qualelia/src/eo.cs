@@ -268,7 +268,7 @@ public class SimolinkConfig : ModuleBase
     }
     if (bTemplateOnly)
     {
-      SaveBuses(doc, bForDiff, element);
+      AppendSME(doc, bForDiff, element);
     }
     return element;
   }
@@ -405,13 +405,13 @@ public class AnalogLink : ScaledSignal
   internal override void SerializeSettings(bool isRead, SignalSerializer mloader)
   {
     base.SerializeSettings(isRead, mloader);
-    mloader.LoadColumn(isRead, 95, ref scaleGain, scaleGain, -1e35F, 1e35F);
-    mloader.LoadColumn(isRead, 96, ref scaleOffset, scaleOffset, -1e35F, 1e35F);
+    mloader.Exchange(isRead, 95, ref scaleGain, scaleGain, -1e35F, 1e35F);
+    mloader.Exchange(isRead, 96, ref scaleOffset, scaleOffset, -1e35F, 1e35F);
 
-    mloader.LoadColumn(isRead, 97, ref address, 0, 0, 204);
-    mloader.LoadColumn(isRead, 98, ref channel, 0, 0, 7);
+    mloader.Exchange(isRead, 97, ref address, 0, 0, 204);
+    mloader.Exchange(isRead, 98, ref channel, 0, 0, 7);
     int typeInt = (int)simolinkDataType;
-    mloader.LoadColumn(isRead, 99, ref typeInt, 0, "INT LOW;INT HIGH;DINT;FLOAT");
+    mloader.Exchange(isRead, 99, ref typeInt, 0, "INT LOW;INT HIGH;DINT;FLOAT");
 
     if (isRead)
       simolinkDataType = (ValueFormat)typeInt;
@@ -419,7 +419,7 @@ public class AnalogLink : ScaledSignal
     if (!isRead)
     {
       int val = 0;
-      mloader.LoadColumn(isRead, 100, ref val, 0, 0, 0x1f);
+      mloader.Exchange(isRead, 100, ref val, 0, 0, 0x1f);
     }
   }
 }
@@ -493,8 +493,8 @@ public class DigitalLink : SignalBase
   internal override void SerializeSettings(bool isRead, SignalSerializer mloader)
   {
     base.SerializeSettings(isRead, mloader);
-    mloader.LoadColumn(isRead, 97, ref address, 0, 0, 204);
-    mloader.LoadColumn(isRead, 98, ref channel, 0, 0, 7);
-    mloader.LoadColumn(isRead, 100, ref bitNr, 0, 0, 31);
+    mloader.Exchange(isRead, 97, ref address, 0, 0, 204);
+    mloader.Exchange(isRead, 98, ref channel, 0, 0, 7);
+    mloader.Exchange(isRead, 100, ref bitNr, 0, 0, 31);
   }
 }

@@ -48,10 +48,14 @@ internal partial class ArchiverLevel
 		}
 	}
 
-	/// <summary>A signal trigger (the value of the trigger signal crossing the level); null for the other trigger kinds.</summary>
+	/// <summary>A periodic trigger, or a signal trigger (the value of the trigger signal crossing the level); null for the other trigger kinds.</summary>
 	protected IEventSink CreateTrigger(TriggerConfiguration trigger)
 	{
-		if (trigger == null || trigger.UsePeriodicTrigger || trigger.UseTechno || trigger.UseTriggerPool)
+		if (trigger != null && trigger.UsePeriodicTrigger)
+		{
+			return new PeriodicTrigger(trigger, false, 0);
+		}
+		if (trigger == null || trigger.UseTechno || trigger.UseTriggerPool)
 		{
 			return null;
 		}
@@ -61,6 +65,7 @@ internal partial class ArchiverLevel
 	protected RecordingFile CreateFile()
 	{
 		RecordingFile file = new RecordingFile(this, null);
+		file.SetTextValues(levelConfig.FileConfig);
 		foreach (ArchiverSignal signal in levelConfig.Signals)
 		{
 			SignalBase item = boards.FindSignal(signal.SignalId);

@@ -1,4 +1,4 @@
-internal class ChannelList2
+internal partial class ChannelList2
 {
 	private IChannelIterator[] channels;
 

@@ -9,8 +9,14 @@ internal partial class ExpressionChannelData : IChannelData
 {
 	protected ChannelIterator Iterator;
 
-	/// <summary>The section text of the last technostring as a number; NaN when there is none.</summary>
+	/// <summary>The value of the channel for the current time range.</summary>
 	protected float Evaluate()
+	{
+		return MeasureLeadingChar();
+	}
+
+	/// <summary>The section text of the last technostring as a number; NaN when there is none.</summary>
+	protected virtual float MeasureLeadingChar()
 	{
 		float value;
 		if (Descriptor != null && float.TryParse(Descriptor.Label, System.Globalization.NumberStyles.Float, NumberFormat, out value))

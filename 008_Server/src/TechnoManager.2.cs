@@ -136,8 +136,14 @@ internal partial class TechnoManager
 				}
 			}
 		}
+		// a name without a section stands for the whole technostring (up to 255 characters)
 		CTechnostringConfig.CTechnostringSection blank = new CTechnostringConfig.CTechnostringSection();
 		blank.Name = sectionName;
+		if (techno != null && sectionName.Length == 0)
+		{
+			blank.StartIndex = 0;
+			blank.StopIndex = 254;
+		}
 		return blank;
 	}
 

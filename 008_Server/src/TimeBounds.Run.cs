@@ -161,6 +161,7 @@ internal partial class TimeBounds
 	{
 		private readonly IoConfig boards;
 		private readonly Dictionary<SignalBase, AnalogDataBuffer> buffers = new Dictionary<SignalBase, AnalogDataBuffer>();
+		private readonly List<KeyValuePair<SignalBinding, AnalogDataBuffer>> texts = new List<KeyValuePair<SignalBinding, AnalogDataBuffer>>();
 
 		public CycleChannels(IoConfig boards)
 		{
@@ -194,9 +195,17 @@ internal partial class TimeBounds
 			return null;
 		}
 
+		/// <summary>The section of the technostrings received (TechnoManager), read as a number each cycle.</summary>
 		public IChannelData SearchTechnostring(string technostring, string section, string functionName)
 		{
-			return null;
+			PdaServer server = PdaServer.Instance;
+			if (server == null || server.TechnoManager == null)
+			{
+				return null;
+			}
+			AnalogDataBuffer buffer = new AnalogDataBuffer(technostring + "." + section, (int)CycleTime);
+			texts.Add(new KeyValuePair<SignalBinding, AnalogDataBuffer>(server.TechnoManager.Bind(technostring + "." + section), buffer));
+			return buffer;
 		}
 
 		public void Fill(TimeRange range)
@@ -211,6 +220,16 @@ internal partial class TimeBounds
 				}
 				entry.Value.Initialize(range);
 				entry.Value.Add((double)signal.CurrentValue);
+			}
+			foreach (KeyValuePair<SignalBinding, AnalogDataBuffer> entry in texts)
+			{
+				double value;
+				if (!double.TryParse(entry.Key.Label, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
+				{
+					value = double.NaN;
+				}
+				entry.Value.Initialize(range);
+				entry.Value.Add(value);
 			}
 		}
 	}

@@ -145,8 +145,10 @@ namespace qualelia.Tests.Server
 				config.AddModule(config.CreateModule(DeviceType.Padu8));
 				string xml = config.ToXmlString();
 				((IIoManagerXml)manager).SetNewIOConfiguration(ref xml, new Validation());
-				Assert.False(manager.Start(new Validation()));
+				Validation refused = new Validation();
+				Assert.False(manager.Start(refused));
 				Assert.False(manager.IsRunning());
+				Assert.Contains(refused.Messages, m => m.message.Contains("License"));
 			}
 			finally
 			{

@@ -49,11 +49,15 @@ namespace qualelia.Tests.Server2
 			level.Active = true;
 			level.UnconditionalStart = false;
 			level.UnconditionalStop = false;
+			level.StartTrigger = new TriggerConfiguration();
+			level.StopTrigger = new TriggerConfiguration();
 			level.Signals.Clear();
 			level.Signals.Add(new ArchiverSignal(new SignalId(1, 0, false), (Profile)config.Profiles[0]));
 			string folder = Path.Combine(server.DataFolder, "dat" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
 			level.FileConfig.BaseDirectory = folder;
 			level.FileConfig.BackupDirectory = folder;
+			level.FileConfig.AutoCleanup = false;
+			level.FileConfig.AddTechno = false;
 			adjust(config, level);
 			Assert.True(archiver.SetNewArchiverConfiguration(ref config, null));
 			return folder;
@@ -245,20 +249,42 @@ namespace qualelia.Tests.Server2
 		}
 
 		[Fact]
-		public void ConfiguredTechnostringIsReceived()
+		public void ConfiguredTechnostringNamesTheRecordedFile()
 		{
 			IPdaServerManager4 manager = server.Connect("admin", "");
 			try
 			{
+				// the input module and a technostring "Coil" whose first 8 characters are the section "Id"
+				File.WriteAllText(server.BoardFile, "1:0 = 2.5\n");
 				global::IoConfig config = new global::IoConfig();
+				ModuleBase module = config.CreateModule(DeviceType.QPanelInput);
+				module.ModuleNr = 1;
+				config.AddModule(module);
 				CTechnostringInterfaceConfig itf = TcpInterface();
-				config.TechnoConfig.Technostrings.Add(new CTechnostringConfig("Coil", itf));
+				CTechnostringConfig techno = new CTechnostringConfig("Coil", itf);
+				CTechnostringConfig.CTechnostringSection section = new CTechnostringConfig.CTechnostringSection();
+				section.Name = "Id";
+				section.StartIndex = 0;
+				section.StopIndex = 7;
+				techno.Sections.Add(section);
+				config.TechnoConfig.Technostrings.Add(techno);
 				string xml = config.ToXmlString();
 				Assert.True(((IIoManagerXml)manager).SetNewIOConfiguration(ref xml, null));
+				string folder = ConfigureLevel(manager, (archiver, level) =>
+				{
+					level.FileConfig.AddTechno = true;
+					level.FileConfig.TechnoFileName = "Coil.Id";
+					level.FileConfig.TechnoFileNameAtStart = true;
+				});
+				Assert.True(manager.Start(null));
 				// the status of a configured technostring goes by its place in the configuration
-				CTechnostringStatus status = SendTechnostrings(manager, itf.PortNr, 0, "COIL4711\r", 1);
-				Assert.Equal(1L, status.MessageCounter);
-				Assert.Equal("COIL4711", status.CurrentString);
+				CTechnostringStatus status = SendTechnostrings(manager, itf.PortNr, 0, "COIL4711 LINE2\r", 1);
+				Assert.Equal("COIL4711 LINE2", status.CurrentString);
+				((IArchiver)manager).ManualTrigger(0, true);
+				Thread.Sleep(300);
+				((IArchiver)manager).ManualTrigger(0, false);
+				manager.Stop();
+				Assert.True(File.Exists(Path.Combine(folder, "COIL4711.dat")));
 			}
 			finally
 			{

@@ -54,6 +54,7 @@ public partial class IoConfig
         { DeviceType.XPactRfmData, "XPactDataModule" },
         { DeviceType.XPAdvLite, "SignalModule2" },
         { DeviceType.SD_Request, "RequestSignalModule" },
+        { DeviceType.Paco4, "ChannelConfig" },
     };
     private static readonly Dictionary<ConnectionType, string> interfaceClasses = new Dictionary<ConnectionType, string>
     {
@@ -399,7 +400,7 @@ public partial class IoConfig
         cfg.LoadGroupsFromDoc(doc);
         XmlNode techno = root["GlobalTechnostringConfiguration"];
         if (techno != null)
-            cfg.TechnoConfig.LoadFromXml(techno);
+            cfg.TechnoConfig.LoadFromXml(root);
         XmlNode wd = root["TcpWatchdog"];
         if (wd != null)
             cfg.WatchdogSettings.LoadFromXml(wd);

@@ -1,8 +1,11 @@
 /*
  * Helpers of the MMC symbol reader (mmcfile.cs, MmcProgram): SignalTypes maps the folded type code
  * of a symbol row (0..7) to the data type of its signal; ConfigurationHost holds the folder of the
- * MMC programs (one sub folder of symbol files per program) and logs the reader's errors.
+ * MMC programs (one sub folder of symbol files per program), the programs the configured
+ * variables (MmcVariableEntry: variable and program name) come from, and logs the reader's errors.
  */
+using System.Collections.Generic;
+using qualelia.IoConfiguration;
 using qualelia.Logging;
 
 public class SignalTypes
@@ -33,10 +36,30 @@ public class ConfigurationHost
 {
     private static ConfigurationHost current;
     private string symbolPath;
+    private List<MmcProgram> programs = new List<MmcProgram>();
 
     public ConfigurationHost(string symbolPath)
     {
         this.symbolPath = symbolPath;
+    }
+
+    /// <summary>takes the configured variables: makes the program of each one known and rescans
+    /// the symbol files of every program (a changed program loads again on its next lookup)</summary>
+    public void a(List<MmcVariableEntry> entries)
+    {
+        foreach (MmcVariableEntry entry in entries)
+            if (FindProgram(entry.ProgramName) == null)
+                programs.Add(new MmcProgram(this, entry.ProgramName));
+        foreach (MmcProgram program in programs)
+            program.RescanFiles();
+    }
+
+    private MmcProgram FindProgram(string name)
+    {
+        foreach (MmcProgram program in programs)
+            if (string.Compare(program.Name, name, true) == 0)
+                return program;
+        return null;
     }
 
     public static ConfigurationHost _Deleted

@@ -49,8 +49,8 @@ public class CpuLink : SignalLink
 public class ConfigWriter
 {
     protected SignalLink link;
-    protected List<ScaledSignal> analogs = new List<ScaledSignal>();
-    protected List<SignalBase> digitals = new List<SignalBase>();
+    protected List<AnalogChannel> analogs = new List<AnalogChannel>();
+    protected List<DigitalChannel> digitals = new List<DigitalChannel>();
 
     public ConfigWriter(SignalLink link)
     {

@@ -9,7 +9,7 @@ using System.Collections.Generic;
 namespace qualelia.IoConfiguration
 {
     [Serializable()]
-    public class CFobTDCInterfaceLink : LinkBase, ISDCInterfaceLink
+    public partial class CFobTDCInterfaceLink : LinkBase, ISDCInterfaceLink
     {
         protected String ownName;
         protected String partnerName;
