@@ -78,7 +78,7 @@ namespace qualelia.Client
                 {
                     bool show = c.Digital ? (filter & ChannelTreeFilter.Digital) != 0 : (filter & ChannelTreeFilter.Analog) != 0;
                     if (show || filter == ChannelTreeFilter.None)
-                        moduleNode.Nodes.Add(new TreeNode(c.Name, c.ImageIndex, c.ImageIndex) { Tag = c.IdString });
+                        moduleNode.Nodes.Add(new TreeNode(string.IsNullOrEmpty(c.Name) ? c.IdString : c.Name, c.ImageIndex, c.ImageIndex) { Tag = c.IdString });
                 }
                 if (moduleNode.Nodes.Count > 0)
                     Nodes.Add(moduleNode);

@@ -20,7 +20,7 @@ public abstract class FobMModuleBase : ModuleBase
 
     [ValueName("FOBM.LinkTimebase")]
     [RefreshProperties(RefreshProperties.All)]
-    public int FobMTimebase { get; set; }
+    public int FobMTimebase { get; set; } = 10000;
 
     [ValueName("FOBM.PaduNr")]
     [RefreshProperties(RefreshProperties.All)]

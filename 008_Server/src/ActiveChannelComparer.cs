@@ -4,18 +4,18 @@ internal class ActiveChannelComparer : IComparer<AnalogChannel2>
 {
 	public virtual int Compare(AnalogChannel2 s1, AnalogChannel2 s2)
 	{
-		if (s1.IsActive() != s2.IsActive())
+		if (s1.Active != s2.Active)
 		{
 			int num = -1;
-			if (!s1.IsActive())
+			if (!s1.Active)
 			{
 				num = -num;
 			}
 			return num;
 		}
-		if (s1.GetBitNumber() != s2.GetBitNumber())
+		if (s1.FindLowestBitIndex() != s2.FindLowestBitIndex())
 		{
-			return s1.GetBitNumber() - s2.GetBitNumber();
+			return s1.FindLowestBitIndex() - s2.FindLowestBitIndex();
 		}
 		int num2 = s1.offset;
 		int num3 = s2.offset;

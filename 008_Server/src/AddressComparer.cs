@@ -4,8 +4,8 @@ internal class AddressComparer : IComparer<AnalogChannel2>
 {
 	public virtual int Compare(AnalogChannel2 s1, AnalogChannel2 s2)
 	{
-		int num2 = AnalogChannel2.Incr[(int)s1.GetDataType()];
-		int num3 = AnalogChannel2.Incr[(int)s2.GetDataType()];
+		int num2 = AnalogChannel2.Incr[(int)s1.Type];
+		int num3 = AnalogChannel2.Incr[(int)s2.Type];
 		int num4 = s1.offset;
 		int num5 = s2.offset;
 		if (num4 != num5)
@@ -22,14 +22,14 @@ internal class AddressComparer : IComparer<AnalogChannel2>
 		{
 			return num6 - num7;
 		}
-		if (s1.GetBitNumber() != s2.GetBitNumber())
+		if (s1.FindLowestBitIndex() != s2.FindLowestBitIndex())
 		{
-			return s1.GetBitNumber() - s2.GetBitNumber();
+			return s1.FindLowestBitIndex() - s2.FindLowestBitIndex();
 		}
-		if (s1.IsOutput() != s2.IsOutput())
+		if ((s1.Direction == LinkDirection.O) != (s2.Direction == LinkDirection.O))
 		{
 			int num = 1;
-			if (!s1.IsOutput())
+			if (s1.Direction != LinkDirection.O)
 			{
 				num = -num;
 			}

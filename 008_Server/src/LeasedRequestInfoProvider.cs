@@ -21,6 +21,11 @@ internal class LeasedRequestInfoProvider : MarshalByRefObject, IHPCiRequestInfoP
         m_startTime = startTime.Add(TimeSpan.FromSeconds(177));
     }
 
+    public virtual CHPCiRequestInfo GetInfo()
+    {
+        return m_requestHandler.GetRequestInfo(m_startTime);
+    }
+
     public virtual void Close(ContinueModeEnum continueMode)
     {
         m_requestHandler.SetContinueMode(continueMode);

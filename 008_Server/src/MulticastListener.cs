@@ -79,7 +79,7 @@ class MulticastListener
 			catch (Exception ec)
 			{
 				e = ec;
-				Logger.hh("Reading from multicast socket : " + e.Message);
+				Logger.LogError("Reading from multicast socket : " + e.Message);
 				CloseSocket(true);
 			}
 		}
@@ -113,13 +113,13 @@ class MulticastListener
 			UdpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 			UdpSocket.Bind(new IPEndPoint(IPAddress.Any, MulticastPort));
 			int num = MulticastPort;
-			Logger.hg(string.Format("Multicast socket created on port {0}", num.ToString()));
+			Logger.LogInfo(string.Format("Multicast socket created on port {0}", num.ToString()));
 			return true;
 		}
 		catch (Exception ec)
 		{
 			e = ec;
-			Logger.hh(string.Format("Creating multicast socket : {0}", e.Message));
+			Logger.LogError(string.Format("Creating multicast socket : {0}", e.Message));
 			UdpSocket = null;
 		}
 		return false;
@@ -150,7 +150,7 @@ class MulticastListener
 						{
 							MulticastOption optValue = new MulticastOption(LocalAddress, js.Address);
 							UdpSocket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AddMembership, optValue);
-							Logger.hg(string.Format("Joining multicast group for local address {0} : OK", js.Address.ToString()));
+							Logger.LogInfo(string.Format("Joining multicast group for local address {0} : OK", js.Address.ToString()));
 							js.IsMemberJoined = true; // State is ok
 							AnyJoined = true; // We have joined groups
 						}
@@ -158,7 +158,7 @@ class MulticastListener
 						{
 							//	We have a socket error, most likely the required IP address configuration is missing.
 							e = ec;
-							Logger.hh(string.Format("Joining multicast group for local address {0} : {1}", js.Address.ToString(), e.Message));
+							Logger.LogError(string.Format("Joining multicast group for local address {0} : {1}", js.Address.ToString(), e.Message));
 							js.IsMemberJoined = false;
 						}
 					}
@@ -211,7 +211,7 @@ class MulticastListener
 		}
 		catch (Exception e)
 		{
-			Logger.hh("Updating IP address list: " + e.Message);
+			Logger.LogError("Updating IP address list: " + e.Message);
 		}
 	}
 
@@ -226,13 +226,13 @@ class MulticastListener
 			{
 				MulticastOption optValue = new MulticastOption(LocalAddress, IpAddr/*local address*/);
 				UdpSocket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.DropMembership, optValue);
-				Logger.hg(string.Format("{0} has left the multicast group", IpAddr.ToString()));
+				Logger.LogInfo(string.Format("{0} has left the multicast group", IpAddr.ToString()));
 			}
 		}
 		catch (Exception ec)
 		{
 			e = ec;
-			Logger.hh(string.Format("Leaving multicast group for {0}: {1}", IpAddr.ToString(), e.Message));
+			Logger.LogError(string.Format("Leaving multicast group for {0}: {1}", IpAddr.ToString(), e.Message));
 		}
 	}
 
@@ -274,17 +274,17 @@ class MulticastListener
 				}
 				UdpSocket.Shutdown(SocketShutdown.Both);
 				UdpSocket.Close();
-				Logger.hg("Multicast socket closed");
+				Logger.LogInfo("Multicast socket closed");
 			}
 			catch (Exception ex)
 			{
 				Exception e = ex;
-				Logger.hh("Closing multicast socket : " + e.Message);
+				Logger.LogError("Closing multicast socket : " + e.Message);
 			}
 		}
 		else
 		{
-			Logger.hg("Multicast socket closed because of error");
+			Logger.LogInfo("Multicast socket closed because of error");
 		}
 
 		AnyJoined = false;

@@ -26,3 +26,23 @@ internal struct ConfigBlock
 internal struct StatusBlock
 {
 }
+
+// Handshake of DeviceSession with the CPN card. No card (nor its driver) is here: a request is
+// only counted in the control block, and no answer ever comes, so AwaitResponse reports that the
+// card did not reach the expected state.
+internal partial class DeviceSession
+{
+    private unsafe void SubmitRequest()
+    {
+        m_requestCount++;
+        *(int*)ControlBlockBuffer.GetBufferHandle(ControlBuffer) = m_requestCount;
+    }
+
+    private void AwaitResponse(int expectedState)
+    {
+        if (m_responseCount != m_requestCount)
+        {
+            throw new System.TimeoutException("CPN card: no response (expected state " + expectedState.ToString() + ")");
+        }
+    }
+}

@@ -8,6 +8,11 @@ internal class RequestInfoProvider2 : MarshalByRefObject, qualelia.IHPCiRequestI
 		this.context.Close(continueMode);
 	}
 
+	public virtual qualelia.CHPCiRequestInfo GetInfo()
+	{
+		return this.context.GetRequestInfo(this.expiry);
+	}
+
 	public RequestInfoProvider2(RequestContext context, DateTime start)
 	{
 		this.context = context;

@@ -16,4 +16,9 @@ internal partial class RequestInfoProvider3 : MarshalByRefObject, qualelia.IHPCi
 	{
 		m_DataInterface.a(continueMode);
 	}
+
+	public virtual qualelia.CHPCiRequestInfo GetInfo()
+	{
+		return m_DataInterface.GetRequestInfo(m_Timeout);
+	}
 }

@@ -15,7 +15,7 @@ internal partial class ScanScheduler
             AnalogChannel2[] tags = this.groups[i].tags;
             for (int j = 0; j < tags.Length; j++)
             {
-                tags[j].SetValue(0f);
+                tags[j].CurrentValue = 0f;
             }
             this.groups[i].owner.Refresh();
         }
@@ -36,7 +36,7 @@ internal partial class ScanScheduler
             this.owner = owner;
             this.expressions = (ExpressionChannel[])expressionList.ToArray(typeof(ExpressionChannel));
             this.tags = (AnalogChannel2[])tagList.ToArray(typeof(AnalogChannel2));
-            this.rate = (owner as ModuleBase).GetRate();
+            this.rate = (owner as ModuleBase).Timebase;
         }
     }
 }

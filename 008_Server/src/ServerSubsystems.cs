@@ -271,7 +271,7 @@ public class IoRequest
 	public string AddressbookPassword = string.Empty;
 }
 
-internal class IoRequestHandler
+internal partial class IoRequestHandler
 {
 	private readonly Queue<IoRequest> pending = new Queue<IoRequest>();
 

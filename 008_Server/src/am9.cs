@@ -10,7 +10,7 @@ using System;
 
 internal unsafe class MemoryMap : IDisposable
 {
-    private CpuMessageHeader* header = (CpuMessageHeader*)NativeHeap.Allocate(1204u);
+    private CpuMessageHeader* header = (CpuMessageHeader*)NativeMethods.Alloc(1204);
 
     public MemoryMap()
     {
@@ -21,7 +21,7 @@ internal unsafe class MemoryMap : IDisposable
         CpuMessageHeader* current = this.header;
         if (current != null)
         {
-            NativeHeap.Free(current);
+            NativeMethods.FreeMemory(current);
             this.header = null;
         }
     }
@@ -31,7 +31,7 @@ internal unsafe class MemoryMap : IDisposable
         CpuMessageHeader* current = this.header;
         if (current != null)
         {
-            NativeHeap.Free(current);
+            NativeMethods.FreeMemory(current);
             this.header = null;
         }
     }
@@ -46,7 +46,7 @@ internal unsafe class MemoryMap : IDisposable
             CpuMessageHeader* current = this.header;
             if (current != null)
             {
-                NativeHeap.Free(current);
+                NativeMethods.FreeMemory(current);
                 this.header = null;
             }
         }
@@ -78,7 +78,7 @@ internal unsafe class MemoryMap : IDisposable
 
 internal unsafe class MemoryRegion : IDisposable
 {
-    private NativeBlockHandle* block = (NativeBlockHandle*)NativeHeap.Allocate(60u);
+    private NativeBlockHandle* block = (NativeBlockHandle*)NativeMethods.Alloc(60);
 
     public MemoryRegion()
     {
@@ -89,7 +89,7 @@ internal unsafe class MemoryRegion : IDisposable
         NativeBlockHandle* current = this.block;
         if (current != null)
         {
-            NativeHeap.Free(current);
+            NativeMethods.FreeMemory(current);
             this.block = null;
         }
     }
@@ -99,7 +99,7 @@ internal unsafe class MemoryRegion : IDisposable
         NativeBlockHandle* current = this.block;
         if (current != null)
         {
-            NativeHeap.Free(current);
+            NativeMethods.FreeMemory(current);
             this.block = null;
         }
     }
@@ -114,7 +114,7 @@ internal unsafe class MemoryRegion : IDisposable
             NativeBlockHandle* current = this.block;
             if (current != null)
             {
-                NativeHeap.Free(current);
+                NativeMethods.FreeMemory(current);
                 this.block = null;
             }
         }

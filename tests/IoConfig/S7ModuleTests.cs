@@ -48,7 +48,9 @@ namespace qualelia.Tests.IoConfig
             Assert.Equal(speed.S7OperandName, speedB.S7OperandName);
             Assert.Equal("Speed", speedB.S7Symbol);
             Assert.Equal(2, back.Modules.Count);
-            Assert.Equal("5", ((DpSnifferModule)back.GetModule(sniffer.ModuleNr)).ActiveSlaves0);
+            DpSnifferModule snifferB = (DpSnifferModule)back.GetModule(sniffer.ModuleNr);
+            Assert.Same(snifferB, s7b.MasterModule);
+            Assert.Equal("5", snifferB.ActiveSlaves0);
         }
     }
 }

@@ -55,6 +55,39 @@ public partial class IoConfig
         { DeviceType.XPAdvLite, "SignalModule2" },
         { DeviceType.SD_Request, "RequestSignalModule" },
         { DeviceType.Paco4, "ChannelConfig" },
+        { DeviceType.Padu8I, "PaduInputModule" },
+        { DeviceType.Dummy, "IoModule2" },
+        { DeviceType.toPda, "IoModule2" },
+        { DeviceType.Padu8O, "IoModule2" },
+        { DeviceType.Wago, "IoModule2" },
+        { DeviceType.SM128, "IoModule2" },
+        { DeviceType.DPM64, "IoModule2" },
+        { DeviceType.RM, "IoModule2" },
+        { DeviceType.RM_Dig512, "IoModule2" },
+        { DeviceType.L2BInt, "IoModule2" },
+        { DeviceType.L2BReal, "IoModule2" },
+        { DeviceType.L2BS7Real, "IoModule2" },
+        { DeviceType.FobFast, "IoModule2" },
+        { DeviceType.FobAlarm, "IoModule2" },
+        { DeviceType.Dig40, "IoModule2" },
+        { DeviceType.DGM200P, "IoModule2" },
+        { DeviceType.Modbus_Gen, "IoModule2" },
+        { DeviceType.Sisteam_Gen, "IoModule2" },
+        { DeviceType.S7TcpInt, "SwapIoModule" },
+        { DeviceType.S7TcpReal, "SwapIoModule" },
+        { DeviceType.TDCTcpInt, "SwapIoModule" },
+        { DeviceType.TDCTcpReal, "SwapIoModule" },
+        { DeviceType.L2BIntIO, "EndianModule" },
+        { DeviceType.L2BRealIO, "EndianModule" },
+        { DeviceType.L2BS7RealIO, "EndianModule" },
+        { DeviceType.BitDecoder16, "BitDecoderModule" },
+        { DeviceType.BitDecoder32, "BitDecoderModule" },
+        { DeviceType.PNIrtCtrl, "PnControllerModule" },
+        { DeviceType.PNRtCtrl, "PnControllerModule" },
+        { DeviceType.GcomStart, "MillTagLink" },
+        { DeviceType.GcomFlatness, "MillTagLink" },
+        { DeviceType.GcomStop, "MillTagLink" },
+        { DeviceType.GcomDiagnose, "MillTagLink" },
     };
     private static readonly Dictionary<ConnectionType, string> interfaceClasses = new Dictionary<ConnectionType, string>
     {
@@ -326,7 +359,12 @@ public partial class IoConfig
 
         XmlElement mods = doc.CreateElement("Modules");
         foreach (ModuleBase m in modules)
+        {
+            ICpuModule sub = m as ICpuModule;
+            if (sub != null && sub.MasterModule != null)
+                continue;   // saved inside its master (DpSnifferModule's SubModules)
             mods.AppendChild(m.CreateXmlElement(doc, true));
+        }
         root.AppendChild(mods);
 
         XmlElement itfs = doc.CreateElement("PcInterfaces");
