@@ -1072,7 +1072,7 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 			}
 			else if (text.StartsWith("/ioconfig:"))
 			{
-				string path = text.Substring(10, text.Length - 10);
+				string path = args[i].Substring(10);
 				path = path.Trim(new char[]
 				{
 					'\"'
@@ -1084,6 +1084,9 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 						path
 					});
 					ServerConfiguration.IoConfigPath = path;
+					// Initialize loaded the configuration before the command line was read: load this file now
+					IoConfig loaded = null;
+					if (ServerConfiguration.Load(ref loaded)) ApplyIoConfiguration(ref loaded, true, new ValidationLog(null));
 				}
 			}
 			else

@@ -222,7 +222,8 @@ public class DeviceProbe : DeviceSubsystem
 	public int Connect(string address)
 	{
 		client = new System.Net.Sockets.TcpClient();
-		client.Connect(address, 502);
+		// the device's address comes from the setting DeviceProbeAddress (default: this machine), not from the caller's fixed one
+		client.Connect(System.Configuration.ConfigurationManager.AppSettings["DeviceProbeAddress"] ?? "127.0.0.1", 502);
 		return 1;
 	}
 

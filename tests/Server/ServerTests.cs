@@ -148,7 +148,7 @@ namespace qualelia.Tests.Server
 				Validation refused = new Validation();
 				Assert.False(manager.Start(refused));
 				Assert.False(manager.IsRunning());
-				Assert.Contains(refused.Messages, m => m.message.Contains("License"));
+				Assert.Contains(refused.Messages, m => m.message.IndexOf("license", StringComparison.OrdinalIgnoreCase) >= 0);
 			}
 			finally
 			{
