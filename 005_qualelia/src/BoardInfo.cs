@@ -3,7 +3,7 @@ using System.Runtime;
 using System.Runtime.CompilerServices;
 
 [Serializable]
-public class BoardInfo
+public partial class BoardInfo
 {
     public string BoardVersion;
     public string FPGAVersion;

@@ -50,11 +50,11 @@ public abstract class SignalSourceBase : ModuleBase, IDeviceSession
 
 	public virtual void Reset()
 	{
-		AnalogSignal[] analogs = null;
-		DigitalSignal[] digitals = null;
-		analogs  = (AnalogSignal[]) analogList.ToArray(typeof(AnalogSignal));
+		SignalItem[] analogs = null;
+		BitItem[] digitals = null;
+		analogs  = (SignalItem[]) analogList.ToArray(typeof(SignalItem));
 		links[0].Analog = analogs;
-		digitals = (DigitalSignal[]) digitalList.ToArray(typeof(DigitalSignal));
+		digitals = (BitItem[]) digitalList.ToArray(typeof(BitItem));
 		links[0].Digital = digitals;
 
 		//fill timebase
@@ -91,8 +91,8 @@ public abstract class SignalSourceBase : ModuleBase, IDeviceSession
 	{
 		links = new SignalLink[1];
 		links[0] = new SignalLink(this, String.Empty, LinkDirection.Primary);
-		links[0].Analog  = new AnalogSignal[0];
-		links[0].Digital = new DigitalSignal[0];
+		links[0].Analog  = new SignalItem[0];
+		links[0].Digital = new BitItem[0];
 	}
 
 	protected override System.Xml.XmlElement SaveToXml(System.Xml.XmlDocument doc, bool isTask, bool bStoreIDs)
@@ -102,16 +102,16 @@ public abstract class SignalSourceBase : ModuleBase, IDeviceSession
 		qualelia.Utility.XmlHelper.AddElement(e, "NrAnalogSignals"	, links[0].Analog.Length);
 		qualelia.Utility.XmlHelper.AddElement(e, "NrDigitalSignals"	, links[0].Digital.Length);
 		if (bStoreIDs)
-			SaveAllIDs(doc, isTask, e);
+			AppendSME(doc, isTask, e);
 		return e;
 	}
 
 	protected override void LoadFromXml(System.Xml.XmlNode node, int version, bool loadIDs, bool IDsOnly)
 	{
 		int nrAnalogs		= qualelia.Utility.XmlHelper.LoadElementInt(node,	"NrAnalogSignals",			links[0].Analog.Length);
-		SetAnalogSignals(0, nrAnalogs);
+		ResizeAnalogSignals(0, nrAnalogs);
 		int nrDigitals		= qualelia.Utility.XmlHelper.LoadElementInt(node,	"NrDigitalSignals",			links[0].Digital.Length);
-		SetDigitalSignals(0, nrDigitals);
+		ResizeDigitalSignals(0, nrDigitals);
 
 		base.LoadFromXml (node, version, loadIDs, IDsOnly);
 	}
@@ -127,7 +127,7 @@ public abstract class SignalSourceBase : ModuleBase, IDeviceSession
 }
 
 [Serializable]
-public class Dgm200Source : SignalSourceBase
+public partial class Dgm200Source : SignalSourceBase
 {
 	protected int timeClass;
 	protected System.Collections.ArrayList ranges;
@@ -256,7 +256,7 @@ public class Dgm200Source : SignalSourceBase
 }
 
 [Serializable]
-public class HpciSm128Source : SignalSourceBase
+public partial class HpciSm128Source : SignalSourceBase
 {
 
 	//these are the offsets per Rack
@@ -312,8 +312,8 @@ public class HpciSm128Source : SignalSourceBase
 	{
 		links = new FobLinkModule[1];
 		links[0] = new FobLinkModule(this, String.Empty, LinkDirection.Primary);
-		links[0].Analog  = new AnalogSignal[0];
-		links[0].Digital = new DigitalSignal[0];
+		links[0].Analog  = new SignalItem[0];
+		links[0].Digital = new BitItem[0];
 	}
 
 	protected unsafe int GetPcAnalogAddress(int* hpciOffset)

@@ -125,22 +125,22 @@ public abstract class DataRequestBase : ModuleBase, IDataSource
 
         retVal = base.SaveToXml(xmlDoc, writeIDs, false);
 
-        retVal.AddElement("NrAnalogSignals", links[0].Analog.Length);
-        retVal.AddElement("NrDigitalSignals", links[0].Digital.Length);
+        XmlHelper.AddElement(retVal, "NrAnalogSignals", links[0].Analog.Length);
+        XmlHelper.AddElement(retVal, "NrDigitalSignals", links[0].Digital.Length);
 
         if (includesensorcalibration)
-            this.SaveSensorCalibration(xmlDoc, writeIDs, retVal);
+            this.AppendSME(xmlDoc, writeIDs, retVal);
 
         return retVal;
     }
 
     protected override void LoadFromXml(XmlNode node, int application, bool loadDisplay, bool readIDs)
     {
-        int analogCount = node.LoadElementInt("NrAnalogSignals", links[0].Analog.Length);
-        SetAnalogCount(0, analogCount);
+        int analogCount = XmlHelper.LoadElementInt(node, "NrAnalogSignals", links[0].Analog.Length);
+        ResizeAnalogSignals(0, analogCount);
 
-        int digitalCount = node.LoadElementInt("NrDigitalSignals", links[0].Digital.Length);
-        SetDigitalCount(0, digitalCount);
+        int digitalCount = XmlHelper.LoadElementInt(node, "NrDigitalSignals", links[0].Digital.Length);
+        ResizeDigitalSignals(0, digitalCount);
 
         base.LoadFromXml(node, application, loadDisplay, readIDs);
     }

@@ -236,7 +236,7 @@ public class ElectricModule : ModuleBase
         this.freq = Math.Max(1, Math.Min(1000, val));
 
         if (bLink)
-            a(node, versionnumber, isQualeliaXPlorerRunning);
+            ReadSME(node, versionnumber, isQualeliaXPlorerRunning);
 	}
 
     protected override void CreateLinks()
@@ -353,7 +353,7 @@ public class ElectricChannel : ScaledSignal
 }
 
 [Serializable()]
-public class LinkContainer : FobLinkItem, ComponentBase2
+public partial class LinkContainer : FobLinkItem, ComponentBase2
 {
     protected BitMask bitmask;
     protected List<SignalLink> subModules;
@@ -369,7 +369,7 @@ public class LinkContainer : FobLinkItem, ComponentBase2
     {
         foreach (var subModule in this.subModules)
         {
-            subModule.module.@if();
+            subModule.module.UpdateSignalOffsets();
         }
     }
 

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Windows.Forms;
 
 [global::System.Serializable]
-public class FobDevice2 : ComponentBase, IStartStop
+public partial class FobDevice2 : ComponentBase, IStartStop
 {
 	protected int[] memLength;
 

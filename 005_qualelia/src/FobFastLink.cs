@@ -47,7 +47,7 @@ public partial class FobFastLink : FobLink
             adzDataTypes.Add(DeviceType.PaduSit);
             adzDataTypes.Add(DeviceType.CanDevice);
 
-            allTypes = LinkBase.GetTypeArray(adzDataTypes);
+            allTypes = LinkBase.ToDeviceTypeArray(adzDataTypes);
             
         }
         else
@@ -130,7 +130,7 @@ public partial class FobFastLink : FobLink
         if (clearMask)
         {
             this.SetFob(MessageCycleTime.FobFMode, true);
-            GlobalFunctions.Delay(100u);
+            Module1.b(100u);
         }
 
         base.ApplyPowerState(clearMask, result);
@@ -158,7 +158,7 @@ public partial class FobFastLink : FobLink
         if (clearEvents)
         {
             SetFob(MessageCycleTime.FobFMode, true);
-            GlobalFunctions.Delay(200u);
+            Module1.b(200u);
         }
 
         if (base.ResetMask(clearEvents))

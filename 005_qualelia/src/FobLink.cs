@@ -9,7 +9,7 @@ using qualelia.IoConfiguration;
 /// representation of 1 FOB link
 /// </summary>
 [Serializable]
-public class FobLink : LinkBase 
+public partial class FobLink : LinkBase 
 {
     protected BitMask bitmask = null;
 

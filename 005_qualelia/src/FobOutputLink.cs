@@ -17,53 +17,53 @@ public class FobOutputLink : FobLink2
 		moduleLinks.Clear();
 	}
 
-	public override bool TryAddModule(SignalLink module, int position, ref string error)
+	public override bool IsAllowToAddModule(SignalLink module, int position, ref string error)
 	{
-		return base.TryAddModule(module, position, ref error);
+		return base.IsAllowToAddModule(module, position, ref error);
 	}
 
-	public override bool AttachModule(SignalLink module, int position)
+	public override bool TryAddModule(SignalLink module, int position)
 	{
 		string text = null;
 		text = string.Empty;
-		bool num = TryAddModule(module, position, ref text);
-		module.LastError = text;
+		bool num = IsAllowToAddModule(module, position, ref text);
+		module.Error = text;
 		if (!num)
 		{
 			return false;
 		}
 		moduleLinks.Add(module);
-		module.@do(this, 0);
-		g().d();
+		module.Attach(this, 0);
+		GetLink().CheckConnections();
 		return true;
 	}
 
-	public override bool DetachModule(SignalLink module)
+	public override bool RemoveModule(SignalLink module)
 	{
 		int num = moduleLinks.IndexOf(module);
 		if (num >= 0)
 		{
 			Debug.Assert(num == 0);
 			moduleLinks.Remove(module);
-			module.@do(null, 0);
-			g().d();
+			module.Attach(null, 0);
+			GetLink().CheckConnections();
 			return true;
 		}
 		return false;
 	}
 
-	public override DeviceType[] GetDefaultAlarms()
+	public override DeviceType[] GetModuleTypes()
 	{
-		return GetAlarms(0);
+		return GetModuleTypes(0);
 	}
 
-	public override DeviceType[] GetAlarms(int index)
+	public override DeviceType[] GetModuleTypes(int index)
 	{
 		List<DeviceType> list = null;
-		if (HasNoModules())
+		if (IsBitmaskSet())
 		{
-			FobLink link = this.g();
-			if (link != null && link.procMode == bq.FOBM_Mode)
+			FobLink link = this.GetLink();
+			if (link != null && link.ProcessorMode == FobProcessorMode.FOBM_Mode)
 			{
 				return null;
 			}
@@ -74,7 +74,7 @@ public class FobOutputLink : FobLink2
 		return null;
 	}
 
-	public override bool HasNoModules()
+	public override bool IsBitmaskSet()
 	{
 		return moduleLinks.Count == 0;
 	}
@@ -83,12 +83,12 @@ public class FobOutputLink : FobLink2
 	{
 		get
 		{
-			FobLink link = this.g();
-			if (link != null && link.procMode == bq.FOBM_Mode)
+			FobLink link = this.GetLink();
+			if (link != null && link.ProcessorMode == FobProcessorMode.FOBM_Mode)
 			{
 				return 130;
 			}
-			if (HasNoModules())
+			if (IsBitmaskSet())
 			{
 				return 34;
 			}
@@ -98,16 +98,16 @@ public class FobOutputLink : FobLink2
 
 	public override int GetDelay(bool output)
 	{
-		if (z())
+		if (q())
 		{
 			return 10000;
 		}
 		return 0;
 	}
 
-	protected override int GetLinkState()
+	protected override int GetBitmaskValue()
 	{
-		if (HasNoModules())
+		if (IsBitmaskSet())
 		{
 			return 0;
 		}

@@ -69,7 +69,7 @@ public class FobOutputLink2 : FobLink
     /// <returns></returns>
 	public override DeviceType[] GetModuleTypes()
     {
-        return GetFeatures(0);
+        return GetModuleTypes(0);
     }
 
 
@@ -92,7 +92,7 @@ public class FobOutputLink2 : FobLink
             {
                 alPossible = new List<DeviceType>();
                 alPossible.Add(DeviceType.FobAlarm);
-                adzRet = LinkBase.GetTypeArray(alPossible);
+                adzRet = LinkBase.ToDeviceTypeArray(alPossible);
             }
 
         }

@@ -1,7 +1,7 @@
 using System ;
 using System.Drawing ;
 
-public class ModuleCatalog
+public partial class ModuleCatalog
 {
 	protected static ModuleCatalog.ModuleInfo [] PdaList =
 		{

@@ -48,14 +48,23 @@ internal partial class ArchiverLevel
 		}
 	}
 
-	/// <summary>A periodic trigger, or a signal trigger (the value of the trigger signal crossing the level); null for the other trigger kinds.</summary>
+	/// <summary>A periodic trigger, a trigger pool (a trigger module's signals), or a signal trigger (the value of the trigger signal crossing the level); null for the other trigger kinds.</summary>
 	protected IEventSink CreateTrigger(TriggerConfiguration trigger)
 	{
 		if (trigger != null && trigger.UsePeriodicTrigger)
 		{
 			return new PeriodicTrigger(trigger, false, 0);
 		}
-		if (trigger == null || trigger.UseTechno || trigger.UseTriggerPool)
+		if (trigger != null && trigger.UseTriggerPool)
+		{
+			ChannelList channels = new ChannelList();
+			foreach (SignalId id in trigger.TriggerPool.Signals)
+			{
+				channels.Add(new StoreCursor(id, signalStore, signalStore.Register(id, this)));
+			}
+			return new TriggerScanner(trigger.TriggerPool, boards, channels);
+		}
+		if (trigger == null || trigger.UseTechno)
 		{
 			return null;
 		}

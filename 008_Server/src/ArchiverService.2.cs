@@ -1,5 +1,5 @@
 // The rest of ArchiverService: applying an archiver configuration (validated level by level), and the start,
-// stop and manual trigger of the archive levels with the acquisition.
+// stop and manual trigger of the archive levels and the QDR level with the acquisition.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -45,6 +45,12 @@ internal partial class ArchiverService
 	{
 		lock (stateLock)
 		{
+			if (Configuration != null && Configuration.QdrLevel != null && Configuration.QdrLevel.Active)
+			{
+				QdrLevel qdr = new QdrLevel(Configuration.QdrLevel);
+				qdr.Start(boards, store, Configuration);
+				qdrArchiver = qdr;
+			}
 			List<ArchiverLevel> levels = new List<ArchiverLevel>();
 			if (Configuration != null)
 			{
@@ -91,6 +97,11 @@ internal partial class ArchiverService
 				level.Release();
 			}
 			Levels = new ArchiverLevel[0];
+			if (qdrArchiver != null)
+			{
+				qdrArchiver.Release();
+				qdrArchiver = null;
+			}
 			running = false;
 		}
 		if (wasRunning)
@@ -121,7 +132,12 @@ internal partial class ArchiverService
 		{
 			lock (stateLock)
 			{
-				foreach (ArchiverLevel level in Levels)
+				List<ArchiverLevel> levels = new List<ArchiverLevel>(Levels);
+				if (qdrArchiver != null)
+				{
+					levels.AddRange(qdrArchiver.Lines);
+				}
+				foreach (ArchiverLevel level in levels)
 				{
 					try
 					{

@@ -3,6 +3,7 @@
  */
 using System;
 using PciInfo = qualelia.Driver.PciInfo;
+using InterfaceEntry = InterfaceNode;
 
 internal class BoardInterrupt : IComparable<BoardInterrupt>
 {

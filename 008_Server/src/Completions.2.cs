@@ -41,7 +41,7 @@ internal interface Device
 }
 
 /// <summary>Native memory of the driver interface.</summary>
-internal static unsafe class NativeMethods
+internal static unsafe partial class NativeMethods
 {
 	public static void* Alloc(int size)
 	{

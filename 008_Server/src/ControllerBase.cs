@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Threading;
 
-internal abstract class ControllerBase
+internal abstract partial class ControllerBase
 {
 	protected abstract void SetActive([MarshalAs(UnmanagedType.U1)] bool active);
 
@@ -196,14 +196,14 @@ internal abstract class ControllerBase
 		DateTime now = DateTime.Now;
 		text = AppPaths.c("log\\profinetcrash_" + now.ToString("yyyy-MM-dd_HH.mm.ss") + ".txt");
 		CpLog.Error("Exception detected --> saving firmware dump in {0}", text);
-		new ProjectKey(this.CpIndex).a(text);
+		new ProjectKey(this.CpIndex).WriteTo(text);
 	}
 
 	protected int CompareSignals(AnalogChannel2 first, AnalogChannel2 second)
 	{
-		if (first.fn() != second.fn())
+		if (first.ModuleLink.module.ModuleNr != second.ModuleLink.module.ModuleNr)
 		{
-			return first.fn() - second.fn();
+			return (int)(first.ModuleLink.module.ModuleNr - second.ModuleLink.module.ModuleNr);
 		}
 		int num = first.offset;
 		int num2 = second.offset;
@@ -211,22 +211,22 @@ internal abstract class ControllerBase
 		{
 			return num - num2;
 		}
-		if (first.z() != second.z())
+		if ((first.Direction == LinkDirection.O) != (second.Direction == LinkDirection.O))
 		{
 			int num3 = 1;
-			if (!first.z())
+			if (first.Direction != LinkDirection.O)
 			{
 				num3 = -num3;
 			}
 			return num3;
 		}
-		int num4 = AnalogChannel2.Incr[(int)first.aa()];
-		num = AnalogChannel2.Incr[(int)second.aa()];
+		int num4 = AnalogChannel2.Incr[(int)first.Type];
+		num = AnalogChannel2.Incr[(int)second.Type];
 		if (num4 != num)
 		{
 			return num - num4;
 		}
-		return (int)(first.l().SignalNr - second.l().SignalNr);
+		return (int)(first.Id.SignalNr - second.Id.SignalNr);
 	}
 
 	protected int CpIndex;

@@ -1,4 +1,4 @@
-using Interop.LPBObjectDBAccessLib;
+using LPBObjectDBAccessLib;
 using System.Collections;
 
 internal partial class DefaultComparer : IComparer

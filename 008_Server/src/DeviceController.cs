@@ -11,7 +11,7 @@ using qualelia.IoConfiguration;
 /// <summary>
 /// CPN controller.
 /// </summary>
-internal class DeviceController : ControllerBase
+internal partial class DeviceController : ControllerBase
 {
     private const int ModeIdle = 0;
     private const int ModeOnline = 2;
@@ -98,7 +98,7 @@ internal class DeviceController : ControllerBase
             SetControllerState();
 
             CpLog.Info("Readout of configuration" +
-                Environment.NewLine + Info.Describe());
+                Environment.NewLine + Info.FormatSlotTable());
 
             LogAdjustedSignalNames();
         }

@@ -12,7 +12,7 @@ using qualelia.IoConfiguration;
 /// <summary>
 /// CPN controller using the alternate native interface.
 /// </summary>
-internal class LegacyDeviceController : ControllerBase
+internal partial class LegacyDeviceController : ControllerBase
 {
     private const int ModeIdle = 0;
     private const int ModeOnline = 2;
@@ -100,7 +100,7 @@ internal class LegacyDeviceController : ControllerBase
             SetControllerState();
 
             CpLog.Info("Readout of configuration" +
-                Environment.NewLine + Info.Describe());
+                Environment.NewLine + Info.FormatSlotTable());
 
             LogAdjustedSignalNames();
         }

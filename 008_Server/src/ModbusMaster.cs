@@ -5,7 +5,7 @@ using System.Threading;
 using qualelia.Logging;
 using qualelia.Utility;
 
-internal class ModbusMaster
+internal partial class ModbusMaster
 {
     public ModbusMaster(ChannelSequence server)
     {

@@ -388,6 +388,7 @@ internal class ModbusSerialComm : qualelia.Utility.CommBase
         {
             ++frameCount;
             frameReceiver.HandleFrame((byte[])frame);
+            frameReceiver.UpdateSignals((byte[])frame);
         }
         catch (System.Exception)
         { /*do not crash process*/ }

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using qualelia;
+using InterfaceEntry = InterfaceNode;
+using PciInterfaceEntry = BusDevice;
 
 partial class NetworkController
 {
@@ -121,12 +123,12 @@ partial class NetworkController
 
     public bool CorrectPciInterruptLevels(IMessageSink param_context, IoConfig param_param)
     {
-        if (IoConfig.Driver != null && IoConfig.Driver.IsLoaded())
+        if (PdaServer.Instance.ApplyContext != null && PdaServer.Instance.ApplyContext.IsLoaded())
         {
-            int _bus_nr = param_param.GetParameter("PCIInterruptBusNr").value;
-            int _slot_nr = param_param.GetParameter("PCIInterruptSlotNr").value;
+            int _bus_nr = param_param.FindDriverKey("PCIInterruptBusNr").value;
+            int _slot_nr = param_param.FindDriverKey("PCIInterruptSlotNr").value;
 
-            if (param_param.GetParameter("Int_InterfaceType").value == 5 && (_bus_nr != 0 || _slot_nr != 0))
+            if (param_param.FindDriverKey("Int_InterfaceType").value == 5 && (_bus_nr != 0 || _slot_nr != 0))
             {
                 List<BoardInterrupt> _pci_boards = new List<BoardInterrupt>();
                 List<BoardInterrupt> _cp1616_boards = new List<BoardInterrupt>();
@@ -137,15 +139,15 @@ partial class NetworkController
                     PciInterfaceEntry _pci_entry = _entry as PciInterfaceEntry;
                     if (_pci_entry != null)
                     {
-                        BoardInterrupt _pci_board = new BoardInterrupt(_entry, IoConfig.Driver.GetPciInfo(_entry.GetChannelInfo()));
+                        BoardInterrupt _pci_board = new BoardInterrupt(_entry, PdaServer.Instance.ApplyContext.g(_entry.GetChannelInfo()));
                         _pci_boards.Add(_pci_board);
 
-                        if (_pci_entry.GetBusNr() == _bus_nr && _pci_entry.GetSlotNr() == _slot_nr)
+                        if (_pci_entry.BusNr == _bus_nr && _pci_entry.SlotNr == _slot_nr)
                             _interrupt_board = _pci_board;
                     }
                     else if (_entry.GetBoardType() == ResultCode.Cp1616)
                     {
-                        _cp1616_boards.Add(new BoardInterrupt(_entry, IoConfig.Driver.GetPciInfo(_entry.GetChannelInfo())));
+                        _cp1616_boards.Add(new BoardInterrupt(_entry, PdaServer.Instance.ApplyContext.g(_entry.GetChannelInfo())));
                     }
                 }
 
@@ -154,9 +156,9 @@ partial class NetworkController
                     _pci_boards.Sort();
                     _cp1616_boards.Sort();
 
-                    int _highest_level = _cp1616_boards[_cp1616_boards.Count - 1].PciInfo.IrqLevel;
+                    int _highest_level = _cp1616_boards[_cp1616_boards.Count - 1].PciDetails.IrqLevel;
 
-                    if (_highest_level > _interrupt_board.PciInfo.IrqLevel)
+                    if (_highest_level > _interrupt_board.PciDetails.IrqLevel)
                     {
                         return true;
                     }
@@ -165,7 +167,7 @@ partial class NetworkController
 
                     foreach (BoardInterrupt _candidate in _pci_boards)
                     {
-                        if (_candidate.PciInfo.IrqLevel >= _highest_level)
+                        if (_candidate.PciDetails.IrqLevel >= _highest_level)
                             continue;
 
                         _replacement = _candidate;
@@ -178,15 +180,15 @@ partial class NetworkController
                     {
                         if (_replacement != null)
                         {
-                            param_param.GetParameter("PCIInterruptBusNr").value = _replacement.PciInfo.BusNr;
-                            param_param.GetParameter("PCIInterruptSlotNr").value = _replacement.PciInfo.SlotNr;
-                            param_param.GetParameter("Int_InterfaceType").value = 5;
+                            param_param.FindDriverKey("PCIInterruptBusNr").value = _replacement.PciDetails.BusNr;
+                            param_param.FindDriverKey("PCIInterruptSlotNr").value = _replacement.PciDetails.SlotNr;
+                            param_param.FindDriverKey("Int_InterfaceType").value = 5;
 
                             _param_list = new object[4];
-                            _param_list[0] = _interrupt_board.Entry.Name;
-                            _param_list[1] = _interrupt_board.PciInfo.IrqLevel;
-                            _param_list[2] = _replacement.Entry.Name;
-                            _param_list[3] = _replacement.PciInfo.IrqLevel;
+                            _param_list[0] = _interrupt_board.Driver.Name;
+                            _param_list[1] = _interrupt_board.PciDetails.IrqLevel;
+                            _param_list[2] = _replacement.Driver.Name;
+                            _param_list[3] = _replacement.PciDetails.IrqLevel;
 
                             param_context.AddMessage(qualeliaMessageType.Error, ResourceText.GetFormatted("CP1616IrqLevelCorrection", _param_list));
 
@@ -201,10 +203,10 @@ partial class NetworkController
                             foreach (BoardInterrupt _board in _cp1616_boards)
                             {
                                 _param_list = new object[4];
-                                _param_list[0] = _board.Entry.Name;
-                                _param_list[1] = _board.PciInfo.IrqLevel;
-                                _param_list[2] = _board.PciInfo.BusNr;
-                                _param_list[3] = _board.PciInfo.SlotNr;
+                                _param_list[0] = _board.Driver.Name;
+                                _param_list[1] = _board.PciDetails.IrqLevel;
+                                _param_list[2] = _board.PciDetails.BusNr;
+                                _param_list[3] = _board.PciDetails.SlotNr;
                                 param_context.AddMessage(qualeliaMessageType.Warning, ResourceText.GetFormatted("CP1616IrqLevelBoard", _param_list));
                             }
                         }
@@ -245,7 +247,7 @@ partial class NetworkController
     private AutoResetEvent start_lock_;
 }
 
-internal class ProfinetInfoProvider : MarshalByRefObject, IProfinetInfoProvider
+internal partial class ProfinetInfoProvider : MarshalByRefObject, IProfinetInfoProvider
 {
     private NetworkController analyzer;
     private List<ControllerBase> controllers;

@@ -1,4 +1,4 @@
-    class ProjectKey
+    partial class ProjectKey
     {
         private int nKey;
 

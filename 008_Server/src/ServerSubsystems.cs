@@ -66,7 +66,7 @@ public class ChannelInfo
 /// The driver context of the server: loads and initializes the acquisition driver (the hardware stand-in)
 /// and gives access to its boards.
 /// </summary>
-public class ApplyContext
+public partial class ApplyContext
 {
 	/// <summary>Last error of the driver.</summary>
 	public static string c = string.Empty;

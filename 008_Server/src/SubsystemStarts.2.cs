@@ -1,6 +1,6 @@
 // The start-chain members of the device subsystems that PdaServer calls (IsRequired/Start/Connect/Run): each
 // looks for its module types in the IO configuration. Their devices (SDC/TDC boards, XPact engineering
-// projects, capture servers and cameras, serial Modbus, FM458 and DPMS S7 tests, PADT online sessions) are
+// projects, capture servers and cameras, FM458 and DPMS S7 tests, PADT online sessions) are
 // not on this machine: a configuration that holds them fails its start with the device's own error.
 using System;
 using qualelia;
@@ -84,16 +84,35 @@ internal partial class CameraConnectionRegistry
 
 internal partial class SequenceScheduler
 {
-	private static readonly DeviceType[] ModbusSerialTypes = { DeviceType.Modbus_Int, DeviceType.Modbus_Real, DeviceType.Modbus_Dig512, DeviceType.Modbus_Gen };
-
-	/// <summary>Starts polling the serial Modbus slaves of the configuration (none: nothing to do).</summary>
+	/// <summary>
+	/// Starts a serial Modbus session (ChannelSequence) on the port of each serial link of the configuration:
+	/// it polls the link's slave modules as master, or listens as slave. Links switched off (no licence) stay closed.
+	/// </summary>
 	public bool Start(IoConfig boards, IMessageSink sink)
 	{
-		if (!ModuleTypes.Has(boards, ModbusSerialTypes))
+		StopSequences();
+		using (new LockScope(syncLock))
 		{
-			return true;
+			sequences.Clear();
+			foreach (InterfaceNode itf in boards.Interfaces)
+			{
+				foreach (LinkBase link in itf.Links)
+				{
+					if (link is SerialLink && link.Enabled)
+					{
+						ChannelSequence sequence = new ChannelSequence(((SerialLink)link).Settings);
+						sequences.Add(sequence);
+						sequence.Poll();
+						sequence.Bind((SerialLink)link);
+					}
+				}
+			}
 		}
-		return ModuleTypes.NotReachable(sink, boards, ModbusSerialTypes);
+		if (sequences.Count != 0)
+		{
+			StartPolling();
+		}
+		return true;
 	}
 }
 

@@ -19,7 +19,7 @@ internal partial class TechnoFrameChannel : IInterfaceController
 	{
 		Host = host;
 		BoardIndex = tsConfig.BoardIndex;
-		IsLegacyMode = tsConfig.ItfType == TechnostringInterfaceType.TechnoFrameLegacy;
+		IsLegacyMode = tsConfig.ItfType == TechnostringInterfaceType.Simadyn_D;
 		Buffer = new byte[512];
 		PollTimer = new Timer(new TimerCallback(OnTimer), null, Timeout.Infinite, Timeout.Infinite);
 		Running = false;
@@ -42,7 +42,7 @@ internal partial class TechnoFrameChannel : IInterfaceController
 	{
 		Start();
 		BoardIndex = theConnections.BoardIndex;
-		IsLegacyMode = theConnections.ItfType == TechnostringInterfaceType.TechnoFrameLegacy;
+		IsLegacyMode = theConnections.ItfType == TechnostringInterfaceType.Simadyn_D;
 		SetActive(false);
 	}
 

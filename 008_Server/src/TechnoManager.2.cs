@@ -161,8 +161,18 @@ internal partial class TechnoManager
 			case TechnostringInterfaceType.OPC:
 				return new OpcDaConnection(receiver, config);
 			case TechnostringInterfaceType.RM:
-			case TechnostringInterfaceType.ScramNet:
+				if (config.CounterOffset < 0)
+				{
+					return new BufferedTextChannel(receiver, config);
+				}
 				return new BoardMemoryConnection(receiver, config);
+			case TechnostringInterfaceType.ScramNet:
+				return new BufferedTextChannel(receiver, config);
+			case TechnostringInterfaceType.Simadyn_D:
+			case TechnostringInterfaceType.TDC:
+				return new TechnoFrameChannel(receiver, config);
+			case TechnostringInterfaceType.Eip:
+				return new OffsetBufferChannel(receiver, config);
 		}
 		throw new ServerException(ResourceText.GetFormatted1("UnknownTechnostring", config.ItfType.ToString()), false);
 	}
@@ -253,6 +263,9 @@ internal partial class TechnoManager
 		if (connection is TextFileConnection) return ((TextFileConnection)connection).ConnectionStatus;
 		if (connection is OpcDaConnection) return ((OpcDaConnection)connection).ConnectionStatus;
 		if (connection is BoardMemoryConnection) return ((BoardMemoryConnection)connection).ConnectionStatus;
+		if (connection is BufferedTextChannel) return ((BufferedTextChannel)connection).Status;
+		if (connection is TechnoFrameChannel) return ((TechnoFrameChannel)connection).Status;
+		if (connection is OffsetBufferChannel) return ((OffsetBufferChannel)connection).Status;
 		return string.Empty;
 	}
 }

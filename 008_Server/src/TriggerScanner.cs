@@ -7,13 +7,13 @@ internal class TriggerScanner : IEventSink
 {
 	protected class TriggerEntry
 	{
-		public TriggerSignal Signal;
+		public SignalBase Signal;
 
 		public IChannelIterator Cursor;
 
 		public bool PreviousState;
 
-		public TriggerEntry(TriggerSignal signal, IChannelIterator cursor)
+		public TriggerEntry(SignalBase signal, IChannelIterator cursor)
 		{
 			Signal = signal;
 			Cursor = cursor;
@@ -44,8 +44,8 @@ internal class TriggerScanner : IEventSink
 		List<TriggerEntry> list = new List<TriggerEntry>(configuration.Signals.Count);
 		foreach (SignalId signal in configuration.Signals)
 		{
-			TriggerSignal trigger = boards.FindSignal(signal) as TriggerSignal;
-			if (trigger != null && trigger.IsActive() && trigger.ModuleLink.GetModuleType() == ModuleType.TriggerModule)
+			SignalBase trigger = boards.FindSignal(signal) as SignalBase;
+			if (trigger != null && trigger.Active && trigger.ModuleLink.module.GetModuleType() == DeviceType.TriggerModule)
 			{
 				IChannelIterator cursor = signals.GetChannel(signal);
 				list.Add(new TriggerEntry(trigger, cursor));
@@ -57,8 +57,8 @@ internal class TriggerScanner : IEventSink
 				{
 					step = NativeMethods.CommonStep(step, cursor.xBase);
 				}
-				maxNameLength = Math.Max(maxNameLength, trigger.GetName().Length);
-				maxCommentLength = Math.Max(maxCommentLength, trigger.GetComment().Length);
+				maxNameLength = Math.Max(maxNameLength, trigger.Name.Length);
+				maxCommentLength = Math.Max(maxCommentLength, trigger.Comment1.Length);
 			}
 		}
 		entries = list.ToArray();
@@ -99,7 +99,7 @@ internal class TriggerScanner : IEventSink
 				{
 					if (!entry.PreviousState && currentBool && !flag)
 					{
-						buffer.Append(new SamplePoint(time, entry.Signal.GetName(), entry.Signal.GetComment()));
+						buffer.Append(new SamplePoint(time, entry.Signal.Name, entry.Signal.Comment1));
 						flag = true;
 					}
 					entry.PreviousState = currentBool;
@@ -107,7 +107,7 @@ internal class TriggerScanner : IEventSink
 				}
 				if (currentBool)
 				{
-					buffer.Append(new SamplePoint(time, entry.Signal.GetName(), entry.Signal.GetComment()));
+					buffer.Append(new SamplePoint(time, entry.Signal.Name, entry.Signal.Comment1));
 					break;
 				}
 			}

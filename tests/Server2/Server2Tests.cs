@@ -19,7 +19,7 @@ namespace qualelia.Tests.Server2
 
 	/// <summary>Archiver, recorded files, diagnosis and OPC of the server, called as a client calls them.</summary>
 	[Collection("Server2")]
-	public class Server2Tests
+	public partial class Server2Tests
 	{
 		private readonly ServerProcess server;
 
@@ -40,7 +40,7 @@ namespace qualelia.Tests.Server2
 			Assert.True(((IIoManagerXml)manager).SetNewIOConfiguration(ref xml, null));
 		}
 
-		// level 0 records signal 1:0 into a new folder; it starts and stops only by a trigger
+		// level 0 records signal 1:0 into a new folder; it starts and stops only by a trigger; no QDR level
 		private string ConfigureLevel(IPdaServerManager4 manager, Action<ArchiverConfiguration, ArchiverLevelConfiguration> adjust)
 		{
 			IArchiver archiver = (IArchiver)manager;
@@ -58,6 +58,7 @@ namespace qualelia.Tests.Server2
 			level.FileConfig.BackupDirectory = folder;
 			level.FileConfig.AutoCleanup = false;
 			level.FileConfig.AddTechno = false;
+			config.QdrLevel = null;
 			adjust(config, level);
 			Assert.True(archiver.SetNewArchiverConfiguration(ref config, null));
 			return folder;

@@ -44,9 +44,8 @@ public partial class IoConfig
         { DeviceType.L2BS7Req, "S7CpuModule" },
         { DeviceType.S7AnaTcp, "S7CpuModule2" },
         { DeviceType.S7AnaPCCP, "S7CpuModule2" },
-        { DeviceType.HPCiDataOnDGM, "HPCiModule" },
+        { DeviceType.HPCiDataOnDGM, "Dgm200Source" },
         { DeviceType.HPCiDataOnRM, "HPCiModule" },
-        { DeviceType.HPCiDataSM128, "HPCiModule" },
         { DeviceType.HPCiLiteDGM, "HPCiModule" },
         { DeviceType.XPact, "SignalModule" },
         { DeviceType.XPactRfm, "ReflectiveMemoryModule3" },
@@ -88,6 +87,9 @@ public partial class IoConfig
         { DeviceType.GcomFlatness, "MillTagLink" },
         { DeviceType.GcomStop, "MillTagLink" },
         { DeviceType.GcomDiagnose, "MillTagLink" },
+        { DeviceType.ElectricDelta, "ElectricModule" },
+        { DeviceType.ElectricStar, "ElectricModule" },
+        { DeviceType.ElectricSingle, "ElectricModule" },
     };
     private static readonly Dictionary<ConnectionType, string> interfaceClasses = new Dictionary<ConnectionType, string>
     {
@@ -233,6 +235,8 @@ public partial class IoConfig
         Type t = typeof(IoConfig).Assembly.GetType(className);
         if (t == null)
             return null;
+        if (t.GetConstructor(new Type[] { typeof(ModuleHost), typeof(IoConfig), typeof(int) }) != null)
+            return (InterfaceNode)Activator.CreateInstance(t, host, this, -1);   // boards: their default number of links
         return (InterfaceNode)Activator.CreateInstance(t, host, this);
     }
 
@@ -363,6 +367,9 @@ public partial class IoConfig
             ICpuModule sub = m as ICpuModule;
             if (sub != null && sub.MasterModule != null)
                 continue;   // saved inside its master (DpSnifferModule's SubModules)
+            ChildModule child = m as ChildModule;
+            if (child != null && child.DeviceParent != null)
+                continue;   // saved inside its gateway (CanGatewayModule's SubModules)
             mods.AppendChild(m.CreateXmlElement(doc, true));
         }
         root.AppendChild(mods);

@@ -116,6 +116,44 @@ public unsafe partial class IoMap
             return null;
         return GetStatusBuffer();
     }
+
+    // Port I/O of the PCLink boards (ports 0..3 of each board). No board answers here: the
+    // stand-in keeps the written registers and reads them back (0 until written).
+    private static readonly byte[,] ports = new byte[5, 4];
+
+    /// <summary>writes a port register of a board</summary>
+    public void a(ushort board, ushort port, byte value)
+    {
+        lock (ports)
+            ports[board, port & 3] = value;
+    }
+
+    /// <summary>reads a port register of a board</summary>
+    public byte a(ushort board, ushort port)
+    {
+        lock (ports)
+            return ports[board, port & 3];
+    }
+
+    // Configuration registers of the boards in the bus slots (e.g. the PLX bridge's EEPROM
+    // control at 0x84/0x88), kept like the ports.
+    private static readonly System.Collections.Generic.Dictionary<long, uint> slotRegisters = new System.Collections.Generic.Dictionary<long, uint>();
+
+    /// <summary>reads a 32 bit configuration register of the board in the slot</summary>
+    public uint a(uint slot, int register)
+    {
+        uint value;
+        lock (slotRegisters)
+            slotRegisters.TryGetValue(((long)slot << 32) | (uint)register, out value);
+        return value;
+    }
+
+    /// <summary>writes a 32 bit configuration register of the board in the slot</summary>
+    public void a(uint slot, int register, uint value)
+    {
+        lock (slotRegisters)
+            slotRegisters[((long)slot << 32) | (uint)register] = value;
+    }
 }
 
 /// <summary>stand-in of the native driver interface: the map's buffers in zeroed memory</summary>

@@ -192,6 +192,12 @@ public abstract class LinkBase
         return true;
     }
 
+    /// <summary>may the module link take the given position of this link; error text in message</summary>
+    public virtual bool IsAllowToAddModule(SignalLink mod, int position, ref string message)
+    {
+        return ValidateModule(mod, ref message);
+    }
+
     public virtual bool TryAddModule(SignalLink mod, int position)
     {
         string message = null;
@@ -220,6 +226,12 @@ public abstract class LinkBase
         if (changed != null)
             *changed = active != on;
         active = on;
+    }
+
+    /// <summary>delay (in 10 µs ticks) the link's data takes on its way; 0 for most links</summary>
+    public virtual int GetDelay(bool output)
+    {
+        return 0;
     }
 
     public virtual void SetDeleted(bool deleted)

@@ -58,6 +58,16 @@ public class LockedPropertyDescriptor : PropertyDescriptor
         visible = value;
     }
 
+    /// <summary>makes the grid refresh the given scope when the property changes</summary>
+    public void SetRefreshProperties(RefreshProperties value)
+    {
+        Attribute[] old = AttributeArray;
+        Attribute[] attrs = new Attribute[old.Length + 1];
+        old.CopyTo(attrs, 0);
+        attrs[old.Length] = new RefreshPropertiesAttribute(value);
+        AttributeArray = attrs;
+    }
+
     public override string Category
     {
         get { return category; }

@@ -106,6 +106,14 @@ public class SettingsSerializer
         value = v;
     }
 
+    /// <summary>a 16-bit value limited to min..max</summary>
+    public void Exchange(bool load, object key, ref ushort value, ushort def, int min, int max)
+    {
+        int v = value;
+        Exchange(load, key, ref v, (int)def, min, Math.Min(max, ushort.MaxValue));
+        value = (ushort)v;
+    }
+
     public void a<T>(bool load, object key, ref T value, T def) { Exchange(load, key, ref value, def); }
     public void a(bool load, object key, ref string value, string def, int maxLength) { Exchange(load, key, ref value, def, maxLength); }
     public void a<T>(bool load, object key, ref T value, T def, T min, T max) where T : IComparable { Exchange(load, key, ref value, def, min, max); }

@@ -17,6 +17,8 @@ public class SignalLink
     public int InterfacePos;
     /// <summary>set while a Profibus sniffer (DpSnifferModule) watches this module link</summary>
     public bool IsSniffed;
+    /// <summary>set while a gateway module (CanGatewayModule) holds this module link's module as sub module</summary>
+    public bool IsConnected;
     protected string error;
 
     public SignalLink(ModuleBase module, string name, LinkDirection direction)

@@ -8,7 +8,7 @@ using qualelia.Utility;
 using qualelia.IoConfiguration;
 
 [Serializable]
-public class CanGatewayModule : ModuleBase, IConfigurable3, IValidationRules
+public partial class CanGatewayModule : ModuleBase, IConfigurable3, IValidationRules
 {
     private bool autoUpload;
     protected int linkTimebase;
@@ -455,7 +455,7 @@ public class CanGatewayModule : ModuleBase, IConfigurable3, IValidationRules
                     {
                         continue;
                     }
-                    mod.ModuleFromXml(subnode, loadFullXml, bNoAddressChange);
+                    mod.LoadXml(subnode, loadFullXml, bNoAddressChange);
                     this.CanApply(mod);
                     config.AddModule(mod);
                 }
@@ -472,9 +472,9 @@ public class CanGatewayModule : ModuleBase, IConfigurable3, IValidationRules
         if (bNoAddressChange)
         {
             int anas = XmlHelper.LoadElementInt(node, "NrAnalogSignals", links[0].Analog.Length);
-            this.SetAnalogSize(0, anas, 10000);
+            this.ResizeAnalogSignals(0, anas, 10000);
             int dig = XmlHelper.LoadElementInt(node, "NrDigitalSignals", links[0].Digital.Length);
-            this.SetBitSize(0, dig, 10000);
+            this.ResizeDigitalSignals(0, dig, 10000);
         }
         base.LoadFromXml(node, loadFullXml, bLoadSignals, bNoAddressChange);
     }

@@ -1,0 +1,35 @@
+using System.Text;
+using qualelia.IoConfiguration;
+using Xunit;
+
+namespace qualelia.Tests.IoConfig
+{
+    // issue 7: X-Pact request signals placed into a data request on reflective memory
+    public class DataRequestTests
+    {
+        [Fact]
+        public void RfmDataRequest_PlacesAnalogsFromWindowStartAndPacksDigitalsFromItsEnd()
+        {
+            global::IoConfig cfg = new global::IoConfig();
+            ModuleBase request = cfg.CreateModule(DeviceType.XPAdv);
+            RfmDataRequest data = (RfmDataRequest)cfg.CreateModule(DeviceType.XPAdvRfmData);
+            for (int i = 0; i < 2; i++)
+            {
+                ((XPAdvAnalogSignal)request.Links[0].Analog[i]).Symbol = "CPU1.RES1.A" + i;
+                ((XPAdvDigitalSignal)request.Links[0].Digital[i]).Symbol = "CPU1.RES1.D" + i;
+                Assert.True(data.TryAddSignal(1, request.Links[0].Analog[i], 100000, 0x1000));
+                Assert.True(data.TryAddSignal(1, request.Links[0].Digital[i], 100000, 0x1000));
+            }
+            data.UpdateTimebase();
+
+            Assert.Equal(new[] { 0x1000, 0x1004 }, new[] { data.Links[0].Analog[0].offset, data.Links[0].Analog[1].offset });
+            Assert.Equal(0x1000 + 256 - 4, data.Links[0].Digital[1].offset);
+            Assert.Equal(2, data.Links[0].Digital[1].mask);
+            Assert.Equal(0x1004, request.Links[0].Analog[1].offset);
+            Assert.Throws<ConfigException>(() => data.TryAddSignal(1, request.Links[0].Analog[2], 100000, 0x1010));
+            StringBuilder sb = new StringBuilder();
+            data.WriteSignals(sb);
+            Assert.Contains("CPU1.RES1.D1\t0x10FC\tbit 1", sb.ToString());
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System.IO;
+using System.Threading;
+using qualelia.Server.Archiver;
+using Xunit;
+
+namespace qualelia.Tests.Server2
+{
+	public partial class Server2Tests
+	{
+		[Fact]
+		public void QdrLevelRecordsItsMeasurementLineAndReadsTheFileBack()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				SetInput(manager, server);
+				// level 0 stays off; the QDR level's one measurement line (coil 1:0, shear 1:1) records 1:0 into the folder
+				string folder = ConfigureLevel(manager, (config, level) =>
+				{
+					level.Active = false;
+					QdrLevelConfiguration qdr = new QdrLevelConfiguration();
+					qdr.MLs.RemoveAt(1);
+					qdr.Shear1Signal = new SignalId(1, 1, false);
+					MLConfiguration line = (MLConfiguration)qdr.MLs[0];
+					line.CoilId = new SignalId(1, 0, false);
+					line.Signals.Add(level.Signals[0]);
+					line.FileConfig = level.FileConfig;
+					config.QdrLevel = qdr;
+				});
+				Assert.True(manager.Start(null));
+				Thread.Sleep(1000);
+				Assert.True(((IArchiver)manager).ArchiverStatus.QdrLevel.Active);
+				manager.Stop();
+
+				string[] files = Directory.GetFiles(folder, "*.dat");
+				Assert.Single(files);
+				IPdaDatFileReader reader = (IPdaDatFileReader)((IIoManager2)manager).CreateProvider(typeof(IPdaDatFileReader));
+				reader.Open(files[0], "", "");
+				long timebase, offset;
+				float[] values = reader.ReadSignal("1:0", out timebase, out offset);
+				reader.Close();
+				Assert.InRange(values.Length, 70, 130);
+				Assert.All(values, v => Assert.Equal(2.5f, v));
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+	}
+}
