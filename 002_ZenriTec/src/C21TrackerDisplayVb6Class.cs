@@ -7,7 +7,7 @@ namespace ZenriTec
 	[ComImport, Guid("AB8451B4-7DA3-44FA-9683-E08B02FC481C")]
 	[ClassInterface(ClassInterfaceType.None), TypeLibType(TypeLibTypeFlags.FCanCreate)]
 		[ComSourceInterfaces("ZenriTec._IC21TrackerDisplayVb6Events\0\0")]
-		public class C21TrackerDisplayVb6Class : IC21TrackerDisplayVb6, C21TrackerDisplayVb6, _IC21TrackerDisplayVb6Events_Event
+		public partial class C21TrackerDisplayVb6Class : IC21TrackerDisplayVb6, C21TrackerDisplayVb6, _IC21TrackerDisplayVb6Events_Event
 	
 	{
 		[MethodImpl(MethodImplOptions.InternalCall)]

@@ -9,7 +9,7 @@ namespace ZenriTec
     [ComSourceInterfaces("ZenriTec._IC21TrackerDisplayEvents\0ZenriTec._IC21TrackerDisplayEvents2\0ZenriTec._IC21TrackerDisplayEvents3\0\0")]
     [Guid("C0DB548F-90C5-45E3-8D3F-4422521D4109")]
     [TypeLibType(TypeLibTypeFlags.FCanCreate)]
-    public class CC21TrackerDisplayClass : IC21TrackerDisplay, CC21TrackerDisplay, _IC21TrackerDisplayEvents_Event, _IC21TrackerControl, IC21SyncMaster, _IC21TrackerDisplayEvents2_Event, _IC21TrackerDisplayEvents3_Event
+    public partial class CC21TrackerDisplayClass : IC21TrackerDisplay, CC21TrackerDisplay, _IC21TrackerDisplayEvents_Event, _IC21TrackerControl, IC21SyncMaster, _IC21TrackerDisplayEvents2_Event, _IC21TrackerDisplayEvents3_Event
     {
         // Methods
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]

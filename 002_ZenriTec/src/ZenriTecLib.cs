@@ -144,12 +144,12 @@ namespace ZenriTec
         }
 
         /// <summary>
-        /// Calls this class's Finalize, then tells the garbage collector not to run the finalizer
+        /// Runs this class's finalization (ReleaseSinks), then tells the garbage collector not to run the finalizer
         /// for this object.
         /// </summary>
         public void Dispose()
         {
-            Finalize();
+            ReleaseSinks();
             GC.SuppressFinalize(this);
         }
     }
@@ -235,9 +235,9 @@ namespace ZenriTec
 
         public void Dispose()
         {
-            // Dispose follows the same pattern as the other provider: it calls Finalize and then
+            // Dispose follows the same pattern as the other provider: it runs the finalization and then
             // suppresses the finalizer.
-            Finalize();
+            ReleaseSinks();
             GC.SuppressFinalize(this);
         }
     }

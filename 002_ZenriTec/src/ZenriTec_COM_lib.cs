@@ -264,7 +264,7 @@ namespace ZenriTec
     [ComImport]
     [Guid("630EC955-A310-4803-B085-7EE841189230")]
     [TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
-    public interface IC21TrackerDisplayVb6
+    public partial interface IC21TrackerDisplayVb6
     {
         [DispId(98)]
         void SetZoomCenter([In] int x, [In] int y);

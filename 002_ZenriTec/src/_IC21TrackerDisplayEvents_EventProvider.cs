@@ -14,7 +14,7 @@ namespace ZenriTec {
     ///_IC21TrackerDisplayEvents_EventProvider implements the public event interface _IC21TrackerDisplayEvents_Event and is used 
     ///to implement the callers event handlers(+= and -=).
     ///</summary>
-    internal sealed class _IC21TrackerDisplayEvents_EventProvider : _IC21TrackerDisplayEvents_Event, global::System.IDisposable {
+    internal sealed partial class _IC21TrackerDisplayEvents_EventProvider : _IC21TrackerDisplayEvents_Event, global::System.IDisposable {
         
         /// <summary>
         /// Set once by the constructor and never cleared. Init queries it again each time the

@@ -478,9 +478,9 @@ namespace ZenriTec
         /// </summary>
         public void Dispose()
         {
-            // Finalize is called directly here, so any work it does happens on the disposing
+            // The finalization (ReleaseSinks) runs directly here, so any work it does happens on the disposing
             // thread instead of the finalizer thread.
-            this.Finalize();
+            this.ReleaseSinks();
             // Without this call the finalizer would still be queued for this object and the same
             // logic would run again during collection.
             GC.SuppressFinalize(this);

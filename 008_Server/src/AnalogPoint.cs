@@ -20,37 +20,37 @@ internal class AnalogPoint: IPointOperation
 		this.m_scale = scale;
 	}
 
-    public override qualelia.DataType DataType
+    public override qualelia.DataType NativeDataType
     {
         get { return qualelia.DataType.dtShort; }
     }
 
-    public override float GetValue
+    public override float CurrentFloat
     {
         get { return (float)(ReadInt16() * m_scale + m_offset); }
     }
 
-    public override short GetValueAsShort
+    public override short CurrentInt16
     {
         get { return ReadInt16(); }
     }
 
-    public override bool GetValueAsBool
+    public override bool CurrentBool
     {
         get { return (ReadInt16() * m_scale + m_offset) != 0; }
     }
 
-    public override uint GetValueAsUint
+    public override uint CurrentUInt32
     {
         get { return (uint)(ReadInt16() * m_scale + m_offset); }
     }
 
-    public override double GetValueAsDouble
+    public override double CurrentDouble
     {
         get { return (double)(ReadInt16() * m_scale + m_offset); }
     }
 
-    public override long GetValueAsLong
+    public override long CurrentInt64
     {
         get { return (long)(ReadInt16() * m_scale + m_offset); }
     }

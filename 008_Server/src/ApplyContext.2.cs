@@ -27,6 +27,36 @@ public partial class ApplyContext
 		return 0;
 	}
 
+	private IntPtr header;
+
+	/// <summary>The IO map of the driver (a MemoryHeader with its entries), made on first use for one cycle per buffer.</summary>
+	internal unsafe IntPtr Header
+	{
+		get
+		{
+			if (header == IntPtr.Zero)
+			{
+				MemoryHeader* map = (MemoryHeader*)NativeMethods.Alloc(MemoryHeader.Size);
+				map->CycleTime = (int)(TimeBounds.CycleTime / TimeBounds.Resolution);
+				map->BufferTime = map->CycleTime;
+				header = (IntPtr)map;
+			}
+			return header;
+		}
+	}
+
+	/// <summary>The acquisition samples by time (the server's cycle clock).</summary>
+	public bool IsTimeBased()
+	{
+		return true;
+	}
+
+	/// <summary>Ticks per unit of the time base.</summary>
+	public int GetResolution()
+	{
+		return TimeBounds.Resolution;
+	}
+
 	/// <summary>The PCI interrupt routing of the driver: which of the four vectors are in use.</summary>
 	public PciConfigBlock GetPciConfig()
 	{

@@ -14,7 +14,7 @@ internal class BlockPoint: BlockCursor
     }
 
     // returns the reduced signal
-    public override IChannelIterator SliceFrom(int stepWidth)
+    public override IChannelIterator AtIndex(int stepWidth)
     {
         if (stepWidth < this.ts)
             return new ReplicatedSampleCursor(this, stepWidth);
@@ -22,7 +22,7 @@ internal class BlockPoint: BlockCursor
         return new BlockPoint(this, stepWidth);
     }
 
-    public override SampleEncoding Mode
+    public override SampleEncoding Encoding
     {
         get { return SampleEncoding.Block; }
     }  

@@ -20,13 +20,13 @@ internal class BytePoint: IPointOperation
 		this.m_scale = scale;
 	}
 
-    public override qualelia.DataType DataType
+    public override qualelia.DataType NativeDataType
     {
         get { return qualelia.DataType.dtByte; }
     }
 
 
-    public override float GetValue
+    public override float CurrentFloat
     {
         get
         {
@@ -38,7 +38,7 @@ internal class BytePoint: IPointOperation
         }
     }
 
-    public override short GetValueAsShort
+    public override short CurrentInt16
     {
         get
         {
@@ -50,7 +50,7 @@ internal class BytePoint: IPointOperation
         }
     }
 
-    public override bool GetValueAsBool
+    public override bool CurrentBool
     {
         get
         {
@@ -62,7 +62,7 @@ internal class BytePoint: IPointOperation
         }
     }
 
-    public override uint GetValueAsUint
+    public override uint CurrentUInt32
     {
         get
         {
@@ -74,7 +74,7 @@ internal class BytePoint: IPointOperation
         }
     }
 
-    public override double GetValueAsDouble
+    public override double CurrentDouble
     {
         get
         {
@@ -86,7 +86,7 @@ internal class BytePoint: IPointOperation
         }
     }
 
-    public override long GetValueAsLong
+    public override long CurrentInt64
     {
         get
         {

@@ -17,25 +17,25 @@ internal class DiscretePoint : IPointOperation
     public DiscretePoint(SignalId signalId, int dataOffset, int typeLength)
         : base(signalId, dataOffset, typeLength)
     { }
-    public override qualelia.DataType DataType
+    public override qualelia.DataType NativeDataType
     {
         get { return qualelia.DataType.LONGINT; }
     }
     /// <summary>
     /// Above 2^24 in magnitude the float conversion rounds, so large samples lose precision here;
-    /// DoubleValue rounds only above 2^53.
+    /// CurrentDouble rounds only above 2^53.
     /// </summary>
-    public override float FloatValue
+    public override float CurrentFloat
     {
         get { return ReadInt64(); }
     }
-    public override short ShortValue
+    public override short CurrentInt16
     {
         // In the default unchecked context this cast keeps only the low 16 bits, so 70000 reads as
         // 4464.
         get { return (short)ReadInt64(); }
     }
-    public override bool BoolValue
+    public override bool CurrentBool
     {
         // Any nonzero sample, negative ones included, reads as true.
         get { return ReadInt64() != 0; }
@@ -43,15 +43,15 @@ internal class DiscretePoint : IPointOperation
     /// <summary>
     /// Negative samples wrap here, so -1 reads as 4294967295.
     /// </summary>
-    public override uint UIntValue
+    public override uint CurrentUInt32
     {
         get { return (uint)ReadInt64(); }
     }
-    public override double DoubleValue
+    public override double CurrentDouble
     {
         get { return ReadInt64(); }
     }
-    public override long LongValue
+    public override long CurrentInt64
     {
         get { return ReadInt64(); }
     }
@@ -83,7 +83,7 @@ internal class Scaled16Signal : ScaledIntView
     }
 
 
-    public override SampleEncoding OutputType
+    public override SampleEncoding Encoding
     {
         get { return SampleEncoding.Int16; }
     }
@@ -119,7 +119,7 @@ internal class SwappedWordSignal : ScaledIntView
     }
 
 
-    public override SampleEncoding OutputType
+    public override SampleEncoding Encoding
     {
         get { return SampleEncoding.Int16Word; }
     }
@@ -154,7 +154,7 @@ internal class DecodedWordSignal : ScaledIntView
         return new ReplicatedSampleCursor(this, index);
     }
 
-    public override SampleEncoding OutputType
+    public override SampleEncoding Encoding
     {
         get { return SampleEncoding.UnsignedInt16; }
     }

@@ -20,37 +20,37 @@ internal class DoublePoint: IPointOperation
 		this.m_scale = scale;
 	}
 
-    public override qualelia.DataType DataType
+    public override qualelia.DataType NativeDataType
     {
         get { return qualelia.DataType.dtDouble; }
     }
 
-    public override float GetValue
+    public override float CurrentFloat
     {
         get { return (float)(ReadDouble() * m_scale + m_offset); }
     }
 
-    public override short GetValueAsShort
+    public override short CurrentInt16
     {
         get { return (short)(int)(ReadDouble() * m_scale + m_offset); }
     }
 
-    public override bool GetValueAsBool
+    public override bool CurrentBool
     {
         get { return (ReadDouble() * m_scale + m_offset) != 0; }
     }
 
-    public override uint GetValueAsUint
+    public override uint CurrentUInt32
     {
         get { return (uint)(ReadDouble() * m_scale + m_offset); }
     }
 
-    public override double GetValueAsDouble
+    public override double CurrentDouble
     {
         get { return (double)(ReadDouble() * m_scale + m_offset); }
     }
 
-    public override long GetValueAsLong
+    public override long CurrentInt64
     {
         get { return (long)(ReadDouble() * m_scale + m_offset); }
     }

@@ -6,7 +6,7 @@ internal partial class DpmsS7Writer : IDisposable
 {
 	public unsafe void SendStartCommand()
 	{
-		byte* header = (byte*)adp.a(this.Buffer);
+		byte* header = (byte*)RequestBuffer.GetBufferHandle(this.Buffer);
 		*(ushort*)header = Module1.b((ushort)16);
 		*(ushort*)(header + 4) = Module1.b((ushort)1);
 		*(short*)(header + 6) = 0;
@@ -17,7 +17,7 @@ internal partial class DpmsS7Writer : IDisposable
 
 	public unsafe void SendStopCommand()
 	{
-		byte* header = (byte*)adp.a(this.Buffer);
+		byte* header = (byte*)RequestBuffer.GetBufferHandle(this.Buffer);
 		*(ushort*)header = Module1.b((ushort)16);
 		*(ushort*)(header + 4) = Module1.b((ushort)2);
 		*(short*)(header + 6) = 0;
@@ -27,42 +27,42 @@ internal partial class DpmsS7Writer : IDisposable
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	public unsafe bool WriteChannelConfig(afn applicationData, brw error)
+	public unsafe bool WriteChannelConfig(S7Module applicationData, IMessageSink error)
 	{
 		if (!this.CheckSlave(applicationData, error))
 		{
 			return false;
 		}
-		byte* header = (byte*)adp.a(this.Buffer);
+		byte* header = (byte*)RequestBuffer.GetBufferHandle(this.Buffer);
 		*(ushort*)(header + 4) = Module1.b((ushort)4);
 		*(short*)(header + 6) = 0;
-		*(ushort*)(header + 8) = Module1.b((ushort)applicationData.b());
+		*(ushort*)(header + 8) = Module1.b((ushort)applicationData.SlaveNr);
 		apk* request = (apk*)(header + 16);
-		*(int*)request = (int)Module1.c((uint)(applicationData.gd() / 10000L));
+		*(int*)request = (int)Module1.c((uint)(applicationData.Timebase / 10000L));
 		he* entry = (he*)((byte*)request + 12);
 		int digitalCount = 0;
 		int analogCount = 0;
-		int first = ((ModuleBase)applicationData).x() == ModuleType.type8 ? 1 : 0;
-		List<AnalogChannel2> requested = new List<AnalogChannel2>();
+		int first = ((ModuleBase)applicationData).GetModuleType() == DeviceType.DpmsS7ReqDig512 ? 1 : 0;
+		List<SignalBase> requested = new List<SignalBase>();
 		for (int i = first; i < 2; i++)
 		{
-			AnalogChannel2[] channels;
+			SignalBase[] channels;
 			if (i == 0)
 			{
-				channels = ((ModuleBase)applicationData).t()[0].Digital;
+				channels = ((ModuleBase)applicationData).Links[0].Digital;
 			}
 			else
 			{
-				channels = applicationData.e();
+				channels = applicationData.GetValidAnalogSignals();
 			}
 			int count = 0;
 			int j = 0;
 			while (j < channels.Length)
 			{
-				AnalogChannel2 channel = channels[j];
-				if (channel.t())
+				SignalBase channel = channels[j];
+				if (channel.Active)
 				{
-					this.WriteOperand((channel as RequestEntry).Operand, entry);
+					this.WriteOperand(S7RequestSignal.Of(channel).Operand, entry);
 					entry = (he*)((byte*)entry + 8);
 					count++;
 					requested.Add(channel);
@@ -88,7 +88,7 @@ internal partial class DpmsS7Writer : IDisposable
 		*(ushort*)header = Module1.b((ushort)(total * 8 + 28));
 		this.a();
 		this.a(10);
-		byte* response = (byte*)iv.a(this.SharedMemory);
+		byte* response = (byte*)ResponseBuffer.GetBufferHandle(this.SharedMemory);
 		if (*(ushort*)(response + 8) != 0)
 		{
 			error.aa(qualelia.qualeliaMessageType.Error, GetErrorMessage(Module1.b(*(ushort*)(response + 8))));
@@ -109,12 +109,12 @@ internal partial class DpmsS7Writer : IDisposable
 			sbyte code = codes[k];
 			if (code != 0)
 			{
-				string text = pw.b((int)code);
+				string text = AnalyzerGroup.GetErrorText((int)code);
 				error.aa(qualelia.qualeliaMessageType.Error, string.Concat(new string[]
 				{
-					requested[k].x(),
+					requested[k].Name,
 					" : ",
-					(requested[k] as RequestEntry).S7OperandName,
+					S7RequestSignal.Of(requested[k]).S7OperandName,
 					" : ",
 					text
 				}));
@@ -193,37 +193,37 @@ internal partial class DpmsS7Writer : IDisposable
 		return "Unknown global error (" + num + ")";
 	}
 
-	private unsafe void WriteOperand(Operand dbOperand, he* entry)
+	private unsafe void WriteOperand(S7Operand dbOperand, he* entry)
 	{
 		byte* v = (byte*)entry;
-		*(sbyte*)v = (sbyte)dbOperand.k();
-		*(sbyte*)(v + 1) = (sbyte)OperandTypeTable.OperandTypes[dbOperand.c()].varType;
-		*(sbyte*)(v + 2) = (sbyte)Math.Max(0, dbOperand.f());
+		*(sbyte*)v = (sbyte)dbOperand.GetDataTypeIndex();
+		*(sbyte*)(v + 1) = (sbyte)S7Tables.OperandTypes[dbOperand.GetOperandTypeIndex()].varType;
+		*(sbyte*)(v + 2) = (sbyte)Math.Max(0, dbOperand.GetBitIndex());
 		*(sbyte*)(v + 3) = 0;
-		if (OperandTypeTable.OperandTypes[dbOperand.c()].parent != null)
+		if (S7Tables.OperandTypes[dbOperand.GetOperandTypeIndex()].parent != null)
 		{
-			*(ushort*)(v + 4) = Module1.b((ushort)dbOperand.c(0));
-			*(ushort*)(v + 6) = Module1.b((ushort)dbOperand.c(1));
+			*(ushort*)(v + 4) = Module1.b((ushort)dbOperand.GetOffset(0));
+			*(ushort*)(v + 6) = Module1.b((ushort)dbOperand.GetOffset(1));
 			return;
 		}
 		*(short*)(v + 4) = 0;
-		*(ushort*)(v + 6) = Module1.b((ushort)dbOperand.c(0));
+		*(ushort*)(v + 6) = Module1.b((ushort)dbOperand.GetOffset(0));
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	private unsafe bool CheckSlave(afn applicationData, brw error)
+	private unsafe bool CheckSlave(S7Module applicationData, IMessageSink error)
 	{
 		this.SendStopCommand();
-		byte* ptr = (byte*)iv.a(this.SharedMemory) + 16;
+		byte* ptr = (byte*)ResponseBuffer.GetBufferHandle(this.SharedMemory) + 16;
 		if (*(ushort*)(ptr + 24) > 0)
 		{
 			if (*(ushort*)(ptr + 28) == 0)
 			{
 				return true;
 			}
-			if (Module1.b(*(ushort*)(ptr + 28)) != applicationData.b())
+			if (Module1.b(*(ushort*)(ptr + 28)) != applicationData.SlaveNr)
 			{
-				error.aa(qualelia.qualeliaMessageType.Error, ResourceText.GetFormatted2("DpmsS7SlaveNrMismatch", Module1.b(*(ushort*)(ptr + 28)), applicationData.b()));
+				error.aa(qualelia.qualeliaMessageType.Error, ResourceText.GetFormatted2("DpmsS7SlaveNrMismatch", Module1.b(*(ushort*)(ptr + 28)), applicationData.SlaveNr));
 				return false;
 			}
 			ushort num = Module1.b(*(ushort*)(ptr + 32));
@@ -269,11 +269,11 @@ internal partial class DpmsS7Writer : IDisposable
 		GC.SuppressFinalize(this);
 	}
 
-	public readonly zc Connection;
+	public readonly ControlBlockBuffer Connection;
 
-	public readonly adp Buffer;
+	public readonly RequestBuffer Buffer;
 
-	public readonly iv SharedMemory;
+	public readonly ResponseBuffer SharedMemory;
 
 	private int reserved1;
 

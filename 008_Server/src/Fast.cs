@@ -8,6 +8,7 @@
  * ReadSingle calls.
  */
 using qualelia;
+using ColumnBase = FloatPoint;
 
 /// <summary>
 /// Reports big-endian encoding and adds no read logic, so values come from ColumnBase's own
@@ -355,38 +356,38 @@ internal class BlockCursor : IPointOperation
 
     }
 
-    public override float SingleValue => ReadSingle();
+    public override float CurrentFloat => ReadSingle();
 
     /// <summary>
     /// Truncates toward zero to int, then narrows to 16 bits. In an unchecked context 70000.7f
     /// becomes 70000 and then 4464, its low 16 bits.
     /// </summary>
-    public override short Int16Value => (short)(int)ReadSingle();
+    public override short CurrentInt16 => (short)(int)ReadSingle();
 
     /// <summary>
     /// Any nonzero value counts as true, and so does NaN, because NaN compares unequal to
     /// everything. Both 0f and -0f give false.
     /// </summary>
-    public override bool BooleanValue => ReadSingle() != 0f;
+    public override bool CurrentBool => ReadSingle() != 0f;
 
     /// <summary>
     /// Widening to double is exact for every float, so the double step changes no value before the
     /// truncating cast.
     /// </summary>
-    public override uint UInt32Value => (uint)(double)ReadSingle();
+    public override uint CurrentUInt32 => (uint)(double)ReadSingle();
 
-    public override double DoubleValue => ReadSingle();
+    public override double CurrentDouble => ReadSingle();
 
     /// <summary>
     /// Same path for long: -2.5f becomes -2.5 and then -2, since the cast truncates toward zero.
     /// </summary>
-    public override long Int64Value => (long)(double)ReadSingle();
+    public override long CurrentInt64 => (long)(double)ReadSingle();
 
     /// <summary>
     /// Indices below StepCount get a ReplicatedSampleCursor, and others get a BlockCursor copy at
     /// that index. Subclasses override this so the copy keeps their own type and Encoding.
     /// </summary>
-    public override IChannelIterator Slice(int index)
+    public override IChannelIterator AtIndex(int index)
     {
         if (index >= StepCount)
             return new BlockCursor(this, index);
@@ -413,7 +414,7 @@ internal class ValueSeriesOne : BlockCursor
 
     }
 
-    public override IChannelIterator Slice(int index)
+    public override IChannelIterator AtIndex(int index)
     {
         if (index >= StepCount)
             return new ValueSeriesOne(this, index);
@@ -441,7 +442,7 @@ internal class ValueSeriesTwo : BlockCursor
 
     }
 
-    public override IChannelIterator Slice(int index)
+    public override IChannelIterator AtIndex(int index)
     {
         if (index >= StepCount)
             return new ValueSeriesTwo(this, index);

@@ -18,32 +18,32 @@ internal class FloatPoint: IPointOperation
     }
 
 
-	public override float GetValue
+	public override float CurrentFloat
     {
         get { return (float)(ReadSingle() * m_scale + m_offset); }
     }
 
-	public override short GetValueAsShort
+	public override short CurrentInt16
     {
         get { return (short)(int)(ReadSingle() * m_scale + m_offset); }
     }
 
-	public override bool GetValueAsBool
+	public override bool CurrentBool
     {
         get { return (ReadSingle() * m_scale + m_offset) != 0; }
     }
 
-	public override uint GetValueAsUint
+	public override uint CurrentUInt32
     {
         get { return (uint)(ReadSingle() * m_scale + m_offset); }
     }
 
-	public override double GetValueAsDouble
+	public override double CurrentDouble
     {
         get { return (double)(ReadSingle() * m_scale + m_offset); }
     }
 
-	public override long GetValueAsLong
+	public override long CurrentInt64
     {
         get { return (long)(ReadSingle() * m_scale + m_offset); }
     }

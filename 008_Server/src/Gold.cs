@@ -7,6 +7,10 @@
  * below StepCount, so a positioned reader keeps its decoding.
  */
 using qualelia;
+using UShortColumn = UShortPoint;
+using IntColumn = IntPoint;
+using UIntColumn = UIntPoint;
+using DoubleColumn = DoublePoint;
 
 internal class Int16Series : AnalogPoint
 {

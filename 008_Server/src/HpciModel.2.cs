@@ -29,11 +29,19 @@ internal enum ModuleType
 	Digital = 1
 }
 
-/// <summary>Sample encoding of a digital request signal.</summary>
+/// <summary>Sample encoding of a digital request signal; for the sample readers (IPointOperation) the layout and byte order of the samples.</summary>
 internal enum SampleEncoding
 {
 	Normal = 0,
-	Inverted = 1
+	Inverted = 1,
+	Linear = Normal,
+	Block = 2,
+	Int16 = 3,
+	Int16Word = 4,
+	UnsignedInt16 = 5,
+	BigEndian = 6,
+	WordSwapped = 7,
+	ByteSwapped = 8
 }
 
 /// <summary>The request items the server adds to an IO configuration while a request runs.</summary>

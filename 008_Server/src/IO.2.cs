@@ -28,9 +28,7 @@ partial class DeviceBase
 	/// <summary>Stops the device's session: its outputs are reset and the session marked stopped.</summary>
 	protected void StopSession()
 	{
-		this.suppressReconnect = true;
 		this.ResetOutputs();
 		this.stoppedEvent.Set();
-		this.suppressReconnect = false;
 	}
 }

@@ -34,7 +34,7 @@ internal abstract partial class IPointOperation: IChannelIterator, System.ICompa
         return (int)(m_pActive - pVectorBegin);
 	}
 
-	public virtual SampleEncoding Mode
+	public virtual SampleEncoding Encoding
 	{
 		get { return SampleEncoding.Linear; }
 	}
@@ -54,7 +54,7 @@ internal abstract partial class IPointOperation: IChannelIterator, System.ICompa
         get { return false; }
     }
 
-    public virtual qualelia.DataType DataType
+    public virtual qualelia.DataType NativeDataType
     {
         get { return qualelia.DataType.dtFloat; }
     }

@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using LPRSignalGroup = BitDecoderModule;
+using ConfigurationEntry = SignalLink;
+using TriggerSignal = LinkDigitalPointOut;
+using WordBitCursor = BitMaskCursor;
 
 internal class IoMapBuilder
 {
@@ -15,9 +19,9 @@ internal class IoMapBuilder
 
 	public void BuildSignals(IoConfig container)
 	{
-		foreach (ModuleBase current in (List<ModuleBase>)container.GetItems())
+		foreach (ModuleBase current in container.Modules)
 		{
-			if (!current.IsEnabled() || !current.IsUsed())
+			if (!current.IsEnabled() || current.GetActiveLinkCount() == 0)
 			{
 				continue;
 			}
@@ -27,35 +31,35 @@ internal class IoMapBuilder
 				continue;
 			}
 			channels.Sort();
-			qualelia.SignalId signalId = LPRSignalGroup.GetSourceSignalId();
+			qualelia.SignalId signalId = LPRSignalGroup.SourceSignalId;
 			IChannelIterator signal = channels.Find(signalId);
 			if (signal == null)
 			{
 				throw new Exception(string.Format("Source signal {0} is not available", signalId));
 			}
-			bool flag = LPRSignalGroup.GetModuleType() == ModuleType.BitMask;
+			bool flag = LPRSignalGroup.GetModuleType() == DeviceType.BitDecoder16;
 			bool flag2 = signal.NativeDataType == (qualelia.DataType)2 || signal.NativeDataType == (qualelia.DataType)12;
-			AnalogChannel2[] digital = LPRSignalGroup.GetGroups()[0].Digital;
+			SignalBase[] digital = LPRSignalGroup.Links[0].Digital;
 			for (int i = 0; i < digital.Length; i++)
 			{
-				AnalogChannel2 signal2 = digital[i];
-				if (!signal2.IsActive())
+				SignalBase signal2 = digital[i];
+				if (!signal2.Active)
 				{
 					continue;
 				}
 				if (flag)
 				{
-					qualelia.SignalId signalId2 = signal2.GetSignalId();
+					qualelia.SignalId signalId2 = signal2.Id;
 					channels.Add(new BitMaskCursor(signalId2, signal));
 				}
 				else if (flag2)
 				{
-					qualelia.SignalId signalId3 = signal2.GetSignalId();
+					qualelia.SignalId signalId3 = signal2.Id;
 					channels.Add(new WordBitCursor(signalId3, signal));
 				}
 				else
 				{
-					qualelia.SignalId signalId4 = signal2.GetSignalId();
+					qualelia.SignalId signalId4 = signal2.Id;
 					channels.Add(new BitCursor(signalId4, signal));
 				}
 			}
@@ -80,31 +84,31 @@ internal class IoMapBuilder
 
 	private void AddExpressionSignals(ModuleBase pro, [MarshalAs(UnmanagedType.U1)] bool isDigitisedData)
 	{
-		object obj = pro.GetSignals(ItemFilter.Active, false);
-		AnalogSignal[] array = obj as AnalogSignal[];
+		object obj = pro.AnalogSignals(LinkDirection.Primary, true);
+		LinkAnalogPoint[] array = obj as LinkAnalogPoint[];
 		if (array != null)
 		{
 			for (int i = 0; i < array.Length; i++)
 			{
-				AnalogSignal signal = array[i];
-				if (signal.IsActive())
+				LinkAnalogPoint signal = array[i];
+				if (signal.Active)
 				{
-					qualelia.SignalId signalId = signal.GetSignalId();
-					channels.Add(new ExpressionChannel(signalId, signal.GetExpression(), signal.IsOutput(), pro.GetTimeBase()));
+					qualelia.SignalId signalId = signal.Id;
+					channels.Add(new ExpressionChannel(signalId, signal.GetExpression(), signal.Direction == LinkDirection.O, pro.Timebase));
 				}
 			}
 		}
-		object obj2 = pro.GetTriggerSignals(ItemFilter.Active, false);
+		object obj2 = pro.DigitalSignals(LinkDirection.Primary, true);
 		TriggerSignal[] array2 = obj2 as TriggerSignal[];
 		if (array2 != null)
 		{
 			for (int j = 0; j < array2.Length; j++)
 			{
 				TriggerSignal triggerSignal = array2[j];
-				if (triggerSignal.IsActive())
+				if (triggerSignal.Active)
 				{
-					qualelia.SignalId signalId2 = triggerSignal.GetSignalId();
-					channels.Add(new ExpressionChannel(signalId2, triggerSignal.GetExpression(), triggerSignal.IsOutput(), pro.GetTimeBase()));
+					qualelia.SignalId signalId2 = triggerSignal.Id;
+					channels.Add(new ExpressionChannel(signalId2, triggerSignal.GetExpression(), triggerSignal.Direction == LinkDirection.O, pro.Timebase));
 				}
 			}
 		}
@@ -114,8 +118,8 @@ internal class IoMapBuilder
 	{
 		ConfigurationEntry moduleLink = list[0].ModuleLink;
 		int region = moduleLink.region;
-		bool flag = moduleLink.GetHardware().NeedsByteSwap();
-		bool flag2 = flag && list[0].ModuleLink.GetBoard().Interface.SwapsInHardware();
+		bool flag = moduleLink.module.SwapMode != ByteSwapMode.NoSwap;
+		bool flag2 = flag && list[0].ModuleLink.link.Interface.SwapsInHardware();
 		if (flag2)
 		{
 			flag = false;
@@ -127,7 +131,7 @@ internal class IoMapBuilder
 		for (int num3 = 0; num3 < list.Length; num3++)
 		{
 			AnalogChannel2 signal = list[num3];
-			if (!signal.IsActive() || signal.GetFilter() != ItemFilter.Active)
+			if (!signal.Active || signal.TempDisabled)
 			{
 				continue;
 			}
@@ -171,20 +175,20 @@ internal class IoMapBuilder
 			{
 			case 1:
 			{
-				qualelia.SignalId signalId3 = signal.GetSignalId();
-				channels.Add(new ByteBitView(signalId3, *(int*)((byte*)ptr + 10) - 1, signal.GetBitNumber(), signal.mask));
+				qualelia.SignalId signalId3 = signal.Id;
+				channels.Add(new ByteBitView(signalId3, *(int*)((byte*)ptr + 10) - 1, signal.FindLowestBitIndex(), signal.mask));
 				break;
 			}
 			case 2:
 			{
-				qualelia.SignalId signalId = signal.GetSignalId();
-				channels.Add(new ShortBitView(signalId, *(int*)((byte*)ptr + 10) - 2, signal.GetBitNumber(), signal.mask));
+				qualelia.SignalId signalId = signal.Id;
+				channels.Add(new ShortBitView(signalId, *(int*)((byte*)ptr + 10) - 2, signal.FindLowestBitIndex(), signal.mask));
 				break;
 			}
 			default:
 			{
-				qualelia.SignalId signalId2 = signal.GetSignalId();
-				channels.Add(new IntBitView(signalId2, *(int*)((byte*)ptr + 10) - ioSize, signal.GetBitNumber(), signal.mask));
+				qualelia.SignalId signalId2 = signal.Id;
+				channels.Add(new IntBitView(signalId2, *(int*)((byte*)ptr + 10) - ioSize, signal.FindLowestBitIndex(), signal.mask));
 				break;
 			}
 			}

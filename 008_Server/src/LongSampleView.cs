@@ -20,7 +20,7 @@ internal class LongSampleView : DiscretePoint
 		return no>=m_Length ? (IChannelIterator) new LongSampleView(this, no) : (IChannelIterator) new ReplicatedSampleCursor(this, no);
 	}
 
-	protected override unsafe long ReadLongValue()
+	protected override unsafe long ReadInt64()
 	{
 		int fullLength = IPointOperation.Time_Length / m_Length;
 		int no = m_No;

@@ -24,12 +24,12 @@ internal class MomsPoint: AnalogPoint
         this.m_scale_moms = scale_moms;
 	}
 
-    public override qualelia.DataType DataType
+    public override qualelia.DataType NativeDataType
     {
         get { return qualelia.DataType.dtMoms; }
     }
 
-    public override float GetValue
+    public override float CurrentFloat
     {
         get
         {
@@ -41,7 +41,7 @@ internal class MomsPoint: AnalogPoint
         }
     }
 
-    public override double GetValueAsDouble
+    public override double CurrentDouble
     {
         get
         {

@@ -279,7 +279,7 @@ unsafe partial class OpcDaConnection2
 
         // Read from the first channel only, so the machine must have at least one channel; the
         // setting applies to every item in the group.
-        bool ignoreUnavailableTags = (this.machine.GetChannels()[0].GetVariable().Interface as IOpcTagOptions).IgnoreUnavailableTags;
+        bool ignoreUnavailableTags = (this.machine.GetChannels()[0].ModuleLink.link.Interface as OpcDaLink).IgnoreUnavailableTags;
 
         flag = false;
         defArray2 = this.itemDefs;
@@ -296,7 +296,7 @@ unsafe partial class OpcDaConnection2
                 // ignoreUnavailableTags says.
                 if (HRESULTS.Failed(num4))
                 {
-                    throw new ServerException("OPCAddingItemsFailed", this.machine.GetServerName(), this.machine.GetMachineName(), ErrorText2.GetText(num4));
+                    throw new ServerException("OPCAddingItemsFailed", this.machine.GetServerName(), this.machine.GetMachineName(), ErrorText2.resultToString(num4));
                 }
                 index = 0;
                 if (0 < resultArray.Length)
@@ -310,9 +310,9 @@ unsafe partial class OpcDaConnection2
                             // single warning after all batches are done.
                             if (!ignoreUnavailableTags)
                             {
-                                throw new ServerException("OPCAddingItemsFailed", this.machine.GetServerName(), this.machine.GetMachineName(), ErrorText2.GetText(resultArray[index].Error));
+                                throw new ServerException("OPCAddingItemsFailed", this.machine.GetServerName(), this.machine.GetMachineName(), ErrorText2.resultToString(resultArray[index].Error));
                             }
-                            qualeliaLogger.DebugFormat("Error adding OPC item {0} to OPC server {1}: {2}", def[index].ItemID, this.machine.GetServerName(), ErrorText2.GetText(resultArray[index].Error));
+                            qualeliaLogger.DebugFormat("Error adding OPC item {0} to OPC server {1}: {2}", def[index].ItemID, this.machine.GetServerName(), ErrorText2.resultToString(resultArray[index].Error));
                             this.serverHandles[index + num2] = -1;
                             flag = true;
                         }
@@ -366,7 +366,7 @@ unsafe partial class OpcDaConnection2
                 }
                 else
                 {
-                    qualeliaLogger.Log(qualelia.Logging.Level.Debug, "Error reading OPC data : " + ErrorText2.GetText(num));
+                    qualeliaLogger.Log(qualelia.Logging.Level.Debug, "Error reading OPC data : " + ErrorText2.resultToString(num));
                 }
             }
         }

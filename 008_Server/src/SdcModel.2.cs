@@ -117,7 +117,7 @@ internal class SdcAcknowledgeChannel : SdcChannelBase
 	}
 }
 
-internal static unsafe class NativeHelpers
+internal static unsafe partial class NativeHelpers
 {
 	/// <summary>Copies a text into a fixed-length ANSI field, padded with zeros.</summary>
 	public static void CopyString(sbyte* target, string text, int length)

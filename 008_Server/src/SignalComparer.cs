@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-class SignalComparer : IComparer<SortableItem>
+class SignalComparer : IComparer<SignalBase>
 {
     /// <summary>
     /// Compares the specified s1.
@@ -8,7 +8,7 @@ class SignalComparer : IComparer<SortableItem>
     /// <param name="s1">The s1.</param>
     /// <param name="s2">The s2.</param>
     /// <returns></returns>
-    public virtual int Compare(SortableItem s1, SortableItem s2)
+    public virtual int Compare(SignalBase s1, SignalBase s2)
     {
          AnalogChannel2 s1a = s1 as AnalogChannel2;
             AnalogChannel2 s2a = s2 as AnalogChannel2;
@@ -22,14 +22,14 @@ class SignalComparer : IComparer<SortableItem>
 
                 if( !s1a.HasDescriptor() )
                 {
-                    if( s1a.IsBit() == s2a.IsBit())
+                    if( s1a.Digital == s2a.Digital)
                     {
                         // otherwise compare based on signalnumber
                         qualelia.SignalId _local_s1_id;
                         qualelia.SignalId _local_s2_id;
 
-                        _local_s1_id = s1a.GetSignalId();
-                        _local_s2_id = s2a.GetSignalId();
+                        _local_s1_id = s1a.Id;
+                        _local_s2_id = s2a.Id;
 
                         return (int) (_local_s1_id.SignalNr - _local_s2_id.SignalNr);
                     }
@@ -37,7 +37,7 @@ class SignalComparer : IComparer<SortableItem>
                     {
                         _local_result = 1;
 
-                        if( !s1a.IsBit())
+                        if( !s1a.Digital)
                             _local_result = -_local_result;
 
                         return _local_result;
@@ -63,13 +63,13 @@ class SignalComparer : IComparer<SortableItem>
                 if( _local_result != 0)
                     return _local_result;
 
-                if( s1a.IsBit() == s2a.IsBit() )
+                if( s1a.Digital == s2a.Digital )
                 {
                     qualelia.SignalId _local_s1_id;
                     qualelia.SignalId _local_s2_id;
 
-                    _local_s1_id = s1a.GetSignalId();
-                    _local_s2_id = s2a.GetSignalId();
+                    _local_s1_id = s1a.Id;
+                    _local_s2_id = s2a.Id;
 
                     return (int) (_local_s1_id.SignalNr - _local_s2_id.SignalNr);
                 }
@@ -77,7 +77,7 @@ class SignalComparer : IComparer<SortableItem>
                 {
                     _local_result = 1;
 
-                    if( !s1a.IsBit() )
+                    if( !s1a.Digital )
                         _local_result = -_local_result;
 
                     return _local_result;

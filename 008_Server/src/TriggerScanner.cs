@@ -58,7 +58,7 @@ internal class TriggerScanner : IEventSink
 					step = NativeMethods.CommonStep(step, cursor.xBase);
 				}
 				maxNameLength = Math.Max(maxNameLength, trigger.Name.Length);
-				maxCommentLength = Math.Max(maxCommentLength, trigger.Comment1.Length);
+				maxCommentLength = Math.Max(maxCommentLength, (trigger.Comment1 ?? string.Empty).Length);
 			}
 		}
 		entries = list.ToArray();

@@ -20,37 +20,37 @@ internal class UIntPoint: IPointOperation
 		this.m_scale = scale;
 	}
 
-    public override qualelia.DataType DataType
+    public override qualelia.DataType NativeDataType
     {
         get { return qualelia.DataType.dtUint; }
     }
 
-    public override float GetValue
+    public override float CurrentFloat
     {
         get { return (float)(ReadUInt32() * m_scale + m_offset); }
     }
 
-    public override short GetValueAsShort
+    public override short CurrentInt16
     {
         get { return (short)(int)(ReadUInt32() * m_scale + m_offset); }
     }
 
-    public override bool GetValueAsBool
+    public override bool CurrentBool
     {
         get { return (ReadUInt32() * m_scale + m_offset) != 0; }
     }
 
-    public override uint GetValueAsUint
+    public override uint CurrentUInt32
     {
         get { return (uint)ReadUInt32(); }
     }
 
-    public override double GetValueAsDouble
+    public override double CurrentDouble
     {
         get { return (double)(ReadUInt32() * m_scale + m_offset); }
     }
 
-    public override long GetValueAsLong
+    public override long CurrentInt64
     {
         get { return (long)(ReadUInt32() * m_scale + m_offset); }
     }

@@ -20,38 +20,38 @@ internal class UShortPoint: IPointOperation
 		this.m_scale = scale;
 	}
 
-    public override qualelia.DataType DataType
+    public override qualelia.DataType NativeDataType
     {
         get { return qualelia.DataType.dtUshort; }
     }
 
 
-    public override float GetValue
+    public override float CurrentFloat
     {
         get { return (float)(ReadUInt16() * m_scale + m_offset); }
     }
 
-    public override short GetValueAsShort
+    public override short CurrentInt16
     {
         get { return (short)(ReadUInt16() - 0x8000); }
     }
 
-    public override bool GetValueAsBool
+    public override bool CurrentBool
     {
         get { return (ReadUInt16() * m_scale + m_offset) != 0; }
     }
 
-    public override uint GetValueAsUint
+    public override uint CurrentUInt32
     {
         get { return (uint)(ReadUInt16() * m_scale + m_offset); }
     }
 
-    public override double GetValueAsDouble
+    public override double CurrentDouble
     {
         get { return (double)(ReadUInt16() * m_scale + m_offset); }
     }
 
-    public override long GetValueAsLong
+    public override long CurrentInt64
     {
         get { return (long)(ReadUInt16() * m_scale + m_offset); }
     }

@@ -20,7 +20,7 @@ internal static class ErrorText2
 }
 
 /// <summary>Whether a computer name names this machine.</summary>
-internal static class MachineHelper
+internal partial class MachineHelper
 {
     public static bool IsLocal(string computerName)
     {

@@ -445,6 +445,12 @@ namespace OPCDA.NET
 			return HRESULTS.S_OK;
 		}
 
+		public OpcGroup AddGroup(string name, bool active, int updateRate, int clientHandle)
+		{
+			int result;
+			return AddGroup(name, active, updateRate, clientHandle, out result);
+		}
+
 		public OpcGroup AddGroup(string name, bool active, int updateRate, int clientHandle, out int result)
 		{
 			OpcGroup group = new OpcGroup(this, name, active, updateRate);
@@ -598,7 +604,7 @@ namespace OPCDA.NET
 				handler(this, new DataChangeEventArgs { sts = changed.ToArray() });
 		}
 
-		public void Remove(bool force)
+		public int Remove(bool force)
 		{
 			if (timer != null)
 			{
@@ -606,6 +612,7 @@ namespace OPCDA.NET
 				timer = null;
 			}
 			server.RemoveGroup(this);
+			return HRESULTS.S_OK;
 		}
 	}
 

@@ -33,7 +33,7 @@ namespace AxZenriTec
     }
     public delegate void _IC21TrackerDisplayEvents_NewImageEventHandler(object sender, _IC21TrackerDisplayEvents_NewImageEvent e);
 
-    public class AxCC21TrackerDisplay : Control, ISupportInitialize
+    public partial class AxCC21TrackerDisplay : Control, ISupportInitialize
     {
         private class Frame { public string File; public long Time; }
 

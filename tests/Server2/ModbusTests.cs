@@ -64,7 +64,7 @@ namespace qualelia.Tests.Server2
 				{
 					string xml = Build(slave.PortName, out module).ToXmlString();
 					((IIoManagerXml)manager).SetNewIOConfiguration(ref xml, new Validation());
-					manager.Start(new Validation());
+					Assert.True(manager.Start(new Validation()));
 					Thread.Sleep(1000);
 					manager.Stop();
 				}

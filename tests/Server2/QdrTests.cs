@@ -47,5 +47,22 @@ namespace qualelia.Tests.Server2
 				manager.Disconnect();
 			}
 		}
+
+		[Fact]
+		public void QdrLevelWithoutAnAcquiredShearSignalRefusesTheStart()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				SetInput(manager, server);
+				// the default QDR level names no shear signal
+				ConfigureLevel(manager, (config, level) => config.QdrLevel = new QdrLevelConfiguration());
+				Assert.False(manager.Start(null));
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
 	}
 }

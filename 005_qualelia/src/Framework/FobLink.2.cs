@@ -2,7 +2,8 @@
  * The missing half of FobLink: the input link an output link belongs to, the check after its
  * modules changed, and the link's record on the FOB board. The board is a device: its link
  * records live in the FOBF-PCI block of the IO-map stand-in (Module1), one 4-byte record per
- * link: [0] status (bit 0: the box sends valid data), [1] message cycle, [2] processor mode.
+ * link pair: [0] status (bit 0: the box sends valid data), [1] message cycle, [2] processor mode,
+ * [3] output link in use.
  */
 using System;
 
@@ -23,8 +24,8 @@ public partial class FobLink
             itf.Config.ConfigurationXDocumentChanged(true);
     }
 
-    /// <summary>this link's record on the board</summary>
-    protected unsafe byte* GetLinkRecord()
+    /// <summary>the record of this link (pair) on the board</summary>
+    internal unsafe byte* GetLinkRecord()
     {
         int board = itf != null && itf.Id != null ? itf.Id.Instance & 0xF : 0;
         return (byte*)Module1.OntGetFobfPciManual() + (board * 8 + (nr & 7)) * 4;

@@ -17,7 +17,7 @@ public partial class FobPciBoard
             FobLink fob = l as FobLink;
             if (fob == null)
                 continue;
-            byte* rec = (byte*)Module1.OntGetFobfPciManual() + ((id.Instance & 0xF) * 8 + (fob.Nr & 7)) * 4;
+            byte* rec = fob.GetLinkRecord();
             FobFastLink fast = fob as FobFastLink;
             rec[2] = (byte)(fast != null ? FobProcessorMode.FOBFAST_Mode : fob.ProcessorMode);
             if (fast != null)
@@ -26,8 +26,9 @@ public partial class FobPciBoard
         if (complete)
             foreach (LinkBase l in outputLinks)
             {
-                byte* rec = (byte*)Module1.OntGetFobfPciManual() + ((id.Instance & 0xF) * 8 + (l.Nr & 7)) * 4;
-                rec[3] = (byte)(l.IsBitmaskSet() ? 0 : 1);
+                FobLink fob = l as FobLink;
+                if (fob != null)
+                    fob.GetLinkRecord()[3] = (byte)(fob.IsBitmaskSet() ? 0 : 1);
             }
     }
 

@@ -58,9 +58,9 @@ namespace qualelia.View.GraphMan
             cbDisplayMode.Items[2] = Properties.Resources.strNever;
 
             tbMin = ReplaceWithDynamicValueEditor(tbMinTemp, ChannelTreeFilter.DoubleFilter, host);
-            tbMin.ValueChanged += new Utility.CustomCombo.ValueChangedHandler(OnMinMaxValueChanged);
+            tbMin.ValueChanged += new qualelia.View.Utility.CustomCombo.ValueChangedHandler(OnMinMaxValueChanged);
             tbMax = ReplaceWithDynamicValueEditor(tbMaxTemp, ChannelTreeFilter.DoubleFilter, host);
-            tbMax.ValueChanged += new Utility.CustomCombo.ValueChangedHandler(OnMinMaxValueChanged);
+            tbMax.ValueChanged += new qualelia.View.Utility.CustomCombo.ValueChangedHandler(OnMinMaxValueChanged);
 
             pnlManualGrid.Enabled = rbManualscale.Checked;
         }

@@ -1,0 +1,87 @@
+// The rest of DpmsS7Writer: the request/response handshake with the DPMS board's S7 request block, the
+// layouts of the request (apk: header, he: one operand entry) and of the result (bck), the S7 request signal
+// of an entry and the number of channels a module requests. The DPMS board is a device that is not here:
+// a request is only counted in the control block and no answer ever comes, so waiting for the response
+// reports that the board did not reach the expected state.
+using System;
+using System.Runtime.InteropServices;
+
+internal partial class DpmsS7Writer
+{
+	/// <summary>Hands the request in the buffer to the board (reserved1 counts the requests).</summary>
+	private unsafe void a()
+	{
+		this.reserved1++;
+		*(int*)ControlBlockBuffer.GetBufferHandle(this.Connection) = this.reserved1;
+	}
+
+	/// <summary>Waits until the board answered the last request in the expected state (reserved2 counts the answers).</summary>
+	private void a(int expectedState)
+	{
+		if (this.reserved2 != this.reserved1)
+		{
+			throw new TimeoutException("DPMS S7: no response (expected state " + expectedState.ToString() + ")");
+		}
+	}
+}
+
+[StructLayout(LayoutKind.Sequential)]
+internal struct apk
+{
+}
+
+[StructLayout(LayoutKind.Sequential)]
+internal struct he
+{
+}
+
+[StructLayout(LayoutKind.Sequential)]
+internal struct bck
+{
+}
+
+/// <summary>The S7 request signal of an entry: an S7 analog or digital signal with its operand.</summary>
+internal class S7RequestSignal
+{
+	public S7Operand Operand;
+
+	public string S7OperandName;
+
+	public static S7RequestSignal Of(SignalBase signal)
+	{
+		S7RequestSignal entry = new S7RequestSignal();
+		S7AnalogSignal analog = signal as S7AnalogSignal;
+		if (analog != null)
+		{
+			entry.Operand = analog.Operand;
+			entry.S7OperandName = analog.S7OperandName;
+		}
+		else
+		{
+			S7DigitalSignal digital = (S7DigitalSignal)signal;
+			entry.Operand = digital.Operand;
+			entry.S7OperandName = digital.S7OperandName;
+		}
+		return entry;
+	}
+}
+
+internal static class S7RequestModules
+{
+	/// <summary>The number of channels the module requests: its active digital signals (not on a Dig512 module) and its valid analog signals.</summary>
+	public static ushort a(this S7Module module)
+	{
+		int count = module.GetValidAnalogSignals().Length;
+		if (module.GetModuleType() != DeviceType.DpmsS7ReqDig512)
+		{
+			foreach (SignalBase signal in module.Links[0].Digital)
+			{
+				if (signal.Active)
+				{
+					count++;
+				}
+			}
+		}
+		return (ushort)count;
+	}
+}
