@@ -89,6 +89,10 @@ internal abstract partial class IPointOperation
     protected int m_Length { get { return ts; } }
     protected int StepCount { get { return ts; } }
 
+    // set by the IO map builder for all readers: acquisition by time, ticks per unit of the time base
+    internal static bool TimeBased;
+    internal static int Resolution;
+
     // length of a vector in ticks and its capacity in bytes
     internal static int tl { get { return s_nVectorLength; } }
     internal static int Time_Length { get { return s_nVectorLength; } }

@@ -63,9 +63,6 @@ namespace qualelia.IoConfiguration
     ScramNet,
     Eip,
     Custom,
-    QPanel,
-
-    // names used by the server (008)
-    TechnoFrameLegacy
+    QPanel
   }
 }
