@@ -9,7 +9,7 @@ using qualelia.IoConfiguration;
 /// Class representing external S7-PLC data
 /// </summary>	
 [Serializable]	
-public class S7AnalogSignal : ScaledSignal, IOperand
+public partial class S7AnalogSignal : ScaledSignal, IOperand
 {
     protected string s7Symbol;
     protected S7Operand s7Operand;

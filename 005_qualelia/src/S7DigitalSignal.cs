@@ -9,7 +9,7 @@ using qualelia.IoConfiguration;
 /// Class representing an S7-PLC digital signal
 /// </summary>	
 [Serializable]	
-public class S7DigitalSignal : SignalBase, IOperand
+public partial class S7DigitalSignal : SignalBase, IOperand
 {
     protected string s7Symbol;
     protected S7Operand s7Operand;

@@ -181,9 +181,9 @@ internal partial class S7Analyzer
 	private bool stopRequested;
 	private unsafe RawRequest* requests;
 	private int requestCount;
-	private OperandRequest[] analogOperands;
+	private S7ReadResult[] analogOperands;
 	private DataRequest[] analogRequests;
-	private OperandRequest[] digitalOperands;
+	private S7ReadResult[] digitalOperands;
 	private DataRequest[] digitalRequests;
 
 	public unsafe S7Analyzer(DeviceBase2 device, AnalyzerGroup group)
@@ -202,9 +202,9 @@ internal partial class S7Analyzer
 		stopRequested = false;
 		requestCount = 0;
 		requests = null;
-		analogOperands = new OperandRequest[0];
+		analogOperands = new S7ReadResult[0];
 		analogRequests = new DataRequest[0];
-		digitalOperands = new OperandRequest[0];
+		digitalOperands = new S7ReadResult[0];
 		digitalRequests = new DataRequest[0];
 		stopping = false;
 		thread = null;
@@ -218,7 +218,7 @@ internal partial class S7Analyzer
 		bufferStart = buffer + bufferOffset;
 		int i , j;
 		DataRequest[] dataRequests;
-		OperandRequest[] operands;
+		S7ReadResult[] operands;
 		int index = 0;
 		if (0 < requestCount)
 		{
@@ -271,7 +271,7 @@ internal partial class S7Analyzer
 						name = device.GetModules()[0].Digital[i].Id.ToString();                        
 					}
 
-					OperandRequest operand = operands[i];
+					S7ReadResult operand = operands[i];
 					sink.AddMessage(qualeliaMessageType.Error,
 						string.Format("{0} {1} : {2}",
 						name, operand.S7Operand, operand.ErrorMsg));
@@ -334,7 +334,7 @@ internal partial class S7Analyzer
 		}
 	}
 
-	public OperandRequest[] SelectOperands(
+	public S7ReadResult[] SelectOperands(
 		[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool digital)
 	{
 		int i; 
@@ -374,7 +374,7 @@ internal partial class S7Analyzer
 
 	private unsafe void InitRequest(RawRequest* request, RequestEntry entry)
 	{
-		OperandTypeTable.OperandTypeInfo typeInfo = OperandTypeTable.OperandTypes[entry.Operand.GetTypeIndex()];
+		S7Tables.OperandTypeInfo typeInfo = S7Tables.OperandTypes[entry.Operand.GetOperandTypeIndex()];
 		*(short*)request = (short)typeInfo.agLinkType;
 		*(short*)((byte*)request+2) = 1;
 		ushort size = (ushort)typeInfo.size;
@@ -385,13 +385,13 @@ internal partial class S7Analyzer
 		}
 		if (*(ushort*)request == 3)
 		{
-			*(short*)((byte*)request+6) = (short)entry.Operand.GetAddress(0);
-			*(short*)((byte*)request+8) = (short)entry.Operand.GetAddress(1);
+			*(short*)((byte*)request+6) = (short)entry.Operand.GetOffset(0);
+			*(short*)((byte*)request+8) = (short)entry.Operand.GetOffset(1);
 		}
 		else
 		{
 			*(short*)((byte*)request+6) = 0;
-			*(short*)((byte*)request+8) = (short)entry.Operand.GetAddress(0);
+			*(short*)((byte*)request+8) = (short)entry.Operand.GetOffset(0);
 		}
 		*(int*)((byte*)request+14) = 0;
 	}
@@ -504,12 +504,12 @@ internal partial class S7Analyzer
 
 internal partial class DataRequest
 {
-	protected OperandRequest operand;
+	protected S7ReadResult operand;
 	protected unsafe RawRequest* Request;
 	protected int Length;
 	protected byte Flags;
 
-	public unsafe DataRequest(OperandRequest operand, RawRequest* request, int length, byte flags)
+	public unsafe DataRequest(S7ReadResult operand, RawRequest* request, int length, byte flags)
 	{
 		this.operand = operand;
 		Request = request;
@@ -517,7 +517,7 @@ internal partial class DataRequest
 		Flags = flags;
 	}
 
-	public unsafe DataRequest(OperandRequest operand, RawRequest* request, int length)
+	public unsafe DataRequest(S7ReadResult operand, RawRequest* request, int length)
 	{
 		this.operand = operand;
 		Request = request;
@@ -532,27 +532,27 @@ internal class RequestComparer : System.Collections.IComparer
 	{
 		RequestEntry entry1 = o1 as RequestEntry;
 		RequestEntry entry2 = o2 as RequestEntry;
-		AnalogChannel2 channel1 = entry1 as AnalogChannel2;
-		AnalogChannel2 channel2 = entry2 as AnalogChannel2;
+		SignalBase channel1 = entry1 as SignalBase;
+		SignalBase channel2 = entry2 as SignalBase;
 		if (channel1.Active == channel2.Active)
 		{
 			if (channel1.Active)
 			{
-				Operand operand1 = entry1.Operand;
-				Operand operand2 = entry2.Operand;
-				int linkType1 = OperandTypeTable.OperandTypes[operand1.GetTypeIndex()].agLinkType;
-				int linkType2 = OperandTypeTable.OperandTypes[operand2.GetTypeIndex()].agLinkType;
+				S7Operand operand1 = entry1.Operand;
+				S7Operand operand2 = entry2.Operand;
+				int linkType1 = S7Tables.OperandTypes[operand1.GetOperandTypeIndex()].agLinkType;
+				int linkType2 = S7Tables.OperandTypes[operand2.GetOperandTypeIndex()].agLinkType;
 				int typeDiff = linkType1 - linkType2;
 				if (typeDiff != 0)
 				{
 					return typeDiff;
 				}
-				int firstDiff = operand1.GetAddress(0) - operand2.GetAddress(0);
+				int firstDiff = operand1.GetOffset(0) - operand2.GetOffset(0);
 				if (firstDiff != 0)
 				{
 					return firstDiff;
 				}
-				int secondDiff = operand1.GetAddress(1) - operand2.GetAddress(1);
+				int secondDiff = operand1.GetOffset(1) - operand2.GetOffset(1);
 				if (secondDiff != 0)
 				{
 					return secondDiff;
@@ -562,7 +562,7 @@ internal class RequestComparer : System.Collections.IComparer
 				{
 					return sizeDiff;
 				}
-				int bitDiff = operand1.GetBitNr() - operand2.GetBitNr();
+				int bitDiff = operand1.GetBitIndex() - operand2.GetBitIndex();
 				if (bitDiff != 0)
 				{
 					return bitDiff;

@@ -24,6 +24,10 @@ internal partial class ArchiverService
 			if (level.Active && messages != null)
 			{
 				success &= ValidateLevel(level.FileConfig, boards, messages, level.Name, activeLevels, ref ok, compensatedPaths, ref ignorePath);
+				if (level.StartTrigger.UseTriggerPool)
+					CheckTriggerSignals(level.StartTrigger.TriggerPool, boards, messages);
+				if (level.StopTrigger.UseTriggerPool)
+					CheckTriggerSignals(level.StopTrigger.TriggerPool, boards, messages);
 			}
 		}
 		if (!success || !apply)

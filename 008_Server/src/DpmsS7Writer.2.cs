@@ -40,32 +40,6 @@ internal struct bck
 {
 }
 
-/// <summary>The S7 request signal of an entry: an S7 analog or digital signal with its operand.</summary>
-internal class S7RequestSignal
-{
-	public S7Operand Operand;
-
-	public string S7OperandName;
-
-	public static S7RequestSignal Of(SignalBase signal)
-	{
-		S7RequestSignal entry = new S7RequestSignal();
-		S7AnalogSignal analog = signal as S7AnalogSignal;
-		if (analog != null)
-		{
-			entry.Operand = analog.Operand;
-			entry.S7OperandName = analog.S7OperandName;
-		}
-		else
-		{
-			S7DigitalSignal digital = (S7DigitalSignal)signal;
-			entry.Operand = digital.Operand;
-			entry.S7OperandName = digital.S7OperandName;
-		}
-		return entry;
-	}
-}
-
 internal static class S7RequestModules
 {
 	/// <summary>The number of channels the module requests: its active digital signals (not on a Dig512 module) and its valid analog signals.</summary>

@@ -62,7 +62,7 @@ internal partial class DpmsS7Writer : IDisposable
 				SignalBase channel = channels[j];
 				if (channel.Active)
 				{
-					this.WriteOperand(S7RequestSignal.Of(channel).Operand, entry);
+					this.WriteOperand((channel as RequestEntry).Operand, entry);
 					entry = (he*)((byte*)entry + 8);
 					count++;
 					requested.Add(channel);
@@ -114,7 +114,7 @@ internal partial class DpmsS7Writer : IDisposable
 				{
 					requested[k].Name,
 					" : ",
-					S7RequestSignal.Of(requested[k]).S7OperandName,
+					(requested[k] as RequestEntry).S7OperandName,
 					" : ",
 					text
 				}));

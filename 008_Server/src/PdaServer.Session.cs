@@ -302,6 +302,7 @@ public partial class PdaServer
 		{
 			timeBounds.Stop(string.Empty);
 		}
+		sequenceScheduler.StopSequences();
 		signalStore.Flush();
 		if (wasRunning)
 		{

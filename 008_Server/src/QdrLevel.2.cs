@@ -35,6 +35,7 @@ internal partial class QdrLevel
 		foreach (EntryCoilArchiver line in lines)
 		{
 			line.Prepare(boards, store, config);
+			line.ProcessRecord(null, channels);
 		}
 	}
 

@@ -11,7 +11,7 @@ using qualelia.Utility;
 
 internal partial class QdrLevel
 {
-	protected class VirtualCutter
+	protected partial class VirtualCutter
 	{
 		protected QdrLevel owner;
 

@@ -6,73 +6,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using qualelia;
 
-/// <summary>An S7 operand (area, type and address) of a signal.</summary>
-internal class Operand
-{
-	public int TypeIndex;
-	public int[] Address = new int[2];
-	public int Size;
-
-	public int GetTypeIndex()
-	{
-		return TypeIndex;
-	}
-
-	public int GetAddress(int index)
-	{
-		return Address[index];
-	}
-
-	public int GetSize()
-	{
-		return Size;
-	}
-
-	public int BitNr;
-
-	public int GetBitNr()
-	{
-		return BitNr;
-	}
-}
-
-/// <summary>The S7 operand types and their AGLink area codes.</summary>
-internal static class OperandTypeTable
-{
-	public class OperandTypeInfo
-	{
-		public string Name;
-		public int agLinkType;
-		public int size;
-
-		public OperandTypeInfo(string name, int agLinkType, int size)
-		{
-			Name = name;
-			this.agLinkType = agLinkType;
-			this.size = size;
-		}
-	}
-
-	public static readonly OperandTypeInfo[] OperandTypes =
-	{
-		new OperandTypeInfo("I", 0x81, 1),
-		new OperandTypeInfo("Q", 0x82, 1),
-		new OperandTypeInfo("M", 0x83, 1),
-		new OperandTypeInfo("DB", 0x84, 1),
-		new OperandTypeInfo("PI", 0x80, 1)
-	};
-}
-
-/// <summary>A signal of an S7 device with its operand.</summary>
-internal interface RequestEntry
-{
-	Operand Operand { get; }
-
-	string S7SymbolWithCPU { get; }
-
-	string S7OperandName { get; }
-}
-
 /// <summary>An S7 device module of the configuration.</summary>
 internal interface DeviceBase2
 {
@@ -97,13 +30,6 @@ internal struct RawRequest
 	public short Result;
 	public short Reserved;
 	public int Offset;
-}
-
-/// <summary>The operand of a request and the error the PLC returned for it.</summary>
-internal class OperandRequest
-{
-	public string S7Operand;
-	public string ErrorMsg;
 }
 
 /// <summary>The connection settings of an S7 test (FM458 or DPMS S7).</summary>

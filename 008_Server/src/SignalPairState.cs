@@ -1,4 +1,4 @@
-internal class SignalPairState : IEventSink
+internal partial class SignalPairState : IEventSink
 {
     protected IChannelIterator Source;
     protected IChannelIterator Target;

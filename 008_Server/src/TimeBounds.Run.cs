@@ -89,7 +89,7 @@ internal partial class TimeBounds
 		{
 			SignalBase signal = boards.FindSignal(id);
 			ModuleBase module = boards.GetModule((int)id.ModuleNr);
-			if (signal == null || module == null || !module.Enabled || !signal.Active)
+			if (signal == null || module == null || !module.IsEnabled() || !signal.Active)
 			{
 				continue;
 			}

@@ -64,10 +64,17 @@ namespace qualelia.Utility
 
 		private SerialPort serialPort;
 		private bool online;
+		// a pseudo-terminal, which SerialPort does not list and cannot open under Mono: its file descriptor
+		private int device = -1;
 
 		public bool Online
 		{
-			get { return online && serialPort != null && serialPort.IsOpen; }
+			get { return online && (serialPort != null && serialPort.IsOpen || device >= 0); }
+		}
+
+		private static bool IsPseudoTerminal(string name)
+		{
+			return name.StartsWith("/dev/pts/") && System.IO.File.Exists(name);
 		}
 
 		private static string PortName(string port)
@@ -78,6 +85,8 @@ namespace qualelia.Utility
 		public PortStatus IsPortAvailable(string port)
 		{
 			string name = PortName(port);
+			if (IsPseudoTerminal(name))
+				return PortStatus.Available;
 			if (Array.IndexOf(SerialPort.GetPortNames(), name) < 0)
 				return PortStatus.NotExisting;
 			try
@@ -99,7 +108,14 @@ namespace qualelia.Utility
 			if (online)
 				return true;
 			CommBaseSettings cs = CommSettings();
-			try
+			if (IsPseudoTerminal(PortName(cs.port)))
+			{
+				device = open(PortName(cs.port), 0x902);
+				if (device < 0)
+					throw new CommPortException("Cannot open " + cs.port);
+				new System.Threading.Thread(ReadDevice) { IsBackground = true }.Start(device);
+			}
+			else try
 			{
 				serialPort = new SerialPort(PortName(cs.port), cs.baudRate, (System.IO.Ports.Parity)(int)cs.parity, cs.dataBits,
 					cs.stopBits == StopBits.two ? System.IO.Ports.StopBits.Two : cs.stopBits == StopBits.onePointFive ? System.IO.Ports.StopBits.OnePointFive : System.IO.Ports.StopBits.One);
@@ -131,6 +147,9 @@ namespace qualelia.Utility
 		private void Shutdown()
 		{
 			online = false;
+			if (device >= 0)
+				close(device);
+			device = -1;
 			SerialPort port = serialPort;
 			serialPort = null;
 			if (port != null)
@@ -144,7 +163,10 @@ namespace qualelia.Utility
 		{
 			if (!Online)
 				throw new CommPortException("Port not open");
-			serialPort.Write(data, 0, data.Length);
+			if (device >= 0)
+				write(device, data, (IntPtr)data.Length);
+			else
+				serialPort.Write(data, 0, data.Length);
 		}
 
 		private void OnDataReceived(object sender, SerialDataReceivedEventArgs e)
@@ -164,6 +186,29 @@ namespace qualelia.Utility
 				}
 			}
 		}
+
+		/// <summary>Reads the device (opened non-blocking) until it is closed; each byte goes to OnRxChar.</summary>
+		private void ReadDevice(object fd)
+		{
+			byte[] buffer = new byte[256];
+			while (device == (int)fd)
+			{
+				int count = (int)read((int)fd, buffer, (IntPtr)buffer.Length);
+				for (int i = 0; i < count; i++)
+					OnRxChar(buffer[i]);
+				if (count <= 0)
+					System.Threading.Thread.Sleep(2);
+			}
+		}
+
+		[System.Runtime.InteropServices.DllImport("libc")]
+		private static extern int open(string path, int flags);
+		[System.Runtime.InteropServices.DllImport("libc")]
+		private static extern int close(int fd);
+		[System.Runtime.InteropServices.DllImport("libc")]
+		private static extern IntPtr read(int fd, byte[] buffer, IntPtr count);
+		[System.Runtime.InteropServices.DllImport("libc")]
+		private static extern IntPtr write(int fd, byte[] buffer, IntPtr count);
 
 		protected virtual CommBaseSettings CommSettings()
 		{
