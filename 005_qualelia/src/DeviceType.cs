@@ -200,4 +200,8 @@ public enum DeviceType
     UdpDec16I = 0x106,
     UdpDec16R = 0x107,
     UdpDec32G = 0x108,
+    Fm458StatusIn = 0x109,
+    Fm458StatusOut = 0x10a,
+    Fm458ModeIn = 0x10b,
+    Fm458ModeOut = 0x10c,
 }

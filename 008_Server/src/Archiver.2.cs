@@ -185,6 +185,8 @@ internal class CutAction
 	public float Length;
 	public float Width;
 	public string Reason = string.Empty;
+	/// <summary>A cut of the entry product file (written into the entry product folder).</summary>
+	public bool IsEntry;
 
 	public CutAction(DateTime startTime, DateTime cutTime, float length, float width, string reason)
 	{

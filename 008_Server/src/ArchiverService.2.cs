@@ -139,6 +139,7 @@ internal partial class ArchiverService
 				List<ArchiverLevel> levels = new List<ArchiverLevel>(Levels);
 				if (qdrArchiver != null)
 				{
+					qdrArchiver.Cycle();
 					levels.AddRange(qdrArchiver.Lines);
 				}
 				foreach (ArchiverLevel level in levels)

@@ -1,6 +1,6 @@
 // The rest of DpmsS7Writer: the request/response handshake with the DPMS board's S7 request block, the
-// layouts of the request (apk: header, he: one operand entry) and of the result (bck), the S7 request signal
-// of an entry and the number of channels a module requests. The DPMS board is a device that is not here:
+// layouts of the request (apk: header, he: one operand entry) and of the result (bck) and the number of
+// channels a module requests. The DPMS board is a device that is not here:
 // a request is only counted in the control block and no answer ever comes, so waiting for the response
 // reports that the board did not reach the expected state.
 using System;

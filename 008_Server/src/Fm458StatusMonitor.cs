@@ -26,7 +26,7 @@ partial class Fm458StatusMonitor
         {
             get
             {
-                return signal.GetModuleType() == ModuleType.Fm458StatusOut || signal.GetModuleType() == ModuleType.Fm458StatusIn;
+                return signal.GetModuleType() == DeviceType.Fm458StatusOut || signal.GetModuleType() == DeviceType.Fm458StatusIn;
             }
         }
 
@@ -34,7 +34,7 @@ partial class Fm458StatusMonitor
         {
             get
             {
-                return signal.GetModuleType() == ModuleType.Fm458ModeOut || signal.GetModuleType() == ModuleType.Fm458ModeIn;
+                return signal.GetModuleType() == DeviceType.Fm458ModeOut || signal.GetModuleType() == DeviceType.Fm458ModeIn;
             }
         }
     }

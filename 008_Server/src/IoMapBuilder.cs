@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using LPRSignalGroup = BitDecoderModule;
 using ConfigurationEntry = SignalLink;
-using TriggerSignal = LinkDigitalPointOut;
 using WordBitCursor = BitMaskCursor;
 
 internal class IoMapBuilder
@@ -98,7 +97,7 @@ internal class IoMapBuilder
 				}
 			}
 		}
-		object obj2 = pro.DigitalSignals(LinkDirection.Primary, true);
+		object obj2 = pro.AnalogSignals(LinkDirection.Primary, true);
 		TriggerSignal[] array2 = obj2 as TriggerSignal[];
 		if (array2 != null)
 		{
@@ -157,7 +156,7 @@ internal class IoMapBuilder
 					}
 					for (int num7 = count; num7 < channels.Count; num7++)
 					{
-						((IPointOperation)channels[num7]).NextIncrement = *(ushort*)((byte*)entry + 6);
+						((IPointOperation)channels[num7]).SampleStride = *(ushort*)((byte*)entry + 6);
 					}
 					count = channels.Count;
 					int alignment = isDigitized ? 4 : ioSize;
@@ -176,19 +175,19 @@ internal class IoMapBuilder
 			case 1:
 			{
 				qualelia.SignalId signalId3 = signal.Id;
-				channels.Add(new ByteBitView(signalId3, *(int*)((byte*)ptr + 10) - 1, signal.FindLowestBitIndex(), signal.mask));
+				channels.Add(new ByteBitView(signalId3, *(int*)((byte*)ptr + 10) - 1, signal.Timebase, signal.mask));
 				break;
 			}
 			case 2:
 			{
 				qualelia.SignalId signalId = signal.Id;
-				channels.Add(new ShortBitView(signalId, *(int*)((byte*)ptr + 10) - 2, signal.FindLowestBitIndex(), signal.mask));
+				channels.Add(new ShortBitView(signalId, *(int*)((byte*)ptr + 10) - 2, signal.Timebase, signal.mask));
 				break;
 			}
 			default:
 			{
 				qualelia.SignalId signalId2 = signal.Id;
-				channels.Add(new IntBitView(signalId2, *(int*)((byte*)ptr + 10) - ioSize, signal.FindLowestBitIndex(), signal.mask));
+				channels.Add(new IntBitView(signalId2, *(int*)((byte*)ptr + 10) - ioSize, signal.Timebase, signal.mask));
 				break;
 			}
 			}
@@ -199,7 +198,7 @@ internal class IoMapBuilder
 		}
 		for (int num8 = count; num8 < channels.Count; num8++)
 		{
-			((IPointOperation)channels[num8]).NextIncrement = *(ushort*)((byte*)entry + 6);
+			((IPointOperation)channels[num8]).SampleStride = *(ushort*)((byte*)entry + 6);
 		}
 	}
 }

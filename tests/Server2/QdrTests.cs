@@ -49,6 +49,53 @@ namespace qualelia.Tests.Server2
 		}
 
 		[Fact]
+		public void CutByShearWritesTheProductFileThatReadsBack()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				SetInput(manager, server);
+				// shear 1:1; the line's input length 1:0 (2.5) and output length 1:2; product files named by date into the folder
+				string folder = ConfigureLevel(manager, (config, level) =>
+				{
+					level.Active = false;
+					QdrLevelConfiguration qdr = new QdrLevelConfiguration();
+					qdr.MLs.RemoveAt(1);
+					qdr.Shear1Signal = new SignalId(1, 1, false);
+					MLConfiguration line = (MLConfiguration)qdr.MLs[0];
+					line.L_In = new SignalId(1, 0, false);
+					line.L_Out = new SignalId(1, 2, false);
+					qdr.FileConfig = level.FileConfig;
+					qdr.FileConfig.AddDate = true;
+					config.QdrLevel = qdr;
+				});
+				Assert.True(manager.Start(null));
+				// the first cut synchronizes; the product up to the second cut passes 3 metres of output length
+				foreach (string inputs in new[] { "1:1 = 1", "1:1 = 0\n1:2 = 1", "1:1 = 0\n1:2 = 2", "1:1 = 0\n1:2 = 3.5", "1:1 = 1\n1:2 = 3.5" })
+				{
+					Thread.Sleep(300);
+					File.WriteAllText(server.BoardFile, "1:0 = 2.5\n" + inputs + "\n");
+				}
+				Thread.Sleep(500);
+				manager.Stop();
+
+				string[] files = Directory.GetFiles(folder, "*.dat");
+				Assert.Equal(2, files.Length);
+				System.Array.Sort(files);
+				IPdaDatFileReader reader = (IPdaDatFileReader)((IIoManager2)manager).CreateProvider(typeof(IPdaDatFileReader));
+				reader.Open(files[1], "", "");
+				long timebase, offset;
+				float[] values = reader.ReadSignal("Lin resampled with Lout for ML 0", out timebase, out offset);
+				reader.Close();
+				Assert.Equal(new[] { 2.5f, 2.5f, 2.5f }, values);
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		[Fact]
 		public void QdrLevelWithoutAnAcquiredShearSignalRefusesTheStart()
 		{
 			IPdaServerManager4 manager = server.Connect("admin", "");

@@ -1,7 +1,9 @@
 // Reads the measurement files (.dat) the archiver writes (RecordingFile/FileChannel): "QDAT", the start time
 // (uint, seconds since 1970), the text header ($PDA_Start, header values, one beginchannel..endchannel part per
 // channel with channel_index, frame_size and timebase), "endheader:", then the data blocks, each
-// int channel index + int byte count + the packed samples. DatFileReaderProxy calls it on its reader thread.
+// int channel index + int byte count + the packed samples. QDR product files (ArchiveFile) hold chained records
+// (ushort count, int next record, the reals) and their header at the end; each channel names its first record
+// (channel_offset) and has no channel_index; their type is real. DatFileReaderProxy calls it on its reader thread.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -20,7 +22,8 @@ namespace qualelia.DatFile
 			public string Name;
 			public string Unit;
 			public bool Digital;
-			public int Index;
+			public int Index = -1;
+			public int Offset;
 			public int FrameSize;
 			public long Timebase;
 			public MemoryStream Data = new MemoryStream();
@@ -50,6 +53,16 @@ namespace qualelia.DatFile
 					Channel channel = channels.Find(c => c.Index == index);
 					if (channel != null)
 						channel.Data.Write(frames, 0, frames.Length);
+				}
+				foreach (Channel channel in channels)
+				{
+					for (int at = channel.Index < 0 && channel.FrameSize == 4 ? channel.Offset : 0; at > 0; )
+					{
+						stream.Position = at;
+						int count = input.ReadUInt16();
+						at = input.ReadInt32();
+						channel.Data.Write(input.ReadBytes(count * 4), 0, count * 4);
+					}
 				}
 			}
 			config = BuildConfig();
@@ -153,6 +166,8 @@ namespace qualelia.DatFile
 					case "channel_index": channel.Index = int.Parse(value, CultureInfo.InvariantCulture); break;
 					case "frame_size": channel.FrameSize = int.Parse(value, CultureInfo.InvariantCulture); break;
 					case "timebase": channel.Timebase = long.Parse(value, CultureInfo.InvariantCulture); break;
+					case "channel_offset": channel.Offset = int.Parse(value, CultureInfo.InvariantCulture); break;
+					case "$PDA_Typ": channel.FrameSize = value == "real" ? 4 : channel.FrameSize; break;
 				}
 			}
 		}
