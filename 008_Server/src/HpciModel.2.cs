@@ -41,7 +41,9 @@ internal enum SampleEncoding
 	UnsignedInt16 = 5,
 	BigEndian = 6,
 	WordSwapped = 7,
-	ByteSwapped = 8
+	ByteSwapped = 8,
+	Reversed = BigEndian,
+	Transformed = ByteSwapped
 }
 
 /// <summary>The request items the server adds to an IO configuration while a request runs.</summary>

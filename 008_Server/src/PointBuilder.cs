@@ -13,13 +13,13 @@ internal class PointBuilder
     {
         _ids.Clear();
 
-        if (ma.ac() != default(StatusCode))
+        if (ma.GetTimeSyncSource() != default(TimeSource))
         {
             // HW memory config pointer
-            MemoryHeader* c = (MemoryHeader*)IoConfig.a.a;
+            MemoryHeader* c = (MemoryHeader*)((ApplyContext)IoConfig.Context).Header;
 
             // Variable array pointer
-            int variableArray = c->varArray;
+            int variableArray = c->RecordSize;
 
             uint traceDataBlocks = 6;
             uint bytesPerModbusSlave = 18;
@@ -29,8 +29,8 @@ internal class PointBuilder
 
             // The number of 18-byte blocks
             int nrTraceDataBlockRegisters = (int)((uint)*(int*)((byte*)c + 14) / (uint)nrOfModbusSlaves);
-            LPBObjectDBHelperFunctions.AddGroup(c, (ushort)99, traceDataBlocks, unchecked((ushort)bytesPerModbusSlave), 0, 0, 0, (uint)nrTraceDataBlockRegisters, 0, 0);
-            c->varArray = c->varArray + (nrTraceDataBlockRegisters - 1) * unchecked((int)(0xffffffff & bytesPerModbusSlave));
+            NativeMethods.AddMapEntry(c, (ushort)99, traceDataBlocks, unchecked((ushort)bytesPerModbusSlave), 0, 0, 0, (uint)nrTraceDataBlockRegisters, 0, 0);
+            c->RecordSize = c->RecordSize + (nrTraceDataBlockRegisters - 1) * unchecked((int)(0xffffffff & bytesPerModbusSlave));
 
             qualelia.SignalId cudNoUnit = new qualelia.SignalId(0, 0, false);
 

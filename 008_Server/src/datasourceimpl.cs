@@ -1,6 +1,10 @@
 using System;
+using ValueKind = SampleEncoding;
+using StreamLayoutConstants = TimeBounds;
+using FallbackCursor = ReplicatedSampleCursor;
+using FloatConversionHelpers = CrcHelper;
 
-internal abstract partial class SignalReader : SampleCursor, IComparable
+internal abstract partial class SignalReader : IChannelIterator, IComparable
 {
 	internal static int BlockDuration;
 
@@ -298,7 +302,7 @@ internal class LinearScaledReader : SignalReader
 		}
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -318,7 +322,7 @@ internal class LinearScaledReaderVariantOne : LinearScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -346,7 +350,7 @@ internal class LinearScaledReaderVariantTwo : LinearScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -374,7 +378,7 @@ internal class LinearScaledReaderVariantThree : LinearScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -402,7 +406,7 @@ internal class SingleFromUInt32Reader : LinearScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -427,7 +431,7 @@ internal class SingleFromUInt32AltReader : LinearScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -452,7 +456,7 @@ internal class SingleFromUInt64Reader : LinearScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -477,7 +481,7 @@ internal class SingleFromUInt32ConvReader : LinearScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -502,7 +506,7 @@ internal class SingleFromUInt64ConvReader : LinearScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -527,7 +531,7 @@ internal class SingleFromInt32Reader : LinearScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -552,7 +556,7 @@ internal class SingleFromInt64Reader : LinearScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -625,7 +629,7 @@ internal class DoubleReader : SignalReader
 		}
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -645,7 +649,7 @@ internal class DoubleReaderVariantOne : DoubleReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -673,7 +677,7 @@ internal class DoubleReaderVariantTwo : DoubleReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -701,7 +705,7 @@ internal class DoubleReaderVariantThree : DoubleReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -793,7 +797,7 @@ internal class ShortScaledReader : SignalReader
 		}
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -813,7 +817,7 @@ internal class ByteSwappedShortReader : ShortScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -897,7 +901,7 @@ internal class DualSlopeShortReader : ShortScaledReader
 		}
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -981,7 +985,7 @@ internal class UnsignedShortScaledReader : SignalReader
 		}
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -1001,7 +1005,7 @@ internal class ByteSwappedUnsignedShortReader : UnsignedShortScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -1098,7 +1102,7 @@ internal class IntScaledReader : SignalReader
 		}
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -1118,7 +1122,7 @@ internal class ReversedIntReader : IntScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -1151,7 +1155,7 @@ internal class WordSwappedIntReader : IntScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -1185,7 +1189,7 @@ internal class TransformedIntReader : IntScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -1282,7 +1286,7 @@ internal class UnsignedIntScaledReader : SignalReader
 		}
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -1302,7 +1306,7 @@ internal class ReversedUnsignedIntReader : UnsignedIntScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -1335,7 +1339,7 @@ internal class WordSwappedUnsignedIntReader : UnsignedIntScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -1369,7 +1373,7 @@ internal class TransformedUnsignedIntReader : UnsignedIntScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -1466,7 +1470,7 @@ internal class DoubleScaledReader : SignalReader
 		}
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -1486,7 +1490,7 @@ internal class TransformedDoubleFromUInt64Reader : DoubleScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -1519,7 +1523,7 @@ internal class TransformedDoubleFromUInt64AltReader : DoubleScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -1552,7 +1556,7 @@ internal class TransformedDoubleFromUInt64AltTwoReader : DoubleScaledReader
 	{
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -1654,7 +1658,7 @@ internal class ByteScaledReader : SignalReader
 		}
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -1730,7 +1734,7 @@ internal class Int64Reader : SignalReader
 		}
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
@@ -1754,7 +1758,7 @@ internal class OffsetInt64Reader : Int64Reader
 		this.valueOffset = valueOffset;
 	}
 
-	public override SampleCursor CursorAt(int requestedTimeBase)
+	public override IChannelIterator CursorAt(int requestedTimeBase)
 	{
 		if (requestedTimeBase >= this.timeBase)
 		{
