@@ -55,7 +55,6 @@ namespace qualelia.Client
             MainMenuStrip = menu;
             Controls.Add(menu);
 
-            host.Connection.NewData += (s, e) => { };
             timer.Tick += (s, e) => AdvanceTime();
             timer.Start();
         }

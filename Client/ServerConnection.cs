@@ -30,8 +30,6 @@ namespace qualelia.Client
         private IIoDataProvider ioData;
         private int requestId;
 
-        public event EventHandler NewData;
-
         public IPdaServerManager Manager { get { return manager; } }
         public IEnumerable<ClientChannel> Channels { get { return channels.Values; } }
         public LicenseInfo LicenseInfo { get; private set; }
@@ -138,7 +136,6 @@ namespace qualelia.Client
                     buffers[currentOrder[i]].Append(range, newData.data[i]);
                 LastServerTime = Math.Max(LastServerTime, range.End);
             }
-            NewData?.Invoke(this, EventArgs.Empty);
         }
 
         public void WriteValue(string id, float value)

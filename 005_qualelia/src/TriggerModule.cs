@@ -5,8 +5,6 @@
  * a value other than 0 means the trigger is set. Name and comment name the trigger event.
  */
 using System;
-using System.Xml;
-using qualelia.Utility;
 
 [Serializable]
 public class TriggerModule : ModuleBase, ISignalModule
@@ -49,42 +47,13 @@ public class TriggerModule : ModuleBase, ISignalModule
 	}
 }
 
-/// <summary>a trigger of the trigger module: computed from its trigger expression</summary>
+/// <summary>a trigger of the trigger module: computed from its trigger expression, as the signals
+/// of the virtual module are</summary>
 [Serializable]
-public class TriggerSignal : AnalogChannel2, IExpressionSignal
+public class TriggerSignal : LinkAnalogPoint
 {
-	protected ExpressionInfo info;
-
 	public TriggerSignal(SignalLink link, int nr)
 		: base(link, nr)
 	{
-	}
-
-	public ExpressionInfo Info
-	{
-		get { return info ?? (info = new ExpressionInfo(this, string.Empty)); }
-		set { info = value; }
-	}
-
-	public override XmlElement CreateXmlElement(XmlDocument doc, bool isForTemplate)
-	{
-		XmlElement e = base.CreateXmlElement(doc, isForTemplate);
-		XmlHelper.AddElement(e, "Expression", Info._Deleted);
-		return e;
-	}
-
-	public override void LoadXml(XmlNode node, int version, bool b)
-	{
-		base.LoadXml(node, version, b);
-		Info = new ExpressionInfo(this, XmlHelper.LoadElementString(node, "Expression", Info._Deleted));
-	}
-
-	internal override void SerializeSettings(bool load, SignalSerializer p)
-	{
-		base.SerializeSettings(load, p);
-		string expression = Info._Deleted;
-		p.Exchange(load, 109, ref expression, expression, 1000);
-		if (load)
-			Info = new ExpressionInfo(this, expression);
 	}
 }

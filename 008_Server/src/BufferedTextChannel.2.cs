@@ -1,7 +1,9 @@
 // The rest of BufferedTextChannel: a technostring a board keeps in its memory without a counter (ScramNet).
 // The DataLength bytes at DataOffset are read every 100 ms (byte pairs swapped with SwapMode 1); whenever they
-// differ from the last read, the text (up to a zero byte) goes to the receiver as one whole technostring.
+// differ from the last read, the text (up to a zero byte) goes to the receiver as one whole technostring
+// (Poll, which OffsetBufferChannel shares).
 using System;
+using System.Text;
 using System.Threading;
 
 internal partial class BufferedTextChannel
@@ -26,45 +28,51 @@ internal partial class BufferedTextChannel
 	{
 		using (new LockScope(SyncRoot))
 		{
-			if (!Running)
+			if (Running)
 			{
-				return;
+				HasError = !Poll(Host, TextEncoding, Buffer, BoardIndex, DataOffset, Math.Min(DataLength, Buffer.Length), SwapMode == 1, ref StatusText);
+				PollTimer.Change(100, Timeout.Infinite);
 			}
-			try
+		}
+	}
+
+	/// <summary>One poll of a technostring in board memory (also OffsetBufferChannel's): reads length bytes at
+	/// offset, swaps byte pairs if asked, and when they differ from buffer sends the text (up to a zero byte)
+	/// to host as one whole technostring. False, with the error in status, when the read fails.</summary>
+	internal static bool Poll(ChannelWriter2 host, Encoding encoding, byte[] buffer, int board, int offset, int length, bool swap, ref string status)
+	{
+		try
+		{
+			byte[] data = PdaServer.Instance.ApplyContext.ReadMemory(new ChannelInfo((uint)board), offset, length);
+			if (swap)
 			{
-				int length = Math.Min(DataLength, Buffer.Length);
-				byte[] data = PdaServer.Instance.ApplyContext.ReadMemory(new ChannelInfo((uint)BoardIndex), DataOffset, length);
-				if (SwapMode == 1)
+				for (int i = 0; i + 1 < length; i += 2)
 				{
-					for (int i = 0; i + 1 < length; i += 2)
-					{
-						byte b = data[i];
-						data[i] = data[i + 1];
-						data[i + 1] = b;
-					}
+					byte b = data[i];
+					data[i] = data[i + 1];
+					data[i + 1] = b;
 				}
-				bool changed = false;
-				for (int i = 0; i < length; i++)
-				{
-					if (Buffer[i] != data[i])
-					{
-						Buffer[i] = data[i];
-						changed = true;
-					}
-				}
-				if (changed)
-				{
-					int end = Array.IndexOf(Buffer, (byte)0, 0, length);
-					Host.textToPda(TextEncoding.GetString(Buffer, 0, end < 0 ? length : end), true);
-				}
-				HasError = false;
 			}
-			catch (Exception ex)
+			bool changed = false;
+			for (int i = 0; i < length; i++)
 			{
-				StatusText = ex.Message;
-				HasError = true;
+				if (buffer[i] != data[i])
+				{
+					buffer[i] = data[i];
+					changed = true;
+				}
 			}
-			PollTimer.Change(100, Timeout.Infinite);
+			if (changed)
+			{
+				int end = Array.IndexOf(buffer, (byte)0, 0, length);
+				host.textToPda(encoding.GetString(buffer, 0, end < 0 ? length : end), true);
+			}
+			return true;
+		}
+		catch (Exception ex)
+		{
+			status = ex.Message;
+			return false;
 		}
 	}
 }

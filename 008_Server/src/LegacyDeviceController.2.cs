@@ -1,43 +1,14 @@
-// The open sequence of the CPN controller on the alternate (eco) interface (written from ControllerBase's callers): the worker thread opens
-// the controller through the driver. The card is a device that is not here: the driver stand-in refuses
-// the open, so the controller stays offline.
+// The open sequence of the CPN controller on the alternate (eco) interface (written from ControllerBase's
+// callers; ControllerBase.2.cs).
 using System;
 
 internal partial class LegacyDeviceController
 {
-	protected override void Initialize()
-	{
-		uint handle;
-		uint ret = NativeMethods.ibase_eco_open(CpIndex, out handle);
-		if (ret != 0)
-		{
-			CpLog.FormatStatus("Opening controller", CpIndex, ret);
-			return;
-		}
-		Epoch = handle;
-	}
+	protected override void Initialize() => Opened(NativeMethods.ibase_eco_open(CpIndex, out uint handle), handle);
 
-	public override void Run()
-	{
-		StopSignal.Reset();
-		Initialize();
-		if (Epoch != 0 && !IsStarting)
-		{
-			OnStarted();
-		}
-	}
+	public override void Run() => OpenAndStart();
 
-	protected override void RunWorker(object state)
-	{
-		try
-		{
-			Run();
-		}
-		finally
-		{
-			OpenGate.Set();
-		}
-	}
+	protected override void RunWorker(object state) => RunAndRelease();
 
 	/// <summary>The setting UsePnio: the controller is driven through the PNIO interface, which takes it
 	/// offline itself when closed.</summary>

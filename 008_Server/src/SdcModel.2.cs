@@ -8,20 +8,6 @@ using System.Threading;
 using System.Timers;
 using qualelia;
 
-/// <summary>The shared memory interface of an SDC link.</summary>
-internal interface ISDCInterfaceLink
-{
-	unsafe void* GetMemory();
-
-	string SoftwareVersion { get; }
-
-	string BgtName { get; }
-
-	string OwnName { get; }
-
-	string PartnerName { get; }
-}
-
 /// <summary>An SDC board (its channel id).</summary>
 internal interface SdcDevice
 {

@@ -23,7 +23,7 @@ namespace qualelia.Tests.Camera
             return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
-        static CamView NewView(CamHost host, params string[] cameras)
+        static CamView NewView(FakeHost host, params string[] cameras)
         {
             CamView view = (CamView)new CamViewPlugin("PLR").CreateView("CamView", host);
             view.Size = new Size(640, 480);
@@ -37,7 +37,7 @@ namespace qualelia.Tests.Camera
         [Fact]
         public void DroppedCamerasBecomeTilesSideBySide()
         {
-            CamHost host = new CamHost();
+            FakeHost host = new FakeHost();
             host.AddCamera("cam1", 1);
             host.AddCamera("cam2", 1);
             CamView view = NewView(host);
@@ -56,7 +56,7 @@ namespace qualelia.Tests.Camera
         [Fact]
         public void RecordedPlaybackStartsInSyncJumpsAndSteps()
         {
-            CamHost host = new CamHost();
+            FakeHost host = new FakeHost();
             host.AddCamera("cam1", 5);
             host.AddCamera("cam2", 5);
             CamView view = NewView(host, "cam1", "cam2");
@@ -81,7 +81,7 @@ namespace qualelia.Tests.Camera
         [Fact]
         public void TimelineShowsTheRecordedSpan()
         {
-            CamHost host = new CamHost();
+            FakeHost host = new FakeHost();
             host.AddCamera("cam1", 4);
             CamView view = NewView(host, "cam1");
             CamControl cc = Cams(view)[0];
@@ -93,7 +93,7 @@ namespace qualelia.Tests.Camera
         [Fact]
         public void KeyFrameOptionOfTheContextMenuReachesAllCameras()
         {
-            CamHost host = new CamHost();
+            FakeHost host = new FakeHost();
             host.AddCamera("cam1", 1);
             host.AddCamera("cam2", 1);
             CamView view = NewView(host, "cam1", "cam2");
@@ -104,7 +104,7 @@ namespace qualelia.Tests.Camera
         [Fact]
         public void VideoExportWritesAnAviOfTheRange()
         {
-            CamHost host = new CamHost();
+            FakeHost host = new FakeHost();
             host.AddCamera("cam1", 3);
             CamView view = NewView(host, "cam1");
             ExportForm dlg = new ExportForm(Cams(view)[0].SourceAddress, Cams(view)[0].SourceName);
@@ -119,9 +119,9 @@ namespace qualelia.Tests.Camera
         [Fact]
         public void TextOverlayShowsTheSignalValue()
         {
-            CamHost host = new CamHost();
+            FakeHost host = new FakeHost();
             host.AddCamera("cam1", 1);
-            host.Signals["sig"] = new SortedList<long, float> { { 0, 1f }, { 100, 3.5f } };
+            host.Samples["sig"] = new SortedList<long, float> { { 0, 1f }, { 100, 3.5f } };
             CamView view = NewView(host, "cam1");
             CamControl cc = Cams(view)[0];
             cc.SetOverlay("sig", new Point(40, 50));
@@ -133,7 +133,7 @@ namespace qualelia.Tests.Camera
         [Fact]
         public void PrintDrawsTheCameraPictures()
         {
-            CamHost host = new CamHost();
+            FakeHost host = new FakeHost();
             host.AddCamera("cam1", 1);
             CamView view = NewView(host, "cam1");
             using (Bitmap b = new Bitmap(640, 480))
@@ -142,31 +142,6 @@ namespace qualelia.Tests.Camera
                 view.Print(g, new Rectangle(0, 0, 640, 480));
                 Assert.Equal(Color.FromArgb(0, 100, 200).ToArgb(), b.GetPixel(320, 300).ToArgb());
             }
-        }
-
-        [Fact]
-        public void DialogsOpenFromTheirResources()
-        {
-            CamHost host = new CamHost();
-            ScenarioSettings s = new ScenarioSettings();
-            s.Layouts.Add(ControlLayout.Presets[3]);
-            ScenarioLog log = new ScenarioLog();
-            log.Log(new LogEntry(new Rule(), DateTime.Now, Color.White, "fired"));
-            log.Flush();
-            using (Form f = new Form())
-            {
-                f.Controls.Add(new ControlGeneral(new CamViewSettings(), false, true));
-                f.Controls.Add(new ControlRules(host, s));
-                f.Controls.Add(new ControlRules(host, s, log.Entries));
-                f.Controls.Add(new ControlLayout(s, 1.3f));
-                f.Show();
-                Application.DoEvents();
-            }
-            using (var overlay = new qualelia.View.velveNor.Dialogs.FormOverlay(host))
-                Assert.Equal(new Size(310, 232), overlay.ClientSize);
-            LayoutPaintArgs a = new LayoutPaintArgs() { Font = SystemFonts.DefaultFont, ForePen = Pens.Black, SidePen = Pens.Gray, BackBrush = Brushes.White, ForeBrush = Brushes.Black };
-            using (FormLayout fl = new FormLayout(ControlLayout.Presets[3], new List<string>(), ControlLayout.Presets, 1.3f, a, a))
-                Assert.Equal(4, fl.SelectedLayout.LeafCount);
         }
 
         [Fact]

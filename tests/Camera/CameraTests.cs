@@ -15,14 +15,11 @@ namespace qualelia.Tests.Camera
     public class CameraTests
     {
         // as 016's ViewObjectManager.AddSpecialView("View.velveNor.dll", "CamView") does it
-        static IView CreateView(CamHost host)
+        static IView CreateView(FakeHost host)
         {
-            Assembly asm = typeof(CamView).Assembly;
-            var att = (ViewPluginClassAttribute)asm.GetCustomAttributes(typeof(ViewPluginClassAttribute), false)[0];
-            IViewPlugin plugin = (IViewPlugin)Activator.CreateInstance(att.PluginType, new object[] { "PLR" });
-            plugin.SetHost(host);
+            IViewPlugin2 plugin = host.Plugin(typeof(CamView).Assembly, "PLR");
             Assert.Contains(plugin.GetViews(), v => v.Type == "CamView");
-            IView view = ((IViewPlugin2)plugin).CreateView("CamView", host);
+            IView view = plugin.CreateView("CamView", host);
             view.MainControl.Size = new Size(640, 480);
             return view;
         }
@@ -37,29 +34,10 @@ namespace qualelia.Tests.Camera
             return (ScenarioPlayer)typeof(CamView).GetField("scenario", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
         }
 
-        static string Save(IView view)
-        {
-            StringBuilder sb = new StringBuilder();
-            using (XmlTextWriter w = new XmlTextWriter(new StringWriter(sb)))
-            {
-                w.WriteStartElement("View");
-                view.SaveToXml(w);
-                w.WriteEndElement();
-            }
-            return sb.ToString();
-        }
-
-        static XmlNode Load(string xml)
-        {
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml(xml);
-            return doc.DocumentElement;
-        }
-
         [Fact]
         public void PluginCreatesViewAndAddChannelShowsCameraLive()
         {
-            CamHost host = new CamHost();
+            FakeHost host = new FakeHost();
             host.AddCamera("cam1", 3);
             IView view = CreateView(host);
 
@@ -79,7 +57,7 @@ namespace qualelia.Tests.Camera
         [Fact]
         public void LayoutSaveAndLoadKeepsCamerasSettingsAndTiles()
         {
-            CamHost host = new CamHost();
+            FakeHost host = new FakeHost();
             host.AddCamera("cam1", 1);
             host.AddCamera("cam2", 1);
             IView view = CreateView(host);
@@ -92,25 +70,25 @@ namespace qualelia.Tests.Camera
             rs.Commands.Add(new CommandSettings() { CamId = "cam2", KeyFrameOnly = true });
             s.Rules.Add(rs);
             Player(view).ApplySettings(s);
-            string xml = Save(view);
+            string xml = FakeHost.Save(view);
 
             IView view2 = CreateView(host);
-            view2.LoadFromXml(Load(xml));
+            view2.LoadFromXml(FakeHost.Node(xml));
 
             List<string> channels = new List<string>();
             view2.GetChannels(channels);
             Assert.Equal(new[] { "cam1", "cam2" }, channels);
-            Assert.Equal(xml, Save(view2));
+            Assert.Equal(xml, FakeHost.Save(view2));
             Assert.Contains("<Rule>", xml);
         }
 
         [Fact]
         public void ScenarioRuleFiresOnSignalAndActivatesItsLayout()
         {
-            CamHost host = new CamHost();
+            FakeHost host = new FakeHost();
             host.AddCamera("cam1", 1);
             host.AddCamera("cam2", 1);
-            host.Signals["sig"] = new SortedList<long, float> { { 100, 0f }, { 300, 1f }, { 350, 0f } };
+            host.Samples["sig"] = new SortedList<long, float> { { 100, 0f }, { 300, 1f }, { 350, 0f } };
             IView view = CreateView(host);
 
             // a scenario: two tiles, a rule "sig rising over 0.5" showing cam1 and cam2 live
@@ -148,7 +126,7 @@ namespace qualelia.Tests.Camera
         [Fact]
         public void JpegExportWritesTheFrameShown()
         {
-            CamHost host = new CamHost();
+            FakeHost host = new FakeHost();
             host.AddCamera("cam1", 2);
             IView view = CreateView(host);
             view.AddChannel("cam1");

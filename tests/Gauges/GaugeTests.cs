@@ -12,108 +12,17 @@ using Xunit;
 
 namespace qualelia.Tests.Gauges
 {
-    using TimeRange = qualelia.Client.Data.TimeRange;
-    using IChannel = qualelia.Client.Data.IChannel;
-
     // The DigiMeter (View.Standard.dll) and the gauge panel (QPanel.Gauges.dll) as the client gets
     // them: plug-in class from the assembly attribute, a small host with channels.
     public class GaugeTests
     {
-        const int Tb = 100000;   // 10 ms
-
         // "ramp": value = time in seconds; "reset": 0 before 1.5 s, 1 after
-        class Data : IChannelData, IChannelDataIterator
+        static FakeHost RampHost()
         {
-            public string Id;
-            long x, end;
-            public IChannelDataIterator Read(ref TimeRange r)
-            {
-                return new Data { Id = Id, x = (r.Begin + Tb - 1) / Tb * Tb, end = r.End };
-            }
-            public int Timebase { get { return Tb; } }
-            public TimeRange AvailableTimeRange { get { return new TimeRange(0, long.MaxValue); } }
-            public float GetValue(long t) { return Id == "reset" ? (t >= 15000000 ? 1f : 0f) : (float)(t * 1E-7); }
-            public long CurrentX { get { return x; } }
-            public float CurrentValue { get { return GetValue(x); } }
-            public bool CurrentBool { get { return false; } }
-            public void GotoX(long nx) { x = nx; }
-            public void NextX(long nx) { x = nx; }
-            public void Next() { x += Tb; }
-            public void NextPoint() { x += Tb; }
-            public bool IsEob() { return x >= end; }
-        }
-
-        class Channel : IChannel, IChannelInfo
-        {
-            public string Id { get; set; }
-            IChannel IChannelInfo.Channel { get { return this; } }
-            public bool Valid { get; set; } = true;
-            public IChannelData Data { get { return new Data { Id = Id }; } }
-            public IChannelData CloneData() { return Data; }
-            public string IdString { get { return Id; } }
-            public string Name { get { return Id; } }
-            public string Unit { get { return "s"; } }
-            public bool Digital { get { return false; } }
-            public int ImageIndex { get { return 0; } }
-            public int Timebase { get { return Tb; } }
-            public string Comment1 { get { return ""; } }
-            public string Comment2 { get { return ""; } }
-            public int DataType { get { return 0; } }
-        }
-
-        class Host : IViewHost3, IDataProvider, IChannelIdParser, ITimeSynchronizer
-        {
-            public ITimeSynchronizer TimeSynchronizer { get { return this; } }
-            public IDataProvider DataProvider { get { return this; } }
-            public ImageList GetChannelImageList() { return new ImageList(); }
-            public string GetChannelIdFromClipboard(IDataObject dataObject) { return null; }
-            public void Style(object control) { }
-            public string HelpNamespace { get { return ""; } }
-            public IChannelTree CreateChannelTree() { return null; }
-            public object GetService(Type type) { return type == typeof(IChannelIdParser) ? this : null; }
-            public IChannelInfo[] AddReferences(string[] ids)
-            {
-                List<IChannelInfo> l = new List<IChannelInfo>();
-                foreach (string id in ids)
-                    l.Add(id == "" ? null : new Channel { Id = id });
-                return l.ToArray();
-            }
-            public void RemoveReferences(string[] ids) { }
-            public bool IsDigital(string id) { return false; }
-            public ChannelType GetChannelType(string id) { return ChannelType.Rvalue; }
-            public string GetDisplayName(string id) { return id; }
-            public int GetChannelDimension(string id) { return 1; }
-            public Image GetImage(string id) { return null; }
-            public TimeRange LocalToServer(TimeRange t) { return t; }
-            public long LocalToServer(long t) { return t; }
-            public TimeRange ServerToLocal(TimeRange t) { return t; }
-            public long ServerToLocal(long t) { return t; }
-        }
-
-        static IViewPlugin2 Plugin(Assembly assembly, Host host)
-        {
-            object[] attrs = assembly.GetCustomAttributes(typeof(ViewPluginClassAttribute), false);
-            IViewPlugin2 plugin = (IViewPlugin2)Activator.CreateInstance(((ViewPluginClassAttribute)attrs[0]).PluginType);
-            plugin.SetHost(host);
-            return plugin;
-        }
-
-        static string Save(IView view)
-        {
-            StringWriter sw = new StringWriter();
-            XmlTextWriter w = new XmlTextWriter(sw);
-            w.WriteStartElement("View");
-            view.SaveToXml(w);
-            w.WriteEndElement();
-            w.Flush();
-            return sw.ToString();
-        }
-
-        static XmlNode Node(string xml)
-        {
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml(xml);
-            return doc.DocumentElement;
+            FakeHost host = new FakeHost { Timebase = 100000 };   // 10 ms
+            host.Functions["ramp"] = t => (float)(t * 1E-7);
+            host.Functions["reset"] = t => t >= 15000000 ? 1f : 0f;
+            return host;
         }
 
         static double Indicator(IView view, string field)
@@ -124,8 +33,8 @@ namespace qualelia.Tests.Gauges
         [Fact]
         public void DigiMeterShowsValueMinMaxResetsAndKeepsItsChannelInALayout()
         {
-            Host host = new Host();
-            IViewPlugin2 plugin = Plugin(Assembly.Load("View.Standard"), host);
+            FakeHost host = RampHost();
+            IViewPlugin2 plugin = host.Plugin(Assembly.Load("View.Standard"));
             Assert.Equal("DigiMeter", plugin.GetViews()[0].Type);
             using (IView meter = plugin.CreateView("DigiMeter", host))
             {
@@ -136,7 +45,7 @@ namespace qualelia.Tests.Gauges
                 Assert.Equal(1.00, Indicator(meter, "indMin"), 4);
                 Assert.Equal(1.19, Indicator(meter, "indMax"), 4);
 
-                XmlNode xml = Node(Save(meter));
+                XmlNode xml = FakeHost.Node(FakeHost.Save(meter));
                 xml.SelectSingleNode("//reset/channelId").InnerText = "reset";
                 using (IView copy = plugin.CreateView("DigiMeter", host))
                 {
@@ -182,17 +91,17 @@ namespace qualelia.Tests.Gauges
         [Fact]
         public void GaugePanelFeedsItsPointersFromTheBoundChannelsAndKeepsThemInALayout()
         {
-            Host host = new Host();
-            IViewPlugin2 plugin = Plugin(Assembly.Load("QPanel.Gauges"), host);
+            FakeHost host = RampHost();
+            IViewPlugin2 plugin = host.Plugin(Assembly.Load("QPanel.Gauges"));
             Assert.Equal("GaugePanel", plugin.GetViews()[0].Type);
             using (IView panel = plugin.CreateView("GaugePanel", host))
             {
-                panel.LoadFromXml(Node(PanelXml()));
+                panel.LoadFromXml(FakeHost.Node(PanelXml()));
                 panel.AdvanceTime(20000000, false);
                 GaugeContainer gc = (GaugeContainer)panel.MainControl;
                 Assert.Equal(1.99, ((InputValue)gc.Values.GetByName("ramp")).Value, 4);
 
-                XmlNode saved = Node(Save(panel));
+                XmlNode saved = FakeHost.Node(FakeHost.Save(panel));
                 List<string> channels = new List<string>();
                 plugin.GetChannels(saved, channels);
                 Assert.Equal(new[] { "ramp" }, channels.ToArray());

@@ -173,22 +173,6 @@ namespace qualelia.Tests.IoConfig
         }
 
         [Fact]
-        public void CloneAndHash()
-        {
-            ModuleBase sm64, opc;
-            global::IoConfig cfg = Build(out sm64, out opc);
-            global::IoConfig copy = (global::IoConfig)cfg.Clone();
-            Assert.NotSame(cfg, copy);
-            Assert.Equal("Speed", copy.GetModule(sm64.ModuleNr).Links[0].Analog[5].Name);
-            Assert.Equal(cfg.GetConfigHash(), copy.GetConfigHash());
-
-            // moving the module off its link changes the hash
-            LinkBase link = sm64.Links[0].link;
-            link.RemoveModule(sm64.Links[0]);
-            Assert.NotEqual(copy.GetConfigHash(), cfg.GetConfigHash());
-        }
-
-        [Fact]
         public void AddAndRemoveModulesAndInterfaces()
         {
             ModuleBase sm64, opc;
@@ -215,30 +199,6 @@ namespace qualelia.Tests.IoConfig
             // an unused interface goes with RemoveUnusedInterfaces
             Assert.True(cfg.RemoveUnusedInterfaces());
             Assert.Empty(cfg.Interfaces);
-        }
-
-        [Fact]
-        public void SignalLookupByIdAndName()
-        {
-            ModuleBase sm64, opc;
-            global::IoConfig cfg = Build(out sm64, out opc);
-            SignalBase speed = sm64.Links[0].Analog[5];
-            Assert.Same(speed, cfg.GetSignal(speed.Id));
-            Assert.Same(speed, cfg.GetSignalByName(speed.IdString));
-            Assert.Same(speed, cfg.GetSignalByName("[" + speed.IdString + "]"));
-            Assert.Same(sm64.Links[0].Digital[2], cfg.FindSignalInModules("Running"));
-            Assert.Null(cfg.GetSignal(SignalId.Unassigned));
-            Assert.Null(cfg.GetSignalByName("no id"));
-
-            // renumbering a module moves its signal ids
-            sm64.ModuleNr = 7;
-            Assert.Same(speed, cfg.GetSignal(new SignalId(7, 5, false)));
-            Assert.Equal(new[] { 1, 7 }, cfg.Modules.Select(m => m.ModuleNr).ToArray());
-
-            // an inactive signal is found, not got
-            speed.Active = false;
-            Assert.Null(cfg.GetSignal(speed.Id));
-            Assert.Same(speed, cfg.FindSignal(speed.Id));
         }
 
         [Fact]

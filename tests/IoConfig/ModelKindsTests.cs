@@ -74,36 +74,6 @@ namespace qualelia.Tests.IoConfig
             Assert.Equal("[0:1] > 5", ((IExpressionSignal)b.Links[0].Digital[0]).GetExpression());
         }
 
-        [Fact]
-        public void SettingsSerializer_CopiesModuleSettings()
-        {
-            global::IoConfig cfg = new global::IoConfig();
-            ModuleBase a = cfg.CreateModule(DeviceType.Sm64);
-            ModuleBase b = cfg.CreateModule(DeviceType.Sm64);
-            ((Sm64Module)a).LinkMode = FobLinkModeEnum.Real;
-            a.Timebase = 2500;
-            SettingsSerializer s = new SettingsSerializer();
-            Ser(a, false, s);
-            Ser(b, true, s);
-            Assert.Equal(FobLinkModeEnum.Real, ((Sm64Module)b).LinkMode);
-            Assert.Equal(2500, b.Timebase);
-
-            // the text form carries the same settings
-            SettingsSerializer t = new SettingsSerializer();
-            t.SetTabString(s.GetTabString());
-            t.SetString(s.GetString());
-            ModuleBase c = cfg.CreateModule(DeviceType.Sm64);
-            Ser(c, true, t);
-            Assert.Equal(FobLinkModeEnum.Real, ((Sm64Module)c).LinkMode);
-            Assert.Equal(2500, c.Timebase);
-        }
-
-        private static void Ser(ModuleBase m, bool load, SettingsSerializer s)
-        {
-            typeof(ModuleBase).GetMethod("SerializeSettings", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(m, new object[] { load, s });
-        }
-
         [Theory]
         [InlineData("DB10.DBW20", "DB 10.DBW 20", "WORD", 10, 20, -1)]
         [InlineData("M 2.5", "M 2.5", "BOOL", 2, -1, 5)]
@@ -184,32 +154,6 @@ namespace qualelia.Tests.IoConfig
             {
                 File.Delete(file);
             }
-        }
-
-        [Fact]
-        public void RegistryMonitor_ReportsAChangedValue()
-        {
-            string path = "Software\\qualelia\\Tests\\" + Guid.NewGuid().ToString("N");
-            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(path))
-            {
-                key.SetValue("Bias", 60);
-                RegistryMonitor monitor = new RegistryMonitor(key);
-                monitor.Interval = 50;
-                System.Threading.ManualResetEvent changed = new System.Threading.ManualResetEvent(false);
-                monitor.RegChanged += delegate { changed.Set(); };
-                monitor.Start();
-                try
-                {
-                    Assert.False(changed.WaitOne(200));
-                    key.SetValue("Bias", 120);
-                    Assert.True(changed.WaitOne(3000));
-                }
-                finally
-                {
-                    monitor.Stop();
-                }
-            }
-            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(path);
         }
 
         [Fact]

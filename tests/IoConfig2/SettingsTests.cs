@@ -4,6 +4,7 @@ using System.Xml;
 using Microsoft.Win32;
 using qualelia.Capture;
 using qualelia.IoConfiguration;
+using qualelia.Utility;
 using Xunit;
 
 namespace qualelia.Tests.IoConfig2

@@ -11,116 +11,13 @@ using Xunit;
 
 namespace qualelia.Tests.Scope
 {
-    using TimeRange = qualelia.Client.Data.TimeRange;
-    using IChannel = qualelia.Client.Data.IChannel;
-
     // The scope view as the client gets it: plug-in class from the assembly attribute, a small
     // host with one channel "sig" whose value is a function of time (1 ms samples).
     public class ScopeTests
     {
-        const int Tb = 10000;   // 1 ms
-
-        class Data : IChannelData, IChannelDataIterator
+        static IViewPlugin2 Plugin(FakeHost host)
         {
-            public Func<long, float> F;
-            long x, end;
-            public IChannelDataIterator Read(ref TimeRange r)
-            {
-                long first = (r.Begin + Tb - 1) / Tb * Tb;
-                r = new TimeRange(first, r.End);
-                return new Data { F = F, x = first, end = r.End };
-            }
-            public int Timebase { get { return Tb; } }
-            public TimeRange AvailableTimeRange { get { return new TimeRange(0, long.MaxValue); } }
-            public float GetValue(long t) { return F(t); }
-            public long CurrentX { get { return x; } }
-            public float CurrentValue { get { return F(x); } }
-            public bool CurrentBool { get { return false; } }
-            public void GotoX(long nx) { x = nx; }
-            public void NextX(long nx) { x = nx; }
-            public void Next() { x += Tb; }
-            public void NextPoint() { x += Tb; }
-            public bool IsEob() { return x > end; }
-        }
-
-        class Sine : IChannel, IChannelInfo
-        {
-            public Data D = new Data();
-            public string Id { get { return "sig"; } }
-            public IChannel Channel { get { return this; } }
-            public bool Valid { get; set; } = true;
-            public IChannelData Data { get { return D; } }
-            public IChannelData CloneData() { return D; }
-            public string IdString { get { return "sig"; } }
-            public string Name { get { return "sig"; } }
-            public string Unit { get { return "V"; } }
-            public bool Digital { get { return false; } }
-            public int ImageIndex { get { return 0; } }
-            public int Timebase { get { return Tb; } }
-            public string Comment1 { get { return ""; } }
-            public string Comment2 { get { return ""; } }
-            public int DataType { get { return 0; } }
-        }
-
-        // the client's channel tree as far as the properties pages use it
-        class Tree : IChannelTree
-        {
-            readonly TreeView view = new TreeView();
-            public Control Control { get { return view; } }
-            public bool AllowDrag { get; set; }
-            public ChannelTreeFilter Filter { get; set; }
-            public string SelectedChannel { get; set; }
-            public bool MultiSelect { get; set; }
-            public string[] GetSelectedChannels() { return new string[0]; }
-            public void SelectChannels(string[] channels) { }
-            public string AddSpecialNode(string text, Image image) { return text; }
-            public event ChannelNodeEventHandler AfterSelect { add { } remove { } }
-            public event EventHandler AfterSelectionChanged { add { } remove { } }
-            public event ChannelNodeEventHandler DoubleClick { add { } remove { } }
-        }
-
-        class Host : IViewHost3, IDataProvider, IChannelIdParser, ITimeSynchronizer
-        {
-            public Sine Sig = new Sine();
-            public ITimeSynchronizer TimeSynchronizer { get { return this; } }
-            public IDataProvider DataProvider { get { return this; } }
-            public ImageList GetChannelImageList() { return new ImageList(); }
-            public string GetChannelIdFromClipboard(IDataObject dataObject) { return null; }
-            public void Style(object control) { }
-            public string HelpNamespace { get { return ""; } }
-            public IChannelTree CreateChannelTree() { return new Tree(); }
-            public object GetService(Type type) { return type == typeof(IChannelIdParser) ? this : null; }
-            public IChannelInfo[] AddReferences(string[] ids) { return ids.Where(i => i == "sig").Select(i => (IChannelInfo)Sig).ToArray(); }
-            public void RemoveReferences(string[] ids) { }
-            public bool IsDigital(string id) { return false; }
-            public ChannelType GetChannelType(string id) { return ChannelType.Analog; }
-            public string GetDisplayName(string id) { return id; }
-            public int GetChannelDimension(string id) { return 1; }
-            public Image GetImage(string id) { return null; }
-            public TimeRange LocalToServer(TimeRange t) { return t; }
-            public long LocalToServer(long t) { return t; }
-            public TimeRange ServerToLocal(TimeRange t) { return t; }
-            public long ServerToLocal(long t) { return t; }
-        }
-
-        static IViewPlugin2 Plugin(Host host)
-        {
-            var asm = System.Reflection.Assembly.Load("View.selleTro");
-            var att = (ViewPluginClassAttribute)asm.GetCustomAttributes(typeof(ViewPluginClassAttribute), false)[0];
-            var plugin = (IViewPlugin2)Activator.CreateInstance(att.PluginType);   // as the client creates it
-            plugin.SetHost(host);
-            return plugin;
-        }
-
-        static string Save(IView view)
-        {
-            var sw = new StringWriter();
-            var w = new XmlTextWriter(sw);
-            w.WriteStartElement("View");
-            view.SaveToXml(w);
-            w.WriteEndElement();
-            w.Flush();
-            return sw.ToString();
+            return host.Plugin(System.Reflection.Assembly.Load("View.selleTro"));
         }
 
         static XmlDocument Doc(string xml)
@@ -139,14 +36,14 @@ namespace qualelia.Tests.Scope
         }
 
         // A scope on "sig" shown in a form, its layout edited by the given action and loaded back.
-        static IView Scope(Host host, Form form, Action<XmlDocument> edit)
+        static IView Scope(FakeHost host, Form form, Action<XmlDocument> edit)
         {
             IViewPlugin2 plugin = Plugin(host);
             XmlDocument doc;
             using (IView first = plugin.CreateView("ScopeView", host))
             {
                 first.AddChannel("sig");
-                doc = Doc(Save(first));
+                doc = Doc(FakeHost.Save(first));
             }
             edit(doc);
             IView view = plugin.CreateView("ScopeView", host);
@@ -177,8 +74,8 @@ namespace qualelia.Tests.Scope
         [Fact]
         public void SignalCrossingTheTriggerLevelStartsASweepAtTheCrossing()
         {
-            var host = new Host();
-            host.Sig.D.F = Ramp;
+            var host = new FakeHost();
+            host.Functions["sig"] = Ramp;
             using (var form = new Form { Size = new Size(800, 600) })
             using (IView view = Scope(host, form, doc =>
             {
@@ -205,8 +102,8 @@ namespace qualelia.Tests.Scope
         [InlineData("1", true)]    // Falling: the rising ramp does not fire, the scope keeps running
         public void SingleModeStopsAfterACrossingOfItsSlope(string slope, bool running)
         {
-            var host = new Host();
-            host.Sig.D.F = Ramp;
+            var host = new FakeHost();
+            host.Functions["sig"] = Ramp;
             using (var form = new Form { Size = new Size(800, 600) })
             using (IView view = Scope(host, form, doc =>
             {
@@ -224,7 +121,7 @@ namespace qualelia.Tests.Scope
         [Fact]
         public void DelayedTriggerIsNotSupported()
         {
-            var host = new Host();
+            var host = new FakeHost();
             using (var form = new Form())
                 Assert.Throws<NotSupportedException>(() => Scope(host, form, doc => Set(doc, "//TriggerSettings/activeType", "1")));
         }
@@ -232,8 +129,8 @@ namespace qualelia.Tests.Scope
         [Fact]
         public void LayoutRoundTripKeepsSignalsAndSettings()
         {
-            var host = new Host();
-            host.Sig.D.F = Ramp;
+            var host = new FakeHost();
+            host.Functions["sig"] = Ramp;
             using (var form = new Form { Size = new Size(800, 600) })
             using (IView view = Scope(host, form, doc =>
             {
@@ -243,14 +140,14 @@ namespace qualelia.Tests.Scope
                 Set(doc, "//AxisValueSettings/max", "2");
             }))
             {
-                string xml = Save(view);
+                string xml = FakeHost.Save(view);
                 using (IView copy = Plugin(host).CreateView("ScopeView", host))
                 {
                     copy.LoadFromXml(Doc(xml).DocumentElement);
                     var channels = new List<string>();
                     copy.GetChannels(channels);
                     Assert.Equal(new[] { "sig" }, channels);
-                    Assert.Equal(xml, Save(copy));
+                    Assert.Equal(xml, FakeHost.Save(copy));
                     XmlDocument saved = Doc(xml);
                     Assert.Equal("0.25", saved.SelectSingleNode("//FixedTriggerSettings/value").InnerText);
                     Assert.Equal("3", saved.SelectSingleNode("//FixedTriggerSettings/slope").InnerText);
@@ -263,7 +160,7 @@ namespace qualelia.Tests.Scope
         [Fact]
         public void PreferencesPagesSetTheDefaultsOfNewViews()
         {
-            var host = new Host();
+            var host = new FakeHost();
             IViewPlugin2 plugin = Plugin(host);
             Func<string, string> defaultMode = mode =>
             {
@@ -274,7 +171,7 @@ namespace qualelia.Tests.Scope
                 prefs.SavePreferences();
                 prefs.Dispose();
                 using (IView view = plugin.CreateView("ScopeView", host))
-                    return Doc(Save(view)).SelectSingleNode("//FixedTriggerSettings/mode").InnerText;
+                    return Doc(FakeHost.Save(view)).SelectSingleNode("//FixedTriggerSettings/mode").InnerText;
             };
             try
             {
@@ -290,8 +187,8 @@ namespace qualelia.Tests.Scope
         [Fact]
         public void PrintingDrawsTheCurve()
         {
-            var host = new Host();
-            host.Sig.D.F = t => (float)Math.Sin(2 * Math.PI * t / 1e7 * 3);
+            var host = new FakeHost();
+            host.Functions["sig"] = t => (float)Math.Sin(2 * Math.PI * t / 1e7 * 3);
             using (var form = new Form { Size = new Size(800, 600) })
             using (IView view = Scope(host, form, doc => Set(doc, "//AxisValueSettings/min", "-2")))
             {

@@ -314,7 +314,7 @@ namespace qualelia.Tests.Server2
 		}
 
 		[Fact]
-		public void OpcItemsAreReadThroughTheStandIn()
+		public void OpcDiagnosisBrowsesConnectsAndReadsAnItem()
 		{
 			File.WriteAllText(Path.Combine(server.DataFolder, "opc.txt"), "Sim.Server.1/Line1.Speed = 12.5\n");
 			IPdaServerManager4 manager = server.Connect("admin", "");

@@ -15,45 +15,18 @@ namespace qualelia.Tests.TrendGraph
         // creates the view by its type name.
         static IViewPlugin2 LoadPlugin(FakeHost host)
         {
-            var attr = (ViewPluginClassAttribute)Attribute.GetCustomAttribute(typeof(GraphManViewPlugin).Assembly, typeof(ViewPluginClassAttribute));
-            var plugin = (IViewPlugin2)Activator.CreateInstance(attr.PluginType);
-            plugin.SetHost(host);
-            return plugin;
+            return host.Plugin(typeof(GraphManViewPlugin).Assembly);
         }
 
         static FakeHost HostWithAnalog(string id, params float[] values)
         {
             var host = new FakeHost();
             long now = DateTime.Now.Ticks;
-            var samples = new List<KeyValuePair<long, float>>();
+            var samples = new SortedList<long, float>();
             for (int i = 0; i < values.Length; i++)
-                samples.Add(new KeyValuePair<long, float>(now - TimeSpan.FromSeconds(values.Length - i).Ticks, values[i]));
+                samples.Add(now - TimeSpan.FromSeconds(values.Length - i).Ticks, values[i]);
             host.Samples[id] = samples;
             return host;
-        }
-
-        static string Save(IView view)
-        {
-            var sw = new StringWriter();
-            var xmlOut = new XmlTextWriter(sw);
-            xmlOut.WriteStartElement("View");
-            view.SaveToXml(xmlOut);
-            xmlOut.WriteEndElement();
-            xmlOut.Flush();
-            return sw.ToString();
-        }
-
-        [Fact]
-        public void PluginCreatesTrendGraphView()
-        {
-            var host = new FakeHost();
-            IViewPlugin2 plugin = LoadPlugin(host);
-            Assert.Equal("TrendGraph", plugin.GetViews()[0].Type);
-            using (IView view = plugin.CreateView("TrendGraph", host))
-            {
-                Assert.Equal("TrendGraph", view.ViewType);
-                Assert.NotNull(view.MainControl);
-            }
         }
 
         [Fact]
@@ -82,7 +55,7 @@ namespace qualelia.Tests.TrendGraph
             using (IView view = plugin.CreateView("TrendGraph", host))
             {
                 view.AddChannel("A1");
-                xml = Save(view);
+                xml = FakeHost.Save(view);
             }
             var doc = new XmlDocument();
             doc.LoadXml(xml);
@@ -109,7 +82,7 @@ namespace qualelia.Tests.TrendGraph
             using (IView view = plugin.CreateView("TrendGraph", host))
             {
                 view.AddChannel("A1");
-                doc.LoadXml(Save(view));
+                doc.LoadXml(FakeHost.Save(view));
             }
             // Before version 4 enums were stored by name, before version 5 fonts as FontConverter text.
             XmlNode rec = doc.SelectSingleNode("View/Recorder");

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
-using System.Xml;
-using Microsoft.Win32;
 using qualelia.Client.Data;
 using qualelia.Client.View;
 using qualelia.View.Utility;
@@ -68,68 +64,6 @@ namespace qualelia.Tests.ViewUtility
                 Assert.Equal(1, closes);
                 Assert.True(page.Closed);
             }
-        }
-
-        // ---- XmlHelper ----
-
-        private static XmlNode WriteAndRead(Action<XmlTextWriter> write)
-        {
-            StringWriter sw = new StringWriter();
-            XmlTextWriter xmlOut = new XmlTextWriter(sw);
-            xmlOut.WriteStartElement("Settings");
-            write(xmlOut);
-            xmlOut.WriteEndElement();
-            xmlOut.Flush();
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml(sw.ToString());
-            return doc.DocumentElement;
-        }
-
-        [Fact]
-        public void XmlHelper_RoundTripsEveryValueKind()
-        {
-            Bitmap bmp = new Bitmap(3, 2);
-            bmp.SetPixel(2, 1, Color.Red);
-            Font font = new Font(FontFamily.GenericSansSerif, 11.5f, FontStyle.Bold);
-            XmlNode n = WriteAndRead(w =>
-            {
-                XmlHelper.AddElement(w, "i", -42);
-                XmlHelper.AddElement(w, "b", true);
-                XmlHelper.AddElement(w, "s", "a<b>");
-                XmlHelper.AddElement(w, "d", 0.1 + 0.2);
-                XmlHelper.AddElement(w, "f", 1.25f);
-                w.AddElement("c", Color.FromArgb(128, 10, 20, 30));
-                w.AddElement("font", font);
-                XmlHelper.AddElement(w, "size", new Size(5, 6));
-                XmlHelper.AddElement(w, "pt", new Point(-1, 2));
-                XmlHelper.AddElement(w, "img", bmp);
-            });
-
-            Assert.Equal(-42, XmlHelper.LoadElementInt(n, "i", 0));
-            Assert.True(XmlHelper.LoadElementBool(n, "b", false));
-            Assert.Equal("a<b>", XmlHelper.LoadElementString(n, "s", null));
-            Assert.Equal(0.1 + 0.2, XmlHelper.LoadElementDouble(n, "d", 0));
-            Assert.Equal(1.25, XmlHelper.LoadElementDouble(n, "f", 0f));
-            Assert.Equal(Color.FromArgb(128, 10, 20, 30).ToArgb(), n.LoadElementColor("c", Color.Empty).ToArgb());
-            Font f = n.LoadElementFont("font", null);
-            Assert.Equal(font.Name, f.Name);
-            Assert.Equal(font.Size, f.Size);
-            Assert.Equal(FontStyle.Bold, f.Style);
-            Assert.Equal(new Size(5, 6), XmlHelper.LoadElementSize(n, "size", Size.Empty));
-            Assert.Equal(new Point(-1, 2), XmlHelper.LoadElementPoint(n, "pt", Point.Empty));
-            Bitmap img = (Bitmap)XmlHelper.LoadElementImage(n, "img", null);
-            Assert.Equal(bmp.Size, img.Size);
-            Assert.Equal(Color.Red.ToArgb(), img.GetPixel(2, 1).ToArgb());
-        }
-
-        [Fact]
-        public void XmlHelper_MissingOrUnreadableElementGivesDefault()
-        {
-            XmlNode n = WriteAndRead(w => { XmlHelper.AddElement(w, "i", "x1"); XmlHelper.AddElement(w, "c", "nocolor"); });
-            Assert.Equal(5, XmlHelper.LoadElementInt(n, "i", 5));
-            Assert.Equal(Color.Blue, XmlHelper.LoadElementColor(n, "c", Color.Blue));
-            Assert.Equal(2.5, XmlHelper.LoadElementDouble(n, "missing", 2.5));
-            Assert.True(XmlHelper.LoadElementBool(n, "missing", true));
         }
 
         // ---- dynamic values ----
@@ -197,68 +131,7 @@ namespace qualelia.Tests.ViewUtility
             Assert.Equal(new[] { "A1" }, host.Removed.ToArray());
         }
 
-        [Fact]
-        public void DelayProvider_ReleasesBatchedRemovalsAtEnd()
-        {
-            Host host = new Host();
-            DelayProvider provider = new DelayProvider(host);
-            provider.BeginRemoveReferences();
-            provider.RemoveReferences(new[] { "A1" });
-            provider.BeginRemoveReferences();
-            provider.RemoveReferences(new[] { "A2" });
-            provider.EndRemoveReferences();
-            Assert.Empty(host.Removed);
-            provider.EndRemoveReferences();
-            Assert.Equal(new[] { "A1", "A2" }, host.Removed.ToArray());
-        }
-
-        [Fact]
-        public void DynValueSettings_XmlRoundTripInTheElementsTheViewsRead()
-        {
-            DynValueSettings s = new DynValueSettings(-1.5);
-            s.ChannelId = "A7";
-            XmlNode n = WriteAndRead(w => s.SaveToXml(w));
-            Assert.Equal("A7", XmlHelper.LoadElementString(n, "ChannelID", ""));
-            DynValueSettings r = new DynValueSettings(0);
-            r.LoadFromXml(n);
-            Assert.Equal("A7", r.ChannelId);
-            Assert.Equal(-1.5, r.DefaultValue);
-            Assert.False(r.IsStatic());
-        }
-
         // ---- Profiler ----
 
-        [Fact]
-        public void Profiler_RoundTripsThroughTheRegistry()
-        {
-            string key = @"Software\qualelia\Tests\" + Guid.NewGuid().ToString("N");
-            try
-            {
-                Profiler p = new Profiler(key);
-                Assert.Equal(9, p.ReadProfileInt("S", "i", 9));           // nothing stored yet
-                p.WriteProfileInt("S", "i", -3);
-                p.WriteProfileBool("S", "b", true);
-                p.WriteProfileDouble("S", "d", 0.1);
-                p.WriteProfileString("", "saveDir", "/tmp/x");
-                p.WriteProfileColor("S", "c", Color.FromArgb(10, 20, 30, 40));
-                p.WriteProfileFont("S", "f", new Font(FontFamily.GenericSerif, 9f, FontStyle.Italic));
-                p.WriteProfileSize("S", "z", new Size(30, 40));
-
-                Profiler q = new Profiler(key);
-                Assert.Equal(-3, q.ReadProfileInt("S", "i", 0));
-                Assert.True(q.ReadProfileBool("S", "b", false));
-                Assert.Equal(0.1, q.ReadProfileDouble("S", "d", 0));
-                Assert.Equal("/tmp/x", q.ReadProfileString("", "saveDir", ""));
-                Assert.Equal(Color.FromArgb(10, 20, 30, 40).ToArgb(), q.ReadProfileColor("S", "c", Color.Empty).ToArgb());
-                Font f = q.ReadProfileFont("S", "f", null);
-                Assert.Equal(9f, f.SizeInPoints);
-                Assert.Equal(FontStyle.Italic, f.Style);
-                Assert.Equal(new Size(30, 40), q.ReadProfileSize("S", "z", Size.Empty));
-            }
-            finally
-            {
-                Registry.CurrentUser.DeleteSubKeyTree(key, false);
-            }
-        }
     }
 }

@@ -1,6 +1,7 @@
 /*
  * The missing half of CFobTDCInterfaceLink: a() gives a new link its empty station names and
- * software version (LoadFromXml falls back on them).
+ * software version (LoadFromXml falls back on them). The link's shared memory is on the TDC
+ * board, a device that is not here: GetMemory gives none.
  */
 using System;
 
@@ -14,6 +15,17 @@ namespace qualelia.IoConfiguration
             partnerName = String.Empty;
             softwareVersion = String.Empty;
             bAutoDisableSignals = false;
+        }
+
+        public unsafe void* GetMemory()
+        {
+            return null;
+        }
+
+        /// <summary>the rack name of this side (setting TDC_BgtName)</summary>
+        public string BgtName
+        {
+            get { SettingEntry setting = IoMap.GetSetting("TDC_BgtName"); return setting == null ? string.Empty : setting.str; }
         }
     }
 }

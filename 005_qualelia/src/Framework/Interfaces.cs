@@ -128,9 +128,12 @@ public interface ICpuModule
     int[] GetActiveSlaves(int busNr);
 }
 
-/// <summary>a link between two SDC/TDC controllers (names of both ends, their software)</summary>
+/// <summary>a link between two SDC/TDC controllers (names of both ends, their software, the
+/// shared memory of the link that 008's SDC report manager works on)</summary>
 public interface ISDCInterfaceLink
 {
+    unsafe void* GetMemory();
+    string BgtName { get; }
     string OwnName { get; }
     string PartnerName { get; }
     string SoftwareVersion { get; }

@@ -1,5 +1,6 @@
 /*
- * RegistryMonitor: raises RegChanged when the values of a registry key change. The key is
+ * RegistryMonitor: raises RegChanged when the values of a registry key change (005's time zone
+ * watcher; 008's hardware address registry names the same class). The key is
  * compared with a snapshot once a second on a background thread (the key handle itself may be
  * closed after the monitor was made).
  */
@@ -8,73 +9,76 @@ using System.Text;
 using System.Threading;
 using Microsoft.Win32;
 
-public class RegistryMonitor
+namespace qualelia.Utility
 {
-    private readonly RegistryKey hive;
-    private readonly string subKey;
-    private Thread thread;
-    private volatile bool running;
-
-    public event EventHandler RegChanged;
-
-    public RegistryMonitor(RegistryKey key)
+    public class RegistryMonitor
     {
-        string name = key.Name;
-        int slash = name.IndexOf('\\');
-        string hiveName = slash < 0 ? name : name.Substring(0, slash);
-        subKey = slash < 0 ? string.Empty : name.Substring(slash + 1);
-        hive = hiveName == "HKEY_CURRENT_USER" ? Registry.CurrentUser : Registry.LocalMachine;
-    }
+        private readonly RegistryKey hive;
+        private readonly string subKey;
+        private Thread thread;
+        private volatile bool running;
 
-    public int Interval = 1000;
+        public event EventHandler RegChanged;
 
-    private string Snapshot()
-    {
-        StringBuilder sb = new StringBuilder();
-        using (RegistryKey key = hive.OpenSubKey(subKey, false))
+        public RegistryMonitor(RegistryKey key)
         {
-            if (key == null)
-                return string.Empty;
-            foreach (string n in key.GetValueNames())
-                sb.Append(n).Append('=').Append(Convert.ToString(key.GetValue(n))).Append('\n');
+            string name = key.Name;
+            int slash = name.IndexOf('\\');
+            string hiveName = slash < 0 ? name : name.Substring(0, slash);
+            subKey = slash < 0 ? string.Empty : name.Substring(slash + 1);
+            hive = hiveName == "HKEY_CURRENT_USER" ? Registry.CurrentUser : Registry.LocalMachine;
         }
-        return sb.ToString();
-    }
 
-    public void Start()
-    {
-        if (running)
-            return;
-        running = true;
-        string first = Snapshot();
-        thread = new Thread(delegate ()
+        public int Interval = 1000;
+
+        private string Snapshot()
         {
-            string last = first;
-            while (running)
+            StringBuilder sb = new StringBuilder();
+            using (RegistryKey key = hive.OpenSubKey(subKey, false))
             {
-                Thread.Sleep(Interval);
-                if (!running)
-                    break;
-                string now = Snapshot();
-                if (now != last)
-                {
-                    last = now;
-                    EventHandler h = RegChanged;
-                    if (h != null)
-                        h(this, EventArgs.Empty);
-                }
+                if (key == null)
+                    return string.Empty;
+                foreach (string n in key.GetValueNames())
+                    sb.Append(n).Append('=').Append(Convert.ToString(key.GetValue(n))).Append('\n');
             }
-        });
-        thread.IsBackground = true;
-        thread.Start();
-    }
+            return sb.ToString();
+        }
 
-    public void Stop()
-    {
-        running = false;
-        if (thread != null && thread != Thread.CurrentThread)
-            thread.Join(2 * Interval);
-        thread = null;
+        public void Start()
+        {
+            if (running)
+                return;
+            running = true;
+            string first = Snapshot();
+            thread = new Thread(delegate ()
+            {
+                string last = first;
+                while (running)
+                {
+                    Thread.Sleep(Interval);
+                    if (!running)
+                        break;
+                    string now = Snapshot();
+                    if (now != last)
+                    {
+                        last = now;
+                        EventHandler h = RegChanged;
+                        if (h != null)
+                            h(this, EventArgs.Empty);
+                    }
+                }
+            });
+            thread.IsBackground = true;
+            thread.Start();
+        }
+
+        public void Stop()
+        {
+            running = false;
+            if (thread != null && thread != Thread.CurrentThread)
+                thread.Join(2 * Interval);
+            thread = null;
+        }
     }
 }
 
