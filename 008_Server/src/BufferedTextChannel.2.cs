@@ -1,7 +1,7 @@
 // The rest of BufferedTextChannel: a technostring a board keeps in its memory without a counter (ScramNet).
 // The DataLength bytes at DataOffset are read every 100 ms (byte pairs swapped with SwapMode 1); whenever they
 // differ from the last read, the text (up to a zero byte) goes to the receiver as one whole technostring
-// (Poll, which OffsetBufferChannel shares).
+// (Start and Poll, which OffsetBufferChannel shares).
 using System;
 using System.Text;
 using System.Threading;
@@ -15,13 +15,19 @@ internal partial class BufferedTextChannel
 		{
 			if (!Running)
 			{
-				Running = true;
-				HasError = false;
 				Array.Clear(Buffer, 0, Buffer.Length);
-				StatusText = ResourceText.GetString("TextFileRunning");
-				PollTimer.Change(100, Timeout.Infinite);
+				Start(ref Running, ref HasError, ref StatusText, PollTimer);
 			}
 		}
+	}
+
+	/// <summary>Starts a stopped poll (also OffsetBufferChannel's): no error, status "running", the first read in 100 ms.</summary>
+	internal static void Start(ref bool running, ref bool hasError, ref string status, Timer timer)
+	{
+		running = true;
+		hasError = false;
+		status = ResourceText.GetString("TextFileRunning");
+		timer.Change(100, Timeout.Infinite);
 	}
 
 	protected void OnTimer(object state)

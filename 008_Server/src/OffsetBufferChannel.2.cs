@@ -1,8 +1,7 @@
 // The rest of OffsetBufferChannel: a technostring in the data of an EtherNet/IP connection (BoardCount, 1 to 64),
 // at DataOffset behind the 24 bytes of the encapsulation header. The DataLength bytes are read every 100 ms;
 // whenever they differ from the last read, the text (up to a zero byte) goes to the receiver as one whole technostring
-// (BufferedTextChannel.Poll).
-using System;
+// (BufferedTextChannel.Start and Poll).
 using System.Threading;
 
 internal partial class OffsetBufferChannel
@@ -14,11 +13,8 @@ internal partial class OffsetBufferChannel
 		{
 			if (!Running)
 			{
-				Running = true;
-				HasError = false;
 				Buffer = new byte[DataLength];
-				StatusText = ResourceText.GetString("TextFileRunning");
-				PollTimer.Change(100, Timeout.Infinite);
+				BufferedTextChannel.Start(ref Running, ref HasError, ref StatusText, PollTimer);
 			}
 		}
 	}
