@@ -64,6 +64,8 @@ public partial class PdaServer
 		if (!ServerConfiguration.Load(ref archiverConfiguration))
 		{
 			archiverConfiguration = new qualelia.Server.Archiver.ArchiverConfiguration(boards.ToIoConfig());
+			// the server's own default (one level) records below its data folder; 009's default folder is a Windows one
+			archiverConfiguration.Levels[0].FileConfig.BaseDirectory = archiverConfiguration.Levels[0].FileConfig.BackupDirectory = AppPaths.GetProgramDataPath("dat");
 		}
 		bool restartRequired = false;
 		archiver.Apply(archiverConfiguration, boards, true, null, ref restartRequired);

@@ -1,6 +1,6 @@
 // Starts the acquisition server: creates PdaServer, initializes it, publishes it on the remoting transport of
-// this machine and answers the network discovery; on stop (Enter, end of input, Ctrl+C or end of process)
-// it calls Shutdown.
+// this machine and answers the network discovery; on stop (Enter, Ctrl+C or end of process) it calls Shutdown.
+// The end of its input does not stop it, so it can run in the background.
 //   mono qualelia.Server.exe [/port:N] [/discoveryport:N] [/start] [/ioconfig:file.io] [/datastoreconfig:file.ds] [/qdrsim:N]
 // Settings (qualelia.Server.exe.config, appSettings): ServerPort, BindAddress, DiscoveryGroupAddress, DiscoveryPort,
 // DataPath, BoardInputFile, LogFile.
@@ -33,6 +33,9 @@ internal static class Program
 		{
 			Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(AppPaths.DataFolder, "eventlog"));
 		}
+		// 005's files (IoConfig.txt, symbols) lie in the server's data folder
+		ConfigLoader.DataDirectory = AppPaths.DataFolder;
+		Directory.CreateDirectory(ConfigLoader.GetConfigFilePath(string.Empty));
 		string logFile = ConfigurationManager.AppSettings["LogFile"];
 		qualeliaLogger.Logger = new ServerEventLog(string.IsNullOrEmpty(logFile) ? AppPaths.GetProgramDataPath("log\\server.log") : logFile);
 

@@ -32,9 +32,14 @@ namespace qualelia.Tests.Server
 			return port;
 		}
 
-		public ServerProcess()
+		public ServerProcess() : this(null)
 		{
-			DataFolder = Path.Combine(Path.GetTempPath(), "qualelia-server-" + Guid.NewGuid().ToString("N"));
+		}
+
+		/// <summary>A server on the given data folder (a restart), else on a new one.</summary>
+		internal ServerProcess(string dataFolder)
+		{
+			DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "qualelia-server-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataFolder);
 			BoardFile = Path.Combine(DataFolder, "boards.txt");
 			File.WriteAllText(BoardFile, "# board inputs\n");
@@ -221,6 +226,35 @@ namespace qualelia.Tests.Server
 			global::IoConfig config = global::IoConfig.FromXmlString(io.GetIoConfigXml());
 			ModuleBase module = config.Modules.Find(m => m.GetModuleType() == DeviceType.QPanelInput);
 			return new[] { module.Links[0].Analog[0].Id, module.Links[0].Digital[0].Id, module.Links[0].Analog[1].Id };
+		}
+
+		[Fact]
+		public void RestartOnTheSavedConfigurationStartsWithoutFalseErrors()
+		{
+			string folder;
+			using (ServerProcess first = new ServerProcess(null))
+			{
+				folder = first.DataFolder;
+				IPdaServerManager4 manager = first.Connect("admin", "");
+				string xml = ConfigWithInputModule((IIoManagerXml)manager);
+				int before = manager.GetEventHistory().Count;
+				Assert.True(((IIoManagerXml)manager).SetNewIOConfiguration(ref xml, new Validation()));
+				qualeliaEventCollection events = manager.GetEventHistory();
+				for (int i = before; i < events.Count; i++)
+				{
+					Assert.True(events[i].Type != qualeliaMessageType.Error, events[i].Description);
+				}
+				manager.Disconnect();
+			}
+			using (ServerProcess second = new ServerProcess(folder))
+			{
+				IPdaServerManager4 manager = second.Connect("admin", "");
+				Validation validation = new Validation();
+				Assert.True(manager.Start(validation), string.Join("; ", validation.Messages.ConvertAll(m => m.message)));
+				Assert.True(manager.IsRunning());
+				manager.Stop();
+				manager.Disconnect();
+			}
 		}
 
 		[Fact]
