@@ -336,6 +336,12 @@ public partial class PdaServer
 			log.AddMessage(qualeliaMessageType.Error, ResourceText.GetFormatted2("ErrTooManySignals", count, limit));
 			return false;
 		}
+		// the configuration's own checks, its expressions compiled first (syntax error positions)
+		TimeBounds.CompileExpressions(newBoards);
+		if (!newBoards.Validate(new SinkValidationContext(log)))
+		{
+			return false;
+		}
 		if (!apply)
 		{
 			return true;

@@ -258,6 +258,24 @@ internal interface IMessageSink
 	void DisableWithMessage(string message);
 }
 
+/// <summary>The checks of the IO configuration (005's ValidationContext) reporting to a sink.</summary>
+internal sealed class SinkValidationContext : ValidationContext
+{
+	private readonly IMessageSink sink;
+
+	public SinkValidationContext(IMessageSink sink)
+	{
+		this.sink = sink;
+	}
+
+	public override void Log(qualeliaMessageType type, string messageText, int boardID)
+	{
+		sink.AddMessage(type, messageText);
+	}
+
+	public override bool HasErrors { get; set; }
+}
+
 /// <summary>Shows a step of a long operation in the progress of the sink while it lasts.</summary>
 internal sealed class ProgressScope : IDisposable
 {

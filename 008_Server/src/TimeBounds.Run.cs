@@ -130,17 +130,7 @@ internal partial class TimeBounds
 		ExpressionChannel channel;
 		if (!expressionChannels.TryGetValue(id, out channel))
 		{
-			channel = new ExpressionChannel(id, ((IExpressionSignal)signal).GetExpression(), signal.Digital, (int)CycleTime);
-			channel.Buffer = new AnalogDataBuffer(id.ToString(), (int)CycleTime);
-			try
-			{
-				channel.CompileExpression(expressions);
-			}
-			catch (Exception ex)
-			{
-				qualeliaLogger.DebugFormat("Expression of signal {0} : {1}", signal.Name, ex.Message);
-				channel = null;
-			}
+			channel = Compile(signal);
 			expressionChannels[id] = channel;
 		}
 		if (channel == null)
@@ -151,6 +141,45 @@ internal partial class TimeBounds
 		iterator.GotoX(range.Begin);
 		result = iterator.CurrentDouble;
 		return true;
+	}
+
+	/// <summary>Compiles the expression of a signal; the position of a syntax error goes to its ExpressionInfo (-1: none).</summary>
+	private ExpressionChannel Compile(SignalBase signal)
+	{
+		ExpressionInfo info = ((IExpressionSignal)signal).Info;
+		ExpressionChannel channel = new ExpressionChannel(signal.DataId, ((IExpressionSignal)signal).GetExpression(), signal.Digital, (int)CycleTime);
+		channel.Buffer = new AnalogDataBuffer(signal.DataId.ToString(), (int)CycleTime);
+		try
+		{
+			channel.CompileExpression(expressions);
+			info.Errorpos = -1;
+		}
+		catch (Exception ex)
+		{
+			qualeliaLogger.DebugFormat("Expression of signal {0} : {1}", signal.Name, ex.Message);
+			info.Errorpos = ex is ExpressionException ? ((ExpressionException)ex).ErrorPos : 0;
+			channel = null;
+		}
+		return channel;
+	}
+
+	/// <summary>Compiles the expressions of the active expression signals of a configuration, to find their syntax errors.</summary>
+	internal static void CompileExpressions(IoConfig boards)
+	{
+		TimeBounds check = new TimeBounds(boards, null, null);
+		foreach (ModuleBase module in boards.Modules)
+		{
+			foreach (SignalLink link in module.Links)
+			{
+				foreach (SignalBase signal in link == null ? new SignalBase[0] : System.Linq.Enumerable.Concat<SignalBase>(link.Analog, link.Digital))
+				{
+					if (signal is IExpressionSignal && signal.Active && ((IExpressionSignal)signal).Info != null)
+					{
+						check.Compile(signal);
+					}
+				}
+			}
+		}
 	}
 
 	/// <summary>

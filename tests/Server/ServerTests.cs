@@ -278,6 +278,35 @@ namespace qualelia.Tests.Server
 		}
 
 		[Fact]
+		public void DuplicateNamesAndBrokenExpressionsAreRefusedWithTheirMessages()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				IIoManagerXml io = (IIoManagerXml)manager;
+				global::IoConfig config = new global::IoConfig();
+				ModuleBase input = config.CreateModule(DeviceType.QPanelInput);
+				config.AddModule(input);
+				input.Links[0].Analog[0].Name = "A";
+				input.Links[0].Analog[1].Name = "A";
+				SignalValidator virtualModule = (SignalValidator)config.CreateModule(DeviceType.Virtual);
+				config.AddModule(virtualModule);
+				IExpressionSignal broken = virtualModule.AddSignal(true);
+				broken.Info = new ExpressionInfo((SignalBase)broken, "([A]+ *2");
+				string xml = config.ToXmlString();
+				Validation validation = new Validation();
+				Assert.False(io.ValidateIOConfiguration(ref xml, false, validation));
+				Assert.Contains(validation.Messages, m => m.type == qualeliaMessageType.Error && m.message.Contains("name A is used by"));
+				Assert.Contains(validation.Messages, m => m.type == qualeliaMessageType.Error && m.message.Contains("syntax error at 6"));
+				Assert.False(io.SetNewIOConfiguration(ref xml, new Validation()));
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		[Fact]
 		public void LiveValuesComeFromTheBoardFileAndFromWrites()
 		{
 			IPdaServerManager4 manager = server.Connect("admin", "");

@@ -637,6 +637,34 @@ public partial class IoConfig
         return false;
     }
 
+    /// <summary>checks the enabled modules (each its own Validate) and that no two active signals share a
+    /// name (expressions find signals by name); messages go to the context</summary>
+    public bool Validate(ValidationContext context)
+    {
+        bool ok = true;
+        Dictionary<string, SignalBase> names = new Dictionary<string, SignalBase>();
+        foreach (ModuleBase m in modules)
+        {
+            if (!m.Enabled)
+                continue;
+            ok &= m.Validate(context, true);
+            foreach (SignalLink link in m.Links)
+                foreach (SignalBase s in link == null ? new SignalBase[0] : System.Linq.Enumerable.Concat<SignalBase>(link.Analog, link.Digital))
+                {
+                    if (s == null || !s.Active || string.IsNullOrEmpty(s.Name))
+                        continue;
+                    if (names.ContainsKey(s.Name))
+                    {
+                        context.WriteMessage(qualeliaMessageType.Error, s.IdString + " : name " + s.Name + " is used by " + names[s.Name].IdString + " too");
+                        ok = false;
+                    }
+                    else
+                        names[s.Name] = s;
+                }
+        }
+        return ok;
+    }
+
     /// <summary>writes a text listing of the modules and their active signals</summary>
     public void WriteIoConfigTxt(string fileName)
     {

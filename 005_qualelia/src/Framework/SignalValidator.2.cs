@@ -5,6 +5,15 @@ using qualelia;
 
 public partial class SignalValidator
 {
+    /// <summary>the checks of the module's expression signals (their validity among them)</summary>
+    public override bool Validate(ValidationContext context, bool report)
+    {
+        bool ok = true;
+        foreach (SignalBase signal in System.Linq.Enumerable.Concat<SignalBase>(links[0].Analog, links[0].Digital))
+            ok &= CheckVarRegSignal(signal, context, report);
+        return ok;
+    }
+
     /// <summary>an active expression signal needs an expression without syntax error and of a
     /// fitting type; reports the faults to the context when report is set</summary>
     public static bool CheckVarRegSignal(SignalBase signal, ValidationContext context, bool report)
