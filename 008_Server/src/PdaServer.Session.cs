@@ -403,6 +403,16 @@ public partial class PdaServer
 		return detected;
 	}
 
+	/// <summary>Looks for boards on one interface of a configuration: its links stay active where the licence allows (nothing new without boards).</summary>
+	internal void AutoDetect(IoConfig config, int itfId)
+	{
+		InterfaceNode itf = config.GetInterface(new ModuleHost((uint)itfId), -1);
+		if (itf != null && !deviceHandle.CreateSnapshot().IsConnectionLicensed(itf.Id.Type))
+		{
+			itf.SetLinksActive(false);
+		}
+	}
+
 	internal void LoadProject(string projectName, string initiator)
 	{
 		IoConfig newBoards = boards;
@@ -488,18 +498,14 @@ public partial class PdaServer
 		}
 	}
 
-	/// <summary>Writes client values to output signals and to the signals of client input (QPanel input) modules.</summary>
+	/// <summary>Writes client values to output signals, to the signals of client input (QPanel input) modules and to text signals.</summary>
 	internal void WriteSignalValues(Pair<SignalId, float>[] floatValues, Pair<string, string>[] textValues)
 	{
 		if (!IsRunning())
 		{
 			throw new ServerException(ResourceText.GetString("ErrAcquisitionNotRunning"), false);
 		}
-		if (floatValues == null)
-		{
-			return;
-		}
-		foreach (Pair<SignalId, float> value in floatValues)
+		foreach (Pair<SignalId, float> value in floatValues ?? new Pair<SignalId, float>[0])
 		{
 			SignalBase signal = boards.FindSignal(value.First);
 			ModuleBase module = boards.GetModule((int)value.First.ModuleNr);
@@ -508,6 +514,17 @@ public partial class PdaServer
 				throw new ServerException(ResourceText.GetFormatted1("ErrSignalNotWritable", value.First.ToString()), false);
 			}
 			signal.CurrentValue = value.Second;
+		}
+		// the text signals are the technostring sections ("technostring.section"); a write stands until the next technostring
+		foreach (Pair<string, string> value in textValues ?? new Pair<string, string>[0])
+		{
+			SignalBinding binding = technoManager == null ? null : technoManager.Bind(value.First);
+			if (binding == null || binding.Section == null)
+			{
+				throw new ServerException(ResourceText.GetFormatted1("ErrSignalNotWritable", value.First), false);
+			}
+			binding.Label = value.Second;
+			binding.Timestamp = DateTime.Now.Ticks;
 		}
 	}
 

@@ -267,7 +267,7 @@ public partial class PdaServer2
 
 	public virtual void AutoDetectOnInterface(ref IAcqIoConfig config, int itfId)
 	{
-		config = Server.AutoDetect();
+		Server.AutoDetect((IoConfig)config, itfId);
 	}
 
 	public virtual IIoDataProvider CreateIoDataProvider(TimeSpan updateTime)

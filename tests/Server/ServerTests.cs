@@ -307,6 +307,31 @@ namespace qualelia.Tests.Server
 		}
 
 		[Fact]
+		public void AutoDetectOnAnInterfaceWorksOnTheGivenConfiguration()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				// an OPC interface with an active link: without a dongle its links go off
+				global::IoConfig config = new global::IoConfig();
+				ModuleBase opc = config.CreateModule(DeviceType.OPC);
+				config.AddModule(opc);
+				InterfaceNode itf = config.AddInterface(ConnectionType.OPC);
+				((LinkBase)itf.Links[0]).TryAddModule(opc.Links[0], 0);
+				itf.SetLinksActive(true);
+				string xml = config.ToXmlString();
+				((IIoManagerXml)manager).AutoDetectOnInterface(ref xml, (int)itf.Id.Key);
+				global::IoConfig detected = global::IoConfig.FromXmlString(xml);
+				Assert.False(detected.GetInterface(itf.Id, -1).HasAnyActiveLink());
+				Assert.NotNull(detected.Modules.Find(m => m.GetModuleType() == DeviceType.OPC));
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		[Fact]
 		public void LiveValuesComeFromTheBoardFileAndFromWrites()
 		{
 			IPdaServerManager4 manager = server.Connect("admin", "");

@@ -284,8 +284,14 @@ namespace qualelia.Tests.Server2
 				((IArchiver)manager).ManualTrigger(0, true);
 				Thread.Sleep(300);
 				((IArchiver)manager).ManualTrigger(0, false);
-				manager.Stop();
 				Assert.True(File.Exists(Path.Combine(folder, "COIL4711.dat")));
+				// a client's text value stands in the section until the next technostring
+				((IPdaSignalWriter)manager).WriteSignalValues(null, new[] { new qualelia.Utility.Pair<string, string>("Coil.Id", "COIL4712") });
+				((IArchiver)manager).ManualTrigger(0, true);
+				Thread.Sleep(300);
+				((IArchiver)manager).ManualTrigger(0, false);
+				manager.Stop();
+				Assert.True(File.Exists(Path.Combine(folder, "COIL4712.dat")));
 			}
 			finally
 			{
