@@ -64,6 +64,8 @@ public partial class PdaServer
 		if (!ServerConfiguration.Load(ref archiverConfiguration))
 		{
 			archiverConfiguration = new qualelia.Server.Archiver.ArchiverConfiguration(boards.ToIoConfig());
+			// the server's own default (one level) records below its data folder; 009's default folder is a Windows one
+			archiverConfiguration.Levels[0].FileConfig.BaseDirectory = archiverConfiguration.Levels[0].FileConfig.BackupDirectory = AppPaths.GetProgramDataPath("dat");
 		}
 		bool restartRequired = false;
 		archiver.Apply(archiverConfiguration, boards, true, null, ref restartRequired);
@@ -334,6 +336,12 @@ public partial class PdaServer
 			log.AddMessage(qualeliaMessageType.Error, ResourceText.GetFormatted2("ErrTooManySignals", count, limit));
 			return false;
 		}
+		// the configuration's own checks, its expressions compiled first (syntax error positions)
+		TimeBounds.CompileExpressions(newBoards);
+		if (!newBoards.Validate(new SinkValidationContext(log)))
+		{
+			return false;
+		}
 		if (!apply)
 		{
 			return true;
@@ -393,6 +401,16 @@ public partial class PdaServer
 		IoConfig detected = (IoConfig)boards.Clone();
 		detected.ApplyLicense(deviceHandle.CreateSnapshot());
 		return detected;
+	}
+
+	/// <summary>Looks for boards on one interface of a configuration: its links stay active where the licence allows (nothing new without boards).</summary>
+	internal void AutoDetect(IoConfig config, int itfId)
+	{
+		InterfaceNode itf = config.GetInterface(new ModuleHost((uint)itfId), -1);
+		if (itf != null && !deviceHandle.CreateSnapshot().IsConnectionLicensed(itf.Id.Type))
+		{
+			itf.SetLinksActive(false);
+		}
 	}
 
 	internal void LoadProject(string projectName, string initiator)
@@ -480,18 +498,14 @@ public partial class PdaServer
 		}
 	}
 
-	/// <summary>Writes client values to output signals and to the signals of client input (QPanel input) modules.</summary>
+	/// <summary>Writes client values to output signals, to the signals of client input (QPanel input) modules and to text signals.</summary>
 	internal void WriteSignalValues(Pair<SignalId, float>[] floatValues, Pair<string, string>[] textValues)
 	{
 		if (!IsRunning())
 		{
 			throw new ServerException(ResourceText.GetString("ErrAcquisitionNotRunning"), false);
 		}
-		if (floatValues == null)
-		{
-			return;
-		}
-		foreach (Pair<SignalId, float> value in floatValues)
+		foreach (Pair<SignalId, float> value in floatValues ?? new Pair<SignalId, float>[0])
 		{
 			SignalBase signal = boards.FindSignal(value.First);
 			ModuleBase module = boards.GetModule((int)value.First.ModuleNr);
@@ -500,6 +514,17 @@ public partial class PdaServer
 				throw new ServerException(ResourceText.GetFormatted1("ErrSignalNotWritable", value.First.ToString()), false);
 			}
 			signal.CurrentValue = value.Second;
+		}
+		// the text signals are the technostring sections ("technostring.section"); a write stands until the next technostring
+		foreach (Pair<string, string> value in textValues ?? new Pair<string, string>[0])
+		{
+			SignalBinding binding = technoManager == null ? null : technoManager.Bind(value.First);
+			if (binding == null || binding.Section == null)
+			{
+				throw new ServerException(ResourceText.GetFormatted1("ErrSignalNotWritable", value.First), false);
+			}
+			binding.Label = value.Second;
+			binding.Timestamp = DateTime.Now.Ticks;
 		}
 	}
 

@@ -32,9 +32,14 @@ namespace qualelia.Tests.Server
 			return port;
 		}
 
-		public ServerProcess()
+		public ServerProcess() : this(null)
 		{
-			DataFolder = Path.Combine(Path.GetTempPath(), "qualelia-server-" + Guid.NewGuid().ToString("N"));
+		}
+
+		/// <summary>A server on the given data folder (a restart), else on a new one.</summary>
+		internal ServerProcess(string dataFolder)
+		{
+			DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "qualelia-server-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataFolder);
 			BoardFile = Path.Combine(DataFolder, "boards.txt");
 			File.WriteAllText(BoardFile, "# board inputs\n");
@@ -224,6 +229,35 @@ namespace qualelia.Tests.Server
 		}
 
 		[Fact]
+		public void RestartOnTheSavedConfigurationStartsWithoutFalseErrors()
+		{
+			string folder;
+			using (ServerProcess first = new ServerProcess(null))
+			{
+				folder = first.DataFolder;
+				IPdaServerManager4 manager = first.Connect("admin", "");
+				string xml = ConfigWithInputModule((IIoManagerXml)manager);
+				int before = manager.GetEventHistory().Count;
+				Assert.True(((IIoManagerXml)manager).SetNewIOConfiguration(ref xml, new Validation()));
+				qualeliaEventCollection events = manager.GetEventHistory();
+				for (int i = before; i < events.Count; i++)
+				{
+					Assert.True(events[i].Type != qualeliaMessageType.Error, events[i].Description);
+				}
+				manager.Disconnect();
+			}
+			using (ServerProcess second = new ServerProcess(folder))
+			{
+				IPdaServerManager4 manager = second.Connect("admin", "");
+				Validation validation = new Validation();
+				Assert.True(manager.Start(validation), string.Join("; ", validation.Messages.ConvertAll(m => m.message)));
+				Assert.True(manager.IsRunning());
+				manager.Stop();
+				manager.Disconnect();
+			}
+		}
+
+		[Fact]
 		public void IoConfigurationIsValidatedAndApplied()
 		{
 			IPdaServerManager4 manager = server.Connect("admin", "");
@@ -236,6 +270,60 @@ namespace qualelia.Tests.Server
 				Assert.True(io.SetNewIOConfiguration(ref xml, validation));
 				global::IoConfig applied = global::IoConfig.FromXmlString(io.GetIoConfigXml());
 				Assert.True(applied.Modules.Find(m => m.GetModuleType() == DeviceType.QPanelInput).IsEnabled());
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		[Fact]
+		public void DuplicateNamesAndBrokenExpressionsAreRefusedWithTheirMessages()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				IIoManagerXml io = (IIoManagerXml)manager;
+				global::IoConfig config = new global::IoConfig();
+				ModuleBase input = config.CreateModule(DeviceType.QPanelInput);
+				config.AddModule(input);
+				input.Links[0].Analog[0].Name = "A";
+				input.Links[0].Analog[1].Name = "A";
+				SignalValidator virtualModule = (SignalValidator)config.CreateModule(DeviceType.Virtual);
+				config.AddModule(virtualModule);
+				IExpressionSignal broken = virtualModule.AddSignal(true);
+				broken.Info = new ExpressionInfo((SignalBase)broken, "([A]+ *2");
+				string xml = config.ToXmlString();
+				Validation validation = new Validation();
+				Assert.False(io.ValidateIOConfiguration(ref xml, false, validation));
+				Assert.Contains(validation.Messages, m => m.type == qualeliaMessageType.Error && m.message.Contains("name A is used by"));
+				Assert.Contains(validation.Messages, m => m.type == qualeliaMessageType.Error && m.message.Contains("syntax error at 6"));
+				Assert.False(io.SetNewIOConfiguration(ref xml, new Validation()));
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		[Fact]
+		public void AutoDetectOnAnInterfaceWorksOnTheGivenConfiguration()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				// an OPC interface with an active link: without a dongle its links go off
+				global::IoConfig config = new global::IoConfig();
+				ModuleBase opc = config.CreateModule(DeviceType.OPC);
+				config.AddModule(opc);
+				InterfaceNode itf = config.AddInterface(ConnectionType.OPC);
+				((LinkBase)itf.Links[0]).TryAddModule(opc.Links[0], 0);
+				itf.SetLinksActive(true);
+				string xml = config.ToXmlString();
+				((IIoManagerXml)manager).AutoDetectOnInterface(ref xml, (int)itf.Id.Key);
+				global::IoConfig detected = global::IoConfig.FromXmlString(xml);
+				Assert.False(detected.GetInterface(itf.Id, -1).HasAnyActiveLink());
+				Assert.NotNull(detected.Modules.Find(m => m.GetModuleType() == DeviceType.OPC));
 			}
 			finally
 			{
