@@ -19,7 +19,7 @@ namespace qualelia.Client
             ImageList = images;
             AllowDrag = true;
             Fill();
-            base.AfterSelect += (s, e) => { AfterSelect?.Invoke(this, SelectedChannel); AfterSelectionChanged?.Invoke(this, EventArgs.Empty); };
+            base.AfterSelect += (s, e) => { if (SelectedChannel != null) AfterSelect?.Invoke(this, SelectedChannel); AfterSelectionChanged?.Invoke(this, EventArgs.Empty); };
             NodeMouseDoubleClick += (s, e) => { if (e.Node.Tag is string id) DoubleClick?.Invoke(this, id); };
             ItemDrag += (s, e) =>
             {
@@ -76,8 +76,10 @@ namespace qualelia.Client
                 TreeNode moduleNode = new TreeNode("Module " + module.Key);
                 foreach (ClientChannel c in module)
                 {
-                    bool show = c.Digital ? (filter & ChannelTreeFilter.Digital) != 0 : (filter & ChannelTreeFilter.Analog) != 0;
-                    if (show || filter == ChannelTreeFilter.None)
+                    // a filter without Analog/Digital (Numeric, AnalogInputs, ...) doesn't narrow by kind; Camera lists the cameras
+                    bool show = (filter & ChannelTreeFilter.Camera) != 0 ? c is ClientCameraChannel
+                        : (filter & ChannelTreeFilter.Default) == 0 || (filter & (c.Digital ? ChannelTreeFilter.Digital : ChannelTreeFilter.Analog)) != 0;
+                    if (show)
                         moduleNode.Nodes.Add(new TreeNode(string.IsNullOrEmpty(c.Name) ? c.IdString : c.Name, c.ImageIndex, c.ImageIndex) { Tag = c.IdString });
                 }
                 if (moduleNode.Nodes.Count > 0)

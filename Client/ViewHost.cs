@@ -71,7 +71,7 @@ namespace qualelia.Client
             return c == null ? ChannelType.InvalidId : c is ICameraChannel ? ChannelType.Camera : c.Digital ? ChannelType.Digital : ChannelType.Analog;
         }
 
-        public string GetDisplayName(string id) { ClientChannel c = connection.Find(id); return c == null ? id : c.Name; }
+        public string GetDisplayName(string id) { ClientChannel c = connection.Find(id); return c == null || string.IsNullOrEmpty(c.Name) ? id : c.Name; }
         public int GetChannelDimension(string id) { return connection.Find(id) == null ? 0 : 1; }
 
         public Image GetImage(string id)

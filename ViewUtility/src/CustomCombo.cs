@@ -8,7 +8,7 @@ namespace qualelia.View.Utility
     /// A combo-like control: an image, an edit box and a drop-down button. What drops down is
     /// decided by the derived class (<see cref="GetDropDownControl"/>).
     /// </summary>
-    public class CustomCombo : Control
+    public class CustomCombo : Control, IMessageFilter
     {
         public class EventArgsValueChanged : EventArgs
         {
@@ -31,7 +31,7 @@ namespace qualelia.View.Utility
 
         protected TextBox m_editbox;
         protected Image displayImage;
-        private ToolStripDropDown dropDown;
+        private Form dropDown;
         private const int ButtonWidth = 16;
         private const int ImageWidth = 18;
 
@@ -76,22 +76,38 @@ namespace qualelia.View.Utility
                 return;
             if (dropDown == null)
             {
-                dropDown = new ToolStripDropDown();
-                dropDown.Padding = Padding.Empty;
-                ToolStripControlHost hostItem = new ToolStripControlHost(c);
-                hostItem.Margin = Padding.Empty;
-                hostItem.Padding = Padding.Empty;
-                hostItem.AutoSize = false;
-                hostItem.Size = new Size(Math.Max(Width, 200), 300);
-                dropDown.Items.Add(hostItem);
+                // a borderless owned window: Mono's ToolStripDropDown neither paints nor hands input to a hosted control
+                dropDown = new Form();
+                dropDown.FormBorderStyle = FormBorderStyle.None;
+                dropDown.ShowInTaskbar = false;
+                dropDown.StartPosition = FormStartPosition.Manual;
+                dropDown.Size = new Size(Math.Max(Width, 200), 300);
+                c.Dock = DockStyle.Fill;
+                dropDown.Controls.Add(c);
+                dropDown.Deactivate += delegate { CloseDropDown(); };
             }
-            dropDown.Show(this, new Point(0, Height));
+            dropDown.Owner = FindForm();
+            dropDown.Location = PointToScreen(new Point(0, Height));
+            dropDown.Show();
+            Application.AddMessageFilter(this);
         }
 
         protected void CloseDropDown()
         {
+            Application.RemoveMessageFilter(this);
             if (dropDown != null)
-                dropDown.Close();
+                dropDown.Hide();
+        }
+
+        /// <summary>A click outside the drop-down closes it; one on the combo itself doesn't open it again.</summary>
+        bool IMessageFilter.PreFilterMessage(ref Message m)
+        {
+            const int WM_NCLBUTTONDOWN = 0xA1, WM_LBUTTONDOWN = 0x201;
+            Control target = Control.FromHandle(m.HWnd);
+            if ((m.Msg != WM_LBUTTONDOWN && m.Msg != WM_NCLBUTTONDOWN) || (target != null && target.TopLevelControl == dropDown))
+                return false;
+            CloseDropDown();
+            return target == this;
         }
 
         private Rectangle ButtonRectangle
@@ -139,7 +155,8 @@ namespace qualelia.View.Utility
         {
             if (disposing && dropDown != null)
             {
-                dropDown.Items.Clear();
+                Application.RemoveMessageFilter(this);
+                dropDown.Controls.Clear();
                 dropDown.Dispose();
                 dropDown = null;
             }
