@@ -63,6 +63,9 @@ namespace qualelia.Tests.ViewUtility
                         Assert.True(painted);
                     }
 
+                    tree.SelectedNode = tree.Nodes[0];           // a module node chooses nothing
+                    Assert.Null(newValue);
+                    Assert.True(tree.Visible);
                     tree.SelectedNode = node;
                     Assert.Equal((string)node.Tag, combo.ChannelId);
                     Assert.Equal(combo.Value, newValue);
