@@ -243,6 +243,10 @@ internal partial class ArchiverLevel
 				ArchiverFileStatus file = new ArchiverFileStatus();
 				file.FileName = writer.Target.GetFileName();
 				file.RecordedTime = TimeSpan.FromTicks(Math.Max(0L, writer.LastX - writer.FirstX));
+				file.Status = !isRunning ? ArchiverFileStatusEnum.Stopped
+					: writer.IsEnabled ? (isPaused ? ArchiverFileStatusEnum.PausedRecording : ArchiverFileStatusEnum.Recording)
+					: PrimaryStream != null ? (isPaused ? ArchiverFileStatusEnum.PausedWaitForTrigger : ArchiverFileStatusEnum.WaitForTrigger)
+					: ArchiverFileStatusEnum.Stopped;
 				files.Add(file);
 			}
 		}

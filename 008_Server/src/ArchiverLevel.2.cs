@@ -185,8 +185,8 @@ internal partial class ArchiverLevel
 	}
 
 	/// <summary>
-	/// Removes the oldest files of the level: size based down to MaxFiles files and Quota MB, time based while
-	/// the drive has less than MinFreespace MB free; with KeepMinFiles the newest MinFiles files stay.
+	/// Removes the oldest files of the level: by number down to MaxFiles files, by quota down to Quota MB, by free
+	/// space while the drive has less than MinFreespace MB free; with KeepMinFiles the newest MinFiles files stay.
 	/// </summary>
 	public void Cleanup()
 	{
@@ -206,10 +206,13 @@ internal partial class ArchiverLevel
 		while (files.Count - index > keep)
 		{
 			bool remove;
-			if (config.CleanupMode == CleanupModeEnum.SizeBased)
+			if (config.CleanupMode == CleanupModeEnum.MaxNrFiles)
 			{
-				remove = (config.MaxFiles > 0 && files.Count - index > config.MaxFiles)
-					|| (config.Quota > 0 && total > (long)config.Quota * 1048576L);
+				remove = config.MaxFiles > 0 && files.Count - index > config.MaxFiles;
+			}
+			else if (config.CleanupMode == CleanupModeEnum.Quota)
+			{
+				remove = config.Quota > 0 && total > (long)config.Quota * 1048576L;
 			}
 			else
 			{

@@ -279,8 +279,12 @@ internal partial class ArchiverLevel
 
     public string GetFileName(DateTime timeTag)
     {
-        return BuildFileName(timeTag, levelConfig.FileConfig, isOnBackup, dirNumberFormat,
+        string fileName = BuildFileName(timeTag, levelConfig.FileConfig, isOnBackup, dirNumberFormat,
             ref lastFileName);
+        // the file's date after base and index, as the QDR level names its product files
+        if (levelConfig.FileConfig.AddDate)
+            fileName = fileName.Insert(fileName.Length - 4, "_" + timeTag.ToString("yyyy-MM-dd_HH.mm.ss"));
+        return fileName;
     }
 
     // calculates the main or backup directory when a new file is to be created
@@ -340,11 +344,11 @@ internal partial class ArchiverLevel
         {
             if (archiverConfig.SplitSubdirs)
             {
-                string dummy = @"\";
+                string dummy = Path.DirectorySeparatorChar.ToString();
                 baseDirectory = baseDir + timeSpec.Replace("~", dummy) + dummy;
             }
             else
-                baseDirectory = baseDir + timeSpec.Replace("~","") + @"\";
+                baseDirectory = baseDir + timeSpec.Replace("~","") + Path.DirectorySeparatorChar;
         }
         return baseDirectory;
     }

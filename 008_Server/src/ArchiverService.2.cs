@@ -24,6 +24,7 @@ internal partial class ArchiverService
 			if (level.Active && messages != null)
 			{
 				success &= ValidateLevel(level.FileConfig, boards, messages, level.Name, activeLevels, ref ok, compensatedPaths, ref ignorePath);
+				activeLevels.Add(new Pair<string, string>(level.Name, level.FileConfig.BaseDirectory.ToUpper()));
 				if (level.StartTrigger.UseTriggerPool)
 					CheckTriggerSignals(level.StartTrigger.TriggerPool, boards, messages);
 				if (level.StopTrigger.UseTriggerPool)

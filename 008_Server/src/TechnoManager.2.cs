@@ -1,7 +1,7 @@
 // The receiving side of the TechnoManager: each configured technostring of the IO configuration gets a receiver
 // on its interface (TCP/IP, COM port, text file, OPC item or board memory); what comes in updates the bindings
-// of its sections (file names and header values of the archiver). A client's diagnosis technostring opens its
-// interface into a receiver of its own. The status tells what came in.
+// of its sections (file names and header values of the archiver) and is raised to the clients. A client's
+// diagnosis technostring opens its interface into a receiver of its own. The status tells what came in.
 using System;
 using System.Collections.Generic;
 using qualelia;
@@ -118,6 +118,8 @@ internal partial class TechnoManager
 				}
 			}
 		}
+		// the clients hear of it under the technostring's place in the configuration (the id of its status)
+		PdaServer.Instance.RaiseIoManagerEvent(IoManagerEventFlag.TechnostringReceived, new object[] { PdaServer.Instance.MachineName, config.Technostrings.IndexOf(techno), technostring, timestamp });
 	}
 
 	/// <summary>The configured section of a full section name (a blank section when there is none).</summary>

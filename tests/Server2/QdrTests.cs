@@ -29,7 +29,9 @@ namespace qualelia.Tests.Server2
 				});
 				Assert.True(manager.Start(null));
 				Thread.Sleep(1000);
-				Assert.True(((IArchiver)manager).ArchiverStatus.QdrLevel.Active);
+				ArchiverQdrStatus status = ((IArchiver)manager).ArchiverStatus.QdrLevel;
+				Assert.True(status.Active);
+				Assert.Equal(ArchiverFileStatusEnum.Recording, Assert.Single(status.MLs).Files[0].Status);
 				manager.Stop();
 
 				string[] files = Directory.GetFiles(folder, "*.dat");

@@ -40,7 +40,7 @@ namespace qualelia.Tests.Server2
 			Assert.True(((IIoManagerXml)manager).SetNewIOConfiguration(ref xml, null));
 		}
 
-		// level 0 records signal 1:0 into a new folder; it starts and stops only by a trigger; no QDR level
+		// level 0 records signal 1:0 into a new folder, named base + index; it starts and stops only by a trigger; no QDR level
 		private string ConfigureLevel(IPdaServerManager4 manager, Action<ArchiverConfiguration, ArchiverLevelConfiguration> adjust)
 		{
 			IArchiver archiver = (IArchiver)manager;
@@ -57,7 +57,8 @@ namespace qualelia.Tests.Server2
 			level.FileConfig.BaseDirectory = folder;
 			level.FileConfig.BackupDirectory = folder;
 			level.FileConfig.AutoCleanup = false;
-			level.FileConfig.AddTechno = false;
+			level.FileConfig.FileNaming = FileNamingEnum.Default;
+			level.FileConfig.SubDirOrg = SubdirectoryOrganization.None;
 			config.QdrLevel = null;
 			adjust(config, level);
 			Assert.True(archiver.SetNewArchiverConfiguration(ref config, null));
@@ -71,20 +72,26 @@ namespace qualelia.Tests.Server2
 			try
 			{
 				SetInput(manager, server);
-				// 1:1 rising above 0.5 starts the file, falling below 0.5 stops it
+				// 1:1 rising above 0.5 starts the file, falling below 0.5 stops it; staying above 0.5 starts none
 				string folder = ConfigureLevel(manager, (config, level) =>
 				{
 					level.StartTrigger.TriggerSignal = new SignalId(1, 1, false);
-					level.StartTrigger.Type = TriggerType.ValueGreater;
+					level.StartTrigger.Type = TriggerType.RisingEdge;
 					level.StartTrigger.Level = 0.5;
 					level.StopTrigger.TriggerSignal = new SignalId(1, 1, false);
-					level.StopTrigger.Type = TriggerType.ValueLess;
+					level.StopTrigger.Type = TriggerType.FallingEdge;
 					level.StopTrigger.Level = 0.5;
 				});
+				File.WriteAllText(server.BoardFile, "1:0 = 2.5\n1:1 = 1.0\n");
 				Assert.True(manager.Start(null));
 				Thread.Sleep(500);
+				IArchiver archiver = (IArchiver)manager;
+				Assert.Equal(ArchiverFileStatusEnum.WaitForTrigger, archiver.ArchiverStatus.Levels[0].Files[0].Status);
+				File.WriteAllText(server.BoardFile, "1:0 = 2.5\n1:1 = 0\n");
+				Thread.Sleep(300);
 				File.WriteAllText(server.BoardFile, "1:0 = 2.5\n1:1 = 1.0\n");
 				Thread.Sleep(1000);
+				Assert.Equal(ArchiverFileStatusEnum.Recording, archiver.ArchiverStatus.Levels[0].Files[0].Status);
 				File.WriteAllText(server.BoardFile, "1:0 = 2.5\n1:1 = 0\n");
 				Thread.Sleep(500);
 				manager.Stop();
@@ -118,7 +125,7 @@ namespace qualelia.Tests.Server2
 				string folder = ConfigureLevel(manager, (config, level) =>
 				{
 					level.FileConfig.AutoCleanup = true;
-					level.FileConfig.CleanupMode = CleanupModeEnum.SizeBased;
+					level.FileConfig.CleanupMode = CleanupModeEnum.MaxNrFiles;
 					level.FileConfig.MaxFiles = 1;
 				});
 				IArchiver archiver = (IArchiver)manager;
@@ -139,6 +146,92 @@ namespace qualelia.Tests.Server2
 				string[] files = Directory.GetFiles(folder, "*.dat");
 				Assert.Single(files);
 				Assert.NotEqual(first, files[0]);
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		[Fact]
+		public void QuotaCleanupKeepsTheNewestFilesUnderTheQuota()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				SetInput(manager, server);
+				string folder = ConfigureLevel(manager, (config, level) =>
+				{
+					level.FileConfig.AutoCleanup = true;
+					level.FileConfig.CleanupMode = CleanupModeEnum.Quota;
+					level.FileConfig.Quota = 1;
+				});
+				// two older files of 600 KB: with the new file they pass the quota of 1 MB
+				string[] older = { Path.Combine(folder, "a.dat"), Path.Combine(folder, "b.dat") };
+				for (int i = 0; i < older.Length; i++)
+				{
+					File.WriteAllBytes(older[i], new byte[600 * 1024]);
+					File.SetLastWriteTime(older[i], DateTime.Now.AddHours(i - 2));
+				}
+				IArchiver archiver = (IArchiver)manager;
+				Assert.True(manager.Start(null));
+				archiver.ManualTrigger(0, true);
+				Thread.Sleep(300);
+				archiver.ManualTrigger(0, false);
+				manager.Stop();
+				Assert.False(File.Exists(older[0]));
+				Assert.True(File.Exists(older[1]));
+				Assert.Equal(2, Directory.GetFiles(folder, "*.dat").Length);
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		[Fact]
+		public void DayLevelWritesADatedFileIntoADatedFolder()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				SetInput(manager, server);
+				// a date-only name in a folder per day (yyMMdd)
+				string folder = ConfigureLevel(manager, (config, level) =>
+				{
+					level.FileConfig.SubDirOrg = SubdirectoryOrganization.Day;
+					level.FileConfig.FileNaming = FileNamingEnum.Date;
+				});
+				IArchiver archiver = (IArchiver)manager;
+				Assert.True(manager.Start(null));
+				archiver.ManualTrigger(0, true);
+				Thread.Sleep(300);
+				archiver.ManualTrigger(0, false);
+				manager.Stop();
+				string file = Assert.Single(Directory.GetFiles(Path.Combine(folder, DateTime.Now.ToString("yyMMdd")), "*.dat"));
+				Assert.Contains(DateTime.Now.ToString("yyyy-MM-dd_"), Path.GetFileName(file));
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		[Fact]
+		public void LevelInsideAnotherLevelsFolderIsRefused()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				SetInput(manager, server);
+				string folder = ConfigureLevel(manager, (config, level) => { });
+				IArchiver archiver = (IArchiver)manager;
+				ArchiverConfiguration changed = archiver.ArchiverConfig;
+				ArchiverLevelConfiguration inner = changed.AddLevel(null);
+				inner.FileConfig.BaseDirectory = inner.FileConfig.BackupDirectory = Path.Combine(folder, "inner");
+				Validation refused = new Validation();
+				Assert.False(archiver.SetNewArchiverConfiguration(ref changed, refused));
+				Assert.Contains(refused.Messages, m => m.message.StartsWith("Archiver level sub dir"));
 			}
 			finally
 			{
@@ -277,10 +370,17 @@ namespace qualelia.Tests.Server2
 					level.FileConfig.TechnoFileName = "Coil.Id";
 					level.FileConfig.TechnoFileNameAtStart = true;
 				});
+				TechnostringHandler handler = new TechnostringHandler();
+				((IIoManager)manager).Advise(handler, IoManagerEventFlag.TechnostringReceived);
 				Assert.True(manager.Start(null));
-				// the status of a configured technostring goes by its place in the configuration
+				// the status and the event of a configured technostring go by its place in the configuration
 				CTechnostringStatus status = SendTechnostrings(manager, itf.PortNr, 0, "COIL4711 LINE2\r", 1);
 				Assert.Equal("COIL4711 LINE2", status.CurrentString);
+				for (int i = 0; i < 30 && handler.Last == null; i++)
+				{
+					Thread.Sleep(100);
+				}
+				Assert.Equal("0:COIL4711 LINE2", handler.Last);
 				((IArchiver)manager).ManualTrigger(0, true);
 				Thread.Sleep(300);
 				((IArchiver)manager).ManualTrigger(0, false);
@@ -348,6 +448,25 @@ namespace qualelia.Tests.Server2
 		public void OnNewDiagnoseInfo(string serverName, int requestId, object[] info)
 		{
 			Last = info;
+		}
+
+		public override object InitializeLifetimeService()
+		{
+			return null;
+		}
+	}
+
+	public class TechnostringHandler : MarshalByRefObject, IIoManagerEventHandler
+	{
+		public string Last;
+
+		public void OnIoConfigChanged(string serverName, string initiator, CIoConfig newConfig)
+		{
+		}
+
+		public void OnTechnostringReceived(string serverName, int id, string technostring)
+		{
+			Last = id + ":" + technostring;
 		}
 
 		public override object InitializeLifetimeService()

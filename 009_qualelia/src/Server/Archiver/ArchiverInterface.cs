@@ -28,10 +28,10 @@ namespace qualelia.Server.Archiver
     BelowLevel,
 
     // names used by the server (008)
-    Increasing = RisingEdge,
-    Decreasing = FallingEdge,
-    ValueGreater = AboveLevel,
-    ValueLess = BelowLevel
+    Increasing = AboveLevel,
+    Decreasing = BelowLevel,
+    ValueGreater = RisingEdge,
+    ValueLess = FallingEdge
   }
 
   /// <summary>
@@ -76,8 +76,8 @@ namespace qualelia.Server.Archiver
     None = 0x0,
 
     // names used by the server (008)
-    DateTime = 0x20,
-    DateDateTime = 0x40
+    DateTime = Date,
+    DateDateTime = Date
   }
 
   [Serializable]

@@ -65,9 +65,9 @@ namespace qualelia.Server.Archiver
 		}
 	}
 
-	/// <summary>Status of one measurement line of the QDR level.</summary>
+	/// <summary>Status of one measurement line of the QDR level (it records as an archive level does).</summary>
 	[Serializable]
-	public class ArchiverMLStatus
+	public class ArchiverMLStatus : ArchiverLevelStatus
 	{
 	}
 }
