@@ -116,19 +116,21 @@ namespace qualelia.Client
             }
         }
 
-        /// <summary>Reads the samples within the range; the range shrinks to what is there.</summary>
+        /// <summary>Reads the samples within the range; the range shrinks to what is there. No sample there: no iterator.</summary>
         public IChannelDataIterator Read(ref TimeRange requestedRange)
         {
             lock (sync)
             {
                 int first = LowerBound(requestedRange.Begin);
                 int last = LowerBound(requestedRange.End);
+                if (last <= first)
+                {
+                    requestedRange.End = requestedRange.Begin;
+                    return null;
+                }
                 long[] t = times.GetRange(first, last - first).ToArray();
                 float[] v = values.GetRange(first, last - first).ToArray();
-                if (t.Length > 0)
-                    requestedRange.Intersect(new TimeRange(t[0], t[t.Length - 1] + 1));
-                else
-                    requestedRange.End = requestedRange.Begin;
+                requestedRange.Intersect(new TimeRange(t[0], t[t.Length - 1] + 1));
                 return new ChannelIterator(t, v, timebase);
             }
         }
@@ -185,7 +187,8 @@ namespace qualelia.Client
         }
 
         public int Timebase { get; private set; }
-        public long CurrentX { get { return times[pos]; } }
+        /// <summary>The sample's time; past the last sample, the time the next one is due.</summary>
+        public long CurrentX { get { return pos < times.Length ? times[pos] : times[times.Length - 1] + Timebase; } }
         public float CurrentValue { get { return values[pos]; } }
         public bool CurrentBool { get { return values[pos] != 0f; } }
 

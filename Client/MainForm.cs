@@ -87,6 +87,10 @@ namespace qualelia.Client
             if (view == null || (view is IView2 v2 && !v2.CanClose))
                 return;
             TabPage page = tabs.TabPages.Cast<TabPage>().First(p => p.Tag == view);
+            // Mono's TabControl throws when the page it removes holds the focus (it enters the tabs with that page
+            // still selected): the focus goes to the tabs first
+            if (page.ContainsFocus)
+                tabs.Focus();
             tabs.TabPages.Remove(page);
             Views.Remove(view);
             view.Dispose();

@@ -367,7 +367,7 @@ public partial class PdaServer
 		}
 		if (result)
 		{
-			RaiseIoManagerEvent(IoManagerEventFlag.IoConfigChanged, new object[] { machineName, initiator, boards.ToIoConfig() });
+			RaiseIoManagerEvent(IoManagerEventFlag.IoConfigChanged, new object[] { machineName, initiator, boards.ConvertToIoConfig(true, (int)TimeBounds.CycleTime) });
 		}
 		if (wasRunning || AutoStart)
 		{

@@ -232,7 +232,8 @@ public partial class PdaServer2
 
 	#region IIoManager
 
-	public virtual CIoConfig IoConfiguration => Server.Boards.ToIoConfig();
+	/// <summary>The configuration the clients get: their samples come every acquisition cycle.</summary>
+	public virtual CIoConfig IoConfiguration => Server.Boards.ConvertToIoConfig(true, (int)TimeBounds.CycleTime);
 
 	public virtual IAcqIoConfig GetAcqIoConfig()
 	{

@@ -125,7 +125,7 @@ namespace qualelia.View.velveNor
             {
                 TimeRange range = new TimeRange(prevTime + 1, timeRef);
                 IChannelDataIterator it = info.Data.Read(ref range);
-                for (; !it.IsEob(); it.Next())
+                for (; it != null && !it.IsEob(); it.Next())
                 {
                     double value = it.CurrentValue;
                     bool up = prevValue < settings.Level && value >= settings.Level;

@@ -24,23 +24,41 @@ namespace qualelia.Tests.Client
             this.server = server;
         }
 
+        // a configuration of one panel input module, its first input fed 3.5, started: the ids of its first two analog signals
+        static string[] Start(ServerProcess server, IPdaServerManager4 manager)
+        {
+            IIoManagerXml io = (IIoManagerXml)manager;
+            global::IoConfig config = new global::IoConfig();
+            config.AddModule(config.CreateModule(global::DeviceType.QPanelInput));
+            string xml = config.ToXmlString();
+            Assert.True(io.SetNewIOConfiguration(ref xml, new Validation()));
+            global::ModuleBase applied = global::IoConfig.FromXmlString(io.GetIoConfigXml()).Modules[0];
+            string id = applied.Links[0].Analog[0].Id.ToString();
+            File.WriteAllText(server.BoardFile, id + " = 3.5\n");
+            Assert.True(manager.Start(new Validation()));
+            return new[] { id, applied.Links[0].Analog[1].Id.ToString() };
+        }
+
+        static PluginManager Plugins(ViewHost host)
+        {
+            return new PluginManager(Path.GetDirectoryName(new Uri(typeof(IView).Assembly.CodeBase).LocalPath), host);
+        }
+
+        static object Get(object o, string name)
+        {
+            const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+            FieldInfo f = o.GetType().GetField(name, all);
+            return f != null ? f.GetValue(o) : o.GetType().GetProperty(name, all).GetValue(o);
+        }
+
         [Fact]
         public void ViewShowsTheLiveValueOfAServerSignal()
         {
             IPdaServerManager4 manager = server.Connect("admin", "");
             try
             {
-                IIoManagerXml io = (IIoManagerXml)manager;
-                global::IoConfig config = new global::IoConfig();
-                global::ModuleBase input = config.CreateModule(global::DeviceType.QPanelInput);
-                config.AddModule(input);
-                string xml = config.ToXmlString();
-                Assert.True(io.SetNewIOConfiguration(ref xml, new Validation()));
-                global::ModuleBase applied = global::IoConfig.FromXmlString(io.GetIoConfigXml()).Modules[0];
-                string id = applied.Links[0].Analog[0].Id.ToString();
-                string output = applied.Links[0].Analog[1].Id.ToString();
-                File.WriteAllText(server.BoardFile, id + " = 3.5\n");
-                Assert.True(manager.Start(new Validation()));
+                string[] ids = Start(server, manager);
+                string id = ids[0], output = ids[1];
 
                 using (ServerConnection connection = new ServerConnection())
                 {
@@ -49,10 +67,9 @@ namespace qualelia.Tests.Client
                     Assert.False(connection.IsLicensed(40));
 
                     ViewHost host = new ViewHost(connection);
-                    string bin = Path.GetDirectoryName(new Uri(typeof(IView).Assembly.CodeBase).LocalPath);
-                    PluginManager plugins = new PluginManager(bin, host);
-                    using (MainForm form = new MainForm(host, plugins))
+                    using (MainForm form = new MainForm(host, Plugins(host)))
                     {
+                        form.Show();
                         IView meter = form.AddView("DigiMeter");
                         meter.AddChannel(id);
                         double shown = double.NaN;
@@ -71,15 +88,65 @@ namespace qualelia.Tests.Client
                             Thread.Sleep(100);
                         Assert.Equal(7.25f, written.Data.GetValue(long.MaxValue - 1));
 
-                        // the open views are kept in a layout
+                        // the open views are kept in a layout, loaded over the open view that has the focus
                         string layout = Path.GetTempFileName();
                         form.SaveLayout(layout);
+                        meter.MainControl.Focus();
+                        System.Windows.Forms.Application.DoEvents();
+                        Assert.True(meter.MainControl.ContainsFocus);
                         form.LoadLayout(layout);
                         File.Delete(layout);
                         Assert.Single(form.Views);
                         System.Collections.Generic.List<string> channels = new System.Collections.Generic.List<string>();
                         form.Views[0].GetChannels(channels);
                         Assert.Contains(id, channels);
+                    }
+                }
+                manager.Stop();
+            }
+            finally
+            {
+                manager.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void ScopeAndFftDrawTheLiveValues()
+        {
+            IPdaServerManager4 manager = server.Connect("admin", "");
+            try
+            {
+                string id = Start(server, manager)[0];
+                using (ServerConnection connection = new ServerConnection())
+                {
+                    connection.Connect("tcp://127.0.0.1:" + server.Port + "/PdaServer", "admin", "");
+                    ViewHost host = new ViewHost(connection);
+                    using (MainForm form = new MainForm(host, Plugins(host)))
+                    {
+                        form.Show();
+                        IView scope = form.AddView("ScopeView");
+                        scope.AddChannel(id);
+                        IView fft = form.AddView("FFTView");
+                        fft.AddChannel(id);
+                        global::qualelia.View.FFT.ObserverData result = null;
+                        ((global::qualelia.View.FFT.IObservedFFT)fft).NewResult += d => result = d;
+                        object curve = ((System.Collections.IList)Get(Get(Get(scope, "manager"), "AxisCurveManager"), "Curves"))[0];
+                        for (int i = 0; i < 300 && (result == null || !(bool)Get(curve, "IsDrawable")); i++)
+                        {
+                            if (i % 5 == 0)   // a square wave of 2 Hz between 3.5 and 0.5
+                                File.WriteAllText(server.BoardFile, id + (i % 10 == 0 ? " = 0.5\n" : " = 3.5\n"));
+                            Thread.Sleep(50);
+                            System.Windows.Forms.Application.DoEvents();
+                            form.AdvanceTime();
+                        }
+                        object drawn = Get(curve, "DrawBuffer");
+                        Assert.Equal(3.5f, (float)Get(drawn, "Max"), 3);
+                        Assert.Equal(0.5f, (float)Get(drawn, "Min"), 3);
+                        Assert.NotNull(result);
+                        int peak = 1;
+                        for (int k = 2; k < result.binValues.Length; k++)
+                            if (result.binValues[k] > result.binValues[peak]) peak = k;
+                        Assert.InRange(peak * result.delta, 1.5, 2.5);
                     }
                 }
                 manager.Stop();

@@ -543,14 +543,18 @@ public partial class IoConfig
     }
 
     // Conversion for the server ----------------------------------------------
-    /// <summary>the configuration as 009's CIoConfig: enabled modules with their active signals</summary>
-    public CIoConfig ConvertToIoConfig(bool onlyActive)
+    /// <summary>
+    /// the configuration as 009's CIoConfig: enabled modules with their active signals, camera channels as
+    /// CCameraSignal; dataTimebase, when given, is the timebase of the samples the signals are delivered at
+    /// </summary>
+    public CIoConfig ConvertToIoConfig(bool onlyActive, int dataTimebase = 0)
     {
         List<CModule> cmods = new List<CModule>();
         foreach (ModuleBase m in modules)
         {
             if (!m.Enabled)
                 continue;
+            int tb = dataTimebase > 0 ? dataTimebase : m.Timebase;
             List<CSignal> analog = new List<CSignal>();
             List<CSignal> digital = new List<CSignal>();
             foreach (SignalLink ml in m.Links)
@@ -558,12 +562,15 @@ public partial class IoConfig
                 if (ml == null)
                     continue;
                 foreach (ScaledSignal s in ml.Analog)
-                    if (s != null && (!onlyActive || s.Active))
-                        analog.Add(new CScaledSignal(s.Id, s.Name, s.Unit, false, m.Timebase, s.Valid, s.TempDisabled,
+                    if (s is CameraChannel c && (!onlyActive || s.Active))
+                        analog.Add(new CCameraSignal(s.Id, s.Name, s.Unit, false, tb, s.Valid, s.TempDisabled,
+                            s.Comment1, s.Comment2, c.Camera, c.VideoServer));
+                    else if (s != null && (!onlyActive || s.Active))
+                        analog.Add(new CScaledSignal(s.Id, s.Name, s.Unit, false, tb, s.Valid, s.TempDisabled,
                             s.Comment1, s.Comment2, s.X2 * s.ScaleGain + s.ScaleOffset, s.X1 * s.ScaleGain + s.ScaleOffset));
                 foreach (SignalBase s in ml.Digital)
                     if (s != null && (!onlyActive || s.Active))
-                        digital.Add(new CSignal(s.Id, s.Name, s.Unit, true, m.Timebase, s.Valid, s.TempDisabled,
+                        digital.Add(new CSignal(s.Id, s.Name, s.Unit, true, tb, s.Valid, s.TempDisabled,
                             s.Comment1, s.Comment2));
             }
             cmods.Add(new CModule(m.Name, m.ModuleNr, 0, (int)m.Type, analog.ToArray(), digital.ToArray()));
@@ -574,7 +581,7 @@ public partial class IoConfig
         {
             List<CSignal> sigs = new List<CSignal>();
             foreach (SignalBase s in g.Signals)
-                sigs.Add(new CSignal(s.Id, s.Name, s.Unit, s.Digital, s.ModuleLink.module.Timebase, s.Valid,
+                sigs.Add(new CSignal(s.Id, s.Name, s.Unit, s.Digital, dataTimebase > 0 ? dataTimebase : s.ModuleLink.module.Timebase, s.Valid,
                     s.TempDisabled, s.Comment1, s.Comment2));
             cgroups.Add(new CGroup(g.Name, g.IsVector, sigs.ToArray()));
         }
