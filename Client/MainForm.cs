@@ -38,7 +38,7 @@ namespace qualelia.Client
             ToolStripMenuItem file = new ToolStripMenuItem("&File");
             file.DropDownItems.Add("&Load layout...", null, (s, e) => { using (OpenFileDialog d = new OpenFileDialog { Filter = "Layout|*.xml" }) if (d.ShowDialog(this) == DialogResult.OK) LoadLayout(d.FileName); });
             file.DropDownItems.Add("&Save layout...", null, (s, e) => { using (SaveFileDialog d = new SaveFileDialog { Filter = "Layout|*.xml" }) if (d.ShowDialog(this) == DialogResult.OK) SaveLayout(d.FileName); });
-            file.DropDownItems.Add("&Print view...", null, (s, e) => { if (ActiveView is IPrintable p) host.Print(p, ActiveView.ViewName, true); });
+            file.DropDownItems.Add("&Print view...", null, (s, e) => { if (ActivePrintable != null) host.Print(ActivePrintable, ActiveView.ViewName, true); });
             file.DropDownItems.Add("E&xit", null, (s, e) => Close());
             ToolStripMenuItem views = new ToolStripMenuItem("&View");
             foreach (IViewPlugin plugin in plugins.Plugins)
@@ -61,6 +61,9 @@ namespace qualelia.Client
         }
 
         public IView ActiveView { get { return tabs.SelectedTab == null ? null : tabs.SelectedTab.Tag as IView; } }
+
+        /// <summary>What File > Print view prints: the active view, else its main control, as 016's PlrSurface prints its objects.</summary>
+        public IPrintable ActivePrintable { get { return ActiveView as IPrintable ?? ActiveView?.MainControl as IPrintable; } }
 
         public IView AddView(string viewType)
         {

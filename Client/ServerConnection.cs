@@ -58,7 +58,14 @@ namespace qualelia.Client
             manager = server.Connect(this, ref clientName, false, 4, user, password);
             LicenseInfo = manager.GetLicenseInfo();
             IIoManager io = manager.GetIoManager();
-            CIoConfig config = io.IoConfiguration;
+            ReadChannels(io.IoConfiguration);
+            ioData = io.CreateIoDataProvider(TimeSpan.FromMilliseconds(100));
+            ioData.Advise(this);
+        }
+
+        /// <summary>Makes a channel of each signal of the configuration's modules.</summary>
+        public void ReadChannels(CIoConfig config)
+        {
             foreach (CModule module in config.Modules ?? new CModule[0])
             {
                 List<CSignal[]> lists = new List<CSignal[]> { module.Analog, module.Digital };
@@ -71,8 +78,6 @@ namespace qualelia.Client
                         channels[channel.IdString] = channel;
                     }
             }
-            ioData = io.CreateIoDataProvider(TimeSpan.FromMilliseconds(100));
-            ioData.Advise(this);
         }
 
         public ClientChannel Find(string id)

@@ -100,6 +100,18 @@ namespace qualelia.Tests.Client
                         System.Collections.Generic.List<string> channels = new System.Collections.Generic.List<string>();
                         form.Views[0].GetChannels(channels);
                         Assert.Contains(id, channels);
+
+                        // File > Print view prints a panel through its surface
+                        form.AddView("PLR view");
+                        using (System.Drawing.Bitmap page = new System.Drawing.Bitmap(200, 100))
+                        {
+                            using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(page))
+                            {
+                                g.Clear(System.Drawing.Color.Magenta);
+                                form.ActivePrintable.Print(g, new System.Drawing.Rectangle(0, 0, 200, 100));
+                            }
+                            Assert.NotEqual(System.Drawing.Color.Magenta.ToArgb(), page.GetPixel(100, 50).ToArgb());
+                        }
                     }
                 }
                 manager.Stop();
@@ -108,6 +120,42 @@ namespace qualelia.Tests.Client
             {
                 manager.Disconnect();
             }
+        }
+
+        [Fact]
+        public void CameraChannelReachesTheCameraView()
+        {
+            // the capture-CAM module needs licence option 37, which the server switches off without a dongle:
+            // the configuration that holds it is converted as the server would with the licence
+            string root = Path.Combine(Path.GetTempPath(), "client-cam-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, "cam1"));
+            using (System.Drawing.Bitmap frame = new System.Drawing.Bitmap(8, 6))
+                frame.Save(Path.Combine(root, "cam1", "f0.png"), System.Drawing.Imaging.ImageFormat.Png);
+            global::IoConfig config = new global::IoConfig();
+            global::VideoServerConnection module = (global::VideoServerConnection)config.CreateModule(global::DeviceType.qualeliaCaptureCAM);
+            config.AddModule(module);
+            module.VideoServerAddress = root;
+            global::CameraChannel signal = (global::CameraChannel)module.Links[0].Analog[0];
+            signal.Camera = "cam1";
+            string id = signal.Id.ToString();
+
+            using (ServerConnection connection = new ServerConnection())
+            {
+                connection.ReadChannels(config.ConvertToIoConfig(true));
+                ViewHost host = new ViewHost(connection);
+                Assert.Equal(qualelia.Client.Data.ChannelType.Camera, host.GetChannelType(id));
+                using (IView view = Plugins(host).CreateView("CamView", host))
+                {
+                    view.MainControl.Size = new System.Drawing.Size(640, 480);
+                    view.AddChannel(id);
+                    global::qualelia.View.velveNor.CamControl cam = ((System.Collections.Generic.List<global::qualelia.View.velveNor.CamControl>)Get(view, "cams"))[0];
+                    Assert.Equal("cam1", cam.SourceName);
+                    cam.ExportToImage(root, "shown.jpg");   // the frame the tile shows
+                    using (System.Drawing.Image shown = System.Drawing.Image.FromFile(Path.Combine(root, "shown.jpg")))
+                        Assert.Equal(new System.Drawing.Size(8, 6), shown.Size);
+                }
+            }
+            Directory.Delete(root, true);
         }
 
         [Fact]
