@@ -55,4 +55,12 @@ public class ModuleList : List<ModuleBase> {
 
         return result;
     }
+
+    /// <summary>
+    /// is there a module of a type that needs a licence (one that a dongle without licences does not license)
+    /// </summary>
+    public bool HasLicensedModules() {
+        DongleInfo noLicence = new DongleInfo();
+        return Exists(m => !noLicence.IsDeviceLicensed(m.Type));
+    }
 }

@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 public class AddressbookUpdater
 {
 	[return: MarshalAs(UnmanagedType.U1)]
-	public static unsafe bool UpdateAddressbooks(IoRequest configSettings, [MarshalAs(UnmanagedType.U1)] bool shouldThrow)
+	public static unsafe bool UpdateAddressbooks(MmcSettings configSettings, [MarshalAs(UnmanagedType.U1)] bool shouldThrow)
 	{
 		AppLog.LogInfo("Checking if addressbooks are up to date");
 		bool isRemote = configSettings.AddressbookPath.StartsWith("\\\\");

@@ -2,8 +2,8 @@ using qualelia;
 
 internal partial class AnalyzerGroup
 {
-	private object syncRoot;
-	private System.Collections.ArrayList analyzers;
+	private object syncRoot = new object();
+	private System.Collections.ArrayList analyzers = new System.Collections.ArrayList();
 	private unsafe sbyte* buffer;
 
 	public void StartAnalyzers()

@@ -1,5 +1,6 @@
 using System;
 
+[Serializable]
 internal partial class ChannelBuffer : IComparable<ChannelBuffer>
 {
     public int Address;
@@ -7,6 +8,7 @@ internal partial class ChannelBuffer : IComparable<ChannelBuffer>
     public bool IsBusy;
     protected byte[] registers;
     protected byte[] coils;
+    [NonSerialized]
     protected object syncLock;
     protected int windowStart;
     protected int windowEnd;

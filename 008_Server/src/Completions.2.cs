@@ -596,6 +596,7 @@ public partial class BlockStore
 }
 
 /// <summary>The slaves of a serial Modbus line with their registers and coils.</summary>
+[Serializable]
 internal class ChannelData2
 {
 	public readonly ChannelBuffer[] Slaves;

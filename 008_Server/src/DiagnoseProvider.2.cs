@@ -77,6 +77,10 @@ public partial class DiagnoseProvider
 				System.Diagnostics.Process process = System.Diagnostics.Process.GetCurrentProcess();
 				double elapsed = (DateTime.Now - process.StartTime).TotalMilliseconds * Environment.ProcessorCount;
 				return elapsed > 0.0 ? (float)(process.TotalProcessorTime.TotalMilliseconds * 100.0 / elapsed) : 0f;
+			case DiagnoseRequestType.ModbusSerStatus:
+				return PdaServer.Instance.SequenceScheduler.GetChannelData(request.Id);
+			case DiagnoseRequestType.S7AnalyzerConn:
+				return PdaServer.Instance.AnalyzerGroup.GetCycleStatistics();
 			default:
 				return ReadMemory(request.Id, request.Offset, request.Size);
 		}
@@ -115,9 +119,68 @@ public partial class DiagnoseProvider
 		return result is bool ? (bool)result : result != null;
 	}
 
-	/// <summary>Runs a diagnosis command on the driver; the result depends on the command.</summary>
+	/// <summary>
+	/// Runs a diagnosis command: the server's manager that handles it, else the driver; the result depends on
+	/// the command.
+	/// </summary>
 	public virtual object DoCommandEx(DiagCommandType command, object commandArgs)
 	{
+		PdaServer server = PdaServer.Instance;
+		switch (command)
+		{
+			case DiagCommandType.GetPluginFunctions:
+				return server.ConfigStore.GetPluginFunctions();
+			case DiagCommandType.XPactLoadProject:
+				return server.ProjectLoader.QueueProjectLoad(commandArgs as XPactLoadProjectArgs);
+			case DiagCommandType.XPactReadConfig:
+				return server.ProjectLoader.DownloadProjectIni(commandArgs as DaqServerConfig);
+			case DiagCommandType.XPactWriteConfig:
+				return server.ProjectLoader.ConfigureDaqServer(commandArgs as ServerSettingsFile);
+			case DiagCommandType.CaptureSearchServers:
+				return server.CaptureManager.LocateServers();
+			case DiagCommandType.CaptureConnectServer:
+				CaptureServerProxy proxy = server.CaptureManager.ConnectToServer((string)commandArgs);
+				if (proxy != null)
+				{
+					o[commandArgs] = proxy;
+				}
+				return proxy != null;
+			case DiagCommandType.CaptureIsConnected:
+				CaptureServerProxy connected = o[commandArgs] as CaptureServerProxy;
+				return connected != null && connected.IsConnected();
+			case DiagCommandType.ReloadAddressbooks:
+				return ConfigBase.Current.ReloadAddressbooks(true) | S7ConfigurationManager.Current.Load(true);
+			case DiagCommandType.DeleteAddressbooks:
+				ConfigBase.Current.DeleteAddressbooks();
+				S7ConfigurationManager.Current.DeleteAddressbooks();
+				return true;
+			case DiagCommandType.RestartMmcRequest:
+			case DiagCommandType.CreateAdbMmcRequest:
+				return server.SubmitIoRequest(commandArgs);
+			case DiagCommandType.LoadEthercatAddressbook:
+				SymbolManager.Current.LoadAll();
+				return true;
+			case DiagCommandType.GetOpenPcsSessions:
+				return server.PadtOnline.ListSessions();
+			case DiagCommandType.CreateOpenPcsAdb:
+				return server.PadtOnline.CreateAddressBook((string)commandArgs, true);
+			case DiagCommandType.CreateCFCAddressbook:
+				return server.PrimaryReportManager.QueueAddressbook(commandArgs as CFCCreateAddressbookArgs);
+			case DiagCommandType.FM458TestConnection:
+				return server.DeviceTestDispatcher.QueueFm458Test(commandArgs as S7AnaArgs);
+			case DiagCommandType.FM458ScanBus:
+				return server.DeviceTestDispatcher.QueueS7Test(commandArgs as S7AnaArgs);
+			case DiagCommandType.FM458CreateAdb:
+				return server.DeviceTestDispatcher.QueueAddressbookCreation(commandArgs as CFCCreateAddressbookArgs);
+			case DiagCommandType.DpmsS7TestConnection:
+				return server.DpmsS7TestDispatcher.QueueDpmsS7Test(commandArgs as S7AnaArgs);
+			case DiagCommandType.DpmsS7ScanBus:
+				return server.DpmsS7TestDispatcher.QueueS7Check(commandArgs as S7AnaArgs);
+			case DiagCommandType.S7AnaTestConnection:
+				return server.AnalyzerGroup.QueueConnectionTest(commandArgs as S7AnaArgs);
+			case DiagCommandType.CP1616TraceDump:
+				return NetworkController.Instance.DumpToLog((int)commandArgs);
+		}
 		if (driver == null)
 		{
 			throw new ServerException(ResourceText.GetString("ErrorLoadDriver"), false);

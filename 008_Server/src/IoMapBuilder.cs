@@ -20,7 +20,7 @@ internal class IoMapBuilder
 	{
 		foreach (ModuleBase current in container.Modules)
 		{
-			if (!current.IsEnabled() || current.GetActiveLinkCount() == 0)
+			if (!current.IsEnabled() || current.GetNrOfSignals() == 0)
 			{
 				continue;
 			}
@@ -175,19 +175,19 @@ internal class IoMapBuilder
 			case 1:
 			{
 				qualelia.SignalId signalId3 = signal.Id;
-				channels.Add(new ByteBitView(signalId3, *(int*)((byte*)ptr + 10) - 1, signal.Timebase, signal.mask));
+				channels.Add(new ByteBitView(signalId3, *(int*)((byte*)ptr + 10) - 1, signal.FindLowestBitIndex(), signal.mask));
 				break;
 			}
 			case 2:
 			{
 				qualelia.SignalId signalId = signal.Id;
-				channels.Add(new ShortBitView(signalId, *(int*)((byte*)ptr + 10) - 2, signal.Timebase, signal.mask));
+				channels.Add(new ShortBitView(signalId, *(int*)((byte*)ptr + 10) - 2, signal.FindLowestBitIndex(), signal.mask));
 				break;
 			}
 			default:
 			{
 				qualelia.SignalId signalId2 = signal.Id;
-				channels.Add(new IntBitView(signalId2, *(int*)((byte*)ptr + 10) - ioSize, signal.Timebase, signal.mask));
+				channels.Add(new IntBitView(signalId2, *(int*)((byte*)ptr + 10) - ioSize, signal.FindLowestBitIndex(), signal.mask));
 				break;
 			}
 			}

@@ -28,6 +28,8 @@ public partial class PdaServer
 	{
 		DeviceDriver = new DeviceDriver();
 		ConfigStore = new PluginLoader();
+		ConfigStore.Licensed = deviceHandle.CreateSnapshot().LicensesValue[44] > 0;
+		ConfigStore.LoadPlugins();
 		signalStore = new SignalStore();
 		signalTable = new SignalTable();
 		archiver = new ArchiverService();
@@ -340,6 +342,9 @@ public partial class PdaServer
 		}
 		boards = newBoards;
 		boards.InitializeModules();
+		HardwareAddressRegistry.AssignAddresses(boards);
+		networkWatchdog.SetConfig(boards.WatchdogSettings);
+		OpcRegistration.Log.UpdateOpcItems(boards.ToIoConfig(), log, false);
 		if (technoManager != null)
 		{
 			technoManager.Configure(boards.TechnoConfig, log);

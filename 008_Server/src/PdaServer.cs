@@ -891,7 +891,7 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal bool SubmitIoRequest(object request)
 	{
-		IoRequest ioRequest = request as IoRequest;
+		MmcSettings ioRequest = request as MmcSettings;
 
 		if (!this.IsRunning() && ioRequest != null)
 		{
@@ -1190,7 +1190,7 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 	[return: MarshalAs(UnmanagedType.U1)]
 	private bool UsesOnlyFreeModules()
 	{
-		if (boards.Modules.Exists(m => m.IsEnabled() && !boards.Dongle.IsDeviceLicensed(m.GetModuleType())))
+		if (boards.Modules.HasLicensedModules())
 		{
 			return false;
 		}

@@ -108,6 +108,7 @@ internal partial class ProjectLoader
           str = string.Format("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=\"{0}\"", (object) source.HardwareDb);
           using (OleDbConnection oleDbConnection = new OleDbConnection(str))
           {
+            GC.SuppressFinalize((object) oleDbConnection); // where OleDb is missing (Mono), its finalizer would throw and end the server
             oleDbConnection.Open();
             OleDbCommand selectCommand = new OleDbCommand("SELECT block_num, mem_type, type FROM shm_comp WHERE block_num > 0", oleDbConnection);
             new OleDbDataAdapter(selectCommand).Fill(dataSet);

@@ -159,9 +159,16 @@ internal partial class DeviceTestDispatcher
 	private void CreateAddressbook(object state)
 	{
 		CFCCreateAddressbookArgs args = state as CFCCreateAddressbookArgs;
-		if (args != null)
+		if (args != null && args.Progress != null)
 		{
-			ThrowAglinkError(LPBHARDWARE.ErrNoConnection, "addressbook");
+			try
+			{
+				ThrowAglinkError(LPBHARDWARE.ErrNoConnection, "addressbook");
+			}
+			catch (Exception ex)
+			{
+				args.Progress.Completed(ex);
+			}
 		}
 	}
 }

@@ -96,21 +96,16 @@ public partial class ApplyContext
 		memory.Clear();
 	}
 
-	/// <summary>The driver keys (settings) of the IO configuration.</summary>
+	/// <summary>The driver keys (settings) of the IO configuration: a copy of the IO map's settings table.</summary>
 	public static Hashtable GetKeys()
 	{
-		return new Hashtable();
+		return IoMap.CloneSettings();
 	}
 
-	/// <summary>The interface options the licence switches (all off until a licence sets them).</summary>
+	/// <summary>The IO map's settings table, whose interface options the licence switches.</summary>
 	public static Hashtable GetLicenseOptions()
 	{
-		Hashtable options = new Hashtable();
-		foreach (string name in new string[] { "TCPIPModbus", "TCPIPVIP", "TCPIPSISTEAM_BUS", "TCPIPQualeliaLogic", "PCMCIA_F", "EthernetIP", "RawEther", "qualeliaCapture", "EGD", "qualeliaCaptureCAM", "GENUDP", "S7TCPIP", "GCOM", "ANX_DCSNET", "GENTCP", "TDCTCPIP" })
-		{
-			options[name] = new SettingEntry(name, 0);
-		}
-		return options;
+		return IoMap.GetSettings();
 	}
 
 	/// <summary>PCI information of a board (none on the stand-in).</summary>
@@ -259,24 +254,11 @@ public class DeviceProbe : DeviceSubsystem
 	}
 }
 
-/// <summary>Requests for the IO model run while the acquisition is stopped.</summary>
-public class IoRequest
-{
-	public object Settings;
-
-	/// <summary>Folder of the MMC addressbooks (local or \\server\share) and its account.</summary>
-	public string AddressbookPath = string.Empty;
-
-	public string AddressbookUserName = string.Empty;
-
-	public string AddressbookPassword = string.Empty;
-}
-
 internal partial class IoRequestHandler
 {
-	private readonly Queue<IoRequest> pending = new Queue<IoRequest>();
+	private readonly Queue<MmcSettings> pending = new Queue<MmcSettings>();
 
-	public void Submit(IoRequest request, bool immediate)
+	public void Submit(MmcSettings request, bool immediate)
 	{
 		lock (pending)
 		{
@@ -391,14 +373,6 @@ internal class SyncManager
 	public void Reload()
 	{
 	}
-}
-
-/// <summary>Addressbook settings sent by a client.</summary>
-internal class AddressbookArgs
-{
-	public int Id;
-
-	public object Settings;
 }
 
 internal class AddressbookSettings

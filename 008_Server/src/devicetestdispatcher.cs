@@ -5,7 +5,7 @@ using qualelia;
 
 internal partial class DeviceTestDispatcher
 {
-    private object testLock;
+    private object testLock = new object();
 
     public bool QueueFm458Test(S7AnaArgs args)
     {

@@ -5,7 +5,7 @@ using qualelia;
 
 internal partial class DpmsS7TestDispatcher
 {
-    private object testLock;
+    private object testLock = new object();
 
     public bool QueueDpmsS7Test(S7AnaArgs args)
     {

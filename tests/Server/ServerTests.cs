@@ -142,7 +142,7 @@ namespace qualelia.Tests.Server
 
 				// a module that needs a licence option does not start without a dongle
 				global::IoConfig config = new global::IoConfig();
-				config.AddModule(config.CreateModule(DeviceType.Padu8));
+				config.AddModule(config.CreateModule(DeviceType.Padu32));
 				string xml = config.ToXmlString();
 				((IIoManagerXml)manager).SetNewIOConfiguration(ref xml, new Validation());
 				Validation refused = new Validation();
@@ -236,6 +236,33 @@ namespace qualelia.Tests.Server
 				Assert.True(io.SetNewIOConfiguration(ref xml, validation));
 				global::IoConfig applied = global::IoConfig.FromXmlString(io.GetIoConfigXml());
 				Assert.True(applied.Modules.Find(m => m.GetModuleType() == DeviceType.QPanelInput).IsEnabled());
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		[Fact]
+		public void ConfigurationWithDriverKeysIsSavedAndOpenedAgain()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				// a generic TCP interface and a Modbus module read the IO map's driver keys when saved and loaded
+				global::IoConfig config = new global::IoConfig();
+				config.AddInterface(ConnectionType.GenTcp);
+				config.AddModule(config.CreateModule(DeviceType.Modbus_Gen));
+				string xml = config.ToXmlString();
+				IIoManagerXml io = (IIoManagerXml)manager;
+				Assert.True(io.SetNewIOConfiguration(ref xml, new Validation()));
+				((IPdaProjectManager)manager).SaveProject("driverkeys");
+				xml = ConfigWithInputModule(io);
+				Assert.True(io.SetNewIOConfiguration(ref xml, new Validation()));
+				((IPdaProjectManager)manager).OpenProject("driverkeys");
+				global::IoConfig opened = global::IoConfig.FromXmlString(io.GetIoConfigXml());
+				Assert.Contains(opened.Interfaces, i => i is GenTcpDevice);
+				Assert.Contains(opened.Modules, m => m.GetModuleType() == DeviceType.Modbus_Gen);
 			}
 			finally
 			{

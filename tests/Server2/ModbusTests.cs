@@ -58,15 +58,14 @@ namespace qualelia.Tests.Server2
 				slave.Coils.Add(3);
 				ModbusSlaveModule module;
 
-				// without a dongle the server runs the configuration with the Modbus module switched off: no poll reaches the slave
+				// without a dongle the server refuses to start a configuration with the Modbus module: no poll reaches the slave
 				IPdaServerManager4 manager = server.Connect("admin", "");
 				try
 				{
 					string xml = Build(slave.PortName, out module).ToXmlString();
 					((IIoManagerXml)manager).SetNewIOConfiguration(ref xml, new Validation());
-					Assert.True(manager.Start(new Validation()));
+					Assert.False(manager.Start(new Validation()));
 					Thread.Sleep(1000);
-					manager.Stop();
 				}
 				finally
 				{

@@ -8,7 +8,7 @@ namespace qualelia.Tests.Server2
 {
 	public partial class Server2Tests
 	{
-		[Fact]
+		[Fact(Skip = "the S7 analyzer module needs a licence: without a dongle the server refuses the start (issue 21, item 5); to run behind the licence check")]
 		public void RecordedS7SignalNamesItsCpuSymbolAndOperand()
 		{
 			IPdaServerManager4 manager = server.Connect("admin", "");

@@ -213,6 +213,55 @@ namespace qualelia.Tests.Server2
 			}
 		}
 
+		[Fact]
+		public void DiagnosisCommandsReachTheServersHandlers()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				IDiagnoseProvider3 diagnosis = (IDiagnoseProvider3)((IIoManager)manager).CreateDiagnoseProvider();
+				SortedList plugins = (SortedList)diagnosis.DoCommandEx(DiagCommandType.GetPluginFunctions, null);
+				Assert.True(plugins.ContainsKey("qualeliaPDAServer"));
+
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		private static string Here([System.Runtime.CompilerServices.CallerFilePath] string file = "")
+		{
+			return Path.GetDirectoryName(file);
+		}
+
+		public class XPactProgress : MarshalByRefObject, IXPactProgressReporter
+		{
+			public readonly System.Collections.Generic.List<string> Steps = new System.Collections.Generic.List<string>();
+			public readonly System.Collections.Generic.List<string> Errors = new System.Collections.Generic.List<string>();
+			public readonly ManualResetEvent Done = new ManualResetEvent(false);
+
+			public void ReportProgress(int percent, string msg)
+			{
+				Steps.Add(msg);
+			}
+
+			public void ReportError(string errorMsg)
+			{
+				Errors.Add(errorMsg);
+			}
+
+			public void Completed(object project, Exception error)
+			{
+				Done.Set();
+			}
+
+			public override object InitializeLifetimeService()
+			{
+				return null;
+			}
+		}
+
 		// a TCP technostring interface the server listens on (loopback port); a technostring ends with CR
 		private static CTechnostringInterfaceConfig TcpInterface()
 		{
