@@ -78,7 +78,8 @@ using qualelia.Logging;
 			IPBProjectDBInit db = projectDB;
 			if (db != null)
 			{
-				System.Runtime.InteropServices.Marshal.ReleaseComObject(db);
+				if (System.Runtime.InteropServices.Marshal.IsComObject(db)) // the stand-in of the COM library is no COM object
+					System.Runtime.InteropServices.Marshal.ReleaseComObject(db);
 				projectDB = null;
 			}
 		}

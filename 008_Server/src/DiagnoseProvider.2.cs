@@ -131,7 +131,13 @@ public partial class DiagnoseProvider
 			case DiagCommandType.GetPluginFunctions:
 				return server.ConfigStore.GetPluginFunctions();
 			case DiagCommandType.XPactLoadProject:
-				return server.ProjectLoader.QueueProjectLoad(commandArgs as XPactLoadProjectArgs);
+				XPactLoadProjectArgs load = commandArgs as XPactLoadProjectArgs;
+				if (load != null && load.Progress != null)
+				{
+					// a client's reporter that arrives in a field is a proxy that takes on its interface only by a cast (Mono)
+					load.Progress = (IXPactProgressReporter)(object)load.Progress;
+				}
+				return server.ProjectLoader.QueueProjectLoad(load);
 			case DiagCommandType.XPactReadConfig:
 				return server.ProjectLoader.DownloadProjectIni(commandArgs as DaqServerConfig);
 			case DiagCommandType.XPactWriteConfig:

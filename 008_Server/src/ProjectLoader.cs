@@ -106,9 +106,10 @@ internal partial class ProjectLoader
         try
         {
           str = string.Format("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=\"{0}\"", (object) source.HardwareDb);
+          if (Environment.OSVersion.Platform != PlatformID.Win32NT) // Mono has no OleDb: a connection it makes throws from its finalizer and ends the server
+            throw new PlatformNotSupportedException("Jet OLE DB");
           using (OleDbConnection oleDbConnection = new OleDbConnection(str))
           {
-            GC.SuppressFinalize((object) oleDbConnection); // where OleDb is missing (Mono), its finalizer would throw and end the server
             oleDbConnection.Open();
             OleDbCommand selectCommand = new OleDbCommand("SELECT block_num, mem_type, type FROM shm_comp WHERE block_num > 0", oleDbConnection);
             new OleDbDataAdapter(selectCommand).Fill(dataSet);

@@ -223,6 +223,24 @@ namespace qualelia.Tests.Server2
 				SortedList plugins = (SortedList)diagnosis.DoCommandEx(DiagCommandType.GetPluginFunctions, null);
 				Assert.True(plugins.ContainsKey("qualeliaPDAServer"));
 
+				// an engineering project in the project database stand-in's format; the hardware database needs Jet, which is not here
+				string db = Path.Combine(server.DataFolder, "xpact" + Guid.NewGuid().ToString("N"), "db");
+				Directory.CreateDirectory(db);
+				foreach (string file in Directory.GetFiles(Path.Combine(Here(), "..", "XPactAdb", "data", "proj1", "db")))
+				{
+					File.Copy(file, Path.Combine(db, Path.GetFileName(file)));
+				}
+				ProjectData project = new ProjectData();
+				project.ProjectDb = Path.Combine(db, "proj.mdb");
+				project.HardwareDb = Path.Combine(db, "hwdb.mdb");
+				File.WriteAllText(project.ProjectDb, "");
+				File.WriteAllText(project.HardwareDb, "");
+				XPactProgress progress = new XPactProgress();
+				Assert.True((bool)diagnosis.DoCommandEx(DiagCommandType.XPactLoadProject, new XPactLoadProjectArgs { Project = project, Progress = progress }));
+				Assert.True(progress.Done.WaitOne(20000));
+				// the project database was read; the loader's own error about the hardware database ends the load
+				Assert.True(progress.Steps.Count >= 2);
+				Assert.Contains(progress.Errors, e => e.Contains(project.HardwareDb));
 			}
 			finally
 			{
