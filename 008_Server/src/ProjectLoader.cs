@@ -106,6 +106,8 @@ internal partial class ProjectLoader
         try
         {
           str = string.Format("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=\"{0}\"", (object) source.HardwareDb);
+          if (Environment.OSVersion.Platform != PlatformID.Win32NT) // Mono has no OleDb: a connection it makes throws from its finalizer and ends the server
+            throw new PlatformNotSupportedException("Jet OLE DB");
           using (OleDbConnection oleDbConnection = new OleDbConnection(str))
           {
             oleDbConnection.Open();

@@ -306,6 +306,73 @@ namespace qualelia.Tests.Server2
 			}
 		}
 
+		[Fact]
+		public void DiagnosisCommandsReachTheServersHandlers()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				IDiagnoseProvider3 diagnosis = (IDiagnoseProvider3)((IIoManager)manager).CreateDiagnoseProvider();
+				SortedList plugins = (SortedList)diagnosis.DoCommandEx(DiagCommandType.GetPluginFunctions, null);
+				Assert.True(plugins.ContainsKey("qualeliaPDAServer"));
+
+				// an engineering project in the project database stand-in's format; the hardware database needs Jet, which is not here
+				string db = Path.Combine(server.DataFolder, "xpact" + Guid.NewGuid().ToString("N"), "db");
+				Directory.CreateDirectory(db);
+				foreach (string file in Directory.GetFiles(Path.Combine(Here(), "..", "XPactAdb", "data", "proj1", "db")))
+				{
+					File.Copy(file, Path.Combine(db, Path.GetFileName(file)));
+				}
+				ProjectData project = new ProjectData();
+				project.ProjectDb = Path.Combine(db, "proj.mdb");
+				project.HardwareDb = Path.Combine(db, "hwdb.mdb");
+				File.WriteAllText(project.ProjectDb, "");
+				File.WriteAllText(project.HardwareDb, "");
+				XPactProgress progress = new XPactProgress();
+				Assert.True((bool)diagnosis.DoCommandEx(DiagCommandType.XPactLoadProject, new XPactLoadProjectArgs { Project = project, Progress = progress }));
+				Assert.True(progress.Done.WaitOne(20000));
+				// the project database was read; the loader's own error about the hardware database ends the load
+				Assert.True(progress.Steps.Count >= 2);
+				Assert.Contains(progress.Errors, e => e.Contains(project.HardwareDb));
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		private static string Here([System.Runtime.CompilerServices.CallerFilePath] string file = "")
+		{
+			return Path.GetDirectoryName(file);
+		}
+
+		public class XPactProgress : MarshalByRefObject, IXPactProgressReporter
+		{
+			public readonly System.Collections.Generic.List<string> Steps = new System.Collections.Generic.List<string>();
+			public readonly System.Collections.Generic.List<string> Errors = new System.Collections.Generic.List<string>();
+			public readonly ManualResetEvent Done = new ManualResetEvent(false);
+
+			public void ReportProgress(int percent, string msg)
+			{
+				Steps.Add(msg);
+			}
+
+			public void ReportError(string errorMsg)
+			{
+				Errors.Add(errorMsg);
+			}
+
+			public void Completed(object project, Exception error)
+			{
+				Done.Set();
+			}
+
+			public override object InitializeLifetimeService()
+			{
+				return null;
+			}
+		}
+
 		// a TCP technostring interface the server listens on (loopback port); a technostring ends with CR
 		private static CTechnostringInterfaceConfig TcpInterface()
 		{
