@@ -85,7 +85,7 @@ internal class IoMapBuilder
 	{
 		object obj = pro.AnalogSignals(LinkDirection.Primary, true);
 		LinkAnalogPoint[] array = obj as LinkAnalogPoint[];
-		if (array != null)
+		if (array != null && !(obj is TriggerSignal[]))
 		{
 			for (int i = 0; i < array.Length; i++)
 			{
