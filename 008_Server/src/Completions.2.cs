@@ -336,7 +336,7 @@ internal class SeriesBuilder
 /// <summary>The server's own expression plug-in (the functions it adds to expressions).</summary>
 internal class PdaServerPlugin : IPlugin
 {
-	public string Name => "qualeliaPDAServer";
+	public string Name => "~qualeliaPDAServer~";
 
 	public PluginFunctionInfo[] GetFunctions()
 	{

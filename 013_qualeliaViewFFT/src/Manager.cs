@@ -964,6 +964,7 @@ namespace qualelia.View.FFT
                 {
                     switch (parser.GetChannelType(id))
                     {
+                        case qualelia.Client.Data.ChannelType.Analog:
                         case qualelia.Client.Data.ChannelType.Rvalue:
                         case qualelia.Client.Data.ChannelType.Rvector:
                             dragStrings.Add(id);
@@ -978,6 +979,7 @@ namespace qualelia.View.FFT
                 {
                     switch (parser.GetChannelType(covs))
                     {
+                        case qualelia.Client.Data.ChannelType.Analog:
                         case qualelia.Client.Data.ChannelType.Rvalue:
                         case qualelia.Client.Data.ChannelType.Rvector:
                             dragStrings.Add(covs);

@@ -175,7 +175,10 @@ namespace qualelia.Tests.Client
                         IView scope = form.AddView("ScopeView");
                         scope.AddChannel(id);
                         IView fft = form.AddView("FFTView");
-                        fft.AddChannel(id);
+                        // dropped from the channel tree as the tree sends it
+                        System.Windows.Forms.DragEventArgs drop = new System.Windows.Forms.DragEventArgs(new System.Windows.Forms.DataObject(new global::qualelia.Client.View.ChannelDragObject(new[] { id })), 0, 5, 5, System.Windows.Forms.DragDropEffects.Copy, System.Windows.Forms.DragDropEffects.Copy);
+                        foreach (string handler in new[] { "OnDragEnter", "OnDragDrop" })
+                            fft.GetType().GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(fft, new object[] { drop });
                         global::qualelia.View.FFT.ObserverData result = null;
                         ((global::qualelia.View.FFT.IObservedFFT)fft).NewResult += d => result = d;
                         object curve = ((System.Collections.IList)Get(Get(Get(scope, "manager"), "AxisCurveManager"), "Curves"))[0];

@@ -314,7 +314,7 @@ namespace qualelia.Tests.Server2
 			{
 				IDiagnoseProvider3 diagnosis = (IDiagnoseProvider3)((IIoManager)manager).CreateDiagnoseProvider();
 				SortedList plugins = (SortedList)diagnosis.DoCommandEx(DiagCommandType.GetPluginFunctions, null);
-				Assert.True(plugins.ContainsKey("qualeliaPDAServer"));
+				Assert.True(plugins.ContainsKey("~qualeliaPDAServer~"));
 
 				// an engineering project in the project database stand-in's format; the hardware database needs Jet, which is not here
 				string db = Path.Combine(server.DataFolder, "xpact" + Guid.NewGuid().ToString("N"), "db");
