@@ -8,7 +8,7 @@ namespace AxZenriTec
     using ZenriTec;
 
     [AxHost.Clsid("{ab8451b4-7da3-44fa-9683-e08b02fc481c}")]
-    [DefaultEvent("NewImage")]
+    [DefaultEvent("NewImage32")]
     [DesignTimeVisible(true)]
     [ToolboxItem(true)]
     public class AxC21TrackerDisplayVb6 : AxHost
