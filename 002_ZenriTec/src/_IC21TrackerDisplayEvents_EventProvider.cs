@@ -1245,10 +1245,29 @@ namespace ZenriTec {
         }
         
         /// <summary>
-        /// Only suppresses finalization. It does not unadvise helpers, release m_ConnectionPoint or
-        /// clear the list, so subscriptions end only through the remove_ methods.
+        /// Unadvises every remaining helper, releases m_ConnectionPoint and clears the list, then
+        /// suppresses finalization. A later add_ would run Init again.
         /// </summary>
         public void Dispose() {
+            global::System.Threading.Monitor.Enter(this);
+            try {
+                if ((this.m_ConnectionPoint != null)) {
+                    int eventCount = this.m_aEventSinkHelpers.Count;
+                    int index = 0;
+                    for (; (index < eventCount); index = (index + 1)) {
+                        _IC21TrackerDisplayEvents_SinkHelper eventSinkHelper = ((_IC21TrackerDisplayEvents_SinkHelper)(this.m_aEventSinkHelpers[index]));
+                        this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
+                    }
+                    global::System.Runtime.InteropServices.Marshal.ReleaseComObject(this.m_ConnectionPoint);
+                    this.m_ConnectionPoint = null;
+                    this.m_aEventSinkHelpers = null;
+                }
+            }
+            catch (global::System.Exception) {
+            }
+            finally {
+                global::System.Threading.Monitor.Exit(this);
+            }
             global::System.GC.SuppressFinalize(this);
         }
     }
