@@ -108,7 +108,7 @@ namespace qualelia.Expressions.Data
 
             public bool CurrentBool
             {
-                get { return buffer.buffer[currentIndex] > 0.5f; }
+                get { return buffer.buffer[currentIndex] >= 0.5f; }
             }
 
             public void GotoX(long x)
