@@ -1084,7 +1084,7 @@ namespace qualelia.Expressions.Functions
             else
             {
                 prevMin = min;
-                min = current;
+                min = double.IsNaN(current) ? double.MaxValue : current;
                 nextX += interval;
             }
             ins.Add(prevMin);
@@ -1176,8 +1176,8 @@ namespace qualelia.Expressions.Functions
             else
             {
                 prevAvg = sum / count;
-                sum = current;
-                count = 1;
+                sum = double.IsNaN(current) ? 0 : current;
+                count = double.IsNaN(current) ? 0 : 1;
                 nextX += interval;
             }
 
@@ -1217,11 +1217,12 @@ namespace qualelia.Expressions.Functions
         protected override void OnSample()
         {
             double current = args[0].CurrentDouble;
-            if (double.IsNaN(current))
+            bool missing = double.IsNaN(current);
+            if (missing)
                 current = 0;
             if (args[0].CurrentX <nextX)
             {
-                if (!double.IsNaN(current))
+                if (!missing)
                 {
                     sum += current;
                     sum2 += current * current;
@@ -1236,7 +1237,7 @@ namespace qualelia.Expressions.Functions
                 else prevStd = 0;
                 sum = current;
                 sum2 = current * current;
-                count = 1;
+                count = missing ? 0 : 1;
                 nextX += interval;
             }
 
