@@ -385,9 +385,10 @@ namespace qualelia.Expressions.Functions
 
         protected override void OnSample()
         {
-            if (args[1].CurrentDouble != freq)
+            double newFreq = args[1].CurrentDouble;
+            if (newFreq != freq && newFreq > 0 && (int)Math.Round(10000000 / (newFreq * ins.xBase)) >= 1)
             {
-                Reset(args[1].CurrentDouble, ins.xBase);
+                Reset(newFreq, ins.xBase);
             }
             sampleNr++;
 
