@@ -23,12 +23,8 @@ namespace qualelia.Utility
         /// <returns>The translated string.</returns>
         public static string GetString(string id)
         {
-            ResourceManager rm;
-            if (weakRef.IsAlive)
-            {
-                rm = (ResourceManager)weakRef.Target;
-            }
-            else
+            ResourceManager rm = (ResourceManager)weakRef.Target;
+            if (rm == null)
             {
                 rm = CreateResourceManager();
                 weakRef = new WeakReference(rm);
@@ -93,6 +89,7 @@ namespace qualelia.Utility
             Stream s = a.GetManifestResourceStream("qualelia.Expressions." + name);
             if (s == null)
                 return false;
+            s.Dispose();
             return true;
         }
 
