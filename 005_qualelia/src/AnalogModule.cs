@@ -69,7 +69,7 @@ using qualelia.Utility;
 
 	public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
 	{
-        if (!(links[0].Analog[0] is RangedSignal))
+        if (links[0].Analog.Length == 0 || !(links[0].Analog[0] is RangedSignal))
         {
             return new ColumnDescriptor[]{
 				new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.5f),
@@ -131,6 +131,11 @@ using qualelia.Utility;
 			nrAnas = links[0].Analog.Length;
 			xfer.a(true, 4, ref nrAnas, nrAnas, 0, int.MaxValue);
 			NrSignals = nrAnas;
+		}
+		else
+		{
+			nrAnas = links[0].Analog.Length;
+			xfer.a(false, 4, ref nrAnas, nrAnas, 0, int.MaxValue);
 		}
 	}
 
