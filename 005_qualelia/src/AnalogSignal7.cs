@@ -2,8 +2,8 @@
  * Wraps one analog value requested from the controller for display and configuration. Symbol,
  * error state and refresh time are read live from the wrapped request, while the address and raw
  * value come from the base signal. The three-argument constructor copies type, scaling and active
- * state from the request. The two-argument one leaves the request null, and only DataId checks for
- * that.
+ * state from the request. The two-argument one leaves the request null, and only DataId and
+ * CreateXmlElement check for that.
  */
 using System;
 using System.Xml;
@@ -104,8 +104,9 @@ public class AnalogSignal7 : ScaledSignal, IDataItem
 	{
 		XmlElement element = null;
 		element = base.CreateXmlElement(doc, all);
-		// Adds the request's id as a child element, recording which request this value came from.
-		XmlHelper.AddElement(element, "RequestSignal", RequestSignalId);
+		// When a request is set, adds its id as a child element, recording which request this value came from.
+		if (requestSignal != null)
+			XmlHelper.AddElement(element, "RequestSignal", RequestSignalId);
 		return element;
 	}
 	#endregion
