@@ -11,6 +11,7 @@ using qualelia.Utility;
         public AnxConfiguration AnxConfig;
         protected string ipAddress;
         protected string adbName;
+        private static readonly Random adbNameRandom = new Random();
 
         protected List<ModuleBase> subModules;
 
@@ -20,8 +21,9 @@ using qualelia.Utility;
         public AnxModule2(IoConfig _parent)
             : base(_parent, DeviceType.AnxDevice)
         {
-            Random r = new Random();
-            int r2 = r.Next(1000000);
+            Random r = adbNameRandom;
+            int r2;
+            lock (r) r2 = r.Next(1000000);
             string number = r2.ToString();
 
             adbName = "anx" + number;
