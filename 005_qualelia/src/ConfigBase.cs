@@ -612,7 +612,7 @@ public class ConfigBase
 				FileStream fs = File.Open(pswzlbFile,FileMode.Open,FileAccess.Read,FileShare.ReadWrite);
 				// Only the last 512 bytes are read, decoded as code page 1252; a first line cut
 				// short by the seek simply fails to match.
-				fs.Seek(-512,SeekOrigin.End);
+				fs.Seek(-Math.Min(512L,fs.Length),SeekOrigin.End);
 				sr = new StreamReader(fs,Encoding.GetEncoding(1252));
 				string cpuTyp = String.Empty;
 				string cpuPath = String.Empty;
