@@ -21,6 +21,7 @@ public class ControllerInfo
       ControllerName = other.ControllerName;
       Slots = new List<CPNCtrlSlot>(other.Slots.Count);
       Slots.AddRange(other.Slots);
+      Diag = other.Diag;
       FwVersion = other.FwVersion;
    }
 
