@@ -196,7 +196,7 @@ public partial class Dgm200Source : SignalSourceBase
 			//analogs are filled from the start of the range, digitals from its end
 			curAnalogOffset = _offset;
 			curDigitalOffset= _offset + _size;
-			curBitNr = 0;
+			curBitNr = 31;
 			curCpuId = 0;
 		}
 
