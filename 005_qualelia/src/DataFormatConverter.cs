@@ -89,11 +89,11 @@ public class DataFormatConverter : TypeConverter
 		{
 			string sValue = (string)value;
 
-			if (sValue.CompareTo(labels_[0]) == 0)
+			if (sValue.CompareTo(labels_[0]) == 0 || sValue.CompareTo(choices_[0].ToString()) == 0)
 				return NumericFormat.Integer;
-			if (sValue.CompareTo(labels_[1]) == 0)
+			if (sValue.CompareTo(labels_[1]) == 0 || sValue.CompareTo(choices_[1].ToString()) == 0)
 				return NumericFormat.Float;
-			if (sValue.CompareTo(labels_[2]) == 0)
+			if (sValue.CompareTo(labels_[2]) == 0 || sValue.CompareTo(choices_[2].ToString()) == 0)
 				return NumericFormat.S7Float;
 
 			return NumericFormat.Integer;
