@@ -70,7 +70,7 @@ public class DigitalSignal : SignalBase, IDataItem
 
 	public virtual string RequestSignalId
 	{
-		get { return requestSignal.signalId.ToString(); }
+		get { return (requestSignal != null) ? requestSignal.signalId.ToString() : string.Empty; }
 	}
 
 	public virtual SignalBase RequestSignal
