@@ -369,7 +369,7 @@ public class DpSnifferModule : ModuleBase, IConfigurable3, IValidationRules
             writer.Open();
         }
         catch (Exception)
-        {}
+        { throw; }
     }
 
     /// <summary>
