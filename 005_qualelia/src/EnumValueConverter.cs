@@ -25,7 +25,7 @@ public class EnumValueConverter<T>:TypeConverter where T:Enum
 		Name = names.Split(new char[]{';'});
 		if(values.Length!=Name.Length)
 		{
-			Name=Enum.GetNames(typeof(T));
+			Name=Array.ConvertAll(values, v => v.ToString());
 		}
 	}
 	public override bool GetStandardValuesSupported(ITypeDescriptorContext context)
@@ -62,6 +62,9 @@ public class EnumValueConverter<T>:TypeConverter where T:Enum
 			for(int i=0;i<Name.Length;i++)
 				if(enumvalue.CompareTo(Name[i])==0)
 					return values[i];			
+			for(int i=0;i<values.Length;i++)
+				if(enumvalue.CompareTo(values[i].ToString())==0)
+					return values[i];
 			return values[0];
 		}
 		return base.ConvertFrom(context, culture, value);	
