@@ -72,7 +72,7 @@ public partial class SignalGroup
 	// adds a range from an array of signals
 	public void AddSignalRange(SignalBase[] sigs, int index, int count)
 	{
-		for (int i = index; i < count; ++i)
+		for (int i = index; i < index + count; ++i)
 			AddSignal(sigs[i]);
 	}
 
@@ -106,7 +106,7 @@ public partial class SignalGroup
 	// insert range from array, insert in order, insert at ind in array, not in group
 	public void InsertSignalRange(SignalBase[] sigs, int index, int count, int ind)
 	{
-		for (int i = index; i < count; ++i)
+		for (int i = index; i < index + count; ++i)
 		{
 			if (InsertSignal(sigs[i], ind))
 				if (ind >= 0)
