@@ -66,6 +66,17 @@ public class FobFastModeConverter : TypeConverter
             return base.CanConvertTo(destinationType);
     }
 
+    public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType)
+    {
+        if (destinationType == typeof(string) && value != null)
+        {
+            int index = speedModes.IndexOf(value);
+            if (index >= 0)
+                return texts[index];
+        }
+        return base.ConvertTo(context, culture, value, destinationType);
+    }
+
 
     public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value)
     {
