@@ -179,7 +179,7 @@ public class FobFastTables
             case MessageCycleTime.Msg18_800usec:
                 return 16;
             case MessageCycleTime.Msg19_1600usec:
-                return 26;
+                return 32;
             default:
                 return 1;
         }
