@@ -31,6 +31,8 @@ public class IlsModule : ModuleBase, IConfigurable, ISignalModule
         {	//make value always multiple of the message timebase
             value = Math.Min(value, MAX_TIMEBASE);
             long aux = MessageTimebase;
+            if (aux == 0)
+                aux = 1;
             value = (int) Math.Max(value, aux);
             long help1 = Math.Max(aux, (value / aux) * aux);
             long help2 = ((value / aux) + 1) * aux;
