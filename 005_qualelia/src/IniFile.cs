@@ -16,6 +16,8 @@ public class IniFile
 
     FileStream stream = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
     StreamReader reader = new StreamReader(stream, Encoding.GetEncoding(1252));
+    try
+    {
     fileSize = (int)stream.Length;
 
     char[] separator = new char[] { '=' };
@@ -37,13 +39,17 @@ public class IniFile
       }
       else if (current != null)
       {
-        string[] parts = line.Split(separator);
+        string[] parts = line.Split(separator, 2);
         if (parts.Length >= 2)
           current.Add(parts[0], parts[1]);
       }
       line = reader.ReadLine();
     }
-    reader.Close();
+    }
+    finally
+    {
+      reader.Close();
+    }
   }
 
   public string DirectoryName
