@@ -226,6 +226,7 @@ public unsafe partial class IoMap : System.IDisposable
         }
         catch (Exception)
         {
+            throw;
         }
     }
 
