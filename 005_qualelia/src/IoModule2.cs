@@ -116,8 +116,8 @@ public class IoModule2 : AnalogModule, ISignalModule, IConfigurable
 					{
 						DigitalSignal2 signal = links[0].Digital[links[0].Digital.Length - 1] as DigitalSignal2;
 						offset = signal.Address;
-						bitNr = signal.BitNr;
-						if (bitNr == MaxBitNr)
+						bitNr = signal.BitNr + 1;
+						if (bitNr > MaxBitNr)
 						{
 							offset += dig512Incr;
 							bitNr = 0;
