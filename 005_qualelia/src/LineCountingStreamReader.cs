@@ -38,7 +38,7 @@ internal class LineCountingStreamReader : StreamReader
 	}
 	public bool IsAtEnd()
 	{
-		bool result = ((base.BaseStream.Length == base.BaseStream.Position) ? true : false);
+		bool result = base.EndOfStream;
 		return result;
 	}
 }
