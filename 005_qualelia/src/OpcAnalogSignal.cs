@@ -127,9 +127,10 @@ public class OpcAnalogSignal : ScaledSignal, ISignalCommon
 			else
 				this.rawValue = System.Convert.ToSingle(item.DataValue);
 		}
-		catch (Exception)
+		catch (Exception ex)
 		{
 			// conversion error
+			ItemErrorCode = Marshal.GetHRForException(ex);
 			this.rawValue = 0.0f;
 		}
 	}
