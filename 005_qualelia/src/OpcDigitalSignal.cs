@@ -121,15 +121,16 @@ public class OpcDigitalSignal : SignalBase, ISignalCommon
             {	// Workaround/Fix for OPC AIs from OPC Businessmaster, test signals from OPC sample servers
                 // read out the correct index
                 Array array = item.DataValue as Array;
-                rawValue = (System.Convert.ToSingle(array.GetValue(arrayIndex)) >= 0.5 ? 1.0f : 0.0f);
+                rawValue = (Math.Abs(System.Convert.ToSingle(array.GetValue(arrayIndex))) >= 0.5 ? 1.0f : 0.0f);
             }
             else
-                rawValue = (System.Convert.ToSingle(item.DataValue) >= 0.5 ? 1.0f : 0.0f);
+                rawValue = (Math.Abs(System.Convert.ToSingle(item.DataValue)) >= 0.5 ? 1.0f : 0.0f);
         }
-        catch (Exception)
+        catch (Exception ex)
         {
             // conversion error
-            // do nothing
+            ItemErrorCode = Marshal.GetHRForException(ex);
+            this.rawValue = 0.0f;
         }
     }
 
