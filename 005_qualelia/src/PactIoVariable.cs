@@ -117,7 +117,7 @@ public class PactIoVariable : ScaledSignal, IPactItem
 		XmlElement xmlModule = null;
 		
 		xmlModule = base.CreateXmlElement(xmlDoc, forExport);
-		XmlHelper.AddElement(xmlModule, "Symbol", this.Symbol);
+		XmlHelper.AddElement(xmlModule, "Symbol", this.symbol);
 		XmlHelper.AddElement(xmlModule, "Resource", this.Resource);
 		XmlHelper.AddElement(xmlModule, "UpdateTime", this.UpdateTime);			
 		
