@@ -153,7 +153,7 @@ public class PactSymbolVariable : SignalBase, IPactItem
 		XmlElement xmlModule = null;
 		
 		xmlModule = base.CreateXmlElement(xmlDoc, forExport);
-		XmlHelper.AddElement(xmlModule, "Symbol", this.Symbol);
+		XmlHelper.AddElement(xmlModule, "Symbol", this.symbol);
 		XmlHelper.AddElement(xmlModule, "Resource", this.Resource);
 		XmlHelper.AddElement(xmlModule, "UpdateTime", this.UpdateTime);			
 		
