@@ -266,6 +266,8 @@ public class PlcAddress
                             }
                             catch (Exception)
                             {
+                                result = false;
+                                return result;
                             }
                         }
                         address = address.Substring(num);
@@ -312,6 +314,8 @@ public class PlcAddress
                                     }
                                     catch (Exception)
                                     {
+                                        result = false;
+                                        return result;
                                     }
                                 }
                                 this.invalid = false;
@@ -410,6 +414,7 @@ public class PlcAddress
                             else
                             {
                                 this.memberIndex--;
+                                break;
                             }
                         }
                         bool flag2 = array[this.memberIndex].dataType == IoDataType.Digital;
