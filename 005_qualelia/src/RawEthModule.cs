@@ -74,8 +74,8 @@ public class RawEthModule : ModuleBase, IConfigurable, ISignalModule
 				{
 					DigitalSignal4 last = (DigitalSignal4)links[0].Digital[links[0].Digital.Length-1];
 					offset = last.Address;
-					bit = last.BitNr;
-					if (bit == 31)
+					bit = last.BitNr + 1;
+					if (bit >= 32)
 					{
 						offset += 4;
 						bit = 0;
