@@ -39,6 +39,12 @@ public abstract class FobMModuleBase : ModuleBase
             value = Math.Min(value, 10000000);
             int resolution = this.FobMTimebase;
             value = Math.Max(value, resolution);
+            if (resolution <= 0)
+            {
+                timebase = value;
+                useGlobalTimebase = false;
+                return;
+            }
             
             int new1 = Math.Max(resolution, value / resolution * resolution);
             int new2 = (value / resolution + 1) * resolution;
