@@ -135,7 +135,7 @@ public class S7CpuModule : IoModule, IRegistrable
     protected override void LoadFromXml(XmlNode node, int iUseChannelNumbers, bool bNoWatchDefinitions, bool bNoName)
     {
         blockConsistency = XmlHelper.LoadElementBool(node, "BlockConsistency", false);
-        cpuName = XmlHelper.LoadElementString(node, "CPUName", "-1");
+        cpuName = XmlHelper.LoadElementString(node, "CPUName", string.Empty);
         base.LoadFromXml(node, iUseChannelNumbers, bNoWatchDefinitions, bNoName);
     }
 
