@@ -72,6 +72,7 @@ public class S7Operand
             }
             if (!input)
                 OpTypIndex += 1;
+            OpDataTypeIndex = S7Tables.OperandTypes[OpTypIndex].defaultDataType;
         }
 
         OpName = this.FormatOperand();
@@ -108,7 +109,7 @@ public class S7Operand
         SetOperandText(name);
 
         int defType;
-        if (OpTypIndex > 0)
+        if (OpTypIndex >= 0)
         {
             defType = S7Tables.OperandTypes[OpTypIndex].defaultDataType;
         }
@@ -244,7 +245,7 @@ public class S7Operand
 
     public void SetDataTypeIndex(int datatypeIndex)
     {
-        OpDataTypeIndex = System.Math.Min(System.Math.Max(-1, datatypeIndex), S7Tables.DataTypes.Length);
+        OpDataTypeIndex = System.Math.Min(System.Math.Max(-1, datatypeIndex), S7Tables.DataTypes.Length - 1);
     }
 
     public void SetDataTypeByName(string new_type)
