@@ -111,6 +111,8 @@ public partial class SignalModule : ModuleBase
         }
 
         prod = getProd();
+        if (prod == null)
+            return;
         for (int i = 0; i < prod.ReservedChannels.Count; i++)
         {
             index = prod.ReservedChannels[i];
