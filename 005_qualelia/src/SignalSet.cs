@@ -66,7 +66,7 @@ public partial class SignalSet : ModuleBase, IConfigurable
                 }
                 for (int i = links[0].Analog.Length; i < TempAS.Length; i++, reg++)
                 {
-                    TempAS[i] = new DropRegisterSignal(links[0], i, column + reg / 56, reg % 64);
+                    TempAS[i] = new DropRegisterSignal(links[0], i, column + reg / 64, reg % 64);
                 }
             }
             links[0].Analog = TempAS;
@@ -96,7 +96,7 @@ public partial class SignalSet : ModuleBase, IConfigurable
             //add channels
             else
             {
-                int reg = 0, bit = 0, column = 1;
+                int reg = 0, bit = -1, column = 1;
                 if (links[0].Digital.Length > 0)
                 {
                     BitRegisterSignal d = (BitRegisterSignal)links[0].Digital[links[0].Digital.Length - 1];
