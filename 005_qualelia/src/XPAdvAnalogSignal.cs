@@ -343,6 +343,7 @@ public class XPAdvAnalogSignal : ScaledSignal, ISignal
 		base.LoadXml(node, fileVersion, copy);
 
         this.symbol = XmlHelper.LoadElementString(node, "Symbol", string.Empty);
+        this.resName = (this.symbol == null || this.symbol.Length == 0) ? String.Empty : SymbolNormalizer.GetSecondSegment(this.symbol).ToUpper();
 
         /// should not be loaded if at other PC
 		if (copy)
