@@ -338,6 +338,7 @@ public class XPAdvDigitalSignal : SignalBase, ISignal
 		base.LoadXml(node, fileVersion, copy);
 
         this.symbol = XmlHelper.LoadElementString(node, "Symbol", string.Empty);
+        this.resName = (this.symbol.Length == 0) ? String.Empty : SymbolNormalizer.GetSecondSegment(this.symbol).ToUpper();
 
         /// should not be loaded if at other PC
 		if (copy)
