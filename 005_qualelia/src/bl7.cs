@@ -246,6 +246,7 @@ internal partial class ScopeFileReader
 					return true;
 				}
 				int previousMode = 0;
+				bool groupOpen = false;
 				StringBuilder expression = new StringBuilder();
 				for (int i = 0; i < count; i++)
 				{
@@ -276,6 +277,7 @@ internal partial class ScopeFileReader
 							if (previousMode == 2)
 							{
 								expression.Append(") OR ");
+								groupOpen = false;
 							}
 							else
 							{
@@ -287,6 +289,7 @@ internal partial class ScopeFileReader
 							if (previousMode == 0)
 							{
 								expression.Append(" OR (");
+								groupOpen = true;
 							}
 							else
 							{
@@ -329,6 +332,10 @@ internal partial class ScopeFileReader
 						expression.AppendFormat("TriggerChangeRate({0}, {1}, {2}, {3})", signal, level, delay.ToString(CultureInfo.InvariantCulture), "0");
 						break;
 					}
+				}
+				if (groupOpen)
+				{
+					expression.Append(")");
 				}
 				Expression = expression.ToString();
 			}
