@@ -105,9 +105,10 @@ public class DaqServerConfig
         FtpIpAddr = XmlHelper.LoadElementString(node, "FtpIpAddr", FtpIpAddr);
         FtpUser = XmlHelper.LoadElementString(node, "FtpUser", FtpUser);
 
-        // Unlike the other fields, a missing FtpPass element does not keep the current value; the
-        // loaded text is always passed through Crypt.Decrypt.
-        FtpPass = Crypt.Decrypt(XmlHelper.LoadElementString(node, "FtpPass", ""));
+        // Like the other fields, a missing FtpPass element keeps the current value; loaded text
+        // is passed through Crypt.Decrypt.
+        if (node["FtpPass"] != null)
+            FtpPass = Crypt.Decrypt(XmlHelper.LoadElementString(node, "FtpPass", ""));
 
         FtpRemote = XmlHelper.LoadElementString(node, "FtpRemote", FtpRemote);
     }
