@@ -112,6 +112,7 @@ namespace qualelia.IoConfiguration
 			CurrentLine = Reader.ReadLine();
 			if (CurrentLine == null)
 			{
+				segments = null;
 				if (bThrowEoFException)
 					throw CreateException();
 				return false;
