@@ -231,6 +231,7 @@ namespace qualelia.IoConfiguration
 			}
 			catch(Exception)
 			{
+				FPs.Clear();
 			}
 			finally
 			{
@@ -300,6 +301,8 @@ namespace qualelia.IoConfiguration
 			catch(System.Exception fex)
 			{
 				simadynConfiguration.Log(true,Localizer.GetString("ErrCreateIndexFile",Name,fex.Message));
+				if(stream != null)
+					stream.Close();
 				this.DeleteFile(indexFileName);
 			}
         }
