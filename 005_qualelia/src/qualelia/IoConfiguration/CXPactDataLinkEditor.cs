@@ -47,7 +47,7 @@ namespace qualelia.IoConfiguration
 					module = context.Instance as SignalModule;
 					tree.AfterSelect += new TreeViewEventHandler(OnTreeGotFocus);
 					edSvc.DropDownControl(tree);
-					signal = tree.SelectedNode.Tag as LinkBase;
+					signal = tree.SelectedNode != null ? tree.SelectedNode.Tag as LinkBase : itfLink;
 
 					if (!object.ReferenceEquals(signal, itfLink))
 					{
