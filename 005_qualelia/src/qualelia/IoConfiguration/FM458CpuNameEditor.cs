@@ -60,7 +60,10 @@ namespace qualelia.IoConfiguration
                     edSvc.DropDownControl(editor);
 
                     if (validItems)
-                        value = Convert.ToString(editor.SelectedItem);
+                    {
+                        if (editor.SelectedItem != null)
+                            value = Convert.ToString(editor.SelectedItem);
+                    }
                     else
                         value = string.Empty;
                 }
