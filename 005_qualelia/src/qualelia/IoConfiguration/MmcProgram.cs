@@ -40,7 +40,7 @@ namespace qualelia.IoConfiguration
                     compareIndex = 0;
                     while (compareIndex < currentFiles.Length)
                     {
-                        if (File.GetLastWriteTimeUtc(currentFiles[compareIndex]) != this.fileTimes[compareIndex])
+                        if (currentFiles[compareIndex] != this.files[compareIndex] || File.GetLastWriteTimeUtc(currentFiles[compareIndex]) != this.fileTimes[compareIndex])
                         {
                             changed = true;
                             break;
