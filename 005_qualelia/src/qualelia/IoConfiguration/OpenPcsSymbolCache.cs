@@ -98,7 +98,8 @@ namespace qualelia.IoConfiguration
                 block = FindBlockByName(parts[partIndex], searchBlocks);
                 if (block == null)
                 {
-                    break;
+                    foundBlock = null;
+                    return false;
                 }
                 foundBlock = block;
                 searchBlocks = block.Blocks;
