@@ -252,7 +252,7 @@ namespace qualelia.IoConfiguration
 					arrayCurrIdx = arrayFirstIdx + (offset - firstOffset) * 8 + addr.GetBitIndex();
 					return true;
 				}
-				if(offset < firstOffset || offset > firstOffset + arrayLastIdx - arrayFirstIdx)
+				if(offset < firstOffset || offset > firstOffset + (arrayLastIdx - arrayFirstIdx) * size)
 					return false;
 				arrayCurrIdx = arrayFirstIdx + (offset - firstOffset) / size;
 				return true;
