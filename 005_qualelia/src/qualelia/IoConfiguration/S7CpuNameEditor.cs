@@ -53,9 +53,13 @@ namespace qualelia.IoConfiguration
                     listBox.SelectedValueChanged += new EventHandler(this.HandleSelectedValueChanged);
                     edSvc.DropDownControl(listBox);
                     if (hasCpus)
-                        value = listBox.SelectedItem;
+                    {
+                        if (listBox.SelectedItem != null)
+                            value = listBox.SelectedItem;
+                    }
                     else
                         value = string.Empty;
+                    listBox.Dispose();
                 }
             }
             return value;
