@@ -304,6 +304,7 @@ namespace qualelia.IoConfiguration
                             {
                                 book.NextLine();
                             }
+                            blockCount = 0;
                         }
                         if( progress != null )
                         {
@@ -324,6 +325,16 @@ namespace qualelia.IoConfiguration
             {
                 error = exception;
                 this.configuration.Log( true, global::Localizer.GetString( "ErrCreateIndexFile", this.Name, error.Message ) );
+                if( stream != null )
+                {
+                    try
+                    {
+                        stream.Close();
+                    }
+                    catch( Exception )
+                    {
+                    }
+                }
                 this.DeleteFile( indexFile );
                 return;
             }
