@@ -57,7 +57,7 @@ public class AnalogModuleBase : LinkedModuleBase
         AnalogInputChannel line;
         AnalogInputChannel slot;
         SimpleTrigger term = null;
-        AnalogInputChannel[] analog = null;
+        AnalogInputChannel[] analog = new AnalogInputChannel[0];
 
         term = new SimpleTrigger(this, string.Empty, LinkDirection.Primary);
 
