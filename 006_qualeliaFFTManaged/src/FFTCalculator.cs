@@ -252,15 +252,16 @@ namespace qualelia.FFT.Managed
         }
 
         /// <summary>
-        /// Performs the same reset as a clearing ApplySettings, but runs directly on the caller's
-        /// thread without parking the worker.
+        /// Performs the same reset as a clearing ApplySettings, parking the worker while it runs.
         /// </summary>
         public void ClearBuffers()
         {
+            StartChangeSettings();
             result = null;
             conversionStore.Clear();
             inputConverter.Clear();
             averageCalculator.Clear();
+            StopChangeSettings();
         }
 
         /// <summary>
@@ -362,6 +363,9 @@ namespace qualelia.FFT.Managed
             areStartPauze.Set();    // set just to ensure execution
             areNewInput.Set();
             calcThread.Join();
+            areNewInput.Close();
+            areStartPauze.Close();
+            areStopPauze.Close();
         }
     }
 }
