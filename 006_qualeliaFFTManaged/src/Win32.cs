@@ -7,7 +7,7 @@ namespace qualelia.FFT.Managed
 
     class Win32
     {
-        [DllImport("kernel32.dll")]
+        [DllImport("kernel32.dll", EntryPoint = "RtlMoveMemory")]
         public static unsafe extern void CopyMemory(void *pDest, void *pSrc, int length);
 		
     }
