@@ -26,7 +26,7 @@ class ManagedHelper
 
     public static void ExitInstance()
     {
-        if (!activeXInitialized)
+        if (activeXInitialized)
             CPdaActiveXStartup.ExitInstance();
     }
 
