@@ -37,12 +37,18 @@ internal partial class ArchiveFile
 			{
 				AcquisitionLog.Error("Error writing ASCII header: {0}", ex.ToString());
 			}
-			this.Writer.Flush();
-			this.Writer = null;
 			string fileName = this.Stream.Name;
-			this.Stream.Close();
-			this.Stream = null;
-			this.Archiver = null;
+			try
+			{
+				this.Writer.Flush();
+			}
+			finally
+			{
+				this.Writer = null;
+				this.Stream.Close();
+				this.Stream = null;
+				this.Archiver = null;
+			}
 			if (runRegistry)
 			{
 				this.FileRegistry.Run(fileName);
