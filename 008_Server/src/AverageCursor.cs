@@ -35,7 +35,7 @@ internal class AverageCursor : FilterCursor
 				}
 			}
 		}
-		if (this.source.CurrentX >= num && num < TimeBounds.End)
+		if (this.source.CurrentX >= num && num < TimeBounds.End && this.count > 0)
 		{
 			if (this.precision == 0.0)
 			{
@@ -74,7 +74,7 @@ internal class AverageCursor : FilterCursor
 					}
 				}
 			}
-			if (this.source.CurrentX >= x && x < TimeBounds.End)
+			if (this.source.CurrentX >= x && x < TimeBounds.End && this.count > 0)
 			{
 				if (this.precision == 0.0)
 				{
