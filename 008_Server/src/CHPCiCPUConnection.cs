@@ -228,6 +228,8 @@ partial class CpuConnection2 : IDisposable
         catch (Exception e)
         {
             AppLog2.Error("Connecting to CPU {0} at {1} {2} failed : {3}", cpuName, ip_adr, port.ToString(), e.Message);
+            if (socket != null)
+                socket.Close();
             Disconnect(true, null);
         }
     }
@@ -270,6 +272,7 @@ partial class CpuConnection2 : IDisposable
             catch (Exception e)
             {
                 AppLog2.Error("Sending message failed on CPU {0} : {1}", cpuName, e.Message);
+                socket.Close();
                 Disconnect(true, new CpuException2("XPAdvSendMessageFailed", cpuName, e.Message));
             }
         }
