@@ -63,6 +63,8 @@ internal partial class CamConnection
 
       // didn't connect
       errorMessage = ResourceText.GetFormatted2("qualeliaCaptureCAMConnectError", this.videoServer.VideoServerAddress, ex.Message);
+      if (videoConnectionSocket != null)
+        videoConnectionSocket.Close();
       videoConnectionSocket = null;
 
       if (dispose)
