@@ -115,18 +115,23 @@ internal partial class CaptureManager
 
         StatusTimer.Stop();
 
-        bool[] disc = new bool[m_ServerList.Count];
-        for (i = 0; i < m_ServerList.Count; ++i)
-          disc[i] = m_ServerList[i].IsConnected();
-
-        for (i = 0; i < m_ServerList.Count; i++)
+        try
         {
-          if (!disc[i])
-            m_ServerList[i].Reconnect();
-        }
+          bool[] disc = new bool[m_ServerList.Count];
+          for (i = 0; i < m_ServerList.Count; ++i)
+            disc[i] = m_ServerList[i].IsConnected();
 
-        if (StatusTimer != null)
-          StatusTimer.Start();
+          for (i = 0; i < m_ServerList.Count; i++)
+          {
+            if (!disc[i])
+              m_ServerList[i].Reconnect();
+          }
+        }
+        finally
+        {
+          if (StatusTimer != null)
+            StatusTimer.Start();
+        }
       }
     }
     catch (Exception)
