@@ -53,9 +53,11 @@ internal partial class DatFileReaderProxy : MarshalByRefObject, qualelia.IPdaDat
 	public virtual void Open(string fileName, string user, string password)
 	{
 		CallRequest request = new CallRequest("Open", new object[] { fileName, user, password });
-		pendingCalls.Enqueue(request);
+		lock (pendingCalls)
+			pendingCalls.Enqueue(request);
 		signal.Set();
-		request.completed.WaitOne(15000, true);
+		if (!request.completed.WaitOne(15000, true))
+			throw new TimeoutException("Open did not complete in time.");
 		if (request.error != null)
 			throw request.error;
 	}
@@ -63,9 +65,11 @@ internal partial class DatFileReaderProxy : MarshalByRefObject, qualelia.IPdaDat
 	public virtual CIoConfig OpenAndReadHeader(string fileName, string user, string password)
 	{
 		CallRequest request = new CallRequest("OpenAndReadHeader", new object[] { fileName, user, password });
-		pendingCalls.Enqueue(request);
+		lock (pendingCalls)
+			pendingCalls.Enqueue(request);
 		signal.Set();
-		request.completed.WaitOne(15000, true);
+		if (!request.completed.WaitOne(15000, true))
+			throw new TimeoutException("OpenAndReadHeader did not complete in time.");
 		if (request.error != null)
 			throw request.error;
 		return request.result as CIoConfig;
@@ -74,9 +78,11 @@ internal partial class DatFileReaderProxy : MarshalByRefObject, qualelia.IPdaDat
 	public virtual void Close()
 	{
 		CallRequest request = new CallRequest("Close", new object[0]);
-		pendingCalls.Enqueue(request);
+		lock (pendingCalls)
+			pendingCalls.Enqueue(request);
 		signal.Set();
-		request.completed.WaitOne(10000, true);
+		if (!request.completed.WaitOne(10000, true))
+			throw new TimeoutException("Close did not complete in time.");
 		if (request.error != null)
 			throw request.error;
 	}
@@ -84,9 +90,11 @@ internal partial class DatFileReaderProxy : MarshalByRefObject, qualelia.IPdaDat
 	public virtual CIoConfig GetConfig()
 	{
 		CallRequest request = new CallRequest("GetConfig", new object[0]);
-		pendingCalls.Enqueue(request);
+		lock (pendingCalls)
+			pendingCalls.Enqueue(request);
 		signal.Set();
-		request.completed.WaitOne(10000, true);
+		if (!request.completed.WaitOne(10000, true))
+			throw new TimeoutException("GetConfig did not complete in time.");
 		if (request.error != null)
 			throw request.error;
 		return request.result as CIoConfig;
@@ -116,9 +124,15 @@ internal partial class DatFileReaderProxy : MarshalByRefObject, qualelia.IPdaDat
 		Type readerType = reader.GetType();
 		while (!stopRequested)
 		{
-			while (pendingCalls.Count > 0)
+			while (true)
 			{
-				CallRequest request = pendingCalls.Dequeue();
+				CallRequest request;
+				lock (pendingCalls)
+				{
+					if (pendingCalls.Count == 0)
+						break;
+					request = pendingCalls.Dequeue();
+				}
 				try
 				{
 					MethodInfo method = readerType.GetMethod(request.methodName);
