@@ -36,7 +36,8 @@ class DataMapping
                     break;
 
                 case DataType.INT16:
-                    _signal.Value = *(short*)_ptr;
+                    ushort _s = *(ushort*)_ptr;
+                    _signal.Value = unchecked((short)(((_s & 0xFF) << 8) | (_s >> 8)));
                     break;
 
                 case DataType.FLOAT:
@@ -56,7 +57,8 @@ class DataMapping
 				    break;
 
 			    case DataType.UINT16:
-				    _signal.Value = *(ushort*) _ptr;
+				    ushort _w = *(ushort*) _ptr;
+				    _signal.Value = (ushort)(((_w & 0xFF) << 8) | (_w >> 8));
 				    break;
 
                 case DataType.INT32:
