@@ -573,7 +573,7 @@ internal partial class RecordingFile : IDisposable
         frameCount = 0;
         triggerFrame = 0;
         isRecording = false;
-        startTime = GetTime(false);
+        startTime = GetTime(false) - offset;
         headers.Clear();
         WriteHeader(SeekMode.FromStart);
         if(catalogStore != null)
