@@ -99,14 +99,16 @@ internal partial class DeviceDriver
             if (!Directory.Exists(path))
                 Directory.CreateDirectory(path);
             path = AppPaths.GetDataPath("Users\\users.pda");
-            FileStream fs = File.Create(path);
-            fs.Write(encrData, 0, encrData.Length);
-            fs.Close();
+            using (FileStream fs = File.Create(path))
+            {
+                fs.Write(encrData, 0, encrData.Length);
+            }
         }
         catch (Exception ex)
         {
-            // Failures are only logged; the in-memory lists keep the change.
+            // Failures are logged and passed on to the caller; the in-memory lists keep the change.
             qualeliaLogger.DebugFormat("Error saving users : {0}", ex.Message);
+            throw;
         }
     }
 
