@@ -129,11 +129,23 @@ public partial class DiagnoseProvider : MarshalByRefObject, IDiagnoseProvider3, 
 	{
 		add
 		{
-			diagnoseInfoHandlers = (DiagnoseInfoEventHandler)Delegate.Combine(diagnoseInfoHandlers, value);
+			DiagnoseInfoEventHandler current = diagnoseInfoHandlers, previous;
+			do
+			{
+				previous = current;
+				current = Interlocked.CompareExchange(ref diagnoseInfoHandlers, (DiagnoseInfoEventHandler)Delegate.Combine(previous, value), previous);
+			}
+			while (current != previous);
 		}
 		remove
 		{
-			diagnoseInfoHandlers = (DiagnoseInfoEventHandler)Delegate.Remove(diagnoseInfoHandlers, value);
+			DiagnoseInfoEventHandler current = diagnoseInfoHandlers, previous;
+			do
+			{
+				previous = current;
+				current = Interlocked.CompareExchange(ref diagnoseInfoHandlers, (DiagnoseInfoEventHandler)Delegate.Remove(previous, value), previous);
+			}
+			while (current != previous);
 		}
 	}
 
