@@ -48,11 +48,14 @@ internal partial class EipConnection
 			try
 			{
 				socket.Shutdown(SocketShutdown.Both);
-				socket.Close();
 			}
 			catch (Exception ex)
 			{
 				AppLog.LogError("Disconnecting connection failed : {0}", ex.Message);
+			}
+			finally
+			{
+				socket.Close();
 			}
 			socket = null;
 		}
