@@ -148,16 +148,20 @@ internal class EthernetIpListener
 			listenThread.Join(timeout);
 			listenThread = null;
 		}
-		clients.Clear();
+		lock (syncLock)
+		{
+			clients.Clear();
+		}
 	}
 
 	private void ListenThread()
 	{
 		LockScope scope = null;
 		byte[] buffer = new byte[65536];
+		ListenerSocket listener = null;
 		try
 		{
-			ListenerSocket listener = new ListenerSocket(this);
+			listener = new ListenerSocket(this);
 			while (!stopRequested)
 			{
 				try
@@ -170,6 +174,12 @@ internal class EthernetIpListener
 						if (connection.IsConnected)
 						{
 							connection.Process(buffer);
+						}
+						else
+						{
+							connection.Disconnect();
+							clients.RemoveAt(i);
+							i--;
 						}
 					}
 					scope.c();
@@ -189,6 +199,18 @@ internal class EthernetIpListener
 		catch (Exception ex)
 		{
 			AppLog.LogError("Exception occured in Ethernet IP listen thread : {0}\r\n{1}", ex.Message, ex.StackTrace);
+			if (listener != null)
+			{
+				listener.CloseSocket();
+			}
+			try
+			{
+				DisconnectAll();
+			}
+			catch (Exception ex2)
+			{
+				AppLog.LogError("Disconnecting Ethernet/IP clients : {0}", ex2.Message);
+			}
 		}
 		AppLog.LogInfo("Ethernet/IP listening thread stopped");
 	}
