@@ -45,7 +45,11 @@ internal partial class FileFindEnumerator : IEnumerator<FileScanner.FileEntry>
             NativeMethods.FindClose(handle);
             findHandle = (void*)(-1);
         }
-        Marshal.FreeHGlobal(searchPattern);
+        if (searchPattern != IntPtr.Zero)
+        {
+            Marshal.FreeHGlobal(searchPattern);
+            searchPattern = IntPtr.Zero;
+        }
         NativeFindData* ptr = findData;
         if (ptr != null)
         {
@@ -88,17 +92,27 @@ internal partial class FileFindEnumerator : IEnumerator<FileScanner.FileEntry>
 internal class FileEnumerable : IEnumerable<FileScanner.FileEntry>
 {
     protected IEnumerator<FileScanner.FileEntry> enumerator;
+    private string searchPath;
+    private string searchPattern;
+    private bool enumeratorTaken;
     public FileEnumerable(string path, string pattern)
     {
+         searchPath = path;
+         searchPattern = pattern;
          enumerator = new FileFindEnumerator(path, pattern);
     }
     public IEnumerator<FileScanner.FileEntry> GetEnumerator()
     {
-        return enumerator;
+        if (!enumeratorTaken)
+        {
+            enumeratorTaken = true;
+            return enumerator;
+        }
+        return new FileFindEnumerator(searchPath, searchPattern);
     }
     public IEnumerator GetNonGenericEnumerator()
     {
-        return enumerator;
+        return GetEnumerator();
     }
     IEnumerator System.Collections.IEnumerable.GetEnumerator()
     {
