@@ -40,6 +40,10 @@ internal class FileRegistry
 					exec = scriptWithArgs.Substring(0, pos);
 					args = scriptWithArgs.Remove(0, pos);
 				}
+				else
+				{
+					exec = scriptWithArgs;
+				}
 			}
 			m_procName = exec;
 
@@ -49,9 +53,11 @@ internal class FileRegistry
 			argmask = argmask.Replace("\"%f\"", "%f");
 			argmask = argmask.Replace("%f", "\"{0}\"");
 			argmask = argmask.Replace("%G", "%g");
-			argmask = argmask.Replace("%g", "{1}");
+			argmask = argmask.Replace("\"%g\"", "%g");
+			argmask = argmask.Replace("%g", "\"{1}\"");
 			argmask = argmask.Replace("%H", "%h");
-			argmask = argmask.Replace("%h", "{2}");
+			argmask = argmask.Replace("\"%h\"", "%h");
+			argmask = argmask.Replace("%h", "\"{2}\"");
 			m_args = argmask;
 		}
 	}
