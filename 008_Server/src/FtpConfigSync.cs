@@ -19,11 +19,17 @@ using qualelia.Utility;
 			try
 			{
 				FtpClient objFTP = new FtpClient(ftpConfig.FtpIpAddr, ftpConfig.FtpUser, ftpConfig.FtpPass);
-				objFTP.RemotePath = ftpConfig.FtpRemote;	// remote path
+				try
+				{
+					objFTP.RemotePath = ftpConfig.FtpRemote;	// remote path
 
-				objFTP.Login();
-				objFTP.Download("daqservr.ini", sTargetTempFile);
-				objFTP.Close();
+					objFTP.Login();
+					objFTP.Download("daqservr.ini", sTargetTempFile);
+				}
+				finally
+				{
+					objFTP.Close();
+				}
 			}
 			catch(FtpClient.FtpException e)
 			{
@@ -43,10 +49,16 @@ using qualelia.Utility;
 			try
 			{
 				FtpClient objFTP = new FtpClient(ftpConfig.FtpIpAddr, ftpConfig.FtpUser, ftpConfig.FtpPass);
-				objFTP.RemotePath = ftpConfig.FtpRemote;	// remote path
-				objFTP.Login();
-				objFTP.Upload(sTargetTempFile, "daqservr.ini", false); // Upload local daqservr.ini to PDA as daqservr.ini
-				objFTP.Close();
+				try
+				{
+					objFTP.RemotePath = ftpConfig.FtpRemote;	// remote path
+					objFTP.Login();
+					objFTP.Upload(sTargetTempFile, "daqservr.ini", false); // Upload local daqservr.ini to PDA as daqservr.ini
+				}
+				finally
+				{
+					objFTP.Close();
+				}
 			}
 			catch(FtpClient.FtpException e)
 			{
@@ -77,13 +89,19 @@ using qualelia.Utility;
 
 				FtpClient objFTP = new FtpClient(ftpConfig.FtpIpAddr, ftpConfig.FtpUser, ftpConfig.FtpPass);
 				objFTP.DebugMessageEvent += new qualelia.Utility.FtpClient.DebugMessageHandler(FTPMessage);
-				objFTP.VerboseDebugging = true;
-				objFTP.RemotePath = ftpConfig.FtpRemote;	// remote path
-				objFTP.Login();
-				objFTP.Download("daqservr.ini", sBackupFile);
-				objFTP.Upload(sNewConfig, "daqservr.ini", false); // Upload local daqservr.ini to PDA as daqservr.ini
-				objFTP.Close();
-				objFTP.DebugMessageEvent -= new qualelia.Utility.FtpClient.DebugMessageHandler(FTPMessage);
+				try
+				{
+					objFTP.VerboseDebugging = true;
+					objFTP.RemotePath = ftpConfig.FtpRemote;	// remote path
+					objFTP.Login();
+					objFTP.Download("daqservr.ini", sBackupFile);
+					objFTP.Upload(sNewConfig, "daqservr.ini", false); // Upload local daqservr.ini to PDA as daqservr.ini
+				}
+				finally
+				{
+					objFTP.Close();
+					objFTP.DebugMessageEvent -= new qualelia.Utility.FtpClient.DebugMessageHandler(FTPMessage);
+				}
 
 				if (File.Exists(sBackupFile))
 				{
