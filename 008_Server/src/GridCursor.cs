@@ -23,7 +23,7 @@ internal class GridCursor : CursorBase
 		System.Collections.Generic.List<float> points = grid.Points;
 		this.Index = (int)((double)position / (double)spacing);
 		int index = this.Index;
-		if (index < points.Count)
+		if (index >= 0 && index < points.Count)
 		{
 			float gridPosition = (float)((double)index * (double)spacing);
 			if ((double)gridPosition == (double)position)
