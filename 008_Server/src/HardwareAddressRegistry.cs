@@ -144,6 +144,7 @@ internal partial class HardwareAddressRegistry
       int[] numArray = new int[HardwareAddressRegistry.boardNames.Length];
       string resourceSubKey = HardwareAddressRegistry.GetResourceKeyPath();
       RegistryKey parent = Registry.LocalMachine.OpenSubKey(resourceSubKey);
+      using (parent)
       if (parent != null)
       {
         string[] subKeyNames = parent.GetSubKeyNames();
@@ -175,9 +176,10 @@ internal partial class HardwareAddressRegistry
           {
             if (str3.StartsWith(HardwareAddressRegistry.boardNames[index]))
             {
-              int num = numArray[index];
+              int counter = Array.IndexOf<string>(HardwareAddressRegistry.boardPrefixes, HardwareAddressRegistry.boardPrefixes[index]);
+              int num = numArray[counter];
               key = HardwareAddressRegistry.boardPrefixes[index] + num.ToString();
-              ++numArray[index];
+              ++numArray[counter];
               break;
             }
           }
