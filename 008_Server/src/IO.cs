@@ -297,7 +297,7 @@ using System.Text;
                 deviceHandle = 0xFFFFFFFF;
                 if (ret != 0)
                 {
-                    CpLog.Error("Closing device", deviceId, ret);
+                    CpLog.Error("Closing device {0} failed with error {1}", deviceId, ret);
                 }
             }
             else
