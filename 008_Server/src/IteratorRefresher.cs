@@ -52,11 +52,23 @@ internal class IteratorRefresher
 		{
 			foreach (IoIterator item in iterators)
 			{
-				item.Close();
+				try
+				{
+					item.Close();
+				}
+				catch (Exception)
+				{
+				}
 			}
 			foreach (IoEventIterator item2 in eventIterators)
 			{
-				item2.Close();
+				try
+				{
+					item2.Close();
+				}
+				catch (Exception)
+				{
+				}
 			}
 		}
 		catch (Exception)
@@ -127,6 +139,10 @@ internal class IteratorRefresher
 		}
 		catch (Exception)
 		{
+			if (refreshTimer != null)
+			{
+				refreshTimer.Start();
+			}
 		}
 		finally
 		{
