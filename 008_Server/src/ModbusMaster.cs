@@ -164,10 +164,14 @@ internal partial class ModbusMaster
             if (last != null && request.IsDigital == last.IsDigital && request.MemType == last.MemType && request.SlaveAddress == last.SlaveAddress)
             {
                 int end = last.Address + last.Length;
-                if (request.Address < end + 8 && last.Length < 244)
+                if (request.Address >= last.Address && request.Address < end + 8 && last.Length < 244)
                 {
-                    last.Length = Math.Max(end, request.Length + request.Address) - last.Address;
-                    continue;
+                    int length = Math.Max(end, request.Length + request.Address) - last.Address;
+                    if (length <= (last.IsDigital ? 2000 : 125))
+                    {
+                        last.Length = length;
+                        continue;
+                    }
                 }
             }
             last = new PollRequest(request);
