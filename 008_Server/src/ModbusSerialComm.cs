@@ -390,8 +390,10 @@ internal class ModbusSerialComm : qualelia.Utility.CommBase
             frameReceiver.HandleFrame((byte[])frame);
             frameReceiver.UpdateSignals((byte[])frame);
         }
-        catch (System.Exception)
-        { /*do not crash process*/ }
+        catch (System.Exception ex)
+        { /*do not crash process*/
+            qualelia.Logging.qualeliaLogger.Log(qualelia.Logging.Level.Debug, "Modbus serial error: frame handling failed: " + ex.ToString());
+        }
     }
 
     #endregion
