@@ -332,11 +332,13 @@ internal class SignalRegistry
 		string text2 = text + entry.Name;
 		if (this.entries.Contains(text2))
 		{
-			string text3 = (text2 + " " + CSignal.Id.ToString()).Replace('.', '_');
+			string newName = (entry.Name + " " + CSignal.Id.ToString()).Replace('.', '_');
+			string text3 = text + newName;
 			if (!this.silent && this.client != null)
 			{
 				this.client.aa(qualeliaMessageType.Warning, ResourceText.GetFormatted2("OPCWarningDuplicateItem", text2, text3));
 			}
+			entry.Name = newName;
 			text2 = text3;
 		}
 		this.entries.Add(text2, entry);
