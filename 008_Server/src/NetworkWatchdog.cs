@@ -69,7 +69,22 @@ internal partial class NetworkWatchdog
 				stopRequested = true;
 				wakeEvent.Set();
 				TimeSpan timeout = TimeSpan.FromSeconds(10.0);
-				watchdogThread.Join(timeout);
+				if (!watchdogThread.Join(timeout))
+				{
+					Socket blockedSocket = activeSocket;
+					if (blockedSocket != null)
+					{
+						blockedSocket.Close();
+					}
+					using (new LockScope(syncLock))
+					{
+						foreach (Socket client in sockets.ToArray())
+						{
+							client.Close();
+						}
+					}
+					watchdogThread.Join();
+				}
 			}
 			catch (Exception ex)
 			{
@@ -305,6 +320,7 @@ internal partial class NetworkWatchdog
 				{
 					qualeliaLogger.DebugFormat("Error sending UDP watchdog : {0} --> Disconnecting", ex2.Message);
 					statusText = ResourceText.GetFormatted1("Error", ex2.Message);
+					udpClient.Close();
 					udpClient = null;
 				}
 			}
@@ -379,6 +395,7 @@ internal partial class NetworkWatchdog
 			qualeliaLogger.DebugFormat("TCP/IP watchdog : socket exception on accept : {0}", ex.Message);
 			if (activeSocket == listener)
 			{
+				listener.Close();
 				activeSocket = null;
 			}
 		}
