@@ -284,6 +284,7 @@ internal partial class OPCServerProxy : MarshalByRefObject, IOPCServerProxy, IDi
 	public virtual OPCItemProperties[] GetItemProperties(string[] itemIDs, bool bIncludeDescription)
 	{
 		OPCItemResult[] itemResults = null;
+		List<int> readableHandles = new List<int>();
 		try
 		{
 			// Returning null here makes GetItemPropertiesFromNames build placeholder entries.
@@ -304,7 +305,6 @@ internal partial class OPCServerProxy : MarshalByRefObject, IOPCServerProxy, IDi
 			}
 
 			List<int> arrayHandles = new List<int>();
-			List<int> readableHandles = new List<int>();
 			OPCItemProperties[] ip = new OPCItemProperties[itemIDs.Length];
 			int[] propertyIDs = new int[] { 101 }; //item description
 			for (int i = 0; i < ip.Length; i++)
@@ -386,6 +386,7 @@ internal partial class OPCServerProxy : MarshalByRefObject, IOPCServerProxy, IDi
 				// Every added item is removed again, so PropertyGroup holds no items between
 				// calls.
 				PropertyGroup.RemoveItems(readableHandles.ToArray(), out errors);
+				readableHandles.Clear();
 			}
 
 			return ip;
@@ -394,6 +395,22 @@ internal partial class OPCServerProxy : MarshalByRefObject, IOPCServerProxy, IDi
 		{
 			qualeliaLogger.DebugFormat("OPC GetItemProperties : Exception 0x{0}", e.hResult.ToString("X8"));
 			throw new COMException(e.Message, e.hResult);
+		}
+		finally
+		{
+			// Items still held after an early failure are removed and the group is deactivated.
+			if (readableHandles.Count > 0)
+			{
+				try
+				{
+					PropertyGroup.Active = false;
+					int[] errors = null;
+					PropertyGroup.RemoveItems(readableHandles.ToArray(), out errors);
+				}
+				catch (Exception)
+				{
+				}
+			}
 		}
 	}
 
@@ -457,8 +474,8 @@ internal partial class OPCServerProxy : MarshalByRefObject, IOPCServerProxy, IDi
 				}
 				else
 				{
-					// The handler is attached before advising, and advise errors are ignored,
-					// leaving the group in callback mode.
+					// The handler is attached before advising; if advising fails, the group falls
+					// back to polling.
 					ItemGroup.DataChanged += new DataChangeEventHandler(OnDataChanged);
 					try
 					{
@@ -466,6 +483,12 @@ internal partial class OPCServerProxy : MarshalByRefObject, IOPCServerProxy, IDi
 					}
 					catch (Exception)
 					{
+						ItemGroup.DataChanged -= new DataChangeEventHandler(OnDataChanged);
+						UseTimer = true;
+						UpdateTimer = new System.Timers.Timer((double)ItemGroup.UpdateRate);
+						UpdateTimer.AutoReset = false;
+						UpdateTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnUpdateTimerElapsed);
+						UpdateTimer.Start();
 					}
 				}
 			}
