@@ -10,6 +10,7 @@ using System.Runtime.Remoting.Activation;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Lifetime;
 using System.Runtime.Remoting.Messaging;
+using System.Threading;
 using System.Windows.Forms;
 using qualelia;
 using qualelia.Logging;
@@ -177,12 +178,11 @@ public partial class PdaServer2 : MarshalByRefObject, ISponsor, IPdaServerManage
 	{
 		DateTime now = DateTime.Now;
 		this.creationTime = now;
-		int num = PdaServer2.instanceCount;
+		int num = Interlocked.Increment(ref PdaServer2.instanceCount) - 1;
 		sessionName = $"{domain} {num}";
 		this.useUserAccount = useUserAccount;
 		this.isGroupMember = isGroupMember;
 		this.loggedInUser = loggedInUser;
-		PdaServer2.instanceCount++;
 		Connected = true;
 		sequence = 0;
 		Guid guid = Guid.NewGuid();
@@ -219,6 +219,13 @@ public partial class PdaServer2 : MarshalByRefObject, ISponsor, IPdaServerManage
 		catch (Exception ex)
 		{
 			qualeliaLogger.Log(Level.Debug, "Error clearing event log : " + ex.Message);
+		}
+		finally
+		{
+			if (eventLog != null)
+			{
+				eventLog.Dispose();
+			}
 		}
 	}
 
