@@ -18,11 +18,11 @@ internal partial class PeriodicTrigger : IEventSink
 
 	public PeriodicTrigger(long period, long startTime, long samples, [MarshalAs(UnmanagedType.U1)] bool trigger_beginning)
 	{
-		this.KeepLast = trigger_beginning;
+		this.KeepLast = false;
 		this.Count = (int)samples;
 		this.Period = period;
 		this.StartTime = startTime;
-		this.TriggerAtStart = false;
+		this.TriggerAtStart = trigger_beginning;
 		this.EndTicks = 0x7fffffffffffffff;
 	}
 
