@@ -58,7 +58,7 @@ internal partial class PlaybackSession
         {
             long next = position + (long)(rate * width);
             if (next > end)
-                position = next % (end - start) + start;
+                position = (next - start) % (end - start) + start;
             else
                 position = next;
 
@@ -109,7 +109,7 @@ internal class AnalogChannel : IBlockProcessor
         if (dataStart == 0 && dataInterval == step)
         {
             // one value per step -> copy directly
-            int copyCount = Math.Min(count, data.Length - index);
+            int copyCount = Math.Max(0, Math.Min(count, data.Length - index));
             int counter;
             for (counter = 0; counter < copyCount; counter++, index++)
                 buffer[counter] = (float)(data[index] * factor + offset);
