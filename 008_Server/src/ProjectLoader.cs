@@ -30,10 +30,16 @@ internal partial class ProjectLoader
       if (File.Exists(path))
         File.Delete(path);
       FtpClient ftpClient = new FtpClient(settings.FtpIpAddr, settings.FtpUser, settings.FtpPass);
-      ftpClient.RemotePath = settings.FtpRemote;
-      ftpClient.Login();
-      ftpClient.Download("daqservr.ini", path);
-      ftpClient.Close();
+      try
+      {
+        ftpClient.RemotePath = settings.FtpRemote;
+        ftpClient.Login();
+        ftpClient.Download("daqservr.ini", path);
+      }
+      finally
+      {
+        ftpClient.Close();
+      }
     }
     catch (FtpClient.FtpException ex)
     {
@@ -173,7 +179,11 @@ internal partial class ProjectLoader
       string machineName = stringList[index];
       int error = Shares.ConnectToComputer(machineName, project.UserName, project.Password);
       if (error != 0)
+      {
+        for (int connected = 0; connected < index; ++connected)
+          Shares.DisconnectFromComputer(stringList[connected], false);
         throw new Exception(ResourceText.GetFormatted2("SharesError", (object) machineName, (object) new Win32Exception(error).Message));
+      }
     }
     return true;
   }
