@@ -155,7 +155,7 @@ internal partial class SdcReportManager
         TimeSpan remainingTime = m_deadline - current;
         requestInfo.SecondsRemaining = Math.Max(0, (int)remainingTime.TotalSeconds);
         
-        requestInfo.AllOk = (m_state == ErrorCategory.Error);
+        requestInfo.AllOk = (m_state == ErrorCategory.NoError);
         requestInfo.GlobalError = (m_state == ErrorCategory.Fatal);
         requestInfo.AutoDisable = m_autoDisable;
         requestInfo.Status = ResourceText.GetString("StrSDCStatus" + ((int)m_state).ToString());
@@ -437,7 +437,7 @@ internal partial class SdcReportManager
             Thread.Sleep(100);
             ii++;
         }
-        while (ii <= 450);
+        while (ii <= connectTimeout * 10);
 
         int timerError = 80;
         throw new CancelledException(false, m_eventLog, "ErrFOBSDPCICommandTimeout", timerError.ToString("X4"), connectTimeout.ToString());
