@@ -18,11 +18,8 @@ internal class ServerExceptionLocalizer : Belikov.GenuineChannels.IGenuineExcept
 	{
 		ResourceManager resourceManager;
 		string str;
-		if (this.resourceManagerRef.IsAlive)
-		{
-			resourceManager = (ResourceManager)this.resourceManagerRef.Target;
-		}
-		else
+		resourceManager = (ResourceManager)this.resourceManagerRef.Target;
+		if (resourceManager == null)
 		{
 			Assembly assemblyFromHandle = Assembly.GetAssembly(typeof(ServerExceptionLocalizer));
 			resourceManager = new ResourceManager("qualeliaPDAServer.ServerResources", assemblyFromHandle);
