@@ -36,8 +36,8 @@ internal class VideoSequenceInfo
 	public VideoSequenceInfo(long startTime, long stopTime)
 	{
 		StartFileTime = startTime;
-		StopFileTime = startTime;
-		StartVideoTimeCode = stopTime;
+		StopFileTime = stopTime;
+		StartVideoTimeCode = startTime;
 		StopVideoTimeCode = stopTime;
 		Name = string.Empty;
 		SequenceMarker = stopTime;
