@@ -15,6 +15,7 @@ internal class SumSquareRmsBlock : ICalculationBlock
 		double partialSum = this.inputB.LastValue + this.inputA.LastValue;
 		double num = this.inputC.LastValue + partialSum;
 		this.sum += num * num;
+		this.count++;
 		return this.result;
 	}
 
@@ -23,6 +24,7 @@ internal class SumSquareRmsBlock : ICalculationBlock
 		double num = Math.Sqrt(this.sum / (double)this.count);
 		this.result = num;
 		this.sum = 0.0;
+		this.count = 0;
 		return num;
 	}
 }
