@@ -14,7 +14,7 @@ class TextLogWriter
     {
         FilePath = file;
         string dir = Path.GetDirectoryName(file);
-        if(!Directory.Exists( dir ))
+        if(!string.IsNullOrEmpty(dir) && !Directory.Exists( dir ))
             Directory.CreateDirectory(dir);
 
 #pragma warning disable CA2000 // Dispose objects before losing scope
