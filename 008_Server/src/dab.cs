@@ -134,7 +134,8 @@ internal class TcpIpConnection : IInterfaceController
                 Socket objClient = this.ClientSocket;
                 if (objClient != null)
                 {
-                    objClient.Shutdown(SocketShutdown.Both);
+                    try { objClient.Shutdown(SocketShutdown.Both); }
+                    catch (Exception) { }
                     Thread.Sleep(10);
                     objClient = this.ClientSocket;
 
@@ -263,6 +264,7 @@ internal class TcpIpConnection : IInterfaceController
             }
             catch (Exception err)
             {
+                ClientSocket?.Close();
                 ClientSocket = null;
                 InError = true;
                 StatusText = ResourceText.GetFormatted2("TcpIpError", "0", err.Message);
@@ -375,6 +377,7 @@ internal class TcpIpConnection : IInterfaceController
         catch (SocketException sockEx)
         {
             qualeliaLogger.DebugFormat("TCP/IP technostring error at OnRead : {0}\r\n{1}", sockEx.Message, sockEx.StackTrace);
+            obj.Close();
             if (Active)
             {
                 if (IsStarted)
@@ -384,10 +387,16 @@ internal class TcpIpConnection : IInterfaceController
                     ClientSocket = null;
                 }
             }
+            else if (obj == ClientSocket)
+            {
+                ClientSocket = null;
+                StatusText = ResourceText.GetString("TcpIpListeningNotConnected");
+            }
         }
         catch (Exception anyEx)
         {
             qualeliaLogger.DebugFormat("TCP/IP technostring error at OnRead : {0}\r\n{1}", anyEx.Message, anyEx.StackTrace);
+            obj.Close();
             if (Active)
             {
                 if (IsStarted)
@@ -396,6 +405,11 @@ internal class TcpIpConnection : IInterfaceController
                     StatusText = anyEx.Message;
                     ClientSocket = null;
                 }
+            }
+            else if (obj == ClientSocket)
+            {
+                ClientSocket = null;
+                StatusText = ResourceText.GetString("TcpIpListeningNotConnected");
             }
         }
     }
@@ -420,6 +434,7 @@ internal class TcpIpConnection : IInterfaceController
                     }
                     catch (Exception anyEx)
                     {
+                        ClientSocket?.Close();
                         ClientSocket = null;
                         InError = true;
                         StatusText = ResourceText.GetFormatted2("TcpIpError", "0", anyEx.Message);
@@ -957,7 +972,7 @@ internal partial class OpcDaConnection : IInterfaceController
     {
         using (new LockScope(SyncLock))
         {
-            if (this.RetryTimer != null)
+            if (this.RetryTimer != null && this.IsEnabled)
             {
                 if (IsConnected)
                 {
@@ -1139,18 +1154,22 @@ internal class TextFileConnection : IInterfaceController
                 {
                     stream1 = System.IO.File.Open(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.None);
 
-                    int rBytes = stream1.Read(ReadBuffer, 0, ReadBuffer.Length);
+                    byte[] fileBuffer = stream1.Length > ReadBuffer.Length ? new byte[(int)stream1.Length] : ReadBuffer;
+                    int rBytes = 0;
+                    int nRead;
+                    while (rBytes < fileBuffer.Length && (nRead = stream1.Read(fileBuffer, rBytes, fileBuffer.Length - rBytes)) > 0)
+                        rBytes += nRead;
 
                     if (rBytes > 0)
                     {
                         if (DecodeAsText)
                         {
-                            string sMessage = Receiver.Codec.GetString(ReadBuffer, 0, rBytes);
+                            string sMessage = Receiver.Codec.GetString(fileBuffer, 0, rBytes);
                             Receiver.textToPda(sMessage, false);
                         }
                         else
                         {
-                            Receiver.textToPda(ReadBuffer, 0, rBytes, true, false);
+                            Receiver.textToPda(fileBuffer, 0, rBytes, true, false);
                         }
                     }
                     stream1.Close();
