@@ -159,14 +159,10 @@ internal partial class DeviceRecord
 
                 done = false;
                 int priority = entry.Priority;
-                if (priority < minPriority)
-                {
-                    minOffset = 10000;
-                    minPriority = priority;
-                }
-                if (priority == minPriority && entry.Offset < minOffset)
+                if (best < 0 || priority < minPriority || (priority == minPriority && entry.Offset < minOffset))
                 {
                     best = i;
+                    minPriority = priority;
                     minOffset = entry.Offset;
                 }
             }
