@@ -242,6 +242,8 @@ namespace qualelia.Server
         File.Delete(files[i]);
 
       ZipFile zip = new ZipFile(projectPath);
+      try
+      {
 
       ZipEntry iocEntry = zip.GetEntry("CurrentIoConfig.io");
       if (iocEntry == null)
@@ -256,8 +258,11 @@ namespace qualelia.Server
       ZipEntry layoutEntry = zip.GetEntry("CurrentLayout.lay");
       if (layoutEntry != null)
         ExtractFile(zip.GetInputStream(layoutEntry), Path.Combine(extractPath, "CurrentLayout.lay"));
-
-      zip.Close();
+      }
+      finally
+      {
+        zip.Close();
+      }
 
       try
       {
