@@ -275,7 +275,7 @@ namespace qualelia.IoConfiguration
             {
                 if (techno == null)
                     return string.Empty;
-                if (techno.Length <= startIndex)
+                if (startIndex < 0 || techno.Length <= startIndex)
                     return string.Empty;
                 int len = Math.Min(Length, techno.Length - startIndex);
                 return techno.Substring(startIndex, len);
