@@ -90,8 +90,17 @@ namespace qualelia.Utility
 			IPEndPoint endPoint = new IPEndPoint(groupAddress, portNr);
 
 			// Update: Multicasting is now sent out all available ip address
-			string name = Dns.GetHostName();
-			IPHostEntry hostInfo = Dns.GetHostEntry(name);
+			IPHostEntry hostInfo;
+			try
+			{
+				string name = Dns.GetHostName();
+				hostInfo = Dns.GetHostEntry(name);
+			}
+			catch
+			{
+				udpClient.Close();
+				throw;
+			}
 			// One datagram is sent per non-loopback local address, so the request goes out on each
 			// adapter; the multicast interface is set again before each send.
 			foreach(IPAddress ip in hostInfo.AddressList)
@@ -210,6 +219,8 @@ namespace qualelia.Utility
 					if((null == discoverdMesg) || (0 == discoverdMesg.Length))
 						continue;
 
+					try
+					{
 					// Raw mode does not check the GUID prefix, so every datagram received on the
 					// port is reported, stored under the "RawMessage" key.
 					if (bRawMessage)
@@ -254,6 +265,11 @@ namespace qualelia.Utility
 						if(null != callback)
 							callback.ServiceDiscovered(ret);
 					}
+					}
+					catch (Exception)
+					{
+						// a reply that can't be read or reported is skipped
+					}
 				}
 			}
 			catch (System.ObjectDisposedException)
@@ -270,9 +286,13 @@ namespace qualelia.Utility
 			{
 				// rethrown exceptions here does not make sense - pass some info to caller
 			}
-			// The shared field is cleared on every exit from the loop, whichever entry point
-			// started it.
-			asyncClient = null;
+			// When the loop of the search started by StartLocateService ends, its socket is
+			// closed and the shared field cleared.
+			if (ReferenceEquals(udpClient, asyncClient))
+			{
+				udpClient.Close();
+				asyncClient = null;
+			}
 			// Replies are kept in arrival order with no de-duplication, so a server that answers
 			// more than once appears more than once.
 			return endpoints.ToArray(typeof(HostResponse)) as HostResponse[]; 
