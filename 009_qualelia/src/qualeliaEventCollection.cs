@@ -405,7 +405,7 @@ namespace qualelia {
 		/// Gets an object that can be used to synchronize access to the collection.
 		/// </summary>
 		public virtual object SyncRoot 
-		  { get { return m_array.SyncRoot; } }
+		  { get { return this; } }
 		#endregion
 		#region this
 		/// <summary>
@@ -468,9 +468,13 @@ namespace qualelia {
 			// The clone's array is sized exactly to m_count, so a clone of an empty collection
 			// starts with a zero-length array. Its first Add then grows it to DEFAULT_CAPACITY
 			// through EnsureCapacity, because the length is 0.
-			qualeliaEventCollection newColl = new qualeliaEventCollection(m_count);
-			System.Array.Copy(m_array, 0, newColl.m_array, 0, m_count);
-			newColl.m_count = m_count;
+			qualeliaEventCollection newColl;
+			lock(SyncRoot) {
+				int count = Count;
+				newColl = new qualeliaEventCollection(count);
+				CopyTo(newColl.m_array, 0);
+				newColl.m_count = count;
+			}
 			// This only sets where the clone's own counter starts; enumerators compare against the
 			// version of the collection that created them.
 			newColl.m_version = m_version;
@@ -487,7 +491,7 @@ namespace qualelia {
 			// A linear scan with Equals on each stored element, so the cost grows with Count and
 			// matching follows the element type's equality.
 			for(int i=0; i != m_count; ++i)
-				if(m_array[i].Equals(item))
+				if(object.Equals(m_array[i], item))
 					return true;
 			return false;
 		}
@@ -506,7 +510,7 @@ namespace qualelia {
 			// The same scan as Contains, stopping at the first match, so with duplicates the index
 			// of the earliest copy is returned.
 			for(int i=0; i != m_count; ++i)
-				if(m_array[i].Equals(item))
+				if(object.Equals(m_array[i], item))
 					return i;
 			return -1;
 		}
@@ -727,12 +731,13 @@ namespace qualelia {
 			// The >= also grows the array when the new items would fill it exactly, and
 			// EnsureCapacity turns that into at least a doubling. Example: 10 of 16 used plus 6
 			// new gives 32.
-			if(m_count + x.Count >= m_array.Length) 
-			  EnsureCapacity(m_count + x.Count);
-			// Reads x's backing array directly, with x.Count limiting the copy so that x's spare
+			int xCount = x.Count;
+			if(m_count + xCount >= m_array.Length) 
+			  EnsureCapacity(m_count + xCount);
+			// Copies through x's CopyTo, which copies only x's used slots, so x's spare
 			// slots are never taken.
-			System.Array.Copy(x.m_array,0,m_array , m_count, x.Count);
-			m_count += x.Count;	
+			x.CopyTo(m_array, m_count);
+			m_count += xCount;	
 			m_version++;
 			return m_count;
 		}
