@@ -107,7 +107,8 @@ namespace qualelia.Views.Gauges
                     addedChannels.Add(v.Name);
             }
 
-            newChannels.AddRange(host.DataProvider.AddReferences(addedChannels.ToArray()));
+            if (host.DataProvider != null)
+                newChannels.AddRange(host.DataProvider.AddReferences(addedChannels.ToArray()));
 
             this.channels = newChannels;
         }
@@ -180,7 +181,7 @@ namespace qualelia.Views.Gauges
             }
             set
             {
-                this.hidden = false;
+                this.hidden = value;
             }
         }
 
@@ -323,6 +324,7 @@ namespace qualelia.Views.Gauges
             if (e.Button == MouseButtons.Right)
             {
                 ContextMenuStrip menu = new ContextMenuStrip();
+                menu.Closed += delegate { gc.BeginInvoke(new MethodInvoker(menu.Dispose)); };
                 ToolStripItem item = new ToolStripMenuItem(Properties.Resources.Properties + "...", Properties.Resources.prop_small, OnShowProperties);
                 item.Enabled = !locked;
                 menu.Items.Add(item);
@@ -349,6 +351,11 @@ namespace qualelia.Views.Gauges
             }
             catch (Exception)
             { }
+            finally
+            {
+                this.propForm.GaugeContainer.Dispose();
+                this.propForm.Dispose();
+            }
         }
 
         GaugePropertiesForm propForm;
