@@ -238,6 +238,8 @@ namespace qualelia.Views.Gauges
             // raises this event. This guard skips that case.
             if (comboType.SelectedIndex < 0)
                 return;
+            bool wasInit = init;
+            init = true;
             // Layout is suspended while several controls are hidden, moved and shown, then resumed
             // once at the end.
             this.SuspendLayout();
@@ -315,12 +317,14 @@ namespace qualelia.Views.Gauges
             // Called after Type is set, because the style list and its enabled state depend on the
             // new type.
             UpdateStyles();
+            init = wasInit;
 
             this.ResumeLayout();
         }
 
         private void comboStyle_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (init || comboStyle.SelectedIndex < 0) return;
             // Bar pointers have no style property, so no branch here writes for them.
             if (c != null)
             {
