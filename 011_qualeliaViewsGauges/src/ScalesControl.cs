@@ -51,11 +51,14 @@ namespace qualelia.Views.Gauges
 					// NumericUpDown throws when Value falls outside its Minimum and Maximum, so
 					// each scale value must lie in its box's range, e.g. -1000000 to 1000000 for
 					// the range boxes.
+					udRangeMin.Minimum = b.Logarithmic ? (decimal) 0 : (decimal)-1000000;
 					this.udRangeMin.Value = (decimal)b.Minimum;
 					udRangeMax.Value = (decimal)b.Maximum;
 
 					checkRangeReverse.Checked = b.Reversed;
 					checkRangeLog.Checked = b.Logarithmic;
+					radioMajCustom.Enabled = !b.Logarithmic;
+					radioMinCustom.Enabled = !b.Logarithmic;
 
 					udWidth.Value  = (decimal) b.Width;
 					udShadow.Value = (decimal) b.ShadowOffset;
@@ -495,6 +498,11 @@ namespace qualelia.Views.Gauges
 				radioMinAuto.Checked = true;
 				radioMinCustom.Enabled = false;
 				udMinCustom.Enabled = false;
+			}
+			else
+			{
+				radioMajCustom.Enabled = true;
+				radioMinCustom.Enabled = true;
 			}
 
 			// Written last, after the minimum and the intervals have been adjusted above.
