@@ -40,6 +40,8 @@ namespace qualelia.S7Adb
             // FileShare.ReadWrite lets the file stay open here while another process still has it
             // open for writing.
             fs = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+            try
+            {
             sr = new BinaryReader(fs, Encoding.GetEncoding(1252));
 
             // file Modify time
@@ -47,6 +49,13 @@ namespace qualelia.S7Adb
             FileTime = info.LastWriteTimeUtc;
 
             ParseHeader();
+            }
+            catch
+            {
+                Close();
+                fs.Close();
+                throw;
+            }
         }
 
         private void DisposeManaged()
