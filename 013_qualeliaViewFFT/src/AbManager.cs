@@ -245,13 +245,14 @@ namespace qualelia.View.FFT
 
 			// decide which of the present axes should become the tickaxis
 			Axis old = this.tickAxis;
-			if (axisList[0].TickGenerator)
+			int tickIndex = axisList.FindIndex(delegate(AxisBaseSettings s) { return s.TickGenerator; });
+			if (axisList[0].TickGenerator || tickIndex < 1)
 			{
 				this.tickAxis = this.baseAxis;
 			}
 			else
 			{
-				this.tickAxis = this.factorAxes[axisList.FindIndex(delegate(AxisBaseSettings s) { return s.TickGenerator; })-1];
+				this.tickAxis = this.factorAxes[tickIndex-1];
 			}
 			if (!object.ReferenceEquals(old, this.tickAxis))
 			{
