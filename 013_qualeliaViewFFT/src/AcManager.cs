@@ -237,6 +237,7 @@ namespace qualelia.View.FFT
       vAxisCurves.Remove(curve);
       if (vAxisCurves.Count == 0)
       {
+        curveToAxis.Remove(curve);
         Remove(vAxis);
         return;
       }
