@@ -489,6 +489,9 @@ namespace qualelia.View.FFT
             }
             else if (e.Button == MouseButtons.Right) {
                 ContextMenuStrip menu = CreateMenu();
+                menu.Closed += delegate(object s, ToolStripDropDownClosedEventArgs a) {
+                    this.BeginInvoke(new MethodInvoker(menu.Dispose));
+                };
                 menu.Items.Add(new ToolStripSeparator());
                 ToolStripMenuItem it = new ToolStripMenuItem(Properties.Resources.Properties + "...", Properties.Resources.prop, new EventHandler(Parent.Manager.View.OnShowProperties));
                 it.Enabled = !Parent.Manager.View.Locked;
