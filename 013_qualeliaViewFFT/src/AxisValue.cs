@@ -194,6 +194,7 @@ namespace qualelia.View.FFT
             if (s.mode == ScalingMode.Manual)
                 av.firstDynScale = false;
             av.layout.Notation = s.notation;
+            av.prefPos = s.prefPosition;
             av.layout.Position = s.prefPosition;
 
             return av;
