@@ -61,7 +61,7 @@ namespace qualelia.View.FFT
         {
             bool ok = parent.AutoScale();
             if (ok) {
-                layReq = parent.Layout.DoLayout(gfx);
+                layReq = parent.Layout.DoLayout(gfx) ? true : layReq;
                 Invalidate();
             }
             return ok;
@@ -81,7 +81,7 @@ namespace qualelia.View.FFT
         {
             bool ok = parent.CurrentScale.Zoom(fctZoomCenter, fctZoom);
             if (ok) {
-                layReq = parent.Layout.DoLayout(gfx);
+                layReq = parent.Layout.DoLayout(gfx) ? true : layReq;
                 Invalidate();
             }
             return ok;
