@@ -44,7 +44,7 @@ namespace qualelia.View.FFT
                 {
                     if (unsafeMinPixel != binMinPixels[j])
                     {
-                        visibleBars.Add(new BarBin(xMax, unsafeMinPixel, binMinPixels[iBinMinPixels + 1], max, vScale.TransformToPixel(max)));
+                        visibleBars.Add(new BarBin(xMax, unsafeMinPixel, binMinPixels[j], max, vScale.TransformToPixel(max)));
                         iBinMinPixels = j;
                         unsafeMinPixel = binMinPixels[j];
                         max = values[i];
