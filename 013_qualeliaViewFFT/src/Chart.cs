@@ -582,6 +582,7 @@ namespace qualelia.View.FFT
 				item.Enabled = !manager.View.Locked;
 				menu.Items.Add(item);
 
+				menu.Closed += delegate { BeginInvoke(new MethodInvoker(menu.Dispose)); };
 				menu.Show(PointToScreen(e.Location));
 			}
 		}
