@@ -78,7 +78,8 @@ namespace qualelia.View.FFT
 
             e.Graphics.DrawRectangle(normalPen, new Rectangle(0, 0, Width - 1, Height - 1));
             e.Graphics.DrawLine(dashPen, 0, Height - SIDEDIST, Width, Height - SIDEDIST);
-            e.Graphics.DrawLines(normalPen, points);
+            if (points.Length > 1)
+                e.Graphics.DrawLines(normalPen, points);
         }
 
         protected override void OnResize(EventArgs e)
