@@ -384,7 +384,7 @@ namespace qualelia.View.FFT
                 double[] data = cData.Result.Data;
                 int minIndex = Math.Max(0, Math.Min(data.Length - 1,(int)Math.Floor(sd.Min / cData.DeltaFreq)));
                 int maxIndex = Math.Max(0, Math.Min(data.Length - 1,(int)Math.Ceiling(sd.Max / cData.DeltaFreq)));
-                for (int cc = minIndex; cc < maxIndex; ++cc)
+                for (int cc = minIndex; cc <= maxIndex; ++cc)
                 {
                     vMin = Math.Min(vMin, data[cc]);
                     vMax = Math.Max(vMax, data[cc]);
