@@ -159,6 +159,18 @@ namespace qualelia.View.FFT
                     localPx = binPixels[j];
                 }
 
+                if (minY != maxY)
+                {
+                    double midA = localY == maxY ? minY : maxY;
+                    double midB = localY == maxY ? maxY : minY;
+                    result.Add(new PointBin(localValue, firstY,
+                        localPx, vSc.TransformToPixel(firstY)));
+                    result.Add(new PointBin(localValue, midA,
+                        localPx, vSc.TransformToPixel(midA)));
+                    result.Add(new PointBin(localValue, midB,
+                        localPx, vSc.TransformToPixel(midB)));
+                }
+
                 result.Add(new PointBin(localValue, localY,
                     localPx, vSc.TransformToPixel(localY)));
             }
