@@ -193,6 +193,8 @@ namespace qualelia.View.FFT.Dialogs
             udManualMax.Minimum = decimal.MinValue;
             udManualMin.Minimum = decimal.MinValue;
             udManualMin.Maximum = decimal.MaxValue;
+            udManualMin.ValueChanged += udManualMin_ValueChanged;
+            udManualMax.ValueChanged += udManualMax_ValueChanged;
             this.showingDefaults = showingDefaults;
             this.settings = settings;
             this.index = index;
