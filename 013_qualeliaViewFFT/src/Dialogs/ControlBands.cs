@@ -141,9 +141,9 @@ namespace qualelia.View.FFT.Dialogs
         private void gridView_MouseDown(object sender, MouseEventArgs e)
         {
             GridView view = sender as GridView;
-            // Only a click on a column header button commits the open editor and the current row,
+            // Only a click on a column header commits the open editor and the current row,
             // so a pending value is in the data before the rows are reordered.
-            if (view.CalcHitInfo(e.X, e.Y).HitTest == GridHitTest.ColumnButton)
+            if (view.CalcHitInfo(e.X, e.Y).InColumn)
             {
                 view.CloseEditor();
                 view.UpdateCurrentRow();
