@@ -818,12 +818,12 @@ namespace qualelia.View.FFT.Dialogs
                 }
             }
             // data rate
-            lblDataRateValue.Visible = resDelay != -1;
+            lblDataRateValue.Visible = !showingDefaults && resDelay != -1;
             // The rate is 10000000 divided by the timebase; a timebase of 10000 gives 1000 Hz.
             // With -1 the text still gets a negative value, but the label is hidden.
             lblDataRateValue.Text = (10000000.0d / resDelay).ToString() + " " + Properties.Resources.Hz;
             // advance rate
-            lblSpeedRateValue.Visible = resAdvance != -1;
+            lblSpeedRateValue.Visible = !showingDefaults && resAdvance != -1;
             lblSpeedRateValue.Text = (10000000.0d / resAdvance).ToString() + " " + Properties.Resources.Hz;
 
             // In time mode, the figures come from the data channel rate. In speed or length mode,
@@ -839,6 +839,8 @@ namespace qualelia.View.FFT.Dialogs
                 // ResData ms. With a timebase of 10000, an overlap of 0.5 and ResData 1024, that
                 // is 0.5 × 1 × 1024 = 512 ms.
                 lblVisualUpdate.Text = ((1.0d - curveSettings.CalcSettings.Overlap) * resDelay / 10000d * curveSettings.CalcSettings.ResData).ToString("g6") + " ms";
+                if (resDelay == -1)
+                    lblMaxFreq.Text = lblDeltaFreq.Text = lblVisualUpdate.Text = "";
             }
             else
             {
@@ -877,7 +879,8 @@ namespace qualelia.View.FFT.Dialogs
                 lblAdvanceUnit.Text += "/s";
             }
             // Time mode uses no advance signal or length resolution.
-            udLengthRes.Enabled = comboAdvance.Enabled = settings.generalSettings.inputMode != FFTInputMode.Time;
+            udLengthRes.Enabled = settings.generalSettings.inputMode != FFTInputMode.Time;
+            comboAdvance.Enabled = udLengthRes.Enabled && !showingDefaults;
             // Clamped so that a stored value outside the control's range cannot throw on
             // assignment.
             udLengthRes.Value = Math.Max(udLengthRes.Minimum, Math.Min(udLengthRes.Maximum, (decimal)curveSettings.CalcSettings.ResLength));
