@@ -54,9 +54,10 @@ namespace qualelia.View.FFT.Dialogs
             // Unlike the spinners below, this value is not clamped, so startLength must already
             // lie within udLengthReset's range.
             udLengthReset.Value         = (decimal)settings.generalSettings.startLength;
-            radioModeTime.Checked       = settings.generalSettings.inputMode == FFTInputMode.Time;
-            radioModeSpeed.Checked      = settings.generalSettings.inputMode == FFTInputMode.Speed;
-            radioModeLength.Checked     = settings.generalSettings.inputMode == FFTInputMode.Length;
+            FFTInputMode mode           = settings.generalSettings.inputMode;
+            radioModeTime.Checked       = mode == FFTInputMode.Time;
+            radioModeSpeed.Checked      = mode == FFTInputMode.Speed;
+            radioModeLength.Checked     = mode == FFTInputMode.Length;
             // Perspective
             radio3D.Checked             = settings.layoutSettings.showPlanes;
             radio2D.Checked             = !settings.layoutSettings.showPlanes;
