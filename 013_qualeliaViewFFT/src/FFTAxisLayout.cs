@@ -47,7 +47,6 @@ namespace qualelia.View.FFT
         {
             if (tickList.ticks.Count > 1)
             {
-                if (!IsSingleNamelessVertical())	// horizontale texten altijd verticaal uitzetten
                 {
                     Font fnt = Parent.Manager.Res.fontAxis;
                     List<PointF> textRanges = new List<PointF>();	// houdt een lijst bij van onder welke area's al texten zijn
@@ -325,8 +324,11 @@ namespace qualelia.View.FFT
                                 gfx.Transform = tickMatrix;
                                 gfx.DrawString(tick.text, font, foreBrush, 0f, 0f);
                                 gfx.Transform = oldMatrix;
+                                tickMatrix.Dispose();
                             }
                         }
+                        rotation.Dispose();
+                        oldMatrix.Dispose();
                     }
                 }
                 else
@@ -357,8 +359,11 @@ namespace qualelia.View.FFT
                                 gfx.Transform = tickMatrix;
                                 gfx.DrawString(tick.text, font, foreBrush, 0f, 0f);
                                 gfx.Transform = oldMatrix;
+                                tickMatrix.Dispose();
                             }
                         }
+                        rotation.Dispose();
+                        oldMatrix.Dispose();
                     }
                 }
             }
