@@ -307,7 +307,7 @@ namespace qualelia.View.FFT
 		public bool Hidden
 		{
 			get { return bHidden; }
-			set { bHidden = false; }
+			set { bHidden = value; }
 		}
 		public bool Realtime
 		{
@@ -550,6 +550,7 @@ namespace qualelia.View.FFT
 			}
 		}
 
+		private ContextMenuStrip lastPopup;
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
 			if (e.Button == MouseButtons.Right)
@@ -557,7 +558,10 @@ namespace qualelia.View.FFT
 				ToolStripMenuItem iprop = new ToolStripMenuItem(Resources.Properties + "...", qualelia.View.FFT.Properties.Resources.prop,
 					manager.View.OnShowProperties);
 				iprop.Enabled = !manager.View.Locked;
+				if (lastPopup != null)
+					lastPopup.Dispose();
 				ContextMenuStrip popup = new ContextMenuStrip();
+				lastPopup = popup;
 				popup.Items.Add(iprop);
 				popup.Show(this.PointToScreen(e.Location));
 			}
@@ -572,6 +576,8 @@ namespace qualelia.View.FFT
 			resizeTimer.Tick -= new EventHandler(resizeTimer_Tick);
 			manager.Pause();
 			manager.Dispose();
+			if (lastPopup != null)
+				lastPopup.Dispose();
 			base.Dispose(disposing);
 		}
 
