@@ -382,10 +382,13 @@ namespace qualelia.View.FFT
 					newMat.Rotate(90.0f);
 					gfx.Transform = newMat;
 					gfx.DrawString(lbl.Text, manager.Res.fontLabel,fBrush,new RectangleF(0,0,lbl.rText.Height,lbl.rText.Width),textFormat);
+					newMat.Dispose();
 				}
+				oldMat.Dispose();
 			}
 
 			gfx.Transform = mat;
+			mat.Dispose();
 		}
 		#endregion
 		
