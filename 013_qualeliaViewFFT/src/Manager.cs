@@ -107,7 +107,7 @@ namespace qualelia.View.FFT
             settings.abSettings.scaleType = (profiler.ReadProfileInt(sectKey, "AxisXType", 0) == 0) ? ScaleType.Linear : ScaleType.Logarithmic;
 
             ls.baseFlipped = profiler.ReadProfileBool(sectKey, "FlipXScale", ls.baseFlipped);
-            ls.valueFlipped = profiler.ReadProfileBool(sectKey, "FlipYScale", ls.baseFlipped);
+            ls.valueFlipped = profiler.ReadProfileBool(sectKey, "FlipYScale", ls.valueFlipped);
             ls.baseAlign = (Alignment) profiler.ReadProfileInt(sectKey, "alignment", (int) ls.baseAlign);
             AnchorStyles anchor = (AnchorStyles) profiler.ReadProfileInt(sectKey, "AxisPlacement", (int) (AnchorStyles.Bottom | AnchorStyles.Left));
             if (ls.baseAlign == Alignment.Vertical)
