@@ -594,11 +594,14 @@ namespace qualelia.View.FFT
                     gfx.Transform = trn2;
 
                     marker.PaintLabel(gfx, brush, back, pen, res.fontLabel, true);
+                    trn2.Dispose();
                 }
+                tr2.Dispose();
             }
 
             pen.DashStyle = dash;
             gfx.Transform = tr;
+            tr.Dispose();
         }
 
         public void OnPaintMarkers(object sender, PaintEventArgs e)
@@ -632,6 +635,7 @@ namespace qualelia.View.FFT
             this.valuePopup.PaintLabel(e.Graphics, brush, back, pen, res.fontLabel);
 
             e.Graphics.Transform = tr;
+            tr.Dispose();
         }
 
         public bool MouseOverMarker(MouseEventArgs e)
