@@ -57,6 +57,7 @@ namespace qualelia.View.FFT
             destination.fontAxis = new Font(this.fontAxis, this.fontAxis.Style);
             destination.fontLegend = new Font(this.fontLegend, this.fontLegend.Style);
             destination.fontLabel = new Font(this.fontLabel, this.fontLabel.Style);
+            destination.allowTransparant = this.allowTransparant;
             return destination;
         }
         public void ApplyPrintSettings(PrintSettings s)
