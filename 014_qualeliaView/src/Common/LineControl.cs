@@ -66,6 +66,8 @@ namespace qualelia.View.Common
     {
       set 
       {
+        Invalidate(lineRect);
+        Update();
         lineRect = value;
         Invalidate();
         Update();
