@@ -17,6 +17,7 @@ namespace qualelia.View.GraphMan
 		Point reference;
 		bool dragging;
 		Timer zoomTimer;
+		int wheelDelta;
 		public AxisControl(Axis axis) : base(axis.manager)
 		{
 			this.axis = axis;
@@ -36,6 +37,11 @@ namespace qualelia.View.GraphMan
 			if ((axis != null) && (axis.manager != null) && (axis.manager.MouseWheelHandler == this))
 			{
 				axis.manager.MouseWheelHandler = null;
+			}
+			if (disposing && (zoomTimer != null))
+			{
+				zoomTimer.Enabled = false;
+				zoomTimer.Dispose();
 			}
 			base.Dispose(disposing);
 		}
@@ -277,7 +283,13 @@ namespace qualelia.View.GraphMan
 		{
 			if (axis.AllowScaleChanges)
 			{
-				axis.Zoom(e.Delta/120);
+				wheelDelta += e.Delta;
+				int notches = wheelDelta / 120;
+				if (notches != 0)
+				{
+					wheelDelta -= notches * 120;
+					axis.Zoom(notches);
+				}
 			}
 		}
 	}
