@@ -162,6 +162,7 @@ namespace qualelia.View.GraphMan
                     gfx.DrawLine(gdi.penAxis, oShortLineLeft, axisLine);
                 }
             }
+            format.Dispose();
             gfx.DrawLine(gdi.penAxis, axisLine.X, rect.Y, axisLine.X, rect.Bottom);
             if (zoomArrowIndex >= 0)
                 gfx.DrawImageUnscaled(GdiResources.zoomVertical.Images[zoomArrowIndex], rect.X + 2, rect.Y + 2);
@@ -195,6 +196,7 @@ namespace qualelia.View.GraphMan
                 System.Drawing.Drawing2D.Matrix trans = new System.Drawing.Drawing2D.Matrix();
                 trans.Translate(rect.Left, rect.Top);
                 gfx.Transform = trans;
+                trans.Dispose();
             }
             gfx.FillRectangle(gdi.brushBackground, 0, 0, rect.Width, rect.Height);
             if (bAlignLeftOrTop)
@@ -208,6 +210,7 @@ namespace qualelia.View.GraphMan
                 DrawTicks(gfx, new Rectangle(0, 0, rect.Width - barMargin - colorBarWidth, rect.Height));
             }
             gfx.Transform = prevTrans;
+            prevTrans.Dispose();
         }
 
         public override Rectangle RectZoom
@@ -349,6 +352,7 @@ namespace qualelia.View.GraphMan
                 System.Drawing.Drawing2D.Matrix trans = new System.Drawing.Drawing2D.Matrix();
                 trans.Translate(rect.Left, rect.Top);
                 gfx.Transform = trans;
+                trans.Dispose();
             }
 
             gfx.FillRectangle(gdi.brushBackground, 0, 0, rect.Width, rect.Height);
@@ -363,6 +367,7 @@ namespace qualelia.View.GraphMan
                 DrawTicks(gfx, new Rectangle(0,0, rect.Width, rect.Height - barMargin - colorBarHeight));                
             }
             gfx.Transform = prevTrans;
+            prevTrans.Dispose();
         }
 
         public override Rectangle RectZoom
