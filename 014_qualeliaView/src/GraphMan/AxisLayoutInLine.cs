@@ -74,6 +74,7 @@ namespace qualelia.View.GraphMan
 						gfx.Transform = m2;
 						gfx.DrawString(d.Text, gdi.fontAxis, brushAxText,	0, 0, sf);
 						gfx.Transform = original; // resume normal matrix
+						m2.Dispose();
 					}
 					else 
 					{
@@ -87,6 +88,8 @@ namespace qualelia.View.GraphMan
 						}
 					}
 				}
+				m.Dispose();
+				original.Dispose();
 				if (this.axis is ISegmentedAxis)
 				{
 					ISegmentedAxis seg = (ISegmentedAxis) this.axis;
@@ -102,7 +105,7 @@ namespace qualelia.View.GraphMan
 				
 				if (this.zoomArrowIndex >= 0)
 				{
-					gfx.DrawImageUnscaled(GdiResources.zoomVertical.Images[this.zoomArrowIndex], rect.Left + 2, rect.Top + 2);
+					gfx.DrawImageUnscaled(GdiResources.zoomVertical.Images[this.zoomArrowIndex], 2, 2);
 				}
 			}
 			else
@@ -161,9 +164,10 @@ namespace qualelia.View.GraphMan
 				
 				if (this.zoomArrowIndex >= 0)
 				{
-					gfx.DrawImageUnscaled(GdiResources.zoom.Images[this.zoomArrowIndex], rect.Left + pixelRange - 35 - 2, rect.Top + 2);
+					gfx.DrawImageUnscaled(GdiResources.zoom.Images[this.zoomArrowIndex], pixelRange - 35 - 2, 2);
 				}
 			}
+			sf.Dispose();
 		}
 		
 		#region AxisLayout overrides
@@ -237,6 +241,7 @@ namespace qualelia.View.GraphMan
 				Matrix t = new Matrix();
 				t.Translate(rect.Left, rect.Top);
 				gfx.Transform = t;
+				t.Dispose();
 			}
 			gfx.FillRectangle(gdi.brushBackground, 0, 0, rect.Width, rect.Height);
 			if (bVertical)
@@ -248,6 +253,7 @@ namespace qualelia.View.GraphMan
 				this.DrawNormalized(gfx, rect);
 			}
 			gfx.Transform = m;
+			m.Dispose();
 		}
 		public override AxisLayout Clone()
 		{
