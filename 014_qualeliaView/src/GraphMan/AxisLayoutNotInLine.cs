@@ -73,10 +73,11 @@ namespace qualelia.View.GraphMan
 				}
 			}
 			gfx.DrawLine(gdi.penAxis, signalEnd.X, 0, signalEnd.X, pixelRange);
+			sf.Dispose();
 			
 			if (this.zoomArrowIndex >= 0)
 			{
-				gfx.DrawImageUnscaled(GdiResources.zoomVertical.Images[this.zoomArrowIndex], rect.Left + 2, rect.Top + 2);
+				gfx.DrawImageUnscaled(GdiResources.zoomVertical.Images[this.zoomArrowIndex], 2, 2);
 			}
 		}
 		#region AxisLayout overrides
@@ -146,11 +147,13 @@ namespace qualelia.View.GraphMan
 				Matrix t = new Matrix();
 				t.Translate(rect.Left, rect.Top);
 				gfx.Transform = t;
+				t.Dispose();
 			}
 			
 			gfx.FillRectangle(gdi.brushBackground, 0, 0, rect.Width, rect.Height);			
 			this.DrawNormalized(gfx, rect);
 			gfx.Transform = m;
+			m.Dispose();
 		}
 		public override AxisLayout Clone()
 		{
