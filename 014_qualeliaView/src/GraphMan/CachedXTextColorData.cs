@@ -57,7 +57,11 @@ namespace qualelia.View.GraphMan
                 if (yIt.CurrentX >= xIt.CurrentX)
                 {
                     xIt.NextX(yIt.CurrentX - xIt.Timebase);
-                    if (xIt.IsEob()) break;
+                    if (xIt.IsEob())
+                    {
+                        endTime = yIt.CurrentX; //continue from this text entry on next update
+                        return;
+                    }
                     float xOld = xIt.CurrentValue;
                     float x = xOld;
                     do
@@ -65,7 +69,7 @@ namespace qualelia.View.GraphMan
                         xIt.NextPoint();
                         if (xIt.IsEob())
                         {
-                            endTime = range.End; //we are done
+                            endTime = yIt.CurrentX; //continue from this text entry on next update
                             return;
                         }
                         x = xIt.CurrentValue;
