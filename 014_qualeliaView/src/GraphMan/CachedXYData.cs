@@ -110,6 +110,7 @@ namespace qualelia.View.GraphMan
 			{
 				xValues.Clear();
 				yValues.Clear();
+				nextX = 0;
 				beginTime = range.Begin;
 				endTime = beginTime;
 			}
@@ -234,6 +235,7 @@ namespace qualelia.View.GraphMan
 				xValues.Clear();
 				yValues.Clear();
 				colorValues.Clear();
+				nextX = 0;
 				beginTime = range.Begin;
 				endTime = beginTime;
 			}
