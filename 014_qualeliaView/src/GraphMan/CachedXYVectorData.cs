@@ -28,6 +28,7 @@ namespace qualelia.View.GraphMan
                     list.Clear();
                 beginTime = range.Begin;
                 endTime = beginTime;
+                nextX = 0;
             }
             else
             { //nothing changed, no need to update
@@ -94,8 +95,6 @@ namespace qualelia.View.GraphMan
                         if (!beginIt.IsEob())
                         {
                             begin = Math.Min(yVectorValues.Length, Math.Max(0, (int)beginIt.CurrentValue));
-                            for (int i = 0; i < begin; i++) //add space for extensions with NaN
-                                yVectorValues[i].Add(float.NaN);
                         }
                     }
 
@@ -106,10 +105,27 @@ namespace qualelia.View.GraphMan
                         if (!endIt.IsEob())
                         {
                             end = Math.Min(yVectorValues.Length, Math.Max(0, (int)endIt.CurrentValue + 1));
-                            for (int i = Math.Max(begin, end); i < yVectorValues.Length; i++) //add space for extensions with NaN
-                                yVectorValues[i].Add(float.NaN);
                         }
                     }
+
+                    for (int i = begin; i < end; i++) //advance all components before adding any value
+                    {
+                        IChannelDataIterator yIt = yIts[i];
+                        if (yIt != null)
+                        {
+                            yIt.NextX(xIt.CurrentX);
+                            if (yIt.IsEob())
+                            {
+                                endTime = xIt.CurrentX;
+                                return;
+                            }
+                        }
+                    }
+
+                    for (int i = 0; i < begin; i++) //add space for extensions with NaN
+                        yVectorValues[i].Add(float.NaN);
+                    for (int i = Math.Max(begin, end); i < yVectorValues.Length; i++) //add space for extensions with NaN
+                        yVectorValues[i].Add(float.NaN);
 
                     for (int i = begin; i < end; i++)
                     {
@@ -120,12 +136,6 @@ namespace qualelia.View.GraphMan
                         }
                         else
                         {
-                            yIt.NextX(xIt.CurrentX);
-                            if (yIt.IsEob())
-                            {
-                                endTime = xIt.CurrentX;
-                                return;
-                            }
                             yVectorValues[i].Add(yIt.CurrentValue);
                         }
                     }
