@@ -732,7 +732,7 @@ namespace qualelia.View.GraphMan
                 {
                     string tmp = yAxis.ZoomedScale.FormatValue(value, 2);
                     string un = Unit;
-                    if (un != null)
+                    if (!String.IsNullOrEmpty(un))
                         tmp += " " + un;
                     return tmp;
                 }
