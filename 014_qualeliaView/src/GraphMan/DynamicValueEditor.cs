@@ -64,8 +64,10 @@ namespace qualelia.View.GraphMan
             {
                 //current text is probably static value
                 double oldVal = dynamicValue.DefaultValue;
-                if (double.TryParse(m_editbox.Text, out dynamicValue.DefaultValue))
+                double newVal;
+                if (double.TryParse(m_editbox.Text, out newVal))
                 {
+                    dynamicValue.DefaultValue = newVal;
                     channelId = staticValueId;
                     dynamicValue.ChannelId = qualelia.Utility.Util.InvalidId;
                     displayImage = Resources.staticValImage;
