@@ -57,6 +57,7 @@ namespace qualelia.View.GraphMan
 			{
 				zoomed = (ScaleTime) ZoomedScale;
 				zoomed.SetReference(timeRef + zoomed.SpanSoll.Ticks);
+				this.cursorPos = newCursorPos;
 					
 				if (layout != null)
 				{
@@ -112,7 +113,8 @@ namespace qualelia.View.GraphMan
 		
 		public override XAxis Clone()
 		{
-			FixedTimeAxis newAxis = new FixedTimeAxis(manager, Zoomed as ScaleTime);			
+			FixedTimeAxis newAxis = new FixedTimeAxis(manager, Zoomed as ScaleTime, false);
+			newAxis.cursorPos = this.cursorPos;
 			
 			return newAxis;
 		}
