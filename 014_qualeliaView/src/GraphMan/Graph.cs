@@ -879,9 +879,9 @@ namespace qualelia.View.GraphMan
                     // Move with this manager
                     bool atLast;
                     if (manager.IsLayoutHorizontal)
-                        atLast = (dropPoint.Y < managerDest.Height / 2);
+                        atLast = (pt.Y < managerDest.Height / 2);
                     else
-                        atLast = (dropPoint.X < managerDest.Width / 2);
+                        atLast = (pt.X < managerDest.Width / 2);
                     manager.Graphs.Remove(this);
                     if (atLast && manager.Graphs.Count > 0)
                         manager.Graphs.Insert(0, this);
