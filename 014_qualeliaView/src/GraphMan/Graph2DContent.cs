@@ -31,9 +31,9 @@ namespace qualelia.View.GraphMan
 			{
 				Rectangle rect = invalidRect;
 				if (rect.Bottom > manager.Bottom - Top)
-					rect.Height = manager.Bottom - Top;
+					rect.Height = manager.Bottom - Top - rect.Top;
 				if (rect.Right > manager.Right - Left)
-					rect.Width = manager.Right - Left;
+					rect.Width = manager.Right - Left - rect.Left;
 				if (rect.Height <= 0 || rect.Width <= 0)
 					return;
 				pPainter.Graphics.Clip = new Region(rect);
