@@ -681,11 +681,11 @@ namespace qualelia.View.GraphMan
 					printRect.Width = manager.Right - this.Left;
 				if (printRect.Height <= 0 || printRect.Width <= 0)
 					return; //we need this check, GDI+ hates nonpositive rects
-				pPainter.Graphics.Clip = new Region(printRect);
+				pPainter.Graphics.SetClip(printRect);
 			}
 			else
 			{
-				pPainter.Graphics.Clip = new Region(Rectangle.Inflate(invalidRect, 1, 1));
+				pPainter.Graphics.SetClip(Rectangle.Inflate(invalidRect, 1, 1));
 			}
 			pPainter.SetXScaling(scaleGain, scaleOffset, xRef);
 			pPainter.Iterator.InvalidRange = invalidRange;
