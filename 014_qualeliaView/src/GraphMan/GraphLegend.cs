@@ -127,7 +127,8 @@ namespace qualelia.View.GraphMan
 			widthYAxis = (int)(g.MeasureString("0", gdi.fontLegend).Height + 1);
             if (graph.manager.Config.LegendStyle == LegendStyle.Opaque)
             {
-                g.FillRectangle(new SolidBrush(Color.Lavender), RectLegend);
+                using (SolidBrush brushBack = new SolidBrush(Color.Lavender))
+                    g.FillRectangle(brushBack, RectLegend);
                 g.DrawRectangle(Pens.Black, RectLegend.X, RectLegend.Y, RectLegend.Width - 1, RectLegend.Height - 1);
             }
 			Matrix m = g.Transform;
@@ -190,6 +191,7 @@ namespace qualelia.View.GraphMan
 				}
 			}
 			g.Transform = m;
+			format.Dispose();
 
 			if (arrowIndex >= 0)
 				g.DrawImageUnscaled(GdiResources.arrows.Images[arrowIndex], arrowLocation);
