@@ -1159,7 +1159,12 @@ namespace qualelia.View.GraphMan
             }
 
             if(popup.Items.Count > 0)
+            {
+                popup.Closed += delegate { BeginInvoke(new MethodInvoker(popup.Dispose)); };
                 popup.Show(screenPt);
+            }
+            else
+                popup.Dispose();
         }
 
         public void OnShowProperties(object sender, EventArgs e)
@@ -1669,7 +1674,7 @@ namespace qualelia.View.GraphMan
                 ViewName = viewName;
 
             int version = 1;
-            string vstr = recorderNode.Attributes["Version"].Value;
+            string vstr = recorderNode.Attributes["Version"] != null ? recorderNode.Attributes["Version"].Value : null;
             if(vstr != null) version = int.Parse(vstr);
 
             // Properties
@@ -2071,7 +2076,7 @@ namespace qualelia.View.GraphMan
 
         public void UpdateLegends(int xPixel)
         {
-            if(this.LegendStyle == LegendStyle.Invisible)
+            if(this.LegendStyle == LegendStyle.Invisible || this.XAxis == null)
                 return;
 
             if(xPixel >= 0 && this.Graphs.Count > 0)
@@ -2323,10 +2328,12 @@ namespace qualelia.View.GraphMan
             CreatePrintResources(printGfx);
 
             // First resize ourselves so our subcontrols are correctly resized
+            Size oldSize = Size;
             Bounds = printRect;
 
             // Scale fixed heights
-            float f = IsLayoutHorizontal ? ((float)this.Height / (float)Height) : ((float)this.Width / (float) Width);
+            float f = IsLayoutHorizontal ? ((float)this.Height / (float)oldSize.Height) : ((float)this.Width / (float)oldSize.Width);
+            int[] fixedHeights = Graphs.ConvertAll(graph => graph.forcedHeight).ToArray();
             ScaleFixedHeights(f);
             
             // Now perform layout
@@ -2353,7 +2360,8 @@ namespace qualelia.View.GraphMan
 
 
             // Restore fixed heights
-            ScaleFixedHeights(1 / f);
+            for(int i = 0; i < fixedHeights.Length; i++)
+                Graphs[i].forcedHeight = fixedHeights[i];
         }
 
         protected override void PostPrint()
