@@ -189,6 +189,7 @@ namespace qualelia.View.GraphMan
                         Iterator.DrawSingleSamples = true;
                 }
             }
+            if (!bHasDataForChannel) sampleBrush.Dispose();
             return bHasDataForChannel;
         }
 
