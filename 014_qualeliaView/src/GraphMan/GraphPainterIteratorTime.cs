@@ -41,6 +41,8 @@ namespace qualelia.View.GraphMan
             rawData = null;
             textData = null;
             colorData = null;
+            beginZoneData = null;
+            endZoneData = null;
             zoneIndex = dimIndex;
 
             if (channel.IsText)
