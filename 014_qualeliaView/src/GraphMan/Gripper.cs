@@ -106,6 +106,9 @@ namespace qualelia.View.GraphMan
             g.FillRectangle(topLeftBrush, x, y, 1, height - 1);
             g.FillRectangle(bottomRightBrush, x + width - 1, y, 1, height);
             g.FillRectangle(bottomRightBrush, x, y + height - 1, width, 1);
+
+            topLeftBrush.Dispose();
+            bottomRightBrush.Dispose();
         }
 		
 		
