@@ -324,7 +324,7 @@ namespace qualelia.View.GraphMan
                         else
                         {
                             Point left = new Point(gc.Left + topImage.Width, xPixel);
-                            Point right = new Point(gc.Right - bottomImage.Height, xPixel);
+                            Point right = new Point(gc.Right - bottomImage.Width, xPixel);
                             g.DrawLine(pen, left, right);
                             g.DrawImageUnscaled(topImage, gc.Left, xPixel - this.lineOffset);
                             g.DrawImageUnscaled(bottomImage, gc.Right - bottomImage.Width, xPixel - this.lineOffset);
@@ -338,7 +338,7 @@ namespace qualelia.View.GraphMan
 
         public void Print(Graphics printGfx)
         {
-            InternalPaint(printGfx, manager.Bounds);
+            InternalPaint(printGfx, new Rectangle(0, 0, manager.Width, manager.Height));
         }
 
         public bool IsOnMarker(Point p, GraphContent content)
