@@ -660,6 +660,8 @@ namespace qualelia.View.GraphMan
             sfCenter.Alignment = StringAlignment.Center;
             sfCenter.LineAlignment = StringAlignment.Center;
 
+            try
+            {
             GridViewInfo viewInfo = gridView.GetViewInfo() as GridViewInfo;
 
             Rectangle headerRect = viewInfo.ViewRects.ColumnPanel;
@@ -737,11 +739,17 @@ namespace qualelia.View.GraphMan
             headerPart.Height = headerHeight;
             printGfx.DrawRectangle(gridPen, headerPart);
 
-            // Only the objects created here are disposed; Brushes.Black and the channel brushes
-            // are not.
-            gridPen.Dispose();
-            backBrush.Dispose();
-            textBrush.Dispose();
+            }
+            finally
+            {
+                // Only the objects created here are disposed; Brushes.Black and the channel brushes
+                // are not.
+                gridPen.Dispose();
+                backBrush.Dispose();
+                textBrush.Dispose();
+                sfLeft.Dispose();
+                sfCenter.Dispose();
+            }
         }
 
 
