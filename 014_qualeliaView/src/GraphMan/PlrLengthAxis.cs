@@ -308,7 +308,10 @@ namespace qualelia.View.GraphMan
             TimeRange timeRange = new TimeRange(readBegin, timeRef);
             IChannelDataIterator iter = data.Read(ref timeRange);
             if (iter == null)
+            {
+                (data as IDisposable)?.Dispose();
                 return false;
+            }
             try
             {
                 bool bNoValues = true;
@@ -367,7 +370,8 @@ namespace qualelia.View.GraphMan
                 prevSegmentsRef = timeRange.End;
                 lastTime = lastValidX;
                 lastVal = lastValidL;
-                lowestInvalidL = UpdateLengthBasedChannelData(s);
+                if (s != null)
+                    lowestInvalidL = UpdateLengthBasedChannelData(s);
                 if (bNewSegments)
                     return true;
                 return (!bNoValues);
