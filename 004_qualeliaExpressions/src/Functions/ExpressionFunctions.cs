@@ -1128,7 +1128,7 @@ namespace qualelia.Expressions.Functions
             else
             {
                 prevMax = max;
-                max = current;
+                max = double.IsNaN(current) ? double.MinValue : current;
                 nextX += interval;
             }
             ins.Add(prevMax);
