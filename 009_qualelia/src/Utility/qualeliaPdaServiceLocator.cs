@@ -172,6 +172,7 @@ namespace qualelia.Utility
 			catch (Exception ex)
 			{
 				// Clearing the field when name lookup fails lets a later StartLocateService run.
+				asyncClient.Close();
 				asyncClient = null;
 				throw ex;
 			}
