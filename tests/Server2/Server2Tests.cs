@@ -440,6 +440,8 @@ namespace qualelia.Tests.Server2
 				TechnostringHandler handler = new TechnostringHandler();
 				((IIoManager)manager).Advise(handler, IoManagerEventFlag.TechnostringReceived);
 				Assert.True(manager.Start(null));
+				// a text for a section the technostring does not configure
+				((IPdaSignalWriter)manager).WriteSignalValues(null, new[] { new qualelia.Utility.Pair<string, string>("Coil.Nope", "-") });
 				// the status and the event of a configured technostring go by its place in the configuration
 				CTechnostringStatus status = SendTechnostrings(manager, itf.PortNr, 0, "COIL4711 LINE2\r", 1);
 				Assert.Equal("COIL4711 LINE2", status.CurrentString);
