@@ -210,7 +210,7 @@ public partial class RfmDataRequest : DataRequestBase
 
             curAnalogOffset = offset;
             curDigitalOffset = offset + size;
-            curBitNr = 0;
+            curBitNr = 31;
             curCpuId = 0;
             curResName = String.Empty;
         }
