@@ -14,7 +14,7 @@ using qualelia;
 public class BitItem : SignalBase, IDataItem
 {
     /// <summary>
-    /// Stays null after the two-argument constructor, and every member except DataId needs it set.
+    /// Stays null after the two-argument constructor, and every member except DataId and RequestSignalId needs it set.
     /// </summary>
     protected HPCiDigitalSignal requestSignal;
 
@@ -96,7 +96,7 @@ public class BitItem : SignalBase, IDataItem
     {
         get
         {
-            string res = requestSignal.signalId.ToString();
+            string res = (requestSignal != null) ? requestSignal.signalId.ToString() : string.Empty;
             return res;
         }
     }
