@@ -14,7 +14,7 @@ using qualelia;
 public class SignalItem : ScaledSignal, IDataItem
 {
 	/// <summary>
-	/// Set only by the three-argument constructor; every member except DataId reads it, so they
+	/// Set only by the three-argument constructor; every member except DataId and RequestSignalId reads it, so they
 	/// need that constructor.
 	/// </summary>
 	protected HPCiAnalogSignal requestSignal;
@@ -128,7 +128,7 @@ public class SignalItem : ScaledSignal, IDataItem
     {
         get
         {
-            string res = requestSignal.signalId.ToString();
+            string res = (requestSignal != null) ? requestSignal.signalId.ToString() : string.Empty;
             return res;
         }
     }
