@@ -31,5 +31,24 @@ namespace qualelia.Tests.IoConfig
             data.WriteSignals(sb);
             Assert.Contains("CPU1.RES1.D1\t0x10FC\tbit 1", sb.ToString());
         }
+
+        [Fact]
+        public void RfmDataRequest_LoadedConfigurationSavesAgain()
+        {
+            global::IoConfig cfg = new global::IoConfig();
+            ModuleBase request = cfg.CreateModule(DeviceType.XPAdv);
+            cfg.AddModule(request);
+            RfmDataRequest data = (RfmDataRequest)cfg.CreateModule(DeviceType.XPAdvRfmData);
+            data.ModuleNr = cfg.GetNextModuleNr();
+            ((XPAdvAnalogSignal)request.Links[0].Analog[0]).Symbol = "CPU1.RES1.A0";
+            ((XPAdvDigitalSignal)request.Links[0].Digital[0]).Symbol = "CPU1.RES1.D0";
+            Assert.True(data.TryAddSignal(1, request.Links[0].Analog[0], 100000, 0x1000));
+            Assert.True(data.TryAddSignal(1, request.Links[0].Digital[0], 100000, 0x1000));
+            data.UpdateTimebase();
+            cfg.AddModule(data);
+
+            global::IoConfig back = global::IoConfig.FromXmlString(cfg.ToXmlString());
+            Assert.Equal(2, global::IoConfig.FromXmlString(back.ToXmlString()).Modules.Count);
+        }
     }
 }
