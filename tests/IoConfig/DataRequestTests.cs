@@ -50,5 +50,16 @@ namespace qualelia.Tests.IoConfig
             global::IoConfig back = global::IoConfig.FromXmlString(cfg.ToXmlString());
             Assert.Equal(2, global::IoConfig.FromXmlString(back.ToXmlString()).Modules.Count);
         }
+
+        [Fact]
+        public void Dgm200Source_PlacesTheFirstDigitalAtBit0OfTheLastDword()
+        {
+            global::IoConfig cfg = new global::IoConfig();
+            Dgm200Source src = (Dgm200Source)cfg.CreateModule(DeviceType.HPCiDataOnDGM);
+            HPCiDigitalSignal sig = new HPCiDigitalSignal(src.Links[0], 0);
+            Assert.True(src.TryProcess(0, sig, 0x100, 0x40));
+            Assert.Equal(0x13C, sig.offset);
+            Assert.Equal(1, sig.mask);
+        }
     }
 }
