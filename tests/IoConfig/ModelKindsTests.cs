@@ -139,6 +139,17 @@ namespace qualelia.Tests.IoConfig
         }
 
         [Fact]
+        public void IoModule2_AddedDigitalSignalTakesTheNextBit()
+        {
+            IoModule2 m = (IoModule2)new global::IoConfig().CreateModule(DeviceType.Dummy);
+            m.NrDigitalSignals = 2;
+            m.NrDigitalSignals = 3;
+            DigitalSignal2 last = (DigitalSignal2)m.Links[0].Digital[2];
+            Assert.Equal(((DigitalSignal2)m.Links[0].Digital[1]).Address, last.Address);
+            Assert.Equal(2, last.BitNr);
+        }
+
+        [Fact]
         public void IniFile_ReadsValues()
         {
             string file = Path.Combine(Path.GetTempPath(), "iocfg_" + Guid.NewGuid().ToString("N") + ".ini");
