@@ -235,6 +235,7 @@ namespace qualelia.IoConfiguration
             }
             catch (Exception)
             {
+                this.FPs.Clear();
             }
             finally
             {
