@@ -66,6 +66,7 @@ namespace qualelia.IoConfiguration
                     }
                     else
                         value = string.Empty;
+                    editor.Dispose();
                 }
             }
             return value;
