@@ -356,6 +356,7 @@ public class XPAdvAnalogSignal : ScaledSignal, ISignal
     internal override void SerializeSettings([MarshalAs(UnmanagedType.U1)] bool bGetting, SignalSerializer writer)
     {
         writer.Exchange(bGetting, 111, ref symbol, this.symbol, 1000);
+        this.resName = (this.symbol == null || this.symbol.Length == 0) ? String.Empty : SymbolNormalizer.GetSecondSegment(this.symbol).ToUpper();
         /// let base save its stuff
         base.SerializeSettings(bGetting, writer);
     }
