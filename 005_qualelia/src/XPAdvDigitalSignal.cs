@@ -351,6 +351,7 @@ public class XPAdvDigitalSignal : SignalBase, ISignal
     internal override void SerializeSettings([MarshalAs(UnmanagedType.U1)] bool bGetting, SignalSerializer writer)
     {
         writer.Exchange(bGetting, 111, ref symbol, this.symbol, 1000);
+        this.resName = (this.symbol.Length == 0) ? String.Empty : SymbolNormalizer.GetSecondSegment(this.symbol).ToUpper();
 
         /// let base save its stuff
         base.SerializeSettings(bGetting, writer);
