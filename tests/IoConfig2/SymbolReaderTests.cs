@@ -73,6 +73,7 @@ namespace qualelia.Tests.IoConfig2
             Assert.Equal(4, level.VarType);
             Assert.Equal("Main.Sub.Level", level.GetFullSymbolName());
             Assert.Equal(3, OpenPcsSymbolCache.Current.FindVariable("Main.Speed").VarType);
+            Assert.Null(OpenPcsSymbolCache.Current.FindVariable("Main.Missing.Speed"));
         }
 
         [Fact]
