@@ -46,6 +46,14 @@ namespace qualelia.Tests.IoConfig2
         }
 
         [Fact]
+        public void S7AddressBookKeepsProgramsAfterSymbolProgram()
+        {
+            Place("s7sym.adr", "S7");
+            Assert.True(S7ConfigurationManager.Current.Load(true));
+            Assert.NotNull(S7ConfigurationManager.Current.FindConnector("CPU2\\PROG\\DB10\\Speed"));
+        }
+
+        [Fact]
         public void TdcAddressBookGivesControllerPointsBlocksAndConnectors()
         {
             Place("tdc.adr", "TDC");
