@@ -90,6 +90,16 @@ namespace qualelia.Tests.IoConfig
         }
 
         [Fact]
+        public void RawEth_AddedDigitalsTakeTheNextBit()
+        {
+            RawEthModule m = new RawEthModule(new global::IoConfig());
+            m.NrDigitalSignals = 10;
+            m.NrDigitalSignals = 12;
+            Assert.Equal(10, ((DigitalSignal4)m.Links[0].Digital[10]).BitNr);
+            Assert.Equal(11, ((DigitalSignal4)m.Links[0].Digital[11]).BitNr);
+        }
+
+        [Fact]
         public void S7Operand_RejectsGarbage()
         {
             Assert.Equal(-1, new S7Operand("XX").GetOperandTypeIndex());
