@@ -49,6 +49,9 @@ namespace qualelia.Tests.IoConfig
 
             global::IoConfig back = global::IoConfig.FromXmlString(cfg.ToXmlString());
             Assert.Equal(2, global::IoConfig.FromXmlString(back.ToXmlString()).Modules.Count);
+            ModuleBase backRequest = back.GetModule(request.ModuleNr);
+            Assert.Equal("RES1", ((XPAdvAnalogSignal)backRequest.Links[0].Analog[0]).ResourceName);
+            Assert.Equal("RES1", ((XPAdvDigitalSignal)backRequest.Links[0].Digital[0]).ResourceName);
         }
 
         [Fact]
