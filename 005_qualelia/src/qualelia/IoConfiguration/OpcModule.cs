@@ -69,9 +69,13 @@ namespace qualelia.IoConfiguration
 					edSvc.DropDownControl(lb);
 
 					if(itemSelected)
-						value = lb.SelectedItem;
+					{
+						if(lb.SelectedItem != null)
+							value = lb.SelectedItem;
+					}
 					else
 						value = string.Empty;
+					lb.Dispose();
 				}
 			}
 			return value;
