@@ -6,9 +6,11 @@ internal partial class DatFileReaderProxy
 	private CallRequest Call(string methodName, object[] arguments)
 	{
 		CallRequest request = new CallRequest(methodName, arguments);
-		pendingCalls.Enqueue(request);
+		lock (pendingCalls)
+			pendingCalls.Enqueue(request);
 		signal.Set();
-		request.completed.WaitOne(60000, true);
+		if (!request.completed.WaitOne(60000, true))
+			throw new TimeoutException(methodName + " did not complete in time.");
 		if (request.error != null)
 			throw request.error;
 		return request;
