@@ -244,12 +244,15 @@ partial class CpuConnection2 : IDisposable
                 StopOnCPU();
                 Thread.Sleep(50);
                 socket.Shutdown(SocketShutdown.Both);
-                socket.Close();
                 AppLog2.Info("Disconnected from CPU {0}", cpuName);
             }
             catch (Exception e)
             {
                 AppLog2.Error("Disconnected from CPU {0} failed : {1}", cpuName, e.Message);
+            }
+            finally
+            {
+                socket.Close();
             }
         }
 
