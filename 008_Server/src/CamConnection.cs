@@ -89,10 +89,13 @@ internal partial class CamConnection
       {
         if(videoConnectionSocket.Connected)
           videoConnectionSocket.Shutdown(SocketShutdown.Both);
-        videoConnectionSocket.Close();
       }
       catch(Exception)
       {
+      }
+      finally
+      {
+        videoConnectionSocket.Close();
       }
       videoConnectionSocket = null;
     }
