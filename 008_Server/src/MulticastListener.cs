@@ -290,6 +290,8 @@ class MulticastListener
 		AnyJoined = false;
 		AllJoined = false;
 		Memberships.Clear();
+		if (UdpSocket != null)
+			UdpSocket.Close();
 		UdpSocket = null;
 	}
 
