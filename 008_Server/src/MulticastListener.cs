@@ -120,6 +120,8 @@ class MulticastListener
 		{
 			e = ec;
 			Logger.LogError(string.Format("Creating multicast socket : {0}", e.Message));
+			if (UdpSocket != null)
+				UdpSocket.Close();
 			UdpSocket = null;
 		}
 		return false;
