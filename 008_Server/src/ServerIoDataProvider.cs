@@ -158,11 +158,23 @@ public partial class ServerIoDataProvider : MarshalByRefObject, IIoDataProvider,
 	{
 		add
 		{
-			newIoData = (NewIoDataEventHandler)Delegate.Combine(newIoData, value);
+			NewIoDataEventHandler current = newIoData, previous;
+			do
+			{
+				previous = current;
+				current = Interlocked.CompareExchange(ref newIoData, (NewIoDataEventHandler)Delegate.Combine(previous, value), previous);
+			}
+			while (current != previous);
 		}
 		remove
 		{
-			newIoData = (NewIoDataEventHandler)Delegate.Remove(newIoData, value);
+			NewIoDataEventHandler current = newIoData, previous;
+			do
+			{
+				previous = current;
+				current = Interlocked.CompareExchange(ref newIoData, (NewIoDataEventHandler)Delegate.Remove(previous, value), previous);
+			}
+			while (current != previous);
 		}
 	}
 
