@@ -95,6 +95,42 @@ namespace qualelia.Tests.Server2
 			}
 		}
 
+		[Fact]
+		public void MasterPollsALowerCoilOfASlowerModule()
+		{
+			using (PtySlave slave = new PtySlave(7))
+			{
+				slave.Coils.Add(1);
+				ModbusSlaveModule module;
+				global::IoConfig config = Build(slave.PortName, out module);
+				// same slave, polled half as often, a coil below the faster module's coil 3
+				ModbusSlaveModule slower = (ModbusSlaveModule)config.CreateModule(DeviceType.ModbusSlave);
+				slower.ModuleNr = 2;
+				slower.SlaveNr = 7;
+				slower.Timebase = 2000000;
+				slower.NrAnalogSignals = 0;
+				slower.NrDigitalSignals = 1;
+				((ModbusDigitalSignal)slower.Links[0].Digital[0]).Coil = 1;
+				config.AddModule(slower);
+				slower.Links[0].Apply(module.Links[0].link, 1);
+				Type type = typeof(DeviceSubsystem).Assembly.GetType("SequenceScheduler");
+				object scheduler = Activator.CreateInstance(type, true);
+				Assert.True((bool)type.GetMethod("Start").Invoke(scheduler, new object[] { config, null }));
+				try
+				{
+					for (int i = 0; i < 100 && slower.Links[0].Digital[0].CurrentValue != 1f; i++)
+					{
+						Thread.Sleep(50);
+					}
+					Assert.Equal(1f, slower.Links[0].Digital[0].CurrentValue);
+				}
+				finally
+				{
+					type.GetMethod("StopSequences").Invoke(scheduler, null);
+				}
+			}
+		}
+
 		/// <summary>A Modbus RTU slave on the master side of a pseudo-terminal; its slave side (PortName) is the serial port.</summary>
 		private sealed class PtySlave : IDisposable
 		{
