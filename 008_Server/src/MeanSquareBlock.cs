@@ -11,6 +11,7 @@ internal class MeanSquareBlock : ICalculationBlock
 	public virtual double Update()
 	{
 		this.sum += this.iterator.LastValue * this.iterator.LastValue;
+		this.count++;
 		return this.result;
 	}
 
@@ -19,6 +20,7 @@ internal class MeanSquareBlock : ICalculationBlock
 		double num = Math.Sqrt(this.sum / (double)this.count);
 		this.result = num;
 		this.sum = 0.0;
+		this.count = 0;
 		return num;
 	}
 }
