@@ -14,6 +14,7 @@ internal class AveragePowerBlock : ICalculationBlock
 	{
 		double num = this.inputD.LastValue * this.inputB.LastValue;
 		this.sum = num - this.inputC.LastValue * this.inputA.LastValue + this.sum;
+		this.count++;
 		return this.result;
 	}
 
@@ -21,6 +22,7 @@ internal class AveragePowerBlock : ICalculationBlock
 	{
 		this.result = this.sum / (double)this.count;
 		this.sum = 0.0;
+		this.count = 0;
 		return this.result;
 	}
 }
