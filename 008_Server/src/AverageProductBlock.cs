@@ -11,6 +11,7 @@ internal class AverageProductBlock : ICalculationBlock
 	public virtual double Update()
 	{
 		this.sum += this.inputB.LastValue * this.inputA.LastValue;
+		this.count++;
 		return this.result;
 	}
 
@@ -18,6 +19,7 @@ internal class AverageProductBlock : ICalculationBlock
 	{
 		this.result = this.sum / (double)this.count;
 		this.sum = 0.0;
+		this.count = 0;
 		return this.result;
 	}
 }
