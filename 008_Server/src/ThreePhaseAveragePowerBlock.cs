@@ -19,6 +19,7 @@ internal class ThreePhaseAveragePowerBlock : ICalculationBlock
 		this.sumA += this.inputD.LastValue * this.inputA.LastValue;
 		this.sumB += this.inputE.LastValue * this.inputB.LastValue;
 		this.sumC += this.inputF.LastValue * this.inputC.LastValue;
+		this.count++;
 		return this.result;
 	}
 
@@ -29,6 +30,7 @@ internal class ThreePhaseAveragePowerBlock : ICalculationBlock
 		this.sumC = 0.0;
 		this.sumB = 0.0;
 		this.sumA = 0.0;
+		this.count = 0;
 		return this.result;
 	}
 }
