@@ -489,6 +489,41 @@ namespace qualelia.Tests.Server2
 		}
 
 		[Fact]
+		public void TechnostringDiagnosisReadsAWholeTextFile()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				CTechnostringInterfaceConfig itf = new CTechnostringInterfaceConfig(TechnostringInterfaceType.Text);
+				itf.FileName = Path.Combine(server.DataFolder, "techno" + Guid.NewGuid().ToString("N") + ".txt");
+				itf.Terminator = 13;
+				ITechnostringDiagnoseProvider diagnosis = ((IIoManager)manager).CreateTechnostringDiagnoseProvider();
+				int id = diagnosis.CreateDiagTechnostring(itf);
+				// 300 technostrings of 100 bytes in one file
+				System.Text.StringBuilder text = new System.Text.StringBuilder();
+				for (int i = 1; i <= 300; i++)
+				{
+					text.Append("COIL" + i.ToString("D4") + new string('X', 91) + "\r");
+				}
+				File.WriteAllText(itf.FileName + ".tmp", text.ToString());
+				File.Move(itf.FileName + ".tmp", itf.FileName);
+				for (int i = 0; i < 50 && File.Exists(itf.FileName); i++)
+				{
+					Thread.Sleep(100);
+				}
+				Thread.Sleep(200);
+				CTechnostringStatus status = ((IIoManager)manager).GetTechnostringStatus(id);
+				diagnosis.DeleteDiagTechnostring(id);
+				Assert.Equal(300L, status.MessageCounter);
+				Assert.StartsWith("COIL0300", status.CurrentString);
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		[Fact]
 		public void OpcDiagnosisBrowsesConnectsAndReadsAnItem()
 		{
 			File.WriteAllText(Path.Combine(server.DataFolder, "opc.txt"), "Sim.Server.1/Line1.Speed = 12.5\n");
