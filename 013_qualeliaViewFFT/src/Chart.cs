@@ -217,10 +217,12 @@ namespace qualelia.View.FFT
 
 					Gdi32.ReleaseHdc(gfx, hdc);
 				}
+				trans.Dispose();
 			}
 
 			gfx.Clip = origReg;
 			gfx.Transform = origMatrix;
+			origMatrix.Dispose();
 		}
 
 		public void DoPaint(Graphics gfx)
