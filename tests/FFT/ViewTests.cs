@@ -76,6 +76,40 @@ namespace qualelia.Tests.FFT
             }
         }
 
+        static string SavedLayout(FakeHost host)
+        {
+            using (IView view = CreateView(host))
+            {
+                view.AddChannel("sine");
+                return FakeHost.Save(view);
+            }
+        }
+
+        [Fact]
+        public void ValueAxisPositionSurvivesALayout()
+        {
+            FakeHost host = SineHost();
+            string xml = SavedLayout(host).Replace("<position>0</position><mode>", "<position>1</position><mode>");
+            Assert.Contains("<position>1</position><mode>", xml);
+            using (IView copy = CreateView(host))
+            {
+                copy.LoadFromXml(FakeHost.Node(xml));
+                Assert.Equal(xml, FakeHost.Save(copy));
+            }
+        }
+
+        [Fact]
+        public void LayoutWithoutTickAxisLoadsOnTheMainAxis()
+        {
+            FakeHost host = SineHost();
+            string xml = SavedLayout(host);
+            using (IView copy = CreateView(host))
+            {
+                copy.LoadFromXml(FakeHost.Node(xml.Replace("<tickGenerator>True</tickGenerator>", "")));
+                Assert.Equal(xml, FakeHost.Save(copy));
+            }
+        }
+
         [Fact]
         public void OldFormatLayoutLoads()
         {
