@@ -676,9 +676,9 @@ namespace qualelia.View.GraphMan
 			{
 				Rectangle printRect = invalidRect;
 				if (printRect.Bottom > manager.Bottom - this.Top)
-					printRect.Height = manager.Bottom - this.Top;
+					printRect.Height = manager.Bottom - this.Top - printRect.Top;
 				if (printRect.Right > manager.Right - this.Left)
-					printRect.Width = manager.Right - this.Left;
+					printRect.Width = manager.Right - this.Left - printRect.Left;
 				if (printRect.Height <= 0 || printRect.Width <= 0)
 					return; //we need this check, GDI+ hates nonpositive rects
 				pPainter.Graphics.SetClip(printRect);
