@@ -36,10 +36,10 @@ namespace qualelia.View.GraphMan
 					rect.Width = manager.Right - Left - rect.Left;
 				if (rect.Height <= 0 || rect.Width <= 0)
 					return;
-				pPainter.Graphics.Clip = new Region(rect);
+				pPainter.Graphics.SetClip(rect);
 			}
 			else
-				pPainter.Graphics.Clip = new Region(invalidRect);
+				pPainter.Graphics.SetClip(invalidRect);
 
 			pPainter.SetXScaling(scaleGain,scaleOffset,xRef);
 			pPainter.Iterator.InvalidRange =invalidRange;
