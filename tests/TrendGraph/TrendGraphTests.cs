@@ -103,6 +103,13 @@ namespace qualelia.Tests.TrendGraph
                 Assert.Equal(LayoutType.LeftToRight, loaded.LayoutType);
                 Assert.Equal(9f, loaded.Config.AxisFont.Size);
             }
+            // Layouts from before the Version attribute load as version 1.
+            rec.Attributes.RemoveNamedItem("Version");
+            using (var loaded = (GraphManager)plugin.CreateView("TrendGraph", host))
+            {
+                loaded.LoadFromXml(doc.DocumentElement);
+                Assert.Equal(LayoutType.LeftToRight, loaded.LayoutType);
+            }
         }
 
         [Fact]
