@@ -214,6 +214,32 @@ namespace qualelia.Tests.TrendGraph
         }
 
         [Fact]
+        public void PlrLengthAxisRunsBeforeTheLengthChannelHasAValue()
+        {
+            var host = HostWithAnalog("A1", 1f, 2f);
+            host.Samples["L"] = HostWithAnalog("L", float.NaN, float.NaN).Samples["L"];
+            IViewPlugin2 plugin = host.Plugin(typeof(GraphManViewPlugin).Assembly, "PLR");
+            PrefPlrXAxis saved = Preferences.PlrXAxis;
+            Preferences.PlrXAxis = saved.Clone();
+            Preferences.PlrXAxis.Mode = PlrXAxisMode.Length;
+            Preferences.PlrXAxis.LengthChannelId = "L";
+            try
+            {
+                using (var view = (GraphManager)plugin.CreateView("TrendGraph", host))
+                {
+                    view.MainControl.Size = new System.Drawing.Size(600, 300);
+                    view.AddChannel("A1");
+                    Assert.Equal(AxisType.PlrLength, view.XAxis.AxisType);
+                    view.AdvanceTime(DateTime.Now.Ticks, false);
+                }
+            }
+            finally
+            {
+                Preferences.PlrXAxis = saved;
+            }
+        }
+
+        [Fact]
         public void ZoomInOnYAxisShowsThePartAndZoomOutRestores()
         {
             var host = HostWithAnalog("A1", 0f, 100f);
