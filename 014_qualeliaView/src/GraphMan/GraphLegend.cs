@@ -191,6 +191,7 @@ namespace qualelia.View.GraphMan
 				}
 			}
 			g.Transform = m;
+			m.Dispose();
 			format.Dispose();
 
 			if (arrowIndex >= 0)
@@ -236,6 +237,8 @@ namespace qualelia.View.GraphMan
 
 			// restore
 			printGfx.Transform = orgMatrix;
+			orgMatrix.Dispose();
+			offsetMatrix.Dispose();
 		}
 
 		#endregion
