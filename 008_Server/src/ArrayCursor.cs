@@ -104,7 +104,7 @@ internal partial class ArrayCursor : IChannelIterator
 		[return: MarshalAs(UnmanagedType.U1)]
 		get
 		{
-			return this.values[this.index] > 0.5f;
+			return this.values[this.index] >= 0.5f;
 		}
 	}
 
