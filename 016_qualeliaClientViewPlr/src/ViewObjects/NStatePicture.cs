@@ -688,7 +688,7 @@ namespace qualelia.Client.View.Plr.ViewObjects
         public bool Hidden
         {
             get { return hidden; }
-            set { hidden = false; }
+            set { hidden = value; }
         }
         public bool Realtime
         {
