@@ -662,7 +662,7 @@ namespace qualelia.Client.View.Plr.ViewObjects
         public bool Hidden
         {
             get { return bHidden; }
-            set { bHidden = false; }
+            set { bHidden = value; }
         }
 
         public bool Realtime
