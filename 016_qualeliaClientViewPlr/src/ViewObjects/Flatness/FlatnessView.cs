@@ -661,7 +661,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
         public bool Hidden
         {
             get { return bHidden; }
-            set { bHidden = false; }
+            set { bHidden = value; }
         }
 
         private bool realTime;
