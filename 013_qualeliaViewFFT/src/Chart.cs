@@ -199,7 +199,7 @@ namespace qualelia.View.FFT
 				{
 					//first paint using GDI+
 					gfx.Transform = trans;
-					gfx.Clip = new Region(new Rectangle(Point.Empty, planesize));
+					gfx.SetClip(new Rectangle(Point.Empty, planesize));
 					c.Paint(gfx, plane);
 
 					gfx.Clip = origReg;
