@@ -82,11 +82,11 @@ public partial class PdaServer2 : MarshalByRefObject, ISponsor, IPdaServerManage
 	{
 		add
 		{
-			serverStartedHandlers = (ServerInitiatedEventHandler)Delegate.Combine(serverStartedHandlers, value);
+			lock (this) serverStartedHandlers = (ServerInitiatedEventHandler)Delegate.Combine(serverStartedHandlers, value);
 		}
 		remove
 		{
-			serverStartedHandlers = (ServerInitiatedEventHandler)Delegate.Remove(serverStartedHandlers, value);
+			lock (this) serverStartedHandlers = (ServerInitiatedEventHandler)Delegate.Remove(serverStartedHandlers, value);
 		}
 	}
 
@@ -94,11 +94,11 @@ public partial class PdaServer2 : MarshalByRefObject, ISponsor, IPdaServerManage
 	{
 		add
 		{
-			serverEventHandlers = (ServerEventHandler)Delegate.Combine(serverEventHandlers, value);
+			lock (this) serverEventHandlers = (ServerEventHandler)Delegate.Combine(serverEventHandlers, value);
 		}
 		remove
 		{
-			serverEventHandlers = (ServerEventHandler)Delegate.Remove(serverEventHandlers, value);
+			lock (this) serverEventHandlers = (ServerEventHandler)Delegate.Remove(serverEventHandlers, value);
 		}
 	}
 
@@ -106,11 +106,11 @@ public partial class PdaServer2 : MarshalByRefObject, ISponsor, IPdaServerManage
 	{
 		add
 		{
-			messageLoggedHandlers = (MessageLoggedHandler)Delegate.Combine(messageLoggedHandlers, value);
+			lock (this) messageLoggedHandlers = (MessageLoggedHandler)Delegate.Combine(messageLoggedHandlers, value);
 		}
 		remove
 		{
-			messageLoggedHandlers = (MessageLoggedHandler)Delegate.Remove(messageLoggedHandlers, value);
+			lock (this) messageLoggedHandlers = (MessageLoggedHandler)Delegate.Remove(messageLoggedHandlers, value);
 		}
 	}
 
@@ -118,11 +118,11 @@ public partial class PdaServer2 : MarshalByRefObject, ISponsor, IPdaServerManage
 	{
 		add
 		{
-			autoRestartHandlers = (AutoRestartStatusChangedHandler)Delegate.Combine(autoRestartHandlers, value);
+			lock (this) autoRestartHandlers = (AutoRestartStatusChangedHandler)Delegate.Combine(autoRestartHandlers, value);
 		}
 		remove
 		{
-			autoRestartHandlers = (AutoRestartStatusChangedHandler)Delegate.Remove(autoRestartHandlers, value);
+			lock (this) autoRestartHandlers = (AutoRestartStatusChangedHandler)Delegate.Remove(autoRestartHandlers, value);
 		}
 	}
 
@@ -130,11 +130,11 @@ public partial class PdaServer2 : MarshalByRefObject, ISponsor, IPdaServerManage
 	{
 		add
 		{
-			projectNameHandlers = (ServerProjectNameEventHandler)Delegate.Combine(projectNameHandlers, value);
+			lock (this) projectNameHandlers = (ServerProjectNameEventHandler)Delegate.Combine(projectNameHandlers, value);
 		}
 		remove
 		{
-			projectNameHandlers = (ServerProjectNameEventHandler)Delegate.Remove(projectNameHandlers, value);
+			lock (this) projectNameHandlers = (ServerProjectNameEventHandler)Delegate.Remove(projectNameHandlers, value);
 		}
 	}
 
@@ -142,11 +142,11 @@ public partial class PdaServer2 : MarshalByRefObject, ISponsor, IPdaServerManage
 	{
 		add
 		{
-			ioConfigChangedHandlers = (IoConfigChangedHandler)Delegate.Combine(ioConfigChangedHandlers, value);
+			lock (this) ioConfigChangedHandlers = (IoConfigChangedHandler)Delegate.Combine(ioConfigChangedHandlers, value);
 		}
 		remove
 		{
-			ioConfigChangedHandlers = (IoConfigChangedHandler)Delegate.Remove(ioConfigChangedHandlers, value);
+			lock (this) ioConfigChangedHandlers = (IoConfigChangedHandler)Delegate.Remove(ioConfigChangedHandlers, value);
 		}
 	}
 
@@ -154,11 +154,11 @@ public partial class PdaServer2 : MarshalByRefObject, ISponsor, IPdaServerManage
 	{
 		add
 		{
-			technostringHandlers = (TechnostringReceivedHandler)Delegate.Combine(technostringHandlers, value);
+			lock (this) technostringHandlers = (TechnostringReceivedHandler)Delegate.Combine(technostringHandlers, value);
 		}
 		remove
 		{
-			technostringHandlers = (TechnostringReceivedHandler)Delegate.Remove(technostringHandlers, value);
+			lock (this) technostringHandlers = (TechnostringReceivedHandler)Delegate.Remove(technostringHandlers, value);
 		}
 	}
 
@@ -166,11 +166,11 @@ public partial class PdaServer2 : MarshalByRefObject, ISponsor, IPdaServerManage
 	{
 		add
 		{
-			technostringHandlers2 = (TechnostringReceivedHandler2)Delegate.Combine(technostringHandlers2, value);
+			lock (this) technostringHandlers2 = (TechnostringReceivedHandler2)Delegate.Combine(technostringHandlers2, value);
 		}
 		remove
 		{
-			technostringHandlers2 = (TechnostringReceivedHandler2)Delegate.Remove(technostringHandlers2, value);
+			lock (this) technostringHandlers2 = (TechnostringReceivedHandler2)Delegate.Remove(technostringHandlers2, value);
 		}
 	}
 
