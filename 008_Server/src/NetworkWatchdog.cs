@@ -213,11 +213,11 @@ internal partial class NetworkWatchdog
 							try
 							{
 								socket.Shutdown(SocketShutdown.Both);
-								socket.Close(2);
 							}
 							catch (Exception)
 							{
 							}
+							socket.Close(2);
 							scope.d();
 						}
 					}
@@ -247,12 +247,12 @@ internal partial class NetworkWatchdog
 				{
 					activeSocket.Shutdown(SocketShutdown.Both);
 				}
-				activeSocket.Close(2);
-				activeSocket = null;
 			}
 			catch (Exception)
 			{
 			}
+			activeSocket.Close(2);
+			activeSocket = null;
 		}
 		for (int i = 0; i < sockets.Count; i++)
 		{
@@ -262,12 +262,12 @@ internal partial class NetworkWatchdog
 				if (socket2.Connected)
 				{
 					socket2.Shutdown(SocketShutdown.Both);
-					socket2.Close(2);
 				}
 			}
 			catch (Exception)
 			{
 			}
+			socket2.Close(2);
 		}
 		sockets.Clear();
 		statusText = ResourceText.GetString("TextFileStopped");
@@ -361,11 +361,11 @@ internal partial class NetworkWatchdog
 				try
 				{
 					client.Shutdown(SocketShutdown.Both);
-					client.Close(2);
 				}
 				catch (Exception)
 				{
 				}
+				client.Close(2);
 				return;
 			}
 			LockScope newScope = new LockScope(syncLock);
