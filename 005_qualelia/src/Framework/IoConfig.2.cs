@@ -536,10 +536,7 @@ public partial class IoConfig
 
     private static string ReadCsvLine(LineCountingStreamReader reader)
     {
-        string line = reader.ReadLine();
-        if (line != null)
-            reader.lineNr++;
-        return line;
+        return reader.ReadLine();
     }
 
     // Conversion for the server ----------------------------------------------
