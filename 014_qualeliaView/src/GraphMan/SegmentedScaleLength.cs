@@ -707,7 +707,7 @@ namespace qualelia.View.GraphMan
 			// clamped afterwards.
 			double deltaSpan = delta * 0.03 * spanSoll;
 			spanSoll += deltaSpan;
-			if (spanSoll < MinimumRange) spanSoll = MinimumRange;
+			if (spanSoll < MinimumRange) { deltaSpan += MinimumRange - spanSoll; spanSoll = MinimumRange; }
 			if (axis.Config.LengthScrollMode != PlrLengthScrollMode.Scroll)
 				refLength += deltaSpan;
 		}
