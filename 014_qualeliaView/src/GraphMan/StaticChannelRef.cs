@@ -59,7 +59,7 @@ namespace qualelia.View.GraphMan
 			if (info != null)
 			{
 				id = info.Id;
-				bFilled = info.Channel.Digital;
+				bFilled = Digital;
 			}
 			if(_axis != null)
 				_axis.graph.legend.Invalidate(false);
