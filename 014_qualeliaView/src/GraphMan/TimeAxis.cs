@@ -25,7 +25,7 @@ namespace qualelia.View.GraphMan
 				rangeConfig = new PrefDynamicValue(Preferences.TimeAxis.Range.TotalSeconds);
 			
 			rangeValue = new DynamicValue();
-			rangeValue.ApplyConfiguration(rangeConfig, -1, manager.DataProvider);
+			rangeValue.ApplyConfiguration(rangeConfig, -1, manager != null ? manager.DataProvider : null);
 		}
 		
 		#region properties
