@@ -586,7 +586,9 @@ namespace qualelia.View.GraphMan
 							if (control != null)
 								control.Invalidate();
 							graph.UpdateContent(-1);
-							return (nrPixels != rectAll.Width);
+							if (manager.IsLayoutHorizontal)
+								return (nrPixels != rectAll.Width);
+							return (nrPixels != rectAll.Height);
 						}
 					}
 				}
