@@ -114,12 +114,11 @@ namespace qualelia.View.Utility
 				bDragging = false;
 				Capture = false;
 				Point location = new Point(e.X, e.Y);
-				if(!this.ClientRectangle.Contains(location))
-					return;
 				float loc = ((float)(location.X - gradientRect.X))/((float) (gradientRect.Width));
-				if(loc > 0.0f && loc < 1.0f)
+				if(this.ClientRectangle.Contains(location) && loc > 0.0f && loc < 1.0f)
 				{
 					selectedPeg.Location = loc;
+					pegs.Sort();
 					Invalidate();
 				}
                 OnValueChanged();
@@ -137,12 +136,14 @@ namespace qualelia.View.Utility
                 {
                     bDragging = false;
                     Capture = false;
+                    OnValueChanged();
                     return;
                 }
 				float loc = ((float)(location.X - gradientRect.X))/((float) gradientRect.Width);
 				if(loc > 0.0f && loc < 1.0f)
 				{
 					selectedPeg.Location = loc;
+					pegs.Sort();
 					Invalidate();
 				}
 			}
