@@ -123,6 +123,8 @@ namespace qualelia.Utility.Controls.Grid
 
 			//handle channelTree events
 			channelTree.Control.Parent.Width = edit.Width - 1;
+			channelTree.AfterSelect -= channelTree_AfterSelect;
+			channelTree.DoubleClick -= channelTree_AfterSelect;
 			channelTree.AfterSelect += channelTree_AfterSelect;
 			channelTree.DoubleClick += channelTree_AfterSelect;
 		}
