@@ -234,6 +234,10 @@ namespace qualelia.View.velveNor
                     if (g.nodes.Count == 0)
                     {
                         nodes.Remove(n);
+                        if (separators.Count > 0)
+                        {
+                            separators.RemoveAt(separators.Count - 1);
+                        }
                     }
                     else
                     {
