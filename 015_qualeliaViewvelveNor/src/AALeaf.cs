@@ -106,6 +106,7 @@ namespace qualelia.View.velveNor
 
             this.dragMaxBox.Dispose();
             this.dragTimer.Dispose();
+            this.flashTimer.Dispose();
             container.Dispose();
             child = null;
         }
@@ -179,7 +180,7 @@ namespace qualelia.View.velveNor
                     e.Graphics.DrawLine(p, r.X, r.Y, r.X + SelectLength, r.Y);
                     e.Graphics.DrawLine(p, r.Right, r.Y, r.Right - SelectLength, r.Y);
                     e.Graphics.DrawLine(p, r.X, r.Bottom, r.X + SelectLength, r.Bottom);
-                    e.Graphics.DrawLine(p, r.Right + 2, r.Bottom, r.Right - SelectLength, r.Bottom);
+                    e.Graphics.DrawLine(p, r.Right, r.Bottom, r.Right - SelectLength, r.Bottom);
                 }
             }
         }
