@@ -53,6 +53,7 @@ namespace qualelia.View.velveNor
 
             forePen.Dispose();
             borderPen.Dispose();
+            flashPen.Dispose();
 
             //if we have children, we must handle disposing all kids.
             root.Dispose();
@@ -195,7 +196,7 @@ namespace qualelia.View.velveNor
                 if (value != forePen.Color)
                 {
                     forePen.Dispose();
-                    forePen = new Pen(value);
+                    forePen = new Pen(value, 2.5f);
                     base.ForeColor = value;
                     Invalidate(true);
                 }
@@ -214,7 +215,7 @@ namespace qualelia.View.velveNor
                 if (value != flashPen.Color)
                 {
                     flashPen.Dispose();
-                    flashPen = new Pen(value);
+                    flashPen = new Pen(value, 2.5f);
                 }
             }
         }
@@ -531,7 +532,9 @@ namespace qualelia.View.velveNor
                 
                 l.ParentGroup.Delete(l);
                 root.DeleteEmptyGroups();
-                root.DeleteObsoleteGroups(true);
+                AAGroup r = root.DeleteObsoleteGroups(true);
+                if (r != null)
+                    root = r;
 
                 groups.Clear();
                 root.AddSubGroupsTo(groups);
