@@ -101,6 +101,7 @@ namespace qualelia.View.velveNor
 				}
 			}
 			gfx.Clip = regOld;
+			regOld.Dispose();
 			return x - bounds.X;
 		}
 
