@@ -150,6 +150,11 @@ namespace qualelia.View.velveNor {
         }
 
         protected override void Dispose(bool disposing) {
+            if (disposing) {
+                lineDataTimer.Dispose();
+                lineTimeTimer.Dispose();
+                scenarioTimer.Dispose();
+            }
             provider.BeginRemoveReferences();
             base.Dispose(disposing);
             provider.EndRemoveReferences();
@@ -517,6 +522,7 @@ namespace qualelia.View.velveNor {
                 else if (ModifierKeys == Keys.None) {
                     // right-click, no modifiers
                     ContextMenuStrip cms = new ContextMenuStrip();
+                    cms.Closed += delegate(object s, ToolStripDropDownClosedEventArgs a) { BeginInvoke(new MethodInvoker(cms.Dispose)); };
                     ToolStripMenuItem item;
                     if (sender is TimeLine) {
                         // show zoom-out in cms
@@ -750,6 +756,7 @@ namespace qualelia.View.velveNor {
                         sendCam.ExportToVideo(dir, file, dlg.StartTime.ToFileTime(), dlg.StopTime.ToFileTime());
                     }
                 }
+                dlg.Dispose();
                 foreach (CamControl cc in cams)
                     cc.Freeze = false;
             }
