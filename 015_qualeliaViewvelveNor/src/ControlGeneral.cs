@@ -393,9 +393,11 @@ namespace qualelia.View.velveNor
             // keyFrameOnly holds three states: 0 off, 1 all cameras, 2 selected cameras. When it
             // is 0, neither radio is checked here.
             checkKeyframe.Checked = (settings.keyFrameOnly != 0);
+            checkKeyframe_CheckedChanged(checkKeyframe, EventArgs.Empty);
             radioAllCams.Checked = settings.keyFrameOnly == 1;
             radioSelectCams.Checked = settings.keyFrameOnly == 2;
             checkLineDock.Checked = settings.lineDocked;
+            checkLineDock_CheckedChanged(checkLineDock, EventArgs.Empty);
             // Stored milliseconds become seconds with one decimal, so 2500 becomes 2.5.
             udRuleDelay.Value = Math.Max(udRuleDelay.Minimum, Math.Min(udRuleDelay.Maximum, (decimal)settings.ruleDelay / 1000));
             // Here the division happens before the conversion to decimal, and the result is held
