@@ -362,7 +362,7 @@ namespace qualelia.View.velveNor
             // 
             resources.ApplyResources(timeEdit, "timeEdit");
             timeEdit.Buttons.AddRange(new EditorButton[] { new EditorButton(ButtonPredefines.Combo) });
-            timeEdit.DisplayFormat.FormatString = "hh : mm : ss";
+            timeEdit.DisplayFormat.FormatString = "HH : mm : ss";
             timeEdit.DisplayFormat.FormatType = FormatType.DateTime;
             timeEdit.Mask.EditMask = resources.GetString("timeEdit.Mask.EditMask");
             timeEdit.Name = "timeEdit";
@@ -502,6 +502,10 @@ namespace qualelia.View.velveNor
             paintArgs.BackBrush.Dispose();
             paintArgs.ForeBrush.Dispose();
             paintArgs.SidePen.Dispose();
+            if (triggerForm != null)
+                triggerForm.Dispose();
+            if (actionForm != null)
+                actionForm.Dispose();
         }
         /// <summary>
         /// Only adds items; calling it twice would list every rule and layout name again.
