@@ -38,6 +38,11 @@ namespace qualelia.View.velveNor {
         /// </summary>
         private List<AALeaf> leaves;
 
+        /// <summary>
+        /// Font shared by all tile labels; disposed with the form.
+        /// </summary>
+        private Font labelFont;
+
         private AATreeControl aaTree;
         private LayoutPaintArgs paintArgsNormal;
         private LayoutPaintArgs paintArgsSelected;
@@ -136,7 +141,10 @@ namespace qualelia.View.velveNor {
             lbl.ForeColor = Color.Yellow;
             lbl.Text = i.ToString();
             lbl.TextAlign = ContentAlignment.MiddleCenter;
-            lbl.Font = new Font(Font.FontFamily, 12, FontStyle.Bold);
+            if (labelFont == null) {
+                labelFont = new Font(Font.FontFamily, 12, FontStyle.Bold);
+            }
+            lbl.Font = labelFont;
             return lbl;
         }
 
@@ -246,6 +254,10 @@ namespace qualelia.View.velveNor {
                 components.Dispose();
             }
             base.Dispose(disposing);
+            if (disposing && labelFont != null) {
+                labelFont.Dispose();
+                labelFont = null;
+            }
         }
 
         /// <summary>
