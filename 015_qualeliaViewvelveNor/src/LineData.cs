@@ -87,8 +87,7 @@ namespace qualelia.View.velveNor
       get
       {
         if (ranges.Count == 0) return TimeSpan.FromTicks(0);
-        LineRange last = ranges[ranges.Count - 1];
-        return last.End - ranges[0].Begin;
+        return totalRange.End - totalRange.Begin;
       }
     }
 
