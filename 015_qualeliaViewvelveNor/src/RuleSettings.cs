@@ -149,7 +149,7 @@ namespace qualelia.View.velveNor
 
         public override string ToString()
         {
-            return trigger.ToString() + " -> " + lastFired.ToString("dd/MM/yyy hh:mm:ss");
+            return trigger.ToString() + " -> " + lastFired.ToString("dd/MM/yyy HH:mm:ss");
         }
         
         public void Dispose(TwoPassProvider provider)
