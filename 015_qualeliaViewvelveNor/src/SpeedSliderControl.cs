@@ -662,6 +662,20 @@ namespace qualelia.View.velveNor
             e.Graphics.FillRectangle(backBrush, e.ClipRectangle);
             e.Graphics.FillRectangle(backGradBrush, new Rectangle(1, 1, Width - 2, Height - 2));
         }
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                skipTimer.Dispose();
+                valueChangeTimer.Dispose();
+                toolTimer.Dispose();
+                toolTip.Dispose();
+                backBrush.Dispose();
+                backGradBrush.Dispose();
+                centerGradBrush.Dispose();
+            }
+            base.Dispose(disposing);
+        }
     }
 
     [ToolboxItem(false)]
