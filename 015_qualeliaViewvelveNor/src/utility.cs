@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Drawing;
+using System.Runtime.InteropServices;
 
 using qualelia.View.velveNor.Properties;
 
@@ -112,11 +113,19 @@ namespace qualelia.View.velveNor
         bool skipRippleCheck;
         DateTime prevStartTime, prevStopTime;
 
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
         public ExportForm(string host, string camName)
         {
             Text = Resources.VideoExport;
             Bitmap bmp = new Bitmap(Resources.save_small);
-            Icon = Icon.FromHandle(bmp.GetHicon());
+            IntPtr hIcon = bmp.GetHicon();
+            using (Icon tmpIcon = Icon.FromHandle(hIcon))
+                Icon = (Icon)tmpIcon.Clone();
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT) // Mono has no user32 DestroyIcon
+                DestroyIcon(hIcon);
+            bmp.Dispose();
 
             MaximizeBox = false;
             MinimizeBox = false;
@@ -188,8 +197,10 @@ namespace qualelia.View.velveNor
                 stopCam.Display.NetworkStatusChange += new AxZenriTec._IC21TrackerDisplayEvents_NetworkStatusChangeEventHandler(NetworkStatusChange);
 
                 if (active)
+                    active = UpdateMinMax();
+
+                if (active)
                 {
-                    UpdateMinMax();
                     //init start picker
                     startCam.Display.ReplaySpeed = 0; //needed for 5.2
                     startPicker.Value = DateTime.FromFileTime(max - TimeSpan.FromMinutes(10).Ticks);
@@ -235,7 +246,7 @@ namespace qualelia.View.velveNor
             }
         }
 
-        void UpdateMinMax()
+        bool UpdateMinMax()
         {
             if (active)
             {
@@ -248,8 +259,20 @@ namespace qualelia.View.velveNor
                 {
                     startCam.Display.Command = "LIVE";
                     stopCam.Display.Command = "LIVE";
+                    return false;
                 }
             }
+            return true;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && advanceTimer != null)
+            {
+                advanceTimer.Stop();
+                advanceTimer.Dispose();
+            }
+            base.Dispose(disposing);
         }
 
         void AdvanceTimerTick(object sender, EventArgs e)
