@@ -143,7 +143,7 @@ namespace qualelia.Client.View.Plr.Designer
                 if (changes == null)
                     changes = new List<IPropertyChange>();
 
-                if (changes.Count > 0 && changes[changes.Count - 1] is ControlsZOrderChange)
+                if (e.Member != null && e.Member.Name == "Controls" && changes.Count > 0 && changes[changes.Count - 1] is ControlsZOrderChange)
                     (changes[changes.Count - 1] as ControlsZOrderChange).Commit();
                 else
                     changes.Add(new PropertyChange(e));
