@@ -58,6 +58,8 @@ namespace qualelia.Client.View.Plr
             BackgroundImageFile = XmlHelper.LoadElementString(xmlIn, "BackgroundImage", BackgroundImageFile);
             UseBackgroundImage = XmlHelper.LoadElementBool(xmlIn, "UseBackgroundImage", UseBackgroundImage);
 
+            if (BackgroundImage != null)
+                BackgroundImage.Dispose();
             BackgroundImage = null;
             if (!String.IsNullOrEmpty(BackgroundImageFile) && File.Exists(BackgroundImageFile))
                 try
