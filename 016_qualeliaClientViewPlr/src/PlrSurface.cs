@@ -218,6 +218,8 @@ namespace qualelia.Client.View.Plr
                 double yRatio = (double)plrPanel.Height / settings.BackgroundImage.Height;
 
                 SizeF pageSize = new SizeF((float)(printRect.Width / xRatio), (float)(printRect.Height / yRatio));
+                GraphicsState tileState = printGfx.Save();
+                printGfx.SetClip(printRect, CombineMode.Intersect);
                 for (int px = 0; px < xRatio; px++)
                 {
                     for (int py = 0; py < yRatio; py++)
@@ -226,6 +228,7 @@ namespace qualelia.Client.View.Plr
                         printGfx.DrawImage(settings.BackgroundImage, pageRect);
                     }
                 }
+                printGfx.Restore(tileState);
             }
             else
             {
