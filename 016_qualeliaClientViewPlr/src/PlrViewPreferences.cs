@@ -26,7 +26,7 @@ namespace qualelia.Client.View.Plr
             GenericViewPropertiesNode genericPlrNode = new GenericViewPropertiesNode(Resources.PlrDescription,
                                                                 Resources.plr_small, new PlrSettingsControl(null));
             nodes.Add(genericPlrNode);
-            if (!(PlrViewPlugin.DefaultHost is IViewHost3))
+            if (!(host is IViewHost3))
                 nodes.Add(new ColorProviderControl());
 
             viewObjectPreferences = new List<IViewPreferences>(ViewObjectManager.Plugins.Count);
