@@ -76,7 +76,7 @@ namespace qualelia.Client.View.Plr.ViewObjects
         {
             FillLayoutsCombobox();
             cbLayout.SelectedItem = settings.Layout;
-            if (cbLayout.SelectedItem == null)
+            if (cbLayout.SelectedItem == null && cbLayout.Items.Count > 0)
                 cbLayout.SelectedIndex = 0;         // 'default'-layout
         }
 
@@ -186,6 +186,8 @@ namespace qualelia.Client.View.Plr.ViewObjects
                     }
                     catch (Exception)
                     { }
+                    finally
+                    { p.Dispose(); }
                 }
             }
             catch (Exception)
