@@ -225,7 +225,9 @@ namespace qualelia.Client.View.Plr.ViewObjects
 
         public void Dispose()
         {
+            RemoveChannel();
             if (!button.Disposing) button.Dispose();
+            contextMenu.Dispose();
         }
 
         #endregion
