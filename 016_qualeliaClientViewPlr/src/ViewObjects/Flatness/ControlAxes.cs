@@ -234,7 +234,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
             // enable or disable the controls accordingly
             numYMajDec.Enabled = !dynamic;
             numYMajTick.Enabled = !dynamic;
-            numYMinTick.Enabled = !dynamic;
+            numYMinTick.Enabled = !dynamic && checkYMinTick.Checked;
             checkYMinTick.Enabled = !dynamic;
             lbYMajStep.Enabled = !dynamic;
             lbYTickDec.Enabled = !dynamic;
