@@ -1233,7 +1233,10 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
         {
             base.OnDragDrop(drgevent);
             if (bLocked)
+            {
+                OnDragLeave(drgevent);
                 return;
+            }
             for (int i = 0; i < rotors.Count; i++)
             {
                 rotors[i].OuterValue = rotorValues[i, 0];
@@ -1371,6 +1374,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
                 ToolStripMenuItem toolStripItem;
 
                 ContextMenuStrip ctxMenu = new ContextMenuStrip();
+                ctxMenu.Closed += delegate { BeginInvoke(new MethodInvoker(ctxMenu.Dispose)); };
                 IHighlightable curHighlightable = (selectedCurve == null) ? null : selectedCurve.Tag as IHighlightable;
                 if (curHighlightable != null)
                 {
