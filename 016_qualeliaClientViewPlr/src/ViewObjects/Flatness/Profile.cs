@@ -110,7 +110,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
             List<string> toRemove = new List<string>();
             if (view.settings.features.isPolynomial)
             {
-                if (HasVectorChannel())
+                if (HasVectorChannel() && vector != null)
                     toRemove.Add(vector.Id);
                 else
                     foreach (Coef coef in coefs)
