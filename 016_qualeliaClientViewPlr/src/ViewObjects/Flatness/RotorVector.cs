@@ -94,7 +94,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
                 //only update if the vector is really different
                 if (channels[i].Id == id)
                 {
-                    for (int j = 0; j < view.rotors.Count && j < channels[i].SubChannels.Length; j++)
+                    for (int j = 0; channels[i].SubChannels != null && j < view.rotors.Count && j < channels[i].SubChannels.Length; j++)
                     {
                         view.rotors[j].SetChannel(channels[i].SubChannels[j], true, i);
                     }
