@@ -92,11 +92,13 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
 
     public SettingsPrint Clone()
     {
-      return new SettingsPrint()
+      SettingsPrint clone = new SettingsPrint()
       {
-        printColors = new List<PrintColor>(printColors),
         allowTransparent = allowTransparent
       };
+      for (int i = 0; i < printColors.Count && i < clone.printColors.Count; i++)
+        clone.printColors[i].Color = printColors[i].Color;
+      return clone;
     }
   }
 
@@ -352,6 +354,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
       XmlHelper.AddElement(xmlOut, "AxisYName", axisYName);
       XmlHelper.AddElement(xmlOut, "AxisYUnit", axisYUnit);
       XmlHelper.AddElement(xmlOut, "FlipYScale", flipYScale);
+      XmlHelper.AddElement(xmlOut, "showYGrid", showYGrid);
       xmlOut.WriteStartElement("ScaleYMin");
       XmlHelper.AddElement(xmlOut, "Default", scaleYMin.DefaultValue);
       XmlHelper.AddElement(xmlOut, "ChannelID", scaleYMin.ChannelId);
