@@ -176,6 +176,7 @@ namespace qualelia.Client.View.Plr.ViewObjects
         public void Dispose()
         {
             RemoveChannel();
+            contextMenu.Dispose();
         }
 
         #endregion
