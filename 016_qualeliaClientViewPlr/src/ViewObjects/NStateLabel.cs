@@ -256,11 +256,13 @@ namespace qualelia.Client.View.Plr.ViewObjects
 
                 profiler.WriteProfileColor(SECTION, "fColor_def", defaultState.Foreground);
                 profiler.WriteProfileColor(SECTION, "bColor_def", defaultState.Background);
+                profiler.WriteProfileColor(SECTION, "borColor_def", defaultState.Border);
                 profiler.WriteProfileString(SECTION, "text_def", defaultState.Source);
                 profiler.WriteProfileInt(SECTION, "type_def", defaultState.Type);
 
                 profiler.WriteProfileColor(SECTION, "fColor_none", noState.Foreground);
                 profiler.WriteProfileColor(SECTION, "bColor_none", noState.Background);
+                profiler.WriteProfileColor(SECTION, "borColor_none", noState.Border);
                 profiler.WriteProfileString(SECTION, "text_none", noState.Source);
 
                 profiler.WriteProfileFont(SECTION, "font", font);
@@ -1155,11 +1157,12 @@ namespace qualelia.Client.View.Plr.ViewObjects
             // are released. The capacity covers the range states plus the default state.
             Dictionary<StateLabelInfo, ITextChannelInfo> newRefs = new Dictionary<StateLabelInfo, ITextChannelInfo>(settings.States.Count+1);
             // The old default text channel id joins the list released together with the old
-            // mapping.
+            // mapping, unless the old mapping already holds it.
             if (defaultTextChannelInfo != null)
             {
 
-                refs.Add(defaultTextChannelInfo.Id);
+                if (!stateToTechnoMapping.ContainsValue(defaultTextChannelInfo))
+                    refs.Add(defaultTextChannelInfo.Id);
                 defaultTextChannelInfo = null;
             }
             // The default state is keyed into the mapping as well, so GetTextValue finds its text
@@ -1264,6 +1267,7 @@ namespace qualelia.Client.View.Plr.ViewObjects
                     RemoveStateChannelInfo();
             }
 
+            settings.SignalID = id;
             // The provider returns the channel infos for the ids; an empty result leaves no signal
             // linked.
             IChannelInfo[] ret = dataProvider.AddReferences(new string[] { id });
