@@ -254,7 +254,7 @@ namespace qualelia.Client.View.Plr.ViewObjects
                         printRect.X + (printRect.Width - this.Image.Width) / 2,
                         printRect.Y + (printRect.Height - this.Image.Height) / 2);
                 }
-                else if (sizeMode == PictureBoxSizeMode.Zoom)
+                else if (sizeMode == PictureBoxSizeMode.Zoom || sizeMode == PictureBoxSizeMode.CenterImage)
                 {
                     float aspect = (float)Image.Width / (float)Image.Height;
                     RectangleF destRect;
@@ -265,7 +265,7 @@ namespace qualelia.Client.View.Plr.ViewObjects
                     if (imgToDestWidthRatio <= imgToDestHeightRatio)
                     {
                         // fit width
-                        aspect *= printRect.Width;
+                        aspect = printRect.Width / aspect;
                         destRect = new RectangleF(
                             printRect.X,
                             printRect.Y + ((float)printRect.Height - aspect) / 2f,
@@ -415,6 +415,7 @@ namespace qualelia.Client.View.Plr.ViewObjects
         IViewHost host;
         bool allowDrop;
         string[] dropIds;
+        ContextMenuStrip contextStrip;
 
         string name = Resources.NStatePicture;
 
@@ -531,6 +532,8 @@ namespace qualelia.Client.View.Plr.ViewObjects
 
         public void Dispose()
         {
+            if (contextStrip != null)
+                contextStrip.Dispose();
             ChannelId = "";
         }
 
@@ -634,7 +637,9 @@ namespace qualelia.Client.View.Plr.ViewObjects
         {
             if (e.Button == MouseButtons.Right)
             {
-                ContextMenuStrip strip = new ContextMenuStrip();
+                if (contextStrip != null)
+                    contextStrip.Dispose();
+                ContextMenuStrip strip = contextStrip = new ContextMenuStrip();
                 ToolStripMenuItem menuItem;
 
                 if (info != null)
