@@ -130,6 +130,7 @@ namespace qualelia.Client.View.Plr.ViewObjects
         private NStatePicture.Settings settings;
         private bool internalChange;
         private NStatePicture.PictureState selectedState;
+        private Image loadedImage;
 
         private void lbStates_SelectedIndexChanged(object sender, EventArgs e)
         {
@@ -160,12 +161,15 @@ namespace qualelia.Client.View.Plr.ViewObjects
                 }
 
                 Image newImage;
+                Image oldImage = loadedImage;
+                loadedImage = null;
 
                 // A readable file at the state's path takes precedence; if loading fails for any
                 // reason, the state's stored image is shown instead.
                 try
                 {
-                    newImage = Image.FromFile(selectedState.path);
+                    using (Image fileImage = Image.FromFile(selectedState.path))
+                        newImage = loadedImage = new Bitmap(fileImage);
                 }
                 catch
                 {
@@ -173,6 +177,8 @@ namespace qualelia.Client.View.Plr.ViewObjects
                 }
 
                 pictureBox.Image = newImage;
+                if (oldImage != null)
+                    oldImage.Dispose();
             }
         }
 
