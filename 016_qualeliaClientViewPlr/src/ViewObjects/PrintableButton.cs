@@ -68,9 +68,11 @@ namespace qualelia.Client.View.Plr.ViewObjects
             AutoSize = false;
             String text = Text;
             Text = ""; //the text should not be printed
-            Bitmap bm = new Bitmap(Width, Height);
-            DrawToBitmap(bm, ClientRectangle);
-            printGfx.DrawImage(bm, printRect);
+            using (Bitmap bm = new Bitmap(Width, Height))
+            {
+                DrawToBitmap(bm, ClientRectangle);
+                printGfx.DrawImage(bm, printRect);
+            }
             // Text is restored before the second pass, which prints it through PrintHelper.
             Text = text;
             IgnoreTextChange = false;
