@@ -40,6 +40,7 @@ namespace qualelia.Client.View.Plr.ViewObjects
             Bitmap bm = new Bitmap(Width, Height);
             DrawToBitmap(bm, new Rectangle(0, 0, Width, Height));
             printGfx.DrawImage(bm, printRect);
+            bm.Dispose();
             Text = text;
             IgnoreTextChange = false;
 
