@@ -228,25 +228,26 @@ namespace qualelia.Client.View.Plr.ViewObjects
                     bool bHadEdge = false;
                     TimeRange range = new TimeRange(currentX, timeRef);
                     IChannelDataIterator it = triggerChannel.Data.Read(ref range);
-                    if (range.IsEmpty || it == null) return;
-
-                    while (!it.IsEob())
+                    if (!range.IsEmpty && it != null)
                     {
-                        float fNewVal = it.CurrentValue;
-                        if (!float.IsNaN(fNewVal) && fNewVal != currentVal)
+                        while (!it.IsEob())
                         {
-                            if (fNewVal == 1 && currentVal == 0 && !bHadEdge)
+                            float fNewVal = it.CurrentValue;
+                            if (!float.IsNaN(fNewVal) && fNewVal != currentVal)
                             {
-                                //rising edge
-                                inputCtrl_ButtonClick(this, EventArgs.Empty);
-                                bHadEdge = true;
+                                if (fNewVal == 1 && currentVal == 0 && !bHadEdge)
+                                {
+                                    //rising edge
+                                    inputCtrl_ButtonClick(this, EventArgs.Empty);
+                                    bHadEdge = true;
+                                }
+                                currentVal = fNewVal;
                             }
-                            currentVal = fNewVal;
+                            it.Next();
                         }
-                        it.Next();
-                    }
 
-                    currentX = range.End;
+                        currentX = range.End;
+                    }
                 }
             }
 
