@@ -313,6 +313,7 @@ namespace qualelia.View.selleTro
 
             if(curves.Count == 0)
             {
+                curveToAxis.Remove(curve);
                 Remove(vAxis);
                 return;
             }
