@@ -461,7 +461,7 @@ namespace qualelia.View.selleTro
                     if (settings.valueMode == AxisValueMode.Manual)
                     {
                         valueScale.SetRange(settings.valueMin, settings.valueMax);
-                        if (!IsZoomed)
+                        if (settings.baseMode == AxisBaseMode.Value && !IsZoomed)
                         {
                             Graphics g = control.CreateGraphics();
                             if (control.LocalWidth != layout.DoLayout(g, valueScale))
@@ -765,6 +765,7 @@ namespace qualelia.View.selleTro
             node = node["AxisBase"];
             settings = AxisBaseSettings.LoadFromXml(node);
             layout.Pos = settings.position;
+            layout.NumberNotation = settings.valueNotation;
 
             long range = (long)Utility.XmlHelper.LoadElementDouble(node, "VisibleRange");
             long offset = (long)Utility.XmlHelper.LoadElementDouble(node, "VisibleOffset");
