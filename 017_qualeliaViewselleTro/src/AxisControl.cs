@@ -283,7 +283,8 @@ namespace qualelia.View.selleTro
 				else
 				{
 					panning = parentAxis.AllowMouseEvents; //External control or base in XY mode
-					panGfx = this.CreateGraphics();
+					if (panning)
+						panGfx = this.CreateGraphics();
 					if (panning)
 					{
 						if (parentAxis.Layout.Align == Alignment.Horizontal)
@@ -368,6 +369,7 @@ namespace qualelia.View.selleTro
 			else if (e.Button == MouseButtons.Right)
 			{
 				ContextMenuStrip cms = new ContextMenuStrip();
+				cms.Closed += delegate { this.BeginInvoke(new MethodInvoker(cms.Dispose)); };
 				ToolStripMenuItem tsmi;
 				if (parentAxis is AxisBase)
 				{
