@@ -215,8 +215,11 @@ namespace qualelia.View.selleTro
                             gfx.Transform = t;
                             gfx.DrawString(tick.text, res.textFont, foreBrush, 0.0f, 0.0f);
                             gfx.Transform = ta;
+                            t.Dispose();
                         }
                     }
+                    ta.Dispose();
+                    tr.Dispose();
                 }
             }
             else
@@ -249,8 +252,11 @@ namespace qualelia.View.selleTro
                             gfx.Transform = t;
                             gfx.DrawString(tick.text, res.textFont, foreBrush, 0.0f, 0.0f);
                             gfx.Transform = ta;
+                            t.Dispose();
                         }
                     }
+                    ta.Dispose();
+                    tr.Dispose();
                 }
             }
 
@@ -258,13 +264,14 @@ namespace qualelia.View.selleTro
             if (scopeAxis != null)
             {
                 if (scopeAxis.Mode == AxisBaseMode.Value && !scopeAxis.ValueCurve.IsActive)
+                using (Image errImg = Properties.Resources.error_small)
                 {
                     if (align == Alignment.Horizontal)
-                        gfx.DrawImage(Properties.Resources.error_small, left + 5,
-                            top + (parentAxis.Control.Height - Properties.Resources.error_small.Height) / 2);
+                        gfx.DrawImage(errImg, left + 5,
+                            top + (parentAxis.Control.Height - errImg.Height) / 2);
                     else
-                        gfx.DrawImage(Properties.Resources.error_small,
-                            left + (parentAxis.Control.Width - Properties.Resources.error_small.Width) / 2,
+                        gfx.DrawImage(errImg,
+                            left + (parentAxis.Control.Width - errImg.Width) / 2,
                             top + 5);
                 }
             }
