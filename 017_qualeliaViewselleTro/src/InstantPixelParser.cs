@@ -126,7 +126,20 @@ namespace qualelia.View.selleTro
                             maxY = y[i];
                     }
                 }
-                AddPoint(x[y.Count - 1], y[y.Count - 1]);
+                int li = y.Count - 1;
+                if (minY == maxY)
+                    AddPoint(x[li], y[li]);
+                else if (firstY != minY)
+                {
+                    if (y[li] != maxY)
+                        AddPoint(x[li], firstY, minY, maxY, y[li]);
+                    else
+                        AddPoint(x[li], firstY, minY, maxY);
+                }
+                else if (y[li] != maxY)
+                    AddPoint(x[li], minY, maxY, y[li]);
+                else
+                    AddPoint(x[li], minY, maxY);
             }
         }
 
