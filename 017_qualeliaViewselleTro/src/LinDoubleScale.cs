@@ -49,8 +49,9 @@ namespace qualelia.View.selleTro
 
         public bool AutoIncreaseScale(double newMin, double newMax, float toll)
         {
-            newMin -= (newMax - newMin) * toll;
-            newMax += (newMax - newMin) * toll;
+            double tollRange = (newMax - newMin) * toll;
+            newMin -= tollRange;
+            newMax += tollRange;
             if (min <= newMin && max >= newMax)
                 return false;
             if (min < newMin)
@@ -310,7 +311,7 @@ namespace qualelia.View.selleTro
             if (max - min < MIN_RANGE)
             {
                 min += (max - min - MIN_RANGE) / 2;
-                max = min + (max - min + MIN_RANGE) / 2;
+                max = min + MIN_RANGE;
             }
 
             // update ratio
