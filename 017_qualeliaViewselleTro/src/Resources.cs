@@ -107,6 +107,7 @@ namespace qualelia.View.selleTro
 				foreColor = this.foreColor,
 				chartColor = this.chartColor,
 				gridColor = this.gridColor,
+				allowTransparant = this.allowTransparant,
 				font = new Font(font, font.Style),
 				curveColors = (Color[])curveColors.Clone()
 			};
@@ -187,7 +188,12 @@ namespace qualelia.View.selleTro
 			foreColor = xmlIn.LoadElementColor("foreColor", Color.Black);
 			chartColor = xmlIn.LoadElementColor("chartColor", Color.White);
 			gridColor = xmlIn.LoadElementColor("gridColor", Color.LightGray);
-			font = xmlIn.LoadElementFont("font", new Font("Arial", 9));
+			Font defaultFont = new Font("Arial", 9);
+			Font loadedFont = xmlIn.LoadElementFont("font", defaultFont);
+			if (loadedFont != defaultFont)
+				defaultFont.Dispose();
+			font.Dispose();
+			font = loadedFont;
 
 			List<Color> list = new List<Color>();
 			XmlNodeList nl = xmlIn.SelectNodes("descendant::Color");
@@ -341,6 +347,11 @@ namespace qualelia.View.selleTro
 
 			triggerSlopeImages.Dispose();
 			triggerMarkerImages.Dispose();
+			channelTypeImages.Dispose();
+			imSlopes.Dispose();
+			imTrigMarks.Dispose();
+			imChanTypes.Dispose();
+			imOverview.Dispose();
 
 			if (settings != null)
 			{
@@ -352,7 +363,8 @@ namespace qualelia.View.selleTro
 		public static Resources LoadFromRegistry(bool plrHost)
 		{
 			Resources res = new Resources();
-			res.ApplySettings(ResourcesSettings.LoadFromRegistry(plrHost));
+			using (ResourcesSettings s = ResourcesSettings.LoadFromRegistry(plrHost))
+				res.ApplySettings(s);
 			return res;
 		}
 
@@ -366,6 +378,7 @@ namespace qualelia.View.selleTro
 			ResourcesSettings tmpsettings = settings.Clone();
 			tmpsettings.LoadFromXml(node);
 			ApplySettings(tmpsettings);
+			tmpsettings.Dispose();
 		}
 		#endregion
 
@@ -518,16 +531,20 @@ namespace qualelia.View.selleTro
 			//load images
 			if (imSlopes != null)
 				imSlopes.Dispose();
-			imSlopes = new Bitmap(Properties.Resources.trigger_slopes);
+			using (Bitmap src = Properties.Resources.trigger_slopes)
+				imSlopes = new Bitmap(src);
 			if (imTrigMarks != null)
 				imTrigMarks.Dispose();
-			imTrigMarks = new Bitmap(Properties.Resources.trigger_markers);
+			using (Bitmap src = Properties.Resources.trigger_markers)
+				imTrigMarks = new Bitmap(src);
 			if (imChanTypes != null)
 				imChanTypes.Dispose();
-			imChanTypes = new Bitmap(Properties.Resources.channel_types);
+			using (Bitmap src = Properties.Resources.channel_types)
+				imChanTypes = new Bitmap(src);
 			if (imOverview != null)
 				imOverview.Dispose();
-			imOverview = new Bitmap(Properties.Resources.overview_trig);
+			using (Bitmap src = Properties.Resources.overview_trig)
+				imOverview = new Bitmap(src);
 			imOverview.MakeTransparent(Color.Magenta);
 
 			//colour images
