@@ -297,6 +297,7 @@ namespace qualelia.View.selleTro
                 it.Tag = manager.ScopeManager.OverlayManager.InTriggerOverlay(e.Location) ? manager.ScopeManager.Trigger : null;
                 it.Enabled = !manager.ScopeManager.View.Locked;
                 cms.Items.Add(it);
+                cms.Closed += delegate { BeginInvoke(new MethodInvoker(cms.Dispose)); };
                 cms.Show(PointToScreen(e.Location));
             }
 
