@@ -1254,6 +1254,7 @@ namespace qualelia.View.selleTro
             if (e.Button == MouseButtons.Right)
             {
                 ContextMenuStrip menu = new ContextMenuStrip();
+                menu.Closed += delegate(object s, ToolStripDropDownClosedEventArgs a) { BeginInvoke(new MethodInvoker(menu.Dispose)); };
 
                 ToolStripMenuItem prop = new ToolStripMenuItem(Properties.Resources.Properties + "...", Properties.Resources.properties_small, new EventHandler(view.OnShowProperties));
                 prop.Enabled = !view.Locked;
