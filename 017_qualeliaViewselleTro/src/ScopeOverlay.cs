@@ -476,7 +476,7 @@ namespace qualelia.View.selleTro
 					break;
 				default:
 					olwMarkersBaseText.Bounds = new Rectangle(cRect.Left + MARKER_HANDLE_HEIGHT,
-						middle - (sizeMs.Width / 2), sizeMs.Width, sizeMs.Height);
+						middle - (sizeMs.Height / 2), sizeMs.Width, sizeMs.Height);
 					break;
 			}
 			#endregion
