@@ -203,7 +203,7 @@ namespace qualelia.View.selleTro
 			{
 				if(mouseState == 1)
 				{
-					manager.Trigger.FctMemLength = (float)trigPix 
+					manager.Trigger.FctMemLength = (float)(trigPix - memRect.Left) 
 						/ (float)memRect.Width;
 					manager.OverlayManager.UpdateTriggerOverlays(true, false);
 					Graphics gfx = manager.BaseAxis.Control.CreateGraphics();
@@ -228,6 +228,7 @@ namespace qualelia.View.selleTro
 				ToolStripMenuItem item = new ToolStripMenuItem(Properties.Resources.Properties + "...", Properties.Resources.properties_small, new System.EventHandler(manager.View.OnShowProperties) );
 				item.Enabled = !manager.View.Locked;
 				menu.Items.Add(item);
+				menu.Closed += delegate { BeginInvoke(new MethodInvoker(menu.Dispose)); };
 				menu.Show(PointToScreen(e.Location));
 			}
 		}
