@@ -45,6 +45,8 @@ namespace qualelia.View.selleTro
 
 		private bool printing;
 
+		private ContextMenuStrip contextMenu;
+
 		public Control Control
 		{
 			get
@@ -201,6 +203,10 @@ namespace qualelia.View.selleTro
 		public void Dispose()
 		{
 			markerValueTimer.Dispose();
+			if (contextMenu != null)
+			{
+				contextMenu.Dispose();
+			}
 		}
 
 		public void UpdateAll()
@@ -582,7 +588,12 @@ namespace qualelia.View.selleTro
 			else if (e.Button == MouseButtons.Right)
 			{
 				ToolStripMenuItem temp;
+				if (contextMenu != null)
+				{
+					contextMenu.Dispose();
+				}
 				ContextMenuStrip menu = new ContextMenuStrip();
+				contextMenu = menu;
 				newRowIndex = grid.HitTest(e.X, e.Y).RowIndex;
 				if (newRowIndex >= 0)
 				{
@@ -870,6 +881,8 @@ namespace qualelia.View.selleTro
 				}
 				printGfx.DrawRectangle(gridPen, printRect);
 				printGfx.SetClip(origClip);
+				gridBrush.Dispose();
+				headerStringFormat.Dispose();
 				printing = false;
 			}
 		}
