@@ -43,6 +43,7 @@ namespace qualelia.View.selleTro
 
     private Object propCaller;
     private ScopeManagerSettings propertiesSettings;
+    private ContextMenuStrip splitterMenu;
     int stateCounter;
     #endregion Fields
 
@@ -127,7 +128,10 @@ namespace qualelia.View.selleTro
 
       if (e.Button == MouseButtons.Right)
       {
+        if (splitterMenu != null)
+          splitterMenu.Dispose();
         ContextMenuStrip menu = new ContextMenuStrip();
+        splitterMenu = menu;
         ToolStripMenuItem item = new ToolStripMenuItem(Properties.Resources.Properties + "...", Properties.Resources.properties_small, OnShowProperties);
         item.Enabled = !Locked;
         menu.Items.Add(item);
@@ -523,6 +527,9 @@ namespace qualelia.View.selleTro
     {
       resizeTimer.Dispose();
       signalGrid.Dispose();
+      toolTip.Dispose();
+      if (splitterMenu != null)
+        splitterMenu.Dispose();
   
       base.Dispose (disposing);
     }
