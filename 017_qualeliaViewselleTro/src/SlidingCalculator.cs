@@ -34,6 +34,8 @@ namespace qualelia.View.selleTro
 				delegate(long t)
 			{ return t >= (timeRef - tSlide); }
 			);
+			if (i < 0)
+				i = timeBuf.Count;
 			if (i > 0)
 			{
 				timeBuf.RemoveRange(0, i);
