@@ -97,6 +97,8 @@ namespace qualelia.Utility.Controls.Grid
             channelTree.SelectedChannel = s;
             bIgnoreFirst = (channelTree.SelectedChannel != s);
             channelTree.Control.Parent.Width = popEdit.Width - 1;
+            channelTree.AfterSelect -= channelTree_AfterSelect;
+            channelTree.DoubleClick -= channelTree_AfterSelect;
             channelTree.AfterSelect += channelTree_AfterSelect;
             channelTree.DoubleClick += channelTree_AfterSelect;
         }
@@ -142,6 +144,8 @@ namespace qualelia.Utility.Controls.Grid
 
         public void Dispose()
         {
+            if (editor == null)
+                return;
             editor.PopupControl.Dispose();
             editor.Dispose();
         }
