@@ -32,6 +32,7 @@ namespace qualelia.View.Standard
             pLighter = new Pen(Color.FromArgb(200, Color.White));
 
         private ToolTip tooltip;
+        private ContextMenuStrip contextMenu;
 
         const int btnLength = 13;
         const int space = 2;
@@ -107,6 +108,7 @@ namespace qualelia.View.Standard
                     btns.Images[3],
                     btns.Images[4],
                     btns.Images[5]});
+            btns.Dispose();
 
             gcs = new GaugeContainer[2];
             gcs[0] = gcValue = new GaugeContainer();
@@ -188,6 +190,7 @@ namespace qualelia.View.Standard
                 host.DataProvider.RemoveReferences(ids.ToArray());
             info = infoReset = null;
             
+            if (contextMenu != null) contextMenu.Dispose();
             font.Dispose();
             fore.Dispose();
             pDark.Dispose();
@@ -657,7 +660,8 @@ namespace qualelia.View.Standard
             }
             else if (e.Button == MouseButtons.Right)
             {
-                ContextMenuStrip menu = new ContextMenuStrip();
+                if (contextMenu != null) contextMenu.Dispose();
+                ContextMenuStrip menu = contextMenu = new ContextMenuStrip();
                 if (info != null)
                 {
                     ToolStripMenuItem item = new ToolStripMenuItem(
