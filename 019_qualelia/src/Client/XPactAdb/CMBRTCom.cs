@@ -236,7 +236,7 @@ namespace qualelia.Client.XPactAdb
             }
             catch (Exception excm)
             {
-                string.Format("Error getting members of datatype {0} of global variable {1} : {2}", datatype, gv, excm.Message);
+                throw new Exception(string.Format("Error getting members of datatype {0} of global variable {1} : {2}", datatype, gv, excm.Message));
             }
 
             return new CQuery();
@@ -255,7 +255,7 @@ namespace qualelia.Client.XPactAdb
             }
             catch (Exception excm)
             {
-                string.Format("Error retrieving datatype {0} : {1}", dataTypeName, excm.Message);
+                throw new Exception(string.Format("Error retrieving datatype {0} : {1}", dataTypeName, excm.Message));
             }
 
             return new object[] {};
