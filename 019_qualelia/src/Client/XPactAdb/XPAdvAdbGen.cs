@@ -103,7 +103,7 @@ namespace qualelia.Client.XPactAdb
                             break;
                         bColProcessed = true;
 
-                        if (namesFile.NrSegments < maxCol)
+                        if (namesFile.NrSegments <= maxCol)
                             continue;
 
                         string name = namesFile[nameCol].Replace(".","\\.");
@@ -184,7 +184,7 @@ namespace qualelia.Client.XPactAdb
                     return true;
                 bColProcessed = true;
 
-                if (namesFile.NrSegments < maxCol)
+                if (namesFile.NrSegments <= maxCol)
                     continue;
 
                 int level;
