@@ -94,8 +94,9 @@ namespace qualelia.Client.XPactAdb
             // The worker checks this flag only between parts; generator.Abort is meant to stop the
             // part in progress.
             bAbort = true;
-            if (generator != null)
-                generator.Abort();
+            XPAdvAdbGen gen = generator;
+            if (gen != null)
+                gen.Abort();
         }
 
         void CreateAddressbooks(object t)
@@ -208,7 +209,12 @@ namespace qualelia.Client.XPactAdb
                             }
                         }
                     }
-                    catch (Exception) { }
+                    catch (Exception ex)
+                    {
+                        ShowMessageBox(String.Format(Properties.Resources.ErrorAdbCreateRfm, "Reflective memory", ex.Message),
+                            MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        return;
+                    }
                 }
 
                 // create toc.ini
@@ -275,23 +281,30 @@ namespace qualelia.Client.XPactAdb
         void CreateZipFile()
         {
             Stream destStream = File.Create(destZip);
-            ZipOutputStream zipStream = new ZipOutputStream(destStream);
-            // Maximum Deflate compression; with Zip64 disabled, the entries use the classic ZIP
-            // headers.
-            zipStream.SetLevel(9);
-            zipStream.UseZip64 = UseZip64.Off;
+            try
+            {
+                ZipOutputStream zipStream = new ZipOutputStream(destStream);
+                // Maximum Deflate compression; with Zip64 disabled, the entries use the classic ZIP
+                // headers.
+                zipStream.SetLevel(9);
+                zipStream.UseZip64 = UseZip64.Off;
 
-            // toc.ini
-            AddFileToZip(zipStream, Path.Combine(destDir, "toc.ini"));
+                // toc.ini
+                AddFileToZip(zipStream, Path.Combine(destDir, "toc.ini"));
 
-            // *.adr
-            string[] files = Directory.GetFiles(destDir, "*.adr");
-            for (int i = 0; i < files.Length; ++i)
-                AddFileToZip(zipStream, files[i]);
+                // *.adr
+                string[] files = Directory.GetFiles(destDir, "*.adr");
+                for (int i = 0; i < files.Length; ++i)
+                    AddFileToZip(zipStream, files[i]);
 
-            // Finish writes the central directory; Close also closes the underlying file stream.
-            zipStream.Finish();
-            zipStream.Close();
+                // Finish writes the central directory; Close also closes the underlying file stream.
+                zipStream.Finish();
+                zipStream.Close();
+            }
+            finally
+            {
+                destStream.Close();
+            }
         }
 
         void AddFileToZip(ZipOutputStream zip, string filePath)
