@@ -251,6 +251,7 @@ namespace qualelia.Client.XPactAdb
                     target.Text = dlg.SelectedPath;
                 }
             }
+            dlg.Dispose();
         }
 
         /// <summary>
@@ -490,7 +491,10 @@ namespace qualelia.Client.XPactAdb
                 dlg.FileName = "addressbooks.zip";
                 dlg.Filter = Properties.Resources.XPAdvAdbSaveFilter;
                 if (dlg.ShowDialog() != DialogResult.OK)
+                {
+                    dlg.Dispose();
                     return;
+                }
                 filename = dlg.FileName;
                 dlg.Dispose();
             }
