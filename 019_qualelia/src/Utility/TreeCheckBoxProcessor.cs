@@ -82,7 +82,10 @@ namespace qualelia.Utility
         /// Updates the checkstates of all parent and childnodes of the root nodes. Reruns the checkstate of all nodes
         /// </summary>
         public void UpdateChecks() {
+            bool bPrevIgnore = IgnoreCheckChange;
+            IgnoreCheckChange = true;
             UpdateChecksForNodes(tree.Nodes);
+            IgnoreCheckChange = bPrevIgnore;
         }
 
         /// <summary>
