@@ -240,6 +240,35 @@ namespace qualelia.Tests.TrendGraph
         }
 
         [Fact]
+        public void WheelZoomAtTheMinimumLengthRangeKeepsTheRightEdge()
+        {
+            var host = HostWithAnalog("A1", 1f, 2f);
+            host.Samples["L"] = HostWithAnalog("L", 1f, 2f).Samples["L"];
+            IViewPlugin2 plugin = host.Plugin(typeof(GraphManViewPlugin).Assembly, "PLR");
+            PrefPlrXAxis saved = Preferences.PlrXAxis;
+            Preferences.PlrXAxis = saved.Clone();
+            Preferences.PlrXAxis.Mode = PlrXAxisMode.Length;
+            Preferences.PlrXAxis.LengthChannelId = "L";
+            Preferences.PlrXAxis.LengthScrollMode = PlrLengthScrollMode.FixedClear;
+            try
+            {
+                using (var view = (GraphManager)plugin.CreateView("TrendGraph", host))
+                {
+                    view.MainControl.Size = new System.Drawing.Size(600, 300);
+                    view.AddChannel("A1");
+                    view.XAxis.Zoom(-100);
+                    double right = view.XAxis.Y;
+                    view.XAxis.Zoom(-5);
+                    Assert.Equal(right, view.XAxis.Y, 9);
+                }
+            }
+            finally
+            {
+                Preferences.PlrXAxis = saved;
+            }
+        }
+
+        [Fact]
         public void ZoomInOnYAxisShowsThePartAndZoomOutRestores()
         {
             var host = HostWithAnalog("A1", 0f, 100f);
