@@ -268,6 +268,36 @@ namespace qualelia.Tests.TrendGraph
             }
         }
 
+        class DraggedGradient : qualelia.View.Utility.GradientEditControl
+        {
+            public void Drag(int fromX, int fromY, int toX, int upY)
+            {
+                OnMouseDown(new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, fromX, fromY, 0));
+                OnMouseMove(new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 0, toX, fromY, 0));
+                OnMouseUp(new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, toX, upY, 0));
+            }
+        }
+
+        [Fact]
+        public void GradientPegDraggedPastItsNeighbourAndReleasedBelowKeepsOrderAndReportsTheChange()
+        {
+            using (var edit = new DraggedGradient())
+            {
+                edit.Size = new System.Drawing.Size(212, 40);
+                var blend = new System.Drawing.Drawing2D.ColorBlend(4);
+                blend.Colors = new[] { System.Drawing.Color.White, System.Drawing.Color.Red, System.Drawing.Color.Blue, System.Drawing.Color.Black };
+                blend.Positions = new[] { 0f, 0.3f, 0.6f, 1f };
+                edit.Blend = blend;
+                int changes = 0;
+                edit.ValueChanged += (s, e) => changes++;
+                // the peg at 0.3 sits at x 62 below the gradient; drag it to 0.8, release below the control
+                edit.Drag(64, 25, 166, 60);
+                Assert.Equal(1, changes);
+                float[] pos = edit.Blend.Positions;
+                Assert.Equal(new[] { 0f, 0.6f, 0.8f, 1f }, pos);
+            }
+        }
+
         [Fact]
         public void ZoomInOnYAxisShowsThePartAndZoomOutRestores()
         {
