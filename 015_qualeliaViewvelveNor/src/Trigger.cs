@@ -52,6 +52,7 @@ namespace qualelia.View.velveNor
             gfx.SetClip(bounds);
             gfx.DrawString(text, font, brush, bounds.X, y);
             gfx.Clip = regOld;
+            regOld.Dispose();
             return Math.Min(s.Width, bounds.Width);
         }
 
