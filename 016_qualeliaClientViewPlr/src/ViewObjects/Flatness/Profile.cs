@@ -134,7 +134,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
             {
                 if (vector.Id == id)
                 {
-                    for (int i = 0; i < coefs.Length && i < vector.SubChannels.Length; i++)
+                    for (int i = 0; vector.SubChannels != null && i < coefs.Length && i < vector.SubChannels.Length; i++)
                         coefs[i].SetChannel(vector.SubChannels[i], true);
                     return; //everything ok
                 }
