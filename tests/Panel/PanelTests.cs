@@ -51,6 +51,15 @@ namespace qualelia.Tests.Panel
         public int DataType => 0;
     }
 
+    /// <summary>FakeHost that also parses channel ids, as the flatness view needs.</summary>
+    class ParserHost : FakeHost, IChannelIdParser
+    {
+        public ChannelType GetChannelType(string id) => ChannelType.Analog;
+        public string GetDisplayName(string id) => id;
+        public int GetChannelDimension(string id) => 0;
+        public System.Drawing.Image GetImage(string id) => null;
+    }
+
     public class PanelTests
     {
         static IViewPlugin2 Plugin(FakeHost host)
@@ -155,6 +164,17 @@ namespace qualelia.Tests.Panel
             ((ILicensedView)view).Licensed = true;
             view.AdvanceTime(50, false);
             Assert.NotEqual(before, label.Text);
+        }
+
+        [Fact]
+        public void FlatnessViewKeepsYGridFlagInSavedLayout()
+        {
+            var host = new ParserHost();
+            string first = Save(Load(host, Obj("FlatnessRotorView", "")));
+            Assert.Contains("<FlipYScale>", first);   // written by the view itself, not kept as raw text
+            string withFlag = first.Replace("<showYGrid>True</showYGrid>", "").Replace("<FlipYScale>", "<showYGrid>False</showYGrid><FlipYScale>");
+            string second = Save(LoadLayout(host, withFlag));
+            Assert.Contains("<showYGrid>False</showYGrid>", second);
         }
     }
 }
