@@ -176,5 +176,15 @@ namespace qualelia.Tests.Panel
             string second = Save(LoadLayout(host, withFlag));
             Assert.Contains("<showYGrid>False</showYGrid>", second);
         }
+
+        [Fact]
+        public void CommandButtonLayoutPageLoadsWhenHostHasNoLayouts()
+        {
+            var asm = System.Reflection.Assembly.Load("View.Plr");
+            var page = (Control)Activator.CreateInstance(asm.GetType("qualelia.Client.View.Plr.ViewObjects.CommandButtonLayout"), new FakeHost());
+            object settings = Activator.CreateInstance(asm.GetType("qualelia.Client.View.Plr.ViewObjects.CommandButtonSettings"), true);
+            page.GetType().GetMethod("LoadSettings").Invoke(page, new[] { settings });   // threw before: empty list
+            page.Dispose();
+        }
     }
 }
