@@ -1112,6 +1112,8 @@ namespace qualelia.Client.View.Plr.ViewObjects
                 delegate(StateLabelInfo s) { s.Dispose(); }
             );
             RemoveTextReferences(null);
+            if (disposing)
+                menu.Dispose();
 
 
             //call the base object
