@@ -327,6 +327,8 @@ namespace qualelia.Client.View.Plr.ViewObjects
 
         public void Dispose()
         {
+            if (inputCtrl.ContextMenuStrip != null)
+                inputCtrl.ContextMenuStrip.Dispose();
             if (!inputCtrl.IsDisposed && !inputCtrl.Disposing)
                 inputCtrl.Dispose();
 
