@@ -186,5 +186,27 @@ namespace qualelia.Tests.Panel
             page.GetType().GetMethod("LoadSettings").Invoke(page, new[] { settings });   // threw before: empty list
             page.Dispose();
         }
+
+        [Fact]
+        public void NStateLabelKeepsChannelDroppedOverLinkedSignal()
+        {
+            var host = new FakeHost();
+            IView view = Load(host, Obj("NStateLabel", "<NStateLabel><stateCount>1</stateCount><channelID>ch1</channelID></NStateLabel>"));
+            ((IViewContainer)view).GetContainedViews(null)[0].View.AddChannel("ch2");
+            Assert.Contains("<channelID>ch2</channelID>", Save(view));
+        }
+
+        [Fact]
+        public void TextInputRefreshesDestinationWithoutNewTriggerSamples()
+        {
+            var host = new FakeHost();
+            IView view = Load(host, Obj("TextInput", "<TextInputViewSettings><IoMode>True</IoMode><TriggerChannelID><ChannelID>ch1</ChannelID></TriggerChannelID><DestChannelID><ChannelID>ch1</ChannelID></DestChannelID></TextInputViewSettings>"));
+            IView input = ((IViewContainer)view).GetContainedViews(null)[0].View;
+            input.AdvanceTime(50, false);
+            string before = input.MainControl.Controls.OfType<TextBox>().First().Text;
+            host.Value = 2.5f;
+            input.AdvanceTime(60, false);
+            Assert.NotEqual(before, input.MainControl.Controls.OfType<TextBox>().First().Text);
+        }
     }
 }
