@@ -211,6 +211,33 @@ namespace qualelia.Tests.Scope
             }
         }
 
+        [Fact]
+        public void AutoIncreasingValueAxisAddsTheSameMarginAboveAndBelow()
+        {
+            var host = new FakeHost();
+            // 3 Hz, clipped to 0 .. 1: crosses 0.5 rising three times a second
+            host.Functions["sig"] = t => (float)Math.Max(0, Math.Min(1, 0.5 + 2 * Math.Sin(2 * Math.PI * t / 1e7 * 3)));
+            using (var form = new Form { Size = new Size(800, 600) })
+            using (IView view = Scope(host, form, doc =>
+            {
+                Set(doc, "//FixedTriggerSettings/mode", "0");       // Normal
+                Set(doc, "//FixedTriggerSettings/value", "0.5");
+                Set(doc, "//AxisValueSettings/mode", "2");          // DynAutoInc
+                Set(doc, "//AxisValueSettings/min", "0.2");
+                Set(doc, "//AxisValueSettings/max", "0.8");
+            }))
+            {
+                view.Realtime = true;
+                Run(view, 0, 4000);
+                XmlDocument saved = Doc(FakeHost.Save(view));
+                var inv = System.Globalization.CultureInfo.InvariantCulture;
+                double min = double.Parse(saved.SelectSingleNode("//AxisValueSettings/min").InnerText, inv);
+                double max = double.Parse(saved.SelectSingleNode("//AxisValueSettings/max").InnerText, inv);
+                Assert.True(min < 0 && max > 1, min + " .. " + max);   // grown around the signal's 0 .. 1
+                Assert.Equal(-min, max - 1, 6);
+            }
+        }
+
         static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
     }
 }
