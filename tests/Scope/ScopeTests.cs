@@ -238,6 +238,26 @@ namespace qualelia.Tests.Scope
             }
         }
 
+        [Fact]
+        public void PressingAndReleasingTheOverviewTriggerMarkerLeavesItInPlace()
+        {
+            var host = new FakeHost();
+            using (var form = new Form { Size = new Size(800, 600) })
+            using (IView view = Scope(host, form, doc => Set(doc, "//FixedTriggerSettings/fctBase", "0.5")))
+            {
+                Control overview = All(view.MainControl).Single(c => c.GetType().Name == "ScopeOverview");
+                int memWidth = overview.Width - 5;                 // the overview's memory bar: x from 2, width - 5
+                int trigPix = 2 + (int)(0.5 * memWidth);
+                Action<string, MouseButtons> mouse = (name, button) => overview.GetType()
+                    .GetMethod(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(overview, new object[] { new MouseEventArgs(button, 0, trigPix, overview.Height / 2, 0) });
+                mouse("OnMouseMove", MouseButtons.None);           // hover the trigger marker
+                mouse("OnMouseUp", MouseButtons.Left);             // press and release it without moving
+                string fct = Doc(FakeHost.Save(view)).SelectSingleNode("//FixedTriggerSettings/fctBase").InnerText;
+                Assert.InRange(double.Parse(fct, System.Globalization.CultureInfo.InvariantCulture), 0.5 - 1.0 / memWidth, 0.5 + 0.5 / memWidth);
+            }
+        }
+
         static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
     }
 }
