@@ -150,5 +150,25 @@ namespace qualelia.Tests.XPactAdb
             Assert.Equal("degC", temp1.Unit);
             Assert.Equal(2112 + 4 + 2 + 2, n.GetRfmVar("CFG1.RfmData.Mode").RfmOffset);
         }
+
+        [Fact]
+        public void CreateAddressbook_ALineWithoutItsLastColumn_DoesNotStopTheResource()
+        {
+            string root = TempRoot();
+            string csv = Path.Combine(CopyProject(root), "CFG1.L2C", "RES1.L2R", "public", "_code", "mbrt", "RTNameSF_PDA.csv");
+            // the Count line lacks its Longname column (8 fields where the header has 9)
+            File.WriteAllLines(csv, File.ReadAllLines(csv).Select(l => l.StartsWith("Count,") ? l.Substring(0, l.LastIndexOf(',')) : l));
+
+            CXPAdvResource res = new CXPAdvResource(new CXPAdvConfig(new CXPAdvProject(), "CFG1"), "RES1");
+            Type genType = typeof(XPactAdbForm).Assembly.GetType("qualelia.Client.XPactAdb.XPAdvAdbGen");
+            using (XPAdvProgressForm progress = new XPAdvProgressForm(new CXPAdvProject(), new List<CXPAdvResource>(),
+                new List<CXPAdvRfmVars>(), root, null, new bool[0]))
+                genType.GetMethod("CreateAddressbook").Invoke(Activator.CreateInstance(genType),
+                    new object[] { res, Path.Combine(root, "out", "CFG1-RES1.adr"), csv, progress });
+
+            Assert.Equal(new[] { "Main", "GV" }.OrderBy(s => s), res.Blocks.Select(b => b.Name).OrderBy(s => s));
+            Assert.Contains("Speed", res.Blocks.Single(b => b.Name == "Main").Variables.Select(v => v.Name));
+            Assert.Contains("Arr[2]", res.Blocks.Single(b => b.Name == "Main").Variables.Select(v => v.Name));
+        }
     }
 }
