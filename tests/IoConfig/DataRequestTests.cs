@@ -4,7 +4,7 @@ using Xunit;
 
 namespace qualelia.Tests.IoConfig
 {
-    // issue 7: X-Pact request signals placed into a data request on reflective memory
+    // X-Pact request signals placed into a data request on reflective memory
     public class DataRequestTests
     {
         [Fact]

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace qualelia.Tests.IoConfig
 {
-    // issue 7: the FOB family — a FOB-F X board with a fast module on its fast link and a CAN
+    // the FOB family — a FOB-F X board with a fast module on its fast link and a CAN
     // gateway holding a generic CAN module, saved to XML and loaded back
     public class FobBoardTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace qualelia.Tests.IoConfig
 {
-    // issue 6: the IO configuration model driven through IoConfig as the server uses it
+    // the IO configuration model driven through IoConfig as the server uses it
     public class IoConfigTests
     {
         private sealed class Collector : IValidateCallback

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace qualelia.Tests.IoConfig
 {
-    // issue 7: module kinds, operand parsing, readers and the account dialog
+    // module kinds, operand parsing, readers and the account dialog
     public class ModelKindsTests
     {
         [Fact]

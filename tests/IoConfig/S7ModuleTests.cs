@@ -3,7 +3,7 @@ using Xunit;
 
 namespace qualelia.Tests.IoConfig
 {
-    // issue 7: S7 request modules watched by a Profibus sniffer (DpSnifferModule)
+    // S7 request modules watched by a Profibus sniffer (DpSnifferModule)
     public class S7ModuleTests
     {
         [Fact]

@@ -4,9 +4,9 @@ using System.Runtime.CompilerServices;
 using qualelia.IoConfiguration;
 using Xunit;
 
-namespace qualelia.Tests.IoConfig2
+namespace qualelia.Tests.IoConfig
 {
-    // issue 7: the controller symbol readers, each reading a small file of its format (data/)
+    // the controller symbol readers, each reading a small file of its format (data/)
     public class SymbolReaderTests
     {
         internal static readonly string Root = Path.Combine(Path.GetTempPath(), "iocfg2-tests-" + Guid.NewGuid().ToString("N"));

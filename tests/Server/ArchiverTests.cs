@@ -7,23 +7,22 @@ using System.Threading;
 using qualelia;
 using qualelia.IoConfiguration;
 using qualelia.Server.Archiver;
-using qualelia.Tests.Server;
 using Xunit;
 
-namespace qualelia.Tests.Server2
+namespace qualelia.Tests.Server
 {
-	[CollectionDefinition("Server2", DisableParallelization = true)]
-	public class Server2Collection : ICollectionFixture<ServerProcess>
+	[CollectionDefinition("ArchiverServer", DisableParallelization = true)]
+	public class ArchiverServerCollection : ICollectionFixture<ServerProcess>
 	{
 	}
 
 	/// <summary>Archiver, recorded files, diagnosis and OPC of the server, called as a client calls them.</summary>
-	[Collection("Server2")]
-	public partial class Server2Tests
+	[Collection("ArchiverServer")]
+	public partial class ArchiverTests
 	{
 		private readonly ServerProcess server;
 
-		public Server2Tests(ServerProcess server)
+		public ArchiverTests(ServerProcess server)
 		{
 			this.server = server;
 		}

@@ -7,9 +7,9 @@ using qualelia.IoConfiguration;
 using qualelia.Utility;
 using Xunit;
 
-namespace qualelia.Tests.IoConfig2
+namespace qualelia.Tests.IoConfig
 {
-    // issue 7: project, FTP and capture settings' XML, registry settings, the time-zone watcher, OPC modules
+    // project, FTP and capture settings' XML, registry settings, the time-zone watcher, OPC modules
     public class SettingsTests
     {
         [Fact]

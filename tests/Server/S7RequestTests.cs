@@ -4,9 +4,9 @@ using System.Threading;
 using qualelia.IoConfiguration;
 using Xunit;
 
-namespace qualelia.Tests.Server2
+namespace qualelia.Tests.Server
 {
-	public partial class Server2Tests
+	public partial class ArchiverTests
 	{
 		[Fact]
 		public void RecordedS7SignalNamesItsCpuSymbolAndOperand()

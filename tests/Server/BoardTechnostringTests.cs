@@ -2,13 +2,12 @@ using System.Text;
 using System.Threading;
 using qualelia;
 using qualelia.IoConfiguration;
-using qualelia.Tests.Server;
 using Xunit;
 
-namespace qualelia.Tests.ServerRest
+namespace qualelia.Tests.Server
 {
 	/// <summary>Technostrings a board keeps in its memory, as a client diagnoses them.</summary>
-	[Collection("Server2")]
+	[Collection("ArchiverServer")]
 	public class BoardTechnostringTests
 	{
 		private readonly ServerProcess server;

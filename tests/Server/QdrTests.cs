@@ -3,9 +3,9 @@ using System.Threading;
 using qualelia.Server.Archiver;
 using Xunit;
 
-namespace qualelia.Tests.Server2
+namespace qualelia.Tests.Server
 {
-	public partial class Server2Tests
+	public partial class ArchiverTests
 	{
 		[Fact]
 		public void QdrLevelRecordsItsMeasurementLineAndReadsTheFileBack()

@@ -4,13 +4,12 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using qualelia;
 using qualelia.IoConfiguration;
-using qualelia.Tests.Server;
 using Xunit;
 
-namespace qualelia.Tests.Server2
+namespace qualelia.Tests.Server
 {
 	/// <summary>Serial Modbus: the server's master session polls a slave the test plays on the other end of a pseudo-terminal pair.</summary>
-	[Collection("Server2")]
+	[Collection("ArchiverServer")]
 	public class ModbusTests
 	{
 		private readonly ServerProcess server;
