@@ -15,7 +15,7 @@ unsafe class NativeActiveXRef: IPdaActiveXNativeCtrl
 
     public unsafe void SetModifiedFlag()
     {
-        Module1.ps((COleControl*)nativeCtrl, 1);
+        Module1.SetModifiedFlag((COleControl*)nativeCtrl, 1);
     }
 
 }

@@ -14,7 +14,7 @@ public struct CfenviTorCtrl { }
 internal static class Module1
 {
     // COleControl::SetModifiedFlag of the native control: there is no native control here.
-    public static unsafe void ps(COleControl* control, int modified)
+    public static unsafe void SetModifiedFlag(COleControl* control, int modified)
     {
     }
 }
