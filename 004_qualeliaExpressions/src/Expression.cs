@@ -334,14 +334,14 @@ namespace qualelia.Expressions
             if (*p == 0)
                 return -1; //end of string, exit
 
-            String str2;
-            str2 = new String(p);
-            str2 = str2.ToLower();
+            String lowerRest;
+            lowerRest = new String(p);
+            lowerRest = lowerRest.ToLower();
 
             for (int index=0; index < FunctionTable.Operators.Length; index++)
             {
                 FunctionInfo info = FunctionTable.Operators[index];
-                if (str2.StartsWith(info.LowerName))
+                if (lowerRest.StartsWith(info.LowerName))
                 {
                     p = p + info.LowerName.Length;
                     return index;
