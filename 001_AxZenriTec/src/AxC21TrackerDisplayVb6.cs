@@ -985,7 +985,7 @@ namespace AxZenriTec
             {
                 throw new AxHost.InvalidActiveXStateException("DateToTimeCode32", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            double tc = (double)ocx.DateToTimeCode32(year, month, day, hour, minute, second);
+            double tc = ocx.DateToTimeCode32(year, month, day, hour, minute, second);
             return tc;
         }
 
