@@ -95,7 +95,7 @@ namespace qualelia.Expressions.Functions
             prevInput = arguments[0].CurrentBool;
             bCounting = prevInput;
             arguments[1].GotoX(xBegin);
-            requiredTime = (Int64)(arguments[1].CurrentDouble * 10000000);
+            requiredTime = (Int64)(arguments[1].CurrentDouble * TimeSpan.TicksPerSecond);
             base.OnInitialize(xBegin, inserter, arguments);
         }
 
@@ -386,7 +386,7 @@ namespace qualelia.Expressions.Functions
         protected override void OnSample()
         {
             double newFreq = args[1].CurrentDouble;
-            if (newFreq != freq && newFreq > 0 && (int)Math.Round(10000000 / (newFreq * ins.xBase)) >= 1)
+            if (newFreq != freq && newFreq > 0 && (int)Math.Round(TimeSpan.TicksPerSecond / (newFreq * ins.xBase)) >= 1)
             {
                 Reset(newFreq, ins.xBase);
             }
@@ -406,7 +406,7 @@ namespace qualelia.Expressions.Functions
         private void Reset(double newFreq, double xBase)
         {
             freq = newFreq;
-            period = (int)Math.Round(10000000 / (freq * xBase));
+            period = (int)Math.Round(TimeSpan.TicksPerSecond / (freq * xBase));
             sum = 0;
             sampleNr = 0;
         }
