@@ -696,8 +696,8 @@ namespace qualelia.Expressions.Functions
             count = 0.0;
 
             arguments[0].GotoX(xBegin);
-            double tmp2 = arguments[0].CurrentDouble;
-            bHighCheck = (tmp2 < limit);
+            double startValue = arguments[0].CurrentDouble;
+            bHighCheck = (startValue < limit);
 
             base.OnInitialize(xBegin, inserter, arguments);
         }
