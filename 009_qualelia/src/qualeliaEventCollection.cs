@@ -773,7 +773,7 @@ namespace qualelia {
 			// append; otherwise it is 0..m_count-1, an empty range when the collection is empty.
 			int max = (allowEqualEnd) ? (m_count) : (m_count-1);
 			if (i < 0 || i > max)
-				throw new System.ArgumentOutOfRangeException("Index was out of range.  Must be non-negative and less than the size of the collection.",(object)i,"Specified argument was out of the range of valid values.");
+				throw new System.ArgumentOutOfRangeException("Index was out of range.  Must be non-negative and less than the size of the collection.",i,"Specified argument was out of the range of valid values.");
 		}
 		#region Ensure capacity
 		/// Expands the capacity of the array.
@@ -796,7 +796,7 @@ namespace qualelia {
 		  { CopyTo((qualeliaEvent[])array,start); }
 		// IList
 			object System.Collections.IList.this[int i] {
-			get { return (object)this[i];  }
+			get { return this[i];  }
 			// The cast throws InvalidCastException for an object of another type, so untyped
 			// callers such as binding code can't store foreign objects.
 			set { this[i] = (qualeliaEvent)value;  }
