@@ -138,7 +138,7 @@ namespace qualelia.View.FFT
             }
 
             cs.CurveStyle = (CurveStyle) profiler.ReadProfileInt(sectKey, "style", (int) cs.CurveStyle);
-            cs.CalcSettings.ResData = profiler.ReadProfileInt(sectKey, "nrBins", (int) cs.CalcSettings.ResData);
+            cs.CalcSettings.ResData = profiler.ReadProfileInt(sectKey, "nrBins", cs.CalcSettings.ResData);
             cs.CalcSettings.SurpressDc = profiler.ReadProfileBool(sectKey, "suppressDC", cs.CalcSettings.SurpressDc);
             cs.CalcSettings.Window = (FFTWindow) profiler.ReadProfileInt(sectKey, "win", (int) cs.CalcSettings.Window);
             cs.CalcSettings.ValueMode = (FFTValueMode) profiler.ReadProfileInt(sectKey, "yMode", (int) cs.CalcSettings.ValueMode);
@@ -319,7 +319,7 @@ namespace qualelia.View.FFT
                 cs.CurveStyle = (CurveStyle) XmlHelper.LoadElementInt(node, "style", (int) cs.CurveStyle);
                 cs.EnableAveraging = XmlHelper.LoadElementBool(node, "applyAveraging", cs.EnableAveraging);
 
-                cs.CalcSettings.ResData = XmlHelper.LoadElementInt(node, "nrBins", (int) cs.CalcSettings.ResData);
+                cs.CalcSettings.ResData = XmlHelper.LoadElementInt(node, "nrBins", cs.CalcSettings.ResData);
                 cs.CalcSettings.SurpressDc = XmlHelper.LoadElementBool(node, "suppressDC", cs.CalcSettings.SurpressDc);
                 cs.CalcSettings.Window = (FFTWindow) XmlHelper.LoadElementInt(node, "win", (int) cs.CalcSettings.Window);
                 cs.CalcSettings.ValueMode = (FFTValueMode) XmlHelper.LoadElementInt(node, "yMode", (int) cs.CalcSettings.ValueMode);
