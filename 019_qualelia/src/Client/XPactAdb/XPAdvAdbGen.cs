@@ -163,15 +163,15 @@ namespace qualelia.Client.XPactAdb
         private int GetBlockImageIndex(int kind) {
             switch (kind) {
                 case LCOOS_VAREXP_PRG_INST:
-                    return 9;
+                    return XPactImageList.Program;
                 case LCOOS_VAREXP_GV_OBJ:
-                    return 3;
+                    return XPactImageList.GlobVar;
                 case LCOOS_VAREXP_FB_TYPE:
                     return 11;
                 case LCOOS_VAREXP_FUN_TYPE:
                     return 10;
                 case LCOOS_VAREXP_STRUCT_TYPE:
-                    return 23;
+                    return XPactImageList.Structure;
                 default:
                     return -1;
             }
