@@ -49,11 +49,11 @@ namespace qualelia.View.FFT
 				Rectangle rt = gfxTranslated ? new Rectangle(0, 0, rText.Height, rText.Width) : rText;
 				int mdY = rt.Y + rt.Height / 2;
 				if (gapLeft)
-					gfx.DrawLine(forePen, new Point(rt.Left, mdY + 3), new Point(rt.Left + 5, mdY));
+					gfx.DrawLine(forePen, new Point(rt.Left, mdY + 3), new Point(rt.Left + HGAP, mdY));
 				else
-					gfx.DrawLine(forePen, new Point(rt.Right - 5, mdY), new Point(rt.Right, mdY + 3));
-				rt.Width -= 5;
-				rt.X += gapLeft ? 5 : 0;
+					gfx.DrawLine(forePen, new Point(rt.Right - HGAP, mdY), new Point(rt.Right, mdY + 3));
+				rt.Width -= HGAP;
+				rt.X += gapLeft ? HGAP : 0;
 				gfx.FillRectangle(backBrush, rt);
 				gfx.DrawString(text, font, textBrush, rt.Location);
 				gfx.DrawRectangle(forePen, rt);

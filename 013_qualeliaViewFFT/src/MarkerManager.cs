@@ -351,7 +351,7 @@ namespace qualelia.View.FFT
             {
                 marker.text = string.Concat(marker.tickFreq.ToString("f" + format), suffix);
                 size = Utility.MeasureText(gfx,marker.text,font);
-                if (marker.pxFreq + size.Width + 5 < axis.Control.PixelRange)
+                if (marker.pxFreq + size.Width + Marker.HGAP < axis.Control.PixelRange)
                 {
                     marker.gapLeft = true;
                     px = marker.pxFreq;
@@ -359,9 +359,9 @@ namespace qualelia.View.FFT
                 else
                 {
                     marker.gapLeft = false;
-                    px = marker.pxFreq - size.Width - 5;
+                    px = marker.pxFreq - size.Width - Marker.HGAP;
                 }
-                marker.rText = new Rectangle(px, y, size.Width + 5, size.Height);
+                marker.rText = new Rectangle(px, y, size.Width + Marker.HGAP, size.Height);
             }
         }
 
