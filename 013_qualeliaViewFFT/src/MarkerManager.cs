@@ -287,7 +287,7 @@ namespace qualelia.View.FFT
         public void UpdateValues(List<Curve> calcCurves)
         {
             ScaleDouble valScale;
-            List<MarkerValue> valList2;
+            List<MarkerValue> curveValues;
             var activeCurves = this.manager.AcManager.Curves.FindAll(c => c.IsActive());
             
             if (calcCurves == null)
@@ -309,17 +309,17 @@ namespace qualelia.View.FFT
                 {
                     valScale = this.manager.AcManager.GetValueAxis(curve).CurrentScale;
 
-                    valList2 = new List<MarkerValue>(this.visMarkers.Count);
+                    curveValues = new List<MarkerValue>(this.visMarkers.Count);
                     foreach (Marker marker in this.visMarkers)
                     {
                         double val = curve.VisibleValueAt(marker.baseFreq);
                         if (!(double.IsNaN(val) || val < valScale.Min || val > valScale.Max))
-                            valList2.Add(new MarkerValue(
+                            curveValues.Add(new MarkerValue(
                                 marker.tickFreq, val, marker.pxFreq, valScale.TransformToPixel(val)));
                     }
                     
                     this.valueCurves.Add(curve);
-                    this.valueList.Add(valList2);
+                    this.valueList.Add(curveValues);
                     this.valueAlign.Add(Alignment.Horizontal);
                 }
                 else 
