@@ -269,13 +269,13 @@ namespace qualelia.Client.XPactAdb
     /// </summary>
     class CQuery
     {
-        private object[,] d;
+        private object[,] cells;
         private int rowNr;
         private int rows;
 
         public CQuery()
         {
-            d = new object[0, 0];
+            cells = new object[0, 0];
             rowNr = -1;
             rows = 0;
         }
@@ -284,9 +284,9 @@ namespace qualelia.Client.XPactAdb
         {
             // data must be a two-dimensional object array, because for any other shape the cast
             // yields null and GetLength then fails.
-            d = data as object[,];
+            cells = data as object[,];
             rowNr = -1;
-            rows = d.GetLength(0);
+            rows = cells.GetLength(0);
         }
 
         public bool Next()
@@ -307,14 +307,14 @@ namespace qualelia.Client.XPactAdb
         {
             // Returns null when the cell holds something other than a string, instead of
             // converting it.
-            return d[rowNr, colNr] as string;
+            return cells[rowNr, colNr] as string;
         }
 
         public int GetInt(int colNr)
         {
             // Unboxes directly, so the cell must hold a boxed int; any other type, including null,
             // throws.
-            return (int)d[rowNr, colNr];
+            return (int)cells[rowNr, colNr];
         }
 
         public int CurrentRow
