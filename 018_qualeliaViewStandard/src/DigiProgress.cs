@@ -98,14 +98,14 @@ namespace qualelia.View.Standard
 			int top = ClientRectangle.Top;
 			int right = ClientRectangle.Right;
 			int inner = ClientRectangle.Height;
-			float ld2 = block / 2.0f;
+			float halfBlock = block / 2.0f;
 			float lvalue = value * this.Width;
 			Rectangle rect = new Rectangle(left + margin.Left, top + margin.Top, block, inner - margin.Vertical);
 			for (int n = left + margin.Left; n < right - margin.Right - space; n += block + space)
 			{
 				rect.X = n;
 				regFore.Union(rect);
-				if ((float)n + ld2 > left + lvalue)
+				if ((float)n + halfBlock > left + lvalue)
 					regDim.Union(rect);
 			}
 			if(!float.IsNegativeInfinity(value))
