@@ -105,7 +105,7 @@ namespace qualelia.View.Standard
 			{
 				rect.X = n;
 				regFore.Union(rect);
-				if ((float)n + halfBlock > left + lvalue)
+				if (n + halfBlock > left + lvalue)
 					regDim.Union(rect);
 			}
 			if(!float.IsNegativeInfinity(value))
