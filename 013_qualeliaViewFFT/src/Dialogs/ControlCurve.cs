@@ -950,7 +950,7 @@ namespace qualelia.View.FFT.Dialogs
             this.curveSettings.ColorIndex = this.comboColor.SelectedIndex;
             // Same mapping as in LoadProperties: entry 3 stores 2^10 = 1024.
             this.curveSettings.CalcSettings.ResData = (int)Math.Pow(2, comboBinCount.SelectedIndex + 7);
-            this.curveSettings.CalcSettings.Overlap = (float)trackBar.Value * 0.01f;
+            this.curveSettings.CalcSettings.Overlap = trackBar.Value * 0.01f;
             this.curveSettings.CalcSettings.SurpressDc = checkSuppressDC.Checked;
             // If neither power nor amplitude is checked, decibel is stored; the value mode and the
             // window choice below likewise fall back to normated and Hann.
