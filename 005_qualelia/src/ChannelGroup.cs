@@ -16,8 +16,7 @@ public partial class ChannelGroup : InterfaceNode
 	{
 		get
 		{
-			ControllerSettings controllerSettings = settings;
-			return controllerSettings;
+			return settings;
 		}
 		set
 		{
@@ -29,8 +28,7 @@ public partial class ChannelGroup : InterfaceNode
 	{
 		get
 		{
-			ArrayList[] arrayLists = channels;
-			return arrayLists;
+			return channels;
 		}
 	}
 
@@ -53,7 +51,7 @@ public partial class ChannelGroup : InterfaceNode
 		if (links != null)
 		{
 			num = 0;
-			while (num < (int)channels.Length)
+			while (num < channels.Length)
 			{
 				SetChannel(links[num], num);
 				num++;
@@ -61,11 +59,11 @@ public partial class ChannelGroup : InterfaceNode
 		}
 		else
 		{
-			int num2 = 0;
-			while (num2 < (int)channels.Length)
+			int channelIdx = 0;
+			while (channelIdx < channels.Length)
 			{
-				channels[num2].Clear();
-				num2++;
+				channels[channelIdx].Clear();
+				channelIdx++;
 			}
 		}
 		return;
@@ -78,88 +76,83 @@ public partial class ChannelGroup : InterfaceNode
 			settings.SaveToRegistry();
 			FixMasterLinksSlaveSymbol(false);
 		}
-		bool flag = true;
-		return flag;
+		return true;
 	}
 
 	public override XmlElement ToXml(XmlDocument xmlDoc, bool forceEditable)
 	{
-		int num;
-		XmlElement xmlElement;
-		CSDChannel cSDChannel;
-		XmlElement xmlElement1 = null;
-		int num1;
-		XmlElement xmlElement2;
-		XmlElement xmlElement3;
-		XmlNode xmlNodes = null;
-		XmlElement xmlElement4 = null;
-		xmlElement2 = null;
-		cSDChannel = null;
-		xmlElement = null;
-		xmlElement1 = base.ToXml(xmlDoc, forceEditable);
-		xmlNodes = xmlElement1.SelectSingleNode("child::Links");
-		xmlElement4 = settings.SaveToXml(xmlDoc);
-		xmlElement1.InsertBefore(xmlElement4, xmlNodes);
-		num = 0;
-		while (num < (int)channels.Length)
+		int groupIdx;
+		XmlElement channelElement;
+		CSDChannel channel;
+		XmlElement moduleElement = null;
+		int channelIdx;
+		XmlElement channelsElement;
+		XmlNode linksNode = null;
+		XmlElement settingsElement = null;
+		channelsElement = null;
+		channel = null;
+		channelElement = null;
+		moduleElement = base.ToXml(xmlDoc, forceEditable);
+		linksNode = moduleElement.SelectSingleNode("child::Links");
+		settingsElement = settings.SaveToXml(xmlDoc);
+		moduleElement.InsertBefore(settingsElement, linksNode);
+		groupIdx = 0;
+		while (groupIdx < channels.Length)
 		{
-			int num2 = num;
-			xmlElement2 = xmlDoc.CreateElement(string.Concat("Channels", num2.ToString()));
-			xmlElement1.InsertBefore(xmlElement2, xmlNodes);
-			num1 = 0;
-			while (num1 < channels[num].Count)
+			channelsElement = xmlDoc.CreateElement(string.Concat("Channels", groupIdx.ToString()));
+			moduleElement.InsertBefore(channelsElement, linksNode);
+			channelIdx = 0;
+			while (channelIdx < channels[groupIdx].Count)
 			{
-				cSDChannel = (CSDChannel)channels[num][num1];
-				xmlElement = xmlDoc.CreateElement("Channel");
-				xmlElement2.AppendChild(xmlElement);
-				XmlHelper.AddElement(xmlElement, "FullName", cSDChannel.FullName);
-				XmlHelper.AddElement(xmlElement, "ShortName", cSDChannel.ShortName);
-				XmlHelper.AddElement(xmlElement, "MaxSignals", cSDChannel.MaxSignals);
-				XmlHelper.AddElement(xmlElement, "Timebase", cSDChannel.Timebase);
-				num1++;
+				channel = (CSDChannel)channels[groupIdx][channelIdx];
+				channelElement = xmlDoc.CreateElement("Channel");
+				channelsElement.AppendChild(channelElement);
+				XmlHelper.AddElement(channelElement, "FullName", channel.FullName);
+				XmlHelper.AddElement(channelElement, "ShortName", channel.ShortName);
+				XmlHelper.AddElement(channelElement, "MaxSignals", channel.MaxSignals);
+				XmlHelper.AddElement(channelElement, "Timebase", channel.Timebase);
+				channelIdx++;
 			}
-			num++;
+			groupIdx++;
 		}
-		xmlElement3 = xmlElement1;
-		return xmlElement3;
+		return moduleElement;
 	}
 
 	public override void LoadFromXml(XmlNode signalConfigurationNode, int resultVersion, bool isHardwareInput)
 	{
-		CSDChannel cSDChannel;
-		int num;
-		int num1;
+		CSDChannel channel;
+		int groupIdx;
+		int channelIdx;
 		XmlNodeList elementsByTagName;
-		XmlElement xmlElement = null;
+		XmlElement channelsElement = null;
 		elementsByTagName = null;
-		XmlNode xmlNodes = null;
-		cSDChannel = null;
+		XmlNode channelNode = null;
+		channel = null;
 		base.LoadFromXml(signalConfigurationNode, resultVersion, isHardwareInput);
 		settings.LoadFromXml(signalConfigurationNode);
-		num = 0;
-		while (num < (int)channels.Length)
+		groupIdx = 0;
+		while (groupIdx < channels.Length)
 		{
-			int num2 = num;
-			xmlElement = signalConfigurationNode[string.Concat("Channels", num2.ToString())];
-			if (xmlElement != null)
+			channelsElement = signalConfigurationNode[string.Concat("Channels", groupIdx.ToString())];
+			if (channelsElement != null)
 			{
-				elementsByTagName = xmlElement.GetElementsByTagName("Channel");
-				num1 = 0;
-				while (num1 < elementsByTagName.Count)
+				elementsByTagName = channelsElement.GetElementsByTagName("Channel");
+				channelIdx = 0;
+				while (channelIdx < elementsByTagName.Count)
 				{
-					xmlNodes = elementsByTagName.Item(num1);
-					cSDChannel = new CSDChannel()
+					channelNode = elementsByTagName.Item(channelIdx);
+					channel = new CSDChannel()
 					{
-						FullName = XmlHelper.LoadElementString(xmlNodes, "FullName", string.Empty),
-						ShortName = XmlHelper.LoadElementString(xmlNodes, "ShortName", string.Empty),
-						MaxSignals = XmlHelper.LoadElementInt(xmlNodes, "MaxSignals", 32),
-						Timebase = XmlHelper.LoadElementInt(xmlNodes, "Timebase", 0)
+						FullName = XmlHelper.LoadElementString(channelNode, "FullName", string.Empty),
+						ShortName = XmlHelper.LoadElementString(channelNode, "ShortName", string.Empty),
+						MaxSignals = XmlHelper.LoadElementInt(channelNode, "MaxSignals", 32),
+						Timebase = XmlHelper.LoadElementInt(channelNode, "Timebase", 0)
 					};
-					channels[num].Add(cSDChannel);
-					num1++;
+					channels[groupIdx].Add(channel);
+					channelIdx++;
 				}
 			}
-			num++;
+			groupIdx++;
 		}
 		return;
 	}
