@@ -46,23 +46,21 @@ public class GenTcpDevice : InterfaceNode
 
 	public List<ushort> GetPortNumbers()
 	{
-		List<ushort> result = PortListParser.ToPortList(base.config.FindDriverKey("GENTCPPortList_str").str);
-		return result;
+		return PortListParser.ToPortList(base.config.FindDriverKey("GENTCPPortList_str").str);
 	}
 
 	public override XmlElement ToXml(XmlDocument ho, bool all)
 	{
-		XmlElement xmlElement = null;
-		XmlElement xmlElement2;
-		XmlNode xmlNode = null;
-		xmlElement2 = null;
-		xmlElement = base.ToXml(ho, all);
-		xmlNode = xmlElement.SelectSingleNode("child::Links");
-		xmlElement2 = ho.CreateElement("PortList");
-		xmlElement2.InnerText = this.PortList;
-		xmlElement.InsertBefore(xmlElement2, xmlNode);
-		XmlElement result = xmlElement;
-		return result;
+		XmlElement moduleElement = null;
+		XmlElement portListElement;
+		XmlNode linksNode = null;
+		portListElement = null;
+		moduleElement = base.ToXml(ho, all);
+		linksNode = moduleElement.SelectSingleNode("child::Links");
+		portListElement = ho.CreateElement("PortList");
+		portListElement.InnerText = this.PortList;
+		moduleElement.InsertBefore(portListElement, linksNode);
+		return moduleElement;
 	}
 
 	public override void LoadFromXml(XmlNode node, int version, bool all)
@@ -72,22 +70,20 @@ public class GenTcpDevice : InterfaceNode
 		text = XmlHelper.LoadElementString(node, "PortList", "old");
 		if (text == "old")
 		{
-			int num = XmlHelper.LoadElementInt(node, "PortNr", 5010);
-			int num2 = XmlHelper.LoadElementInt(node, "PortDepth", 8);
-			if (num2 <= 0)
+			int firstPort = XmlHelper.LoadElementInt(node, "PortNr", 5010);
+			int portDepth = XmlHelper.LoadElementInt(node, "PortDepth", 8);
+			if (portDepth <= 0)
 			{
 				text = "";
 			}
-			else if (num2 == 1)
+			else if (portDepth == 1)
 			{
-				int num3 = num;
-				text = num3.ToString();
+				text = firstPort.ToString();
 			}
 			else
 			{
-				int num4 = num + num2 - 1;
-				int num5 = num;
-				text = num5.ToString() + "-" + num4.ToString();
+				int lastPort = firstPort + portDepth - 1;
+				text = firstPort.ToString() + "-" + lastPort.ToString();
 			}
 		}
 		this.PortList = text;
