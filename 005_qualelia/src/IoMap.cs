@@ -314,8 +314,7 @@ public unsafe partial class IoMap : System.IDisposable
         cardInfos.IsEnabled = FirmwareLoaded[card];
         if (cardInfos.IsEnabled)
         {
-            int num3 = card;
-            cardInfos.Title = GetSetting("PCLink_FW" + num3.ToString()).str;
+            cardInfos.Title = GetSetting("PCLink_FW" + card.ToString()).str;
         }
         else
         {
@@ -349,75 +348,74 @@ public unsafe partial class IoMap : System.IDisposable
     {
         object[] vobjectArrayValue = null;
         int i;
-        StringBuilder xx = null;
+        StringBuilder text = null;
 
         vobjectArrayValue = new object[10];
-        xx = new StringBuilder();
+        text = new StringBuilder();
 
-        string v_0;
-        string v_1;
-        uint num;
-        uint num2;
-        uint num3;
-        byte num4;
-        ushort num5;
-        uint num6;
-        ushort num8;
-        int num7;
-        double num9;
-        double num10;
-        uint num13;
+        string dmaText;
+        string asyncText;
+        uint entriesInMeasuringTime;
+        uint skipFactorSample;
+        uint skipFactorInterrupt;
+        byte bit;
+        ushort copyLength;
+        uint offset;
+        ushort region;
+        int entry;
+        double tickerTime;
+        double measuringTime;
+        uint recordSize;
         vobjectArrayValue[0] = (*((short*) ((void*) (this.MapPointer)))).ToString();
-        num13 = *((uint*) ((byte*) MapPointer + 10));
-        vobjectArrayValue[1] = num13.ToString();
-        num10 = *((uint*) ((byte*) MapPointer + 14))/1000d;
-        vobjectArrayValue[2] = num10.ToString("g");
-        num9 = (*((uint*) ((byte*) MapPointer + 18)))/1000d;
-        vobjectArrayValue[3] = num9.ToString("g");
-        xx.Append("IOMap printout\r\n********************************************\r\n");
-        xx.AppendFormat("entries = {0}\trecordSize = {1}\tmeasuring time = {2}ms\ttickertime = {3}ms\r\n", vobjectArrayValue);
-        xx.Append("Entry  Region  Offset      CopyLength  Bit  SkipFactorInterrupt  SkipFactorSample  EntriesInMeasuringTime  Async  DMA\r\n");
+        recordSize = *((uint*) ((byte*) MapPointer + 10));
+        vobjectArrayValue[1] = recordSize.ToString();
+        measuringTime = *((uint*) ((byte*) MapPointer + 14))/1000d;
+        vobjectArrayValue[2] = measuringTime.ToString("g");
+        tickerTime = (*((uint*) ((byte*) MapPointer + 18)))/1000d;
+        vobjectArrayValue[3] = tickerTime.ToString("g");
+        text.Append("IOMap printout\r\n********************************************\r\n");
+        text.AppendFormat("entries = {0}\trecordSize = {1}\tmeasuring time = {2}ms\ttickertime = {3}ms\r\n", vobjectArrayValue);
+        text.Append("Entry  Region  Offset      CopyLength  Bit  SkipFactorInterrupt  SkipFactorSample  EntriesInMeasuringTime  Async  DMA\r\n");
         for (i = 0; i < *((short*) ((void*) (this.MapPointer))); i++)
         {
-            num7 = i;
-            vobjectArrayValue[0] = num7.ToString();
-            num8 = *((ushort*) ((byte*) MapPointer + 48 + num7*30));
-            vobjectArrayValue[1] = num8.ToString();
-            num6 = (*((uint*) ((byte*) MapPointer + 48 + num7*30 + 2)));
-            vobjectArrayValue[2] = num6.ToString("X8");
-            num5 = *((ushort*) ((byte*) MapPointer + 48 + num7*30 + 6));
-            vobjectArrayValue[3] = num5.ToString();
-            num4 = *((byte*) MapPointer + 48 + num7*30 + 8);
-            vobjectArrayValue[4] = num4.ToString();
-            num3 = (*((uint*) ((byte*) MapPointer + 48 + num7*30 + 10)));
-            vobjectArrayValue[5] = num3.ToString();
-            num2 = (*((uint*) ((byte*) MapPointer + 48 + num7*30 + 14)));
-            vobjectArrayValue[6] = num2.ToString();
-            num = (*((uint*) ((byte*) MapPointer + 48 + num7*30 + 18)));
-            vobjectArrayValue[7] = num.ToString();
-            if (*((int*) ((byte*) MapPointer + 48 + num7*30 + 22)) != 0)
+            entry = i;
+            vobjectArrayValue[0] = entry.ToString();
+            region = *((ushort*) ((byte*) MapPointer + 48 + entry*30));
+            vobjectArrayValue[1] = region.ToString();
+            offset = (*((uint*) ((byte*) MapPointer + 48 + entry*30 + 2)));
+            vobjectArrayValue[2] = offset.ToString("X8");
+            copyLength = *((ushort*) ((byte*) MapPointer + 48 + entry*30 + 6));
+            vobjectArrayValue[3] = copyLength.ToString();
+            bit = *((byte*) MapPointer + 48 + entry*30 + 8);
+            vobjectArrayValue[4] = bit.ToString();
+            skipFactorInterrupt = (*((uint*) ((byte*) MapPointer + 48 + entry*30 + 10)));
+            vobjectArrayValue[5] = skipFactorInterrupt.ToString();
+            skipFactorSample = (*((uint*) ((byte*) MapPointer + 48 + entry*30 + 14)));
+            vobjectArrayValue[6] = skipFactorSample.ToString();
+            entriesInMeasuringTime = (*((uint*) ((byte*) MapPointer + 48 + entry*30 + 18)));
+            vobjectArrayValue[7] = entriesInMeasuringTime.ToString();
+            if (*((int*) ((byte*) MapPointer + 48 + entry*30 + 22)) != 0)
             {
-                v_1 = "1";
+                asyncText = "1";
             }
             else
             {
-                v_1 = "0";
+                asyncText = "0";
             }
-            vobjectArrayValue[8] = v_1;
-            if (*((int*) ((byte*) MapPointer + 48 + num7*30 + 26)) != 0)
+            vobjectArrayValue[8] = asyncText;
+            if (*((int*) ((byte*) MapPointer + 48 + entry*30 + 26)) != 0)
             {
-                v_0 = "1";
+                dmaText = "1";
             }
             else
             {
-                v_0 = "0";
+                dmaText = "0";
             }
-            vobjectArrayValue[9] = v_0;
-            xx.AppendFormat("{0,-5}  {1,-6}  0x{2}  {3, -10}  {4,-3}  {5,-19}  {6, -16}  {7, -22}  {8, -5}  {9}\r\n", vobjectArrayValue);
+            vobjectArrayValue[9] = dmaText;
+            text.AppendFormat("{0,-5}  {1,-6}  0x{2}  {3, -10}  {4,-3}  {5,-19}  {6, -16}  {7, -22}  {8, -5}  {9}\r\n", vobjectArrayValue);
         }
-        xx.Append("********************************************\r\n");
-        string ttoString = xx.ToString();
-        return ttoString;
+        text.Append("********************************************\r\n");
+        return text.ToString();
     }
 
     public unsafe void* GetNativeHandle()
@@ -428,20 +426,20 @@ public unsafe partial class IoMap : System.IDisposable
     private unsafe NativeSummary[] CreateSummaries(NativeHeader* deviceList)
     {
         int i;
-        NativeSummary[] afLink = null;
-        afLink = new NativeSummary[64];
+        NativeSummary[] summaries = null;
+        summaries = new NativeSummary[64];
         for (i = 0; i < 64; i++)
         {
-            afLink[i] = new NativeSummary((void*)((byte*) deviceList + i * 86));
+            summaries[i] = new NativeSummary((void*)((byte*) deviceList + i * 86));
         }
-        return afLink;
+        return summaries;
     }
 
     static IoMap()
     {
-        byte[] entear37;
+        byte[] tcpPorts;
         byte[] buf = null;
-        entear37 = null;
+        tcpPorts = null;
         settings = new Hashtable(150);
         settings.Add("Start", new SettingEntry("Start", (uint) 3));
         settings.Add("Int_Vector", new SettingEntry("Int_Vector", (uint) 5));
@@ -585,13 +583,13 @@ public unsafe partial class IoMap : System.IDisposable
         settings.Add("ANX_DCSNET", new SettingEntry("ANX_DCSNET", (uint) 0));
         settings.Add("ANX_DCSNETPortListen", new SettingEntry("ANX_DCSNETPortListen", (uint) 0xbb30));
         settings.Add("GENTCP", new SettingEntry("GENTCP", (uint) 0));
-        entear37 = new byte[128];
+        tcpPorts = new byte[128];
         for (int port = 0; port < 8; port++)
         {
-            entear37[port * 2] = (byte) (0x92 + port);
-            entear37[port * 2 + 1] = 0x13;
+            tcpPorts[port * 2] = (byte) (0x92 + port);
+            tcpPorts[port * 2 + 1] = 0x13;
         }
-        settings.Add("GENTCPPortList_str", new SettingEntry("GENTCPPortList_str", "5010-5017", entear37));
+        settings.Add("GENTCPPortList_str", new SettingEntry("GENTCPPortList_str", "5010-5017", tcpPorts));
         settings.Add("FOBD0_InUse", new SettingEntry("FOBD0_InUse", (uint) 1));
         settings.Add("FOBD1_InUse", new SettingEntry("FOBD1_InUse", (uint) 1));
         settings.Add("FOBD2_InUse", new SettingEntry("FOBD2_InUse", (uint) 1));
