@@ -24,8 +24,7 @@ public class AnalogInputChannel : AnalogChannel3
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            bool result = bAntiAliasFilter;
-            return result;
+            return bAntiAliasFilter;
         }
         [param: MarshalAs(UnmanagedType.U1)]
         set
@@ -41,8 +40,7 @@ public class AnalogInputChannel : AnalogChannel3
     {
         get
         {
-            Single result = 0f;
-            return result;
+            return 0f;
         }
         set
         {
@@ -53,8 +51,7 @@ public class AnalogInputChannel : AnalogChannel3
     {
         get
         {
-            Single result = Gain;
-            return result;
+            return Gain;
         }
         set
         {
@@ -68,8 +65,7 @@ public class AnalogInputChannel : AnalogChannel3
     {
         get
         {
-            Single result = 20f;
-            return result;
+            return 20f;
         }
         set
         {
@@ -83,8 +79,7 @@ public class AnalogInputChannel : AnalogChannel3
     {
         get
         {
-            Single result = 20f;
-            return result;
+            return 20f;
         }
         set
         {
@@ -96,8 +91,7 @@ public class AnalogInputChannel : AnalogChannel3
         XmlElement element = null;
         element = base.CreateXmlElement(doc, SaveDynamicData);
         XmlHelper.AddElement(element, "AntiAliasFilter", bAntiAliasFilter);
-        XmlElement result = element;
-        return result;
+        return element;
     }
 
     public override void LoadXml(XmlNode node, int version, [MarshalAs(UnmanagedType.U1)] bool bLoadDynamicData)

@@ -30,8 +30,7 @@ using System.Collections;
   {
     get
     {
-      int val = config.FindDriverKey("ANX_DCSNETPortListen").value;
-      return val;
+      return config.FindDriverKey("ANX_DCSNETPortListen").value;
     }
     set
     {

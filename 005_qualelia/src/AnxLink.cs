@@ -17,8 +17,7 @@ public class AnxLink : LinkBase
   {
     get
     {
-      bool del = false;
-      return del;
+      return false;
     }
   }
 
@@ -32,8 +31,7 @@ public class AnxLink : LinkBase
       return null;
     types = new List<DeviceType>(1);
     types.Add(DeviceType.AnxDevice);
-    DeviceType[] actualized = LinkBase.ToDeviceTypeArray(types);
-    return actualized;
+    return LinkBase.ToDeviceTypeArray(types);
   }
 
   public override bool AcceptsModule(SignalLink mod)

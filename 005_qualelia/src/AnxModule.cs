@@ -11,8 +11,7 @@ public partial class AnxModule : ModuleBase, IConfigurable, ISignalModule, IPers
     {
         get
         {
-            int val = links[0].Analog.Length;
-            return val;
+            return links[0].Analog.Length;
         }
         set
         {
@@ -78,8 +77,7 @@ public partial class AnxModule : ModuleBase, IConfigurable, ISignalModule, IPers
     {
         get
         {
-            int val = links[0].Digital.Length;
-            return val;
+            return links[0].Digital.Length;
         }
         set
         {
@@ -176,8 +174,7 @@ public partial class AnxModule : ModuleBase, IConfigurable, ISignalModule, IPers
             columns[3] = new ColumnDescriptor("ScaleOffset", "Offset", EditorKind.GainOffsetEdit, 0.08f);
             columns[4] = new ColumnDescriptor("DropNr", "DropNr", EditorKind.SpinEdit_0_55_1, 0.08f);
             columns[5] = new ColumnDescriptor("RegisterNr", "Register", EditorKind.SpinEdit_0_63_1, 0.08f);
-        ColumnDescriptor[] result = columns;
-        return result;
+        return columns;
 
     }
 
@@ -192,8 +189,7 @@ public partial class AnxModule : ModuleBase, IConfigurable, ISignalModule, IPers
             columns[0] = new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.7f);
             columns[1] = new ColumnDescriptor("DropNr", "DropNr", EditorKind.SpinEdit_0_55_1, 0.08f);
         }
-        ColumnDescriptor[] result = columns;
-        return result;
+        return columns;
 
     }
 
@@ -301,8 +297,7 @@ public partial class AnxModule : ModuleBase, IConfigurable, ISignalModule, IPers
         properties = base.GetProperties(attributes);
         descriptor = own["AnxSampleRate"];
         properties.Add(new UnitPropertyDescriptor(10000, "ms", descriptor, bLocked));
-        System.ComponentModel.PropertyDescriptorCollection val = properties;
-        return val;
+        return properties;
     }
 
 
@@ -310,8 +305,7 @@ public partial class AnxModule : ModuleBase, IConfigurable, ISignalModule, IPers
     {
         get
         {
-            IValidationRules val = device;
-            return val;
+            return device;
         }
     }
 
@@ -320,8 +314,7 @@ public partial class AnxModule : ModuleBase, IConfigurable, ISignalModule, IPers
     {
         get
         {
-            AnxModule2 val = device;
-            return val;
+            return device;
         }
         set
         {
@@ -335,8 +328,7 @@ public partial class AnxModule : ModuleBase, IConfigurable, ISignalModule, IPers
     {
         get
         {
-            int val = anxSampleRate;
-            return val;
+            return anxSampleRate;
         }
         set
         {

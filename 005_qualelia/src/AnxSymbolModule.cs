@@ -38,8 +38,7 @@ public class AnxSymbolModule : AnxModule, IModuleFactory
             columns[3] = new ColumnDescriptor("ScaleOffset", "Offset", EditorKind.GainOffsetEdit, 0.08f);
             columns[4] = new ColumnDescriptor("Symbol", "Symbol", EditorKind.PcLinkSymbolEdit, 0.3f);
             columns[5] = new ColumnDescriptor("Active", "Active", EditorKind.CheckEdit, 0.06f);
-        ColumnDescriptor[] result = columns;
-        return result;
+        return columns;
 
     }
 
@@ -51,8 +50,7 @@ public class AnxSymbolModule : AnxModule, IModuleFactory
             columns[0] = new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.64f);
             columns[1] = new ColumnDescriptor("Symbol", "Symbol", EditorKind.PcLinkSymbolEdit, 0.3f);
             columns[2] = new ColumnDescriptor("Active", "Active", EditorKind.CheckEdit, 0.06f);
-        ColumnDescriptor[] result = columns;
-        return result;
+        return columns;
 
     }
 
@@ -62,8 +60,7 @@ public class AnxSymbolModule : AnxModule, IModuleFactory
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     public override bool IsRegisterField(string field)
     {
-        bool val = false;
-        return val;
+        return false;
     }
 
 

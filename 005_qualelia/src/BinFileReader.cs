@@ -80,7 +80,6 @@ partial class DbfReader
 
     protected Exception CreateError()
     {
-        Exception exc = new Exception(String.Format("Error in {0} at record {1}", FileName, RecordNr.ToString()));
-        return exc;
+        return new Exception(String.Format("Error in {0} at record {1}", FileName, RecordNr.ToString()));
     }
 }

@@ -34,8 +34,7 @@ public class BitItem : SignalBase, IDataItem
 	{
 		get
 		{
-			string res = requestSignal.HPCiSymbol;
-			return res;
+			return requestSignal.HPCiSymbol;
 		}
 	}
 
@@ -73,8 +72,7 @@ public class BitItem : SignalBase, IDataItem
     {
         get
         {
-            int res = this.FindLowestBitIndex();
-            return res;
+            return this.FindLowestBitIndex();
         }
     }
 
@@ -82,8 +80,7 @@ public class BitItem : SignalBase, IDataItem
     {
         get 
         {
-            int res = requestSignal.TimeClass;
-            return res;
+            return requestSignal.TimeClass;
         }
     }
 
@@ -105,8 +102,7 @@ public class BitItem : SignalBase, IDataItem
     {
         get
         {
-            SignalBase res = requestSignal;
-            return res;
+            return requestSignal;
         }
     }
 

@@ -21,8 +21,7 @@ public class BitRegisterSignal : SignalBase {
 
     public virtual int DropNr {
         get {
-            int tmp = this.dropNr;
-            return tmp;
+            return this.dropNr;
         }
         set {
             this.dropNr = Math.Max(0, Math.Min(value, 55));
@@ -31,8 +30,7 @@ public class BitRegisterSignal : SignalBase {
 
     public virtual int RegisterNr {
         get {
-            int tmp = this.regNr;
-            return tmp;
+            return this.regNr;
         }
         set {
             this.regNr = Math.Max(0, Math.Min(value, 63));
@@ -41,8 +39,7 @@ public class BitRegisterSignal : SignalBase {
 
     public int BitNr {
         get {
-            int tmp = this.bitNr;
-            return tmp;
+            return this.bitNr;
         }
         set {
             this.bitNr = Math.Max(0, Math.Min(value, 15));
@@ -121,8 +118,7 @@ public class PcLinkSymbolSignal : ScaledSignal, IBindingBase {
 
     public virtual int DropNr {
         get {
-            int tmp = this.dropNr;
-            return tmp;
+            return this.dropNr;
         }
         set {
             this.dropNr = Math.Max(0, Math.Min(value, 55));
@@ -131,8 +127,7 @@ public class PcLinkSymbolSignal : ScaledSignal, IBindingBase {
 
     public virtual int RegisterNr {
         get {
-            int tmp = this.regNr;
-            return tmp;
+            return this.regNr;
         }
         set {
             this.regNr = Math.Max(0, Math.Min(value, 63));
@@ -141,8 +136,7 @@ public class PcLinkSymbolSignal : ScaledSignal, IBindingBase {
 
     public virtual string Symbol {
         get {
-            string tmp = this.symbol;
-            return tmp;
+            return this.symbol;
         }
         set {
             string oldsymbol = null;

@@ -51,8 +51,7 @@ class ProgramFileIndex
         /// </summary>
         public S7FP CreateS7Fp(qualelia.IoConfiguration.S7Cpu cpu)
         {
-            S7FP fb = new S7FP(cpu, Name, FBCount, Position, LineNr);
-            return fb;
+            return new S7FP(cpu, Name, FBCount, Position, LineNr);
         }
     }
 }

@@ -47,8 +47,7 @@ class SourceFileIndex
         /// </summary>
         public FieldPoint ToSdfp(CpuInfo cpu)
         {
-            FieldPoint sd = new FieldPoint(cpu, Name, FBCount, Position, LineNr);
-            return sd;
+            return new FieldPoint(cpu, Name, FBCount, Position, LineNr);
         }
     }
 }

@@ -34,8 +34,7 @@ public class DebouncedDigitalInput : SignalBase
     {
         get
         {
-            DebounceFilterKind result = debounceFilter;
-            return result;
+            return debounceFilter;
         }
         set
         {
@@ -47,8 +46,7 @@ public class DebouncedDigitalInput : SignalBase
     {
         get
         {
-            string result = DebounceFilterStrings[(int)debounceFilter];
-            return result;
+            return DebounceFilterStrings[(int)debounceFilter];
         }
         set
         {
@@ -67,8 +65,7 @@ public class DebouncedDigitalInput : SignalBase
     {
         get
         {
-            int result = debounceTime;
-            return result;
+            return debounceTime;
         }
         set
         {
@@ -82,8 +79,7 @@ public class DebouncedDigitalInput : SignalBase
         element = base.CreateXmlElement(doc, SaveDynamicData);
         XmlHelper.AddElement(element, "DebounceFilter", (int)debounceFilter);
         XmlHelper.AddElement(element, "DebounceTime", debounceTime);
-        XmlElement result = element;
-        return result;
+        return element;
     }
 
     public override void LoadXml(XmlNode node, int version, [MarshalAs(UnmanagedType.U1)] bool bLoadDynamicData)

@@ -473,8 +473,7 @@ public class DpSnifferModule : ModuleBase, IConfigurable3, IValidationRules
                     list.Add(slaves[j]);
             }
         }
-        int[] ret = list.ToArray();
-        return ret;
+        return list.ToArray();
     }
 
     /// <summary>
@@ -584,8 +583,7 @@ public class DpSnifferModule : ModuleBase, IConfigurable3, IValidationRules
     /// <returns></returns>
     protected override bool IsConfigurable()
     {
-        bool configurable = false;
-        return configurable;
+        return false;
     }
 
     #endregion Methods

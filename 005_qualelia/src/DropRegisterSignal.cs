@@ -18,8 +18,7 @@ public class DropRegisterSignal : RangedSignal {
 
     public int DropNr {
         get {
-            int tmp = this.dropNr;
-            return tmp;
+            return this.dropNr;
         }
         set {
             this.dropNr = Math.Max(0, Math.Min(value, 55));
@@ -28,8 +27,7 @@ public class DropRegisterSignal : RangedSignal {
 
     public int RegisterNr {
         get {
-            int tmp = this.regNr;
-            return tmp;
+            return this.regNr;
         }
         set {
             this.regNr = Math.Max(0, Math.Min(value, 63));

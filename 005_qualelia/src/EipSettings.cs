@@ -29,8 +29,7 @@ public class EipSettings : InterfaceNode
 	{
 		get
 		{
-			int num = config.Find("EIP_TTL").value;
-			return num;
+			return config.Find("EIP_TTL").value;
 		}
 		set
 		{
@@ -42,8 +41,7 @@ public class EipSettings : InterfaceNode
 	{
 		get
 		{
-			uint num = (uint)config.Find("EIP_BaseAddress").value;
-			return num;
+			return (uint)config.Find("EIP_BaseAddress").value;
 		}
 		set
 		{

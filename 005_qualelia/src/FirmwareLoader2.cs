@@ -162,8 +162,7 @@ public partial class FirmwareLoader2 {
         // Only this one code gives offset 0x1D0000; every other code, zero included, gives 0.
         // unchecked is needed because the hex literal is outside the short range.
         bool bIsFOB_D = (nErrorCode == unchecked((short) 0xFFFFFEC1));
-        int nOffset = bIsFOB_D ? 0x1D0000 : 0x00;
-        return nOffset;
+        return bIsFOB_D ? 0x1D0000 : 0x00;
     } // GetDeviceOffset
 
     /// <summary>

@@ -46,8 +46,7 @@ public class FobFastModeConverter : TypeConverter
 
     public override TypeConverter.StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
     {
-        StandardValuesCollection values = new StandardValuesCollection(speedModes);
-        return values;
+        return new StandardValuesCollection(speedModes);
     }
 
     public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)

@@ -19,8 +19,7 @@ public class GainChannel2 : GainChannel
     {
         get
         {
-            Single result = gainDb;
-            return result;
+            return gainDb;
         }
         set
         {
@@ -36,8 +35,7 @@ public class GainChannel2 : GainChannel
     {
         get
         {
-            Single result = Gain;
-            return result;
+            return Gain;
         }
         set
         {
@@ -51,8 +49,7 @@ public class GainChannel2 : GainChannel
     {
         get
         {
-            Single result = 20f;
-            return result;
+            return 20f;
         }
         set
         {
@@ -66,8 +63,7 @@ public class GainChannel2 : GainChannel
     {
         get
         {
-            Single result = 20f;
-            return result;
+            return 20f;
         }
         set
         {

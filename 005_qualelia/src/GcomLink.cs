@@ -31,8 +31,7 @@ public class GcomLink : LinkBase {
     types.Add(DeviceType.GcomStop);
     types.Add(DeviceType.GcomDiagnose);
     types.Add(DeviceType.GcomGeneric);
-    DeviceType[] actualized = LinkBase.ToDeviceTypeArray(types);
-    return actualized;
+    return LinkBase.ToDeviceTypeArray(types);
   }
 
 

@@ -27,8 +27,7 @@ public class GenTcpDevice : InterfaceNode
 	{
 		get
 		{
-			string str = base.config.FindDriverKey("GENTCPPortList_str").str;
-			return str;
+			return base.config.FindDriverKey("GENTCPPortList_str").str;
 		}
 		set
 		{

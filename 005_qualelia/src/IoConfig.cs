@@ -471,8 +471,7 @@ public partial class IoConfig : ICloneable, IAcqIoConfig, IChannelDataStore
         XmlDocument doc = new XmlDocument();
         doc.XmlResolver = null;
         doc.LoadXml(psConfig);
-        IoConfig probe = IoConfig.CreateFromDoc(doc);
-        return probe;
+        return IoConfig.CreateFromDoc(doc);
     }
 
     public void ImportFile(string fileName, bool deleteNotFound)

@@ -61,8 +61,7 @@ public unsafe partial class IoMap : System.IDisposable
         {
             num = (int) iocompleteVersion.Version;
         }
-        string str = string.Format("{0}.{1}", (num / 100).ToString("d2"), (num % 100).ToString("d2"));
-        return str;
+        return string.Format("{0}.{1}", (num / 100).ToString("d2"), (num % 100).ToString("d2"));
     }
 
     public long Counter
@@ -232,8 +231,7 @@ public unsafe partial class IoMap : System.IDisposable
 
     public static SettingEntry GetSetting(string k)
     {
-        SettingEntry keyvalue = (SettingEntry)settings[k];
-        return keyvalue;
+        return (SettingEntry)settings[k];
     }
 
     public static void MergeSettings(Hashtable hDefault)
@@ -263,8 +261,7 @@ public unsafe partial class IoMap : System.IDisposable
 
     public static Hashtable GetSettings()
     {
-        Hashtable hTable = settings;
-        return hTable;
+        return settings;
     }
 
     public static Hashtable CloneSettings()

@@ -33,12 +33,10 @@ internal class LineCountingStreamReader : StreamReader
 	}
 	public override string ReadLine() {
 		this.lineNr++;
-		string result = base.ReadLine();
-		return result;
+		return base.ReadLine();
 	}
 	public bool IsAtEnd()
 	{
-		bool result = base.EndOfStream;
-		return result;
+		return base.EndOfStream;
 	}
 }

@@ -235,8 +235,7 @@ public class LinkModule : LinkBase
 	{
 		get
 		{
-			int n = (IsBitmaskSet() ? 4 : 7);
-			return n;
+			return (IsBitmaskSet() ? 4 : 7);
 		}
 	}
 	public qualelia.IoConfiguration.FobLinkModeEnum LinkMode
@@ -257,8 +256,7 @@ public class LinkModule : LinkBase
 	protected override int GetBitmaskValue()
 	{
 
-		int i = bitmask.GetFirstBitNr();
-		return i;
+		return bitmask.GetFirstBitNr();
 	}
 }
 

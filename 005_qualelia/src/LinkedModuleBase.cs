@@ -36,8 +36,7 @@ public abstract class LinkedModuleBase : ModuleBase, IConfigurable2, IConfigurab
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            bool result = true;
-            return result;
+            return true;
         }
     }
 
@@ -107,8 +106,7 @@ public abstract class LinkedModuleBase : ModuleBase, IConfigurable2, IConfigurab
     {
         get
         {
-            IValidationRules result = device;
-            return result;
+            return device;
         }
     }
 
@@ -116,8 +114,7 @@ public abstract class LinkedModuleBase : ModuleBase, IConfigurable2, IConfigurab
     {
         get
         {
-            PaduModule result = device;
-            return result;
+            return device;
         }
         set
         {
@@ -129,8 +126,7 @@ public abstract class LinkedModuleBase : ModuleBase, IConfigurable2, IConfigurab
     {
         get
         {
-            int result = slotNr;
-            return result;
+            return slotNr;
         }
         set
         {
@@ -143,8 +139,7 @@ public abstract class LinkedModuleBase : ModuleBase, IConfigurable2, IConfigurab
         PropertyDescriptorCollection properties = null;
         properties = base.GetProperties(attributes);
         (properties["Timebase"] as LockedPropertyDescriptor).SetReadOnly(true);
-        PropertyDescriptorCollection result = properties;
-        return result;
+        return properties;
     }
 
     protected void ConfigureSignals(DeviceConfig deviceConfig, [MarshalAs(UnmanagedType.U1)] bool all, [MarshalAs(UnmanagedType.U1)] bool reset, [MarshalAs(UnmanagedType.U1)] bool resetSignalList)
@@ -316,8 +311,7 @@ public abstract class LinkedModuleBase : ModuleBase, IConfigurable2, IConfigurab
     [return: MarshalAs(UnmanagedType.U1)]
     public virtual bool IsSupported(ValidationContext context, [MarshalAs(UnmanagedType.U1)] bool flag)
     {
-        bool result = true;
-        return result;
+        return true;
     }
 
     /// <summary>
@@ -403,8 +397,7 @@ public abstract class LinkedModuleBase : ModuleBase, IConfigurable2, IConfigurab
         XmlElement element = null;
         element = base.SaveToXml(doc, bIncludeDynamicData, bIncludeDataInFile);
         XmlHelper.AddElement(element, "SlotNr", slotNr);
-        XmlElement result = element;
-        return result;
+        return element;
     }
 
     protected override void LoadFromXml(XmlNode node, int version, [MarshalAs(UnmanagedType.U1)] bool bLoadStaticData, [MarshalAs(UnmanagedType.U1)] bool bLoadDynamicData)
@@ -440,8 +433,7 @@ public abstract class LinkedModuleBase : ModuleBase, IConfigurable2, IConfigurab
         this.SerializeSettings(false, pda);
         template.ModuleInfo.PdaText = pda.GetTabString();
         template.ModuleInfo.PdaText2 = pda.GetString();
-        ModuleData result = template;
-        return result;
+        return template;
     }
 
     protected virtual void ConfigureSignal(SignalData signal, SignalBase channel)

@@ -64,8 +64,7 @@ public class XPactDataModule : ModuleBase
   {
     get
     {
-      bool ret = true;
-      return ret;
+      return true;
     }
   }
 
@@ -257,40 +256,35 @@ public class XPactAnalogSignal : ScaledSignal
   {
     get
     {
-      string ret = dataId.ToString();
-      return ret;
+      return dataId.ToString();
     }
   }
   override public SignalId DataId
   {
     get
     {
-      SignalId ret = dataId;
-      return ret;
+      return dataId;
     }
   }
   public string Symbol
   {
     get
     {
-      string ret = symbol;
-      return ret;
+      return symbol;
     }
   }
   public string Resource
   {
     get
     {
-      string ret = resource;
-      return ret;
+      return resource;
     }
   }
   public string UpdateTime
   {
     get
     {
-      string ret = updateTime;
-      return ret;
+      return updateTime;
     }
   }
 
@@ -389,40 +383,35 @@ public class XPactDigitalSignal : SignalBase
   {
     get
     {
-      string ret = dataId.ToString();
-      return ret;
+      return dataId.ToString();
     }
   }
   override public SignalId DataId
   {
     get
     {
-      SignalId ret = dataId;
-      return ret;
+      return dataId;
     }
   }
   public string Symbol
   {
     get
     {
-      string ret = symbol;
-      return ret;
+      return symbol;
     }
   }
   public string Resource
   {
     get
     {
-      string ret = resource;
-      return ret;
+      return resource;
     }
   }
   public string UpdateTime
   {
     get
     {
-      string ret = updateTime;
-      return ret;
+      return updateTime;
     }
   }
 

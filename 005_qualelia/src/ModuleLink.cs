@@ -18,8 +18,7 @@ using System;
 
         public virtual bool IsDeviceLink(SignalLink link, ref string source)
         {
-            bool res = (link is DeviceLink);
-            return res;
+            return (link is DeviceLink);
         }
 
         public virtual bool CanAddModule(SignalLink link)

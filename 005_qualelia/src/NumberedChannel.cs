@@ -15,8 +15,7 @@ public class NumberedChannel : SignalLink
 	{
 		get
 		{
-			int cSD = channelNr;
-			return cSD;
+			return channelNr;
 		}
 	}
 }

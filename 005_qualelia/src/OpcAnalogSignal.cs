@@ -168,8 +168,7 @@ public class OpcAnalogSignal : ScaledSignal, ISignalCommon
 
 		// to create backwards compatibility, itemID and index have to be concatenated with []
 		XmlHelper.AddElement(myElement, "ItemTag", ItemTag);
-		XmlElement returnValue = myElement;
-		return returnValue;
+		return myElement;
 	}
 
 	public override void LoadXml(XmlNode node, int version, bool onlyOnline)

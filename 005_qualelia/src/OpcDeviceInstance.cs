@@ -130,8 +130,7 @@ public class OpcModuleLink : LinkBase
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         get
         {
-            bool ret = false;
-            return ret;
+            return false;
         }
     }
 

@@ -115,25 +115,21 @@ public class OpcOutputModule : OpcModule , IInitializable
 	
 	override protected OpcAnalogSignal CreateAnalogSignal(int index)
 	{
-		OpcAnalogSignal ret = new OpcAnalogSignal2(links[0],index);
-		return ret;
+		return new OpcAnalogSignal2(links[0],index);
 	}
 	
 	override protected OpcDigitalSignal CreateDigitalSignal(int index)
 	{
-		OpcDigitalSignal ret = new OpcDigitalSignal2(links[0],index);
-		return ret;
+		return new OpcDigitalSignal2(links[0],index);
 	}
 	
 	override protected OpcAnalogSignal[] CreateAnalogSignalArray(int nrSig)
 	{
-		OpcAnalogSignal[] ret = new OpcAnalogSignal2[nrSig];
-		return ret;
+		return new OpcAnalogSignal2[nrSig];
 	}
 	
 	override protected OpcDigitalSignal[] CreateDigitalSignalArray(int nrSig)
 	{
-		OpcDigitalSignal[] ret = new OpcDigitalSignal2[nrSig];
-		return ret;
+		return new OpcDigitalSignal2[nrSig];
 	}
 }

@@ -15,8 +15,7 @@ using System.ComponentModel;
         {
             get
             {
-                int tmp = links[0].Analog.Length;
-                return tmp;
+                return links[0].Analog.Length;
             }
             set
             {
@@ -29,8 +28,7 @@ using System.ComponentModel;
         {
             get
             {
-                int tmp = links[0].Digital.Length;
-                return tmp;
+                return links[0].Digital.Length;
             }
             set
             {
@@ -40,8 +38,7 @@ using System.ComponentModel;
 
         public override PropertyDescriptorCollection GetProperties(Attribute[] attributes)
         {
-            PropertyDescriptorCollection collection = base.GetProperties(attributes);
-            return collection;
+            return base.GetProperties(attributes);
         }
 
         public override ColumnDescriptor[] GetAnalogColumns(LinkDirection dir)

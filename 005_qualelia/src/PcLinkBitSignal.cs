@@ -16,8 +16,7 @@ public class PcLinkBitSignal : BitRegisterSignal, IBindingBase {
 
     public virtual string Symbol {
         get {
-            string tmp = this.symbol;
-            return tmp;
+            return this.symbol;
         }
         set {
             string oldsymbol = null;

@@ -28,8 +28,7 @@ public class PcLinkDig512Module : PcLinkModuleBase, IDig512ConnectorProvider
 
     public override ColumnDescriptor[] GetAnalogColumns(LinkDirection ct)
     {
-        ColumnDescriptor[] arr = new ColumnDescriptor[0];
-        return arr;
+        return new ColumnDescriptor[0];
     }
 
     public override ColumnDescriptor[] GetDigitalColumns(LinkDirection ct)
@@ -44,8 +43,7 @@ public class PcLinkDig512Module : PcLinkModuleBase, IDig512ConnectorProvider
 
     public override PropertyDescriptorCollection GetProperties(Attribute[] attributes)
     {
-        PropertyDescriptorCollection origCol = base.GetProperties(attributes);
-        return origCol;
+        return base.GetProperties(attributes);
     }
 
     protected override void CreateLinks()

@@ -15,8 +15,7 @@ public class Plc5DataTag : SignalBase, IPlc5AddressSignal
     {
         get
         {
-            string result = this.plc5Address.ToString();
-            return result;
+            return this.plc5Address.ToString();
         }
         set
         {
@@ -36,8 +35,7 @@ public class Plc5DataTag : SignalBase, IPlc5AddressSignal
     {
         get
         {
-            PlcAddress result = this.plc5Address;
-            return result;
+            return this.plc5Address;
         }
     }
 
@@ -46,8 +44,7 @@ public class Plc5DataTag : SignalBase, IPlc5AddressSignal
         XmlElement xmlElement = null;
         xmlElement = base.CreateXmlElement(doc, all);
         XmlHelper.AddElement(xmlElement, "Address", this.Address);
-        XmlElement result = xmlElement;
-        return result;
+        return xmlElement;
     }
 
     public override void LoadXml(XmlNode node, int version, bool all)

@@ -34,8 +34,7 @@ public class Plc5Link : LinkBase
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         get
         {
-            bool val = false;
-            return val;
+            return false;
         }
     }
 }

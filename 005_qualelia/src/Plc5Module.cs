@@ -18,8 +18,7 @@ public partial class Plc5Module : ModuleBase, ISignalModule, IConfigurable
     {
         get
         {
-            string val = ipAddress;
-            return val;
+            return ipAddress;
         }
         set
         {
@@ -34,8 +33,7 @@ public partial class Plc5Module : ModuleBase, ISignalModule, IConfigurable
     {
         get
         {
-            int val = links[0].Analog.Length;
-            return val;
+            return links[0].Analog.Length;
         }
         set
         {
@@ -49,8 +47,7 @@ public partial class Plc5Module : ModuleBase, ISignalModule, IConfigurable
     {
         get
         {
-            int val = links[0].Digital.Length;
-            return val;
+            return links[0].Digital.Length;
         }
         set
         {
@@ -91,8 +88,7 @@ public partial class Plc5Module : ModuleBase, ISignalModule, IConfigurable
         properties = base.GetProperties(attributes);
         descriptor = own["IpAddress"];
         properties.Add(new LockedPropertyDescriptor(descriptor, bLocked));
-        System.ComponentModel.PropertyDescriptorCollection val = properties;
-        return val;
+        return properties;
     }
 
 
@@ -108,8 +104,7 @@ public partial class Plc5Module : ModuleBase, ISignalModule, IConfigurable
             columns[3] = new ColumnDescriptor("ScaleOffset", "Offset", EditorKind.GainOffsetEdit, 0.08f);
             columns[4] = new ColumnDescriptor("Address", "Address", EditorKind.Plc5OperandEdit, 0.3f);
             columns[5] = new ColumnDescriptor("Active", "Active", EditorKind.CheckEdit, 0.06f);
-        ColumnDescriptor[] result = columns;
-        return result;
+        return columns;
 
     }
 
@@ -120,8 +115,7 @@ public partial class Plc5Module : ModuleBase, ISignalModule, IConfigurable
             columns[0] = new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.64f);
             columns[1] = new ColumnDescriptor("Address", "Address", EditorKind.Plc5OperandEdit, 0.3f);
             columns[2] = new ColumnDescriptor("Active", "Active", EditorKind.CheckEdit, 0.06f);
-        ColumnDescriptor[] result = columns;
-        return result;
+        return columns;
 
     }
 

@@ -17,8 +17,7 @@ public class PlcAddress
 
     public int GetTypeIndex()
     {
-        int result = this.typeIndex;
-        return result;
+        return this.typeIndex;
     }
 
     public string GetFileName()
@@ -42,20 +41,17 @@ public class PlcAddress
 
     public int GetFileNr()
     {
-        int result = this.fileNr;
-        return result;
+        return this.fileNr;
     }
 
     public int GetElement()
     {
-        int result = this.element;
-        return result;
+        return this.element;
     }
 
     public int GetBitIndex()
     {
-        int result = this.bitIndex;
-        return result;
+        return this.bitIndex;
     }
 
     public int GetWordCount()
@@ -125,8 +121,7 @@ public class PlcAddress
 
     public int GetMemberIndex()
     {
-        int result = this.memberIndex;
-        return result;
+        return this.memberIndex;
     }
 
     public IoDataType GetDataType()
@@ -158,8 +153,7 @@ public class PlcAddress
 
     public bool IsEmpty()
     {
-        bool result = this.invalid;
-        return result;
+        return this.invalid;
     }
 
     public bool Parse(string address)
@@ -387,8 +381,7 @@ public class PlcAddress
 
     public override string ToString()
     {
-        string result = this.text;
-        return result;
+        return this.text;
     }
 
     public void Advance(int nrElem)

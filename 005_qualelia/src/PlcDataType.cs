@@ -16,8 +16,7 @@ public class PlcDataType
 
     public override string ToString()
     {
-        string dataTypeAsString = this.dataTypeAsString;
-        return dataTypeAsString;
+        return this.dataTypeAsString;
     }
 
     public static PlcDataType FromVarType(int varType)

@@ -133,8 +133,7 @@ public class RangedSignal : ScaledSignal, IChannel
 		e = base.CreateXmlElement(doc, isForTemplate);
 		XmlHelper.AddElement(e, "Min", (double)min);
 		XmlHelper.AddElement(e, "Max", (double)max);
-		XmlElement ret = e;
-		return ret;
+		return e;
 	}
 
 	public override void LoadXml(XmlNode i, int i1, [MarshalAs(UnmanagedType.U1)] bool b)

@@ -37,8 +37,7 @@ public class ReflectiveMemoryModule2 : ModuleBase, ISignalModule
         {
             // The count is the current length of the first link's analog array, which is 32 right
             // after CreateLinks.
-            int cnt = links[0].Analog.Length;
-            return cnt;
+            return links[0].Analog.Length;
         }
         // Passes the analog aspect and link index 0, so only the single primary link is ever
         // resized.
@@ -50,8 +49,7 @@ public class ReflectiveMemoryModule2 : ModuleBase, ISignalModule
     {
         get
         {
-            int cnt = links[0].Digital.Length;
-            return cnt;
+            return links[0].Digital.Length;
         }
         // Uses the input-signal aspect, so this resizes the digital array of link 0 rather than
         // the analog one.

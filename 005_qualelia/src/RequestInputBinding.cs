@@ -27,8 +27,7 @@ public class RequestInputBinding : SignalBase, IRequestSignal
 				SignalId cSD = requestSignal.signalId;
 				srequestSignalID = cSD.ToString();
 			}
-			string cSD1 = srequestSignalID;
-			return cSD1;
+			return srequestSignalID;
 		}
 	}
 
@@ -45,8 +44,7 @@ public class RequestInputBinding : SignalBase, IRequestSignal
 			{
 				cSD = requestSignal.signalId;
 			}
-			SignalId cSD1 = cSD;
-			return cSD1;
+			return cSD;
 		}
 	}
 
@@ -54,8 +52,7 @@ public class RequestInputBinding : SignalBase, IRequestSignal
 	{
 		get
 		{
-			SymbolInputSignal cSD = requestSignal;
-			return cSD;
+			return requestSignal;
 		}
 		set
 		{
@@ -78,8 +75,7 @@ public class RequestInputBinding : SignalBase, IRequestSignal
 			{
 				empty = requestSignal.Symbol;
 			}
-			string cSD = empty;
-			return cSD;
+			return empty;
 		}
 	}
 
@@ -101,8 +97,7 @@ public class RequestInputBinding : SignalBase, IRequestSignal
 			{
 				empty = requestSignal.Name;
 			}
-			string cSD = empty;
-			return cSD;
+			return empty;
 		}
 	}
 
@@ -116,7 +111,6 @@ public class RequestInputBinding : SignalBase, IRequestSignal
 		XmlElement xmlElement = null;
 		xmlElement = base.CreateXmlElement(xmlDoc, forceEditable);
 		XmlHelper.AddElement(xmlElement, "RequestSignal", RequestSignalId);
-		XmlElement xmlElement1 = xmlElement;
-		return xmlElement1;
+		return xmlElement;
 	}
 }

@@ -27,8 +27,7 @@ public class RequestSignalBinding : ScaledSignal, IRequestSignal
 				SignalId cSD = requestSignal.signalId;
 				srequestSignalID = cSD.ToString();
 			}
-			string cSD1 = srequestSignalID;
-			return cSD1;
+			return srequestSignalID;
 		}
 	}
 
@@ -45,8 +44,7 @@ public class RequestSignalBinding : ScaledSignal, IRequestSignal
 			{
 				cSD = requestSignal.signalId;
 			}
-			SignalId cSD1 = cSD;
-			return cSD1;
+			return cSD;
 		}
 	}
 
@@ -54,8 +52,7 @@ public class RequestSignalBinding : ScaledSignal, IRequestSignal
 	{
 		get
 		{
-			SymbolSignal cSD = requestSignal;
-			return cSD;
+			return requestSignal;
 		}
 		set
 		{
@@ -83,8 +80,7 @@ public class RequestSignalBinding : ScaledSignal, IRequestSignal
 			{
 				empty = requestSignal.Symbol;
 			}
-			string cSD = empty;
-			return cSD;
+			return empty;
 		}
 	}
 
@@ -106,8 +102,7 @@ public class RequestSignalBinding : ScaledSignal, IRequestSignal
 			{
 				empty = requestSignal.Name;
 			}
-			string cSD = empty;
-			return cSD;
+			return empty;
 		}
 	}
 
@@ -121,7 +116,6 @@ public class RequestSignalBinding : ScaledSignal, IRequestSignal
 		XmlElement xmlElement = null;
 		xmlElement = base.CreateXmlElement(xmlDoc, forceEditable);
 		XmlHelper.AddElement(xmlElement, "RequestSignal", RequestSignalId);
-		XmlElement xmlElement1 = xmlElement;
-		return xmlElement1;
+		return xmlElement;
 	}
 }

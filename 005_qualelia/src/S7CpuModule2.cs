@@ -78,8 +78,7 @@ public partial class S7CpuModule2 : ModuleBase, IRegistrable, ISignalModule
 		pd = basicAttributes["UpdateTime"];
 		moreAttributes.Add(new UnitPropertyDescriptor(1 /*milliseconds*/, "ms", pd, bLocked));
 
-        PropertyDescriptorCollection pds = moreAttributes;
-        return pds;
+        return moreAttributes;
     }
 
     public int PlcNr

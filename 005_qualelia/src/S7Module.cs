@@ -185,8 +185,7 @@ public partial class S7Module : ModuleBase, ICpuModule, IConfigurable3, IRegistr
     [return: MarshalAs(UnmanagedType.U1)]
     public override bool Validate(ValidationContext context, [MarshalAs(UnmanagedType.U1)] bool isRunning)
     {
-        bool valid = base.Validate(context, isRunning);
-        return valid;
+        return base.Validate(context, isRunning);
     }
 
     /// <summary>
@@ -273,8 +272,7 @@ public partial class S7Module : ModuleBase, ICpuModule, IConfigurable3, IRegistr
         // sort
         analogList.Sort(new Comparison<S7AnalogSignal>(CompareSignals));
         // To array
-        S7AnalogSignal[] analogs = analogList.ToArray();
-        return analogs;
+        return analogList.ToArray();
     }
 
     protected override void CreateLinks()

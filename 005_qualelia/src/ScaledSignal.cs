@@ -87,8 +87,7 @@ public class ScaledSignal : SignalBase
 	{
 		get
 		{
-			float f = (float)(CurrentValue * scaleGain + scaleOffset);
-			return f;
+			return (float)(CurrentValue * scaleGain + scaleOffset);
 		}
 	}
 	
@@ -101,8 +100,7 @@ public class ScaledSignal : SignalBase
 		XmlHelper.AddElement(e, "ScaleGain", scaleGain);
 		XmlHelper.AddElement(e, "X1", rawMax);
 		XmlHelper.AddElement(e, "X2", rawMin);
-		XmlElement ret = e;
-		return ret;
+		return e;
 	}
 	
 	public override void LoadXml(XmlNode i, int i1, [MarshalAs(UnmanagedType.U1)] bool b)

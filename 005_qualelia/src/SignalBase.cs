@@ -236,8 +236,7 @@ public partial class SignalBase
 	{
 		get
 		{
-			int i = (bDigital ? 1 : 0 );
-			return i;
+			return (bDigital ? 1 : 0 );
 		}
 	}
 
@@ -268,8 +267,7 @@ public partial class SignalBase
 		if (isForTemplate && errorString != "")
 			XmlHelper.AddElement(e, "ErrorString", errorString);
 		
-		XmlElement ret = e;
-		return ret;
+		return e;
 	}
 	
 	public virtual void LoadXml(XmlNode i, int i1, [MarshalAs(UnmanagedType.U1)] bool b)

@@ -37,8 +37,7 @@ public class SignalItem : ScaledSignal, IDataItem
 	{
 		get
 		{
-			string res = requestSignal.HPCiSymbol;
-			return res;
+			return requestSignal.HPCiSymbol;
 		}
 	}
 
@@ -114,8 +113,7 @@ public class SignalItem : ScaledSignal, IDataItem
     {
         get
         {
-            int res = requestSignal.TimeClass;
-            return res;
+            return requestSignal.TimeClass;
         }
     }
 
@@ -137,8 +135,7 @@ public class SignalItem : ScaledSignal, IDataItem
     {
         get
         {
-            SignalBase res = requestSignal;
-            return res;
+            return requestSignal;
         }
     }
 

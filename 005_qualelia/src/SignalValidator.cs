@@ -36,8 +36,7 @@ public partial class SignalValidator : ModuleBase, ISignalModule
         result[1] = new ColumnDescriptor("Info", "Expression", EditorKind.ExpressionEdit, 0.54f);
         result[2] = new ColumnDescriptor("Unit", "Unit", EditorKind.TextEdit, 0.1f);
         result[3] = new ColumnDescriptor("Active", "Active", EditorKind.CheckEdit, 0.06f);
-        ColumnDescriptor[] retVal = result;
-        return retVal;
+        return result;
     }
 
     /// <summary>
@@ -51,8 +50,7 @@ public partial class SignalValidator : ModuleBase, ISignalModule
         result[0] = new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.3f);
         result[1] = new ColumnDescriptor("Info", "Expression", EditorKind.ExpressionEdit, 0.64f);
         result[2] = new ColumnDescriptor("Active", "Active", EditorKind.CheckEdit, 0.06f);
-        ColumnDescriptor[] retVal = result;
-        return retVal;
+        return result;
     }
 
     /// <summary>

@@ -29,8 +29,7 @@ public class SwapModeConverter : TypeConverter{
 
     public override TypeConverter.StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
     {
-        TypeConverter.StandardValuesCollection svc = new TypeConverter.StandardValuesCollection(types);
-        return svc;
+        return new TypeConverter.StandardValuesCollection(types);
     }
 
     public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)

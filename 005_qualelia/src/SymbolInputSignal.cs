@@ -18,8 +18,7 @@ public class SymbolInputSignal : SignalBase, IBindingBase
 	{
 		get
 		{
-			string cSD = symbol;
-			return cSD;
+			return symbol;
 		}
 		set
 		{
@@ -49,8 +48,7 @@ public class SymbolInputSignal : SignalBase, IBindingBase
 		XmlElement xmlElement = null;
 		xmlElement = base.CreateXmlElement(xmlDoc, forceEditable);
 		XmlHelper.AddElement(xmlElement, "Symbol", symbol);
-		XmlElement xmlElement1 = xmlElement;
-		return xmlElement1;
+		return xmlElement;
 	}
 
 	public override void LoadXml(XmlNode node, int version, bool forceEditable)

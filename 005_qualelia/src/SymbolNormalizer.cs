@@ -55,8 +55,7 @@ public class SymbolNormalizer
             return false;
 
         bLoaded = true;
-        Boolean erg = Project.LoadIniFile(Path.Combine(symbolPath, "toc.ini"));
-        return erg;
+        return Project.LoadIniFile(Path.Combine(symbolPath, "toc.ini"));
     }
 
     public void LogError(String message)

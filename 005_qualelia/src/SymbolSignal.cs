@@ -18,8 +18,7 @@ public class SymbolSignal : ScaledSignal, IBindingBase
 	{
 		get
 		{
-			string cSD = symbol;
-			return cSD;
+			return symbol;
 		}
 		set
 		{
@@ -49,8 +48,7 @@ public class SymbolSignal : ScaledSignal, IBindingBase
 		XmlElement xmlElement = null;
 		xmlElement = base.CreateXmlElement(xmlDoc, forceEditable);
 		XmlHelper.AddElement(xmlElement, "Symbol", Symbol);
-		XmlElement xmlElement1 = xmlElement;
-		return xmlElement1;
+		return xmlElement;
 	}
 
 	public override void LoadXml(XmlNode node, int version, bool forceEditable)

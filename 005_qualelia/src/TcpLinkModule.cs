@@ -13,8 +13,7 @@ public class TcpLinkModule : LinkBase
     {
         get
         {
-            bool result = false;
-            return result;
+            return false;
         }
     }
 

@@ -17,8 +17,7 @@ public class XPactModule : LinkBase
 			protocols.Add(DeviceType.XPact);
 		if(this.IndexOfDeviceType(DeviceType.XPactRfm) >= 0)
 			protocols.Add(DeviceType.XPactRfm);
-		DeviceType[] ret = LinkBase.ToDeviceTypeArray(protocols);
-		return ret;
+		return LinkBase.ToDeviceTypeArray(protocols);
 	}
 
 	public override bool IsDeletable
