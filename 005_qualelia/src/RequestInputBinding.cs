@@ -17,17 +17,16 @@ public class RequestInputBinding : SignalBase, IRequestSignal
 	{
 		get
 		{
-			string srequestSignalID;
+			string id;
 			if (requestSignal == null)
 			{
-				srequestSignalID = string.Empty;
+				id = string.Empty;
 			}
 			else
 			{
-				SignalId cSD = requestSignal.signalId;
-				srequestSignalID = cSD.ToString();
+				id = requestSignal.signalId.ToString();
 			}
-			return srequestSignalID;
+			return id;
 		}
 	}
 
@@ -35,16 +34,16 @@ public class RequestInputBinding : SignalBase, IRequestSignal
 	{
 		get
 		{
-			SignalId cSD;
+			SignalId id;
 			if (requestSignal == null)
 			{
-				cSD = signalId;
+				id = signalId;
 			}
 			else
 			{
-				cSD = requestSignal.signalId;
+				id = requestSignal.signalId;
 			}
-			return cSD;
+			return id;
 		}
 	}
 
@@ -66,16 +65,16 @@ public class RequestInputBinding : SignalBase, IRequestSignal
 	{
 		get
 		{
-			string empty;
+			string requestSymbol;
 			if (requestSignal == null)
 			{
-				empty = string.Empty;
+				requestSymbol = string.Empty;
 			}
 			else
 			{
-				empty = requestSignal.Symbol;
+				requestSymbol = requestSignal.Symbol;
 			}
-			return empty;
+			return requestSymbol;
 		}
 	}
 
@@ -88,16 +87,16 @@ public class RequestInputBinding : SignalBase, IRequestSignal
 	{
 		get
 		{
-			string empty;
+			string requestName;
 			if (requestSignal == null)
 			{
-				empty = string.Empty;
+				requestName = string.Empty;
 			}
 			else
 			{
-				empty = requestSignal.Name;
+				requestName = requestSignal.Name;
 			}
-			return empty;
+			return requestName;
 		}
 	}
 

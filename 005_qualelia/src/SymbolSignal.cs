@@ -22,21 +22,20 @@ public class SymbolSignal : ScaledSignal, IBindingBase
 		}
 		set
 		{
-			string empty;
-			string cSD = symbol;
+			string newSymbol;
+			string oldSymbol = symbol;
 			if (value == null)
 			{
-				empty = string.Empty;
+				newSymbol = string.Empty;
 			}
 			else
 			{
-				empty = value;
+				newSymbol = value;
 			}
-			symbol = empty;
-			if (string.Compare(name, cSD) == 0)
+			symbol = newSymbol;
+			if (string.Compare(name, oldSymbol) == 0)
 			{
-				string cSD1 = symbol;
-				name = cSD1;
+				name = symbol;
 			}
 			Active = (symbol.Length > 0 ? true : false);
 			return;
