@@ -136,12 +136,12 @@ public class RangedSignal : ScaledSignal, IChannel
 		return e;
 	}
 
-	public override void LoadXml(XmlNode i, int i1, [MarshalAs(UnmanagedType.U1)] bool b)
+	public override void LoadXml(XmlNode node, int version, [MarshalAs(UnmanagedType.U1)] bool bStore)
 //virtual
 	{
-		base.LoadXml(i, i1, b);
-		min = (double) XmlHelper.LoadElementDouble(i, "Min", min);
-		max = (double) XmlHelper.LoadElementDouble(i, "Max", max);
+		base.LoadXml(node, version, bStore);
+		min = (double) XmlHelper.LoadElementDouble(node, "Min", min);
+		max = (double) XmlHelper.LoadElementDouble(node, "Max", max);
 	}
 
 	internal override void SerializeSettings([MarshalAs(UnmanagedType.U1)] bool toGui, SignalSerializer p)

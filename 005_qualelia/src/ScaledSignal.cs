@@ -103,14 +103,14 @@ public class ScaledSignal : SignalBase
 		return e;
 	}
 	
-	public override void LoadXml(XmlNode i, int i1, [MarshalAs(UnmanagedType.U1)] bool b)
+	public override void LoadXml(XmlNode node, int version, [MarshalAs(UnmanagedType.U1)] bool bStore)
 //virtual
 	{
-		base.LoadXml(i, i1, b);
-		scaleOffset = XmlHelper.LoadElementDouble(i, "ScaleOffset", 0);
-		scaleGain = XmlHelper.LoadElementDouble(i, "ScaleGain", 1);
-		rawMax = XmlHelper.LoadElementDouble(i, "X1", 10);
-		rawMin = XmlHelper.LoadElementDouble(i, "X2", -10);
+		base.LoadXml(node, version, bStore);
+		scaleOffset = XmlHelper.LoadElementDouble(node, "ScaleOffset", 0);
+		scaleGain = XmlHelper.LoadElementDouble(node, "ScaleGain", 1);
+		rawMax = XmlHelper.LoadElementDouble(node, "X1", 10);
+		rawMin = XmlHelper.LoadElementDouble(node, "X2", -10);
 	}
 
 	internal override void SerializeSettings([MarshalAs(UnmanagedType.U1)] bool toGui, SignalSerializer p)

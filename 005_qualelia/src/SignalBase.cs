@@ -270,19 +270,19 @@ public partial class SignalBase
 		return e;
 	}
 	
-	public virtual void LoadXml(XmlNode i, int i1, [MarshalAs(UnmanagedType.U1)] bool b)
+	public virtual void LoadXml(XmlNode node, int version, [MarshalAs(UnmanagedType.U1)] bool bStore)
 //virtual
 	{
 
-		this.name = XmlHelper.LoadElementString(i, "Name");
-		Type = (IoDataType) XmlHelper.LoadElementInt(i, "DataType", (int) type);
-		offset = XmlHelper.LoadElementInt(i, "Offset");
-		Comment1 = XmlHelper.LoadElementString(i, "Comment1");
-		Comment2 = XmlHelper.LoadElementString(i, "Comment2");
-		if (bDigital)	mask = XmlHelper.LoadElementInt(i, "Mask");
-		else			unit = XmlHelper.LoadElementString(i, "Unit");
-		active = XmlHelper.LoadElementBool(i, "Active", true);
-		errorString = XmlHelper.LoadElementString(i, "ErrorString", errorString);
+		this.name = XmlHelper.LoadElementString(node, "Name");
+		Type = (IoDataType) XmlHelper.LoadElementInt(node, "DataType", (int) type);
+		offset = XmlHelper.LoadElementInt(node, "Offset");
+		Comment1 = XmlHelper.LoadElementString(node, "Comment1");
+		Comment2 = XmlHelper.LoadElementString(node, "Comment2");
+		if (bDigital)	mask = XmlHelper.LoadElementInt(node, "Mask");
+		else			unit = XmlHelper.LoadElementString(node, "Unit");
+		active = XmlHelper.LoadElementBool(node, "Active", true);
+		errorString = XmlHelper.LoadElementString(node, "ErrorString", errorString);
 	}
 
 
