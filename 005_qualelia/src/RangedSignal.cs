@@ -140,8 +140,8 @@ public class RangedSignal : ScaledSignal, IChannel
 //virtual
 	{
 		base.LoadXml(node, version, bStore);
-		min = (double) XmlHelper.LoadElementDouble(node, "Min", min);
-		max = (double) XmlHelper.LoadElementDouble(node, "Max", max);
+		min = XmlHelper.LoadElementDouble(node, "Min", min);
+		max = XmlHelper.LoadElementDouble(node, "Max", max);
 	}
 
 	internal override void SerializeSettings([MarshalAs(UnmanagedType.U1)] bool toGui, SignalSerializer p)
