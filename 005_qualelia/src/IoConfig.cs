@@ -363,12 +363,12 @@ public partial class IoConfig : ICloneable, IAcqIoConfig, IChannelDataStore
         for (int i = 0; i < modules.Count; i++)
         {
             ModuleBase module = modules[i];
-            if (module.ModuleNr == oldNr && (object)module != owner)
+            if (module.ModuleNr == oldNr && module != owner)
                 module.ModuleNr = newNr;
         }
         foreach (CTechnostringConfig ts in TechnoConfig.Technostrings)
         {
-            if (ts.ModuleNr == oldNr && (object)ts != owner)
+            if (ts.ModuleNr == oldNr && ts != owner)
                 ts.ModuleNr = newNr;
         }
         modules.Sort();

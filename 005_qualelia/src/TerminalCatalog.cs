@@ -143,7 +143,7 @@ public class TerminalCatalog
         }
         catch (Exception ex)
         {
-            qualeliaLogger.Log(Level.Exception, Localizer.GetString("ErrorLoadingWagoTerminals", (object) ex.Message));
+            qualeliaLogger.Log(Level.Exception, Localizer.GetString("ErrorLoadingWagoTerminals", ex.Message));
             analogTerminals = new TerminalDescriptor[0];
             digitalTerminals = new TerminalDescriptor[0];
             complexTerminals = new TerminalDescriptor[0];
