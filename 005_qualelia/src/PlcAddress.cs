@@ -166,7 +166,7 @@ public class PlcAddress
         int num;
         char[] array = null;
         string text;
-        string text2 = null;
+        string fileNrText = null;
         text = null;
         this.invalid = true;
         this.typeIndex = -1;
@@ -214,8 +214,8 @@ public class PlcAddress
             }
             else
             {
-                text2 = address.Substring(0, n);
-                if (!int.TryParse(text2, out this.fileNr))
+                fileNrText = address.Substring(0, n);
+                if (!int.TryParse(fileNrText, out this.fileNr))
                 {
                     result = false;
                     return result;
@@ -355,8 +355,7 @@ public class PlcAddress
             }
             else
             {
-                int num2 = this.element;
-                stringBuilder.Append(num2.ToString());
+                stringBuilder.Append(this.element.ToString());
             }
             if (addressType.members != null && this.memberIndex >= 0 && this.memberIndex < addressType.members.Length)
             {
@@ -370,8 +369,7 @@ public class PlcAddress
                 }
                 else
                 {
-                    int num3 = this.bitIndex;
-                    stringBuilder.Append("/" + num3.ToString());
+                    stringBuilder.Append("/" + this.bitIndex.ToString());
                 }
             }
             result = stringBuilder.ToString();
@@ -390,14 +388,14 @@ public class PlcAddress
         {
             if (this.typeIndex >= 0)
             {
-                Plc5Addressing.MemberInfo[] array = Plc5Addressing.AddressTypes[this.typeIndex].members;
-                if (array != null)
+                Plc5Addressing.MemberInfo[] members = Plc5Addressing.AddressTypes[this.typeIndex].members;
+                if (members != null)
                 {
-                    bool flag = array[this.memberIndex].dataType == IoDataType.Digital;
+                    bool startIsDigital = members[this.memberIndex].dataType == IoDataType.Digital;
                     for (; ; )
                     {
                         this.memberIndex++;
-                        if (this.memberIndex == array.Length)
+                        if (this.memberIndex == members.Length)
                         {
                             if (this.element < Plc5Addressing.AddressTypes[this.typeIndex].maxElement - 1)
                             {
@@ -410,8 +408,8 @@ public class PlcAddress
                                 break;
                             }
                         }
-                        bool flag2 = array[this.memberIndex].dataType == IoDataType.Digital;
-                        if (flag == flag2)
+                        bool memberIsDigital = members[this.memberIndex].dataType == IoDataType.Digital;
+                        if (startIsDigital == memberIsDigital)
                         {
                             break;
                         }
