@@ -19,14 +19,14 @@ public class Plc5Tag : ScaledSignal, IPlc5AddressSignal
         }
         set
         {
-            string text = null;
-            string text2 = null;
-            text2 = this.plc5Address.ToString();
+            string newAddress = null;
+            string oldAddress = null;
+            oldAddress = this.plc5Address.ToString();
             this.Active = this.plc5Address.Parse(value);
-            text = this.plc5Address.ToString();
-            if (string.Compare(text2, text) != 0 && (this.name.Length == 0 || string.Compare(text2, this.name) == 0))
+            newAddress = this.plc5Address.ToString();
+            if (string.Compare(oldAddress, newAddress) != 0 && (this.name.Length == 0 || string.Compare(oldAddress, this.name) == 0))
             {
-                this.name = text;
+                this.name = newAddress;
             }
         }
     }
@@ -50,15 +50,15 @@ public class Plc5Tag : ScaledSignal, IPlc5AddressSignal
     public override void LoadXml(XmlNode node, int version, bool all)
     {
         base.LoadXml(node, version, all);
-        bool flag = this.active;
+        bool wasActive = this.active;
         this.plc5Address.Parse(XmlHelper.LoadElementString(node, "Address", ""));
-        this.active = flag;
+        this.active = wasActive;
     }
 
     internal override void SerializeSettings(bool reading, SignalSerializer serializer)
     {
         string text = null;
-        string text2 = null;
+        string address = null;
         base.SerializeSettings(reading, serializer);
         if (reading)
         {
@@ -67,8 +67,8 @@ public class Plc5Tag : ScaledSignal, IPlc5AddressSignal
             this.plc5Address.Parse(text);
             return;
         }
-        text2 = this.Address;
-        serializer.Exchange(reading, 114, ref text2, "", 100);
+        address = this.Address;
+        serializer.Exchange(reading, 114, ref address, "", 100);
     }
 
     protected PlcAddress plc5Address;
