@@ -44,10 +44,10 @@ public class SerialPortHost : InterfaceNode
         {
             portName = allports[i];
             inUse = false;
-            int i2;
-            for (i2 = 0; i2 < this.links.Count; i2++)
+            int linkIdx;
+            for (linkIdx = 0; linkIdx < this.links.Count; linkIdx++)
             {
-                if ((this.links[i2] as SerialLink).Settings.ComSettings.port == portName)
+                if ((this.links[linkIdx] as SerialLink).Settings.ComSettings.port == portName)
                 {
                     inUse = true;
                     break;

@@ -19,15 +19,15 @@ public class SisteamIoModule : AnalogModule
 		case DeviceType.Sisteam_Int:
 		{
 			// Index 1 gives 82+18 = 100 and a second offset of 96.
-			int num2 = Math.Max(0, modIndex) * 82 + 0 + 18;
-			AssignOffsets(55, false, num2, num2 - 4);
+			int analogOffset = Math.Max(0, modIndex) * 82 + 0 + 18;
+			AssignOffsets(55, false, analogOffset, analogOffset - 4);
 			break;
 		}
 		case DeviceType.Sisteam_Real:
 		{
 			// Index 1 gives 146+5248+18 = 5412 and 5408.
-			int num2 = Math.Max(0, modIndex) * 146 + 5248 + 0 + 18;
-			AssignOffsets(55, false, num2, num2 - 4);
+			int analogOffset = Math.Max(0, modIndex) * 146 + 5248 + 0 + 18;
+			AssignOffsets(55, false, analogOffset, analogOffset - 4);
 			break;
 		}
 		}
