@@ -13,8 +13,8 @@ public class AnalogChannel : AnalogSignal3
 	/// <summary>
 	/// Built from a labeled source, this channel starts inactive.
 	/// </summary>
-	public AnalogChannel(SignalLink hal, int i, string _source, ILabeled sig_addr)
-		: base(hal, i)
+	public AnalogChannel(SignalLink link, int i, string _source, ILabeled sig_addr)
+		: base(link, i)
 	{
 		source = _source;
 		SignalId tmp = (sig_addr as SignalBase).signalId;
@@ -26,8 +26,8 @@ public class AnalogChannel : AnalogSignal3
 	/// <summary>
 	/// Built from a scaled source, this channel starts active.
 	/// </summary>
-	public AnalogChannel(SignalLink hal, int i, string _source, ScaledSignal sig_addr)
-		: base(hal, i)
+	public AnalogChannel(SignalLink link, int i, string _source, ScaledSignal sig_addr)
+		: base(link, i)
 	{
 		source = _source;
 		SignalId tmp = sig_addr.signalId;
@@ -39,8 +39,8 @@ public class AnalogChannel : AnalogSignal3
 	/// <summary>
 	/// With no source, dataId and timebase keep their default values.
 	/// </summary>
-	public AnalogChannel(SignalLink hal, int i)
-		: base(hal, i)
+	public AnalogChannel(SignalLink link, int i)
+		: base(link, i)
 	{
 		source = "";
 		Active = true;

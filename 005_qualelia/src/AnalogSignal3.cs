@@ -20,8 +20,8 @@ public class AnalogSignal3 : ScaledSignal
 	protected DpDirection dpDir;
 	protected int address;
 
-	public AnalogSignal3(SignalLink hal, int i)
-		:base(hal, i)
+	public AnalogSignal3(SignalLink link, int i)
+		:base(link, i)
 	{
 		busNr = 0;
 		int slaveIOSize = 61;

@@ -11,8 +11,8 @@ using qualelia.Utility;
 [Serializable]
 public class DigitalChannel : DigitalSignal7
 {
-	public DigitalChannel(SignalLink hal, int i, string _source, SignalBase sig_addr)
-		: base(hal, i)
+	public DigitalChannel(SignalLink link, int i, string _source, SignalBase sig_addr)
+		: base(link, i)
 	{
 		source = _source;
 		SignalId tmp = sig_addr.signalId;
@@ -26,8 +26,8 @@ public class DigitalChannel : DigitalSignal7
 		Active = true;
 	}
 
-	public DigitalChannel(SignalLink hal, int i)
-		: base(hal, i)
+	public DigitalChannel(SignalLink link, int i)
+		: base(link, i)
 	{
 		// Without a source, the 512 flag stays false and dataId keeps its default value.
 		source = "";

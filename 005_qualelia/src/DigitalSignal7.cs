@@ -16,8 +16,8 @@ public class DigitalSignal7 : SignalBase
 	protected int address;
 	protected int bitNr;
 
-	public DigitalSignal7(SignalLink hal, int i)
-		:base(hal, i)
+	public DigitalSignal7(SignalLink link, int i)
+		:base(link, i)
 	{
 		// Eight bits go in each byte, so i = 19 gives address 2, bit 3.
 		busNr = 0;

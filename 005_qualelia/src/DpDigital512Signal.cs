@@ -7,8 +7,8 @@ using System;
 [Serializable]
 public class DpDigital512Signal : DigitalSignal7, ILabeled
 {
-	public DpDigital512Signal(SignalLink hal, int i)
-		:base(hal, i)
+	public DpDigital512Signal(SignalLink link, int i)
+		:base(link, i)
 	{
 		signalId.SignalNr = (uint)(i / 16);
 		signalId.IsSubSignal = true;

@@ -7,8 +7,8 @@ using System;
 [Serializable]
 public class OpcServerModule : ModuleBase
 {
-	public OpcServerModule(IoConfig hal)
-		: base(hal, DeviceType.OPCServer)
+	public OpcServerModule(IoConfig config)
+		: base(config, DeviceType.OPCServer)
 	{
 	}
 

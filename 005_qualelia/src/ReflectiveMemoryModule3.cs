@@ -8,7 +8,7 @@ using System;
 [Serializable]
 public class ReflectiveMemoryModule3 : SignalModule, ISignalModule
 {
-    public ReflectiveMemoryModule3(IoConfig hal, DeviceType g) : base(hal, g)
+    public ReflectiveMemoryModule3(IoConfig config, DeviceType type) : base(config, type)
     {
         swapMode = ByteSwapMode.SwapOnDatatype;
     }

@@ -16,7 +16,7 @@ public partial class SignalModule : ModuleBase
 {
     protected LinkBase dataLink;
 
-    public SignalModule(IoConfig hal, DeviceType g) : base(hal, g)
+    public SignalModule(IoConfig config, DeviceType type) : base(config, type)
     {
         dataLink = null;
         showGainOffset = false;
