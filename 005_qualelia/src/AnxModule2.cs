@@ -218,11 +218,11 @@ using qualelia.Utility;
             return false;
         }
 
-        internal override void SerializeSettings(bool bLoad, SettingsSerializer brw)
+        internal override void SerializeSettings(bool bLoad, SettingsSerializer serializer)
         {
-            base.SerializeSettings(bLoad, brw);
+            base.SerializeSettings(bLoad, serializer);
 
-            brw.Exchange(bLoad, 56, ref this.ipAddress, this.ipAddress, 100);
-            brw.Exchange(bLoad, 33, ref this.adbName, this.adbName, 100);
+            serializer.Exchange(bLoad, 56, ref this.ipAddress, this.ipAddress, 100);
+            serializer.Exchange(bLoad, 33, ref this.adbName, this.adbName, 100);
         }
     }

@@ -49,9 +49,9 @@ using qualelia.Utility;
             this.symbol = XmlHelper.LoadElementString(el_Link, "Symbol", String.Empty);
         }
 
-        internal override void SerializeSettings(bool bLoad, SignalSerializer brw)
+        internal override void SerializeSettings(bool bLoad, SignalSerializer serializer)
         {
-            brw.Exchange(bLoad, 111, ref this.symbol, this.symbol, 1000);
-            base.SerializeSettings(bLoad, brw);
+            serializer.Exchange(bLoad, 111, ref this.symbol, this.symbol, 1000);
+            base.SerializeSettings(bLoad, serializer);
         }
     }

@@ -115,18 +115,18 @@ using qualelia.Utility;
 
         #endregion
 
-        internal override void SerializeSettings(bool bLoad, SignalSerializer brw)
+        internal override void SerializeSettings(bool bLoad, SignalSerializer serializer)
         {
             string dataType = null;
 
-            base.SerializeSettings(bLoad, brw);
-            brw.Exchange(bLoad, 17, ref this.dropNr, this.dropNr, 0, 55);
-            brw.Exchange(bLoad, 18, ref this.regNr, this.regNr, 0, 63);
+            base.SerializeSettings(bLoad, serializer);
+            serializer.Exchange(bLoad, 17, ref this.dropNr, this.dropNr, 0, 55);
+            serializer.Exchange(bLoad, 18, ref this.regNr, this.regNr, 0, 63);
             dataType = RawDataTypeString;
-            brw.Exchange(bLoad, 102, ref dataType, dataType, 100);
+            serializer.Exchange(bLoad, 102, ref dataType, dataType, 100);
             if (bLoad)
                 RawDataTypeString = dataType;
             int bitNr = 0;
-            brw.Exchange(bLoad, 19, ref bitNr, bitNr, 0, 15);
+            serializer.Exchange(bLoad, 19, ref bitNr, bitNr, 0, 15);
         }
     }

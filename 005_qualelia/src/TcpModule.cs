@@ -337,18 +337,18 @@ public class TcpModule : ModuleBase , IConfigurable, ISignalModule
 		
 	}
 
-	internal override void SerializeSettings(bool bstoring,SettingsSerializer ebw)
+	internal override void SerializeSettings(bool bstoring,SettingsSerializer serializer)
 	{
-		base.SerializeSettings(bstoring, ebw);
+		base.SerializeSettings(bstoring, serializer);
 
-		ebw.Exchange(bstoring, 61, ref bSwapDigitals, bSwapDigitals);
+		serializer.Exchange(bstoring, 61, ref bSwapDigitals, bSwapDigitals);
 
 
 		string tmpString = this.SourceAddressAsString;
-		ebw.Exchange(bstoring, 74, ref  tmpString, tmpString, 100);
+		serializer.Exchange(bstoring, 74, ref  tmpString, tmpString, 100);
 
 		uint tmpUint = this.portNr;
-		ebw.Exchange(bstoring, 73, ref tmpUint, tmpUint, 0u, uint.MaxValue);
+		serializer.Exchange(bstoring, 73, ref tmpUint, tmpUint, 0u, uint.MaxValue);
 
 		if (bstoring == false)
 		{

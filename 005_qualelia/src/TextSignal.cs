@@ -8,12 +8,12 @@ using System;
         {
         }
 
-        internal override void SerializeSettings(bool bLoad, SignalSerializer brw)
+        internal override void SerializeSettings(bool bLoad, SignalSerializer serializer)
         {
             string dataType = null;
 
-            base.SerializeSettings(bLoad, brw);
+            base.SerializeSettings(bLoad, serializer);
             dataType = String.Empty;
-            brw.Exchange(bLoad, 102, ref dataType, dataType, 100);
+            serializer.Exchange(bLoad, 102, ref dataType, dataType, 100);
         }
     }
