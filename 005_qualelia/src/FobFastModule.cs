@@ -636,15 +636,15 @@ public class AnalogSignal6 : ScaledSignal
         XmlElement node = null;
         node = base.CreateXmlElement( doc, extended );
 
-        int xx;
-        xx = busNr;
-        XmlHelper.AddElement(node, "BusNr", xx);
-        xx = cobNr;
-        XmlHelper.AddElement(node, "CobNr", xx);
+        int fieldValue;
+        fieldValue = busNr;
+        XmlHelper.AddElement(node, "BusNr", fieldValue);
+        fieldValue = cobNr;
+        XmlHelper.AddElement(node, "CobNr", fieldValue);
         SignalAccess enumt = access;
         XmlHelper.AddElement(node, "Access", (int)enumt);
-        xx = address;
-        XmlHelper.AddElement(node, "Address", xx);
+        fieldValue = address;
+        XmlHelper.AddElement(node, "Address", fieldValue);
         XmlHelper.AddElement(node, "DefaultValue", defaultVal);
 
 
@@ -654,15 +654,15 @@ public class AnalogSignal6 : ScaledSignal
     public override void LoadXml( XmlNode node, int version, bool overwriteIONr)
     {
         base.LoadXml(node, version, overwriteIONr);
-        int xx;
-        xx = busNr;
-        this.BusNr = XmlHelper.LoadElementInt(node, "BusNr", xx);
-        xx = cobNr;
-        this.cobNr = XmlHelper.LoadElementInt(node, "CobNr", xx);
+        int fieldValue;
+        fieldValue = busNr;
+        this.BusNr = XmlHelper.LoadElementInt(node, "BusNr", fieldValue);
+        fieldValue = cobNr;
+        this.cobNr = XmlHelper.LoadElementInt(node, "CobNr", fieldValue);
         SignalAccess enumt = access;
         this.Access = (SignalAccess)XmlHelper.LoadElementInt(node, "Access", (int)(enumt));
-        xx = address;
-        this.Address = XmlHelper.LoadElementInt(node, "Address", xx);
+        fieldValue = address;
+        this.Address = XmlHelper.LoadElementInt(node, "Address", fieldValue);
 
         defaultVal = XmlHelper.LoadElementDouble(node, "DefaultValue", this.defaultVal);
 
