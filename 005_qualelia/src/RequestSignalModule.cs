@@ -35,60 +35,60 @@ public partial class RequestSignalModule : ModuleBase
     #region GridViewMembers
     public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
-        ColumnDescriptor[] dd = null;
-        ColumnDescriptor[] dd2 = null;
+        ColumnDescriptor[] columns = null;
+        ColumnDescriptor[] channelColumns = null;
         // A Channel column is added only when there are two or more channels, so with zero or one
         // channel the grid shows four columns whose widths sum to 1.00.
         if (links.Length > 1)
         {
-            dd2 = new ColumnDescriptor[5];
-            dd2[0] = new ColumnDescriptor("RequestSignalId", "ID", EditorKind.ReadOnlyTextEdit, 0.10f);
-            dd2[1] = new ColumnDescriptor("RequestSignalName", "Name", EditorKind.ReadOnlyTextEdit, 0.35f);
-            dd2[2] = new ColumnDescriptor("Symbol", "Symbol", EditorKind.ReadOnlyTextEdit, 0.40f);
-            dd2[3] = new ColumnDescriptor("CurrentValue", "CurrentValue", EditorKind.ReadOnlyTextEdit, 0.15f);
+            channelColumns = new ColumnDescriptor[5];
+            channelColumns[0] = new ColumnDescriptor("RequestSignalId", "ID", EditorKind.ReadOnlyTextEdit, 0.10f);
+            channelColumns[1] = new ColumnDescriptor("RequestSignalName", "Name", EditorKind.ReadOnlyTextEdit, 0.35f);
+            channelColumns[2] = new ColumnDescriptor("Symbol", "Symbol", EditorKind.ReadOnlyTextEdit, 0.40f);
+            channelColumns[3] = new ColumnDescriptor("CurrentValue", "CurrentValue", EditorKind.ReadOnlyTextEdit, 0.15f);
             // The Channel column is given a width of 0f, unlike the other columns, and passes two
             // extra arguments.
-            dd2[4] = new ColumnDescriptor("ChannelName", "Channel", EditorKind.ReadOnlyTextEdit, 0f, 0, true);
-            dd = dd2;
+            channelColumns[4] = new ColumnDescriptor("ChannelName", "Channel", EditorKind.ReadOnlyTextEdit, 0f, 0, true);
+            columns = channelColumns;
         }
         else
         {
-            dd = new ColumnDescriptor[4];
-            dd[0] = new ColumnDescriptor("RequestSignalId", "ID", EditorKind.ReadOnlyTextEdit, 0.10f);
-            dd[1] = new ColumnDescriptor("RequestSignalName", "Name", EditorKind.ReadOnlyTextEdit, 0.35f);
-            dd[2] = new ColumnDescriptor("Symbol", "Symbol", EditorKind.ReadOnlyTextEdit, 0.40f);
-            dd[3] = new ColumnDescriptor("CurrentValue", "CurrentValue", EditorKind.ReadOnlyTextEdit, 0.15f);
+            columns = new ColumnDescriptor[4];
+            columns[0] = new ColumnDescriptor("RequestSignalId", "ID", EditorKind.ReadOnlyTextEdit, 0.10f);
+            columns[1] = new ColumnDescriptor("RequestSignalName", "Name", EditorKind.ReadOnlyTextEdit, 0.35f);
+            columns[2] = new ColumnDescriptor("Symbol", "Symbol", EditorKind.ReadOnlyTextEdit, 0.40f);
+            columns[3] = new ColumnDescriptor("CurrentValue", "CurrentValue", EditorKind.ReadOnlyTextEdit, 0.15f);
         }
 
-        return dd;
+        return columns;
     }
 
     public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
     {
-        ColumnDescriptor[] dd = null;
-        ColumnDescriptor[] dd2 = null;
+        ColumnDescriptor[] columns = null;
+        ColumnDescriptor[] channelColumns = null;
         // The test here is the reverse of the one in GetDisplayColumns, so exactly one channel
         // gives four columns, while zero channels gives five, including Channel.
         if (links.Length == 1)
         {
-            dd = new ColumnDescriptor[4];
-            dd[0] = new ColumnDescriptor("RequestSignalId", "ID", EditorKind.ReadOnlyTextEdit, 0.10f);
-            dd[1] = new ColumnDescriptor("RequestSignalName", "Name", EditorKind.ReadOnlyTextEdit, 0.35f);
-            dd[2] = new ColumnDescriptor("Symbol", "Symbol", EditorKind.ReadOnlyTextEdit, 0.40f);
-            dd[3] = new ColumnDescriptor("CurrentValue", "CurrentValue", EditorKind.ReadOnlyTextEdit, 0.15f);
+            columns = new ColumnDescriptor[4];
+            columns[0] = new ColumnDescriptor("RequestSignalId", "ID", EditorKind.ReadOnlyTextEdit, 0.10f);
+            columns[1] = new ColumnDescriptor("RequestSignalName", "Name", EditorKind.ReadOnlyTextEdit, 0.35f);
+            columns[2] = new ColumnDescriptor("Symbol", "Symbol", EditorKind.ReadOnlyTextEdit, 0.40f);
+            columns[3] = new ColumnDescriptor("CurrentValue", "CurrentValue", EditorKind.ReadOnlyTextEdit, 0.15f);
         }
         else
         {
-            dd2 = new ColumnDescriptor[5];
-            dd2[0] = new ColumnDescriptor("RequestSignalId", "ID", EditorKind.ReadOnlyTextEdit, 0.10f);
-            dd2[1] = new ColumnDescriptor("RequestSignalName", "Name", EditorKind.ReadOnlyTextEdit, 0.35f);
-            dd2[2] = new ColumnDescriptor("Symbol", "Symbol", EditorKind.ReadOnlyTextEdit, 0.40f);
-            dd2[3] = new ColumnDescriptor("CurrentValue", "CurrentValue", EditorKind.ReadOnlyTextEdit, 0.15f);
-            dd2[4] = new ColumnDescriptor("ChannelName", "Channel", EditorKind.ReadOnlyTextEdit, 0f, 0, true);
-            dd = dd2;
+            channelColumns = new ColumnDescriptor[5];
+            channelColumns[0] = new ColumnDescriptor("RequestSignalId", "ID", EditorKind.ReadOnlyTextEdit, 0.10f);
+            channelColumns[1] = new ColumnDescriptor("RequestSignalName", "Name", EditorKind.ReadOnlyTextEdit, 0.35f);
+            channelColumns[2] = new ColumnDescriptor("Symbol", "Symbol", EditorKind.ReadOnlyTextEdit, 0.40f);
+            channelColumns[3] = new ColumnDescriptor("CurrentValue", "CurrentValue", EditorKind.ReadOnlyTextEdit, 0.15f);
+            channelColumns[4] = new ColumnDescriptor("ChannelName", "Channel", EditorKind.ReadOnlyTextEdit, 0f, 0, true);
+            columns = channelColumns;
         }
 
-        return dd;
+        return columns;
     }
 
     /// <summary>
