@@ -22,9 +22,9 @@ using qualelia.Utility;
             : base(_parent, DeviceType.AnxDevice)
         {
             Random r = adbNameRandom;
-            int r2;
-            lock (r) r2 = r.Next(1000000);
-            string number = r2.ToString();
+            int randomValue;
+            lock (r) randomValue = r.Next(1000000);
+            string number = randomValue.ToString();
 
             adbName = "anx" + number;
             ipAddress = "192.168.1.1";

@@ -145,12 +145,12 @@ public partial class IoConfig : ICloneable, IAcqIoConfig, IChannelDataStore
                 FobMModuleBase m = modules[i] as FobMModuleBase;
                 if (m != null)
                 {
-                    int dtb = modules[i].Timebase;
-                    if (dtb == old)
+                    int moduleTimebase = modules[i].Timebase;
+                    if (moduleTimebase == old)
                         modules[i].Timebase = ( defaultTimebase );
                     else
                     {
-                        modules[i].Timebase = dtb;
+                        modules[i].Timebase = moduleTimebase;
                     }
                 }
             }
@@ -596,9 +596,9 @@ public partial class IoConfig : ICloneable, IAcqIoConfig, IChannelDataStore
         IDictionaryEnumerator de = keysB.GetEnumerator();
         while (de.MoveNext())
         {
-            SettingEntry key2 = (SettingEntry)de.Value;
-            SettingEntry key1 = (SettingEntry)keysA[key2.name];
-            if (key2 != key1)
+            SettingEntry keyB = (SettingEntry)de.Value;
+            SettingEntry keyA = (SettingEntry)keysA[keyB.name];
+            if (keyB != keyA)
                 return false;
         }
         return true;

@@ -145,12 +145,12 @@ public class PaduInputModule : ModuleBase, IRangeModule
 				return;
         }
 
-        RangedSignal[] wfs = new RangedSignal[sigs];
-        SignalBase[] wfd = new SignalBase[sigs];
+        RangedSignal[] analogs = new RangedSignal[sigs];
+        SignalBase[] digitals = new SignalBase[sigs];
         for (int i = 0; i < sigs; i++)
         {
-            wfs[i] = new RangedSignal(link, i, rangeMin, rangeMax);
-            wfd[i] = new SignalBase(link, i);
+            analogs[i] = new RangedSignal(link, i, rangeMin, rangeMax);
+            digitals[i] = new SignalBase(link, i);
         }
 		link.linkMode = FobLinkModeEnum.Integer;
 
@@ -161,8 +161,8 @@ public class PaduInputModule : ModuleBase, IRangeModule
 			link.LinkProtocol = FobLinkProtocolEnum.Mb3;
 		// Set to 32 for every type, even when only 8 or 16 signals are built.
 		link.modSignals = 32;
-		link.Analog = wfs;
-        link.Digital = wfd;
+		link.Analog = analogs;
+        link.Digital = digitals;
         
         links = new FobLinkModule[1];
 		links[0] = link;

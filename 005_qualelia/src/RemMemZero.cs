@@ -46,12 +46,12 @@ public abstract class FobMModuleBase : ModuleBase
                 return;
             }
             
-            int new1 = Math.Max(resolution, value / resolution * resolution);
-            int new2 = (value / resolution + 1) * resolution;
-            if (value - new1 <= new2 - value)
-                timebase = new1;
+            int lowerTimebase = Math.Max(resolution, value / resolution * resolution);
+            int upperTimebase = (value / resolution + 1) * resolution;
+            if (value - lowerTimebase <= upperTimebase - value)
+                timebase = lowerTimebase;
             else
-                timebase = new2;
+                timebase = upperTimebase;
             useGlobalTimebase = false;
         }
     }

@@ -336,26 +336,26 @@ public class SymbolNormalizer
     /// </summary>
     protected void ResetSymbolDirectory()
     {
-        Exception ex1 = null;
-        Exception ex2 = null;
+        Exception deleteError = null;
+        Exception createError = null;
         try
         {
             if (Directory.Exists(symbolPath))
                 Directory.Delete(symbolPath, true);
         }
-        catch (Exception ex3)
+        catch (Exception ex)
         {
-            ex1 = ex3;
-            this.LogError(String.Format("Error deleting addressbooks in {0} : {1}", symbolPath, ex1.Message));
+            deleteError = ex;
+            this.LogError(String.Format("Error deleting addressbooks in {0} : {1}", symbolPath, deleteError.Message));
         }
         try
         {
             Directory.CreateDirectory(symbolPath);
         }
-        catch (Exception ex4)
+        catch (Exception ex)
         {
-            ex2 = ex4;
-            this.LogError(String.Format("Error creating addressbookpath at {0} : {1}", symbolPath, ex2.Message));
+            createError = ex;
+            this.LogError(String.Format("Error creating addressbookpath at {0} : {1}", symbolPath, createError.Message));
         }
     }
 
