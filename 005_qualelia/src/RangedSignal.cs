@@ -131,8 +131,8 @@ public class RangedSignal : ScaledSignal, IChannel
 	{
 		XmlElement e = null;
 		e = base.CreateXmlElement(doc, isForTemplate);
-		XmlHelper.AddElement(e, "Min", (double)min);
-		XmlHelper.AddElement(e, "Max", (double)max);
+		XmlHelper.AddElement(e, "Min", min);
+		XmlHelper.AddElement(e, "Max", max);
 		return e;
 	}
 
