@@ -33,8 +33,7 @@ public class PlcAddress
         }
         else
         {
-            int num = this.fileNr;
-            result = Plc5Addressing.AddressTypes[this.typeIndex].fileType + num.ToString();
+            result = Plc5Addressing.AddressTypes[this.typeIndex].fileType + this.fileNr.ToString();
         }
         return result;
     }
@@ -98,14 +97,14 @@ public class PlcAddress
 
     public string GetMemberName()
     {
-        Plc5Addressing.MemberInfo[] array = null;
+        Plc5Addressing.MemberInfo[] members = null;
         string result;
         if (this.typeIndex >= 0 && this.memberIndex >= 0)
         {
-            array = Plc5Addressing.AddressTypes[this.typeIndex].members;
-            if (array != null && this.memberIndex < array.Length)
+            members = Plc5Addressing.AddressTypes[this.typeIndex].members;
+            if (members != null && this.memberIndex < members.Length)
             {
-                result = array[this.memberIndex].name;
+                result = members[this.memberIndex].name;
             }
             else
             {
@@ -126,7 +125,7 @@ public class PlcAddress
 
     public IoDataType GetDataType()
     {
-        Plc5Addressing.MemberInfo[] array = null;
+        Plc5Addressing.MemberInfo[] members = null;
         IoDataType result;
         if (this.typeIndex < 0)
         {
@@ -138,10 +137,10 @@ public class PlcAddress
         }
         else
         {
-            array = Plc5Addressing.AddressTypes[this.typeIndex].members;
-            if (array != null && this.memberIndex < array.Length && this.memberIndex >= 0)
+            members = Plc5Addressing.AddressTypes[this.typeIndex].members;
+            if (members != null && this.memberIndex < members.Length && this.memberIndex >= 0)
             {
-                result = array[this.memberIndex].dataType;
+                result = members[this.memberIndex].dataType;
             }
             else
             {
@@ -163,11 +162,11 @@ public class PlcAddress
         int i;
         int j;
         int n;
-        int num;
-        char[] array = null;
-        string text;
+        int elementLength;
+        char[] separators = null;
+        string elementText;
         string fileNrText = null;
-        text = null;
+        elementText = null;
         this.invalid = true;
         this.typeIndex = -1;
         this.fileNr = 0;
@@ -193,12 +192,12 @@ public class PlcAddress
         else
         {
             address = address.Substring(addressType.fileType.Length);
-            array = new char[]
+            separators = new char[]
             {
                 ':',
                 '/'
             };
-            n = address.IndexOfAny(array);
+            n = address.IndexOfAny(separators);
             if (n < 0)
             {
                 if (address.Length == 0)
@@ -228,7 +227,7 @@ public class PlcAddress
             else
             {
                 address = address.Substring(n + 1);
-                num = 0;
+                elementLength = 0;
                 j = 0;
                 while (j < address.Length)
                 {
@@ -236,17 +235,17 @@ public class PlcAddress
                     {
                         break;
                     }
-                    num++;
+                    elementLength++;
                     j++;
                 }
-                if (num == 0)
+                if (elementLength == 0)
                 {
                     result = false;
                 }
                 else
                 {
-                    text = address.Substring(0, num);
-                    if (!int.TryParse(text, out this.element))
+                    elementText = address.Substring(0, elementLength);
+                    if (!int.TryParse(elementText, out this.element))
                     {
                         result = false;
                     }
@@ -256,7 +255,7 @@ public class PlcAddress
                         {
                             try
                             {
-                                this.element = Convert.ToInt32(text, 8);
+                                this.element = Convert.ToInt32(elementText, 8);
                             }
                             catch (Exception)
                             {
@@ -264,7 +263,7 @@ public class PlcAddress
                                 return result;
                             }
                         }
-                        address = address.Substring(num);
+                        address = address.Substring(elementLength);
                         if (address.Length == 0 && addressType.fileType == "B")
                         {
                             this.bitIndex = this.element % 16;
@@ -345,8 +344,7 @@ public class PlcAddress
             stringBuilder.Append(addressType.fileType);
             if (addressType.index > 2 && this.fileNr >= 0)
             {
-                int num = this.fileNr;
-                stringBuilder.Append(num.ToString());
+                stringBuilder.Append(this.fileNr.ToString());
             }
             stringBuilder.Append(":");
             if (addressType.octal)
