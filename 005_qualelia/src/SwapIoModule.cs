@@ -69,40 +69,40 @@ public class SwapIoModule : AnalogModule
 		case DeviceType.Vip_Int:
 		{
 			// Negative indexes clamp to zero; index 2 gives 2*74+6 = 154 and 154+64 = 218.
-			int num = Math.Max(0, modIndex) * 74 + 0 + 6;
-			AssignOffsets(9, false, num, num + 64);
+			int analogOffset = Math.Max(0, modIndex) * 74 + 0 + 6;
+			AssignOffsets(9, false, analogOffset, analogOffset + 64);
 			return;
 		}
 		case DeviceType.Vip_Real:
 		{
 			// Real blocks start after 4736 with a stride of 138: index 2 gives 5022, and the
 			// second offset is 5018.
-			int num = Math.Max(0, modIndex) * 138 + 4736 + 0 + 10;
-			AssignOffsets(9, false, num, num - 4);
+			int analogOffset = Math.Max(0, modIndex) * 138 + 4736 + 0 + 10;
+			AssignOffsets(9, false, analogOffset, analogOffset - 4);
 			return;
 		}
 		case DeviceType.S7TcpInt:
 		{
-			int num = Math.Max(0, modIndex) * 74 + 0 + 6;
-			AssignOffsets(117, false, num, num + 64);
+			int analogOffset = Math.Max(0, modIndex) * 74 + 0 + 6;
+			AssignOffsets(117, false, analogOffset, analogOffset + 64);
 			return;
 		}
 		case DeviceType.S7TcpReal:
 		{
-			int num = Math.Max(0, modIndex) * 138 + 4736 + 0 + 10;
-			AssignOffsets(117, false, num, num - 4);
+			int analogOffset = Math.Max(0, modIndex) * 138 + 4736 + 0 + 10;
+			AssignOffsets(117, false, analogOffset, analogOffset - 4);
 			return;
 		}
 		case DeviceType.TDCTcpInt:
 		{
-			int num = Math.Max(0, modIndex) * 74 + 0 + 6;
-			AssignOffsets(129, false, num, num + 64);
+			int analogOffset = Math.Max(0, modIndex) * 74 + 0 + 6;
+			AssignOffsets(129, false, analogOffset, analogOffset + 64);
 			return;
 		}
 		case DeviceType.TDCTcpReal:
 		{
-			int num = Math.Max(0, modIndex) * 138 + 4736 + 0 + 10;
-			AssignOffsets(129, false, num, num - 4);
+			int analogOffset = Math.Max(0, modIndex) * 138 + 4736 + 0 + 10;
+			AssignOffsets(129, false, analogOffset, analogOffset - 4);
 			return;
 		}
 		default:
