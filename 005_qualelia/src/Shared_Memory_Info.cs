@@ -270,15 +270,15 @@ public class AsyncTaskReport
     public unsafe AsyncTaskReport(void* memory, int tickerTime)
     {
         byte* ptr = (byte*)memory;
-        double num = 1000000.0 / (double)(*(long*)(ptr + 4));
-        MinCopyTime = (uint)(int)(*(int*)(ptr + 12) * num);
-        MaxCopyTime = (uint)(int)(*(int*)(ptr + 16) * num);
-        AverageCopyTime = (uint)(int)(*(int*)(ptr + 20) * num);
+        double microsecondsPerTick = 1000000.0 / (double)(*(long*)(ptr + 4));
+        MinCopyTime = (uint)(int)(*(int*)(ptr + 12) * microsecondsPerTick);
+        MaxCopyTime = (uint)(int)(*(int*)(ptr + 16) * microsecondsPerTick);
+        AverageCopyTime = (uint)(int)(*(int*)(ptr + 20) * microsecondsPerTick);
         TaskCount = (uint)(*(int*)ptr);
         Tasks = new CAsyncTaskDiag[*(int*)(ptr + 24)];
         for (int i = 0; i < Tasks.Length; i++)
         {
-            Tasks[i] = new CAsyncTaskDiag(ptr + 28 + i * 32, num, tickerTime);
+            Tasks[i] = new CAsyncTaskDiag(ptr + 28 + i * 32, microsecondsPerTick, tickerTime);
         }
     }
 }
@@ -337,14 +337,14 @@ public class DmaReport
     public unsafe DmaReport(void* memory, int tickerTime)
     {
         byte* ptr = (byte*)memory;
-        double num = 1000000.0 / (double)(*(long*)(ptr + 4));
-        MinCopyTime = (uint)(int)(*(int*)(ptr + 12) * num);
-        MaxCopyTime = (uint)(int)(*(int*)(ptr + 16) * num);
-        AverageCopyTime = (uint)(int)(*(int*)(ptr + 20) * num);
+        double microsecondsPerTick = 1000000.0 / (double)(*(long*)(ptr + 4));
+        MinCopyTime = (uint)(int)(*(int*)(ptr + 12) * microsecondsPerTick);
+        MaxCopyTime = (uint)(int)(*(int*)(ptr + 16) * microsecondsPerTick);
+        AverageCopyTime = (uint)(int)(*(int*)(ptr + 20) * microsecondsPerTick);
         Entries = new CDmaTaskDiag[*(int*)(ptr + 24)];
         for (int i = 0; i < Entries.Length; i++)
         {
-            Entries[i] = new CDmaTaskDiag(ptr + 32 + i * 32, num, tickerTime);
+            Entries[i] = new CDmaTaskDiag(ptr + 32 + i * 32, microsecondsPerTick, tickerTime);
         }
     }
 }
@@ -379,26 +379,26 @@ public class FlagsRecord
     public unsafe FlagsRecord(void* memory)
     {
         byte* ptr = (byte*)memory;
-        int num;
+        int enabled;
         if (*(ptr + 17) != 0)
         {
-            num = 1;
+            enabled = 1;
         }
         else
         {
-            num = 0;
+            enabled = 0;
         }
-        IsEnabled = num != 0;
-        int num2;
+        IsEnabled = enabled != 0;
+        int visible;
         if (*(ptr + 14) != 0)
         {
-            num2 = 1;
+            visible = 1;
         }
         else
         {
-            num2 = 0;
+            visible = 0;
         }
-        IsVisible = num2 != 0;
+        IsVisible = visible != 0;
         Interval = (uint)(*(int*)(ptr + 10));
         Delay = (uint)(*(int*)(ptr + 6));
     }
@@ -458,36 +458,36 @@ public class ExtendedStatus
     public unsafe ExtendedStatus(void* memory, void* extended)
     {
         byte* ptr = (byte*)memory;
-        int num;
+        int locked;
         if (*(ptr + 37) != 0)
         {
-            num = 1;
+            locked = 1;
         }
         else
         {
-            num = 0;
+            locked = 0;
         }
-        IsLocked = num != 0;
-        int num2;
+        IsLocked = locked != 0;
+        int hidden;
         if (*(ptr + 34) != 0)
         {
-            num2 = 1;
+            hidden = 1;
         }
         else
         {
-            num2 = 0;
+            hidden = 0;
         }
-        IsHidden = num2 != 0;
-        int num3;
+        IsHidden = hidden != 0;
+        int enabled;
         if (*(ptr + 4) != 0)
         {
-            num3 = 1;
+            enabled = 1;
         }
         else
         {
-            num3 = 0;
+            enabled = 0;
         }
-        IsEnabled = num3 != 0;
+        IsEnabled = enabled != 0;
         Speed = (uint)(*(int*)(ptr + 6));
         Torque = (uint)(*(int*)(ptr + 10));
         Voltage = (uint)(*(int*)(ptr + 14));
@@ -881,10 +881,10 @@ public class TrackTable
     public unsafe TrackTable(void* memory)
     {
         byte* ptr = (byte*)memory;
-        int num = ((*ptr != 0) ? 1 : 0);
-        IsAvailable = num != 0;
-        int num2 = ((*(ptr + 1) != 0) ? 1 : 0);
-        IsActive = num2 != 0;
+        int available = ((*ptr != 0) ? 1 : 0);
+        IsAvailable = available != 0;
+        int active = ((*(ptr + 1) != 0) ? 1 : 0);
+        IsActive = active != 0;
         Size = (uint)(*(int*)(ptr + 2));
         Offset = (uint)(*(int*)(ptr + 6));
         Entries = new TrackEntry[64];
