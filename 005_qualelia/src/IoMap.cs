@@ -343,11 +343,11 @@ public unsafe partial class IoMap : System.IDisposable
 
     public unsafe string DescribeMap()
     {
-        object[] vobjectArrayValue = null;
+        object[] formatArgs = null;
         int i;
         StringBuilder text = null;
 
-        vobjectArrayValue = new object[10];
+        formatArgs = new object[10];
         text = new StringBuilder();
 
         string dmaText;
@@ -363,34 +363,34 @@ public unsafe partial class IoMap : System.IDisposable
         double tickerTime;
         double measuringTime;
         uint recordSize;
-        vobjectArrayValue[0] = (*((short*) ((void*) (this.MapPointer)))).ToString();
+        formatArgs[0] = (*((short*) ((void*) (this.MapPointer)))).ToString();
         recordSize = *((uint*) ((byte*) MapPointer + 10));
-        vobjectArrayValue[1] = recordSize.ToString();
+        formatArgs[1] = recordSize.ToString();
         measuringTime = *((uint*) ((byte*) MapPointer + 14))/1000d;
-        vobjectArrayValue[2] = measuringTime.ToString("g");
+        formatArgs[2] = measuringTime.ToString("g");
         tickerTime = (*((uint*) ((byte*) MapPointer + 18)))/1000d;
-        vobjectArrayValue[3] = tickerTime.ToString("g");
+        formatArgs[3] = tickerTime.ToString("g");
         text.Append("IOMap printout\r\n********************************************\r\n");
-        text.AppendFormat("entries = {0}\trecordSize = {1}\tmeasuring time = {2}ms\ttickertime = {3}ms\r\n", vobjectArrayValue);
+        text.AppendFormat("entries = {0}\trecordSize = {1}\tmeasuring time = {2}ms\ttickertime = {3}ms\r\n", formatArgs);
         text.Append("Entry  Region  Offset      CopyLength  Bit  SkipFactorInterrupt  SkipFactorSample  EntriesInMeasuringTime  Async  DMA\r\n");
         for (i = 0; i < *((short*) ((void*) (this.MapPointer))); i++)
         {
             entry = i;
-            vobjectArrayValue[0] = entry.ToString();
+            formatArgs[0] = entry.ToString();
             region = *((ushort*) ((byte*) MapPointer + 48 + entry*30));
-            vobjectArrayValue[1] = region.ToString();
+            formatArgs[1] = region.ToString();
             offset = (*((uint*) ((byte*) MapPointer + 48 + entry*30 + 2)));
-            vobjectArrayValue[2] = offset.ToString("X8");
+            formatArgs[2] = offset.ToString("X8");
             copyLength = *((ushort*) ((byte*) MapPointer + 48 + entry*30 + 6));
-            vobjectArrayValue[3] = copyLength.ToString();
+            formatArgs[3] = copyLength.ToString();
             bit = *((byte*) MapPointer + 48 + entry*30 + 8);
-            vobjectArrayValue[4] = bit.ToString();
+            formatArgs[4] = bit.ToString();
             skipFactorInterrupt = (*((uint*) ((byte*) MapPointer + 48 + entry*30 + 10)));
-            vobjectArrayValue[5] = skipFactorInterrupt.ToString();
+            formatArgs[5] = skipFactorInterrupt.ToString();
             skipFactorSample = (*((uint*) ((byte*) MapPointer + 48 + entry*30 + 14)));
-            vobjectArrayValue[6] = skipFactorSample.ToString();
+            formatArgs[6] = skipFactorSample.ToString();
             entriesInMeasuringTime = (*((uint*) ((byte*) MapPointer + 48 + entry*30 + 18)));
-            vobjectArrayValue[7] = entriesInMeasuringTime.ToString();
+            formatArgs[7] = entriesInMeasuringTime.ToString();
             if (*((int*) ((byte*) MapPointer + 48 + entry*30 + 22)) != 0)
             {
                 asyncText = "1";
@@ -399,7 +399,7 @@ public unsafe partial class IoMap : System.IDisposable
             {
                 asyncText = "0";
             }
-            vobjectArrayValue[8] = asyncText;
+            formatArgs[8] = asyncText;
             if (*((int*) ((byte*) MapPointer + 48 + entry*30 + 26)) != 0)
             {
                 dmaText = "1";
@@ -408,8 +408,8 @@ public unsafe partial class IoMap : System.IDisposable
             {
                 dmaText = "0";
             }
-            vobjectArrayValue[9] = dmaText;
-            text.AppendFormat("{0,-5}  {1,-6}  0x{2}  {3, -10}  {4,-3}  {5,-19}  {6, -16}  {7, -22}  {8, -5}  {9}\r\n", vobjectArrayValue);
+            formatArgs[9] = dmaText;
+            text.AppendFormat("{0,-5}  {1,-6}  0x{2}  {3, -10}  {4,-3}  {5,-19}  {6, -16}  {7, -22}  {8, -5}  {9}\r\n", formatArgs);
         }
         text.Append("********************************************\r\n");
         return text.ToString();
