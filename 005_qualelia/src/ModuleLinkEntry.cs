@@ -4,10 +4,10 @@ using System;
 public class ModuleLinkEntry : LinkBase
 {
   /// <summary>Create a link to a generic PC interface</summary>
-  /// <param name="ld">Index in the links arraylist</param>
-  /// <param name="bl">Whether the link is inputlink or outputlink</param>
-  public ModuleLinkEntry(int ld, InterfaceNode parent, LinkDirection bl)
-    : base(ld, parent, bl)
+  /// <param name="index">Index in the links arraylist</param>
+  /// <param name="direction">Whether the link is inputlink or outputlink</param>
+  public ModuleLinkEntry(int index, InterfaceNode parent, LinkDirection direction)
+    : base(index, parent, direction)
   {
     this.moduleLinks = new System.Collections.Generic.List<SignalLink>(4);
   }
