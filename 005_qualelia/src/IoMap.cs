@@ -50,18 +50,18 @@ public unsafe partial class IoMap : System.IDisposable
 
     public string GetVersionString()
     {
-        int num;
+        int version;
         DeviceRecord iocompleteVersion = null;
         iocompleteVersion = GetVersionInfo();
         if (iocompleteVersion == null)
         {
-            num = 8610;
+            version = 8610;
         }
         else
         {
-            num = (int) iocompleteVersion.Version;
+            version = (int) iocompleteVersion.Version;
         }
-        return string.Format("{0}.{1}", (num / 100).ToString("d2"), (num % 100).ToString("d2"));
+        return string.Format("{0}.{1}", (version / 100).ToString("d2"), (version % 100).ToString("d2"));
     }
 
     public long Counter
