@@ -476,21 +476,21 @@ namespace qualelia.View.GraphMan
 			//calculate best fitting tick distribution
 			{
 				double range = spanSoll;	// whole range
-				// Example: spanSoll 37 gives iDec 1 and num 3.7, so tickSpan is 10 * 0.5 = 5 and
-				// the precision is 0. spanSoll 0.2 gives iDec -1 and num 2, so tickSpan is 0.1 *
+				// Example: spanSoll 37 gives iDec 1 and mantissa 3.7, so tickSpan is 10 * 0.5 = 5 and
+				// the precision is 0. spanSoll 0.2 gives iDec -1 and mantissa 2, so tickSpan is 0.1 *
 				// 0.25 = 0.025 and the precision is 3.
 				int iDec = (int)Math.Floor(Math.Log10(range));		// magnitude of range
-				double num = range / Math.Pow(10, iDec);	// part of range before magnitude
-				tickSpan *= range / num;	//value of one tick
+				double mantissa = range / Math.Pow(10, iDec);	// part of range before magnitude
+				tickSpan *= range / mantissa;	//value of one tick
 				int basePrecision = 1 - iDec;	//value needed to get one significant figure behind point
-				if (num <= 1.25)
+				if (mantissa <= 1.25)
 					tickSpan *= .1;
-				else if (num < 2.5)
+				else if (mantissa < 2.5)
 				{
 					tickSpan *= .25;
 					basePrecision++;
 				}
-				else if (num < 6)
+				else if (mantissa < 6)
 					tickSpan *= .5;
 				else
 				{
@@ -503,15 +503,15 @@ namespace qualelia.View.GraphMan
 				// plus the unit, which FormatValue reuses later with extra precision.
 				baseFormatString = "{{0:f{0}}} " + this.axis.Config.LengthUnit;
 				string format = string.Format(baseFormatString, basePrecision);
-				foreach (LengthScaleSegment range1 in scaleSegments)
+				foreach (LengthScaleSegment segment in scaleSegments)
 				{
-					double lEnd = range1.lengthEnd;
+					double lEnd = segment.lengthEnd;
 					// Ticks start at the largest multiple of tickSpan not above the segment's end
 					// and step down to its begin. Each is placed by pixel distance from pixelEnd.
-					double div = tickSpan * Math.Floor(range1.lengthEnd / tickSpan);
-					while (div >= range1.lengthBegin)
+					double div = tickSpan * Math.Floor(segment.lengthEnd / tickSpan);
+					while (div >= segment.lengthBegin)
 					{
-						double l = (int)(range1.pixelEnd - (lEnd - div) / lengthPerPixel);
+						double l = (int)(segment.pixelEnd - (lEnd - div) / lengthPerPixel);
 
 						int pix = bReverse ? (int)(pixelRange - l) : (int)l;
 						string text = string.Format(format, div);
@@ -522,8 +522,8 @@ namespace qualelia.View.GraphMan
 					// pixel lookups in reverse mode work in screen coordinates.
 					if (bReverse)
 					{
-						range1.pixelBegin = pixelRange - range1.pixelBegin;
-						range1.pixelEnd = pixelRange- range1.pixelEnd;
+						segment.pixelBegin = pixelRange - segment.pixelBegin;
+						segment.pixelEnd = pixelRange- segment.pixelEnd;
 					}
 				}
 			}
@@ -583,8 +583,8 @@ namespace qualelia.View.GraphMan
 							if (newRefLength > refLength && seg.Contains(reference))
 							{
 								//Return distance difference
-								double lengthDiff1 = newRefLength - refLength;
-								int result = (int)(lengthDiff1 / lengthPerPixel);
+								double lengthDiff = newRefLength - refLength;
+								int result = (int)(lengthDiff / lengthPerPixel);
 								refLength += (result * lengthPerPixel);
 								reference = newRef;
 								return result;
@@ -635,16 +635,16 @@ namespace qualelia.View.GraphMan
 
 			// Converts the pixel delta to length. Example: delta 50, spanSoll 40, 400 px gives 5.
 			double drag = (delta * spanSoll) / pixelRange;
-			long ref2;
-			double d2;
+			long refAtPixel;
+			double lengthAtPixel;
 
 			// we go into the part that we don't know/see the future yet 
 			if (drag > 0)
 			{
 				// Takes the new reference from the current pixel mapping, at pixel pixelRange -
 				// delta, or delta when mirrored.
-				GetLengthAndTimestampAt(bReverse ? delta : pixelRange - delta, out d2, out ref2);
-				SetReference(axis, ref2, d2);
+				GetLengthAndTimestampAt(bReverse ? delta : pixelRange - delta, out lengthAtPixel, out refAtPixel);
+				SetReference(axis, refAtPixel, lengthAtPixel);
 				lastPos = reference;
 				return true;
 			}
