@@ -306,33 +306,33 @@ namespace qualelia.View.GraphMan
         public override void DrawPoint(double x, double y)
         {
             double fx = ax * x + bx;
-            int x2 = (int)(fx + 0.5) - normRect.Left; // rounded with normrect offset
+            int xPixel = (int)(fx + 0.5) - normRect.Left; // rounded with normrect offset
             if (!double.IsNaN(y))
             {
-                if (x2 >= 0)
+                if (xPixel >= 0)
                 {
                     //interpolate
-                    if (!double.IsNaN(yPrev) && x2 != xPrev)
+                    if (!double.IsNaN(yPrev) && xPixel != xPrev)
                     {
-                        int ifrom = Math.Max(Math.Min(xPrev + 1, x2 + 1), 0);
-                        int ito = Math.Min(Math.Max(xPrev, x2), zChannel.zPoints.Length);
-                        double m = (y - yPrev) / (x2 - xPrev);
+                        int ifrom = Math.Max(Math.Min(xPrev + 1, xPixel + 1), 0);
+                        int ito = Math.Min(Math.Max(xPrev, xPixel), zChannel.zPoints.Length);
+                        double m = (y - yPrev) / (xPixel - xPrev);
                         for (int i = ifrom; i < ito; i++)
                             zChannel.zPoints[i].AddValue(m * (i - xPrev) + yPrev);
                     }
-                    if (x2 < normRect.Width)
-                        zChannel.zPoints[x2].AddValue(y);
+                    if (xPixel < normRect.Width)
+                        zChannel.zPoints[xPixel].AddValue(y);
                 }
-                else if (!double.IsNaN(yPrev) && x2 != xPrev) //x2 < 0
+                else if (!double.IsNaN(yPrev) && xPixel != xPrev) //xPixel < 0
                 {
-                    int ifrom = Math.Max(Math.Min(xPrev + 1, x2 + 1), 0);
-                    int ito = Math.Min(Math.Max(xPrev, x2), zChannel.zPoints.Length);
-                    double m = (y - yPrev) / (x2 - xPrev);
+                    int ifrom = Math.Max(Math.Min(xPrev + 1, xPixel + 1), 0);
+                    int ito = Math.Min(Math.Max(xPrev, xPixel), zChannel.zPoints.Length);
+                    double m = (y - yPrev) / (xPixel - xPrev);
                     for (int i = ifrom; i < ito; i++)
                         zChannel.zPoints[i].AddValue(m * (i - xPrev) + yPrev);
                 }
             }
-            xPrev = x2;
+            xPrev = xPixel;
             yPrev = y;
         }
 
