@@ -115,8 +115,7 @@ namespace qualelia.View.selleTro
                             AddPoint(x[i - 1], minY);
                         }
 
-                        int v = y[i];
-                        maxY = minY = firstY = v;
+                        maxY = minY = firstY = y[i];
                     }
                     else
                     {
@@ -126,20 +125,20 @@ namespace qualelia.View.selleTro
                             maxY = y[i];
                     }
                 }
-                int li = y.Count - 1;
+                int lastIndex = y.Count - 1;
                 if (minY == maxY)
-                    AddPoint(x[li], y[li]);
+                    AddPoint(x[lastIndex], y[lastIndex]);
                 else if (firstY != minY)
                 {
-                    if (y[li] != maxY)
-                        AddPoint(x[li], firstY, minY, maxY, y[li]);
+                    if (y[lastIndex] != maxY)
+                        AddPoint(x[lastIndex], firstY, minY, maxY, y[lastIndex]);
                     else
-                        AddPoint(x[li], firstY, minY, maxY);
+                        AddPoint(x[lastIndex], firstY, minY, maxY);
                 }
-                else if (y[li] != maxY)
-                    AddPoint(x[li], minY, maxY, y[li]);
+                else if (y[lastIndex] != maxY)
+                    AddPoint(x[lastIndex], minY, maxY, y[lastIndex]);
                 else
-                    AddPoint(x[li], minY, maxY);
+                    AddPoint(x[lastIndex], minY, maxY);
             }
         }
 
@@ -169,10 +168,10 @@ namespace qualelia.View.selleTro
                 int offset = 0;
                 for (; offset < points.Length - 300; offset += (250-1) )  //jump one because the last point is the first point of the next set
                 {
-                    POINT[] temp = new POINT[250];
-                    for (int j = 0; j < temp.Length; j++)
-                        temp[j] = (POINT)points[offset + j];
-                    gdiPoints.Add(temp);
+                    POINT[] chunk = new POINT[250];
+                    for (int j = 0; j < chunk.Length; j++)
+                        chunk[j] = (POINT)points[offset + j];
+                    gdiPoints.Add(chunk);
                 }
                 POINT[] last = new POINT[xContainsValues ? points.Length - offset :points.Length - offset - 2];
                 for (int j = 0; j < last.Length; j++)
