@@ -436,7 +436,7 @@ namespace qualelia.View.selleTro
 			result = value.ToString("e6", nfi);
 			//strip trailing 0 and trailing decimal point if present
 			mantissa = result.Substring(0, result.IndexOf('e'));
-			//format exponent in scientific notation like MS Excel or DAQ, i.e. at least two digits and no leading '+', see bug 4378
+			//format exponent in scientific notation like MS Excel or DAQ, i.e. at least two digits and no leading '+'
 			exponent = result.Substring(result.IndexOf('e') + 1);
 			mantissa = mantissa.TrimEnd('0');
 			if (mantissa.EndsWith(nfi.NumberDecimalSeparator))
@@ -587,7 +587,7 @@ namespace qualelia.View.selleTro
 			}
 			else if (e.Button == MouseButtons.Right)
 			{
-				ToolStripMenuItem temp;
+				ToolStripMenuItem menuItem;
 				if (contextMenu != null)
 				{
 					contextMenu.Dispose();
@@ -597,16 +597,16 @@ namespace qualelia.View.selleTro
 				newRowIndex = grid.HitTest(e.X, e.Y).RowIndex;
 				if (newRowIndex >= 0)
 				{
-					temp = new ToolStripMenuItem(qualelia.View.selleTro.Properties.Resources.RemoveSignal, qualelia.View.selleTro.Properties.Resources.remove_small, new EventHandler(OnRemoveRow));
-					temp.Enabled = !manager.View.Locked;
-					menu.Items.Add(temp);
+					menuItem = new ToolStripMenuItem(qualelia.View.selleTro.Properties.Resources.RemoveSignal, qualelia.View.selleTro.Properties.Resources.remove_small, new EventHandler(OnRemoveRow));
+					menuItem.Enabled = !manager.View.Locked;
+					menu.Items.Add(menuItem);
 					menu.Items.Add(new ToolStripSeparator());
 				}
 
-				temp = new ToolStripMenuItem(qualelia.View.selleTro.Properties.Resources.Properties + "...", qualelia.View.selleTro.Properties.Resources.properties_small, new EventHandler(manager.View.OnShowProperties));
-				temp.Enabled = !manager.View.Locked;
-				temp.Tag = this;
-				menu.Items.Add(temp);
+				menuItem = new ToolStripMenuItem(qualelia.View.selleTro.Properties.Resources.Properties + "...", qualelia.View.selleTro.Properties.Resources.properties_small, new EventHandler(manager.View.OnShowProperties));
+				menuItem.Enabled = !manager.View.Locked;
+				menuItem.Tag = this;
+				menu.Items.Add(menuItem);
 
 				menu.Show(grid.PointToScreen(e.Location));
 			}
