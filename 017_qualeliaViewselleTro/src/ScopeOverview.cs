@@ -52,19 +52,19 @@ namespace qualelia.View.selleTro
 
 			AxisBase axis = manager.BaseAxis;
 
-			int v1 = (int)Math.Round((float)(axis.ExtremeRange - axis.VisibleOffset 
+			int visLeft = (int)Math.Round((float)(axis.ExtremeRange - axis.VisibleOffset 
 				- axis.VisibleRange) / (float)axis.ExtremeRange * memRect.Width);
-			int v2 = (int)((float)axis.VisibleRange / (float)axis.ExtremeRange 
+			int visWidth = (int)((float)axis.VisibleRange / (float)axis.ExtremeRange 
 				* memRect.Width);
-			if(v1 == 0) v1++;
-			if(memRect.Left + v1 + v2 >= memRect.Right)
+			if(visLeft == 0) visLeft++;
+			if(memRect.Left + visLeft + visWidth >= memRect.Right)
 			{
-				v2 -= memRect.Left + v1 + v2 - memRect.Right + 1;
+				visWidth -= memRect.Left + visLeft + visWidth - memRect.Right + 1;
 			}
-			if(v2 == 0) v2++;
-			visRect = new Rectangle(memRect.Left + v1,
+			if(visWidth == 0) visWidth++;
+			visRect = new Rectangle(memRect.Left + visLeft,
 				Height / 2 - 9 + 2,
-				v2, 14);
+				visWidth, 14);
 			fillRect = new Rectangle(visRect.Left, memRect.Top, visRect.Width + 1,
 				memRect.Height + 1);
 			if(invalidate) Invalidate();
@@ -212,8 +212,8 @@ namespace qualelia.View.selleTro
 				}
 				else if(mouseState == 2)
 				{
-					float i = (float)(memRect.Right - visRect.Right) / (float)memRect.Width;
-					manager.BaseAxis.SetPctMaxOffset(i);
+					float pctMaxOffset = (float)(memRect.Right - visRect.Right) / (float)memRect.Width;
+					manager.BaseAxis.SetPctMaxOffset(pctMaxOffset);
 				}
 				
 				if(mouseState != 0)
@@ -309,11 +309,11 @@ namespace qualelia.View.selleTro
 					delta < 0 ? 0.9f : (1.0f / 0.9f)))
 				{
 					Graphics gfx = axis.Control.CreateGraphics();
-					bool b		 = axis.Layout.DoLayout(
+					bool widthChanged		 = axis.Layout.DoLayout(
 						gfx, axis.CurrentScale) != axis.Control.LocalWidth;
 					gfx.Dispose();
 
-					if(b)
+					if(widthChanged)
 						manager.DoLayout();
 
 					manager.OverlayManager.EnterInteractionMode(axis);
@@ -323,7 +323,7 @@ namespace qualelia.View.selleTro
 					manager.OverlayManager.UpdateMarkerBaseText();
 					manager.View.Overview.CalcMem(true);
 
-					if(b)
+					if(widthChanged)
 						manager.Invalidate(true);
 					else
 					{
