@@ -310,7 +310,7 @@ namespace qualelia.View.velveNor
 
         public void LeafDragEnd( AALeaf dragDestination, Side side )
         {
-            if (dragSource == null || !dragSource.IsDescendantOf(this) || (object)dragSource == (object)dragDestination)
+            if (dragSource == null || !dragSource.IsDescendantOf(this) || dragSource == dragDestination)
                 return;
 
             SuspendLayout();
@@ -608,11 +608,11 @@ namespace qualelia.View.velveNor
 
         public void SetSelection( AALeaf leaf )
         {
-            if (selectedLeafs.Count == 1 && (object)selectedLeafs[0] == (object)leaf) 
+            if (selectedLeafs.Count == 1 && selectedLeafs[0] == leaf) 
                 return;
 
             foreach (AALeaf l in selectedLeafs)
-                 if ((object)l != (object)leaf)
+                 if (l != leaf)
                     l.Selected = false;
 
             selectedLeafs.Clear();

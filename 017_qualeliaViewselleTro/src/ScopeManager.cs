@@ -653,10 +653,10 @@ namespace qualelia.View.selleTro
             Axis triggerAxis = Trigger.TriggerAxis;
 
             // get top or left axes
-            List<Axis> topLeftAxes = avcManager.TopLeftAxes.FindAll(delegate(Axis a) { return ((object)a != (object)triggerAxis); });
+            List<Axis> topLeftAxes = avcManager.TopLeftAxes.FindAll(delegate(Axis a) { return (a != triggerAxis); });
 
             // get bottom or right axes
-            List<Axis> bottomRightAxes = avcManager.BottomRightAxes.FindAll(delegate(Axis a) { return ((object)a != (object)triggerAxis); });
+            List<Axis> bottomRightAxes = avcManager.BottomRightAxes.FindAll(delegate(Axis a) { return (a != triggerAxis); });
 
             // The trigger axis is removed from both lists and appended to its own side, so it
             // always ends up in the strip next to the chart: vertical placement appends outward to

@@ -488,9 +488,7 @@ namespace qualelia.View.GraphMan
         {
             for (int i = 0; i < rows.Count; ++i)
             {
-                // Casting to object forces a reference comparison, so any == operator overload on
-                // ChannelRef is not used.
-                if ((object)rows[i].Channel == (object)channel)
+                if (rows[i].Channel == channel)
                 {
                     bIgnoreRowChange = true;
                     gridView.FocusedRowHandle = i;
