@@ -291,10 +291,10 @@ namespace qualelia.Client.View.Plr.ViewObjects
 
         private void button_Click(object sender, EventArgs e)
         {
-            IViewHost3 h3 = host as IViewHost3;
-            if (h3 == null) return;
+            IViewHost3 host3 = host as IViewHost3;
+            if (host3 == null) return;
 
-            IHostCommand command = h3.GetService(typeof(IHostCommand)) as IHostCommand;
+            IHostCommand command = host3.GetService(typeof(IHostCommand)) as IHostCommand;
             if (command == null) return;
             switch (settings.CommandType)
             {
@@ -433,10 +433,10 @@ namespace qualelia.Client.View.Plr.ViewObjects
             PlrSurface surface = FindSurface();
             if (surface == null) return;
 
-            IViewHost3 h3 = host as IViewHost3;
-            if (h3 == null) return;
+            IViewHost3 host3 = host as IViewHost3;
+            if (host3 == null) return;
 
-            IPrinter printer = h3.GetService(typeof(IPrinter)) as IPrinter;
+            IPrinter printer = host3.GetService(typeof(IPrinter)) as IPrinter;
             if (printer == null) return;
 
             string title = settings.PrintTitle;
@@ -478,10 +478,10 @@ namespace qualelia.Client.View.Plr.ViewObjects
 
         private void WriteChannel(string channelId, float val)
         {
-            IViewHost3 h3 = host as IViewHost3;
-            if (h3 == null) return;
+            IViewHost3 host3 = host as IViewHost3;
+            if (host3 == null) return;
 
-            IChannelDataWriter dataWriter = h3.GetService(typeof(IChannelDataWriter)) as IChannelDataWriter;
+            IChannelDataWriter dataWriter = host3.GetService(typeof(IChannelDataWriter)) as IChannelDataWriter;
             if (dataWriter == null) return;
 
             try
