@@ -19,8 +19,8 @@ namespace qualelia.View.GraphMan
         {
             ReadOnly = false;
             m_editbox.TextChanged += new EventHandler(m_editbox_TextChanged);
-            IViewHost3 h3 = host as IViewHost3;
-            parser = h3.GetService(typeof(IChannelIdParser)) as IChannelIdParser;
+            IViewHost3 host3 = host as IViewHost3;
+            parser = host3.GetService(typeof(IChannelIdParser)) as IChannelIdParser;
             staticValueId = tree.AddSpecialNode(Resources.staticValue, Resources.staticValImage);
         }
 
