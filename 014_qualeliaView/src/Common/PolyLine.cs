@@ -222,14 +222,14 @@ namespace qualelia.View.Common
 					g.FillPolygon(brush, points);
 
 					// now also draw the separate lines without the extra two points
-					PointF[] pp = new PointF[points.Length - 2];
-					Array.Copy(points, 0, pp, 0, pp.Length); // remove last two elements
-					g.DrawLines(pen, pp);
+					PointF[] linePoints = new PointF[points.Length - 2];
+					Array.Copy(points, 0, linePoints, 0, linePoints.Length); // remove last two elements
+					g.DrawLines(pen, linePoints);
 
 					// now draw the last two lines of the polygon
-					Pen dummy = new Pen(brush, 0.0F); // 0 width so draws truly vertical or horizontal lines
-					g.DrawLine(dummy, points[points.Length - 2], points[points.Length - 1]);
-					dummy.Dispose();
+					Pen closingPen = new Pen(brush, 0.0F); // 0 width so draws truly vertical or horizontal lines
+					g.DrawLine(closingPen, points[points.Length - 2], points[points.Length - 1]);
+					closingPen.Dispose();
 				}
 				catch (Exception ex)
 				{
