@@ -1408,8 +1408,8 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
         /// </summary>
         protected void OnRemoveChannel(object sender, EventArgs e)
         {
-            object obj = ((ToolStripMenuItem)sender).Tag;
-            if (obj is Rotor)
+            object target = ((ToolStripMenuItem)sender).Tag;
+            if (target is Rotor)
             {
                 if (rotorVector.HasChannel(0))
                 {
@@ -1418,13 +1418,13 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
                 }
                 else
                 {
-                    int i = rotors.IndexOf(obj as Rotor);
+                    int i = rotors.IndexOf(target as Rotor);
                     settings.rotor.entries[i].IdValue = "";
                 }
             }
-            else if (obj is Limit)
+            else if (target is Limit)
             {
-                if (obj == limits[0])
+                if (target == limits[0])
                     settings.features.limitLow.ChannelId = "";
                 else
                     settings.features.limitUp.ChannelId = "";
