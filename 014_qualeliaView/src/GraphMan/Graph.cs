@@ -1048,15 +1048,15 @@ namespace qualelia.View.GraphMan
 
         public virtual void AutoScale()
         {
-            List<TimeRange> r;
+            List<TimeRange> ranges;
             ISegmentedAxis iAxis = xAxis as ISegmentedAxis;
             if (iAxis != null)
-                r = iAxis.GetRanges();
+                ranges = iAxis.GetRanges();
             else
-                r = new List<TimeRange>() { xAxis.Range };
+                ranges = new List<TimeRange>() { xAxis.Range };
 
             foreach (YAxis axis in yAxises)
-                axis.AutoScale(r);
+                axis.AutoScale(ranges);
         }
 
         public void RestoreManualScale()
