@@ -316,7 +316,7 @@ namespace qualelia.View.GraphMan
         public virtual Scale Zoom(int mouseWheel)
         {
             Scale nz = ZoomedScale;
-            nz.Zoom((double)mouseWheel);
+            nz.Zoom(mouseWheel);
             OnChange();
             return nz;
         }
@@ -364,7 +364,7 @@ namespace qualelia.View.GraphMan
             if (manager.PlrMode)
             {
                 if (typ == AxisType.Time || typ == AxisType.FixedTime)
-                    typ = ((int)Preferences.PlrXAxis.Mode == 0) ? AxisType.PlrTime : AxisType.PlrLength;
+                    typ = (Preferences.PlrXAxis.Mode == PlrXAxisMode.Time) ? AxisType.PlrTime : AxisType.PlrLength;
             }
             else
             {
@@ -398,15 +398,15 @@ namespace qualelia.View.GraphMan
 					break;
 				case AxisType.PlrTime:
 					SegmentedScaleTime plrScaletime = SegmentedScaleTime.LoadFromXml(axisNode);
-					axis = new PlrXAxis(manager,(Scale)plrScaletime);
+					axis = new PlrXAxis(manager,plrScaletime);
 					break;
 				case AxisType.PlrLength:
 					SegmentedScaleLength plrScaleLength = SegmentedScaleLength.LoadFromXml(axisNode);
-					axis = new PlrLengthAxis(manager,(Scale)plrScaleLength);
+					axis = new PlrLengthAxis(manager,plrScaleLength);
 					break;
 				case AxisType.TimeLimited:
 					LimitedScaleTime lScaletime = LimitedScaleTime.LoadFromXml(axisNode);
-					axis = new TimeAxis(manager,(ScaleTime)lScaletime);
+					axis = new TimeAxis(manager,lScaletime);
 					break;
 				default:
 					throw new Exception();

@@ -182,7 +182,7 @@ namespace qualelia.View.GraphMan
                     for (int x = 0; x < rect.Width; x++)
                         *curPixel++ = color;
                 }
-                using (Bitmap bmp = new Bitmap(rect.Width, rect.Height, rect.Width * 4, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, new System.IntPtr((void*)buffer)))
+                using (Bitmap bmp = new Bitmap(rect.Width, rect.Height, rect.Width * 4, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, new System.IntPtr(buffer)))
                     gfx.DrawImage(bmp, rect);
             }
         }
@@ -338,7 +338,7 @@ namespace qualelia.View.GraphMan
                     for (int y = 0; y < rect.Height; y++, curpixel += rect.Width)
                         *curpixel = color;
                 }
-                using (Bitmap bmp = new Bitmap(rect.Width, rect.Height, rect.Width * 4, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, new System.IntPtr((void*)pbits)))
+                using (Bitmap bmp = new Bitmap(rect.Width, rect.Height, rect.Width * 4, System.Drawing.Imaging.PixelFormat.Format32bppPArgb, new System.IntPtr(pbits)))
                     gfx.DrawImage(bmp, rect);
             }
         }

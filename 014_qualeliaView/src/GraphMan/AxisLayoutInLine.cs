@@ -28,7 +28,7 @@ namespace qualelia.View.GraphMan
 				YAxis valueAxis = (YAxis)this.axis;
 				if (valueAxis.channelRefs.Count > 0)
 				{
-					ChannelRef cr = (ChannelRef)valueAxis.channelRefs[0];
+					ChannelRef cr = valueAxis.channelRefs[0];
 					brushAxText = gdi.brushChannel[cr.ColorIndex];
 				}
 			}
@@ -69,7 +69,7 @@ namespace qualelia.View.GraphMan
 						{
 							sf.Alignment = StringAlignment.Center;
 						}
-						Matrix m2 = (Matrix) m.Clone();
+						Matrix m2 = m.Clone();
 						m2.Translate(textEnd + rect.Left, pos + rect.Top, MatrixOrder.Append);
 						gfx.Transform = m2;
 						gfx.DrawString(d.Text, gdi.fontAxis, brushAxText,	0, 0, sf);
@@ -189,7 +189,7 @@ namespace qualelia.View.GraphMan
 		public override int OnLayout(Graphics gfx, Scale scale)
 		{	
 			sizeFont = gfx.MeasureString("0", gdi.fontAxis).ToSize();
-			tickSize = (int)sizeFont.Width / 2;
+			tickSize = sizeFont.Width / 2;
 			
 			double aggregation;
 			int nrDivisions;

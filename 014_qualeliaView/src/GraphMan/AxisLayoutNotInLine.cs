@@ -25,7 +25,7 @@ namespace qualelia.View.GraphMan
 				YAxis valueAxis = (YAxis)this.axis;
 				if (valueAxis.channelRefs.Count > 0)
 				{
-					ChannelRef cr = (ChannelRef)valueAxis.channelRefs[0];
+					ChannelRef cr = valueAxis.channelRefs[0];
 					brushAxText = gdi.brushChannel[cr.ColorIndex];
 				}
 			}

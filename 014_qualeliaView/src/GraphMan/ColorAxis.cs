@@ -220,7 +220,7 @@ namespace qualelia.View.GraphMan
 				// loop over all colors in colorlist
 				// set color at each step
 				for (int i = 0; i < colorRange.Length; i++)
-					colorRange[i] = colors.GetColor((double)i / (double)nrColors * range + min);
+					colorRange[i] = colors.GetColor((double)i / nrColors * range + min);
 				
 				// Each positioned stop then overwrites its own entry so its exact colour appears;
 				// a stop at exactly Y maps to index n and is written to the last entry, and stops
@@ -241,7 +241,7 @@ namespace qualelia.View.GraphMan
 			{
 				// Without positions the list is sampled by fraction, from 0 up to (n-1)/n.
 				for (int i = 0; i < colorRange.Length; i++)
-					colorRange[i] = colors.GetColor((double)i / (double)nrColors);
+					colorRange[i] = colors.GetColor((double)i / nrColors);
 			}
 		}
 

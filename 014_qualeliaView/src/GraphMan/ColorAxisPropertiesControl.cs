@@ -286,7 +286,7 @@ namespace qualelia.View.GraphMan
 			ckUseManual.Checked = prefAxis.UseManualTicks;
 			tbManualRef.Text = prefAxis.ManualTickReference.ToString();
 			tbManualMajor.Text = prefAxis.ManualTickMajorStep.ToString();
-			spManualMinor.Value = Math.Min(spManualMinor.Maximum, Math.Max(spManualMinor.Minimum, (decimal)prefAxis.ManualTickNrMinor));
+			spManualMinor.Value = Math.Min(spManualMinor.Maximum, Math.Max(spManualMinor.Minimum, prefAxis.ManualTickNrMinor));
 
 			colorCtrl = new ColorListCtrl(prefAxis.ColorList.Clone());
 			colorCtrl.Dock = DockStyle.Fill;

@@ -42,7 +42,7 @@ namespace qualelia.View.GraphMan
 			}
 			set
 			{
-				config2D = (PrefGraph2D)value.Clone();
+				config2D = value.Clone();
 			}
 		}
 

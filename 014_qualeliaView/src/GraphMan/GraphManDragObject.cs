@@ -43,7 +43,7 @@ namespace qualelia.View.GraphMan
                 //try text
                 string channelId = viewHost.GetChannelIdFromClipboard(dataObject);
                 if (channelId != null && channelId.Length > 0)
-                    g = new GraphManDragObject((qualelia.View.Common.IDragDropObject)ChannelRef.CreateChannelRef(channelId, viewHost), viewHost);
+                    g = new GraphManDragObject(ChannelRef.CreateChannelRef(channelId, viewHost), viewHost);
             }
             return g;
         }

@@ -906,7 +906,7 @@ namespace qualelia.View.GraphMan
             config.GridColor = clGrid.SelectedColor;
             config.AxisColor = clAxis.SelectedColor;
             for (int i = 0; i < config.SignalColors.Length; i++)
-                config.SignalColors[i] = (Color)clSignals[i].SelectedColor;
+                config.SignalColors[i] = clSignals[i].SelectedColor;
             config.AxisFont = (Font)edFontAxis.Value;
             config.LegendFont = (Font)edFontLegend.Value;
             // Outside PlrMode the text font editor is hidden, so config keeps its existing

@@ -2332,7 +2332,7 @@ namespace qualelia.View.GraphMan
             Bounds = printRect;
 
             // Scale fixed heights
-            float f = IsLayoutHorizontal ? ((float)this.Height / (float)oldSize.Height) : ((float)this.Width / (float)oldSize.Width);
+            float f = IsLayoutHorizontal ? ((float)this.Height / oldSize.Height) : ((float)this.Width / oldSize.Width);
             int[] fixedHeights = Graphs.ConvertAll(graph => graph.forcedHeight).ToArray();
             ScaleFixedHeights(f);
             

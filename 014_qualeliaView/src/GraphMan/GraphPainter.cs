@@ -124,7 +124,7 @@ namespace qualelia.View.GraphMan
             if (bHorizontal) digYheight *= -1;
 
             if (bHorizontal)
-                textPos = ((CustomPrintControlBase)content).Height - 5;
+                textPos = content.Height - 5;
             else
                 textPos = 5;
             
@@ -143,12 +143,12 @@ namespace qualelia.View.GraphMan
                 //set smoothing mode
                 g.SmoothingMode = content.manager.SmoothingMode;
 
-                if (!((CustomPrintControlBase)content).Printing && content.manager.SmoothingMode != PaintMode.HighQuality && Environment.OSVersion.Platform == PlatformID.Win32NT)
+                if (!content.Printing && content.manager.SmoothingMode != PaintMode.HighQuality && Environment.OSVersion.Platform == PlatformID.Win32NT)
                     polyLine.UseGdi = true;
             }
 
             penChannel = graph.gdi.penChannel[channel.ColorIndex];
-            penChannel.Width = (float)channel.PenWidth;
+            penChannel.Width = channel.PenWidth;
             fillBrush = graph.gdi.fillBrush[channel.ColorIndex];
             sampleBrush = new SolidBrush(penChannel.Color);
 
@@ -185,7 +185,7 @@ namespace qualelia.View.GraphMan
                 if(data!= null)
                 {
                     int damn10 = (int) (graph.xAxis.Range.Range.Ticks / data.Timebase);
-                    if (damn10 < ((CustomPrintControlBase) content).Width / 20)
+                    if (damn10 < content.Width / 20)
                         Iterator.DrawSingleSamples = true;
                 }
             }
@@ -309,7 +309,7 @@ namespace qualelia.View.GraphMan
             parser.Reset();
             polyLine.EndLine(g, penChannel, fillBrush);
             penChannel = graph.gdi.penChannel[colorIndex];
-            penChannel.Width = (float)channel.PenWidth;
+            penChannel.Width = channel.PenWidth;
             fillBrush = graph.gdi.fillBrush[colorIndex];
             if(sampleBrush != null)
             {

@@ -288,8 +288,8 @@ namespace qualelia.View.GraphMan
                             Point top = new Point(xPixel, gc.Top);
                             Point bottom = new Point(xPixel, gc.Bottom);
                             g.DrawLine(pen, top, bottom);
-                            g.FillRectangle(b, (float)xPixel - lineOffset, (float)gc.Top, (float)GripperWidth, (float)GripperHeight);
-                            g.FillRectangle(b, (float)xPixel - lineOffset, (float)gc.Bottom - GripperHeight, (float)GripperWidth, (float)GripperHeight);
+                            g.FillRectangle(b, xPixel - lineOffset, gc.Top, GripperWidth, GripperHeight);
+                            g.FillRectangle(b, xPixel - lineOffset, (float)gc.Bottom - GripperHeight, GripperWidth, GripperHeight);
                         }
                         else
                         {
@@ -318,8 +318,8 @@ namespace qualelia.View.GraphMan
                             Point left = new Point(gc.Left, xPixel);
                             Point right = new Point(gc.Right, xPixel);
                             g.DrawLine(pen, left, right);
-                            g.FillRectangle(b, (float)gc.Left, (float)xPixel - lineOffset, (float)GripperHeight, (float)GripperWidth);
-                            g.FillRectangle(b, (float)gc.Right - GripperHeight, (float)xPixel - lineOffset, (float)GripperHeight, (float)GripperWidth);
+                            g.FillRectangle(b, gc.Left, xPixel - lineOffset, GripperHeight, GripperWidth);
+                            g.FillRectangle(b, (float)gc.Right - GripperHeight, xPixel - lineOffset, GripperHeight, GripperWidth);
                         }
                         else
                         {

@@ -331,9 +331,9 @@ namespace qualelia.View.GraphMan
 		{
 			double factor = 0.0;
 			if (ZoomedScale is SegmentedScaleTime)
-				factor = (double)this.pixelRange / (((SegmentedScaleTime) ZoomedScale).SpanIst.TotalMilliseconds * 1000);
+				factor = this.pixelRange / (((SegmentedScaleTime) ZoomedScale).SpanIst.TotalMilliseconds * 1000);
 			else if (ZoomedScale is SegmentedScaleLength)
-				factor = (double)this.pixelRange / ((SegmentedScaleLength) ZoomedScale).SpanSoll; //unit = m
+				factor = this.pixelRange / ((SegmentedScaleLength) ZoomedScale).SpanSoll; //unit = m
 
 			Graph graph = GetXAxisGraph();
 

@@ -62,7 +62,7 @@ namespace qualelia.View.GraphMan
         public void LoadFromXml(XmlNode xmlIn)
         {
             defaults = false;
-            XmlNode child = (XmlNode)xmlIn["Printing"];
+            XmlNode child = xmlIn["Printing"];
             if (child == null) return;
             printColors[0].Color = XmlHelper.LoadElementColor(child, "Background", Color.White);
             printColors[1].Color = XmlHelper.LoadElementColor(child, "Chart", Color.White);

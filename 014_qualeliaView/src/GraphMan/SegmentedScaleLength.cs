@@ -764,7 +764,7 @@ namespace qualelia.View.GraphMan
 		public override void SaveToXml(System.Xml.XmlTextWriter xmlOut)
 		{
 			// Only the span is stored; the reference is reset to the current time when loading.
-			XmlHelper.AddElement(xmlOut, "LengthRange", (double)spanSoll);
+			XmlHelper.AddElement(xmlOut, "LengthRange", spanSoll);
 		}
 
 		public static SegmentedScaleLength LoadFromXml(System.Xml.XmlNode axisNode)

@@ -554,7 +554,7 @@ namespace qualelia.View.GraphMan
                     mins = 30;
 
                 firstDivTime = new DateTime(tmpTime.Year, tmpTime.Month, tmpTime.Day, tmpTime.Hour, (tmpTime.Minute / mins * mins), 0);
-                divSpan = TimeSpan.FromMinutes((double)mins);
+                divSpan = TimeSpan.FromMinutes(mins);
             }
 
             // Step as a fraction of the shown span, e.g. 5 s of 60 s gives about 0.083.

@@ -141,7 +141,7 @@ namespace qualelia.View.GraphMan
                     AxisControl ctrl = null;
                     if (nAxesUsed < controls.Count)
                     {
-                        ctrl = (AxisControl)controls[nAxesUsed];
+                        ctrl = controls[nAxesUsed];
                     }
                     else
                     {

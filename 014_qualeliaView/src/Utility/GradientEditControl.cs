@@ -43,7 +43,7 @@ namespace qualelia.View.Utility
 			}
 			set
 			{
-				ColorBlend blend = (ColorBlend) value;
+				ColorBlend blend = value;
                 pegs.Clear();
 				for (int i = 0; i < blend.Colors.Length; i++)
 				{
@@ -114,7 +114,7 @@ namespace qualelia.View.Utility
 				bDragging = false;
 				Capture = false;
 				Point location = new Point(e.X, e.Y);
-				float loc = ((float)(location.X - gradientRect.X))/((float) (gradientRect.Width));
+				float loc = ((float)(location.X - gradientRect.X))/gradientRect.Width;
 				if(this.ClientRectangle.Contains(location) && loc > 0.0f && loc < 1.0f)
 				{
 					selectedPeg.Location = loc;
@@ -139,7 +139,7 @@ namespace qualelia.View.Utility
                     OnValueChanged();
                     return;
                 }
-				float loc = ((float)(location.X - gradientRect.X))/((float) gradientRect.Width);
+				float loc = ((float)(location.X - gradientRect.X))/gradientRect.Width;
 				if(loc > 0.0f && loc < 1.0f)
 				{
 					selectedPeg.Location = loc;
@@ -167,7 +167,7 @@ namespace qualelia.View.Utility
 			else if(location.X > gradientRect.X && location.X < gradientRect.Right)
 			{
 				//create new peg
-				float pegLoc = ((float)(location.X - gradientRect.X))/((float) gradientRect.Width);
+				float pegLoc = ((float)(location.X - gradientRect.X))/gradientRect.Width;
 				Peg peg = new Peg(pegLoc, GetColor(pegLoc));
 				pegs.Add(peg);
 				pegs.Sort();

@@ -113,7 +113,7 @@ namespace qualelia.Utility.Controls.Grid
 			string value = edit.EditValue as string;
 
 			//try to find corresponding special node from the EditValue
-			SpecialNode node = GetSpecialNodeFromValue(value as string);
+			SpecialNode node = GetSpecialNodeFromValue(value);
 			if (node != null)
 				value = node.ChannelId;
 
