@@ -167,7 +167,7 @@ namespace qualelia.View.velveNor {
         private void aaTree_SelectionChanged(object sender, EventArgs e) {
             selectedCams.Clear();
             foreach (CamControl cc in aaTree.SelectedControls)
-                selectedCams.Add((CamControl)cc);
+                selectedCams.Add(cc);
 
             if (settings.keyFrameOnly == CamViewSettings.SELECTED) {
                 UpdateCamKeyframes();
@@ -1073,7 +1073,7 @@ namespace qualelia.View.velveNor {
                 typeof(ControlGeneral), new object[] { propSettings, false, hostType == HostType.Qpanel });
             if (hostType == HostType.Qpanel) {
                 props.AddNode(Resources.Layouts, Resources.img_layout, node1,
-                    typeof(ControlLayout), new object[] { propScenario, (float)this.Width / (float)this.Height });
+                    typeof(ControlLayout), new object[] { propScenario, (float)this.Width / this.Height });
                 props.AddNode(Resources.Rules, Resources.img_scenario, node1,
                     typeof(ControlRules), new object[] { host, propScenario });
             }
@@ -1243,7 +1243,7 @@ namespace qualelia.View.velveNor {
                 // if timeline is visible and it doesn't have focus
                 if (timeLine.Bounds.Contains(e.Location))
                     // if the mouse is positioned within timeLine
-                    timeLine.CenterZoom((double)e.X / (double)this.Width, e.Delta < 0 ? 0.8 : 1.25);
+                    timeLine.CenterZoom((double)e.X / this.Width, e.Delta < 0 ? 0.8 : 1.25);
             base.OnMouseWheel(e);
         }
 

@@ -402,7 +402,7 @@ namespace qualelia.View.velveNor
             udRuleDelay.Value = Math.Max(udRuleDelay.Minimum, Math.Min(udRuleDelay.Maximum, (decimal)settings.ruleDelay / 1000));
             // Here the division happens before the conversion to decimal, and the result is held
             // to 10..60, so 5000 ms shows as 10.
-            udLineRefresh.Value = Math.Max(udLineRefresh.Minimum, Math.Min(udLineRefresh.Maximum, (decimal)(settings.lineRefreshMs / 1000)));
+            udLineRefresh.Value = Math.Max(udLineRefresh.Minimum, Math.Min(udLineRefresh.Maximum, settings.lineRefreshMs / 1000));
         }
 
         public void SaveProperties()
@@ -429,7 +429,7 @@ namespace qualelia.View.velveNor
             settings.lineDocked = checkLineDock.Checked;
             // Seconds back to milliseconds: 2.5 gives 2500, and ToInt32 drops any fraction left
             // over.
-            settings.ruleDelay = (int)Decimal.ToInt32(udRuleDelay.Value * 1000);
+            settings.ruleDelay = Decimal.ToInt32(udRuleDelay.Value * 1000);
             
             settings.lineRefreshMs = Decimal.ToInt32(udLineRefresh.Value) * 1000;
 

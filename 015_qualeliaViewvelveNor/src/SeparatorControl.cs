@@ -203,9 +203,9 @@ namespace qualelia.View.velveNor
 			if (moving)
 			{
 				if (group.Alignment == Align.Horizontal)
-					sep.Percentage = (float)(Bounds.X - group.Bounds.X) / (float)group.Bounds.Width;
+					sep.Percentage = (float)(Bounds.X - group.Bounds.X) / group.Bounds.Width;
 				else
-					sep.Percentage = (float)(Bounds.Y - group.Bounds.Y) / (float)group.Bounds.Height;
+					sep.Percentage = (float)(Bounds.Y - group.Bounds.Y) / group.Bounds.Height;
 				group.DoLayout();
 				Visible = false;
 				moving = false;

@@ -242,7 +242,7 @@ namespace qualelia.View.velveNor
 
                 rectSlider = Rectangle.Union(rectDec, rectInc);
 
-                double d = (double)rectDec.X / (double)(this.Width - rectSlider.Width);
+                double d = (double)rectDec.X / (this.Width - rectSlider.Width);
                 this.value = min + Math.Round(d * (max - min) / step) * step;
             }
             get { return rectSlider.X + rectSlider.Width / 2; }

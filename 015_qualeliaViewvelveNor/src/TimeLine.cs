@@ -336,7 +336,7 @@ namespace qualelia.View.velveNor
         /// </summary>
         private void UpdateRatio()
         {
-            ratio = (double)Width / (double)span;
+            ratio = (double)Width / span;
         }
 
         /// <summary>
@@ -510,7 +510,7 @@ namespace qualelia.View.velveNor
         /// </summary>
         private void UpdateHeight()
         {
-            hTick = (int)(Font.Height / 5);
+            hTick = Font.Height / 5;
             hScale = 2 * (hTick + Font.Height + 3);
             Height = data.Length * lineHeight + hScale;
         }
