@@ -391,7 +391,7 @@ namespace qualelia.Client.View.Plr
                         guidText = null;
                         try
                         {
-                            ((IDisposable)view).Dispose();
+                            view.Dispose();
                         }
                         catch { }
                         view = errorView;

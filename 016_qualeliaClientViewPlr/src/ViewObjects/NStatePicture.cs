@@ -256,11 +256,11 @@ namespace qualelia.Client.View.Plr.ViewObjects
                 }
                 else if (sizeMode == PictureBoxSizeMode.Zoom || sizeMode == PictureBoxSizeMode.CenterImage)
                 {
-                    float aspect = (float)Image.Width / (float)Image.Height;
+                    float aspect = (float)Image.Width / Image.Height;
                     RectangleF destRect;
 
-                    float imgToDestWidthRatio = (float)printRect.Width / (float)Image.Width;
-                    float imgToDestHeightRatio = (float)printRect.Height / (float)Image.Height;
+                    float imgToDestWidthRatio = (float)printRect.Width / Image.Width;
+                    float imgToDestHeightRatio = (float)printRect.Height / Image.Height;
 
                     if (imgToDestWidthRatio <= imgToDestHeightRatio)
                     {
@@ -268,17 +268,17 @@ namespace qualelia.Client.View.Plr.ViewObjects
                         aspect = printRect.Width / aspect;
                         destRect = new RectangleF(
                             printRect.X,
-                            printRect.Y + ((float)printRect.Height - aspect) / 2f,
-                            (float)printRect.Width, aspect);
+                            printRect.Y + (printRect.Height - aspect) / 2f,
+                            printRect.Width, aspect);
                     }
                     else
                     {
                         // fit height
                         aspect *= printRect.Height;
                         destRect = new RectangleF(
-                            printRect.X + ((float)printRect.Width - aspect) / 2f,
+                            printRect.X + (printRect.Width - aspect) / 2f,
                             printRect.Y,
-                            aspect, (float)printRect.Height);
+                            aspect, printRect.Height);
                     }
 
                     printGfx.DrawImage(Image, destRect);
@@ -703,7 +703,7 @@ namespace qualelia.Client.View.Plr.ViewObjects
 
         public TimeSpan UpdateTime
         {
-            get { return TimeSpan.FromMilliseconds((double)settings.updateTime); }
+            get { return TimeSpan.FromMilliseconds(settings.updateTime); }
         }
 
         public void AdvanceTime(long timeRef, bool bTimeResync)

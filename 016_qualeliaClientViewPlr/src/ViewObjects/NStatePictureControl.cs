@@ -70,7 +70,7 @@ namespace qualelia.Client.View.Plr.ViewObjects
             // Clamps the stored time into the spinner's 50..10000 range before assigning, since
             // NumericUpDown rejects out-of-range values; for example 20 becomes 50 and 20000
             // becomes 10000.
-            udUpdate.Value = Math.Max(Math.Min(udUpdate.Maximum, (decimal)settings.updateTime), udUpdate.Minimum);
+            udUpdate.Value = Math.Max(Math.Min(udUpdate.Maximum, settings.updateTime), udUpdate.Minimum);
 
             // In preference mode the signal is fixed and no states can be added, but a stored
             // picture can be reset.

@@ -88,7 +88,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
             foreach (SettingsFeatures.Coef fcoef in settings.features.coefs)
             {
                 fcoef.IdParser = idParser;
-                dataCoefs.Add((IControlSignalsEntry)fcoef.Clone());
+                dataCoefs.Add(fcoef.Clone());
             }
 
             if (dataCoefs.Count > 0 && idParser.GetChannelType(dataCoefs[0].ChannelId) == ChannelType.Array)
@@ -103,7 +103,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
             dataRotors = new BindingList<IControlSignalsEntry>();
             foreach (var fcoef in settings.rotor.entries)
             {
-                dataRotors.Add((IControlSignalsEntry)fcoef.Clone());
+                dataRotors.Add(fcoef.Clone());
             }
 
             if (dataRotors.Count > 0)

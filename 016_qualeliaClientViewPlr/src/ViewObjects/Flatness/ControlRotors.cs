@@ -46,7 +46,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
 
             foreach (SettingsRotor.Entry e in settings.rotor.entries)
             {
-                data.Add((SettingsRotor.Entry)e.Clone());
+                data.Add(e.Clone());
             }
 
             // When the first entry is an array channel, each row inside its dimension shows the

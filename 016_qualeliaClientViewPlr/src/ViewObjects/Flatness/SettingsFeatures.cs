@@ -126,7 +126,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
             profiler.WriteProfileBool(SettingsFeatures.section, "isPolynomial", this.isPolynomial);
             profiler.WriteProfileBool(SettingsFeatures.section, "restrainProfile", this.restrainProfile);
             profiler.WriteProfileBool(SettingsFeatures.section, "restrainToStrip", this.restrainToStrip);
-            profiler.WriteProfileDouble(SettingsFeatures.section, "smoothness", (double)this.smoothness);
+            profiler.WriteProfileDouble(SettingsFeatures.section, "smoothness", this.smoothness);
         }
 
         public void LoadFromXml(XmlNode xmlIn)
@@ -136,7 +136,7 @@ namespace qualelia.Client.View.Plr.ViewObjects.Flatness
             this.isPolynomial = XmlHelper.LoadElementBool(xmlIn, "isPolynomial", this.isPolynomial);
             this.restrainProfile = XmlHelper.LoadElementBool(xmlIn, "restrainProfile", this.restrainProfile);
             this.restrainToStrip = XmlHelper.LoadElementBool(xmlIn, "restrainToStrip", this.restrainToStrip);
-            this.smoothness = (float)XmlHelper.LoadElementDouble(xmlIn, "smoothness", (double)this.smoothness);
+            this.smoothness = (float)XmlHelper.LoadElementDouble(xmlIn, "smoothness", this.smoothness);
 
             XmlNode nodeDynValue = xmlIn["DynValueConfig"];
             XmlNode nodeC;
