@@ -14,7 +14,7 @@ namespace qualelia.View.selleTro
         public double valueMin;
         public double valueMax;
         public AxisLayout.Notation valueNotation;
-        public long MemoryTicks { get { return (long)memoryRange * 10000L; } }
+        public long MemoryTicks { get { return memoryRange * 10000L; } }
         public int memoryRange;
         public Position position;
         public int memoryMin;

@@ -68,7 +68,7 @@ namespace qualelia.View.selleTro
 			}
 		}
 		public AxisControl(Axis parentAxis) :
-			base((CustomPrintControl)parentAxis.ScopeManager)
+			base(parentAxis.ScopeManager)
 		{
 			this.AllowDrop = true;
 			this.SetStyle(ControlStyles.UserPaint |

@@ -209,8 +209,8 @@ namespace qualelia.View.selleTro
                         if (tick.text.Length > 0)
                         {
                             Matrix t = tr.Clone();
-                            t.Translate(left + res.textFont.Height, (float)(top + CalcTextPos(tick.pos - top,
-                                (int)gfx.MeasureString(tick.text, res.textFont).Width)),
+                            t.Translate(left + res.textFont.Height, top + CalcTextPos(tick.pos - top,
+                                (int)gfx.MeasureString(tick.text, res.textFont).Width),
                                 MatrixOrder.Append);
                             gfx.Transform = t;
                             gfx.DrawString(tick.text, res.textFont, foreBrush, 0.0f, 0.0f);
@@ -246,8 +246,8 @@ namespace qualelia.View.selleTro
                         {
                             Matrix t = tr.Clone();
                             t.Translate(left + tickSize + res.textFont.Height + 1, // last 1 for rotation correction
-                                (float)(top + CalcTextPos(tick.pos - top,
-                                (int)gfx.MeasureString(tick.text, res.textFont).Width)),
+                                top + CalcTextPos(tick.pos - top,
+                                (int)gfx.MeasureString(tick.text, res.textFont).Width),
                                 MatrixOrder.Append);
                             gfx.Transform = t;
                             gfx.DrawString(tick.text, res.textFont, foreBrush, 0.0f, 0.0f);

@@ -53,14 +53,14 @@ namespace qualelia.View.selleTro
 			ChannelType cType = idParser.GetChannelType(signalId);
 			if(cType == ChannelType.Analog)
 			{
-				s.width = (int)pr.ReadProfileInt(section, "analogWidth"
+				s.width = pr.ReadProfileInt(section, "analogWidth"
 					, 1);
 				s.filled = pr.ReadProfileBool(section, "analogFilled"
 					, false);
 			}
 			else if(cType == ChannelType.Integer)
 			{
-				s.width = (int)pr.ReadProfileInt(section, "digitalWidth"
+				s.width = pr.ReadProfileInt(section, "digitalWidth"
 					, 1);
 				s.filled = pr.ReadProfileBool(section, "digitalFilled"
 					, true);
@@ -77,7 +77,7 @@ namespace qualelia.View.selleTro
 			Profiler pr = qualelia.View.selleTro.ScopeViewPlugin.Profiler;
 			CurveSettings s = new CurveSettings();
 			s.signalId = Properties.Resources.Analog;
-			s.width = (int)pr.ReadProfileInt(section, "analogWidth", 1);
+			s.width = pr.ReadProfileInt(section, "analogWidth", 1);
 			s.filled = pr.ReadProfileBool(section, "analogFilled", false);
 			return s;
 		}
@@ -86,7 +86,7 @@ namespace qualelia.View.selleTro
 			Profiler pr = qualelia.View.selleTro.ScopeViewPlugin.Profiler;
 			CurveSettings s = new CurveSettings();
 			s.signalId = Properties.Resources.Digital;
-			s.width = (int)pr.ReadProfileInt(section, "digitalWidth", 1);
+			s.width = pr.ReadProfileInt(section, "digitalWidth", 1);
 			s.filled = pr.ReadProfileBool(section, "digitalFilled", true);
 			return s;
 		}

@@ -411,15 +411,15 @@ namespace qualelia.View.selleTro
                 if (c.IsActive)
                 {
                     anyActive = true;
-                    tbMin = Math.Min(tbMin, (long)c.ChannelInfo.Data.Timebase);
-                    tbMax = Math.Max(tbMax, (long)c.ChannelInfo.Data.Timebase);
+                    tbMin = Math.Min(tbMin, c.ChannelInfo.Data.Timebase);
+                    tbMax = Math.Max(tbMax, c.ChannelInfo.Data.Timebase);
                 }
             }
             if (axisBase.ValueCurve.IsActive)
             {
                 anyActive = true;
-                tbMin = Math.Min(tbMin, (long)axisBase.ValueCurve.ChannelInfo.Data.Timebase);
-                tbMax = Math.Max(tbMax, (long)axisBase.ValueCurve.ChannelInfo.Data.Timebase);
+                tbMin = Math.Min(tbMin, axisBase.ValueCurve.ChannelInfo.Data.Timebase);
+                tbMax = Math.Max(tbMax, axisBase.ValueCurve.ChannelInfo.Data.Timebase);
             }
 
             return anyActive;
@@ -499,7 +499,7 @@ namespace qualelia.View.selleTro
             int samples = 0;
 
             // for inline paint calculation we always use the linear time representation Y = F(T)
-            if ((int)axisBase.Mode == (int)AxisBaseMode.Time)
+            if (axisBase.Mode == AxisBaseMode.Time)
             {
                 // we store the curves in dictionary regarding their timebase
                 // for every timebase we transform the time values
@@ -581,7 +581,7 @@ namespace qualelia.View.selleTro
                 // this magic numbers are calculated on a 3 GHz P4, may be we will get more idle time on faster systems..
                 Trigger.ForcedHoldoff = (samples > 50000) ? 
                     (
-                    (((int)axisBase.Mode == (int)AxisBaseMode.Time) ? 250000 : 450000) + // calculation time per resolution spread plus zero order 
+                    ((axisBase.Mode == AxisBaseMode.Time) ? 250000 : 450000) + // calculation time per resolution spread plus zero order 
                      samples / 5 * 25) // some calc time per sample
                      : 0; // no offset for small amount of samples
         }
@@ -663,7 +663,7 @@ namespace qualelia.View.selleTro
             // inward, and horizontal placement reverses the lists.
             if (triggerAxis != null)
             {
-                if ((int)triggerAxis.Layout.Pos == (int)Position.TopLeft)
+                if (triggerAxis.Layout.Pos == Position.TopLeft)
                     topLeftAxes.Add(triggerAxis);
                 else
                     bottomRightAxes.Add(triggerAxis);
@@ -675,10 +675,10 @@ namespace qualelia.View.selleTro
             // Vertical mode: value axes stand at the left and right, and the base axis is a
             // horizontal strip above or below. Example: with Width 400 and left axes 40 and 30
             // wide, left goes 2, 42, 72, and the chart starts at 72.
-            if ((int)axisBase.Layout.Align == (int)Alignment.Horizontal)
+            if (axisBase.Layout.Align == Alignment.Horizontal)
             {
                 // base on top or left
-                if ((int)axisBase.Layout.Pos == (int)Position.TopLeft)
+                if (axisBase.Layout.Pos == Position.TopLeft)
                     top += w;
                 // base on bottom or right
                 else
@@ -706,7 +706,7 @@ namespace qualelia.View.selleTro
                 }
 
                 // do base
-                if ((int)axisBase.Layout.Pos == (int)Position.TopLeft)
+                if (axisBase.Layout.Pos == Position.TopLeft)
                     axisBase.Control.Bounds = new Rectangle(left, top - w, right - left, w);
                 else
                     axisBase.Control.Bounds = new Rectangle(left, bottom, right - left, w);
@@ -720,7 +720,7 @@ namespace qualelia.View.selleTro
                 bottom -= w * avcManager.BottomRightAxes.Count;
 
                 // do base
-                if ((int)axisBase.Layout.Pos == (int)Position.TopLeft)
+                if (axisBase.Layout.Pos == Position.TopLeft)
                 {
                     axisBase.Control.Location = new Point(left, top);
                     axisBase.Control.Height = bottom - top;

@@ -767,17 +767,17 @@ namespace qualelia.View.selleTro
 				if (olw == markersBase[0].overlay)
 				{
 					prevFctPos = scopeManager.MarkerSettings.fctMarkBase1;
-					scopeManager.MarkerSettings.fctMarkBase1 = (float)pix/(float)max;
+					scopeManager.MarkerSettings.fctMarkBase1 = (float)pix/max;
 				}
 				else
 				{
 					prevFctPos = scopeManager.MarkerSettings.fctMarkBase2;
-					scopeManager.MarkerSettings.fctMarkBase2 = (float)pix/(float)max;
+					scopeManager.MarkerSettings.fctMarkBase2 = (float)pix/max;
 				}
 
 				if ((modifierKeys & Keys.Shift) != 0)
 				{
-					float minX = (float)markerStopLength/(float)max;
+					float minX = (float)markerStopLength/max;
 
 					if (olw == markersBase[0].overlay)
 					{
@@ -831,17 +831,17 @@ namespace qualelia.View.selleTro
 				if (olw == markersValue[0].overlay)
 				{
 					prevFctPos = scopeManager.MarkerSettings.fctMarkValue1;
-					scopeManager.MarkerSettings.fctMarkValue1 = (float)pix/(float)max;
+					scopeManager.MarkerSettings.fctMarkValue1 = (float)pix/max;
 				}
 				else
 				{
 					prevFctPos = scopeManager.MarkerSettings.fctMarkValue2;
-					scopeManager.MarkerSettings.fctMarkValue2 = (float)pix/(float)max;
+					scopeManager.MarkerSettings.fctMarkValue2 = (float)pix/max;
 				}
 
 				if ((modifierKeys & Keys.Shift) != 0)
 				{
-					float temp1 = (float) markerStopLength / (float) max;
+					float temp1 = (float) markerStopLength / max;
 					float temp2 = 1.0f / max;
 
 					if (olw == markersValue[0].overlay)
@@ -887,7 +887,7 @@ namespace qualelia.View.selleTro
 
 				// calc trigPosition in seconds
 				scopeManager.Trigger.FctMemLength =
-					1 - (float)((double)timeToClosingEdge/(double)axis.MemoryLength);
+					1 - (float)((double)timeToClosingEdge/axis.MemoryLength);
 
 				UpdateTriggerOverlays(true, false);
 

@@ -53,8 +53,8 @@ namespace qualelia.View.selleTro
 			AxisBase axis = manager.BaseAxis;
 
 			int visLeft = (int)Math.Round((float)(axis.ExtremeRange - axis.VisibleOffset 
-				- axis.VisibleRange) / (float)axis.ExtremeRange * memRect.Width);
-			int visWidth = (int)((float)axis.VisibleRange / (float)axis.ExtremeRange 
+				- axis.VisibleRange) / axis.ExtremeRange * memRect.Width);
+			int visWidth = (int)((float)axis.VisibleRange / axis.ExtremeRange 
 				* memRect.Width);
 			if(visLeft == 0) visLeft++;
 			if(memRect.Left + visLeft + visWidth >= memRect.Right)
@@ -204,7 +204,7 @@ namespace qualelia.View.selleTro
 				if(mouseState == 1)
 				{
 					manager.Trigger.FctMemLength = (float)(trigPix - memRect.Left) 
-						/ (float)memRect.Width;
+						/ memRect.Width;
 					manager.OverlayManager.UpdateTriggerOverlays(true, false);
 					Graphics gfx = manager.BaseAxis.Control.CreateGraphics();
 					manager.BaseAxis.OnBaseTriggerMoved(gfx);
@@ -212,7 +212,7 @@ namespace qualelia.View.selleTro
 				}
 				else if(mouseState == 2)
 				{
-					float pctMaxOffset = (float)(memRect.Right - visRect.Right) / (float)memRect.Width;
+					float pctMaxOffset = (float)(memRect.Right - visRect.Right) / memRect.Width;
 					manager.BaseAxis.SetPctMaxOffset(pctMaxOffset);
 				}
 				

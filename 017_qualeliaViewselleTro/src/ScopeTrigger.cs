@@ -456,7 +456,7 @@ namespace qualelia.View.selleTro
             if (updateScope)
             {
               manager.DoLayout();
-              (manager as System.Windows.Forms.Control).Invalidate(true);
+              manager.Invalidate(true);
             }
             else
               manager.Chart.Invalidate();

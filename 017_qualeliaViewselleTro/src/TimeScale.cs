@@ -301,7 +301,7 @@ namespace qualelia.View.selleTro
                 dist = TimeSpan.FromMinutes(min);
             }
             
-            tickPercentage = (double)dist.Ticks / (double)span.Ticks;
+            tickPercentage = (double)dist.Ticks / span.Ticks;
 
             List<ScaleTick> retVal = new List<ScaleTick>();
 
