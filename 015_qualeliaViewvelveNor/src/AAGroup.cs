@@ -52,9 +52,9 @@ namespace qualelia.View.velveNor
                 }
                 else
                 {
-                    AAGroup g2 = new AAGroup(g.align);
-                    g.InternalCopy(g2);
-                    dest.nodes.AddLast(g2);
+                    AAGroup groupCopy = new AAGroup(g.align);
+                    g.InternalCopy(groupCopy);
+                    dest.nodes.AddLast(groupCopy);
                 }
             }
         }
@@ -572,8 +572,8 @@ namespace qualelia.View.velveNor
                 nrList.RemoveAt(0);
                 if (nodes.Count <= index)
                     return null;
-                List<AANode> l2 = new List<AANode>(nodes);
-                AAGroup group = l2[index] as AAGroup;
+                List<AANode> nodeList = new List<AANode>(nodes);
+                AAGroup group = nodeList[index] as AAGroup;
                 if (group != null)
                 {
                     return group.GetLeaf(nrList);

@@ -40,9 +40,9 @@ namespace qualelia.Client.View.Plr
 
         static public IChannelIdParser GetChannelIdParser()
         {
-            IViewHost3 h3 = host as IViewHost3;
-            if (h3 != null)
-                return h3.GetService(typeof(IChannelIdParser)) as IChannelIdParser;
+            IViewHost3 host3 = host as IViewHost3;
+            if (host3 != null)
+                return host3.GetService(typeof(IChannelIdParser)) as IChannelIdParser;
             else
                 return null;
         }

@@ -323,9 +323,9 @@ namespace qualelia.View.GraphMan
                         }
 					    else if (o is YAxis)
                         {
-                            ToolStripMenuItem remove2 = new ToolStripMenuItem(View.Properties.Resources.Recorder_RemoveYAxis, null, new EventHandler(OnRemoveAxisOrSignal));
-					        remove2.Tag = o;
-                            pmenu.Items.Add(remove2);
+                            ToolStripMenuItem removeAxis = new ToolStripMenuItem(View.Properties.Resources.Recorder_RemoveYAxis, null, new EventHandler(OnRemoveAxisOrSignal));
+					        removeAxis.Tag = o;
+                            pmenu.Items.Add(removeAxis);
                         }
                         if (pmenu.Items.Count > 0)
                             pmenu.Show(graph.manager.PointToScreen(p));

@@ -49,10 +49,10 @@ namespace qualelia.View.GraphMan
 					DropChannel(vectorChannelIds[i], infos[i], dropOver, position, dropPoint);
 			}
 
-			IChannelInfo[] infos2 = viewHost.DataProvider.AddReferences(channelIds.ToArray());
+			IChannelInfo[] channelInfos = viewHost.DataProvider.AddReferences(channelIds.ToArray());
 			
 			if (channelIds.Count == 1)
-				DropChannel(channelIds[0], infos2[0], dropOver, position, dropPoint);
+				DropChannel(channelIds[0], channelInfos[0], dropOver, position, dropPoint);
 			else if (channelIds.Count > 1)
 			{
 				bool shift = ((Control.ModifierKeys & Keys.Shift) == Keys.Shift);
@@ -64,7 +64,7 @@ namespace qualelia.View.GraphMan
 					if (!shift && !ctrl)
 					{
 						for (int i = 0; i < channelIds.Count; i++)
-							DropChannel(channelIds[i], infos2[i], dropOver, position, dropPoint);
+							DropChannel(channelIds[i], channelInfos[i], dropOver, position, dropPoint);
 					}
 					else
 					{
@@ -76,7 +76,7 @@ namespace qualelia.View.GraphMan
 						List<ChannelRef> digitals = new List<ChannelRef>(channelIds.Count);
 						for (int i = 0; i < channelIds.Count; i++)
 						{
-							ChannelRef cr = ChannelRef.CreateChannelRef(channelIds[i], viewHost, infos2[i]);
+							ChannelRef cr = ChannelRef.CreateChannelRef(channelIds[i], viewHost, channelInfos[i]);
 							if (cr.Digital)
 								digitals.Add(cr);
 							else
@@ -113,7 +113,7 @@ namespace qualelia.View.GraphMan
 					List<ChannelRef> digitals = new List<ChannelRef>(channelIds.Count);
 					for (int i = 0; i < channelIds.Count; i++)
 					{
-						ChannelRef cr = ChannelRef.CreateChannelRef(channelIds[i], viewHost, infos2[i]);
+						ChannelRef cr = ChannelRef.CreateChannelRef(channelIds[i], viewHost, channelInfos[i]);
 						if (cr.Digital)
 							digitals.Add(cr);
 						else
@@ -143,7 +143,7 @@ namespace qualelia.View.GraphMan
 				else if ((dropOver is YAxis) || (dropOver is ChannelRef))
 				{
 					for (int i = 0; i < channelIds.Count; i++)
-						DropChannel(channelIds[i], infos2[i], dropOver, -1, dropPoint);
+						DropChannel(channelIds[i], channelInfos[i], dropOver, -1, dropPoint);
 				}
 			}
 		}

@@ -87,15 +87,15 @@ namespace qualelia.View.GraphMan
 
         protected override void OnInternalDrop(object dropOver, int position, Point dropPoint)
         {
-            Graph2D g2 = null;
+            Graph2D graph2D = null;
             if (dropOver is Graph2D)
-                g2 = (Graph2D)dropOver;
+                graph2D = (Graph2D)dropOver;
             else if (dropOver is YAxis)
-                g2 = ((YAxis)dropOver).graph as Graph2D;
+                graph2D = ((YAxis)dropOver).graph as Graph2D;
             else if (dropOver is ChannelRef)
-                g2 = ((ChannelRef)dropOver).yAxis.graph as Graph2D;
+                graph2D = ((ChannelRef)dropOver).yAxis.graph as Graph2D;
 
-            if (g2 == null)
+            if (graph2D == null)
             {
                 GraphManager man = null;
 
@@ -113,7 +113,7 @@ namespace qualelia.View.GraphMan
             }
             else
             {
-                YAxis y = g2.yAxises[0];
+                YAxis y = graph2D.yAxises[0];
                 if (dropOver is ChannelRef)
                 {
                     if (yAxis != null)
