@@ -745,13 +745,13 @@ namespace qualelia.View.velveNor {
                     dlg.StartPosition = FormStartPosition.CenterParent;
                     dlg.ShowDialog(FindForm());
                 if (dlg.DialogResult == DialogResult.OK) {
-                    SaveFileDialog dlg2 = new SaveFileDialog();
-                        dlg2.Filter = "AVI (*.avi)|*.avi";
-                        dlg2.InitialDirectory = CamViewPlugin.Profiler.ReadProfileString("", "saveDir", "");
-                        dlg2.ShowDialog(FindForm());
-                    if (dlg2.FileName != "") {
-                        string dir = System.IO.Path.GetDirectoryName(dlg2.FileName);
-                        string file = System.IO.Path.GetFileName(dlg2.FileName);
+                    SaveFileDialog saveDialog = new SaveFileDialog();
+                        saveDialog.Filter = "AVI (*.avi)|*.avi";
+                        saveDialog.InitialDirectory = CamViewPlugin.Profiler.ReadProfileString("", "saveDir", "");
+                        saveDialog.ShowDialog(FindForm());
+                    if (saveDialog.FileName != "") {
+                        string dir = System.IO.Path.GetDirectoryName(saveDialog.FileName);
+                        string file = System.IO.Path.GetFileName(saveDialog.FileName);
                         CamViewPlugin.Profiler.WriteProfileString("", "saveDir", dir);
                         sendCam.ExportToVideo(dir, file, dlg.StartTime.ToFileTime(), dlg.StopTime.ToFileTime());
                     }

@@ -371,10 +371,10 @@ namespace qualelia.View.velveNor
         {
             if (data.Length > 0)
             {
-                LineRange[] data2 = new LineRange[data.Length];
+                LineRange[] totalRanges = new LineRange[data.Length];
                 for (int i = 0; i < data.Length; ++i)
-                    data2[i] = data[i].TotalRange;
-                LineRange lr = LineRange.Union(data2);
+                    totalRanges[i] = data[i].TotalRange;
+                LineRange lr = LineRange.Union(totalRanges);
                 if (lr.Span.Ticks > 0)
                 {
                     long l = lr.Span.Ticks / 10;    // extra space left and right

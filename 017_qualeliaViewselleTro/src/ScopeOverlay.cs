@@ -841,37 +841,37 @@ namespace qualelia.View.selleTro
 
 				if ((modifierKeys & Keys.Shift) != 0)
 				{
-					float temp1 = (float) markerStopLength / max;
-					float temp2 = 1.0f / max;
+					float minY = (float) markerStopLength / max;
+					float onePixel = 1.0f / max;
 
 					if (olw == markersValue[0].overlay)
 					{
 						markSettings.fctMarkValue2 -= prevFctPos - markSettings.fctMarkValue1;
 
-						if (markSettings.fctMarkValue2 < temp1)
+						if (markSettings.fctMarkValue2 < minY)
 						{
-							markSettings.fctMarkValue1 += temp1 - markSettings.fctMarkValue2;
-							markSettings.fctMarkValue2 = temp1;
+							markSettings.fctMarkValue1 += minY - markSettings.fctMarkValue2;
+							markSettings.fctMarkValue2 = minY;
 						}
-						else if (markSettings.fctMarkValue2 > 1 - temp1 - temp2)
+						else if (markSettings.fctMarkValue2 > 1 - minY - onePixel)
 						{
-							markSettings.fctMarkValue1 -= markSettings.fctMarkValue2 - (1 - temp1);
-							markSettings.fctMarkValue2 = 1 - temp1;
+							markSettings.fctMarkValue1 -= markSettings.fctMarkValue2 - (1 - minY);
+							markSettings.fctMarkValue2 = 1 - minY;
 						}
 					}
 					else
 					{
 						markSettings.fctMarkValue1 -= prevFctPos - markSettings.fctMarkValue2;
 
-						if (markSettings.fctMarkValue1 < temp1)
+						if (markSettings.fctMarkValue1 < minY)
 						{
-							markSettings.fctMarkValue2 += temp1 - markSettings.fctMarkValue1;
-							markSettings.fctMarkValue1 = temp1;
+							markSettings.fctMarkValue2 += minY - markSettings.fctMarkValue1;
+							markSettings.fctMarkValue1 = minY;
 						}
-						else if (markSettings.fctMarkValue1 > 1 - temp1)
+						else if (markSettings.fctMarkValue1 > 1 - minY)
 						{
-							markSettings.fctMarkValue2 -= markSettings.fctMarkValue1 - (1 - temp1);
-							markSettings.fctMarkValue1 = 1 - temp1;
+							markSettings.fctMarkValue2 -= markSettings.fctMarkValue1 - (1 - minY);
+							markSettings.fctMarkValue1 = 1 - minY;
 						}
 					}
 				}

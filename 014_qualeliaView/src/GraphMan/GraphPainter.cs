@@ -184,8 +184,8 @@ namespace qualelia.View.GraphMan
                 IChannelData data = channel.GetData();
                 if(data!= null)
                 {
-                    int damn10 = (int) (graph.xAxis.Range.Range.Ticks / data.Timebase);
-                    if (damn10 < content.Width / 20)
+                    int samplesInRange = (int) (graph.xAxis.Range.Range.Ticks / data.Timebase);
+                    if (samplesInRange < content.Width / 20)
                         Iterator.DrawSingleSamples = true;
                 }
             }
