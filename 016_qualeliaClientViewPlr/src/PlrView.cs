@@ -371,8 +371,8 @@ namespace qualelia.Client.View.Plr
                 }
                 else
                 {
-                    String tmp = XmlHelper.LoadElementString(viewNode, "Name", null);
-                    view.ViewName = tmp == null ? view.ViewName : tmp;
+                    String name = XmlHelper.LoadElementString(viewNode, "Name", null);
+                    view.ViewName = name == null ? view.ViewName : name;
                     guidText = XmlHelper.LoadElementString(viewNode, "Guid", null);
                 }
                 view.MainControl.Location = XmlHelper.LoadElementPoint(viewNode, "Location", view.MainControl.Location);

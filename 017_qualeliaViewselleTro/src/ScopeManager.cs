@@ -875,10 +875,10 @@ namespace qualelia.View.selleTro
             if (tsmi!=null)
             {
                 // change bits
-                int res = (int)tsmi.Tag;
-                btnShowMarkers.Image = Resources.ToolbarImages.Images[11 + res];
-                markerSettings.showBaseMarkers = (res & 1) != 0;
-                markerSettings.showValueMarkers = (res & 2) != 0;
+                int markerBits = (int)tsmi.Tag;
+                btnShowMarkers.Image = Resources.ToolbarImages.Images[11 + markerBits];
+                markerSettings.showBaseMarkers = (markerBits & 1) != 0;
+                markerSettings.showValueMarkers = (markerBits & 2) != 0;
                 overlayManager.UpdateOverlays();
                 view.SignalGrid.OnColumnVisibilyChanged();
             }

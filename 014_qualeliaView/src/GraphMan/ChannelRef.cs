@@ -730,11 +730,11 @@ namespace qualelia.View.GraphMan
             {
                 if (yAxis != null)
                 {
-                    string tmp = yAxis.ZoomedScale.FormatValue(value, 2);
+                    string text = yAxis.ZoomedScale.FormatValue(value, 2);
                     string un = Unit;
                     if (!String.IsNullOrEmpty(un))
-                        tmp += " " + un;
-                    return tmp;
+                        text += " " + un;
+                    return text;
                 }
                 else
                     return value.ToString();
@@ -968,9 +968,9 @@ namespace qualelia.View.GraphMan
             {
                 // Vectors get a T2D graph; its colour axis is autoscaled only after the channel
                 // has been added.
-                Graph2D tmp = dropManager.CreateGraph(GraphType.T2D, position) as Graph2D;
-                tmp.yAxises[0].AddChannel(this, -1);
-                tmp.ColorAxis.AutoScale();
+                Graph2D graph2D = dropManager.CreateGraph(GraphType.T2D, position) as Graph2D;
+                graph2D.yAxises[0].AddChannel(this, -1);
+                graph2D.ColorAxis.AutoScale();
             }
         }
 

@@ -481,8 +481,8 @@ namespace qualelia.View.GraphMan
             PointF p = GetMinMax(ranges);
 			if (p.X < Single.MaxValue)
             {
-                ScaleDouble temp = (ScaleDouble)ZoomedScale;
-                if (temp.SetXY(p.X, p.Y))
+                ScaleDouble zoomedScale = (ScaleDouble)ZoomedScale;
+                if (zoomedScale.SetXY(p.X, p.Y))
                 {
                     OnChange();
                 }
@@ -575,8 +575,8 @@ namespace qualelia.View.GraphMan
                                     return false;
                             }   
                         }
-						ScaleDouble temp = (ScaleDouble)ZoomedScale;
-						if (temp.SetXY(p.X, p.Y))
+						ScaleDouble zoomedScale = (ScaleDouble)ZoomedScale;
+						if (zoomedScale.SetXY(p.X, p.Y))
                         {
 							Graphics g = manager.CreateGraphics();
 							int nrPixels = layout.OnLayout(g, ZoomedScale);
@@ -654,14 +654,14 @@ namespace qualelia.View.GraphMan
                 return GetMinMax(ranges[0]);
 
             PointF minMax = new PointF(Single.MaxValue, Single.MinValue);
-            PointF temp;
+            PointF rangeMinMax;
             foreach (TimeRange range in ranges)
             {
-                temp = GetMinMax(range);
-                if (temp.X < minMax.X)
-                    minMax.X = temp.X;
-                if (temp.Y > minMax.Y)
-                    minMax.Y = temp.Y;
+                rangeMinMax = GetMinMax(range);
+                if (rangeMinMax.X < minMax.X)
+                    minMax.X = rangeMinMax.X;
+                if (rangeMinMax.Y > minMax.Y)
+                    minMax.Y = rangeMinMax.Y;
             }
             return minMax;
         }

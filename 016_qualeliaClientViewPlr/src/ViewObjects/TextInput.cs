@@ -572,12 +572,12 @@ namespace qualelia.Client.View.Plr.ViewObjects
             NumberFormatter.PositiveSign = XmlHelper.LoadElementString(node, "positiveSign", NumberFormatter.PositiveSign);
             PrintSettings.LoadFromXml(node);
 
-            XmlNode temp = node["TriggerChannelID"];
-            if (temp != null)
-                TriggerChannelID = XmlHelper.LoadElementString(temp, "ChannelID", TriggerChannelID);
-            temp = node["DestChannelID"];
-            if (temp != null)
-                DestChannelID = XmlHelper.LoadElementString(temp, "ChannelID", DestChannelID);
+            XmlNode channelNode = node["TriggerChannelID"];
+            if (channelNode != null)
+                TriggerChannelID = XmlHelper.LoadElementString(channelNode, "ChannelID", TriggerChannelID);
+            channelNode = node["DestChannelID"];
+            if (channelNode != null)
+                DestChannelID = XmlHelper.LoadElementString(channelNode, "ChannelID", DestChannelID);
         }
 
         public void SaveToXml(XmlTextWriter xmlOut)
