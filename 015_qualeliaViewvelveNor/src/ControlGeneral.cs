@@ -392,10 +392,10 @@ namespace qualelia.View.velveNor
 			checkShowkey.Checked = settings.showCamKeys;
             // keyFrameOnly holds three states: 0 off, 1 all cameras, 2 selected cameras. When it
             // is 0, neither radio is checked here.
-            checkKeyframe.Checked = (settings.keyFrameOnly != 0);
+            checkKeyframe.Checked = (settings.keyFrameOnly != CamViewSettings.NONE);
             checkKeyframe_CheckedChanged(checkKeyframe, EventArgs.Empty);
-            radioAllCams.Checked = settings.keyFrameOnly == 1;
-            radioSelectCams.Checked = settings.keyFrameOnly == 2;
+            radioAllCams.Checked = settings.keyFrameOnly == CamViewSettings.ALL;
+            radioSelectCams.Checked = settings.keyFrameOnly == CamViewSettings.SELECTED;
             checkLineDock.Checked = settings.lineDocked;
             checkLineDock_CheckedChanged(checkLineDock, EventArgs.Empty);
             // Stored milliseconds become seconds with one decimal, so 2500 becomes 2.5.
@@ -418,13 +418,13 @@ namespace qualelia.View.velveNor
             // The radios count only when keyframe playback is on; any state other than all cameras
             // is saved as selected cameras (2).
             if (!checkKeyframe.Checked)
-                settings.keyFrameOnly = 0;
+                settings.keyFrameOnly = CamViewSettings.NONE;
             else
             {
                 if (radioAllCams.Checked)
-                    settings.keyFrameOnly = 1;
+                    settings.keyFrameOnly = CamViewSettings.ALL;
                 else
-                    settings.keyFrameOnly = 2;
+                    settings.keyFrameOnly = CamViewSettings.SELECTED;
             }
             settings.lineDocked = checkLineDock.Checked;
             // Seconds back to milliseconds: 2.5 gives 2500, and ToInt32 drops any fraction left
