@@ -755,12 +755,12 @@ namespace qualelia.View.GraphMan
             s.bReverse = bReverse;
             if (axis != null)
             {
-                int dummy;
-                double dummy2;
+                int iStart;
+                double tickpct;
                 // Running CreateDivisions on the shared axis gives the clone its own
                 // ticksPerPixel, spanIst, sections and basePrecision, so it can convert pixels at
                 // once.
-                s.CreateDivisions(axis, axis.pixelRange, out dummy, out dummy2);
+                s.CreateDivisions(axis, axis.pixelRange, out iStart, out tickpct);
             }
             return s;
         }
