@@ -287,23 +287,23 @@ namespace qualelia.View.velveNor
         }
         private void UpdateImages(Point p)
         {
-            Image img1 = this.imgPrev, img2 = this.imgDec, img3 = this.imgInc, img4 = this.imgNext;
+            Image newPrev = this.imgPrev, newDec = this.imgDec, newInc = this.imgInc, newNext = this.imgNext;
             int state = centerState;
 
             if (bPrevDown)
-                img1 = rectPrev.Contains(p) ? imgPrevDown : imgPrevUp;
+                newPrev = rectPrev.Contains(p) ? imgPrevDown : imgPrevUp;
             else if (bDecDown)
-                img2 = rectDec.Contains(p) ? imgDecDown : imgDecUp;
+                newDec = rectDec.Contains(p) ? imgDecDown : imgDecUp;
             else if (bIncDown)
-                img3 = rectInc.Contains(p) ? imgIncDown : imgIncUp;
+                newInc = rectInc.Contains(p) ? imgIncDown : imgIncUp;
             else if (bNextDown)
-                img4 = rectNext.Contains(p) ? imgNextDown : imgNextUp;
+                newNext = rectNext.Contains(p) ? imgNextDown : imgNextUp;
             else
             {
-                img1 = (value == 0) && rectPrev.Contains(p) ? imgPrevOver : imgPrevUp;
-                img4 = (value == 0) && rectNext.Contains(p) ? imgNextOver : imgNextUp;
-                img2 = rectDec.Contains(p) ? imgDecOver : imgDecUp;
-                img3 = rectInc.Contains(p) ? imgIncOver : imgIncUp;
+                newPrev = (value == 0) && rectPrev.Contains(p) ? imgPrevOver : imgPrevUp;
+                newNext = (value == 0) && rectNext.Contains(p) ? imgNextOver : imgNextUp;
+                newDec = rectDec.Contains(p) ? imgDecOver : imgDecUp;
+                newInc = rectInc.Contains(p) ? imgIncOver : imgIncUp;
                 state = rectCenter.Contains(p) ? 1 : 0;
             }
 
@@ -314,12 +314,12 @@ namespace qualelia.View.velveNor
                 Invalidate();
             }
 
-            if (imgPrev != img1 || imgDec != img2 || imgInc != img3 || imgNext != img4)
+            if (imgPrev != newPrev || imgDec != newDec || imgInc != newInc || imgNext != newNext)
             {
-                imgPrev = img1;
-                imgDec = img2;
-                imgInc = img3;
-                imgNext = img4;
+                imgPrev = newPrev;
+                imgDec = newDec;
+                imgInc = newInc;
+                imgNext = newNext;
 
                 Invalidate();
             }
