@@ -115,11 +115,11 @@ namespace qualelia.View
                      "632.htm", true, host);
                 nGraphMan.Nodes.Add(nYAxis_plr);
 
-                ViewPropertiesNode nYAxis2 = new ViewPropertiesNode(
+                ViewPropertiesNode nColorAxis = new ViewPropertiesNode(
                     Resources.Recorder_ColorAxis, Preferences.ImageList.Images[8],
                     typeof(ColorAxisPropertiesControl),
                     Preferences.ColorAxis, "", true);
-                nGraphMan.Nodes.Add(nYAxis2);
+                nGraphMan.Nodes.Add(nColorAxis);
 
             }
             else

@@ -1069,16 +1069,16 @@ namespace qualelia.View.velveNor {
 
             propSettings = settings.Clone();
             propScenario = scenario.CreateSettings();
-            IViewPreferencesNode node1 = props.AddNode(ViewName, Resources.cam_small, null,
+            IViewPreferencesNode generalNode = props.AddNode(ViewName, Resources.cam_small, null,
                 typeof(ControlGeneral), new object[] { propSettings, false, hostType == HostType.Qpanel });
             if (hostType == HostType.Qpanel) {
-                props.AddNode(Resources.Layouts, Resources.img_layout, node1,
+                props.AddNode(Resources.Layouts, Resources.img_layout, generalNode,
                     typeof(ControlLayout), new object[] { propScenario, (float)this.Width / this.Height });
-                props.AddNode(Resources.Rules, Resources.img_scenario, node1,
+                props.AddNode(Resources.Rules, Resources.img_scenario, generalNode,
                     typeof(ControlRules), new object[] { host, propScenario });
             }
             if (hostType != HostType.Manager)
-                node1.Nodes.Add(new PrintPropertiesNode(this.aaTree.PrintSettings));
+                generalNode.Nodes.Add(new PrintPropertiesNode(this.aaTree.PrintSettings));
             props.Save += new EventHandler(OnApplyProperties);
 
             ViewPropertiesForm dlg = new ViewPropertiesForm(props);
