@@ -1,5 +1,5 @@
 // The open sequence of the CPN controller on the alternate (eco) interface (written from ControllerBase's
-// callers; ControllerBase.2.cs).
+// callers; ControllerBase.Opening.cs).
 using System;
 
 internal partial class LegacyDeviceController

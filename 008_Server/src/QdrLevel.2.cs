@@ -1,7 +1,7 @@
 // The start of the QDR level from the archiver configuration that was missing from this part: the level runs on
 // cursors over the signals it names (shears, the lengths, coil and enable signals of its measurement lines), and
 // each measurement line records its signals into its files as an archive level does. Each cycle the shear signal
-// is followed; a cut by shear is handed to the background writer, which writes the product file (ArchiveFile.2.cs).
+// is followed; a cut by shear is handed to the background writer, which writes the product file (ArchiveFile.Open.cs).
 using System;
 using System.Collections.Generic;
 using qualelia;

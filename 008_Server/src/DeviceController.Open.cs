@@ -1,4 +1,4 @@
-// The open sequence of the CPN controller (written from ControllerBase's callers; ControllerBase.2.cs).
+// The open sequence of the CPN controller (written from ControllerBase's callers; ControllerBase.Opening.cs).
 
 internal partial class DeviceController
 {
