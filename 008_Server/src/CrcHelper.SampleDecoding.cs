@@ -1,4 +1,4 @@
-// Decoding of samples read from acquisition memory in the byte orders the readers of Fast.cs, Gold.cs and
+// Decoding of samples read from acquisition memory in the byte orders the readers of FloatSeries.cs, IntegerSeries.cs and
 // DiscretePoint.cs report (SampleEncoding): big-endian (all bytes reversed), word-swapped (the order of the
 // 16-bit words reversed) and byte-swapped (the two bytes of each 16-bit word swapped).
 using System;
