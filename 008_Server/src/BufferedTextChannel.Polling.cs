@@ -45,7 +45,7 @@ internal partial class BufferedTextChannel
 	/// <summary>One poll of a technostring in board memory (also OffsetBufferChannel's): reads length bytes at
 	/// offset, swaps byte pairs if asked, and when they differ from buffer sends the text (up to a zero byte)
 	/// to host as one whole technostring. False, with the error in status, when the read fails.</summary>
-	internal static bool Poll(ChannelWriter2 host, Encoding encoding, byte[] buffer, int board, int offset, int length, bool swap, ref string status)
+	internal static bool Poll(TechnostringReceiver host, Encoding encoding, byte[] buffer, int board, int offset, int length, bool swap, ref string status)
 	{
 		try
 		{

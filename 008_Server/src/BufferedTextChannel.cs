@@ -5,7 +5,7 @@ using qualelia.IoConfiguration;
 
 internal partial class BufferedTextChannel : IInterfaceController
 {
-	protected ChannelWriter2 Host;
+	protected TechnostringReceiver Host;
 	protected string StatusText;
 	protected bool HasError;
 	protected byte[] Buffer;
@@ -18,7 +18,7 @@ internal partial class BufferedTextChannel : IInterfaceController
 	protected Timer PollTimer;
 	protected object SyncRoot;
 
-	public BufferedTextChannel(ChannelWriter2 host, qualelia.IoConfiguration.CTechnostringInterfaceConfig tsConfig)
+	public BufferedTextChannel(TechnostringReceiver host, qualelia.IoConfiguration.CTechnostringInterfaceConfig tsConfig)
 	{
 		Host = host;
 		DataLength = tsConfig.DataLength;

@@ -64,9 +64,9 @@ internal partial class ExpressionChannelData : IChannelData
 
 internal class DummyTechnostringChannel : ExpressionChannelData
 {
-	protected ChannelWriter2 Writer;
+	protected TechnostringReceiver Writer;
 
-	public DummyTechnostringChannel(string name, ChannelWriter2 writer) : base(name, null)
+	public DummyTechnostringChannel(string name, TechnostringReceiver writer) : base(name, null)
 	{
 		Writer = writer;
 	}

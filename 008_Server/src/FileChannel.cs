@@ -507,7 +507,7 @@ internal partial class RecordingFile : IDisposable
     protected IRecordIndex catalogStore;
     protected List<ITransportControl> channels;
     protected List<ModuleBase> sources;
-    protected List<ChannelWriter2> modules;
+    protected List<TechnostringReceiver> modules;
     protected ITransportControl activeChannel;
     protected int frameCount;
     protected int triggerFrame;

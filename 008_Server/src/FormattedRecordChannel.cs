@@ -4,7 +4,7 @@ using qualelia.IoConfiguration;
 
 internal class FormattedRecordChannel : IInterfaceController
 {
-	protected ChannelWriter2 Writer;
+	protected TechnostringReceiver Writer;
 	protected bool Running;
 	protected bool IsFaulted;
 	protected IStringFormatter[] Fields;

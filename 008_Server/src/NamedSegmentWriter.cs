@@ -5,14 +5,14 @@ using qualelia.Utility;
 
 internal partial class NamedSegmentWriter : IInterfaceController
 {
-	protected ChannelWriter2 Writer;
+	protected TechnostringReceiver Writer;
 	protected bool Running;
 	protected bool HasError;
 	protected object SyncRoot;
 	protected char[] Buffer;
 	protected Dictionary<string, ArraySegment<char>> Segments;
 
-	public NamedSegmentWriter(ChannelWriter2 writer, CTechnostringInterfaceConfig tsConfig)
+	public NamedSegmentWriter(TechnostringReceiver writer, CTechnostringInterfaceConfig tsConfig)
 	{
 		Writer = writer;
 		Running = false;

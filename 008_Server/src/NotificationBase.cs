@@ -2,7 +2,7 @@ using System;
 
 internal partial class NotificationBase : IEventSink
 {
-	protected ChannelWriter2 Buffer;
+	protected TechnostringReceiver Buffer;
 
 	protected int Length;
 }

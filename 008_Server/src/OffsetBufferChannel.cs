@@ -5,7 +5,7 @@ using qualelia.IoConfiguration;
 
 internal partial class OffsetBufferChannel : IInterfaceController
 {
-	protected ChannelWriter2 Host;
+	protected TechnostringReceiver Host;
 	protected string StatusText;
 	protected bool HasError;
 	protected byte[] Buffer;
@@ -18,7 +18,7 @@ internal partial class OffsetBufferChannel : IInterfaceController
 	protected Timer PollTimer;
 	protected object SyncRoot;
 
-	public OffsetBufferChannel(ChannelWriter2 host, qualelia.IoConfiguration.CTechnostringInterfaceConfig tsConfig)
+	public OffsetBufferChannel(TechnostringReceiver host, qualelia.IoConfiguration.CTechnostringInterfaceConfig tsConfig)
 	{
 		Host = host;
 		Buffer       = new byte[tsConfig.DataLength];

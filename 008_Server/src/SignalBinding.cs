@@ -5,7 +5,7 @@ internal class SignalBinding
 {
 	public qualelia.SignalId Signal;
 
-	public ChannelWriter2 Data;
+	public TechnostringReceiver Data;
 
 	public CTechnostringConfig.CTechnostringSection Section;
 

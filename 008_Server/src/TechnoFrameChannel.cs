@@ -4,7 +4,7 @@ using qualelia.IoConfiguration;
 
 internal partial class TechnoFrameChannel : IInterfaceController
 {
-	protected ChannelWriter2 Host;
+	protected TechnostringReceiver Host;
 	protected string StatusText;
 	protected bool HasError;
 	protected bool IsLegacyMode;
@@ -15,7 +15,7 @@ internal partial class TechnoFrameChannel : IInterfaceController
 	protected ushort Marker;
 	protected Timer PollTimer;
 
-	public TechnoFrameChannel(ChannelWriter2 host, qualelia.IoConfiguration.CTechnostringInterfaceConfig tsConfig)
+	public TechnoFrameChannel(TechnostringReceiver host, qualelia.IoConfiguration.CTechnostringInterfaceConfig tsConfig)
 	{
 		Host = host;
 		BoardIndex = tsConfig.BoardIndex;

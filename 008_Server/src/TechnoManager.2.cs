@@ -11,7 +11,7 @@ internal partial class TechnoManager
 {
 	private class Diagnosis
 	{
-		public ChannelWriter2 Receiver;
+		public TechnostringReceiver Receiver;
 		public IInterfaceController Connection;
 	}
 
@@ -19,7 +19,7 @@ internal partial class TechnoManager
 	{
 		public int Index;
 		public CTechnostringConfig Techno;
-		public ChannelWriter2 Writer;
+		public TechnostringReceiver Writer;
 		public IInterfaceController Connection;
 	}
 
@@ -48,7 +48,7 @@ internal partial class TechnoManager
 					Receiver receiver = new Receiver();
 					receiver.Index = technoConfig.Technostrings.IndexOf(techno);
 					receiver.Techno = techno;
-					receiver.Writer = new ChannelWriter2(techno);
+					receiver.Writer = new TechnostringReceiver(techno);
 					try
 					{
 						receiver.Connection = CreateConnection(receiver.Writer, techno.ItfConfig);
@@ -150,7 +150,7 @@ internal partial class TechnoManager
 	}
 
 	/// <summary>The connection of a technostring interface, handing what it receives to the receiver.</summary>
-	public static IInterfaceController CreateConnection(ChannelWriter2 receiver, CTechnostringInterfaceConfig config)
+	public static IInterfaceController CreateConnection(TechnostringReceiver receiver, CTechnostringInterfaceConfig config)
 	{
 		switch (config.ItfType)
 		{
@@ -182,7 +182,7 @@ internal partial class TechnoManager
 	public int CreateDiagnosis(CTechnostringInterfaceConfig itfConfig, PdaServer2 client)
 	{
 		Diagnosis diagnosis = new Diagnosis();
-		diagnosis.Receiver = new ChannelWriter2(new CTechnostringConfig("Diagnosis", itfConfig));
+		diagnosis.Receiver = new TechnostringReceiver(new CTechnostringConfig("Diagnosis", itfConfig));
 		diagnosis.Receiver.Forward = false;
 		diagnosis.Connection = CreateConnection(diagnosis.Receiver, itfConfig);
 		diagnosis.Connection.SetActive(true);
@@ -215,7 +215,7 @@ internal partial class TechnoManager
 	public CTechnostringStatus GetStatus(int id)
 	{
 		CTechnostringStatus status = new CTechnostringStatus();
-		ChannelWriter2 writer = null;
+		TechnostringReceiver writer = null;
 		IInterfaceController connection = null;
 		lock (receivers)
 		{

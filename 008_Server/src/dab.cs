@@ -35,7 +35,7 @@ internal class TcpIpConnection : IInterfaceController
     protected bool Active;
     protected string Address;
     protected string AlternativeAddress;
-    protected ChannelWriter2 Receiver;
+    protected TechnostringReceiver Receiver;
     protected string StatusText;
     protected bool InError;
     protected bool Closing;
@@ -46,7 +46,7 @@ internal class TcpIpConnection : IInterfaceController
     #endregion
 
     //ctor
-    public TcpIpConnection(ChannelWriter2 server, CTechnostringInterfaceConfig config)
+    public TcpIpConnection(TechnostringReceiver server, CTechnostringInterfaceConfig config)
     {
         this.Receiver = server;
         Port = config.PortNr;
@@ -474,7 +474,7 @@ internal class ComPortConnection : CommBase, IInterfaceController
 
     protected CTechnostringInterfaceConfig Config;
 
-    protected ChannelWriter2 Receiver;
+    protected TechnostringReceiver Receiver;
     
     protected string StatusText;
 
@@ -490,7 +490,7 @@ internal class ComPortConnection : CommBase, IInterfaceController
     #endregion
 
     //ctor
-    public ComPortConnection(ChannelWriter2 data, CTechnostringInterfaceConfig config)
+    public ComPortConnection(TechnostringReceiver data, CTechnostringInterfaceConfig config)
     {
         bool success = false;
         try
@@ -697,7 +697,7 @@ internal partial class OpcDaConnection : IInterfaceController
 {
     #region Fields
 
-    protected ChannelWriter2 Receiver;
+    protected TechnostringReceiver Receiver;
     protected string StatusText;
     protected bool InError;
     protected COPCTechnoSettings OpcSettings;        
@@ -714,7 +714,7 @@ internal partial class OpcDaConnection : IInterfaceController
     #endregion        
 
     //ctor
-    public OpcDaConnection(ChannelWriter2 server, CTechnostringInterfaceConfig config)
+    public OpcDaConnection(TechnostringReceiver server, CTechnostringInterfaceConfig config)
     {
         this.Receiver = server;
         this.IsConnected = false;
@@ -1022,7 +1022,7 @@ internal partial class OpcDaConnection : IInterfaceController
 internal class TextFileConnection : IInterfaceController
 {
     #region Fields
-    protected ChannelWriter2 Receiver;
+    protected TechnostringReceiver Receiver;
     protected string StatusText;
     protected bool InError;
     protected string FileName;
@@ -1034,7 +1034,7 @@ internal class TextFileConnection : IInterfaceController
     protected System.Threading.Timer PollTimer;
     #endregion
 
-    public TextFileConnection(ChannelWriter2 server, CTechnostringInterfaceConfig config)
+    public TextFileConnection(TechnostringReceiver server, CTechnostringInterfaceConfig config)
     {
         this.Receiver = server;
         this.FileName = config.FileName;
@@ -1206,7 +1206,7 @@ internal partial class BoardMemoryConnection : IInterfaceController
 {
 
     #region Fields
-    protected ChannelWriter2 Receiver;
+    protected TechnostringReceiver Receiver;
     protected string StatusText;
     protected bool InError;
     protected byte[] ReadBuffer;
@@ -1223,7 +1223,7 @@ internal partial class BoardMemoryConnection : IInterfaceController
 
     #endregion
 
-    public BoardMemoryConnection(ChannelWriter2 server, CTechnostringInterfaceConfig config)
+    public BoardMemoryConnection(TechnostringReceiver server, CTechnostringInterfaceConfig config)
     {
         this.Receiver = server;
         BoardIndex = config.BoardIndex;

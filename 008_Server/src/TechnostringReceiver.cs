@@ -6,7 +6,7 @@ using System;
 using System.Text;
 using qualelia.IoConfiguration;
 
-internal class ChannelWriter2
+internal class TechnostringReceiver
 {
 	public CTechnostringConfig cti;
 
@@ -23,7 +23,7 @@ internal class ChannelWriter2
 	/// <summary>Whether complete technostrings go on to the TechnoManager (not for a diagnosis receiver).</summary>
 	public bool Forward = true;
 
-	public ChannelWriter2(CTechnostringConfig config)
+	public TechnostringReceiver(CTechnostringConfig config)
 	{
 		cti = config;
 		Codec = Encoding.Default;
