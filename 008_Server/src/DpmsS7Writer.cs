@@ -11,8 +11,8 @@ internal partial class DpmsS7Writer : IDisposable
 		*(ushort*)(header + 4) = Module1.b((ushort)1);
 		*(short*)(header + 6) = 0;
 		*(short*)(header + 8) = 0;
-		this.a();
-		this.a(2);
+		this.SendRequest();
+		this.WaitForResponse(2);
 	}
 
 	public unsafe void SendStopCommand()
@@ -22,8 +22,8 @@ internal partial class DpmsS7Writer : IDisposable
 		*(ushort*)(header + 4) = Module1.b((ushort)2);
 		*(short*)(header + 6) = 0;
 		*(short*)(header + 8) = 0;
-		this.a();
-		this.a(2);
+		this.SendRequest();
+		this.WaitForResponse(2);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -37,19 +37,19 @@ internal partial class DpmsS7Writer : IDisposable
 		*(ushort*)(header + 4) = Module1.b((ushort)4);
 		*(short*)(header + 6) = 0;
 		*(ushort*)(header + 8) = Module1.b((ushort)applicationData.SlaveNr);
-		apk* request = (apk*)(header + 16);
+		S7RequestHeader* request = (S7RequestHeader*)(header + 16);
 		*(int*)request = (int)Module1.c((uint)(applicationData.Timebase / 10000L));
-		he* entry = (he*)((byte*)request + 12);
+		S7OperandEntry* entry = (S7OperandEntry*)((byte*)request + 12);
 		int digitalCount = 0;
 		int analogCount = 0;
-		int first = ((ModuleBase)applicationData).GetModuleType() == DeviceType.DpmsS7ReqDig512 ? 1 : 0;
+		int first = applicationData.GetModuleType() == DeviceType.DpmsS7ReqDig512 ? 1 : 0;
 		List<SignalBase> requested = new List<SignalBase>();
 		for (int i = first; i < 2; i++)
 		{
 			SignalBase[] channels;
 			if (i == 0)
 			{
-				channels = ((ModuleBase)applicationData).Links[0].Digital;
+				channels = applicationData.Links[0].Digital;
 			}
 			else
 			{
@@ -63,7 +63,7 @@ internal partial class DpmsS7Writer : IDisposable
 				if (channel.Active)
 				{
 					this.WriteOperand((channel as RequestEntry).Operand, entry);
-					entry = (he*)((byte*)entry + 8);
+					entry = (S7OperandEntry*)((byte*)entry + 8);
 					count++;
 					requested.Add(channel);
 				}
@@ -86,15 +86,15 @@ internal partial class DpmsS7Writer : IDisposable
 		*(ushort*)((byte*)request + 10) = Module1.b(analog);
 		int total = digitalCount + analogCount;
 		*(ushort*)header = Module1.b((ushort)(total * 8 + 28));
-		this.a();
-		this.a(10);
+		this.SendRequest();
+		this.WaitForResponse(10);
 		byte* response = (byte*)ResponseBuffer.GetBufferHandle(this.SharedMemory);
 		if (*(ushort*)(response + 8) != 0)
 		{
 			error.aa(qualelia.qualeliaMessageType.Error, GetErrorMessage(Module1.b(*(ushort*)(response + 8))));
 			return false;
 		}
-		bck* result = (bck*)(response + 16);
+		S7RequestResult* result = (S7RequestResult*)(response + 16);
 		int analogReceived = Module1.b(*(ushort*)((byte*)result + 2));
 		int received = Module1.b(*(ushort*)result) + analogReceived;
 		if (received != total)
@@ -193,7 +193,7 @@ internal partial class DpmsS7Writer : IDisposable
 		return "Unknown global error (" + num + ")";
 	}
 
-	private unsafe void WriteOperand(S7Operand dbOperand, he* entry)
+	private unsafe void WriteOperand(S7Operand dbOperand, S7OperandEntry* entry)
 	{
 		byte* v = (byte*)entry;
 		*(sbyte*)v = (sbyte)dbOperand.GetDataTypeIndex();
@@ -226,11 +226,11 @@ internal partial class DpmsS7Writer : IDisposable
 				error.aa(qualelia.qualeliaMessageType.Error, ResourceText.GetFormatted2("DpmsS7SlaveNrMismatch", Module1.b(*(ushort*)(ptr + 28)), applicationData.SlaveNr));
 				return false;
 			}
-			ushort num = Module1.b(*(ushort*)(ptr + 32));
-			ushort num2 = applicationData.a();
-			if (num2 > num)
+			ushort available = Module1.b(*(ushort*)(ptr + 32));
+			ushort requested = applicationData.CountRequestedChannels();
+			if (requested > available)
 			{
-				error.aa(qualelia.qualeliaMessageType.Error, ResourceText.GetFormatted2("DpmsS7NotEnoughSpace", num2, num));
+				error.aa(qualelia.qualeliaMessageType.Error, ResourceText.GetFormatted2("DpmsS7NotEnoughSpace", requested, available));
 				return false;
 			}
 		}
