@@ -4,7 +4,7 @@ using qualelia.Logging;
 
 internal partial class EventDispatcher
 {
-	private void a()
+	private void DispatchEvents()
 	{
 		while (!stopRequested)
 		{

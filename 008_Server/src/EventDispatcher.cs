@@ -38,7 +38,7 @@ internal partial class EventDispatcher : IDisposable
 		queue = Queue.Synchronized(new Queue());
 		signal = new AutoResetEvent(initialState: false);
 		stopRequested = false;
-		thread = new Thread(a);
+		thread = new Thread(DispatchEvents);
 		thread.ApartmentState = ApartmentState.MTA;
 		thread.Priority = ThreadPriority.Normal;
 		thread.Name = "Event dispatching thread";
