@@ -6,23 +6,6 @@ using System;
 internal static partial class CrcHelper
 {
     // byte-swapped 32-bit word (the 16-bit words keep their place)
-    public static uint d(uint value)
-    {
-        return ByteSwapped(value);
-    }
-
-    // the same decoders under the names the readers of datasourceimpl.cs call (as FloatConversionHelpers)
-    public static float c(uint value) { return RawToSingle(value); }
-    public static float b(uint value) { return ToSingle(value); }
-    public static float b(ulong value) { return ToSingle(value); }
-    public static float k(uint value) { return AltToSingle(value); }
-    public static float f(ulong value) { return AltToSingle(value); }
-    public static float a(uint value) { return BitsToSingle(value); }
-    public static float a(ulong value) { return BitsToSingle(value); }
-    public static double e(ulong value) { return BigEndianToDouble(value); }
-    public static double d(ulong value) { return WordSwappedToDouble(value); }
-    public static double c(ulong value) { return ByteSwappedToDouble(value); }
-
     public static uint ByteSwapped(uint value)
     {
         return ((value & 0x00FF00FFu) << 8) | ((value >> 8) & 0x00FF00FFu);

@@ -3,7 +3,7 @@
  * 64-bit integer from ReadInt64 and converts it to each numeric property its base declares. The
  * three ScaledIntView types share one address computation and read 32 bits at that address. They
  * differ only in what they do with those bits before the signed scaling: pass them through
- * Module1.c, swap their 16-bit halves, or pass them through CrcHelper.d. Every type's AtIndex
+ * Module1.c, swap their 16-bit halves, or pass them through CrcHelper.ByteSwapped. Every type's AtIndex
  * compares the index with ts to choose between a new cursor of its own type and a
  * ReplicatedSampleCursor.
  */
@@ -167,8 +167,8 @@ internal class DecodedWordSignal : ScaledIntView
             int offs = e * (f % nInDbl);
             byteOffsetInBuf = IPointOperation.to * (f / nInDbl) + (long)h + offs;
         }
-        // Same read as Scaled16Signal, but the bits pass through CrcHelper.d before the signed
+        // Same read as Scaled16Signal, but the bits pass through CrcHelper.ByteSwapped before the signed
         // reinterpretation and scaling.
-        return (float)((int)CrcHelper.d(*(uint*)byteOffsetInBuf) * 1.52587890625e-05);
+        return (float)((int)CrcHelper.ByteSwapped(*(uint*)byteOffsetInBuf) * 1.52587890625e-05);
     }
 };
