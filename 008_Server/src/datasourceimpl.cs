@@ -417,7 +417,7 @@ internal class SingleFromUInt32Reader : LinearScaledReader
 
 	protected override unsafe float ReadSingle()
 	{
-		return FloatConversionHelpers.c(*(uint*)this.GetElementAddress());
+		return FloatConversionHelpers.RawToSingle(*(uint*)this.GetElementAddress());
 	}
 }
 
@@ -442,7 +442,7 @@ internal class SingleFromUInt32AltReader : LinearScaledReader
 
 	protected override unsafe float ReadSingle()
 	{
-		return FloatConversionHelpers.b(*(uint*)this.GetElementAddress());
+		return FloatConversionHelpers.ToSingle(*(uint*)this.GetElementAddress());
 	}
 }
 
@@ -467,7 +467,7 @@ internal class SingleFromUInt64Reader : LinearScaledReader
 
 	protected override unsafe float ReadSingle()
 	{
-		return FloatConversionHelpers.b(*(ulong*)this.GetElementAddress());
+		return FloatConversionHelpers.ToSingle(*(ulong*)this.GetElementAddress());
 	}
 }
 
@@ -492,7 +492,7 @@ internal class SingleFromUInt32ConvReader : LinearScaledReader
 
 	protected override unsafe float ReadSingle()
 	{
-		return FloatConversionHelpers.k(*(uint*)this.GetElementAddress());
+		return FloatConversionHelpers.AltToSingle(*(uint*)this.GetElementAddress());
 	}
 }
 
@@ -517,7 +517,7 @@ internal class SingleFromUInt64ConvReader : LinearScaledReader
 
 	protected override unsafe float ReadSingle()
 	{
-		return FloatConversionHelpers.f(*(ulong*)this.GetElementAddress());
+		return FloatConversionHelpers.AltToSingle(*(ulong*)this.GetElementAddress());
 	}
 }
 
@@ -542,7 +542,7 @@ internal class SingleFromInt32Reader : LinearScaledReader
 
 	protected override unsafe float ReadSingle()
 	{
-		return FloatConversionHelpers.a(*(uint*)this.GetElementAddress());
+		return FloatConversionHelpers.BitsToSingle(*(uint*)this.GetElementAddress());
 	}
 }
 
@@ -567,7 +567,7 @@ internal class SingleFromInt64Reader : LinearScaledReader
 
 	protected override unsafe float ReadSingle()
 	{
-		return FloatConversionHelpers.a(*(ulong*)this.GetElementAddress());
+		return FloatConversionHelpers.BitsToSingle(*(ulong*)this.GetElementAddress());
 	}
 }
 
@@ -1208,7 +1208,7 @@ internal class TransformedIntReader : IntScaledReader
 
 	protected override unsafe int ReadInt32()
 	{
-		return (int)FloatConversionHelpers.d(*(uint*)this.GetElementAddress());
+		return (int)FloatConversionHelpers.ByteSwapped(*(uint*)this.GetElementAddress());
 	}
 }
 
@@ -1392,7 +1392,7 @@ internal class TransformedUnsignedIntReader : UnsignedIntScaledReader
 
 	protected override unsafe uint ReadUInt32()
 	{
-		return FloatConversionHelpers.d(*(uint*)this.GetElementAddress());
+		return FloatConversionHelpers.ByteSwapped(*(uint*)this.GetElementAddress());
 	}
 }
 
@@ -1509,7 +1509,7 @@ internal class TransformedDoubleFromUInt64Reader : DoubleScaledReader
 
 	protected override unsafe double ReadDouble()
 	{
-		return FloatConversionHelpers.e(*(ulong*)this.GetElementAddress());
+		return FloatConversionHelpers.BigEndianToDouble(*(ulong*)this.GetElementAddress());
 	}
 }
 
@@ -1542,7 +1542,7 @@ internal class TransformedDoubleFromUInt64AltReader : DoubleScaledReader
 
 	protected override unsafe double ReadDouble()
 	{
-		return FloatConversionHelpers.d(*(ulong*)this.GetElementAddress());
+		return FloatConversionHelpers.WordSwappedToDouble(*(ulong*)this.GetElementAddress());
 	}
 }
 
@@ -1575,7 +1575,7 @@ internal class TransformedDoubleFromUInt64AltTwoReader : DoubleScaledReader
 
 	protected override unsafe double ReadDouble()
 	{
-		return FloatConversionHelpers.c(*(ulong*)this.GetElementAddress());
+		return FloatConversionHelpers.ByteSwappedToDouble(*(ulong*)this.GetElementAddress());
 	}
 }
 
