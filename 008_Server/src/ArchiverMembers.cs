@@ -230,7 +230,7 @@ internal partial class ArchiveBase
 internal partial class ArchiverLevel
 {
 	/// <summary>Status of the level for the clients.</summary>
-	public ArchiverLevelStatus a(bool realTime)
+	public ArchiverLevelStatus GetStatus(bool realTime)
 	{
 		ArchiverLevelStatus status = new ArchiverLevelStatus();
 		status.Active = isRunning && !isPaused;
@@ -255,20 +255,20 @@ internal partial class ArchiverLevel
 	}
 
 	/// <summary>Writes the level state into the native status block (running, paused, backup; 4 bytes each).</summary>
-	public unsafe void a(byte* block)
+	public unsafe void WriteNativeStatus(byte* block)
 	{
 		*(int*)block = isRunning ? 1 : 0;
 		*(int*)(block + 4) = isPaused ? 1 : 0;
 		*(int*)(block + 8) = isOnBackup ? 1 : 0;
 	}
 
-	public void a(StringBuilder text)
+	public void AppendStatus(StringBuilder text)
 	{
 		text.AppendFormat("Level {0}: {1}{2}{3}\r\n", levelConfig.Name, isRunning ? "running" : "stopped", isPaused ? ", paused" : string.Empty, isOnBackup ? ", on backup" : string.Empty);
 	}
 
 	/// <summary>A value of the level for the status signals: the number of open files (data) or the running state.</summary>
-	public double a(FrameKind kind)
+	public double GetStatusValue(FrameKind kind)
 	{
 		if (kind == FrameKind.Data)
 		{

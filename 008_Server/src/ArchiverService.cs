@@ -483,12 +483,12 @@ internal partial class ArchiverService
 				{
 					QdrLevel qdrMan = qdrArchiver;
 					if (qdrMan != null)
-						status.QdrLevel = qdrMan.a(realTime);
+						status.QdrLevel = qdrMan.GetStatus(realTime);
 
 					status.Levels = new qualelia.Server.Archiver.ArchiverLevelStatus[Levels.Length];
 					for (int i = 0; i < Levels.Length; ++i)
 					{
-						status.Levels[i] = Levels[i].a(realTime);
+						status.Levels[i] = Levels[i].GetStatus(realTime);
 					}
 				}
 			}
@@ -509,13 +509,13 @@ internal partial class ArchiverService
 			for (int i = 0; i < Levels.Length; ++i)
 			{
 				if (Levels[i] != null)
-					Levels[i].a(p);
+					Levels[i].WriteNativeStatus(p);
 				p += 12;
 			}
 
 			QdrLevel qdrMan = qdrArchiver;
 			if (qdrMan != null)
-				qdrMan.a((byte*)archivedValues + 32);
+				qdrMan.WriteNativeStatus((byte*)archivedValues + 32);
 		}
 	}
 
@@ -526,7 +526,7 @@ internal partial class ArchiverService
 			for (int i = 0; i < Levels.Length; i++)
 			{
 				if (Levels[i] != null)
-					Levels[i].a(sb);
+					Levels[i].AppendStatus(sb);
 			}
 
 			QdrLevel qdrMan = qdrArchiver;
@@ -543,7 +543,7 @@ internal partial class ArchiverService
 			{
 				ArchiverLevel[] elements = Levels;
 				if (level < elements.Length)
-					return elements[level].a(stamp);
+					return elements[level].GetStatusValue(stamp);
 				else
 					return 0.0;
 			}
@@ -551,7 +551,7 @@ internal partial class ArchiverService
 			QdrLevel qdrMan = qdrArchiver;
 			if (qdrMan != null)
 			{
-				return qdrMan.a(stamp);
+				return qdrMan.GetStatusValue(stamp);
 			}
 		}
 		return 0.0;
