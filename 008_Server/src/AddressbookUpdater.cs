@@ -42,7 +42,7 @@ public class AddressbookUpdater
 			}
 		}
 		IntPtr intPtr = Marshal.StringToHGlobalAnsi(AppPaths.c("MMC\\MmcAdbGen.txt"));
-		Module1.d((sbyte*)intPtr.ToPointer());
+		Module1.OpenAddressbookLog((sbyte*)intPtr.ToPointer());
 		Marshal.FreeHGlobal(intPtr);
 		string text = configSettings.AddressbookPath;
 		string text2 = AppPaths.c("MMC");
@@ -87,10 +87,10 @@ public class AddressbookUpdater
 					try
 					{
 						AppLog.LogInfo("Creating addressbook for {0}", text5);
-						int num2 = Module1.bve((sbyte*)intPtr2.ToPointer(), (sbyte*)intPtr3.ToPointer());
-						if (num2 != 0)
+						int result = Module1.GenerateAddressbook((sbyte*)intPtr2.ToPointer(), (sbyte*)intPtr3.ToPointer());
+						if (result != 0)
 						{
-							AppLog.LogError("Error occurred when creating addressbook for " + text5 + " " + num2);
+							AppLog.LogError("Error occurred when creating addressbook for " + text5 + " " + result);
 						}
 					}
 					catch (Exception ex2)
@@ -122,7 +122,7 @@ public class AddressbookUpdater
 				qualelia.Utility.Shares.DisconnectFromComputer(Path.GetPathRoot(configSettings.AddressbookPath), false);
 			}
 		}
-		Module1.a2();
+		Module1.CloseAddressbookLog();
 		if (flag)
 		{
 			AppLog.LogInfo("Addressbooks have changed");

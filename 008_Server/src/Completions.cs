@@ -71,18 +71,18 @@ internal static unsafe partial class NativeMethods
 internal static unsafe partial class Module1
 {
 	/// <summary>Allocates a zeroed native block.</summary>
-	public static void* j(uint size)
+	public static void* AllocateBlock(uint size)
 	{
 		return NativeMethods.Alloc((int)size);
 	}
 
-	public static void i(void* block)
+	public static void FreeBlock(void* block)
 	{
 		NativeMethods.FreeMemory(block);
 	}
 
 	/// <summary>Initializes an EtherNet/IP session block for the local address.</summary>
-	public static NativeBlock* a(NativeBlock* block, int sessionHandle, uint localAddress)
+	public static NativeBlock* InitializeSession(NativeBlock* block, int sessionHandle, uint localAddress)
 	{
 		block->SessionHandle = (uint)sessionHandle;
 		block->LocalAddress = localAddress;
@@ -431,14 +431,14 @@ internal static unsafe partial class Module1
 	private static System.IO.StreamWriter addressbookLog;
 
 	/// <summary>Opens the log of the addressbook generator.</summary>
-	public static void d(sbyte* logFile)
+	public static void OpenAddressbookLog(sbyte* logFile)
 	{
-		a2();
+		CloseAddressbookLog();
 		addressbookLog = new System.IO.StreamWriter(new string(logFile), true);
 	}
 
 	/// <summary>Closes the log of the addressbook generator.</summary>
-	public static void a2()
+	public static void CloseAddressbookLog()
 	{
 		if (addressbookLog != null)
 		{
@@ -448,7 +448,7 @@ internal static unsafe partial class Module1
 	}
 
 	/// <summary>Generates an MMC addressbook from a source file; the generator library is not here: error 2 (not found).</summary>
-	public static int bve(sbyte* source, sbyte* target)
+	public static int GenerateAddressbook(sbyte* source, sbyte* target)
 	{
 		if (addressbookLog != null)
 		{

@@ -20,13 +20,13 @@ internal partial class EipConnection
 		socket = client;
 		owner = listener;
 		counter = 0u;
-		NativeBlock* block = (NativeBlock*)Module1.j(266220u);
+		NativeBlock* block = (NativeBlock*)Module1.AllocateBlock(266220u);
 		NativeBlock* initialized;
 		try
 		{
 			if (block != null)
 			{
-				initialized = Module1.a(block, 0, (uint)((IPEndPoint)client.LocalEndPoint).Address.Address);
+				initialized = Module1.InitializeSession(block, 0, (uint)((IPEndPoint)client.LocalEndPoint).Address.Address);
 			}
 			else
 			{
@@ -35,7 +35,7 @@ internal partial class EipConnection
 		}
 		catch
 		{
-			Module1.i((void*)block);
+			Module1.FreeBlock(block);
 			throw;
 		}
 		nativeBlock = initialized;
