@@ -18,8 +18,8 @@ internal partial class ArrayCursor
 
 internal partial class BitCursor
 {
-	/// <summary>The source cursor (the name its nested nodes use).</summary>
-	protected IChannelIterator b
+	/// <summary>The source cursor (as its nested nodes use it).</summary>
+	protected IChannelIterator Source
 	{
 		get { return source; }
 	}

@@ -24,7 +24,7 @@ internal class GroupNode : BitCursor
     {
         // The bound is inclusive: with xBase at 4, index 4 or more nests, and index 3 gets a
         // sample cursor.
-        if (index >= this.b.xBase)
+        if (index >= this.Source.xBase)
         {
             // Each call builds a new node with this one as its parent, and nothing is cached.
             return new GroupNode(this, index);
