@@ -8,7 +8,7 @@ using qualelia.Logging;
 
 public partial class DiagnoseProvider
 {
-	protected Hashtable o = new Hashtable();
+	protected Hashtable captureServers = new Hashtable();
 
 	internal DiagnoseProvider(PdaServer2 server)
 	{
@@ -148,11 +148,11 @@ public partial class DiagnoseProvider
 				CaptureServerProxy proxy = server.CaptureManager.ConnectToServer((string)commandArgs);
 				if (proxy != null)
 				{
-					o[commandArgs] = proxy;
+					captureServers[commandArgs] = proxy;
 				}
 				return proxy != null;
 			case DiagCommandType.CaptureIsConnected:
-				CaptureServerProxy connected = o[commandArgs] as CaptureServerProxy;
+				CaptureServerProxy connected = captureServers[commandArgs] as CaptureServerProxy;
 				return connected != null && connected.IsConnected();
 			case DiagCommandType.ReloadAddressbooks:
 				return ConfigBase.Current.ReloadAddressbooks(true) | S7ConfigurationManager.Current.Load(true);

@@ -164,11 +164,11 @@ public partial class DiagnoseProvider : MarshalByRefObject, IDiagnoseProvider3, 
 		{
 			lifetimeService.Unregister(sponsor);
 		}
-		foreach (CaptureServerProxy value in o.Values)
+		foreach (CaptureServerProxy value in captureServers.Values)
 		{
 			value.Disconnect();
 		}
-		o.Clear();
+		captureServers.Clear();
 		BlockStore store = ioSession;
 		if (store != null)
 		{
