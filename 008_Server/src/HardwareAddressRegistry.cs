@@ -95,17 +95,17 @@ internal partial class HardwareAddressRegistry
       string[] subKeyNames = key.GetSubKeyNames();
       for (int index = 0; index < subKeyNames.Length; ++index)
       {
-        int num1 = 0;
+        int boardState = 0;
         RegistryKey registryKey = key.OpenSubKey(subKeyNames[index]);
         object obj = registryKey.GetValue("BoardOk");
         if (obj != null)
-          num1 = Module1.ToInt32(obj);
+          boardState = Module1.ToInt32(obj);
         registryKey.Close();
-        object preValue = this.boardStates[(object) subKeyNames[index]];
+        object preValue = this.boardStates[subKeyNames[index]];
         if (preValue == null)
         {
-          this.boardStates.Add((object) subKeyNames[index], (object) num1);
-          if (num1 == 1)
+          this.boardStates.Add(subKeyNames[index], boardState);
+          if (boardState == 1)
           {
             *boardOk = true;
             flag = true;
@@ -113,12 +113,12 @@ internal partial class HardwareAddressRegistry
         }
         else
         {
-          int num2 = Module1.ToInt32(preValue);
-          if (num2 != num1)
+          int previousState = Module1.ToInt32(preValue);
+          if (previousState != boardState)
           {
-            this.boardStates[(object) subKeyNames[index]] = (object) num1;
+            this.boardStates[subKeyNames[index]] = boardState;
             flag = true;
-            int num3 = num1 == 1 ? 1 : 0;
+            int num3 = boardState == 1 ? 1 : 0;
             *boardOk = num3 != 0;
           }
         }
@@ -166,15 +166,15 @@ internal partial class HardwareAddressRegistry
           if (!int.TryParse(parts[2], out result2))
             continue;
           RegistryKey registryKey = parent.OpenSubKey(item1);
-          string str1 = registryKey.GetValue("DeviceDescription") as string;
+          string description = registryKey.GetValue("DeviceDescription") as string;
           registryKey.Close();
-          if (str1 == (string) null)
+          if (description == null)
             continue;
-          string str3 = str1.Trim();
-          string key = (string) null;
+          string trimmedDescription = description.Trim();
+          string key = null;
           for (int index = 0; index < HardwareAddressRegistry.boardNames.Length; ++index)
           {
-            if (str3.StartsWith(HardwareAddressRegistry.boardNames[index]))
+            if (trimmedDescription.StartsWith(HardwareAddressRegistry.boardNames[index]))
             {
               int counter = Array.IndexOf<string>(HardwareAddressRegistry.boardPrefixes, HardwareAddressRegistry.boardPrefixes[index]);
               int num = numArray[counter];
@@ -183,7 +183,7 @@ internal partial class HardwareAddressRegistry
               break;
             }
           }
-          if (key == (string) null)
+          if (key == null)
             continue;
           HardwareAddressRegistry.addressMap.Add(key, new DeviceAddress(result1, result2));
         }
