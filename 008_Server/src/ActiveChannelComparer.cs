@@ -17,11 +17,11 @@ internal class ActiveChannelComparer : IComparer<AnalogChannel2>
 		{
 			return s1.FindLowestBitIndex() - s2.FindLowestBitIndex();
 		}
-		int num2 = s1.offset;
-		int num3 = s2.offset;
-		if (num2 != num3)
+		int offset1 = s1.offset;
+		int offset2 = s2.offset;
+		if (offset1 != offset2)
 		{
-			return num2 - num3;
+			return offset1 - offset2;
 		}
 		return s1.mask - s2.mask;
 	}

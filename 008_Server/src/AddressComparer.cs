@@ -4,23 +4,23 @@ internal class AddressComparer : IComparer<AnalogChannel2>
 {
 	public virtual int Compare(AnalogChannel2 s1, AnalogChannel2 s2)
 	{
-		int num2 = AnalogChannel2.Incr[(int)s1.Type];
-		int num3 = AnalogChannel2.Incr[(int)s2.Type];
-		int num4 = s1.offset;
-		int num5 = s2.offset;
-		if (num4 != num5)
+		int size1 = AnalogChannel2.Incr[(int)s1.Type];
+		int size2 = AnalogChannel2.Incr[(int)s2.Type];
+		int offset1 = s1.offset;
+		int offset2 = s2.offset;
+		if (offset1 != offset2)
 		{
-			return num4 - num5;
+			return offset1 - offset2;
 		}
-		if (num2 != num3)
+		if (size1 != size2)
 		{
-			return num3 - num2;
+			return size2 - size1;
 		}
-		int num6 = s1.mask;
-		int num7 = s2.mask;
-		if (num6 != num7)
+		int mask1 = s1.mask;
+		int mask2 = s2.mask;
+		if (mask1 != mask2)
 		{
-			return num6 - num7;
+			return mask1 - mask2;
 		}
 		if (s1.FindLowestBitIndex() != s2.FindLowestBitIndex())
 		{

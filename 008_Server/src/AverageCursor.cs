@@ -43,11 +43,11 @@ internal class AverageCursor : FilterCursor
 			}
 			else
 			{
-				double num2 = this.sum / (double)this.count;
-				double value = Math.Abs(num2 - this.currentValue);
+				double mean = this.sum / (double)this.count;
+				double value = Math.Abs(mean - this.currentValue);
 				if (value > this.precision)
 				{
-					this.currentValue = num2;
+					this.currentValue = mean;
 				}
 			}
 			this.sum = 0.0;

@@ -77,8 +77,7 @@ internal abstract partial class ControllerBase
 			int num = this.CpIndex;
 			if (num > 0)
 			{
-				int num2 = num;
-				text = text + " " + num2.ToString();
+				text = text + " " + num.ToString();
 			}
 			if (string.IsNullOrEmpty(this.Info.ControllerName))
 			{

@@ -59,9 +59,9 @@ internal partial class HistoryCursor : IChannelIterator
 
 	public virtual void GotoX(long x)
 	{
-		long num2 = this.start;
-		long num3 = (long)this.timebase * (long)this.count + num2;
-		if (x < num2 || x > num3 || (x == num3 && x != TimeBounds.End))
+		long rangeStart = this.start;
+		long rangeEnd = (long)this.timebase * (long)this.count + rangeStart;
+		if (x < rangeStart || x > rangeEnd || (x == rangeEnd && x != TimeBounds.End))
 		{
 			this.Load(TimeBounds.Start);
 		}
