@@ -282,7 +282,7 @@ internal class SlotComparer : IComparer
 }
 
 /// <summary>The HPCi request log.</summary>
-internal static class Logger2
+internal static class HpciRequestLog
 {
 	public static void Write(string text)
 	{

@@ -303,7 +303,7 @@ partial class RequestContext
                     cellObj.AppendTo(sb);
                 }
             }
-            Logger2.Write(sb.ToString());
+            HpciRequestLog.Write(sb.ToString());
         }
     }
 
@@ -313,7 +313,7 @@ partial class RequestContext
     /// </summary>
     private void DisableInvalidSignals()
     {
-        Logger2.Write("Disabling invalid signals");
+        HpciRequestLog.Write("Disabling invalid signals");
 
         using (new LockScope(this.syncRoot))
         {
