@@ -14,19 +14,19 @@ using ColumnBase = FloatPoint;
 /// Reports big-endian encoding and adds no read logic, so values come from ColumnBase's own
 /// ReadSingle.
 /// </summary>
-internal class SeriesOne : ColumnBase
+internal class BigEndianFloatSeries : ColumnBase
 {
     /// <summary>
     /// Only AtIndex uses this, to get a reader of this same class so the copy keeps its big-endian
     /// Encoding. The source reader and the index go straight to the ColumnBase copy constructor.
     /// </summary>
-    protected SeriesOne(SeriesOne other, int index)
+    protected BigEndianFloatSeries(BigEndianFloatSeries other, int index)
         : base((ColumnBase)other, index)
     {
 
     }
 
-    public SeriesOne(SignalId id, int baseIndex, int step, double start, double delta)
+    public BigEndianFloatSeries(SignalId id, int baseIndex, int step, double start, double delta)
         : base(id, baseIndex, step, start, delta)
     {
 
@@ -34,14 +34,14 @@ internal class SeriesOne : ColumnBase
 
     /// <summary>
     /// Indices below StepCount get a ReplicatedSampleCursor over this reader, and all others get a
-    /// new SeriesOne at that index. With StepCount 4, AtIndex(3) returns the cursor and AtIndex(4)
-    /// returns a SeriesOne. Building the derived class rather than ColumnBase is what keeps the
+    /// new BigEndianFloatSeries at that index. With StepCount 4, AtIndex(3) returns the cursor and AtIndex(4)
+    /// returns a BigEndianFloatSeries. Building the derived class rather than ColumnBase is what keeps the
     /// Encoding override on the result.
     /// </summary>
     public override IChannelIterator AtIndex(int index)
     {
         if (index >= StepCount)
-            return new SeriesOne(this, index);
+            return new BigEndianFloatSeries(this, index);
 
         return new ReplicatedSampleCursor(this, index);
     }
@@ -50,17 +50,17 @@ internal class SeriesOne : ColumnBase
 }
 
 /// <summary>
-/// Same as SeriesOne, but reports word-swapped encoding.
+/// Same as BigEndianFloatSeries, but reports word-swapped encoding.
 /// </summary>
-internal class SeriesTwo : ColumnBase
+internal class WordSwappedFloatSeries : ColumnBase
 {
-    protected SeriesTwo(SeriesTwo other, int index)
+    protected WordSwappedFloatSeries(WordSwappedFloatSeries other, int index)
         : base((ColumnBase)other, index)
     {
 
     }
 
-    public SeriesTwo(SignalId id, int baseIndex, int step, double start, double delta)
+    public WordSwappedFloatSeries(SignalId id, int baseIndex, int step, double start, double delta)
         : base(id, baseIndex, step, start, delta)
     {
 
@@ -69,7 +69,7 @@ internal class SeriesTwo : ColumnBase
     public override IChannelIterator AtIndex(int index)
     {
         if (index >= StepCount)
-            return new SeriesTwo(this, index);
+            return new WordSwappedFloatSeries(this, index);
 
         return new ReplicatedSampleCursor(this, index);
     }
@@ -78,17 +78,17 @@ internal class SeriesTwo : ColumnBase
 }
 
 /// <summary>
-/// Same as SeriesOne, but reports byte-swapped encoding.
+/// Same as BigEndianFloatSeries, but reports byte-swapped encoding.
 /// </summary>
-internal class SeriesThree : ColumnBase
+internal class ByteSwappedFloatSeries : ColumnBase
 {
-    protected SeriesThree(SeriesThree other, int index)
+    protected ByteSwappedFloatSeries(ByteSwappedFloatSeries other, int index)
         : base((ColumnBase)other, index)
     {
 
     }
 
-    public SeriesThree(SignalId id, int baseIndex, int step, double start, double delta)
+    public ByteSwappedFloatSeries(SignalId id, int baseIndex, int step, double start, double delta)
         : base(id, baseIndex, step, start, delta)
     {
 
@@ -97,7 +97,7 @@ internal class SeriesThree : ColumnBase
     public override IChannelIterator AtIndex(int index)
     {
         if (index >= StepCount)
-            return new SeriesThree(this, index);
+            return new ByteSwappedFloatSeries(this, index);
 
         return new ReplicatedSampleCursor(this, index);
     }
@@ -397,18 +397,18 @@ internal class BlockCursor : IPointOperation
 }
 
 /// <summary>
-/// BlockCursor that reports big-endian encoding. Its Slice copies into ValueSeriesOne so the
+/// BlockCursor that reports big-endian encoding. Its Slice copies into BigEndianBlockCursor so the
 /// encoding carries over to the positioned reader.
 /// </summary>
-internal class ValueSeriesOne : BlockCursor
+internal class BigEndianBlockCursor : BlockCursor
 {
-    protected ValueSeriesOne(ValueSeriesOne other, int index)
+    protected BigEndianBlockCursor(BigEndianBlockCursor other, int index)
         : base((BlockCursor)other, index)
     {
 
     }
 
-    public ValueSeriesOne(SignalId id, int baseIndex, int step)
+    public BigEndianBlockCursor(SignalId id, int baseIndex, int step)
         : base(id, baseIndex, step)
     {
 
@@ -417,7 +417,7 @@ internal class ValueSeriesOne : BlockCursor
     public override IChannelIterator AtIndex(int index)
     {
         if (index >= StepCount)
-            return new ValueSeriesOne(this, index);
+            return new BigEndianBlockCursor(this, index);
 
         return new ReplicatedSampleCursor(this, index);
     }
@@ -426,17 +426,17 @@ internal class ValueSeriesOne : BlockCursor
 }
 
 /// <summary>
-/// Word-swapped counterpart of ValueSeriesOne.
+/// Word-swapped counterpart of BigEndianBlockCursor.
 /// </summary>
-internal class ValueSeriesTwo : BlockCursor
+internal class WordSwappedBlockCursor : BlockCursor
 {
-    protected ValueSeriesTwo(ValueSeriesTwo other, int index)
+    protected WordSwappedBlockCursor(WordSwappedBlockCursor other, int index)
         : base((BlockCursor)other, index)
     {
 
     }
 
-    public ValueSeriesTwo(SignalId id, int baseIndex, int step)
+    public WordSwappedBlockCursor(SignalId id, int baseIndex, int step)
         : base(id, baseIndex, step)
     {
 
@@ -445,7 +445,7 @@ internal class ValueSeriesTwo : BlockCursor
     public override IChannelIterator AtIndex(int index)
     {
         if (index >= StepCount)
-            return new ValueSeriesTwo(this, index);
+            return new WordSwappedBlockCursor(this, index);
 
         return new ReplicatedSampleCursor(this, index);
     }
