@@ -22,18 +22,18 @@ internal partial class BoolRleSeries : RleSeriesBase
     }
     else
     {
-      int num1 = this.head + 1;
-      this.head = num1;
-      int num2 = this.bufferSize;
-      if (num1 >= num2)
+      int next = this.head + 1;
+      this.head = next;
+      int size = this.bufferSize;
+      if (next >= size)
       {
-        this.startTime = (long) this.samples[num1 % num2].Count * (long) this.interval + this.startTime;
-        int d = this.head;
-        int num3 = num2 << 1;
-        if (d == num3)
-          this.head = d - num2;
+        this.startTime = (long) this.samples[next % size].Count * (long) this.interval + this.startTime;
+        int current = this.head;
+        int wrapAt = size << 1;
+        if (current == wrapAt)
+          this.head = current - size;
       }
-      this.samples[this.head % num2].Value = value;
+      this.samples[this.head % size].Value = value;
       this.samples[this.head % this.bufferSize].Count = (short) 1;
     }
   }
@@ -51,65 +51,65 @@ internal partial class BoolRleSeries : RleSeriesBase
 
   protected unsafe int SearchForward(long time, int* count)
   {
-    int d = this.head;
-    int num1 = this.bufferSize;
-    int num2 = d < num1 ? 0 : (d + 1) % num1;
-    int num3 = num2;
-    int num4 = (int) ((time - this.startTime) / this.interval);
+    int current = this.head;
+    int size = this.bufferSize;
+    int oldest = current < size ? 0 : (current + 1) % size;
+    int slot = oldest;
+    int remaining = (int) ((time - this.startTime) / this.interval);
     *count = 1;
-    if (num4 > 0)
+    if (remaining > 0)
     {
       while (true)
       {
-        num4 -= (int) this.samples[num3].Count;
-        if (num4 <= 0)
+        remaining -= (int) this.samples[slot].Count;
+        if (remaining <= 0)
           break;
-        ++num3;
-        if (num3 == this.bufferSize)
-          num3 = 0;
+        ++slot;
+        if (slot == this.bufferSize)
+          slot = 0;
       }
-      if (num4 == 0)
+      if (remaining == 0)
       {
-        if (num3 == this.bufferSize - 1)
-          num3 = 0;
+        if (slot == this.bufferSize - 1)
+          slot = 0;
         else
-          ++num3;
+          ++slot;
         *count = 1;
       }
       else
-        *count = num4 + (int) this.samples[num3].Count + 1;
+        *count = remaining + (int) this.samples[slot].Count + 1;
     }
-    return num3;
+    return slot;
   }
 
   protected unsafe int SearchBackward(long time, int* count)
   {
-    int num1 = this.head % this.bufferSize;
-    int num2 = (int) ((this.endTime - time) / this.interval) - 1;
-    *count = (int) this.samples[num1].Count;
-    if (num2 > 0)
+    int slot = this.head % this.bufferSize;
+    int remaining = (int) ((this.endTime - time) / this.interval) - 1;
+    *count = (int) this.samples[slot].Count;
+    if (remaining > 0)
     {
       while (true)
       {
-        num2 -= (int) this.samples[num1].Count;
-        if (num2 <= 0)
+        remaining -= (int) this.samples[slot].Count;
+        if (remaining <= 0)
           break;
-        if (num1 == 0)
-          num1 = this.bufferSize - 1;
+        if (slot == 0)
+          slot = this.bufferSize - 1;
         else
-          --num1;
+          --slot;
       }
-      if (num2 == 0)
+      if (remaining == 0)
       {
-        if (num1 == 0)
-          num1 = this.bufferSize - 1;
+        if (slot == 0)
+          slot = this.bufferSize - 1;
         else
-          --num1;
-        *count = (int) this.samples[num1].Count;
+          --slot;
+        *count = (int) this.samples[slot].Count;
       }
       else
-        *count = -num2;
+        *count = -remaining;
     }
-    return num1;
+    return slot;
   }
 }
