@@ -41,69 +41,69 @@ public class AddressbookUpdater
 				return false;
 			}
 		}
-		IntPtr intPtr = Marshal.StringToHGlobalAnsi(AppPaths.c("MMC\\MmcAdbGen.txt"));
-		Module1.OpenAddressbookLog((sbyte*)intPtr.ToPointer());
-		Marshal.FreeHGlobal(intPtr);
-		string text = configSettings.AddressbookPath;
-		string text2 = AppPaths.c("MMC");
-		bool flag = false;
+		IntPtr logFilePtr = Marshal.StringToHGlobalAnsi(AppPaths.c("MMC\\MmcAdbGen.txt"));
+		Module1.OpenAddressbookLog((sbyte*)logFilePtr.ToPointer());
+		Marshal.FreeHGlobal(logFilePtr);
+		string symbolDirectory = configSettings.AddressbookPath;
+		string mmcDirectory = AppPaths.c("MMC");
+		bool changed = false;
 		try
 		{
-			if (!Directory.Exists(text))
+			if (!Directory.Exists(symbolDirectory))
 			{
 				if (shouldThrow)
 				{
 					throw new Exception(ResourceText.GetString("ErrDirectoryDoesNotExist"));
 				}
-				AppLog.LogError("Symbol directory {0} does not exist", text);
+				AppLog.LogError("Symbol directory {0} does not exist", symbolDirectory);
 				return false;
 			}
-			string[] directories = Directory.GetDirectories(text);
+			string[] directories = Directory.GetDirectories(symbolDirectory);
 			for (int m = 0; m < directories.Length; m++)
 			{
-				string text3 = directories[m];
-				string text4 = Path.Combine(text2, Path.GetFileName(text3));
-				if (!Directory.Exists(text4))
+				string sourceDirectory = directories[m];
+				string targetDirectory = Path.Combine(mmcDirectory, Path.GetFileName(sourceDirectory));
+				if (!Directory.Exists(targetDirectory))
 				{
-					flag = true;
-					Directory.CreateDirectory(text4);
+					changed = true;
+					Directory.CreateDirectory(targetDirectory);
 				}
-				string[] files = Directory.GetFiles(text3, "*.loc");
+				string[] files = Directory.GetFiles(sourceDirectory, "*.loc");
 				for (int n = 0; n < files.Length; n++)
 				{
-					string text5 = files[n];
-					string text6 = Path.Combine(text4, Path.GetFileNameWithoutExtension(text5) + ".adr");
-					if (File.Exists(text6))
+					string sourceFile = files[n];
+					string targetFile = Path.Combine(targetDirectory, Path.GetFileNameWithoutExtension(sourceFile) + ".adr");
+					if (File.Exists(targetFile))
 					{
-						DateTime date = File.GetLastWriteTimeUtc(text5);
-						if (File.GetLastWriteTimeUtc(text6) == date)
+						DateTime date = File.GetLastWriteTimeUtc(sourceFile);
+						if (File.GetLastWriteTimeUtc(targetFile) == date)
 						{
 							continue;
 						}
 					}
-					flag = true;
-					IntPtr intPtr2 = Marshal.StringToHGlobalAnsi(text5);
-					IntPtr intPtr3 = Marshal.StringToHGlobalAnsi(text6);
+					changed = true;
+					IntPtr sourcePtr = Marshal.StringToHGlobalAnsi(sourceFile);
+					IntPtr targetPtr = Marshal.StringToHGlobalAnsi(targetFile);
 					try
 					{
-						AppLog.LogInfo("Creating addressbook for {0}", text5);
-						int result = Module1.GenerateAddressbook((sbyte*)intPtr2.ToPointer(), (sbyte*)intPtr3.ToPointer());
+						AppLog.LogInfo("Creating addressbook for {0}", sourceFile);
+						int result = Module1.GenerateAddressbook((sbyte*)sourcePtr.ToPointer(), (sbyte*)targetPtr.ToPointer());
 						if (result != 0)
 						{
-							AppLog.LogError("Error occurred when creating addressbook for " + text5 + " " + result);
+							AppLog.LogError("Error occurred when creating addressbook for " + sourceFile + " " + result);
 						}
 					}
 					catch (Exception ex2)
 					{
-						AppLog.LogError("Generating addressbook {0} from {1} failed: {2}", text6, text5, ex2.ToString());
+						AppLog.LogError("Generating addressbook {0} from {1} failed: {2}", targetFile, sourceFile, ex2.ToString());
 					}
 					finally
 					{
-						Marshal.FreeHGlobal(intPtr2);
-						Marshal.FreeHGlobal(intPtr3);
+						Marshal.FreeHGlobal(sourcePtr);
+						Marshal.FreeHGlobal(targetPtr);
 					}
-					DateTime lastWriteTimeUtc = File.GetLastWriteTimeUtc(text5);
-					File.SetLastWriteTimeUtc(text6, lastWriteTimeUtc);
+					DateTime lastWriteTimeUtc = File.GetLastWriteTimeUtc(sourceFile);
+					File.SetLastWriteTimeUtc(targetFile, lastWriteTimeUtc);
 				}
 			}
 		}
@@ -123,7 +123,7 @@ public class AddressbookUpdater
 			}
 		}
 		Module1.CloseAddressbookLog();
-		if (flag)
+		if (changed)
 		{
 			AppLog.LogInfo("Addressbooks have changed");
 		}
@@ -131,6 +131,6 @@ public class AddressbookUpdater
 		{
 			AppLog.LogInfo("No changes in addressbooks");
 		}
-		return flag;
+		return changed;
 	}
 }
