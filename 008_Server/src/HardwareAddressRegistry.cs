@@ -192,7 +192,7 @@ internal partial class HardwareAddressRegistry
     }
     catch (Exception ex)
     {
-      qualeliaLogger.DebugFormat("Error occurred when initializing device addresses from hardware registry key: {0}", (object) ex.ToString());
+      qualeliaLogger.DebugFormat("Error occurred when initializing device addresses from hardware registry key: {0}", ex.ToString());
     }
   }
 
