@@ -12,11 +12,11 @@ internal partial class ExpressionChannelData : IChannelData
 	/// <summary>The value of the channel for the current time range.</summary>
 	protected float Evaluate()
 	{
-		return MeasureLeadingChar();
+		return MeasureLabel();
 	}
 
 	/// <summary>The section text of the last technostring as a number; NaN when there is none.</summary>
-	protected virtual float MeasureLeadingChar()
+	protected virtual float MeasureLabel()
 	{
 		float value;
 		if (Descriptor != null && float.TryParse(Descriptor.Label, System.Globalization.NumberStyles.Float, NumberFormat, out value))

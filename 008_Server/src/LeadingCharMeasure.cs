@@ -7,7 +7,7 @@ internal class LeadingCharMeasure : ExpressionChannelData
 	{
 	}
 
-	protected override float MeasureLeadingChar()
+	protected override float MeasureLabel()
 	{
 		string label = base.Descriptor.Label;
 		if (label.Length > 0)
