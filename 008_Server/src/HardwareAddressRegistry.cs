@@ -89,7 +89,7 @@ internal partial class HardwareAddressRegistry
 
   protected unsafe bool ReadBoardStates(RegistryKey key, bool* boardOk)
   {
-    bool flag = false;
+    bool changed = false;
     try
     {
       string[] subKeyNames = key.GetSubKeyNames();
@@ -97,9 +97,9 @@ internal partial class HardwareAddressRegistry
       {
         int boardState = 0;
         RegistryKey registryKey = key.OpenSubKey(subKeyNames[index]);
-        object obj = registryKey.GetValue("BoardOk");
-        if (obj != null)
-          boardState = Module1.ToInt32(obj);
+        object storedValue = registryKey.GetValue("BoardOk");
+        if (storedValue != null)
+          boardState = Module1.ToInt32(storedValue);
         registryKey.Close();
         object preValue = this.boardStates[subKeyNames[index]];
         if (preValue == null)
@@ -108,7 +108,7 @@ internal partial class HardwareAddressRegistry
           if (boardState == 1)
           {
             *boardOk = true;
-            flag = true;
+            changed = true;
           }
         }
         else
@@ -117,7 +117,7 @@ internal partial class HardwareAddressRegistry
           if (previousState != boardState)
           {
             this.boardStates[subKeyNames[index]] = boardState;
-            flag = true;
+            changed = true;
             int num3 = boardState == 1 ? 1 : 0;
             *boardOk = num3 != 0;
           }
@@ -128,7 +128,7 @@ internal partial class HardwareAddressRegistry
     {
       Debug.WriteLine(ex.Message);
     }
-    return flag;
+    return changed;
   }
 
   protected static string GetResourceKeyPath()
@@ -141,7 +141,7 @@ internal partial class HardwareAddressRegistry
     HardwareAddressRegistry.addressMap = new Dictionary<string, DeviceAddress>();
     try
     {
-      int[] numArray = new int[HardwareAddressRegistry.boardNames.Length];
+      int[] boardCounts = new int[HardwareAddressRegistry.boardNames.Length];
       string resourceSubKey = HardwareAddressRegistry.GetResourceKeyPath();
       RegistryKey parent = Registry.LocalMachine.OpenSubKey(resourceSubKey);
       using (parent)
@@ -149,9 +149,9 @@ internal partial class HardwareAddressRegistry
       {
         string[] subKeyNames = parent.GetSubKeyNames();
         Array.Sort<string>(subKeyNames);
-        foreach (string item1 in subKeyNames)
+        foreach (string subKeyName in subKeyNames)
         {
-          string[] parts = item1.Split(new char[1]
+          string[] parts = subKeyName.Split(new char[1]
           {
             '_'
           });
@@ -159,13 +159,13 @@ internal partial class HardwareAddressRegistry
             continue;
           if (parts[0] != "Pci")
             continue;
-          int result1;
-          if (!int.TryParse(parts[1], out result1))
+          int busNumber;
+          if (!int.TryParse(parts[1], out busNumber))
             continue;
-          int result2;
-          if (!int.TryParse(parts[2], out result2))
+          int slotNumber;
+          if (!int.TryParse(parts[2], out slotNumber))
             continue;
-          RegistryKey registryKey = parent.OpenSubKey(item1);
+          RegistryKey registryKey = parent.OpenSubKey(subKeyName);
           string description = registryKey.GetValue("DeviceDescription") as string;
           registryKey.Close();
           if (description == null)
@@ -177,15 +177,15 @@ internal partial class HardwareAddressRegistry
             if (trimmedDescription.StartsWith(HardwareAddressRegistry.boardNames[index]))
             {
               int counter = Array.IndexOf<string>(HardwareAddressRegistry.boardPrefixes, HardwareAddressRegistry.boardPrefixes[index]);
-              int num = numArray[counter];
-              key = HardwareAddressRegistry.boardPrefixes[index] + num.ToString();
-              ++numArray[counter];
+              int boardNumber = boardCounts[counter];
+              key = HardwareAddressRegistry.boardPrefixes[index] + boardNumber.ToString();
+              ++boardCounts[counter];
               break;
             }
           }
           if (key == null)
             continue;
-          HardwareAddressRegistry.addressMap.Add(key, new DeviceAddress(result1, result2));
+          HardwareAddressRegistry.addressMap.Add(key, new DeviceAddress(busNumber, slotNumber));
         }
         parent.Close();
       }
