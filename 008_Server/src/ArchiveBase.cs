@@ -84,29 +84,28 @@ internal partial class ArchiveBase
 	[return: MarshalAs(UnmanagedType.U1)]
 	public static bool NeedsFiltering(int UniformCombinedCycleTime, Profile profile)
 	{
-		bool flag;
+		bool compressing;
 		if (profile.Compression && profile.Precision != 0)
 		{
-			flag = true;
+			compressing = true;
 		}
 		else
 		{
-			flag = false;
+			compressing = false;
 		}
-		bool flag1 = flag;
-		if (!profile.TimeBased || !profile.AbsoluteTimebase && !flag1)
+		if (!profile.TimeBased || !profile.AbsoluteTimebase && !compressing)
 		{
 			return false;
 		}
 		if (profile.AbsoluteTimebase && profile.Timebase != UniformCombinedCycleTime)
 		{
-			if (profile.FilterMode == FilteringMode.None && !flag1 && profile.Timebase % UniformCombinedCycleTime == 0 && profile.Timebase <= TimeBounds.MaxTimebase)
+			if (profile.FilterMode == FilteringMode.None && !compressing && profile.Timebase % UniformCombinedCycleTime == 0 && profile.Timebase <= TimeBounds.MaxTimebase)
 			{
 				return false;
 			}
 			return true;
 		}
-		if (flag1)
+		if (compressing)
 		{
 			return true;
 		}
@@ -116,10 +115,10 @@ internal partial class ArchiveBase
 	[return: MarshalAs(UnmanagedType.U1)]
 	protected bool IsFileTooLarge()
 	{
-		long length = (long)this.Target.GetLength();
+		long length = this.Target.GetLength();
 		if (length > 2044723200)
 		{
-			long num = length / (long)1048576;
+			long num = length / 1048576;
 			qualeliaLogger.Log(Level.Exception, ResourceText.GetFormatted2("ErrFileTooLarge", this.Target.GetFileName(), num.ToString()));
 			return true;
 		}
