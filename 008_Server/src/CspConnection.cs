@@ -86,23 +86,23 @@ public class CspConnection
 
 	protected void Handshake()
 	{
-		byte[] array = new byte[28];
-		array[0] = 1;
-		array[1] = 1;
-		array[13] = 4;
-		array[15] = 5;
-		this.socket.Send(array, 28, SocketFlags.None);
+		byte[] request = new byte[28];
+		request[0] = 1;
+		request[1] = 1;
+		request[13] = 4;
+		request[15] = 5;
+		this.socket.Send(request, 28, SocketFlags.None);
 		this.socket.ReceiveTimeout = 2000;
-		byte[] array2 = new byte[256];
-		if (this.socket.Receive(array2) < 28)
+		byte[] response = new byte[256];
+		if (this.socket.Receive(response) < 28)
 		{
 			throw new Exception("Unexpected CSP message size");
 		}
-		if (array2[0] != 2)
+		if (response[0] != 2)
 		{
 			throw new Exception("Unexpected CSP message");
 		}
-		this.SessionId = BitConverter.ToUInt32(array2, 4);
+		this.SessionId = BitConverter.ToUInt32(response, 4);
 	}
 
 	protected class PendingSend
