@@ -10,39 +10,38 @@ internal class HoldLastCursor : ArrayCursor
 
 	public override void Append(long time, float value)
 	{
-		long num = 0L;
-		int num2 = this.index;
-		num = (long)this.timebase * (long)num2 + this.start;
-		if (time == num)
+		long slotTime = 0L;
+		int slot = this.index;
+		slotTime = (long)this.timebase * (long)slot + this.start;
+		if (time == slotTime)
 		{
-			this.values[num2] = value;
+			this.values[slot] = value;
 			this.index++;
 		}
 		else
 		{
-			if (time > num)
+			if (time > slotTime)
 			{
 				float[] array = this.values;
 				for (;;)
 				{
 					array[this.index] = this.lastValue;
 					this.index++;
-					num += (long)this.timebase;
-					if (time <= num)
+					slotTime += (long)this.timebase;
+					if (time <= slotTime)
 					{
 						break;
 					}
 				}
 			}
-			if (time == num)
+			if (time == slotTime)
 			{
 				this.values[this.index] = value;
 				this.index++;
 			}
 		}
 		this.lastValue = value;
-		long num3 = (long)this.holdTimebase;
-		if (time == TimeBounds.End - num3 && this.index < this.count)
+		if (time == TimeBounds.End - this.holdTimebase && this.index < this.count)
 		{
 			float[] array = this.values;
 			do
