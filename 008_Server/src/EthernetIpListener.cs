@@ -80,8 +80,7 @@ internal class EthernetIpListener
 				created.Blocking = false;
 				socket.Bind(new IPEndPoint(IPAddress.Any, owner.port));
 				socket.Listen(16);
-				int value = owner.port;
-				AppLog.LogInfo("Ethernet/IP listening socket created on port {0}", value.ToString());
+				AppLog.LogInfo("Ethernet/IP listening socket created on port {0}", owner.port.ToString());
 				retryCount = 0;
 				return true;
 			}
