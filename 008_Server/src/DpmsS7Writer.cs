@@ -129,9 +129,9 @@ internal partial class DpmsS7Writer : IDisposable
 		return true;
 	}
 
-	public static string GetErrorMessage(ushort num)
+	public static string GetErrorMessage(ushort errorCode)
 	{
-		switch (num - 1)
+		switch (errorCode - 1)
 		{
 		case 0:
 			return "Error requesting local memory";
@@ -190,7 +190,7 @@ internal partial class DpmsS7Writer : IDisposable
 		default:
 			break;
 		}
-		return "Unknown global error (" + num + ")";
+		return "Unknown global error (" + errorCode + ")";
 	}
 
 	private unsafe void WriteOperand(S7Operand dbOperand, S7OperandEntry* entry)
