@@ -345,20 +345,20 @@ internal class DoubleAltSeries : DoubleColumn
     }
 }
 
-internal class DoubleThirdSeries : DoubleColumn
+internal class DoubleByteSwappedSeries : DoubleColumn
 {
-    protected DoubleThirdSeries(DoubleThirdSeries other, int index)
+    protected DoubleByteSwappedSeries(DoubleByteSwappedSeries other, int index)
         : base((DoubleColumn)other, index)
     { }
 
-    public DoubleThirdSeries(SignalId id, int baseIndex, int step, double start, double delta)
+    public DoubleByteSwappedSeries(SignalId id, int baseIndex, int step, double start, double delta)
         : base(id, baseIndex, step, start, delta)
     { }
 
     public override IChannelIterator AtIndex(int index)
     {
         if (index >= StepCount)
-            return new DoubleThirdSeries(this, index);
+            return new DoubleByteSwappedSeries(this, index);
 
         return new ReplicatedSampleCursor(this, index);
     }
