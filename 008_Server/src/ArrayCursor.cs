@@ -136,12 +136,12 @@ internal partial class ArrayCursor : IChannelIterator
 	{
 		this.start = timeRange.Begin;
 		TimeSpan range = timeRange.Range;
-		int num = (int)(range.Ticks / (long)this.timebase);
-		this.count = num;
+		int sampleCount = (int)(range.Ticks / (long)this.timebase);
+		this.count = sampleCount;
 		this.index = 0;
-		if (this.values.Length < num)
+		if (this.values.Length < sampleCount)
 		{
-			this.values = new float[num];
+			this.values = new float[sampleCount];
 		}
 	}
 

@@ -21,10 +21,10 @@ internal class AverageCursor : FilterCursor
 
 	public override void Next()
 	{
-		long num = (long)this.timebase + this.position;
+		long windowEnd = (long)this.timebase + this.position;
 		if (!this.source.IsEob())
 		{
-			while (this.source.CurrentX <= num)
+			while (this.source.CurrentX <= windowEnd)
 			{
 				this.sum = this.source.CurrentDouble + this.sum;
 				this.count++;
@@ -35,7 +35,7 @@ internal class AverageCursor : FilterCursor
 				}
 			}
 		}
-		if (this.source.CurrentX >= num && num < TimeBounds.End && this.count > 0)
+		if (this.source.CurrentX >= windowEnd && windowEnd < TimeBounds.End && this.count > 0)
 		{
 			if (this.precision == 0.0)
 			{
@@ -53,7 +53,7 @@ internal class AverageCursor : FilterCursor
 			this.sum = 0.0;
 			this.count = 0;
 		}
-		this.position = num;
+		this.position = windowEnd;
 	}
 
 	public override void GotoX(long x)
@@ -82,11 +82,11 @@ internal class AverageCursor : FilterCursor
 				}
 				else
 				{
-					double num = this.sum / (double)this.count;
-					double value = Math.Abs(num - this.currentValue);
+					double mean = this.sum / (double)this.count;
+					double value = Math.Abs(mean - this.currentValue);
 					if (value > this.precision)
 					{
-						this.currentValue = num;
+						this.currentValue = mean;
 					}
 				}
 				this.sum = 0.0;

@@ -82,8 +82,7 @@ internal partial class HistoryCursor : IChannelIterator
 	{
 		get
 		{
-			long num = (long)this.timebase * (long)this.index;
-			return TimeBounds.Start + num;
+			return TimeBounds.Start + (long)this.timebase * (long)this.index;
 		}
 	}
 
@@ -91,8 +90,7 @@ internal partial class HistoryCursor : IChannelIterator
 	{
 		get
 		{
-			long num = (long)this.timebase * (long)this.count;
-			return TimeBounds.Start + num;
+			return TimeBounds.Start + (long)this.timebase * (long)this.count;
 		}
 	}
 
