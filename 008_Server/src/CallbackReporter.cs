@@ -7,27 +7,27 @@ internal class CallbackReporter
 {
 	private static Logger logger;
 
-	public static void Report(IQualeliaCallback callback, string key, object[] args, [MarshalAs(UnmanagedType.U1)] bool flag)
+	public static void Report(IQualeliaCallback callback, string key, object[] args, [MarshalAs(UnmanagedType.U1)] bool overwrite)
 	{
-		Report(callback, ResourceText.GetFormatted(key, args), flag);
+		Report(callback, ResourceText.GetFormatted(key, args), overwrite);
 	}
 
-	public static void Report(IQualeliaCallback callback, string key, object arg0, object arg1, object arg2, [MarshalAs(UnmanagedType.U1)] bool flag)
+	public static void Report(IQualeliaCallback callback, string key, object arg0, object arg1, object arg2, [MarshalAs(UnmanagedType.U1)] bool overwrite)
 	{
-		Report(callback, ResourceText.GetFormatted3(key, arg0, arg1, arg2), flag);
+		Report(callback, ResourceText.GetFormatted3(key, arg0, arg1, arg2), overwrite);
 	}
 
-	public static void Report(IQualeliaCallback callback, string key, object arg0, object arg1, [MarshalAs(UnmanagedType.U1)] bool flag)
+	public static void Report(IQualeliaCallback callback, string key, object arg0, object arg1, [MarshalAs(UnmanagedType.U1)] bool overwrite)
 	{
-		Report(callback, ResourceText.GetFormatted2(key, arg0, arg1), flag);
+		Report(callback, ResourceText.GetFormatted2(key, arg0, arg1), overwrite);
 	}
 
-	public static void Report(IQualeliaCallback callback, string key, object arg0, [MarshalAs(UnmanagedType.U1)] bool flag)
+	public static void Report(IQualeliaCallback callback, string key, object arg0, [MarshalAs(UnmanagedType.U1)] bool overwrite)
 	{
-		Report(callback, ResourceText.GetFormatted1(key, arg0), flag);
+		Report(callback, ResourceText.GetFormatted1(key, arg0), overwrite);
 	}
 
-	public static void Report(IQualeliaCallback callback, string text, [MarshalAs(UnmanagedType.U1)] bool flag)
+	public static void Report(IQualeliaCallback callback, string text, [MarshalAs(UnmanagedType.U1)] bool overwrite)
 	{
 		if (logger != null && logger.IsOpen)
 		{
@@ -35,7 +35,7 @@ internal class CallbackReporter
 		}
 		if (callback != null)
 		{
-			callback.Report(qualeliaMessageType.Information, text, flag);
+			callback.Report(qualeliaMessageType.Information, text, overwrite);
 		}
 	}
 
