@@ -191,11 +191,11 @@ internal abstract partial class ControllerBase
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	protected void SaveFirmwareDump()
 	{
-		string text;
+		string dumpPath;
 		DateTime now = DateTime.Now;
-		text = AppPaths.c("log\\profinetcrash_" + now.ToString("yyyy-MM-dd_HH.mm.ss") + ".txt");
-		CpLog.Error("Exception detected --> saving firmware dump in {0}", text);
-		new ProjectKey(this.CpIndex).WriteTo(text);
+		dumpPath = AppPaths.c("log\\profinetcrash_" + now.ToString("yyyy-MM-dd_HH.mm.ss") + ".txt");
+		CpLog.Error("Exception detected --> saving firmware dump in {0}", dumpPath);
+		new ProjectKey(this.CpIndex).WriteTo(dumpPath);
 	}
 
 	protected int CompareSignals(AnalogChannel2 first, AnalogChannel2 second)
