@@ -1,13 +1,13 @@
 /*
  * The missing half of FirmwareLoader2 (FOB-D/PLX boards on the PADU/PCI bus): the bus accesses
  * through the board's driver handle. The boards and the driver are a device not present here:
- * the handle stand-in `h` is the board's mapped memory window, and the accesses read and write it.
+ * the handle stand-in `BoardHandle` is the board's mapped memory window, and the accesses read and write it.
  */
 using System;
 using System.Text;
 
 /// <summary>stand-in of the driver handle of a board: its mapped memory window</summary>
-public unsafe struct h
+public unsafe struct BoardHandle
 {
     public byte* Memory;
     public int Length;
@@ -16,7 +16,7 @@ public unsafe struct h
 public partial class FirmwareLoader2
 {
     /// <summary>the firmware record (zero-terminated text of up to 128 bytes) at the address</summary>
-    protected unsafe string a(h* pHandle, int address)
+    protected unsafe string a(BoardHandle* pHandle, int address)
     {
         StringBuilder sb = new StringBuilder();
         for (int i = address; i >= 0 && i < pHandle->Length && i < address + 128 && pHandle->Memory[i] != 0; i++)
@@ -33,7 +33,7 @@ public partial class FirmwareLoader2
     /// <summary>the flag byte at the address</summary>
     protected unsafe bool d(void* pADmxHandle, int address)
     {
-        h* pHandle = (h*)pADmxHandle;
+        BoardHandle* pHandle = (BoardHandle*)pADmxHandle;
         return address >= 0 && address < pHandle->Length && pHandle->Memory[address] != 0;
     }
 
@@ -46,7 +46,7 @@ public partial class FirmwareLoader2
     /// <summary>writes count bytes of values from offset to the address; the number written</summary>
     protected unsafe int b(void* pADmxHandle, int address, byte[] values, int offset, int count)
     {
-        h* pHandle = (h*)pADmxHandle;
+        BoardHandle* pHandle = (BoardHandle*)pADmxHandle;
         int n = 0;
         for (; n < count && address + n >= 0 && address + n < pHandle->Length; n++)
             pHandle->Memory[address + n] = values[offset + n];
@@ -62,7 +62,7 @@ public partial class FirmwareLoader2
     /// <summary>reads the chunk's data from its offset; false when it lies outside the window</summary>
     protected unsafe bool b(void* pADmxHandle, FirmwareChunk pdPart)
     {
-        h* pHandle = (h*)pADmxHandle;
+        BoardHandle* pHandle = (BoardHandle*)pADmxHandle;
         if (pdPart.Offset < 0 || pdPart.Offset + pdPart.Length > pHandle->Length)
             return false;
         for (int i = 0; i < pdPart.Length; i++)

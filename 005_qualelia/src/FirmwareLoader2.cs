@@ -43,7 +43,7 @@ public partial class FirmwareLoader2 {
     /// </summary>
     public unsafe string[] ReadFirmwareRecords(void* pADmxHandle, short nErrorCode) {
         string[] strLocations = null;
-        h* pHandle = (h*) pADmxHandle;
+        BoardHandle* pHandle = (BoardHandle*) pADmxHandle;
         if (pHandle == null)
             return null;
 
