@@ -5,7 +5,7 @@ using System.ServiceProcess;
 using qualelia.Utility;
 
 [Serializable()]
-public class Digital512Module : buc
+public class Digital512Module : DgmDigitalModuleBase
 {
     public Digital512Module(IoConfig container) : base(container, DeviceType.DGM200P_Dig512)
 	{

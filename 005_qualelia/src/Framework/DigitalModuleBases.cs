@@ -1,12 +1,12 @@
 /*
- * Bases of the Dig512 modules on DGM200P (buc) and ScramNet (DigitalModuleBase2) boards.
+ * Bases of the Dig512 modules on DGM200P (DgmDigitalModuleBase) and ScramNet (DigitalModuleBase2) boards.
  */
 using System;
 
 [Serializable]
-public abstract class buc : ModuleBase
+public abstract class DgmDigitalModuleBase : ModuleBase
 {
-    protected buc(IoConfig config, DeviceType type)
+    protected DgmDigitalModuleBase(IoConfig config, DeviceType type)
         : base(config, type)
     {
     }
