@@ -94,7 +94,7 @@ public class PnModuleLink : LinkBase
 }
 
 [Serializable]
-public class PnControllerModule : ModuleBase, ci, ISignalModule, IConfigurable
+public class PnControllerModule : ModuleBase, IControllerModule, ISignalModule, IConfigurable
 {
    public PnControllerModule(IoConfig ioConfig, DeviceType moduleType) : base(ioConfig, moduleType)
    {

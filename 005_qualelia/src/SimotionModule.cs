@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 [global::System.Serializable]
-public class SimotionModule : ModuleBase, ci
+public class SimotionModule : ModuleBase, IControllerModule
 {
 	public SimotionModule(IoConfig config)
 		: base(config, DeviceType.PNSimotion)

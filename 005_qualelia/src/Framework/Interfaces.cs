@@ -140,6 +140,6 @@ public interface ISDCInterfaceLink
 }
 
 /// <summary>a PROFINET/Simotion controller module</summary>
-internal interface ci
+internal interface IControllerModule
 {
 }
