@@ -180,7 +180,7 @@ internal static unsafe class Module1
 
     public static void* ManageIoMap() { return Block(0); }
     public static void UnmanageIoMap(void* map) { }
-    public static j6* OntGetFdaV36Manual() { return (j6*)Block(1); }
+    public static ConfigTable* OntGetFdaV36Manual() { return (ConfigTable*)Block(1); }
     public static byg* OntGetFobfPciManual() { return (byg*)Block(2); }
     public static byte* OntGetL2bPciManual() { return Block(3); }
     public static byte* OntGetRe2Manual() { return Block(4); }
@@ -195,7 +195,7 @@ internal static unsafe class Module1
     }
 
     /// <summary>true when the configuration table's link mode byte says real values</summary>
-    public static bool InByteRange(j6* table)
+    public static bool InByteRange(ConfigTable* table)
     {
         return (*(byte*)table & 1) != 0;
     }
@@ -212,7 +212,7 @@ public struct NativeHeader
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 256)]
-public struct j6
+public struct ConfigTable
 {
 }
 

@@ -88,7 +88,7 @@ public unsafe partial class IoMap : System.IDisposable
         }
     }
 
-    public unsafe j6* GetConfigTable()
+    public unsafe ConfigTable* GetConfigTable()
     {
         return Module1.OntGetFdaV36Manual();
     }
