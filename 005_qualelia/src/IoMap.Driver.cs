@@ -181,7 +181,7 @@ internal static unsafe class Module1
     public static void* ManageIoMap() { return Block(0); }
     public static void UnmanageIoMap(void* map) { }
     public static ConfigTable* OntGetFdaV36Manual() { return (ConfigTable*)Block(1); }
-    public static byg* OntGetFobfPciManual() { return (byg*)Block(2); }
+    public static ChannelTable* OntGetFobfPciManual() { return (ChannelTable*)Block(2); }
     public static byte* OntGetL2bPciManual() { return Block(3); }
     public static byte* OntGetRe2Manual() { return Block(4); }
     public static byte* OntGetPcLinkManual() { return Block(5); }
@@ -217,7 +217,7 @@ public struct ConfigTable
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 256)]
-public struct byg
+public struct ChannelTable
 {
 }
 

@@ -93,7 +93,7 @@ public unsafe partial class IoMap : System.IDisposable
         return Module1.OntGetFdaV36Manual();
     }
 
-    public unsafe byg* GetChannelTable()
+    public unsafe ChannelTable* GetChannelTable()
     {
         return Module1.OntGetFobfPciManual();
     }
