@@ -185,7 +185,7 @@ internal static unsafe class Module1
     public static byte* OntGetL2bPciManual() { return Block(3); }
     public static byte* OntGetRe2Manual() { return Block(4); }
     public static byte* OntGetPcLinkManual() { return Block(5); }
-    public static t1* OntGetCiplinkSnmpManual() { return (t1*)Block(6); }
+    public static DescriptorTable* OntGetCiplinkSnmpManual() { return (DescriptorTable*)Block(6); }
     public static byte* OntGetFreewareManual() { return Block(7); }
 
     /// <summary>waits the given number of milliseconds</summary>
@@ -222,7 +222,7 @@ public struct ChannelTable
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 256)]
-public struct t1
+public struct DescriptorTable
 {
 }
 

@@ -113,7 +113,7 @@ public unsafe partial class IoMap : System.IDisposable
         return Module1.OntGetPcLinkManual();
     }
 
-    public unsafe t1* GetDescriptorTable()
+    public unsafe DescriptorTable* GetDescriptorTable()
     {
         return Module1.OntGetCiplinkSnmpManual();
     }
