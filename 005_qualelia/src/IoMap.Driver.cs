@@ -227,7 +227,7 @@ public struct DescriptorTable
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 64)]
-public struct a96
+public struct FirmwareSection
 {
 }
 

@@ -300,7 +300,7 @@ public unsafe partial class IoMap : System.IDisposable
     {
         ConfigEntry cardInfos = null;
         int i;
-        a96* firmwareSection;
+        FirmwareSection* firmwareSection;
         string path = null;
 
         if (card < 0 || card >= 4)
@@ -331,7 +331,7 @@ public unsafe partial class IoMap : System.IDisposable
         {
             cardInfos.Tags = new string[0];
         }
-        firmwareSection = (a96*) af(card);
+        firmwareSection = (FirmwareSection*) af(card);
         if (firmwareSection != null)
         {
             cardInfos.Major = (sbyte) (*((short*) ((byte*) firmwareSection + 24)));
