@@ -186,7 +186,7 @@ using qualelia.Utility;
 			for (int i = 0; i < digSignals.Length; ++i)
 			{
 				SignalBase dig = digSignals[i];
-				dig.mask = hr.c(dig.mask);
+				dig.mask = ByteOrderHelper.ReverseBytes(dig.mask);
 			}
 		}
 	}

@@ -664,10 +664,10 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
 }
 
 /// <summary>byte order helpers</summary>
-internal static class hr
+internal static class ByteOrderHelper
 {
     /// <summary>the 32-bit value with its bytes in reverse order</summary>
-    public static int c(int value)
+    public static int ReverseBytes(int value)
     {
         uint v = (uint)value;
         return (int)((v >> 24) | ((v >> 8) & 0xFF00) | ((v << 8) & 0xFF0000) | (v << 24));
