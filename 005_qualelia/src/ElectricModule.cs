@@ -535,7 +535,7 @@ public partial class LinkContainer : FobLinkItem, ComponentBase2
     public static qualelia.IoConfiguration.FobLinkProtocolEnum GetLinkProtocol(ModuleHost protocol)
     {
         unsafe{
-        bc* data = (bc*)a(protocol);
+        FobLinkByte* data = (FobLinkByte*)GetLinkByte(protocol);
         if (data != null && ((*(byte*)data >> 7) & 1) != 0)
         {
             return (*(byte*)data & 3) == 0 ? qualelia.IoConfiguration.FobLinkProtocolEnum.Mb2 : qualelia.IoConfiguration.FobLinkProtocolEnum.Mb3;

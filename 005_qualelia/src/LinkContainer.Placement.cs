@@ -49,7 +49,7 @@ public partial class LinkContainer
     }
 
     /// <summary>the link byte of a board: bit 7 set: protocol fixed, bits 0-1: 0 = MB2, else MB3</summary>
-    private static unsafe void* a(ModuleHost board)
+    private static unsafe void* GetLinkByte(ModuleHost board)
     {
         if (board == null)
             return null;
@@ -57,8 +57,8 @@ public partial class LinkContainer
     }
 }
 
-/// <summary>the link byte of a FOB board (see LinkContainer.a(ModuleHost))</summary>
+/// <summary>the link byte of a FOB board (see LinkContainer.GetLinkByte)</summary>
 [StructLayout(LayoutKind.Sequential, Size = 1)]
-public struct bc
+public struct FobLinkByte
 {
 }
