@@ -378,14 +378,14 @@ public partial class LinkContainer : FobLinkItem, ComponentBase2
         for (Int32 bits = 0; bits < 8; ++bits)
         {
             if (this.IsGroupFree(bits))
-                return this.a(link, bits << 3 | 0x40, ref name);
+                return this.TryPlaceAt(link, bits << 3 | 0x40, ref name);
 
             for (Int32 moduleNr = 0; moduleNr < 8; ++moduleNr)
             {
                 if (bitmask[(bits * 8) + moduleNr])
                     continue;
 
-                if (this.a(link, bits << 3 | 0x40 | moduleNr, ref name))
+                if (this.TryPlaceAt(link, bits << 3 | 0x40 | moduleNr, ref name))
                     return true;
             }
         }
@@ -398,14 +398,14 @@ public partial class LinkContainer : FobLinkItem, ComponentBase2
         for (Int32 bits = 0; bits < 8; ++bits)
         {
             if (this.IsGroupFree(bits))
-                return this.a(link, bits << 3 | 0x40);
+                return this.CanPlaceAt(link, bits << 3 | 0x40);
 
             for (Int32 moduleNr = 0; moduleNr < 8; ++moduleNr)
             {
                 if (bitmask[(bits * 8) + moduleNr])
                     continue;
 
-                if (this.a(link, bits << 3 | 0x40 | moduleNr))
+                if (this.CanPlaceAt(link, bits << 3 | 0x40 | moduleNr))
                     return true;
             }
         }

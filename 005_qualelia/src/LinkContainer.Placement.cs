@@ -26,16 +26,16 @@ public partial class LinkContainer
     }
 
     /// <summary>can the sub module's link take the address</summary>
-    protected bool a(SignalLink link, int address)
+    protected bool CanPlaceAt(SignalLink link, int address)
     {
         DeviceType[] types = GetCompatibleModules(address);
         return types != null && link.module != null && Array.IndexOf(types, link.module.Type) >= 0;
     }
 
     /// <summary>places the sub module's link at the address; error text in error when it does not fit</summary>
-    protected bool a(SignalLink link, int address, ref string error)
+    protected bool TryPlaceAt(SignalLink link, int address, ref string error)
     {
-        if (!a(link, address))
+        if (!CanPlaceAt(link, address))
         {
             error = Localizer.GetString("ErrTooManyModules");
             return false;
