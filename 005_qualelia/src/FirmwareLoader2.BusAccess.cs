@@ -16,7 +16,7 @@ public unsafe struct BoardHandle
 public partial class FirmwareLoader2
 {
     /// <summary>the firmware record (zero-terminated text of up to 128 bytes) at the address</summary>
-    protected unsafe string a(BoardHandle* pHandle, int address)
+    protected unsafe string ReadFirmwareString(BoardHandle* pHandle, int address)
     {
         StringBuilder sb = new StringBuilder();
         for (int i = address; i >= 0 && i < pHandle->Length && i < address + 128 && pHandle->Memory[i] != 0; i++)
@@ -25,26 +25,26 @@ public partial class FirmwareLoader2
     }
 
     /// <summary>the flag byte at the address (alternate bus)</summary>
-    protected unsafe bool c(void* pADmxHandle, int address)
+    protected unsafe bool ReadBoolOnAlternateBus(void* pADmxHandle, int address)
     {
-        return d(pADmxHandle, address);
+        return ReadBoolOnMainBus(pADmxHandle, address);
     }
 
     /// <summary>the flag byte at the address</summary>
-    protected unsafe bool d(void* pADmxHandle, int address)
+    protected unsafe bool ReadBoolOnMainBus(void* pADmxHandle, int address)
     {
         BoardHandle* pHandle = (BoardHandle*)pADmxHandle;
         return address >= 0 && address < pHandle->Length && pHandle->Memory[address] != 0;
     }
 
     /// <summary>writes count bytes of values from offset to the address (alternate bus)</summary>
-    protected unsafe int c(void* pADmxHandle, int address, byte[] values, int offset, int count)
+    protected unsafe int TransferBytesOnAlternateBus(void* pADmxHandle, int address, byte[] values, int offset, int count)
     {
-        return b(pADmxHandle, address, values, offset, count);
+        return TransferBytesOnMainBus(pADmxHandle, address, values, offset, count);
     }
 
     /// <summary>writes count bytes of values from offset to the address; the number written</summary>
-    protected unsafe int b(void* pADmxHandle, int address, byte[] values, int offset, int count)
+    protected unsafe int TransferBytesOnMainBus(void* pADmxHandle, int address, byte[] values, int offset, int count)
     {
         BoardHandle* pHandle = (BoardHandle*)pADmxHandle;
         int n = 0;
@@ -54,13 +54,13 @@ public partial class FirmwareLoader2
     }
 
     /// <summary>reads the chunk's data from its offset (alternate bus)</summary>
-    protected unsafe bool c(void* pADmxHandle, FirmwareChunk pdPart)
+    protected unsafe bool ReadBlockOnAlternateBus(void* pADmxHandle, FirmwareChunk pdPart)
     {
-        return b(pADmxHandle, pdPart);
+        return ReadBlockOnMainBus(pADmxHandle, pdPart);
     }
 
     /// <summary>reads the chunk's data from its offset; false when it lies outside the window</summary>
-    protected unsafe bool b(void* pADmxHandle, FirmwareChunk pdPart)
+    protected unsafe bool ReadBlockOnMainBus(void* pADmxHandle, FirmwareChunk pdPart)
     {
         BoardHandle* pHandle = (BoardHandle*)pADmxHandle;
         if (pdPart.Offset < 0 || pdPart.Offset + pdPart.Length > pHandle->Length)

@@ -56,11 +56,11 @@ public partial class FirmwareLoader2 {
 
             strLocations = new string[5];
 
-            strLocations[0] = a(pHandle, nOffset);
-            strLocations[1] = a(pHandle, nOffset + 128);
-            strLocations[2] = a(pHandle, nOffset + 2097152);
-            strLocations[3] = a(pHandle, nOffset + 2097280);
-            strLocations[4] = a(pHandle, 1966080);
+            strLocations[0] = ReadFirmwareString(pHandle, nOffset);
+            strLocations[1] = ReadFirmwareString(pHandle, nOffset + 128);
+            strLocations[2] = ReadFirmwareString(pHandle, nOffset + 2097152);
+            strLocations[3] = ReadFirmwareString(pHandle, nOffset + 2097280);
+            strLocations[4] = ReadFirmwareString(pHandle, 1966080);
 
             retVal = strLocations;
             return retVal;
@@ -170,14 +170,14 @@ public partial class FirmwareLoader2 {
     /// </summary>
     protected unsafe bool ReadBool(void* pADmxHandle, int address) {
         return (this.useAlternateBus)
-                   ? c(pADmxHandle, address)
-                   : d(pADmxHandle, address);
+                   ? ReadBoolOnAlternateBus(pADmxHandle, address)
+                   : ReadBoolOnMainBus(pADmxHandle, address);
     }
 
     protected unsafe int TransferBytes(void* pADmxHandle, int address, byte[] values, int offset, int count) {
         return (this.useAlternateBus)
-                   ? c(pADmxHandle, address, values, offset, count)
-                   : b(pADmxHandle, address, values, offset, count);
+                   ? TransferBytesOnAlternateBus(pADmxHandle, address, values, offset, count)
+                   : TransferBytesOnMainBus(pADmxHandle, address, values, offset, count);
     }
 
     // reverses the bit order of a byte
@@ -248,8 +248,8 @@ public partial class FirmwareLoader2 {
 
     protected unsafe bool ReadBlock(void* pADmxHandle, FirmwareChunk pdPart) {
         return (useAlternateBus)
-                   ? c(pADmxHandle, pdPart)
-                   : b(pADmxHandle, pdPart);
+                   ? ReadBlockOnAlternateBus(pADmxHandle, pdPart)
+                   : ReadBlockOnMainBus(pADmxHandle, pdPart);
     }
 
     protected class FirmwareChunk {
