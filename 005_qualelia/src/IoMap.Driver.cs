@@ -23,10 +23,10 @@ public unsafe partial class IoMap
     /// <summary>frees the connections this map has locked</summary>
     public void Release(bool all)
     {
-        b(all);
+        FreeUdpLocks(all);
     }
 
-    private void b(bool all)
+    private void FreeUdpLocks(bool all)
     {
         lock (udpLocks)
         {
@@ -36,19 +36,19 @@ public unsafe partial class IoMap
     }
 
     /// <summary>reads the version record of the driver: no driver, no record</summary>
-    private DeviceRecord x()
+    private DeviceRecord ReadVersionRecord()
     {
         return null;
     }
 
     /// <summary>the firmware section of a PCLink card: none without boards</summary>
-    private void* af(int card)
+    private void* GetFirmwareSection(int card)
     {
         return null;
     }
 
     /// <summary>loads the driver keys stored with the driver service over the defaults</summary>
-    private static void j()
+    private static void LoadDriverKeys()
     {
         Microsoft.Win32.RegistryKey key = null;
         try
@@ -78,7 +78,7 @@ public unsafe partial class IoMap
         }
     }
 
-    private static void a()
+    private static void ClearLastMessage()
     {
         LastMessage = string.Empty;
     }

@@ -28,7 +28,7 @@ public unsafe partial class IoMap : System.IDisposable
 
     private void Release()
     {
-        b(true);
+        FreeUdpLocks(true);
         Module1.UnmanageIoMap((void*) MapPointer);
     }
 
@@ -291,7 +291,7 @@ public unsafe partial class IoMap : System.IDisposable
         }
         else
         {
-            npgsqlVersion = x();
+            npgsqlVersion = ReadVersionRecord();
         }
         return npgsqlVersion;
     }
@@ -331,7 +331,7 @@ public unsafe partial class IoMap : System.IDisposable
         {
             cardInfos.Tags = new string[0];
         }
-        firmwareSection = (FirmwareSection*) af(card);
+        firmwareSection = (FirmwareSection*) GetFirmwareSection(card);
         if (firmwareSection != null)
         {
             cardInfos.Major = (sbyte) (*((short*) ((byte*) firmwareSection + 24)));
@@ -613,8 +613,8 @@ public unsafe partial class IoMap : System.IDisposable
         settings.Add("FOBD7_Watchdog", new SettingEntry("FOBD7_Watchdog", (uint) 0));
         settings.Add("TDCTCPIP", new SettingEntry("TDCTCPIP", (uint) 0));
         settings.Add("TDCTCPIPPortListen", new SettingEntry("TDCTCPIPPortListen", (uint) 0x104b));
-        j();
-        a();
+        LoadDriverKeys();
+        ClearLastMessage();
     }
 
     #region IDisposable Members
