@@ -318,10 +318,10 @@ public partial class FirmwareLoader2 {
         public void WriteEeprom(byte[] abyData, int nIndex, int nLength) {
             // Clears the low 12 bits of the value at 0x84, sets them to 4 and passes it back
             // before any EEPROM traffic; VerifyEeprom does the same.
-            uint dwRegValue = ioMap.a((uint) slot, 0x84);
+            uint dwRegValue = ioMap.ReadSlotRegister((uint) slot, 0x84);
             dwRegValue &= 0xFFFFF000;
             dwRegValue |= 0x04;
-            ioMap.a((uint) slot, 0x84, dwRegValue);
+            ioMap.WriteSlotRegister((uint) slot, 0x84, dwRegValue);
             // Sends 6 and then 1 and 0 as separate sequences, then polls until status bit 0
             // clears.
             WriteByte(6);
@@ -372,10 +372,10 @@ public partial class FirmwareLoader2 {
         public bool VerifyEeprom(byte[] abyData, int nLength) {
             owner.LogMessage("Verifying PLX8311 EEPROM data", false);
 
-            uint dwRegValue = ioMap.a((uint) slot, 0x84);
+            uint dwRegValue = ioMap.ReadSlotRegister((uint) slot, 0x84);
             dwRegValue &= 0xFFFFF000;
             dwRegValue |= 0x04;
-            ioMap.a((uint) slot, 0x84, dwRegValue);
+            ioMap.WriteSlotRegister((uint) slot, 0x84, dwRegValue);
 
             int address = 0;
             WriteByte((uint) (((address & 0x100) >> 5) | 3));
@@ -411,7 +411,7 @@ public partial class FirmwareLoader2 {
             uint dwReg136 = 0;
 
             while (i < 100) {
-                dwReg136 = this.ioMap.a((uint) slot, 0x88);
+                dwReg136 = this.ioMap.ReadSlotRegister((uint) slot, 0x88);
                 if ((dwReg136 & 1 << 19) == 0) {
                     break;
                 }
@@ -429,7 +429,7 @@ public partial class FirmwareLoader2 {
             uint dwReg136 = WaitNotBusy();
             // Clears bits 16 to 18 and keeps the rest, ending the command sequence.
             dwReg136 &= ~(uint) (0x07 << 16);
-            ioMap.a((uint) slot, 0x88, dwReg136);
+            ioMap.WriteSlotRegister((uint) slot, 0x88, dwReg136);
         } // Eeprom_Final_Write
 
         // ---------------------------------------------------------------------------------------------
@@ -438,7 +438,7 @@ public partial class FirmwareLoader2 {
             uint dwReg136 = WaitNotBusy();
             // Sets bits 17 and 18, writes, waits again, then takes bits 8 to 15 as the byte read.
             dwReg136 |= (0x06 << 16);
-            this.ioMap.a((uint) slot, 0x88, dwReg136);
+            this.ioMap.WriteSlotRegister((uint) slot, 0x88, dwReg136);
 
             dwReg136 = WaitNotBusy();
             uint dwValue = (uint) ((dwReg136 >> 8) & 0xFF);
@@ -452,7 +452,7 @@ public partial class FirmwareLoader2 {
             uint dwReg136 = WaitNotBusy();
             dwReg136 &= ~(uint) 0xFF;
             dwReg136 |= (dwAddress & 0xff) | (5 << 16);
-            ioMap.a((uint) slot, 0x88, dwReg136);
+            ioMap.WriteSlotRegister((uint) slot, 0x88, dwReg136);
         }
 
         private uint ReadStatus() {

@@ -122,14 +122,14 @@ public unsafe partial class IoMap
     private static readonly byte[,] ports = new byte[5, 4];
 
     /// <summary>writes a port register of a board</summary>
-    public void a(ushort board, ushort port, byte value)
+    public void WritePort(ushort board, ushort port, byte value)
     {
         lock (ports)
             ports[board, port & 3] = value;
     }
 
     /// <summary>reads a port register of a board</summary>
-    public byte a(ushort board, ushort port)
+    public byte ReadPort(ushort board, ushort port)
     {
         lock (ports)
             return ports[board, port & 3];
@@ -140,7 +140,7 @@ public unsafe partial class IoMap
     private static readonly System.Collections.Generic.Dictionary<long, uint> slotRegisters = new System.Collections.Generic.Dictionary<long, uint>();
 
     /// <summary>reads a 32 bit configuration register of the board in the slot</summary>
-    public uint a(uint slot, int register)
+    public uint ReadSlotRegister(uint slot, int register)
     {
         uint value;
         lock (slotRegisters)
@@ -149,7 +149,7 @@ public unsafe partial class IoMap
     }
 
     /// <summary>writes a 32 bit configuration register of the board in the slot</summary>
-    public void a(uint slot, int register, uint value)
+    public void WriteSlotRegister(uint slot, int register, uint value)
     {
         lock (slotRegisters)
             slotRegisters[((long)slot << 32) | (uint)register] = value;
