@@ -84,7 +84,7 @@ public class FirmwareLoader
             {
                cursor = memory;
                map.WritePort((ushort) board, (ushort) 1, (byte) (bank | 1));
-               Module1.b(100U);
+               Module1.Sleep(100U);
             }
 
             data = file.ReadByte();
@@ -113,7 +113,7 @@ public class FirmwareLoader
             {
                cursor = memory;
                map.WritePort((ushort) board, (ushort) 1, (byte) (bank | 1));
-               Module1.b(100U);
+               Module1.Sleep(100U);
             }
 
             data = file.ReadByte();
@@ -129,9 +129,9 @@ public class FirmwareLoader
          for (int i = 0; i < 256; ++i)
             mailbox[i] = 0;
 
-         Module1.b(500U);
+         Module1.Sleep(500U);
          map.WritePort((ushort) board, (ushort) 0, (byte) 128);
-         Module1.b(1000U);
+         Module1.Sleep(1000U);
          map.WritePort((ushort) board, (ushort) 0, (byte) 129);
          byte received = 0;
          int retries = 100;
@@ -142,7 +142,7 @@ public class FirmwareLoader
                break;
 
             received = map.ReadPort((ushort) board, (ushort) 0);
-            Module1.b(200U);
+            Module1.Sleep(200U);
          }
 
          if (retries == 0)
@@ -155,7 +155,7 @@ public class FirmwareLoader
 
          map.WritePort((ushort) board, (ushort) 2, (byte) 0);
          map.WritePort((ushort) board, (ushort) 1, (byte) (bank | 3));
-         Module1.b(100U);
+         Module1.Sleep(100U);
          retries = 200;
          while (received != 27 && retries != 0)
          {
@@ -166,7 +166,7 @@ public class FirmwareLoader
             }
             else
             {
-               Module1.b(10U);
+               Module1.Sleep(10U);
                --retries;
             }
          }
@@ -186,7 +186,7 @@ public class FirmwareLoader
          LogInfo("Word Access Enabled");
 
          map.FirmwareLoaded[board] = true;
-         Module1.b(500U);
+         Module1.Sleep(500U);
          return true;
       }
       catch (Exception ex)
@@ -250,10 +250,10 @@ public class FirmwareLoader
       {
          control = (byte) (control & 239);
          map.WritePort((ushort) board, (ushort) 0, control);
-         Module1.b(500U);
+         Module1.Sleep(500U);
          control = (byte) (control | 16);
          map.WritePort((ushort) board, (ushort) 0, control);
-         Module1.b(500U);
+         Module1.Sleep(500U);
       }
 
       map.WritePort((ushort) board, (ushort) 0, original);

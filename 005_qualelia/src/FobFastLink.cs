@@ -130,7 +130,7 @@ public partial class FobFastLink : FobLink
         if (clearMask)
         {
             this.SetFob(MessageCycleTime.FobFMode, true);
-            Module1.b(100u);
+            Module1.Sleep(100u);
         }
 
         base.ApplyPowerState(clearMask, result);
@@ -158,7 +158,7 @@ public partial class FobFastLink : FobLink
         if (clearEvents)
         {
             SetFob(MessageCycleTime.FobFMode, true);
-            Module1.b(200u);
+            Module1.Sleep(200u);
         }
 
         if (base.ResetMask(clearEvents))

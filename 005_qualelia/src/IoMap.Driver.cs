@@ -189,7 +189,7 @@ internal static unsafe class Module1
     public static byte* OntGetFreewareManual() { return Block(7); }
 
     /// <summary>waits the given number of milliseconds</summary>
-    public static void b(uint ms)
+    public static void Sleep(uint ms)
     {
         Thread.Sleep((int)ms);
     }
