@@ -98,7 +98,7 @@ public class FobOutputLink : FobLink2
 
 	public override int GetDelay(bool output)
 	{
-		if (q())
+		if (IsInUse())
 		{
 			return 10000;
 		}

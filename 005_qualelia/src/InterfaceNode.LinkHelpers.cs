@@ -73,11 +73,11 @@ public abstract partial class InterfaceNode
   {
     int mask = 0;
     for (int i = 0; i < links.Count && i < 16; i++)
-      if (((LinkBase)links[i]).q())
+      if (((LinkBase)links[i]).IsInUse())
         mask |= 1 << i;
     if (complete)
       for (int i = 0; i < outputLinks.Count && i < 16; i++)
-        if (((LinkBase)outputLinks[i]).q())
+        if (((LinkBase)outputLinks[i]).IsInUse())
           mask |= 1 << (i + 16);
     return mask;
   }

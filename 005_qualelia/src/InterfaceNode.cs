@@ -82,14 +82,14 @@ public abstract partial class InterfaceNode : ComponentBase2, IComparable
     for (int i = 0; i < links.Count; i++)
     {
       lr1 = (LinkBase)links[i];
-      if (lr1.q())
+      if (lr1.IsInUse())
         return true;
     }
 
     for (int i = 0; i < outputLinks.Count; i++)
     {
       lr2 = (LinkBase)outputLinks[i];
-      if (lr2.q())
+      if (lr2.IsInUse())
         return true;
     }
 
@@ -110,7 +110,7 @@ public abstract partial class InterfaceNode : ComponentBase2, IComparable
     for (int i = 0; i < links.Count; i++)
     {
       lr = (LinkBase)links[i];
-      lr.g8(enable);
+      lr.SetActive(enable);
     }
   }
 
@@ -132,14 +132,14 @@ public abstract partial class InterfaceNode : ComponentBase2, IComparable
     for (int i = 0; i < links.Count; i++)
     {
       lr = (LinkBase)links[i];
-      ls.AppendChild(lr.h2(xmlDoc, bStore));
+      ls.AppendChild(lr.ToXml(xmlDoc, bStore));
     }
 
     LinkBase lrOut = null;
     for (int i = 0; i < outputLinks.Count; i++)
     {
       lrOut = (LinkBase)outputLinks[i];
-      ls.AppendChild(lrOut.h2(xmlDoc, bStore));
+      ls.AppendChild(lrOut.ToXml(xmlDoc, bStore));
     }
 
     return el;
@@ -158,7 +158,7 @@ public abstract partial class InterfaceNode : ComponentBase2, IComparable
       if (i < links.Count)
       {
         LinkBase link = (LinkBase)links[i];
-        link.h(inputLinkList.Item(i), nAppVersion, bStore);
+        link.LoadXml(inputLinkList.Item(i), nAppVersion, bStore);
       }
     }
 
@@ -168,7 +168,7 @@ public abstract partial class InterfaceNode : ComponentBase2, IComparable
       if (i < outputLinks.Count)
       {
         LinkBase link = (LinkBase)outputLinks[i];
-        link.h(outputLinkList.Item(i), nAppVersion, bStore);
+        link.LoadXml(outputLinkList.Item(i), nAppVersion, bStore);
       }
     }
     if (IoConfig.SharedKeyProvider == null && bStore == false)

@@ -15,7 +15,7 @@ public class ModuleLinkEntry : LinkBase
   //no modules allowed on a pca
   public override bool ValidateModule(SignalLink r3, ref string c4)
   {
-    return this.g2(r3, 0, ref c4);
+    return this.HasRoomForModule(r3, 0, ref c4);
   }
 
   public override bool IsHardwareLink

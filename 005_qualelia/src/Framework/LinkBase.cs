@@ -176,11 +176,11 @@ public abstract class LinkBase
     /// <summary>checks a module link for this link; error text in message</summary>
     public virtual bool ValidateModule(SignalLink mod, ref string message)
     {
-        return g2(mod, MaxModulesPerLink, ref message);
+        return HasRoomForModule(mod, MaxModulesPerLink, ref message);
     }
 
     /// <summary>true while the link holds fewer than max modules (0: none allowed)</summary>
-    protected bool g2(SignalLink mod, int max, ref string message)
+    protected bool HasRoomForModule(SignalLink mod, int max, ref string message)
     {
         if (moduleLinks.Contains(mod))
             return true;
@@ -243,24 +243,24 @@ public abstract class LinkBase
     }
 
     /// <summary>is the link active (has modules and is enabled)</summary>
-    public bool q()
+    public bool IsInUse()
     {
         return active && moduleLinks.Count > 0;
     }
 
     /// <summary>switch the link on or off</summary>
-    public void g8(bool enable)
+    public void SetActive(bool enable)
     {
         active = enable;
     }
 
     // XML ------------------------------------------------------------------
-    public XmlElement h2(XmlDocument doc, bool bStore)
+    public XmlElement ToXml(XmlDocument doc, bool bStore)
     {
         return SaveToXml(doc, bStore);
     }
 
-    public void h(XmlNode node, int version, bool bStore)
+    public void LoadXml(XmlNode node, int version, bool bStore)
     {
         LoadFromXml(node, version, bStore);
     }
