@@ -19,7 +19,7 @@ public abstract partial class InterfaceNode
   }
 
   /// <summary>link by number: input links from 256 up, output links from 512 up</summary>
-  protected LinkBase h(int nr)
+  protected LinkBase GetLinkByNumber(int nr)
   {
     ArrayList list = nr >= 512 ? outputLinks : links;
     int index = nr >= 512 ? nr - 512 : nr - 256;
@@ -29,7 +29,7 @@ public abstract partial class InterfaceNode
   }
 
   /// <summary>all module types that the links of one direction accept</summary>
-  protected DeviceType[] a(LinkDirection direction)
+  protected DeviceType[] GetLinkModuleTypes(LinkDirection direction)
   {
     List<DeviceType> result = new List<DeviceType>();
     ArrayList list = direction == LinkDirection.Primary ? links : outputLinks;

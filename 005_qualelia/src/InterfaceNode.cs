@@ -43,7 +43,7 @@ public abstract partial class InterfaceNode : ComponentBase2, IComparable
 
   public LinkBase GetLinkAt(int module)
   {
-    return h(module + 256);   
+    return GetLinkByNumber(module + 256);   
 
   }
 
@@ -98,7 +98,7 @@ public abstract partial class InterfaceNode : ComponentBase2, IComparable
 
   public virtual DeviceType[] GetModuleTypes()
   {
-    return a(LinkDirection.Primary);
+    return GetLinkModuleTypes(LinkDirection.Primary);
   }
 
   // Method ----------------------------------------------------------------
