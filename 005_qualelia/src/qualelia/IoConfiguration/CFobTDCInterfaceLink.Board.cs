@@ -1,5 +1,5 @@
 /*
- * The missing half of CFobTDCInterfaceLink: a() gives a new link its empty station names and
+ * The missing half of CFobTDCInterfaceLink: InitDefaults() gives a new link its empty station names and
  * software version (LoadFromXml falls back on them). The link's shared memory is on the TDC
  * board, a device that is not here: GetMemory gives none.
  */
@@ -9,7 +9,7 @@ namespace qualelia.IoConfiguration
 {
     public partial class CFobTDCInterfaceLink
     {
-        protected void a()
+        protected void InitDefaults()
         {
             ownName = String.Empty;
             partnerName = String.Empty;

@@ -21,7 +21,7 @@ namespace qualelia.IoConfiguration
         {
             this.moduleLinks = new List<SignalLink>(8);
             this.bRestartBgtDetection = false;
-            this.a();
+            this.InitDefaults();
         }
 
         public virtual String OwnName
