@@ -12,7 +12,7 @@ namespace qualelia.IoConfiguration
 {
     public partial class OpenPcsSymbolCache
     {
-        protected bool e()
+        protected bool LoadAddressBooks()
         {
             List<COpenPcsBlock> loaded = new List<COpenPcsBlock>();
             string[] files;

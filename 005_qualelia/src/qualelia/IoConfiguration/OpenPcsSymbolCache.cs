@@ -36,7 +36,7 @@ namespace qualelia.IoConfiguration
                 return false;
             }
             this.bLoaded = true;
-            return this.e();
+            return this.LoadAddressBooks();
         }
 
         public virtual void Clear()
