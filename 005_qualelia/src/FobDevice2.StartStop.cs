@@ -20,7 +20,7 @@ public partial class FobDevice2
     }
 
     /// <summary>takes the modules off the input links (all: also off the output links)</summary>
-    protected void a(ValidationContext context, bool all)
+    protected void RemoveLinkModules(ValidationContext context, bool all)
     {
         foreach (LinkBase link in links)
             foreach (SignalLink ml in link.moduleLinks.ToArray())
