@@ -68,7 +68,7 @@ partial class DbfReader
         for (int i = 0; i < fields.Length; ++i)
             if (string.Compare(fields[i].name, name, true) == 0)
                 return fields[i];
-        throw new Exception(Localizer.a("ErrMissingColumn", name));
+        throw new Exception(Localizer.GetString("ErrMissingColumn", name));
     }		
 
     public void Close()

@@ -345,7 +345,7 @@ public class ElectricChannel : ScaledSignal
         : base(link, nr)
     {
         this.function = func;
-        this.name = Localizer.d(name);
+        this.name = Localizer.GetString(name);
         this.unit = unit;
     }
 

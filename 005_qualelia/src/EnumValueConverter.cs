@@ -11,7 +11,7 @@ public class EnumValueConverter<T>:TypeConverter where T:Enum
 	public EnumValueConverter()
 	{
 		values = (T[])Enum.GetValues(typeof(T));
-		string names = Localizer.d(typeof(T).Name);
+		string names = Localizer.GetString(typeof(T).Name);
 		Name=names.Split(new char[]{';'});
 		if(values.Length!=Name.Length)
 		{
@@ -21,7 +21,7 @@ public class EnumValueConverter<T>:TypeConverter where T:Enum
 	public EnumValueConverter(T[]  values, string names)
 	{
 		this.values=values;
-		names = Localizer.d(names);
+		names = Localizer.GetString(names);
 		Name = names.Split(new char[]{';'});
 		if(values.Length!=Name.Length)
 		{

@@ -14,7 +14,7 @@ public class InterfaceCatalog
 
     public InterfaceEntry(string displayName, int imageIndex, ConnectionType type, bool visible, int maxinst, string helptopic)
     {
-      DisplayName = Localizer.c(displayName);
+      DisplayName = Localizer.GetString(displayName);
       ImageIndex = imageIndex;
       Type = type;
       Visible = visible;

@@ -315,7 +315,7 @@ public unsafe partial class IoMap : System.IDisposable
         }
         else
         {
-            cardInfos.Title = Localizer.d("strNotLoaded");
+            cardInfos.Title = Localizer.GetString("strNotLoaded");
         }
 
         path = ConfigLoader.c("PcLink");

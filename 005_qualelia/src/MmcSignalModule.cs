@@ -98,12 +98,12 @@ public class MmcSignalModule : ModuleBase, ISignalModule
             return "OK";
 
         if (errorCode > 0 && errorCode < 10)   
-            return Localizer.d("MMCError" + errorCode.ToString());
+            return Localizer.GetString("MMCError" + errorCode.ToString());
 
         if (errorCode == 200)      //timeout
-            return Localizer.d("MMCErrorReqTimeout");
+            return Localizer.GetString("MMCErrorReqTimeout");
         else
-            return Localizer.a("MMCErrorUnknown", errorCode.ToString());    //unknown error
+            return Localizer.GetString("MMCErrorUnknown", errorCode.ToString());    //unknown error
     }
 
     /// <summary>

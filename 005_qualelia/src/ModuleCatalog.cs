@@ -333,13 +333,13 @@ public partial class ModuleCatalog
 		{
 			get
 			{
-				return ( Photo != string.Empty )?( Localizer.a( Photo ) ): null ;
+				return ( Photo != string.Empty )?( Localizer.GetPicture( Photo ) ): null ;
 			}
 		}
 		public ModuleInfo ( string displayName, int imageIndex, DeviceType type, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool available, 
 					 string photo, string helpTopic)
 		{
-			DisplayName = Localizer.c(displayName);
+			DisplayName = Localizer.GetString(displayName);
 			ImageIndex = imageIndex;
 			Type = type;
 			unsupported = !available;

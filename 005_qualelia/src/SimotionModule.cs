@@ -76,9 +76,9 @@ public class SimotionModule : ModuleBase, IControllerModule
 		for (int i = 0; i < 8; i++)
 		{
 			array[i] = new AnalogSignal4(links[0], i, i * 2, IoDataType.Analog);
-			array[i].Name = Localizer.d("SimotionName" + i);
-			array[i].Unit = Localizer.d("SimotionUnit" + i);
-			array[i].Comment1 = Localizer.d("SimotionComment" + i);
+			array[i].Name = Localizer.GetString("SimotionName" + i);
+			array[i].Unit = Localizer.GetString("SimotionUnit" + i);
+			array[i].Comment1 = Localizer.GetString("SimotionComment" + i);
 		}
 		links[0].Analog = array;
 		links[0].Digital = new DigitalSignal2[0];

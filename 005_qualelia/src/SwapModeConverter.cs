@@ -16,10 +16,10 @@ public class SwapModeConverter : TypeConverter{
         types.Add(ByteSwapMode.Swap16Bit);
         types.Add(ByteSwapMode.Swap8Bit);
         strNames = new string[4];
-        strNames[0] = Localizer.d("NoSwap");
-        strNames[1] = Localizer.d("SwapOnDatatype");
-        strNames[2] = Localizer.d("Swap16Bit");
-        strNames[3] = Localizer.d("Swap8Bit");
+        strNames[0] = Localizer.GetString("NoSwap");
+        strNames[1] = Localizer.GetString("SwapOnDatatype");
+        strNames[2] = Localizer.GetString("Swap16Bit");
+        strNames[3] = Localizer.GetString("Swap8Bit");
     }
 
     public override bool GetStandardValuesSupported(ITypeDescriptorContext context)

@@ -88,12 +88,9 @@ public static class Localizer
     public static string Localize(string key, params object[] args) { return GetString(key, args); }
     public static string LocalizeNonParser(string key, params object[] args) { return GetString(key, args); }
     public static string Text(string key, params object[] args) { return GetString(key, args); }
-    public static string c(string key) { return GetString(key); }
-    public static string d(string key) { return GetString(key); }
-    public static string a(string key, params object[] args) { return GetString(key, args); }
 
     /// <summary>a module picture: blank placeholder</summary>
-    public static Image a(string picture)
+    public static Image GetPicture(string picture)
     {
         return new Bitmap(160, 120);
     }
