@@ -33,7 +33,7 @@ public class FirmwareLoader
             return false;
          }
 
-         string path = ConfigLoader.c("PcLink\\" + fileName);
+         string path = ConfigLoader.GetSymbolPath("PcLink\\" + fileName);
          LogInfo("Attempting to open file " + path);
          file = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read);
          LogInfo("File was opened successfully");

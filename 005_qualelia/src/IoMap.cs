@@ -318,7 +318,7 @@ public unsafe partial class IoMap : System.IDisposable
             cardInfos.Title = Localizer.GetString("strNotLoaded");
         }
 
-        path = ConfigLoader.c("PcLink");
+        path = ConfigLoader.GetSymbolPath("PcLink");
         if (Directory.Exists(path))
         {
             cardInfos.Tags = Directory.GetFiles(path, "*.ss3");

@@ -318,7 +318,7 @@ public class SymbolNormalizer
     protected SymbolNormalizer()
     {
         Project = new CXPAdvProject();
-        symbolPath = ConfigLoader.c("XPactAdv");
+        symbolPath = ConfigLoader.GetSymbolPath("XPactAdv");
         bLoaded = false;
         logger = new AdvancedSymbolLogger();
     }

@@ -31,11 +31,6 @@ public static class ConfigLoader
         return GetSymbolPath(sub);
     }
 
-    public static string c(string sub)
-    {
-        return GetSymbolPath(sub);
-    }
-
     public static string GetConfigFilePath(string fileName)
     {
         return Path.Combine(Path.Combine(DataDirectory, "Config"), fileName);

@@ -123,7 +123,7 @@ namespace qualelia.IoConfiguration
         protected OpenPcsSymbolCache()
         {
             this.blocks = new List<COpenPcsBlock>();
-            this.symbolPath = ConfigLoader.c("OpenPCS");
+            this.symbolPath = ConfigLoader.GetSymbolPath("OpenPCS");
             this.bLoaded = false;
             logger = new OpenPcsErrorLogger();
         }
