@@ -17,14 +17,14 @@ public class MmcSettings
 
         registry = new RegistryStore("Software\\qualelia\\qualeliaPDA\\IoConfiguration");
 
-        this.AddressbookPath = registry.a("MMC", "AddressbookPath", "C:\\MMC\\Symbols");
-        this.AddressbookUserName = registry.a("MMC", "AddressbookUserName", string.Empty);
-        this.AddressbookPassword = registry.a("MMC", "AddressbookPassword", string.Empty);
-        this.Active = registry.b("MMC", "Active", false);
-        this.PortNr = registry.b("MMC", "PortNr", 6115);
-        this.EnableCpuReconnectDetection = registry.b("MMC", "EnableCpuReconnectDetection", false);
-        this.IgnoreSignalsOnDeadCpus = registry.b("MMC", "IgnoreSignalsOnDeadCpus", false);
-        this.Timeout = registry.b("MMC", "Timeout", 20);
+        this.AddressbookPath = registry.ReadString("MMC", "AddressbookPath", "C:\\MMC\\Symbols");
+        this.AddressbookUserName = registry.ReadString("MMC", "AddressbookUserName", string.Empty);
+        this.AddressbookPassword = registry.ReadString("MMC", "AddressbookPassword", string.Empty);
+        this.Active = registry.ReadBool("MMC", "Active", false);
+        this.PortNr = registry.ReadInt("MMC", "PortNr", 6115);
+        this.EnableCpuReconnectDetection = registry.ReadBool("MMC", "EnableCpuReconnectDetection", false);
+        this.IgnoreSignalsOnDeadCpus = registry.ReadBool("MMC", "IgnoreSignalsOnDeadCpus", false);
+        this.Timeout = registry.ReadInt("MMC", "Timeout", 20);
     }
 
 
@@ -36,14 +36,14 @@ public class MmcSettings
 
         registry = new RegistryStore("Software\\qualelia\\qualeliaPDA\\IoConfiguration");
 
-        registry.b("MMC", "AddressbookPath", this.AddressbookPath);
-        registry.b("MMC", "AddressbookUserName", this.AddressbookUserName);
-        registry.b("MMC", "AddressbookPassword", this.AddressbookPassword);
-        registry.a("MMC", "Active", this.Active);
-        registry.a("MMC", "PortNr", this.PortNr);
-        registry.a("MMC", "EnableCpuReconnectDetection", this.EnableCpuReconnectDetection);
-        registry.a("MMC", "IgnoreSignalsOnDeadCpus", this.IgnoreSignalsOnDeadCpus);
-        registry.a("MMC", "Timeout", this.Timeout);
+        registry.WriteString("MMC", "AddressbookPath", this.AddressbookPath);
+        registry.WriteString("MMC", "AddressbookUserName", this.AddressbookUserName);
+        registry.WriteString("MMC", "AddressbookPassword", this.AddressbookPassword);
+        registry.WriteBool("MMC", "Active", this.Active);
+        registry.WriteInt("MMC", "PortNr", this.PortNr);
+        registry.WriteBool("MMC", "EnableCpuReconnectDetection", this.EnableCpuReconnectDetection);
+        registry.WriteBool("MMC", "IgnoreSignalsOnDeadCpus", this.IgnoreSignalsOnDeadCpus);
+        registry.WriteInt("MMC", "Timeout", this.Timeout);
     }
 
     //writes the settings to a new "MMCSettings" element

@@ -82,34 +82,4 @@ public class RegistryStore
     {
         WriteString(subKey, name, value);
     }
-
-    public string a(string subKey, string name, string def)
-    {
-        return ReadString(subKey, name, def);
-    }
-
-    public void a(string subKey, string name, bool value)
-    {
-        WriteBool(subKey, name, value);
-    }
-
-    public void a(string subKey, string name, int value)
-    {
-        WriteInt(subKey, name, value);
-    }
-
-    public bool b(string subKey, string name, bool def)
-    {
-        return ReadBool(subKey, name, def);
-    }
-
-    public int b(string subKey, string name, int def)
-    {
-        return ReadInt(subKey, name, def);
-    }
-
-    public void b(string subKey, string name, string value)
-    {
-        WriteString(subKey, name, value);
-    }
 }
