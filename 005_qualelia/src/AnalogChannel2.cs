@@ -102,15 +102,15 @@
 				base.SerializeSettings(reading, serializer);
 				// This writes the base offset field directly, so the Address setter's clamp is not
 				// applied on this path.
-				serializer.b(reading, 101, ref this.offset, this.offset, 0, 134217727);
+				serializer.Exchange(reading, 101, ref this.offset, this.offset, 0, 134217727);
 				// The current type is read as text before the call, so when writing, the stored
 				// name reflects the live type.
 				s = this.RawDataTypeString;
-				serializer.a(reading, 102, ref s, s, 100);
+				serializer.Exchange(reading, 102, ref s, s, 100);
 				// Only when reading is the text parsed back into the type through the setter's
 				// mapping.
 				if (reading) this.RawDataTypeString = s;
 				int offs = 0;
-				serializer.a(reading, 103, ref offs, offs, 0, 31);
+				serializer.Exchange(reading, 103, ref offs, offs, 0, 31);
 			}
 		}

@@ -124,18 +124,18 @@ using qualelia.Utility;
 		base.SerializeSettings (bRead, xfer);
 		int nrAnas;
 		int index = ModuleIndex;
-		xfer.a(bRead, 22, ref index, index, 0, int.MaxValue);
+		xfer.Exchange(bRead, 22, ref index, index, 0, int.MaxValue);
 		if (bRead)
 		{
 			ModuleIndex = index;
 			nrAnas = links[0].Analog.Length;
-			xfer.a(true, 4, ref nrAnas, nrAnas, 0, int.MaxValue);
+			xfer.Exchange(true, 4, ref nrAnas, nrAnas, 0, int.MaxValue);
 			NrSignals = nrAnas;
 		}
 		else
 		{
 			nrAnas = links[0].Analog.Length;
-			xfer.a(false, 4, ref nrAnas, nrAnas, 0, int.MaxValue);
+			xfer.Exchange(false, 4, ref nrAnas, nrAnas, 0, int.MaxValue);
 		}
 	}
 

@@ -143,7 +143,7 @@ public class MmcSignal : ScaledSignal, ISymbolBinder
 
     internal override void SerializeSettings(bool isValid, SignalSerializer serializer)
     {
-        serializer.a(isValid, 111, ref this.symbol, this.symbol, 1000);
+        serializer.Exchange(isValid, 111, ref this.symbol, this.symbol, 1000);
 
         base.SerializeSettings(isValid, serializer);
     }

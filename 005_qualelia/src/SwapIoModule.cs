@@ -129,7 +129,7 @@ public class SwapIoModule : AnalogModule
 	internal override void SerializeSettings([MarshalAs(UnmanagedType.U1)] bool load, SettingsSerializer serializer)
 	{
 		base.SerializeSettings(load, serializer);
-		serializer.a(load, 61, ref bSwapDigitals, bSwapDigitals);
+		serializer.Exchange(load, 61, ref bSwapDigitals, bSwapDigitals);
 	}
 
 	protected override void CreateLinks()

@@ -114,11 +114,6 @@ public class SettingsSerializer
         value = (ushort)v;
     }
 
-    public void a<T>(bool load, object key, ref T value, T def) { Exchange(load, key, ref value, def); }
-    public void a(bool load, object key, ref string value, string def, int maxLength) { Exchange(load, key, ref value, def, maxLength); }
-    public void a<T>(bool load, object key, ref T value, T def, T min, T max) where T : IComparable { Exchange(load, key, ref value, def, min, max); }
-    public void b<T>(bool load, object key, ref T value, T def, T min, T max) where T : IComparable { Exchange(load, key, ref value, def, min, max); }
-
     // Text form ----------------------------------------------------------------
     /// <summary>the keys, tab separated</summary>
     public string GetTabString()

@@ -100,7 +100,7 @@ public class BitDecoderModule : ModuleBase
         string sigStr = sourceSignalId.ToString();
         if (read)
         {
-            xfer.a(read, 77, ref sigStr, sigStr, 100);
+            xfer.Exchange(read, 77, ref sigStr, sigStr, 100);
             bool valid = true;
             SignalId sigId = SignalId.Parse(sigStr, out valid, true);
             sourceSignalId = sigId;
@@ -109,7 +109,7 @@ public class BitDecoderModule : ModuleBase
         }
         else
         {
-            xfer.a(read, 77, ref sigStr, sigStr, 100);
+            xfer.Exchange(read, 77, ref sigStr, sigStr, 100);
         }
 	}
 }
