@@ -143,7 +143,7 @@ using qualelia.Utility;
 
 	protected void AssignOffsets(int moduleOffset, bool usePadu, int analogLogicalOffset, int digitalLogicalOffset)
 	{
-		if (this.w())
+		if (this.HasLoadError())
 			return;
 		
 		links[0].region = moduleOffset;

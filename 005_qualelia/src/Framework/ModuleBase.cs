@@ -438,11 +438,6 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
         return !string.IsNullOrEmpty(errorString);
     }
 
-    protected bool w()
-    {
-        return HasLoadError();
-    }
-
     /// <summary>resets the module's runtime state</summary>
     public virtual void ClearState()
     {
