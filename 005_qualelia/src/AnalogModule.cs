@@ -209,7 +209,7 @@ using qualelia.Utility;
 		XmlHelper.AddElement(xmlmod, "ModuleIndex", modIndex);
 
 		if (extraData)
-			a(xmldoc, full, xmlmod);
+			AppendSME(xmldoc, full, xmlmod);
 		return xmlmod;
 
 	}

@@ -216,7 +216,7 @@ public class ElectricModule : ModuleBase
         XmlHelper.AddElement(elem, "Frequency", val);
         
         if (bLink)
-            a(doc, isQualeliaXPlorerRunning, elem);
+            AppendSME(doc, isQualeliaXPlorerRunning, elem);
 
         return elem;
     }

@@ -524,11 +524,6 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
     }
 
     /// <summary>appends the links with their signals to a module element</summary>
-    protected void a(XmlDocument doc, bool bStore, XmlElement moduleNode)
-    {
-        AppendSME(doc, bStore, moduleNode);
-    }
-
     protected void AppendSME(XmlDocument doc, bool bStore, XmlElement moduleNode)
     {
         if (moduleNode["SignalLinks"] != null)

@@ -82,7 +82,7 @@ public class BitDecoderModule : ModuleBase
 		XmlHelper.AddElement(xmlmod, "SourceSignalId", sourceSignalId.CompactNr);
 
 		if (extraData)
-			a(xmldoc, full, xmlmod);
+			AppendSME(xmldoc, full, xmlmod);
 
 		return xmlmod;
 	}
