@@ -547,7 +547,7 @@ public partial class LinkContainer : FobLinkItem, ComponentBase2
 
     protected Int32 GetNextAddress()
     {
-        return this.bitmask.d() + 64;
+        return this.bitmask.GetFirstFreeBitNr() + 64;
     }
 
     protected Boolean IsGroupFree(Int32 bits)

@@ -47,7 +47,7 @@ public class BitMask
     }
 
     /// <summary>number of the first free flag, -1 if none</summary>
-    public int d()
+    public int GetFirstFreeBitNr()
     {
         return Array.IndexOf(bits, false);
     }
