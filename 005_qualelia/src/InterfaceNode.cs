@@ -119,7 +119,7 @@ public abstract partial class InterfaceNode : ComponentBase2, IComparable
   {
     XmlElement el = null;
     el = xmlDoc.CreateElement("PcInterface");
-    el.SetAttribute("id", "0x" + id.a("X8"));
+    el.SetAttribute("id", "0x" + id.FormatKey("X8"));
 
     XmlElement nm = xmlDoc.CreateElement("Name");
     nm.InnerText = Name;

@@ -31,7 +31,7 @@ public class ModuleHost : IComparable
     }
 
     /// <summary>the key formatted with a numeric format string (e.g. "X8")</summary>
-    public string a(string format)
+    public string FormatKey(string format)
     {
         return key.ToString(format);
     }
