@@ -47,7 +47,7 @@ public class S7Dig512Module : S7Module, IDig512ConnectorProvider
         {
             if (conn.Active > 0)
             {
-                info.a(mod, conn, busNr, slaveNr, 1, plcOffset, true);
+                info.AddConnectorMapping(mod, conn, busNr, slaveNr, 1, plcOffset, true);
                 plcOffset += 2;
             }
         }

@@ -91,7 +91,7 @@ public class ConfigWriter
     }
 
     /// <summary>maps the 16 bits of a Dig512 connector as one word at a byte offset</summary>
-    public void a(string port, CDig512Connector conn, int busNr, int slaveNr, int direction, int offset, bool dig512)
+    public void AddConnectorMapping(string port, CDig512Connector conn, int busNr, int slaveNr, int direction, int offset, bool dig512)
     {
         SignalBase[] sigs = conn.Signals;
         for (int i = 0; i < sigs.Length; i++)
