@@ -71,7 +71,7 @@ public class DebugModuleLink : LinkBase
 			return null;
 		List<DeviceType> plugins = new List<DeviceType>(1);
 		plugins.Add(DeviceType.DebugMod);
-		return LinkBase.a(plugins);
+		return LinkBase.ToDeviceTypeArray(plugins);
 	}
 }
 

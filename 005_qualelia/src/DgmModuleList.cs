@@ -28,7 +28,7 @@ public class DgmModuleList : LinkBase
         cards.Add(DeviceType.DGM200P_Dig512);
         cards.Add(DeviceType.HPCiLiteDGM);
 
-        return a(cards);
+        return ToDeviceTypeArray(cards);
     }
 
     public override bool IsDeletable

@@ -492,7 +492,7 @@ public partial class LinkContainer : FobLinkItem, ComponentBase2
                 }
         }
 
-        return LinkBase.a(ans);
+        return LinkBase.ToDeviceTypeArray(ans);
     }
 
     public List<SignalLink> SubModules

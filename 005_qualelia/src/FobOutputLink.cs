@@ -69,7 +69,7 @@ public class FobOutputLink : FobLink2
 			}
 			list = new List<DeviceType>();
 			list.Add(DeviceType.FobAlarm);
-			return LinkBase.a(list);
+			return LinkBase.ToDeviceTypeArray(list);
 		}
 		return null;
 	}

@@ -22,7 +22,7 @@ public class MmcLink : LinkBase
         requestKinds = new System.Collections.Generic.List<DeviceType>(1);
 
         requestKinds.Add(DeviceType.MmcRequest);
-        return LinkBase.a(requestKinds);
+        return LinkBase.ToDeviceTypeArray(requestKinds);
 
     }
 

@@ -80,7 +80,7 @@ public class PnModuleLink : LinkBase
       types.Add(DeviceType.PNIrtCtrl);
       types.Add(DeviceType.PNSimotion);
       types.Add(DeviceType.PNRtCtrl);
-      return LinkBase.a(types);
+      return LinkBase.ToDeviceTypeArray(types);
    }
 
    public override bool IsDeletable

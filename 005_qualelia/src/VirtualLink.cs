@@ -25,7 +25,7 @@ public class VirtualLink : LinkBase
     fw.Add(DeviceType.ElectricDelta);
     fw.Add(DeviceType.ElectricStar);
     fw.Add(DeviceType.ElectricSingle);
-    return LinkBase.a(fw);
+    return LinkBase.ToDeviceTypeArray(fw);
   }
 
   public override bool IsHardwareLink

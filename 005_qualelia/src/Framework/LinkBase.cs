@@ -114,11 +114,6 @@ public abstract class LinkBase
         return list.ToArray();
     }
 
-    public static DeviceType[] a(List<DeviceType> list)
-    {
-        return list.ToArray();
-    }
-
     public static DeviceType[] SortTypes(List<DeviceType> list)
     {
         list.Sort(delegate (DeviceType x, DeviceType y) { return string.CompareOrdinal(x.ToString(), y.ToString()); });
