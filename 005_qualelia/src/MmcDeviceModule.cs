@@ -32,7 +32,7 @@ public class MmcDeviceModule : InterfaceNode
         if (bMachines) 
             this.settings.SaveSettings(); 
 
-        ConfigurationHost._Deleted.a(this.settings.VariableEntries);
+        ConfigurationHost.Current.SetVariables(this.settings.VariableEntries);
 
         return true;
     }

@@ -45,7 +45,7 @@ public class ConfigurationHost
 
     /// <summary>takes the configured variables: makes the program of each one known and rescans
     /// the symbol files of every program (a changed program loads again on its next lookup)</summary>
-    public void a(List<MmcVariableEntry> entries)
+    public void SetVariables(List<MmcVariableEntry> entries)
     {
         foreach (MmcVariableEntry entry in entries)
             if (FindProgram(entry.ProgramName) == null)
@@ -62,7 +62,7 @@ public class ConfigurationHost
         return null;
     }
 
-    public static ConfigurationHost _Deleted
+    public static ConfigurationHost Current
     {
         get
         {
@@ -72,12 +72,12 @@ public class ConfigurationHost
         }
     }
 
-    public string g()
+    public string GetSymbolPath()
     {
         return symbolPath;
     }
 
-    public void a(bool isError, string message)
+    public void Log(bool isError, string message)
     {
         qualeliaLogger.Log(isError ? Level.Warning : Level.Debug, "MMC symbols : " + message);
     }

@@ -30,7 +30,7 @@ namespace qualelia.IoConfiguration
             int compareIndex;
             string path = null;
             currentFiles = null;
-            path = Path.Combine(this.configuration.g(), base.name);
+            path = Path.Combine(this.configuration.GetSymbolPath(), base.name);
             try
             {
                 currentFiles = Directory.GetFiles(path);
@@ -64,7 +64,7 @@ namespace qualelia.IoConfiguration
             }
             catch (Exception exception)
             {
-                this.configuration.a(true, string.Format("Error updating program {0} in directory {1}: {2}", base.name, path, exception.Message));
+                this.configuration.Log(true, string.Format("Error updating program {0} in directory {1}: {2}", base.name, path, exception.Message));
                 this.files = new string[0];
                 this.fileTimes = new DateTime[0];
             }
@@ -149,7 +149,7 @@ namespace qualelia.IoConfiguration
             catch (Exception caught)
             {
                 exception = caught;
-                this.configuration.a(true, exception.Message);
+                this.configuration.Log(true, exception.Message);
             }
         }
 
