@@ -45,8 +45,7 @@ namespace qualelia.IoConfiguration
                 {
                     supported = 0;
                 }
-                bool flag = supported != 0;
-                return flag;
+                return supported != 0;
             }
         }
 
@@ -64,8 +63,7 @@ namespace qualelia.IoConfiguration
                 {
                     digital = 0;
                 }
-                bool flag = digital != 0;
-                return flag;
+                return digital != 0;
             }
         }
     }
