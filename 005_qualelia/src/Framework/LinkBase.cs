@@ -1,7 +1,6 @@
 /*
  * LinkBase: one link of a PC interface (InterfaceNode); the modules on it are attached through
- * their SignalLinks (moduleLinks). Written from its users; h/h2/q/g8/g2 are the names the
- * callers use.
+ * their SignalLinks (moduleLinks). Written from its users.
  */
 using System;
 using System.Collections.Generic;
