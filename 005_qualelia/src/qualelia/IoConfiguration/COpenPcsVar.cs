@@ -17,8 +17,7 @@ namespace qualelia.IoConfiguration
         {
             get
             {
-                string dataTypeAsString = PlcDataType.FromVarType(this.VarType).dataTypeAsString;
-                return dataTypeAsString;
+                return PlcDataType.FromVarType(this.VarType).dataTypeAsString;
             }
         }
 
@@ -26,8 +25,7 @@ namespace qualelia.IoConfiguration
         {
             get
             {
-                IoDataType type = (IoDataType) PlcDataType.FromVarType(this.VarType).dataType;
-                return type;
+                return (IoDataType) PlcDataType.FromVarType(this.VarType).dataType;
             }
         }
 

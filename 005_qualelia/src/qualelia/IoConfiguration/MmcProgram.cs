@@ -163,8 +163,7 @@ namespace qualelia.IoConfiguration
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                bool isLoaded = this.isLoaded;
-                return isLoaded;
+                return this.isLoaded;
             }
         }
 
@@ -172,15 +171,13 @@ namespace qualelia.IoConfiguration
         {
             get
             {
-                ConfigurationHost configuration = this.configuration;
-                return configuration;
+                return this.configuration;
             }
         }
 
         public override string GetFullSymbolName()
         {
-            string str = "";
-            return str;
+            return "";
         }
 
         public MmcSymbol FindSymbol(string symbolName)

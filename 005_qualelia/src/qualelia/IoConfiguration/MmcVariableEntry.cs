@@ -38,8 +38,7 @@ namespace qualelia.IoConfiguration
 		{
 			get
             {
-                string result = this.name;
-                return result;
+                return this.name;
             }
 			set
 			{
@@ -51,8 +50,7 @@ namespace qualelia.IoConfiguration
 		{
 			get
             {
-                string result = this.programName;
-                return result;
+                return this.programName;
             }
 			set
 			{

@@ -428,8 +428,7 @@ public class OpcModule: ModuleBase, ISignalModule
 
 	public override object GetEditor(Type editorBaseType)
 	{
-		object editor = TypeDescriptor.GetEditor(this, editorBaseType, true);
-		return editor;
+		return TypeDescriptor.GetEditor(this, editorBaseType, true);
 	}
 
 	#region OPC specific

@@ -23,8 +23,7 @@ namespace qualelia.IoConfiguration
                 {
                     current = new OpenPcsSymbolCache();
                 }
-                OpenPcsSymbolCache instance = current;
-                return instance;
+                return current;
             }
         }
 
@@ -54,8 +53,7 @@ namespace qualelia.IoConfiguration
         {
             get
             {
-                List<COpenPcsBlock> blocks = this.blocks;
-                return blocks;
+                return this.blocks;
             }
         }
 

@@ -148,18 +148,14 @@ namespace qualelia.IoConfiguration
 
         public override string GetFullSymbolName()
         {
-            string name;
-            name = this.Name;
-            return name;
+            return this.Name;
         }
 
         public string FileName
         {
             get
             {
-                string name;
-                name = this.fileName;
-                return name;
+                return this.fileName;
             }
         }
 
@@ -167,9 +163,7 @@ namespace qualelia.IoConfiguration
         {
             get
             {
-                DateTime time;
-                time = this.fileTime;
-                return time;
+                return this.fileTime;
             }
         }
 
@@ -178,9 +172,7 @@ namespace qualelia.IoConfiguration
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                bool loaded;
-                loaded = this.filePosition <= 0;
-                return loaded;
+                return this.filePosition <= 0;
             }
         }
 
@@ -188,9 +180,7 @@ namespace qualelia.IoConfiguration
         {
             get
             {
-                global::S7ConfigurationManager manager;
-                manager = this.configuration;
-                return manager;
+                return this.configuration;
             }
         }
 

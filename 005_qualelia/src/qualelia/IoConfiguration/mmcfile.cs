@@ -186,8 +186,7 @@ namespace qualelia.IoConfiguration
                 extender += s.index * s.size;
                 s = s.parent as MmcSymbol;
             }
-            int result = address + extender;
-            return result;
+            return address + extender;
         }
 
 
