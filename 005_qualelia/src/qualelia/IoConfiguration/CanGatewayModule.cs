@@ -530,17 +530,10 @@ namespace qualelia.IoConfiguration
 
         public CCanCobTimeout(XmlNode node)
         {
-            ushort tout;
-            bool extend;
-            int cob;
-            int bus = XmlHelper.LoadElementInt(node, "BusNr", 0);
-            busNr = bus;
-            cob = XmlHelper.LoadElementInt(node, "CobId", 0);
-            cobId = cob;
-            extend = XmlHelper.LoadElementBool(node, "Extended", false);
-            extended = extend;
-            tout = (ushort) XmlHelper.LoadElementInt(node, "Timeout", 1000);
-            timeout = tout;
+            busNr = XmlHelper.LoadElementInt(node, "BusNr", 0);
+            cobId = XmlHelper.LoadElementInt(node, "CobId", 0);
+            extended = XmlHelper.LoadElementBool(node, "Extended", false);
+            timeout = (ushort) XmlHelper.LoadElementInt(node, "Timeout", 1000);
         }
 
         public CCanCobTimeout()
@@ -600,20 +593,11 @@ namespace qualelia.IoConfiguration
         {
             XmlElement elem = null;
             elem = pDoc.CreateElement("CobTimeout");
-            XmlElement toReturn;
-            ushort to;
-            bool ext;
-            int cn;
-            int bus = this.busNr;
-            XmlHelper.AddElement(elem, "BusNr", bus);
-            cn = this.cobId;
-            XmlHelper.AddElement(elem, "CobId", cn);
-            ext = this.extended;
-            XmlHelper.AddElement(elem, "Extended", ext);
-            to = this.timeout;
-            XmlHelper.AddElement(elem, "Timeout", (int) to);
-            toReturn = elem;
-            return (toReturn);
+            XmlHelper.AddElement(elem, "BusNr", this.busNr);
+            XmlHelper.AddElement(elem, "CobId", this.cobId);
+            XmlHelper.AddElement(elem, "Extended", this.extended);
+            XmlHelper.AddElement(elem, "Timeout", (int) this.timeout);
+            return elem;
         }
     }
 }
