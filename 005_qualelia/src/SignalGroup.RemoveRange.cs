@@ -3,7 +3,7 @@
  */
 public partial class SignalGroup
 {
-	public void b(SignalBase[] sigs, int index, int count)
+	public void RemoveSignals(SignalBase[] sigs, int index, int count)
 	{
 		RemoveSignalRange(sigs, index, count);
 	}
