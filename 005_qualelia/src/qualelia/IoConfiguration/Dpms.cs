@@ -518,17 +518,11 @@ public class DpmsModule : ModuleBase, IConfigurable, IConfigurable3, ISignalModu
 
     protected override void LoadFromXml(XmlNode n, int iFileVersion, bool refxml, bool bHolding)
     {
-        bool valueAutoUpload;
-
-        string valueIpAddress = ipAddress;
-
-        IpAddress = XmlHelper.LoadElementString(n, "IpAddress", valueIpAddress);
+        IpAddress = XmlHelper.LoadElementString(n, "IpAddress", ipAddress);
         ActiveSlaves0 = XmlHelper.LoadElementString(n, "ActiveSlaves0", ActiveSlaves0);
         ActiveSlaves1 = XmlHelper.LoadElementString(n, "ActiveSlaves1", ActiveSlaves1);
 
-        valueAutoUpload = autoUpload;
-        valueAutoUpload = XmlHelper.LoadElementBool(n, "AutoUpload", valueAutoUpload);
-        autoUpload = valueAutoUpload;
+        autoUpload = XmlHelper.LoadElementBool(n, "AutoUpload", autoUpload);
 
         base.LoadFromXml(n, iFileVersion, refxml, bHolding);
     } //LoadFromXml
