@@ -407,11 +407,8 @@ public partial class CanGatewayModule : ModuleBase, IConfigurable3, IValidationR
         subnodes = null;
         subnode = null;
         mod = null;
-        string help = ipAddress;
-        IpAddress = XmlHelper.LoadElementString(node, "IpAddress", help);
-        bool help1 = autoUpload;
-        bool tmp = XmlHelper.LoadElementBool(node, "AutoUpload", help1);
-        autoUpload = tmp;
+        IpAddress = XmlHelper.LoadElementString(node, "IpAddress", ipAddress);
+        autoUpload = XmlHelper.LoadElementBool(node, "AutoUpload", autoUpload);
         for (int i = 0; i < baudRates.Length; i++)
         {
             int cur = i;
@@ -489,14 +486,11 @@ public partial class CanGatewayModule : ModuleBase, IConfigurable3, IValidationR
     internal override void SerializeSettings(bool importing, SettingsSerializer pLoader)
     {
         base.SerializeSettings(importing, pLoader);
-        bool bAuto;
-        bool tmp = autoUpload;
-        bAuto = tmp;
+        bool bAuto = autoUpload;
         pLoader.Exchange(importing, 76, ref bAuto, true);
         if (importing)
         {
-            tmp = bAuto;
-            autoUpload = tmp;
+            autoUpload = bAuto;
         }
         pLoader.Exchange(importing, 56, ref ipAddress, ipAddress, 100);
         for (int i = 0; i < baudRates.Length; i++)

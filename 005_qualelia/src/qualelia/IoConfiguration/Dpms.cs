@@ -499,13 +499,11 @@ public class DpmsModule : ModuleBase, IConfigurable, IConfigurable3, ISignalModu
         XmlElement el = null;
 
         el = base.SaveToXml(doc, refxml, false);
-        string valueIpAddress = ipAddress;
-        XmlHelper.AddElement(el, "IpAddress", valueIpAddress);
+        XmlHelper.AddElement(el, "IpAddress", ipAddress);
         XmlHelper.AddElement(el, "ActiveSlaves0", ActiveSlaves0);
         XmlHelper.AddElement(el, "ActiveSlaves1", ActiveSlaves1);
 
-        bool valueAutoUpload = autoUpload;
-        XmlHelper.AddElement(el, "AutoUpload", valueAutoUpload);
+        XmlHelper.AddElement(el, "AutoUpload", autoUpload);
 
         if (bHolding)
         {
