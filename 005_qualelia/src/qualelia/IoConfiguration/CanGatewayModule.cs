@@ -360,10 +360,8 @@ public partial class CanGatewayModule : ModuleBase, IConfigurable3, IValidationR
         XmlElement submodelem = null;
         submodelem = null;
         modelem = base.SaveToXml(pDoc, bStore, bWithSignals);
-        string ip = ipAddress;
-        XmlHelper.AddElement(modelem, "IpAddress", ip);
-        bool help = autoUpload;
-        XmlHelper.AddElement(modelem, "AutoUpload", help);
+        XmlHelper.AddElement(modelem, "IpAddress", ipAddress);
+        XmlHelper.AddElement(modelem, "AutoUpload", autoUpload);
         for (int i = 0; i < baudRates.Length; i++)
         {
             int cur = i;
@@ -388,8 +386,7 @@ public partial class CanGatewayModule : ModuleBase, IConfigurable3, IValidationR
         {
             submodelem.AppendChild(m.CreateXmlElement(pDoc, bStore));
         }
-        XmlElement toReturn = modelem;
-        return (toReturn);
+        return modelem;
     }
 
     protected override void LoadFromXml(XmlNode node, int loadFullXml, bool bLoadSignals, bool bNoAddressChange)
@@ -478,8 +475,7 @@ public partial class CanGatewayModule : ModuleBase, IConfigurable3, IValidationR
 
     public override bool IsReadOnly()
     {
-        bool toReturn = false;
-        return (toReturn);
+        return false;
     }
     #endregion
 
