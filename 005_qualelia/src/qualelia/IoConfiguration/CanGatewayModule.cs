@@ -273,8 +273,7 @@ public partial class CanGatewayModule : ModuleBase, IConfigurable3, IValidationR
         list[6] = new ColumnDescriptor("CurrentValue", "CurrentValue", EditorKind.ReadOnlyTextEdit, 0.1f);
         list[7] = new ColumnDescriptor("Source", "Source", EditorKind.ReadOnlyTextEdit, 0.00f,
             BGridColumnStyle.Uncolumn, true);
-        ColumnDescriptor[] toReturn = list;
-        return (toReturn);
+        return list;
     }
 
     public override ColumnDescriptor[] GetDigitalColumns(LinkDirection type)
@@ -290,8 +289,7 @@ public partial class CanGatewayModule : ModuleBase, IConfigurable3, IValidationR
         list[6] = new ColumnDescriptor("CurrentValue", "CurrentValue", EditorKind.ReadOnlyTextEdit, 0.08f);
         list[7] = new ColumnDescriptor("Source", "Source", EditorKind.ReadOnlyTextEdit, 0.00f,
             BGridColumnStyle.Uncolumn, true);
-        ColumnDescriptor[] toReturn = list;
-        return (toReturn);
+        return list;
     }
 
     public virtual List<ModuleBase> SubModules
@@ -337,8 +335,7 @@ public partial class CanGatewayModule : ModuleBase, IConfigurable3, IValidationR
     public bool ReadAndClearAutoUpload(ref bool showChildren)
     {
         showChildren = false;
-        bool toReturn = autoUpload;
-        return (toReturn);
+        return autoUpload;
     }
 
     #region Implementation of Module
