@@ -256,8 +256,7 @@ public partial class CanGatewayModule : ModuleBase, IConfigurable3, IValidationR
         myCollection.Add(new UnitPropertyDescriptor(1000, "s", myProperty, bLocked));
         myProperty = pdc["Ack1"];
         myCollection.Add(new LockedPropertyDescriptor(myProperty, bLocked));
-        PropertyDescriptorCollection col = myCollection;
-        return (col);
+        return myCollection;
     }
 
     public override ColumnDescriptor[] GetAnalogColumns(LinkDirection type)
