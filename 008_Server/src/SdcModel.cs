@@ -1,6 +1,6 @@
 // The SDC (SIMADYN D / TDC) link model the SDC report manager works on, and the rest of the manager. The SDC
 // boards and their shared memory are devices that are not here: a configuration with SDC modules fails its
-// start (SubsystemStarts.2.cs), so the manager's link list stays empty.
+// start (SubsystemStarts.cs), so the manager's link list stays empty.
 using System;
 using System.Collections;
 using System.Runtime.InteropServices;

@@ -1,5 +1,5 @@
 /*
- * The native blocks MemoryMap and MemoryRegion (am9.cs) own: a CPU message header (1204 bytes)
+ * The native blocks MemoryMap and MemoryRegion (MemoryMap.cs) own: a CPU message header (1204 bytes)
  * and a block handle (60 bytes) of the driver interface.
  */
 using System.Runtime.InteropServices;

@@ -1,4 +1,4 @@
-// The rest of the technostring interface connections (dab.cs): the board memory poll, the OPC item refresh and
+// The rest of the technostring interface connections (TechnostringConnections.cs): the board memory poll, the OPC item refresh and
 // the small helpers they call.
 using System;
 using System.Net;
