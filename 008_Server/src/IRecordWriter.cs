@@ -3,5 +3,5 @@ using System.Runtime.InteropServices;
 internal interface IRecordWriter : IBlockWriter
 {
 	[return: MarshalAs(UnmanagedType.U1)]
-	unsafe bool TryWriteRecord(aup* record, void* pvalue, aqx* info);
+	unsafe bool TryWriteRecord(NativeRecord* record, void* pvalue, NativeRecordInfo* info);
 }

@@ -290,7 +290,7 @@ internal partial class DigitalSignalStatus
 	}
 
 	/// <summary>A status item takes no records: the state alone is its value.</summary>
-	public virtual unsafe bool TryWriteRecord(aup* record, void* pvalue, aqx* info)
+	public virtual unsafe bool TryWriteRecord(NativeRecord* record, void* pvalue, NativeRecordInfo* info)
 	{
 		return false;
 	}
@@ -303,7 +303,7 @@ internal partial class AnalogSignalStatus
 		((ChannelHeader2*)pvalue)->Time = channel_no != 0L ? channel_no : DateTime.UtcNow.ToFileTimeUtc();
 	}
 
-	public virtual unsafe bool TryWriteRecord(aup* record, void* pvalue, aqx* info)
+	public virtual unsafe bool TryWriteRecord(NativeRecord* record, void* pvalue, NativeRecordInfo* info)
 	{
 		return false;
 	}

@@ -2,11 +2,11 @@
 using System.Runtime.InteropServices;
 
 [StructLayout(LayoutKind.Sequential)]
-internal struct aup
+internal struct NativeRecord
 {
 }
 
 [StructLayout(LayoutKind.Sequential)]
-internal struct aqx
+internal struct NativeRecordInfo
 {
 }
