@@ -361,7 +361,7 @@ public partial class PdaServer2
 
 	public virtual bool TestPath(string path, string username, string password, bool bCreatePath, out string errorMsg)
 	{
-		return new az5().TestPath(path, username, password, bCreatePath, out errorMsg);
+		return new ServerFiles().TestPath(path, username, password, bCreatePath, out errorMsg);
 	}
 
 	public virtual ArchStatus ArchiverStatus => Server.GetArchiveStatus(false);

@@ -231,7 +231,7 @@ public partial class PdaServer2 : MarshalByRefObject, ISponsor, IPdaServerManage
 
 	public virtual IPdaServerFiles GetServerSideFileHandler()
 	{
-		return new az5();
+		return new ServerFiles();
 	}
 
 	public virtual qualeliaPdaUser GetLoggedOnUser()

@@ -1,5 +1,5 @@
-// The server-side file handler a client gets from IPdaServerManager2.GetServerSideFileHandler (the class
-// the session names az5): browse the server's drives and folders, list, download, upload and delete files,
+// The server-side file handler a client gets from IPdaServerManager2.GetServerSideFileHandler: browse
+// the server's drives and folders, list, download, upload and delete files,
 // test paths and free space.
 using System;
 using System.Collections.Generic;
@@ -7,7 +7,7 @@ using System.IO;
 using qualelia;
 using qualelia.Utility;
 
-internal class az5 : MarshalByRefObject, IPdaServerFiles3
+internal class ServerFiles : MarshalByRefObject, IPdaServerFiles3
 {
 	public virtual string GetUNCPath(string localPath)
 	{
