@@ -448,7 +448,7 @@ internal class SignalNode
 			do
 			{
 				SignalEntry entry = (SignalEntry)this.Entries[num];
-				if (Module1.a(ipItemTrackArray, entry) != 0)
+				if (Module1.PassesFilter(ipItemTrackArray, entry) != 0)
 				{
 					ipStringsArray.Add(text + entry.Name);
 				}
@@ -614,7 +614,7 @@ internal partial class DigitalSignalChannel : IBlockWriter
 		this.signalId = in_signalId;
 		this.data = pInitStruct;
 		this.iterator = null;
-		Module1.a((ChannelHeader2*)((byte*)pInitStruct + 22));
+		Module1.ClearTimeStamp((ChannelHeader2*)((byte*)pInitStruct + 22));
 		this.Initialize();
 	}
 
@@ -653,7 +653,7 @@ internal partial class AnalogChannelGroup : IBlockWriter
 		*(int*)((byte*)pInitStruct + 32) = 1;
 		*(short*)((byte*)pInitStruct + 30) = 28;
 		*(int*)((byte*)pInitStruct + 12) = 0;
-		Module1.a((ChannelHeader2*)((byte*)pInitStruct + 22));
+		Module1.ClearTimeStamp((ChannelHeader2*)((byte*)pInitStruct + 22));
 		this.a(in_offset);
 	}
 }
@@ -671,7 +671,7 @@ internal partial class StringChannel : IBlockWriter
 		this.data = pInitStruct;
 		this.lastStamp = -1L;
 		this.binding = null;
-		Module1.a((ChannelHeader2*)((byte*)pInitStruct + 22));
+		Module1.ClearTimeStamp((ChannelHeader2*)((byte*)pInitStruct + 22));
 		*(int*)((byte*)pInitStruct + 12) = 0;
 		this.a();
 	}
@@ -686,7 +686,7 @@ internal partial class DigitalSignalStatus : IRecordWriter
 	{
 		this.signalId = in_signalId;
 		this.data = pInitStruct;
-		Module1.a((ChannelHeader2*)((byte*)pInitStruct + 22));
+		Module1.ClearTimeStamp((ChannelHeader2*)((byte*)pInitStruct + 22));
 		this.UpdateState(true);
 	}
 
@@ -736,7 +736,7 @@ internal partial class AnalogSignalStatus : IRecordWriter
 		this.data = pInitStruct;
 		this.channelOffset = in_offset;
 		*(int*)((byte*)pInitStruct + 12) = 0;
-		Module1.a((ChannelHeader2*)((byte*)pInitStruct + 22));
+		Module1.ClearTimeStamp((ChannelHeader2*)((byte*)pInitStruct + 22));
 		this.UpdateState(true);
 	}
 
@@ -761,19 +761,19 @@ internal partial class AnalogSignalStatus : IRecordWriter
 		uint oldValue = (uint)(*(int*)((byte*)this.data + 12));
 		if (oldValue != 0u)
 		{
-			Module1.a(oldValue);
+			Module1.ReleaseArray(oldValue);
 		}
 		if (this.useAlternateType)
 		{
 			*(short*)((byte*)this.data + 20) = 8203;
 			*(short*)((byte*)this.data + 4) = 8203;
-			*(int*)((byte*)this.data + 12) = Module1.a((ushort)11, 0, (uint)this.channelOffset);
+			*(int*)((byte*)this.data + 12) = Module1.CreateArray((ushort)11, 0, (uint)this.channelOffset);
 		}
 		else
 		{
 			*(short*)((byte*)this.data + 20) = 8196;
 			*(short*)((byte*)this.data + 4) = 8196;
-			*(int*)((byte*)this.data + 12) = Module1.a((ushort)4, 0, (uint)this.channelOffset);
+			*(int*)((byte*)this.data + 12) = Module1.CreateArray((ushort)4, 0, (uint)this.channelOffset);
 		}
 		this.WriteRaw((void*)((byte*)this.data + 22), 0L);
 	}

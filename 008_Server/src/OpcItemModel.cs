@@ -53,13 +53,13 @@ internal static unsafe partial class Module1
 	private static int nextArray = 1;
 
 	/// <summary>Clears the time stamp of an item.</summary>
-	public static void a(ChannelHeader2* header)
+	public static void ClearTimeStamp(ChannelHeader2* header)
 	{
 		header->Time = 0L;
 	}
 
 	/// <summary>Creates an array of count values of the VARIANT type vt (VT_BOOL: bool, else float); returns its handle.</summary>
-	public static int a(ushort vt, int lowerBound, uint count)
+	public static int CreateArray(ushort vt, int lowerBound, uint count)
 	{
 		Array values = vt == 11 ? (Array)new bool[count] : new float[count];
 		lock (valueArrays)
@@ -70,8 +70,8 @@ internal static unsafe partial class Module1
 		}
 	}
 
-	/// <summary>Releases an array created by a(vt, lowerBound, count).</summary>
-	public static void a(uint handle)
+	/// <summary>Releases an array created by CreateArray(vt, lowerBound, count).</summary>
+	public static void ReleaseArray(uint handle)
 	{
 		lock (valueArrays)
 		{
@@ -91,7 +91,7 @@ internal static unsafe partial class Module1
 	}
 
 	/// <summary>1 when the entry passes the client's browse filter.</summary>
-	public static int a(SignalFilter* filter, SignalEntry entry)
+	public static int PassesFilter(SignalFilter* filter, SignalEntry entry)
 	{
 		if (filter == null || filter->DataType == 0 || (ushort)filter->DataType == entry.GetTypeCode())
 		{
@@ -200,7 +200,7 @@ internal partial class AnalogChannelGroup
 		ushort vt = (ushort)(this.useAlternateType ? 11 : 4);
 		*(short*)((byte*)this.data + 20) = (short)(0x2000 | vt);
 		*(short*)((byte*)this.data + 4) = (short)(0x2000 | vt);
-		*(int*)((byte*)this.data + 12) = Module1.a(vt, 0, (uint)count);
+		*(int*)((byte*)this.data + 12) = Module1.CreateArray(vt, 0, (uint)count);
 	}
 
 	/// <summary>Takes the current values of the module's signals into the item's array.</summary>
