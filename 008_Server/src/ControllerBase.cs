@@ -142,7 +142,7 @@ internal abstract partial class ControllerBase
 	{
 		using (new LockScope(this.SyncRoot))
 		{
-			byte* buffer = (byte*)(void*)Module1.a(this.CpIndex + 1, 3);
+			byte* buffer = (byte*)(void*)Module1.GetCardMemory(this.CpIndex + 1, 3);
 			if (buffer == null)
 			{
 				return;
@@ -171,7 +171,7 @@ internal abstract partial class ControllerBase
 		if (state != null)
 		{
 			CpLog.Info("Resetting CP1616 {0}", this.CpIndex);
-			Module1.d(this.CpIndex + 1);
+			Module1.ResetCard(this.CpIndex + 1);
 		}
 		Thread.Sleep(30000);
 		this.Open();
@@ -183,7 +183,7 @@ internal abstract partial class ControllerBase
 		this.SaveFirmwareDump();
 		this.SetActive(true);
 		CpLog.Info("--> resetting card {0}", this.CpIndex);
-		Module1.d(this.CpIndex + 1);
+		Module1.ResetCard(this.CpIndex + 1);
 		Thread.Sleep(30000);
 		this.Open();
 	}

@@ -125,7 +125,7 @@ using System.Text;
                 if (ret != 0)
                 {
                     CpLog.Info("Resetting CP1616 {0}", cp1616Id);
-                    Module1.d(cp1616Id);
+                    Module1.ResetCard(cp1616Id);
                     return;
                 }
             }
@@ -267,8 +267,8 @@ using System.Text;
         {
             if (this.isOutputPending)
             {
-                Module1.a(this.deviceHandle, 0, q.Clear);
-                Module1.b(this.deviceHandle, 0, q.Clear);
+                Module1.SetInputState(this.deviceHandle, 0, LocalIoState.Clear);
+                Module1.SetOutputState(this.deviceHandle, 0, LocalIoState.Clear);
                 this.isOutputPending = false;
                 outputsResetEvent.Set();
             }
@@ -293,7 +293,7 @@ using System.Text;
             uint ret;
             if (deviceHandle != 0xFFFFFFFF)
             {
-                ret = Module1.bwd(deviceHandle);
+                ret = Module1.CloseDevice(deviceHandle);
                 deviceHandle = 0xFFFFFFFF;
                 if (ret != 0)
                 {
