@@ -178,7 +178,7 @@ public partial class DiagnoseProvider : MarshalByRefObject, IDiagnoseProvider3, 
 		DeviceProbe probe = connection;
 		if (probe != null)
 		{
-			probe.a();
+			probe.Disconnect();
 			connection = null;
 		}
 	}

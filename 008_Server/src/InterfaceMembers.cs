@@ -99,7 +99,7 @@ internal partial class TechnostringDiagnoseProvider
     }
 
     /// <summary>Deletes the diagnosis technostrings of this provider.</summary>
-    internal void a()
+    internal void DeleteDiagnoses()
     {
         foreach (int id in diagIds.ToArray())
         {

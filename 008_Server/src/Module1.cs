@@ -654,7 +654,7 @@ internal partial class AnalogChannelGroup : IBlockWriter
 		*(short*)((byte*)pInitStruct + 30) = 28;
 		*(int*)((byte*)pInitStruct + 12) = 0;
 		Module1.ClearTimeStamp((ChannelHeader2*)((byte*)pInitStruct + 22));
-		this.a(in_offset);
+		this.CreateValueArray(in_offset);
 	}
 }
 
@@ -673,7 +673,7 @@ internal partial class StringChannel : IBlockWriter
 		this.binding = null;
 		Module1.ClearTimeStamp((ChannelHeader2*)((byte*)pInitStruct + 22));
 		*(int*)((byte*)pInitStruct + 12) = 0;
-		this.a();
+		this.BindSection();
 	}
 }
 

@@ -26,7 +26,7 @@ internal partial class OPCServerProxy
 	}
 
 	/// <summary>Connects to the OPC server and creates the item groups; with a positive timeout (ms) the connection is given up after it.</summary>
-	internal void a(int timeout)
+	internal void Connect(int timeout)
 	{
 		Exception error = null;
 		System.Threading.Thread worker = new System.Threading.Thread(delegate()

@@ -77,7 +77,7 @@ internal partial class OpcDiagnoseProvider : MarshalByRefObject, IOPCDiagnosePro
 		host.UserName = userAccount.UserName;
 		host.Password = userAccount.Password;
 		OPCServerProxy hb = new OPCServerProxy(opcServerName, host, this);
-		hb.a(timeout);
+		hb.Connect(timeout);
 		using (new LockScope(syncRoot))
 		{
 			connections.Add(hb);

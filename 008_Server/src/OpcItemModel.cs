@@ -195,7 +195,7 @@ internal partial class DigitalSignalChannel
 internal partial class AnalogChannelGroup
 {
 	/// <summary>Creates the item's array of count values.</summary>
-	private unsafe void a(int count)
+	private unsafe void CreateValueArray(int count)
 	{
 		ushort vt = (ushort)(this.useAlternateType ? 11 : 4);
 		*(short*)((byte*)this.data + 20) = (short)(0x2000 | vt);
@@ -248,7 +248,7 @@ internal partial class AnalogChannelGroup
 internal partial class StringChannel
 {
 	/// <summary>Binds the item to its technostring section.</summary>
-	private unsafe void a()
+	private unsafe void BindSection()
 	{
 		*(short*)((byte*)this.data + 20) = 8;
 		*(short*)((byte*)this.data + 4) = 8;

@@ -311,7 +311,7 @@ public partial class PdaServer2 : MarshalByRefObject, ISponsor, IPdaServerManage
 		TechnostringDiagnoseProvider provider = technostringDiagnoseProvider;
 		if (provider != null)
 		{
-			provider.a();
+			provider.DeleteDiagnoses();
 			technostringDiagnoseProvider = null;
 		}
 	}

@@ -61,7 +61,7 @@ partial class IoRequestHandler
 	private ContinueModeEnum continueMode;
 
 	/// <summary>Sets how the pending request goes on after the validate dialog.</summary>
-	public void a(ContinueModeEnum mode)
+	public void SetContinueMode(ContinueModeEnum mode)
 	{
 		continueMode = mode;
 	}

@@ -14,7 +14,7 @@ internal partial class RequestInfoProvider3 : MarshalByRefObject, qualelia.IHPCi
 
 	public virtual void Close(qualelia.ContinueModeEnum continueMode)
 	{
-		m_DataInterface.a(continueMode);
+		m_DataInterface.SetContinueMode(continueMode);
 	}
 
 	public virtual qualelia.CHPCiRequestInfo GetInfo()

@@ -248,7 +248,7 @@ public class DeviceProbe : DeviceSubsystem
 		}
 	}
 
-	internal void a()
+	internal void Disconnect()
 	{
 		Close();
 	}
