@@ -73,12 +73,12 @@ public partial class DiagnoseProvider : MarshalByRefObject, IDiagnoseProvider3, 
 			return null;
 		}
 		ChannelInfo channel = new ChannelInfo((uint)id);
-		return driver.g(channel);
+		return driver.GetPciInfo(channel);
 	}
 
 	public virtual string GetLastDriverError()
 	{
-		return ApplyContext.c;
+		return ApplyContext.LastError;
 	}
 
 	public virtual int UpdateTime

@@ -139,7 +139,7 @@ partial class NetworkController
                     PciInterfaceEntry _pci_entry = _entry as PciInterfaceEntry;
                     if (_pci_entry != null)
                     {
-                        BoardInterrupt _pci_board = new BoardInterrupt(_entry, PdaServer.Instance.ApplyContext.g(_entry.GetChannelInfo()));
+                        BoardInterrupt _pci_board = new BoardInterrupt(_entry, PdaServer.Instance.ApplyContext.GetPciInfo(_entry.GetChannelInfo()));
                         _pci_boards.Add(_pci_board);
 
                         if (_pci_entry.BusNr == _bus_nr && _pci_entry.SlotNr == _slot_nr)
@@ -147,7 +147,7 @@ partial class NetworkController
                     }
                     else if (_entry.GetBoardType() == ResultCode.Cp1616)
                     {
-                        _cp1616_boards.Add(new BoardInterrupt(_entry, PdaServer.Instance.ApplyContext.g(_entry.GetChannelInfo())));
+                        _cp1616_boards.Add(new BoardInterrupt(_entry, PdaServer.Instance.ApplyContext.GetPciInfo(_entry.GetChannelInfo())));
                     }
                 }
 

@@ -69,7 +69,7 @@ public class ChannelInfo
 public partial class ApplyContext
 {
 	/// <summary>Last error of the driver.</summary>
-	public static string c = string.Empty;
+	public static string LastError = string.Empty;
 
 	private bool loaded;
 
@@ -85,8 +85,8 @@ public partial class ApplyContext
 	{
 		if (!loaded)
 		{
-			c = "Driver not loaded";
-			throw new InvalidOperationException(c);
+			LastError = "Driver not loaded";
+			throw new InvalidOperationException(LastError);
 		}
 	}
 
@@ -109,7 +109,7 @@ public partial class ApplyContext
 	}
 
 	/// <summary>PCI information of a board (none on the stand-in).</summary>
-	public PciInfo g(ChannelInfo channel)
+	public PciInfo GetPciInfo(ChannelInfo channel)
 	{
 		return null;
 	}
@@ -160,8 +160,8 @@ public partial class ApplyContext
 	/// <summary>Runs a diagnosis command; the stand-in has no board that answers one.</summary>
 	public object Execute(DiagCommandType command, object args)
 	{
-		c = "No board answers " + command;
-		throw new ServerException(c, false);
+		LastError = "No board answers " + command;
+		throw new ServerException(LastError, false);
 	}
 }
 
