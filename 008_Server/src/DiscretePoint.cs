@@ -92,11 +92,11 @@ internal class Scaled16Signal : ScaledIntView
     {
         long byteOffsetInBuf = 0;
         {
-            // Example: if tl / ts is 4 and f is 9, offs is e * 1 and the address is 2 * to + h +
-            // e.
-            int nInDbl = IPointOperation.tl / ts;
-            int offs = e * (f % nInDbl);
-            byteOffsetInBuf = IPointOperation.to * (f / nInDbl) + (long)h + offs;
+            // Example: if TicksPerBlock / ts is 4 and position is 9, offs is stride * 1 and the address is
+            // 2 * BlockSize + baseAddress + stride.
+            int nInDbl = IPointOperation.TicksPerBlock / ts;
+            int offs = stride * (position % nInDbl);
+            byteOffsetInBuf = IPointOperation.BlockSize * (position / nInDbl) + (long)baseAddress + offs;
         }
         // The sum above is used directly as an address; the 32 bits there go through Module1.c,
         // are reinterpreted as signed, then scaled.
@@ -128,9 +128,9 @@ internal class SwappedWordSignal : ScaledIntView
     {
         long byteOffsetInBuf = 0;
         {
-            int nInDbl = IPointOperation.tl / ts;
-            int offs = e * (f % nInDbl);
-            byteOffsetInBuf = IPointOperation.to * (f / nInDbl) + (long)h + offs;
+            int nInDbl = IPointOperation.TicksPerBlock / ts;
+            int offs = stride * (position % nInDbl);
+            byteOffsetInBuf = IPointOperation.BlockSize * (position / nInDbl) + (long)baseAddress + offs;
         }
         // Reads 32 bits at the same address the other scaled types compute.
         UInt32 value = *(UInt32*)byteOffsetInBuf;
@@ -163,9 +163,9 @@ internal class DecodedWordSignal : ScaledIntView
     {
         long byteOffsetInBuf = 0;
         {
-            int nInDbl = IPointOperation.tl / ts;
-            int offs = e * (f % nInDbl);
-            byteOffsetInBuf = IPointOperation.to * (f / nInDbl) + (long)h + offs;
+            int nInDbl = IPointOperation.TicksPerBlock / ts;
+            int offs = stride * (position % nInDbl);
+            byteOffsetInBuf = IPointOperation.BlockSize * (position / nInDbl) + (long)baseAddress + offs;
         }
         // Same read as Scaled16Signal, but the bits pass through CrcHelper.ByteSwapped before the signed
         // reinterpretation and scaling.

@@ -6,7 +6,7 @@ using qualelia;
 
 internal abstract partial class IPointOperation
 {
-    protected qualelia.SignalId tq;
+    protected qualelia.SignalId signalId;
 
     // step of the reader in ticks
     protected int ts;
@@ -15,7 +15,7 @@ internal abstract partial class IPointOperation
     // same data, so the stride within a vector grows by that factor
     protected unsafe IPointOperation(IPointOperation x, int newStepWidth)
     {
-        tq = x.tq;
+        signalId = x.signalId;
         ts = newStepWidth;
         m_nSampleStride = x.m_nSampleStride * (newStepWidth / x.ts);
         m_pActive = x.m_pActive;
@@ -73,17 +73,14 @@ internal abstract partial class IPointOperation
     // orders by signal id; compares with a SignalId too (ChannelList look-up)
     public virtual int CompareTo(object obj)
     {
-        return tq.CompareTo(obj is qualelia.SignalId ? (qualelia.SignalId)obj : ((IPointOperation)obj).tq);
+        return signalId.CompareTo(obj is qualelia.SignalId ? (qualelia.SignalId)obj : ((IPointOperation)obj).signalId);
     }
 
     // sample index, stride within a vector and active data pointer under the names the readers use
-    protected int f { get { return m_nIndex; } }
     protected int m_No { get { return m_nIndex; } }
     protected int position { get { return m_nIndex; } }
-    protected int e { get { return m_nSampleStride; } }
     protected int m_ElementSize { get { return m_nSampleStride; } }
     protected int stride { get { return m_nSampleStride; } }
-    protected unsafe byte* h { get { return m_pActive; } }
     protected unsafe byte* G_mmemptr { get { return m_pActive; } }
     protected unsafe byte* baseAddress { get { return m_pActive; } }
     protected int m_Length { get { return ts; } }
@@ -94,10 +91,8 @@ internal abstract partial class IPointOperation
     internal static int Resolution;
 
     // length of a vector in ticks and its capacity in bytes
-    internal static int tl { get { return s_nVectorLength; } }
     internal static int Time_Length { get { return s_nVectorLength; } }
     internal static int TicksPerBlock { get { return s_nVectorLength; } }
-    internal static int to { get { return s_nVectorCapacity; } }
     internal static int Block_Stride { get { return s_nVectorCapacity; } }
     internal static int BlockSize { get { return s_nVectorCapacity; } }
 }

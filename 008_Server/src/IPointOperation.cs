@@ -6,7 +6,7 @@ internal abstract partial class IPointOperation: IChannelIterator, System.ICompa
     // constructor
     public IPointOperation(qualelia.SignalId signal, int vectorSize, int stepWidth)
     {
-		tq = signal;
+		signalId = signal;
         ts = stepWidth;
         m_nSampleStride = 0;
         m_nIndex = vectorSize;
@@ -41,7 +41,7 @@ internal abstract partial class IPointOperation: IChannelIterator, System.ICompa
 
     public virtual qualelia.SignalId SignalId
     {
-        get { return tq; }
+        get { return signalId; }
     }
 
     public virtual int StepWidth
