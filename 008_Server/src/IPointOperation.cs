@@ -69,26 +69,26 @@ internal abstract partial class IPointOperation: IChannelIterator, System.ICompa
     public virtual void GotoX(long x)
     {
         // end of buffer in samples
-        m_nEOB = (TimeBounds.ach * TimeBounds.acd) / this.ts;
+        m_nEOB = (TimeBounds.CycleCount * TimeBounds.CycleTicks) / this.ts;
 
         // set index to position of x
-        if (x <= TimeBounds.acc)
+        if (x <= TimeBounds.Start)
         {
             m_nIndex = 0;
         }
         else
         {
-            m_nIndex = (int)((uint)(int)(x - TimeBounds.acc) / (uint)this.ts);
+            m_nIndex = (int)((uint)(int)(x - TimeBounds.Start) / (uint)this.ts);
         }
     }
-    public virtual void NextX(long x) { m_nIndex = (int)((uint)(int)(x - TimeBounds.acc) / (uint)this.ts); }
+    public virtual void NextX(long x) { m_nIndex = (int)((uint)(int)(x - TimeBounds.Start) / (uint)this.ts); }
 
     public virtual long X 
     {
         get
         {
             long lDeltaSteps = this.ts * (long)m_nIndex;
-            return TimeBounds.acc + lDeltaSteps;
+            return TimeBounds.Start + lDeltaSteps;
         }
     }
 
@@ -97,7 +97,7 @@ internal abstract partial class IPointOperation: IChannelIterator, System.ICompa
         get
         {
             long lDeltaSteps = this.ts * (long)m_nEOB;
-            return TimeBounds.acc + lDeltaSteps;
+            return TimeBounds.Start + lDeltaSteps;
         }
     }
 
@@ -105,7 +105,7 @@ internal abstract partial class IPointOperation: IChannelIterator, System.ICompa
     {
         get
         {
-            qualelia.TimeRange cTime = new qualelia.TimeRange(TimeBounds.acc, TimeBounds.ack);
+            qualelia.TimeRange cTime = new qualelia.TimeRange(TimeBounds.Start, TimeBounds.End);
             return cTime;
         }
     }

@@ -193,22 +193,12 @@ internal partial class TimeBounds
 		get { return DateTime.Now.Ticks; }
 	}
 
-	public static long acc
-	{
-		get { return Start; }
-	}
-
-	public static long ack
-	{
-		get { return End; }
-	}
-
-	public static int ach
+	public static int CycleCount
 	{
 		get { return (int)((End - Start) / CycleTime) + 1; }
 	}
 
-	public static int acd
+	public static int CycleTicks
 	{
 		get { return (int)CycleTime; }
 	}

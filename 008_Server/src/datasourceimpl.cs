@@ -121,20 +121,20 @@ internal abstract partial class SignalReader : IChannelIterator, IComparable
 
 	public virtual void GotoX(long x)
 	{
-		this.endIndex = StreamLayoutConstants.ach * StreamLayoutConstants.acd / this.timeBase;
-		if (x <= StreamLayoutConstants.acc)
+		this.endIndex = StreamLayoutConstants.CycleCount * StreamLayoutConstants.CycleTicks / this.timeBase;
+		if (x <= StreamLayoutConstants.Start)
 		{
 			this.index = 0;
 		}
 		else
 		{
-			this.index = (int)((uint)(int)(x - StreamLayoutConstants.acc) / (uint)this.timeBase);
+			this.index = (int)((uint)(int)(x - StreamLayoutConstants.Start) / (uint)this.timeBase);
 		}
 	}
 
 	public virtual void NextX(long x)
 	{
-		this.index = (int)((uint)(int)(x - StreamLayoutConstants.acc) / (uint)this.timeBase);
+		this.index = (int)((uint)(int)(x - StreamLayoutConstants.Start) / (uint)this.timeBase);
 	}
 
 	public virtual long CurrentX
@@ -142,7 +142,7 @@ internal abstract partial class SignalReader : IChannelIterator, IComparable
 		get
 		{
 			long num = (long)this.timeBase * this.index;
-			return StreamLayoutConstants.acc + num;
+			return StreamLayoutConstants.Start + num;
 		}
 	}
 
@@ -151,7 +151,7 @@ internal abstract partial class SignalReader : IChannelIterator, IComparable
 		get
 		{
 			long num = (long)this.timeBase * this.endIndex;
-			return StreamLayoutConstants.acc + num;
+			return StreamLayoutConstants.Start + num;
 		}
 	}
 
@@ -159,7 +159,7 @@ internal abstract partial class SignalReader : IChannelIterator, IComparable
 	{
 		get
 		{
-			return new qualelia.TimeRange(StreamLayoutConstants.acc, StreamLayoutConstants.ack);
+			return new qualelia.TimeRange(StreamLayoutConstants.Start, StreamLayoutConstants.End);
 		}
 	}
 
