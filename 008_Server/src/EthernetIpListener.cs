@@ -181,7 +181,7 @@ internal class EthernetIpListener
 							i--;
 						}
 					}
-					scope.c();
+					scope.Exit();
 					wakeEvent.WaitOne(25, exitContext: true);
 				}
 				finally

@@ -271,7 +271,7 @@ internal class ModbusSerialComm : qualelia.Utility.CommBase
             Array.Copy(local, content, content.Length);
             frameLength = 0;
             // release lock
-            lockScope.c();
+            lockScope.Exit();
             // pass to application
             ProcessFrame(content);
         }

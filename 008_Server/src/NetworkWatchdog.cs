@@ -185,7 +185,7 @@ internal partial class NetworkWatchdog
 						Socket socket = (Socket)sockets[index];
 						try
 						{
-							scope.c();
+							scope.Exit();
 							socket.Send(array);
 							while (socket.Available > 0)
 							{
@@ -196,7 +196,7 @@ internal partial class NetworkWatchdog
 						{
 							ex = sendError;
 							qualeliaLogger.DebugFormat("Error sending TCP/IP watchdog : {0} --> Disconnecting", ex.Message);
-							scope.d();
+							scope.Enter();
 							sockets.RemoveAt(index);
 							if (config.ActiveNode)
 							{
@@ -209,7 +209,7 @@ internal partial class NetworkWatchdog
 							{
 								UpdateTcpStatus();
 							}
-							scope.c();
+							scope.Exit();
 							try
 							{
 								socket.Shutdown(SocketShutdown.Both);
@@ -218,7 +218,7 @@ internal partial class NetworkWatchdog
 							{
 							}
 							socket.Close(2);
-							scope.d();
+							scope.Enter();
 						}
 					}
 				}

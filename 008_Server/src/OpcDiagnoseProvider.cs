@@ -120,7 +120,7 @@ internal partial class OpcDiagnoseProvider : MarshalByRefObject, IOPCDiagnosePro
 				while (num < connections.Count);
 			}
 			connections.Clear();
-			scope.c();
+			scope.Exit();
 			ILease lifetimeService = GetLifetimeService() as ILease;
 			if (lifetimeService != null)
 			{

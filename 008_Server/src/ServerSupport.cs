@@ -47,13 +47,13 @@ internal sealed class LockScope : IDisposable
 	}
 
 	/// <summary>Releases the lock before the end of the block.</summary>
-	public void c()
+	public void Exit()
 	{
 		Dispose();
 	}
 
-	/// <summary>Takes the lock again after <see cref="c"/>.</summary>
-	public void d()
+	/// <summary>Takes the lock again after <see cref="Exit"/>.</summary>
+	public void Enter()
 	{
 		if (!locked)
 		{
