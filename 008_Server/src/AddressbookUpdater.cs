@@ -41,11 +41,11 @@ public class AddressbookUpdater
 				return false;
 			}
 		}
-		IntPtr logFilePtr = Marshal.StringToHGlobalAnsi(AppPaths.c("MMC\\MmcAdbGen.txt"));
+		IntPtr logFilePtr = Marshal.StringToHGlobalAnsi(AppPaths.GetFullPath("MMC\\MmcAdbGen.txt"));
 		Module1.OpenAddressbookLog((sbyte*)logFilePtr.ToPointer());
 		Marshal.FreeHGlobal(logFilePtr);
 		string symbolDirectory = configSettings.AddressbookPath;
-		string mmcDirectory = AppPaths.c("MMC");
+		string mmcDirectory = AppPaths.GetFullPath("MMC");
 		bool changed = false;
 		try
 		{

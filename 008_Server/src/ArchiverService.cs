@@ -117,7 +117,7 @@ internal partial class ArchiverService
 			string message = ResourceText.GetFormatted1("ArchiveDirectoryNotAbsolutePath", backupPath);
 			messages.aa(qualeliaMessageType.Error, message);
 		}
-		else if (!AppPaths.b(backupPath))
+		else if (!AppPaths.IsLocalRootedPath(backupPath))
 		{
 			success = false;
 			ok = false;

@@ -193,7 +193,7 @@ internal abstract partial class ControllerBase
 	{
 		string dumpPath;
 		DateTime now = DateTime.Now;
-		dumpPath = AppPaths.c("log\\profinetcrash_" + now.ToString("yyyy-MM-dd_HH.mm.ss") + ".txt");
+		dumpPath = AppPaths.GetFullPath("log\\profinetcrash_" + now.ToString("yyyy-MM-dd_HH.mm.ss") + ".txt");
 		CpLog.Error("Exception detected --> saving firmware dump in {0}", dumpPath);
 		new ProjectKey(this.CpIndex).WriteTo(dumpPath);
 	}

@@ -80,7 +80,7 @@ using qualelia.Utility;
 		{
 			try
 			{
-				string sBackupPath = AppPaths.c("XPact\\Backup");
+				string sBackupPath = AppPaths.GetFullPath("XPact\\Backup");
 				string sBackupFile = Path.Combine(sBackupPath, sOldDevId + ".ini");
 				if (!Directory.Exists(sBackupPath))
 				{

@@ -527,7 +527,7 @@ public partial class PdaServer2 : MarshalByRefObject, ISponsor, IPdaServerManage
 	{
 		PdaServerVersionInfo.LoadedDll result = default(PdaServerVersionInfo.LoadedDll);
 		result.Name = name;
-		string path = AppPaths.c(name);
+		string path = AppPaths.GetFullPath(name);
 		try
 		{
 			result.Version = AssemblyName.GetAssemblyName(path).Version.ToString();

@@ -109,11 +109,6 @@ internal static class AppPaths
 		return GetPath(relative);
 	}
 
-	public static string c(string relative)
-	{
-		return GetPath(relative);
-	}
-
 	/// <summary>A path below the data folder.</summary>
 	public static string GetProgramDataPath(string relative)
 	{
@@ -136,7 +131,7 @@ internal static class AppPaths
 	}
 
 	/// <summary>True when the path is a rooted path of this machine (no network share).</summary>
-	public static bool b(string path)
+	public static bool IsLocalRootedPath(string path)
 	{
 		if (string.IsNullOrEmpty(path) || !Path.IsPathRooted(path))
 		{
