@@ -83,7 +83,7 @@ internal class SignalRegistry
 		this.client = client;
 		this.silent = silent;
 		string text = string.Empty;
-		string text2 = null;
+		string nodePath = null;
 		bool result;
 		try
 		{
@@ -106,76 +106,76 @@ internal class SignalRegistry
 					if (cStructuredModule == null)
 					{
 						SignalNode analogNode = new SignalNode("Analog", moduleNode);
-						text2 = analogNode.GetPath();
-						int num2 = 0;
-						while (num2 < CModule.Analog.Length)
+						nodePath = analogNode.GetPath();
+						int analogIndex = 0;
+						while (analogIndex < CModule.Analog.Length)
 						{
-							CSignal p = CModule.Analog[num2];
+							CSignal p = CModule.Analog[analogIndex];
 							if (p.Valid)
 							{
 								if (bisECATFastModule)
 								{
 									sortableList.Add(p);
 								}
-								this.AddSignalToGroup(analogNode, p, text2, bisECATFastModule);
+								this.AddSignalToGroup(analogNode, p, nodePath, bisECATFastModule);
 							}
-							num2++;
+							analogIndex++;
 						}
 						SignalNode digitalNode = new SignalNode("Digital", moduleNode);
-						text2 = digitalNode.GetPath();
-						int num3 = 0;
-						while (num3 < CModule.Digital.Length)
+						nodePath = digitalNode.GetPath();
+						int digitalIndex = 0;
+						while (digitalIndex < CModule.Digital.Length)
 						{
-							CSignal p2 = CModule.Digital[num3];
+							CSignal p2 = CModule.Digital[digitalIndex];
 							if (p2.Valid)
 							{
 								if (bisECATFastModule)
 								{
 									sortableList.Add(p2);
 								}
-								this.AddSignalToGroup(digitalNode, p2, text2, bisECATFastModule);
+								this.AddSignalToGroup(digitalNode, p2, nodePath, bisECATFastModule);
 							}
-							num3++;
+							digitalIndex++;
 						}
 					}
 					else
 					{
-						int num4 = 0;
-						while (num4 < cStructuredModule.Connectors.Length)
+						int connectorIndex = 0;
+						while (connectorIndex < cStructuredModule.Connectors.Length)
 						{
-							CConnector CConnector = cStructuredModule.Connectors[num4];
+							CConnector CConnector = cStructuredModule.Connectors[connectorIndex];
 							SignalNode connectorNode = new SignalNode(this.GetConnectorName(CConnector), moduleNode);
-							text2 = connectorNode.GetPath();
-							int num5 = 0;
-							while (num5 < CConnector.Signals.Length)
+							nodePath = connectorNode.GetPath();
+							int signalIndex = 0;
+							while (signalIndex < CConnector.Signals.Length)
 							{
-								CSignal p3 = CConnector.Signals[num5];
+								CSignal p3 = CConnector.Signals[signalIndex];
 								if (p3.Valid)
 								{
 									if (bisECATFastModule)
 									{
 										sortableList.Add(p3);
 									}
-									this.AddSignalToGroup(connectorNode, p3, text2, bisECATFastModule);
+									this.AddSignalToGroup(connectorNode, p3, nodePath, bisECATFastModule);
 								}
-								num5++;
+								signalIndex++;
 							}
-							num4++;
+							connectorIndex++;
 						}
 					}
 					if (CModule.Analog.Length > 0)
 					{
-						text2 = moduleNode.GetPath();
+						nodePath = moduleNode.GetPath();
 						ModuleEntry analogEntry = new ModuleEntry("analogs", CModule, false);
-						text = text2 + analogEntry.Name;
+						text = nodePath + analogEntry.Name;
 						this.entries.Add(text, analogEntry);
 						moduleNode.Entries.Add(analogEntry);
 					}
 					if (CModule.Digital.Length > 0)
 					{
-						text2 = moduleNode.GetPath();
+						nodePath = moduleNode.GetPath();
 						ModuleEntry digitalEntry = new ModuleEntry("digitals", CModule, true);
-						text = text2 + digitalEntry.Name;
+						text = nodePath + digitalEntry.Name;
 						this.entries.Add(text, digitalEntry);
 						moduleNode.Entries.Add(digitalEntry);
 					}
@@ -187,17 +187,17 @@ internal class SignalRegistry
 				{
 					CGroup cGroup = ioconfig.Groups[num];
 					SignalNode groupNode = new SignalNode(this.FormatFullModuleName(cGroup.Name), groupsNode);
-					text2 = groupNode.GetPath();
-					int num6 = 0;
-					while (num6 < cGroup.Signals.Length)
+					nodePath = groupNode.GetPath();
+					int groupSignalIndex = 0;
+					while (groupSignalIndex < cGroup.Signals.Length)
 					{
-						CSignal p4 = cGroup.Signals[num6];
+						CSignal p4 = cGroup.Signals[groupSignalIndex];
 						if (p4.Valid)
 						{
 							bool bDisplayInLowerCase = sortableList.Contains(p4);
-							this.AddSignalToGroup(groupNode, p4, text2, bDisplayInLowerCase);
+							this.AddSignalToGroup(groupNode, p4, nodePath, bDisplayInLowerCase);
 						}
-						num6++;
+						groupSignalIndex++;
 					}
 					num++;
 				}
@@ -208,16 +208,16 @@ internal class SignalRegistry
 				{
 					CTechnostringConfig technostring = (CTechnostringConfig)technostrings[num];
 					SignalNode technostringNode = new SignalNode(technostring.Name, technostringsNode);
-					text2 = technostringNode.GetPath();
-					int num7 = 0;
-					while (num7 < technostring.Sections.Count)
+					nodePath = technostringNode.GetPath();
+					int sectionIndex = 0;
+					while (sectionIndex < technostring.Sections.Count)
 					{
-						CTechnostringConfig.CTechnostringSection section = (CTechnostringConfig.CTechnostringSection)technostring.Sections[num7];
+						CTechnostringConfig.CTechnostringSection section = (CTechnostringConfig.CTechnostringSection)technostring.Sections[sectionIndex];
 						TechnostringSectionEntry sectionEntry = new TechnostringSectionEntry(section.Name, technostring.Name + "." + section.Name);
-						text = text2 + sectionEntry.Name;
+						text = nodePath + sectionEntry.Name;
 						this.entries.Add(text, sectionEntry);
 						technostringNode.Entries.Add(sectionEntry);
-						num7++;
+						sectionIndex++;
 					}
 					num++;
 				}
@@ -329,19 +329,19 @@ internal class SignalRegistry
 			}
 			entry = new SignalItem(signalName.Replace('.', '_'), CSignal);
 		}
-		string text2 = text + entry.Name;
-		if (this.entries.Contains(text2))
+		string itemId = text + entry.Name;
+		if (this.entries.Contains(itemId))
 		{
 			string newName = (entry.Name + " " + CSignal.Id.ToString()).Replace('.', '_');
-			string text3 = text + newName;
+			string renamedItemId = text + newName;
 			if (!this.silent && this.client != null)
 			{
-				this.client.aa(qualeliaMessageType.Warning, ResourceText.GetFormatted2("OPCWarningDuplicateItem", text2, text3));
+				this.client.aa(qualeliaMessageType.Warning, ResourceText.GetFormatted2("OPCWarningDuplicateItem", itemId, renamedItemId));
 			}
 			entry.Name = newName;
-			text2 = text3;
+			itemId = renamedItemId;
 		}
-		this.entries.Add(text2, entry);
+		this.entries.Add(itemId, entry);
 		node.Entries.Add(entry);
 	}
 }
@@ -456,15 +456,15 @@ internal class SignalNode
 			}
 			while (num < this.Entries.Count);
 		}
-		int num2 = 0;
+		int childIndex = 0;
 		if (0 < this.Children.Count)
 		{
 			do
 			{
-				((SignalNode)this.Children[num2]).CollectEntries(ipStringsArray, ipItemTrackArray);
-				num2++;
+				((SignalNode)this.Children[childIndex]).CollectEntries(ipStringsArray, ipItemTrackArray);
+				childIndex++;
 			}
-			while (num2 < this.Children.Count);
+			while (childIndex < this.Children.Count);
 		}
 	}
 
