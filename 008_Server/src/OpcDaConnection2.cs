@@ -248,12 +248,12 @@ unsafe partial class OpcDaConnection2
     /// </summary>
     private void CreateGroup()
     {
-        int index, num2;
+        int index, batchStart;
         OPCItemResult[] resultArray = null;
         OPCItemDef[] def;
         string name;
-        int num4;
-        OPCItemDef[] defArray2;
+        int hr;
+        OPCItemDef[] allDefs;
         bool flag;
         OpcGroup group;
 
@@ -282,21 +282,21 @@ unsafe partial class OpcDaConnection2
         bool ignoreUnavailableTags = (this.machine.GetChannels()[0].ModuleLink.link.Interface as OpcDaLink).IgnoreUnavailableTags;
 
         flag = false;
-        defArray2 = this.itemDefs;
-        this.serverHandles = new int[defArray2.Length];
-        num2 = 0;
-        if (0 < defArray2.Length)
+        allDefs = this.itemDefs;
+        this.serverHandles = new int[allDefs.Length];
+        batchStart = 0;
+        if (0 < allDefs.Length)
         {
             do
             {
-                def = new OPCItemDef[Math.Min(0x7d0, this.itemDefs.Length - num2)];
-                Array.Copy(this.itemDefs, num2, def, 0, def.Length);
-                num4 = this.group.AddItems(def, out resultArray);
+                def = new OPCItemDef[Math.Min(0x7d0, this.itemDefs.Length - batchStart)];
+                Array.Copy(this.itemDefs, batchStart, def, 0, def.Length);
+                hr = this.group.AddItems(def, out resultArray);
                 // A failed HRESULT for the whole batch always throws, whatever
                 // ignoreUnavailableTags says.
-                if (HRESULTS.Failed(num4))
+                if (HRESULTS.Failed(hr))
                 {
-                    throw new ServerException("OPCAddingItemsFailed", this.machine.GetServerName(), this.machine.GetMachineName(), ErrorText2.resultToString(num4));
+                    throw new ServerException("OPCAddingItemsFailed", this.machine.GetServerName(), this.machine.GetMachineName(), ErrorText2.resultToString(hr));
                 }
                 index = 0;
                 if (0 < resultArray.Length)
@@ -313,30 +313,30 @@ unsafe partial class OpcDaConnection2
                                 throw new ServerException("OPCAddingItemsFailed", this.machine.GetServerName(), this.machine.GetMachineName(), ErrorText2.resultToString(resultArray[index].Error));
                             }
                             qualeliaLogger.DebugFormat("Error adding OPC item {0} to OPC server {1}: {2}", def[index].ItemID, this.machine.GetServerName(), ErrorText2.resultToString(resultArray[index].Error));
-                            this.serverHandles[index + num2] = -1;
+                            this.serverHandles[index + batchStart] = -1;
                             flag = true;
                         }
                         else
                         {
-                            this.serverHandles[index + num2] = resultArray[index].HandleServer;
+                            this.serverHandles[index + batchStart] = resultArray[index].HandleServer;
                         }
                         index++;
                     }
                     while (index < resultArray.Length);
                 }
-                num2 += def.Length;
+                batchStart += def.Length;
             }
-            while (num2 < this.itemDefs.Length);
+            while (batchStart < this.itemDefs.Length);
 
             if (flag)
             {
                 qualeliaLogger.Log(qualelia.Logging.Level.Warning, ResourceText.GetFormatted2("OPCMissingItems", this.machine.GetServerName(), this.machine.GetMachineName()));
             }
         }
-        int num5;
+        int localeId;
         // Servers that fail GetLocaleID are polled through FallbackReader instead of using the
         // data callback; Subscribe chooses its path by this field.
-        if (HRESULTS.Failed(this.server.GetLocaleID(out num5)))
+        if (HRESULTS.Failed(this.server.GetLocaleID(out localeId)))
         {
             this.fallbackReader = new FallbackReader(this);
         }

@@ -222,8 +222,7 @@ internal partial class QdrLevel
 			ArchiverFileConfiguration entryProductFileConfig = levelConfiguration.EntryProductFileConfig;
 			if (entryProductFileConfig.BaseDirectory.StartsWith("\\\\"))
 			{
-				bool flag2 = !ArchiverService.TryAccessDirectory(entryProductFileConfig.BaseDirectory, entryProductFileConfig.DriveUserName, entryProductFileConfig.DrivePassword, true, true, ref entryError);
-				entryOnShare = flag2;
+				entryOnShare = !ArchiverService.TryAccessDirectory(entryProductFileConfig.BaseDirectory, entryProductFileConfig.DriveUserName, entryProductFileConfig.DrivePassword, true, true, ref entryError);
 			}
 			else
 			{
@@ -379,14 +378,14 @@ internal partial class QdrLevel
 		string text = mainFile.GetTrimmedDisplayValue();
 		if (levelConfiguration.FileConfig.AddDate)
 		{
-			string text2 = mainRecord.CutTime.ToString("yyyy-MM-dd_HH.mm.ss");
+			string cutTime = mainRecord.CutTime.ToString("yyyy-MM-dd_HH.mm.ss");
 			if (text.Length > 0)
 			{
-				text = text + "_" + text2;
+				text = text + "_" + cutTime;
 			}
 			else
 			{
-				text = text2;
+				text = cutTime;
 			}
 		}
 		if (levelConfiguration.FileConfig.TrimAll)
@@ -407,66 +406,66 @@ internal partial class QdrLevel
 		QdrLevelConfiguration configuration = levelConfiguration;
 		string text = ArchiverLevel.BuildFileName(mainRecord.CutTime, configuration.EntryProductFileConfig, entryOnShare, format, ref entryFileTag);
 		text = Path.GetFileNameWithoutExtension(text);
-		string text2 = "";
+		string coilName = "";
 		if (levelConfiguration.EntryProductFileConfig.AddBase || levelConfiguration.EntryProductFileConfig.AddIndex)
 		{
 			if (levelConfiguration.EntryProductFileConfig.AddBase)
 			{
-				text2 = levelConfiguration.EntryProductFileConfig.BaseFileName;
+				coilName = levelConfiguration.EntryProductFileConfig.BaseFileName;
 			}
 			if (levelConfiguration.EntryProductFileConfig.AddIndex)
 			{
 				if (levelConfiguration.EntryProductFileConfig.AddBase)
 				{
-					text2 = text;
+					coilName = text;
 				}
 				else
 				{
-					text2 = text.Remove(0, levelConfiguration.EntryProductFileConfig.BaseFileName.Length);
+					coilName = text.Remove(0, levelConfiguration.EntryProductFileConfig.BaseFileName.Length);
 				}
 			}
 		}
 		if (entryFile != null)
 		{
 			entryFile.Refresh();
-			string text3 = entryFile.GetTrimmedDisplayValue();
-			if (text3.Length != 0)
+			string entryValue = entryFile.GetTrimmedDisplayValue();
+			if (entryValue.Length != 0)
 			{
-				if (text2.Length > 0)
+				if (coilName.Length > 0)
 				{
-					text2 = text2 + "_" + text3;
+					coilName = coilName + "_" + entryValue;
 				}
 				else
 				{
-					text2 = text3;
+					coilName = entryValue;
 				}
 			}
 		}
 		if (levelConfiguration.EntryProductFileConfig.AddDate)
 		{
-			string text4 = entryRecord.StartTime.ToString("yyyy-MM-dd_HH.mm.ss");
-			if (text2.Length > 0)
+			string startTime = entryRecord.StartTime.ToString("yyyy-MM-dd_HH.mm.ss");
+			if (coilName.Length > 0)
 			{
-				text2 = text2 + "_" + text4;
+				coilName = coilName + "_" + startTime;
 			}
 			else
 			{
-				text2 = text4;
+				coilName = startTime;
 			}
 		}
 		if (levelConfiguration.EntryProductFileConfig.TrimAll)
 		{
-			text2 = StringHelper.RemoveAllBlanks(text2);
+			coilName = StringHelper.RemoveAllBlanks(coilName);
 		}
 		else if (levelConfiguration.EntryProductFileConfig.TrimAtEnd)
 		{
-			text2 = text2.TrimEnd();
+			coilName = coilName.TrimEnd();
 		}
-		if (text2.Length == 0)
+		if (coilName.Length == 0)
 		{
-			text2 = text;
+			coilName = text;
 		}
-		entryRecord.CoilName = text2;
+		entryRecord.CoilName = coilName;
 	}
 
 	protected void OnLineStop()

@@ -90,17 +90,15 @@ public partial class ServerIoDataProvider : MarshalByRefObject, IIoDataProvider,
 		}
 		set
 		{
-			int num2 = TimeBounds.Resolution;
-			long num3 = value.Ticks;
-			num3 = Math.Max(500000L, num3);
-			long num4 = num2;
-			num3 = Math.Min(num4 * 1000, num3);
-			if (num3 % num4 != 0L)
+			long ticks = value.Ticks;
+			ticks = Math.Max(500000L, ticks);
+			long resolution = TimeBounds.Resolution;
+			ticks = Math.Min(resolution * 1000, ticks);
+			if (ticks % resolution != 0L)
 			{
-				num3 = (num3 / num4 + 1) * num4;
+				ticks = (ticks / resolution + 1) * resolution;
 			}
-			TimeSpan timeSpan = TimeSpan.FromTicks(num3);
-			pollInterval = timeSpan;
+			pollInterval = TimeSpan.FromTicks(ticks);
 		}
 	}
 
@@ -181,11 +179,11 @@ public partial class ServerIoDataProvider : MarshalByRefObject, IIoDataProvider,
 	private int IndexOf(qualelia.SignalId signalId, ArrayList idMap)
 	{
 		int num = -1;
-		for (int num3 = 0; num3 < idMap.Count; num3++)
+		for (int i = 0; i < idMap.Count; i++)
 		{
-			if (signalId.Equals(((ExportEntry)idMap[num3]).Id))
+			if (signalId.Equals(((ExportEntry)idMap[i]).Id))
 			{
-				num = num3;
+				num = i;
 				break;
 			}
 		}
