@@ -36,8 +36,8 @@ internal class IoMapBuilder
 			{
 				throw new Exception(string.Format("Source signal {0} is not available", signalId));
 			}
-			bool flag = LPRSignalGroup.GetModuleType() == DeviceType.BitDecoder16;
-			bool flag2 = signal.NativeDataType == (qualelia.DataType)2 || signal.NativeDataType == (qualelia.DataType)12;
+			bool isBitDecoder = LPRSignalGroup.GetModuleType() == DeviceType.BitDecoder16;
+			bool isFloatSource = signal.NativeDataType == qualelia.DataType.dtFloat || signal.NativeDataType == qualelia.DataType.dtFloatBig;
 			SignalBase[] digital = LPRSignalGroup.Links[0].Digital;
 			for (int i = 0; i < digital.Length; i++)
 			{
@@ -46,20 +46,17 @@ internal class IoMapBuilder
 				{
 					continue;
 				}
-				if (flag)
+				if (isBitDecoder)
 				{
-					qualelia.SignalId signalId2 = signal2.Id;
-					channels.Add(new BitMaskCursor(signalId2, signal));
+					channels.Add(new BitMaskCursor(signal2.Id, signal));
 				}
-				else if (flag2)
+				else if (isFloatSource)
 				{
-					qualelia.SignalId signalId3 = signal2.Id;
-					channels.Add(new WordBitCursor(signalId3, signal));
+					channels.Add(new WordBitCursor(signal2.Id, signal));
 				}
 				else
 				{
-					qualelia.SignalId signalId4 = signal2.Id;
-					channels.Add(new BitCursor(signalId4, signal));
+					channels.Add(new BitCursor(signal2.Id, signal));
 				}
 			}
 		}
@@ -74,8 +71,8 @@ internal class IoMapBuilder
 			header = (byte*)context.Header;
 			*(int*)(header + 10) = (int)((uint)*(int*)(header + 14) / (uint)*(int*)(header + 18)) * *(int*)(header + 10);
 		}
-		int* intPtr = (int*)((byte*)context.Header + 10);
-		*intPtr = *intPtr + 8;
+		int* dataSize = (int*)((byte*)context.Header + 10);
+		*dataSize = *dataSize + 8;
 		channels.Sort();
 		IPointOperation.TimeBased = context.IsTimeBased();
 		IPointOperation.Resolution = context.GetResolution();
@@ -92,22 +89,19 @@ internal class IoMapBuilder
 				LinkAnalogPoint signal = array[i];
 				if (signal.Active)
 				{
-					qualelia.SignalId signalId = signal.Id;
-					channels.Add(new ExpressionChannel(signalId, signal.GetExpression(), signal.Direction == LinkDirection.O, pro.Timebase));
+					channels.Add(new ExpressionChannel(signal.Id, signal.GetExpression(), signal.Direction == LinkDirection.O, pro.Timebase));
 				}
 			}
 		}
-		object obj2 = pro.AnalogSignals(LinkDirection.Primary, true);
-		TriggerSignal[] array2 = obj2 as TriggerSignal[];
-		if (array2 != null)
+		TriggerSignal[] triggerSignals = pro.AnalogSignals(LinkDirection.Primary, true) as TriggerSignal[];
+		if (triggerSignals != null)
 		{
-			for (int j = 0; j < array2.Length; j++)
+			for (int j = 0; j < triggerSignals.Length; j++)
 			{
-				TriggerSignal triggerSignal = array2[j];
+				TriggerSignal triggerSignal = triggerSignals[j];
 				if (triggerSignal.Active)
 				{
-					qualelia.SignalId signalId2 = triggerSignal.Id;
-					channels.Add(new ExpressionChannel(signalId2, triggerSignal.GetExpression(), triggerSignal.Direction == LinkDirection.O, pro.Timebase));
+					channels.Add(new ExpressionChannel(triggerSignal.Id, triggerSignal.GetExpression(), triggerSignal.Direction == LinkDirection.O, pro.Timebase));
 				}
 			}
 		}
@@ -117,30 +111,30 @@ internal class IoMapBuilder
 	{
 		ConfigurationEntry moduleLink = list[0].ModuleLink;
 		int region = moduleLink.region;
-		bool flag = moduleLink.module.SwapMode != ByteSwapMode.NoSwap;
-		bool flag2 = flag && list[0].ModuleLink.link.Interface.SwapsInHardware();
-		if (flag2)
+		bool swap = moduleLink.module.SwapMode != ByteSwapMode.NoSwap;
+		bool hardwareSwap = swap && list[0].ModuleLink.link.Interface.SwapsInHardware();
+		if (hardwareSwap)
 		{
-			flag = false;
+			swap = false;
 		}
 		MemoryHeader* ptr = (MemoryHeader*)context.Header;
 		MemoryHeader.Entry* entry = null;
-		int num2 = -1;
+		int lastOffset = -1;
 		int count = channels.Count;
-		for (int num3 = 0; num3 < list.Length; num3++)
+		for (int i = 0; i < list.Length; i++)
 		{
-			AnalogChannel2 signal = list[num3];
+			AnalogChannel2 signal = list[i];
 			if (!signal.Active || signal.TempDisabled)
 			{
 				continue;
 			}
 			int offset = signal.offset;
-			if (num2 != offset)
+			if (lastOffset != offset)
 			{
 				bool extended = false;
 				if (entry != null)
 				{
-					int gap = offset - num2;
+					int gap = offset - lastOffset;
 					if ((uint)(gap - 1) <= 7u)
 					{
 						*(short*)((byte*)entry + 6) = (short)(*(ushort*)((byte*)entry + 6) + gap);
@@ -154,40 +148,37 @@ internal class IoMapBuilder
 					{
 						*(int*)((byte*)ptr + 10) += *(ushort*)((byte*)entry + 6) * (ioFormat - 1);
 					}
-					for (int num7 = count; num7 < channels.Count; num7++)
+					for (int channelIndex = count; channelIndex < channels.Count; channelIndex++)
 					{
-						((IPointOperation)channels[num7]).SampleStride = *(ushort*)((byte*)entry + 6);
+						((IPointOperation)channels[channelIndex]).SampleStride = *(ushort*)((byte*)entry + 6);
 					}
 					count = channels.Count;
 					int alignment = isDigitized ? 4 : ioSize;
 					offset = signal.offset;
 					int rest = offset % alignment;
-					if (!NativeMethods.AddMapEntry(ptr, (ushort)region, (uint)(offset - rest), (ushort)(rest + ioSize), 0, (uint)index, (uint)iostate, (uint)ioFormat, flag ? 1u : 0u, flag2 ? 1u : 0u))
+					if (!NativeMethods.AddMapEntry(ptr, (ushort)region, (uint)(offset - rest), (ushort)(rest + ioSize), 0, (uint)index, (uint)iostate, (uint)ioFormat, swap ? 1u : 0u, hardwareSwap ? 1u : 0u))
 					{
 						throw new ToManyIoMapEntriesException("ErrTooManyIomapEntries");
 					}
 					entry = (MemoryHeader.Entry*)((byte*)ptr + *(short*)ptr * 30 + 18);
 				}
-				num2 = signal.offset;
+				lastOffset = signal.offset;
 			}
 			switch (ioSize)
 			{
 			case 1:
 			{
-				qualelia.SignalId signalId3 = signal.Id;
-				channels.Add(new ByteBitView(signalId3, *(int*)((byte*)ptr + 10) - 1, signal.FindLowestBitIndex(), signal.mask));
+				channels.Add(new ByteBitView(signal.Id, *(int*)((byte*)ptr + 10) - 1, signal.FindLowestBitIndex(), signal.mask));
 				break;
 			}
 			case 2:
 			{
-				qualelia.SignalId signalId = signal.Id;
-				channels.Add(new ShortBitView(signalId, *(int*)((byte*)ptr + 10) - 2, signal.FindLowestBitIndex(), signal.mask));
+				channels.Add(new ShortBitView(signal.Id, *(int*)((byte*)ptr + 10) - 2, signal.FindLowestBitIndex(), signal.mask));
 				break;
 			}
 			default:
 			{
-				qualelia.SignalId signalId2 = signal.Id;
-				channels.Add(new IntBitView(signalId2, *(int*)((byte*)ptr + 10) - ioSize, signal.FindLowestBitIndex(), signal.mask));
+				channels.Add(new IntBitView(signal.Id, *(int*)((byte*)ptr + 10) - ioSize, signal.FindLowestBitIndex(), signal.mask));
 				break;
 			}
 			}
@@ -196,9 +187,9 @@ internal class IoMapBuilder
 		{
 			*(int*)((byte*)ptr + 10) += *(ushort*)((byte*)entry + 6) * (ioFormat - 1);
 		}
-		for (int num8 = count; num8 < channels.Count; num8++)
+		for (int channelIndex = count; channelIndex < channels.Count; channelIndex++)
 		{
-			((IPointOperation)channels[num8]).SampleStride = *(ushort*)((byte*)entry + 6);
+			((IPointOperation)channels[channelIndex]).SampleStride = *(ushort*)((byte*)entry + 6);
 		}
 	}
 }

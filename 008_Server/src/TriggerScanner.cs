@@ -84,10 +84,10 @@ internal class TriggerScanner : IEventSink
 		while (true)
 		{
 			bool flag = false;
-			TriggerEntry[] array2 = entries;
-			for (int num2 = 0; num2 < array2.Length; num2++)
+			TriggerEntry[] triggerEntries = entries;
+			for (int i = 0; i < triggerEntries.Length; i++)
 			{
-				TriggerEntry entry = array2[num2];
+				TriggerEntry entry = triggerEntries[i];
 				IChannelIterator cursor = entry.Cursor;
 				cursor.NextX(time);
 				if (cursor.CurrentX != time)
