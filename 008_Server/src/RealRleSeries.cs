@@ -15,25 +15,25 @@ internal partial class RealRleSeries : RleSeriesBase
 
   protected void AddSample(float value)
   {
-    int d = this.head;
-    int num1 = this.bufferSize;
-    int index1 = d % num1;
+    int current = this.head;
+    int size = this.bufferSize;
+    int index = current % size;
     qualelia.RealData[] buffer = this.samples;
-    if ((double) buffer[index1].Value == (double) value && (int) buffer[index1].Count < (int) byte.MaxValue)
+    if ((double) buffer[index].Value == (double) value && (int) buffer[index].Count < (int) byte.MaxValue)
     {
-      buffer[index1].Count = (byte) ((uint) buffer[index1].Count + 1U);
+      buffer[index].Count = (byte) ((uint) buffer[index].Count + 1U);
     }
     else
     {
-      int num2 = d + 1;
-      this.head = num2;
-      if (num2 >= num1)
+      int next = current + 1;
+      this.head = next;
+      if (next >= size)
       {
-        this.startTime = (long) ((int) buffer[num2 % num1].Count * this.interval) + this.startTime;
-        if (num2 == num1 << 1)
-          this.head = num2 - num1;
+        this.startTime = (long) ((int) buffer[next % size].Count * this.interval) + this.startTime;
+        if (next == size << 1)
+          this.head = next - size;
       }
-      this.samples[this.head % num1].Value = value;
+      this.samples[this.head % size].Value = value;
       this.samples[this.head % this.bufferSize].Count = (byte) 1;
     }
   }
@@ -51,67 +51,66 @@ internal partial class RealRleSeries : RleSeriesBase
 
   protected unsafe int SearchForward(long time, int* count)
   {
-    int d = this.head;
-    int num1 = this.bufferSize;
-    int num2 = d < num1 ? 0 : (d + 1) % num1;
-    int index1 = num2;
-    int num3 = (int) ((time - this.startTime) / this.interval);
+    int current = this.head;
+    int size = this.bufferSize;
+    int index = current < size ? 0 : (current + 1) % size;
+    int remaining = (int) ((time - this.startTime) / this.interval);
     *count = 1;
-    if (num3 > 0)
+    if (remaining > 0)
     {
       qualelia.RealData[] buffer = this.samples;
       while (true)
       {
-        num3 -= (int) buffer[index1].Count;
-        if (num3 <= 0)
+        remaining -= (int) buffer[index].Count;
+        if (remaining <= 0)
           break;
-        ++index1;
-        if (index1 == this.bufferSize)
-          index1 = 0;
+        ++index;
+        if (index == this.bufferSize)
+          index = 0;
       }
-      if (num3 == 0)
+      if (remaining == 0)
       {
-        if (index1 == this.bufferSize - 1)
-          index1 = 0;
+        if (index == this.bufferSize - 1)
+          index = 0;
         else
-          ++index1;
+          ++index;
         *count = 1;
       }
       else
-        *count = num3 + (int) buffer[index1].Count + 1;
+        *count = remaining + (int) buffer[index].Count + 1;
     }
-    return index1;
+    return index;
   }
 
   protected unsafe int SearchBackward(long time, int* count)
   {
-    int num1 = this.head % this.bufferSize;
-    int num2 = (int) ((this.endTime - time) / this.interval) - 1;
-    *count = (int) this.samples[num1].Count;
-    if (num2 > 0)
+    int index = this.head % this.bufferSize;
+    int remaining = (int) ((this.endTime - time) / this.interval) - 1;
+    *count = (int) this.samples[index].Count;
+    if (remaining > 0)
     {
       qualelia.RealData[] buffer = this.samples;
       while (true)
       {
-        num2 -= (int) buffer[num1].Count;
-        if (num2 <= 0)
+        remaining -= (int) buffer[index].Count;
+        if (remaining <= 0)
           break;
-        if (num1 == 0)
-          num1 = this.bufferSize - 1;
+        if (index == 0)
+          index = this.bufferSize - 1;
         else
-          --num1;
+          --index;
       }
-      if (num2 == 0)
+      if (remaining == 0)
       {
-        if (num1 == 0)
-          num1 = this.bufferSize - 1;
+        if (index == 0)
+          index = this.bufferSize - 1;
         else
-          --num1;
-        *count = (int) buffer[num1].Count;
+          --index;
+        *count = (int) buffer[index].Count;
       }
       else
-        *count = -num2;
+        *count = -remaining;
     }
-    return num1;
+    return index;
   }
 }
