@@ -19,9 +19,9 @@ internal partial class Int64RleSeries : RleSeriesBase
     int size = this.bufferSize;
     int index = current % size;
     qualelia.Int64Data[] buffer = this.samples;
-    if (buffer[index].Value == value && (int) buffer[index].Count < (int) byte.MaxValue)
+    if (buffer[index].Value == value && buffer[index].Count < byte.MaxValue)
     {
-      buffer[index].Count = (byte) ((uint) buffer[index].Count + 1U);
+      buffer[index].Count = (byte) (buffer[index].Count + 1);
     }
     else
     {
@@ -29,12 +29,12 @@ internal partial class Int64RleSeries : RleSeriesBase
       this.head = next;
       if (next >= size)
       {
-        this.startTime = (long) ((int) buffer[next % size].Count * this.interval) + this.startTime;
+        this.startTime = buffer[next % size].Count * this.interval + this.startTime;
         if (next == size << 1)
           this.head = next - size;
       }
       this.samples[this.head % size].Value = value;
-      this.samples[this.head % this.bufferSize].Count = (byte) 1;
+      this.samples[this.head % this.bufferSize].Count = 1;
     }
   }
 
@@ -61,7 +61,7 @@ internal partial class Int64RleSeries : RleSeriesBase
       qualelia.Int64Data[] buffer = this.samples;
       while (true)
       {
-        remaining -= (int) buffer[index].Count;
+        remaining -= buffer[index].Count;
         if (remaining <= 0)
           break;
         ++index;
@@ -77,7 +77,7 @@ internal partial class Int64RleSeries : RleSeriesBase
         *count = 1;
       }
       else
-        *count = remaining + (int) buffer[index].Count + 1;
+        *count = remaining + buffer[index].Count + 1;
     }
     return index;
   }
@@ -86,13 +86,13 @@ internal partial class Int64RleSeries : RleSeriesBase
   {
     int index = this.head % this.bufferSize;
     int remaining = (int) ((this.endTime - time) / this.interval) - 1;
-    *count = (int) this.samples[index].Count;
+    *count = this.samples[index].Count;
     if (remaining > 0)
     {
       qualelia.Int64Data[] buffer = this.samples;
       while (true)
       {
-        remaining -= (int) buffer[index].Count;
+        remaining -= buffer[index].Count;
         if (remaining <= 0)
           break;
         if (index == 0)
@@ -106,7 +106,7 @@ internal partial class Int64RleSeries : RleSeriesBase
           index = this.bufferSize - 1;
         else
           --index;
-        *count = (int) buffer[index].Count;
+        *count = buffer[index].Count;
       }
       else
         *count = -remaining;
