@@ -141,8 +141,8 @@ internal abstract partial class SignalReader : IChannelIterator, IComparable
 	{
 		get
 		{
-			long num = (long)this.timeBase * this.index;
-			return StreamLayoutConstants.Start + num;
+			long elapsed = (long)this.timeBase * this.index;
+			return StreamLayoutConstants.Start + elapsed;
 		}
 	}
 
@@ -150,8 +150,8 @@ internal abstract partial class SignalReader : IChannelIterator, IComparable
 	{
 		get
 		{
-			long num = (long)this.timeBase * this.endIndex;
-			return StreamLayoutConstants.Start + num;
+			long elapsed = (long)this.timeBase * this.endIndex;
+			return StreamLayoutConstants.Start + elapsed;
 		}
 	}
 
@@ -165,74 +165,74 @@ internal abstract partial class SignalReader : IChannelIterator, IComparable
 
 	protected unsafe byte* GetElementAddress()
 	{
-		int num = this.index;
-		int num2 = num / (SignalReader.BlockDuration / this.timeBase);
-		int num3 = this.stride * (num % (SignalReader.BlockDuration / this.timeBase));
-		return this.basePointer + SignalReader.BlockStride * num2 + num3;
+		int sample = this.index;
+		int block = sample / (SignalReader.BlockDuration / this.timeBase);
+		int offsetInBlock = this.stride * (sample % (SignalReader.BlockDuration / this.timeBase));
+		return this.basePointer + SignalReader.BlockStride * block + offsetInBlock;
 	}
 
 	protected virtual unsafe float ReadSingle()
 	{
-		int num = this.index;
-		int num2 = num / (SignalReader.BlockDuration / this.timeBase);
-		int num3 = this.stride * (num % (SignalReader.BlockDuration / this.timeBase));
-		return *(float*)(this.basePointer + SignalReader.BlockStride * num2 + num3);
+		int sample = this.index;
+		int block = sample / (SignalReader.BlockDuration / this.timeBase);
+		int offsetInBlock = this.stride * (sample % (SignalReader.BlockDuration / this.timeBase));
+		return *(float*)(this.basePointer + SignalReader.BlockStride * block + offsetInBlock);
 	}
 
 	protected virtual unsafe ushort ReadUInt16()
 	{
-		int num = this.index;
-		int num2 = num / (SignalReader.BlockDuration / this.timeBase);
-		int num3 = this.stride * (num % (SignalReader.BlockDuration / this.timeBase));
-		return *(ushort*)(this.basePointer + SignalReader.BlockStride * num2 + num3);
+		int sample = this.index;
+		int block = sample / (SignalReader.BlockDuration / this.timeBase);
+		int offsetInBlock = this.stride * (sample % (SignalReader.BlockDuration / this.timeBase));
+		return *(ushort*)(this.basePointer + SignalReader.BlockStride * block + offsetInBlock);
 	}
 
 	protected virtual unsafe short ReadInt16()
 	{
-		int num = this.index;
-		int num2 = num / (SignalReader.BlockDuration / this.timeBase);
-		int num3 = this.stride * (num % (SignalReader.BlockDuration / this.timeBase));
-		return *(short*)(this.basePointer + SignalReader.BlockStride * num2 + num3);
+		int sample = this.index;
+		int block = sample / (SignalReader.BlockDuration / this.timeBase);
+		int offsetInBlock = this.stride * (sample % (SignalReader.BlockDuration / this.timeBase));
+		return *(short*)(this.basePointer + SignalReader.BlockStride * block + offsetInBlock);
 	}
 
 	protected virtual unsafe uint ReadUInt32()
 	{
-		int num = this.index;
-		int num2 = num / (SignalReader.BlockDuration / this.timeBase);
-		int num3 = this.stride * (num % (SignalReader.BlockDuration / this.timeBase));
-		return *(uint*)(this.basePointer + SignalReader.BlockStride * num2 + num3);
+		int sample = this.index;
+		int block = sample / (SignalReader.BlockDuration / this.timeBase);
+		int offsetInBlock = this.stride * (sample % (SignalReader.BlockDuration / this.timeBase));
+		return *(uint*)(this.basePointer + SignalReader.BlockStride * block + offsetInBlock);
 	}
 
 	protected virtual unsafe int ReadInt32()
 	{
-		int num = this.index;
-		int num2 = num / (SignalReader.BlockDuration / this.timeBase);
-		int num3 = this.stride * (num % (SignalReader.BlockDuration / this.timeBase));
-		return *(int*)(this.basePointer + SignalReader.BlockStride * num2 + num3);
+		int sample = this.index;
+		int block = sample / (SignalReader.BlockDuration / this.timeBase);
+		int offsetInBlock = this.stride * (sample % (SignalReader.BlockDuration / this.timeBase));
+		return *(int*)(this.basePointer + SignalReader.BlockStride * block + offsetInBlock);
 	}
 
 	protected virtual unsafe ulong ReadUInt64()
 	{
-		int num = this.index;
-		int num2 = num / (SignalReader.BlockDuration / this.timeBase);
-		int num3 = this.stride * (num % (SignalReader.BlockDuration / this.timeBase));
-		return (ulong)(*(long*)(this.basePointer + SignalReader.BlockStride * num2 + num3));
+		int sample = this.index;
+		int block = sample / (SignalReader.BlockDuration / this.timeBase);
+		int offsetInBlock = this.stride * (sample % (SignalReader.BlockDuration / this.timeBase));
+		return (ulong)(*(long*)(this.basePointer + SignalReader.BlockStride * block + offsetInBlock));
 	}
 
 	protected virtual unsafe long ReadInt64()
 	{
-		int num = this.index;
-		int num2 = num / (SignalReader.BlockDuration / this.timeBase);
-		int num3 = this.stride * (num % (SignalReader.BlockDuration / this.timeBase));
-		return *(long*)(this.basePointer + SignalReader.BlockStride * num2 + num3);
+		int sample = this.index;
+		int block = sample / (SignalReader.BlockDuration / this.timeBase);
+		int offsetInBlock = this.stride * (sample % (SignalReader.BlockDuration / this.timeBase));
+		return *(long*)(this.basePointer + SignalReader.BlockStride * block + offsetInBlock);
 	}
 
 	protected virtual unsafe double ReadDouble()
 	{
-		int num = this.index;
-		int num2 = num / (SignalReader.BlockDuration / this.timeBase);
-		int num3 = this.stride * (num % (SignalReader.BlockDuration / this.timeBase));
-		return *(double*)(this.basePointer + SignalReader.BlockStride * num2 + num3);
+		int sample = this.index;
+		int block = sample / (SignalReader.BlockDuration / this.timeBase);
+		int offsetInBlock = this.stride * (sample % (SignalReader.BlockDuration / this.timeBase));
+		return *(double*)(this.basePointer + SignalReader.BlockStride * block + offsetInBlock);
 	}
 }
 
