@@ -10,11 +10,11 @@ internal class ResourceText
 	public static string GetString(string name)
 	{
 		ResourceManager resourceManager;
-		string str = null;
-		string str1;
-		string str2;
+		string resourceText = null;
+		string logName;
+		string text;
 		Exception exception;
-		string str3 = null;
+		string withLineBreaks = null;
 		exception = null;
 		try
 		{
@@ -28,32 +28,32 @@ internal class ResourceText
 				resourceManager = ResourceText.CreateResourceManager();
 				ResourceText.resourceManagerRef = new WeakReference(resourceManager);
 			}
-			str = resourceManager.GetString(name);
-			if (str != null)
+			resourceText = resourceManager.GetString(name);
+			if (resourceText != null)
 			{
-				str3 = str.Replace("\\r\\n", "\r\n");
-				str2 = str3.Replace("\\t", "\t");
+				withLineBreaks = resourceText.Replace("\\r\\n", "\r\n");
+				text = withLineBreaks.Replace("\\t", "\t");
 			}
 			else
 			{
-				str2 = name;
+				text = name;
 			}
 		}
-		catch (Exception exception6)
+		catch (Exception ex)
 		{
-			exception = exception6;
+			exception = ex;
 			if (name == null)
 			{
-				str1 = "NULL";
+				logName = "NULL";
 			}
 			else
 			{
-				str1 = name;
+				logName = name;
 			}
-			qualelia.Logging.qualeliaLogger.DebugFormat("Error trying to retrieve resource {0}: {1}", new object[] { str1, exception.ToString() });
+			qualelia.Logging.qualeliaLogger.DebugFormat("Error trying to retrieve resource {0}: {1}", new object[] { logName, exception.ToString() });
 			return name;
 		}
-		return str2;
+		return text;
 	}
 
 	public static string GetFormatted(string name, params object[] args)
@@ -80,12 +80,12 @@ internal class ResourceText
 	public static bool TryGetString(string name, ref string text)
 	{
 		ResourceManager resourceManager;
-		string str = null;
-		string str1;
+		string resourceText = null;
+		string logName;
 		Exception exception;
-		string str2 = null;
+		string withLineBreaks = null;
 		exception = null;
-		bool flag;
+		bool found;
 		try
 		{
 			resourceManager = null;
@@ -98,35 +98,35 @@ internal class ResourceText
 				resourceManager = ResourceText.CreateResourceManager();
 				ResourceText.resourceManagerRef = new WeakReference(resourceManager);
 			}
-			str = resourceManager.GetString(name);
-			if (str != null)
+			resourceText = resourceManager.GetString(name);
+			if (resourceText != null)
 			{
-				str2 = str.Replace("\\r\\n", "\r\n");
-				text = str2.Replace("\\t", "\t");
-				flag = true;
+				withLineBreaks = resourceText.Replace("\\r\\n", "\r\n");
+				text = withLineBreaks.Replace("\\t", "\t");
+				found = true;
 			}
 			else
 			{
 				text = name;
-				flag = false;
+				found = false;
 			}
 		}
-		catch (Exception exception6)
+		catch (Exception ex)
 		{
-			exception = exception6;
+			exception = ex;
 			if (name == null)
 			{
-				str1 = "NULL";
+				logName = "NULL";
 			}
 			else
 			{
-				str1 = name;
+				logName = name;
 			}
-			qualelia.Logging.qualeliaLogger.DebugFormat("Error trying to retrieve resource {0}: {1}", new object[] { str1, exception.ToString() });
+			qualelia.Logging.qualeliaLogger.DebugFormat("Error trying to retrieve resource {0}: {1}", new object[] { logName, exception.ToString() });
 			text = name;
 			return false;
 		}
-		return flag;
+		return found;
 	}
 
 	private static ResourceManager CreateResourceManager()
