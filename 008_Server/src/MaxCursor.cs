@@ -20,10 +20,10 @@ internal class MaxCursor : FilterCursor
 
 	public override void Next()
 	{
-		long num = (long)this.timebase + this.position;
+		long windowEnd = (long)this.timebase + this.position;
 		if (!this.source.IsEob())
 		{
-			while (this.source.CurrentX <= num)
+			while (this.source.CurrentX <= windowEnd)
 			{
 				this.maximum = Math.Max(this.maximum, this.source.CurrentDouble);
 				this.source.Next();
@@ -33,7 +33,7 @@ internal class MaxCursor : FilterCursor
 				}
 			}
 		}
-		if (this.source.CurrentX >= num && num < TimeBounds.End)
+		if (this.source.CurrentX >= windowEnd && windowEnd < TimeBounds.End)
 		{
 			if (this.precision == 0.0)
 			{
@@ -49,7 +49,7 @@ internal class MaxCursor : FilterCursor
 			}
 			this.maximum = double.MinValue;
 		}
-		this.position = num;
+		this.position = windowEnd;
 	}
 
 	public override void GotoX(long x)

@@ -17,10 +17,10 @@ internal class MeanSquareBlock : ICalculationBlock
 
 	public virtual double Evaluate()
 	{
-		double num = Math.Sqrt(this.sum / (double)this.count);
-		this.result = num;
+		double rms = Math.Sqrt(this.sum / (double)this.count);
+		this.result = rms;
 		this.sum = 0.0;
 		this.count = 0;
-		return num;
+		return rms;
 	}
 }

@@ -20,10 +20,10 @@ internal class MinCursor : FilterCursor
 
 	public override void Next()
 	{
-		long num = (long)this.timebase + this.position;
+		long windowEnd = (long)this.timebase + this.position;
 		if (!this.source.IsEob())
 		{
-			while (this.source.CurrentX <= num)
+			while (this.source.CurrentX <= windowEnd)
 			{
 				this.minimum = Math.Min(this.minimum, this.source.CurrentDouble);
 				this.source.Next();
@@ -33,7 +33,7 @@ internal class MinCursor : FilterCursor
 				}
 			}
 		}
-		if (this.source.CurrentX >= num && num < TimeBounds.End)
+		if (this.source.CurrentX >= windowEnd && windowEnd < TimeBounds.End)
 		{
 			if (this.precision == 0.0)
 			{
@@ -49,7 +49,7 @@ internal class MinCursor : FilterCursor
 			}
 			this.minimum = double.MaxValue;
 		}
-		this.position = num;
+		this.position = windowEnd;
 	}
 
 	public override void GotoX(long x)

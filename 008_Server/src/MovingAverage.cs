@@ -24,21 +24,21 @@ internal class MovingAverage
 
 	public float Add(float next)
 	{
-		float[] numArray;
+		float[] valueArray;
 		this.sum -= (double)this.values[this.index];
-		double num = this.sum;
-		numArray = this.values;
-		this.sum = num + (double)next;
+		double previousSum = this.sum;
+		valueArray = this.values;
+		this.sum = previousSum + (double)next;
 		this.values[this.index] = next;
-		int num1 = Math.Min(this.count + 1, numArray.Length);
-		this.count = num1;
-		int num2 = this.index + 1;
-		this.index = num2;
-		if (num2 >= this.values.Length)
+		int newCount = Math.Min(this.count + 1, valueArray.Length);
+		this.count = newCount;
+		int nextIndex = this.index + 1;
+		this.index = nextIndex;
+		if (nextIndex >= this.values.Length)
 		{
 			this.index = 0;
 		}
-		return (float)(this.sum / (double)num1);
+		return (float)(this.sum / (double)newCount);
 	}
 
 	public void Reset()

@@ -22,22 +22,20 @@ internal partial class NaturalStringComparer : IComparer
 	{
 		*numberStart = start;
 		*end = start;
-		bool flag = true;
+		bool inLeadingZeros = true;
 		if (char.IsDigit(text, start))
 		{
 			do
 			{
-				if (flag && text[*end] == '0')
+				if (inLeadingZeros && text[*end] == '0')
 				{
-					int* numPointer = numberStart;
-					*numPointer = *numPointer + 1;
+					*numberStart = *numberStart + 1;
 				}
 				else
 				{
-					flag = false;
+					inLeadingZeros = false;
 				}
-				int* numPointer1 = end;
-				*numPointer1 = *numPointer1 + 1;
+				*end = *end + 1;
 			}
 			while (*end < text.Length && char.IsDigit(text, *end));
 		}
