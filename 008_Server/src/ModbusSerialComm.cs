@@ -245,8 +245,8 @@ internal class ModbusSerialComm : qualelia.Utility.CommBase
             interFrameTimer = null;
 
             // check message length
-            int memberVal1 = frameLength;
-            if (memberVal1 < 4)
+            int frameSize = frameLength;
+            if (frameSize < 4)
             {
                 qualelia.Logging.qualeliaLogger.Log(qualelia.Logging.Level.Debug, "Modbus serial error: message too short");
                 ++errorCount;
@@ -255,20 +255,20 @@ internal class ModbusSerialComm : qualelia.Utility.CommBase
             }
 
             // check crc
-            byte[] crc = ModbusEncoder.ComputeCrc(receiveBuffer, memberVal1 - 2);
-            memberVal1 = frameLength;
-            int index = memberVal1 - 2;
-            byte[] local = receiveBuffer;
-            if (local[index] != crc[0] || local[memberVal1 - 1] != crc[1])
+            byte[] crc = ModbusEncoder.ComputeCrc(receiveBuffer, frameSize - 2);
+            frameSize = frameLength;
+            int index = frameSize - 2;
+            byte[] buffer = receiveBuffer;
+            if (buffer[index] != crc[0] || buffer[frameSize - 1] != crc[1])
             {
-                qualelia.Logging.qualeliaLogger.Log(qualelia.Logging.Level.Debug, "Modbus serial error: Incorrect CRC: message size=" + memberVal1.ToString());
+                qualelia.Logging.qualeliaLogger.Log(qualelia.Logging.Level.Debug, "Modbus serial error: Incorrect CRC: message size=" + frameSize.ToString());
                 ++crcErrorCount;
                 frameLength = 0;
                 return;
             }
 
             byte[] content = new byte[index];
-            Array.Copy(local, content, content.Length);
+            Array.Copy(buffer, content, content.Length);
             frameLength = 0;
             // release lock
             lockScope.Exit();
@@ -335,9 +335,9 @@ internal class ModbusSerialComm : qualelia.Utility.CommBase
                 else if (isFrameStarted)
                 {
                     isCrPending = false;
-                    byte[] local1 = receiveBuffer;
+                    byte[] buffer = receiveBuffer;
 
-                    if (frameLength == local1.Length)
+                    if (frameLength == buffer.Length)
                     {
                         qualelia.Logging.qualeliaLogger.DebugFormat("ERROR: Buffer overflow in Modbus COM port {0}", connectionSettings.ComSettings.port);
                         isFrameStarted = false;
@@ -346,7 +346,7 @@ internal class ModbusSerialComm : qualelia.Utility.CommBase
                     }
                     else
                     {
-                        local1[frameLength] = c;
+                        buffer[frameLength] = c;
                         ++frameLength;
                     }
                 }
@@ -359,8 +359,8 @@ internal class ModbusSerialComm : qualelia.Utility.CommBase
             {
                 // usually the finishing condition is the timeout of modbus client,
                 // but a CRC check also should be done
-                byte[] local = receiveBuffer;
-                if (frameLength == local.Length)
+                byte[] buffer = receiveBuffer;
+                if (frameLength == buffer.Length)
                 {
                     qualelia.Logging.qualeliaLogger.DebugFormat("ERROR: Buffer overflow in Modbus COM port {0}", connectionSettings.ComSettings.port);
                     ++errorCount;
@@ -368,7 +368,7 @@ internal class ModbusSerialComm : qualelia.Utility.CommBase
                 }
                 else
                 {
-                    local[frameLength] = c;
+                    buffer[frameLength] = c;
                     ++frameLength;
 
                     System.Threading.Timer timer = interFrameTimer;

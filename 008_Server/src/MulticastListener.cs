@@ -112,8 +112,7 @@ class MulticastListener
 			// Setup multicast socket
 			UdpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
 			UdpSocket.Bind(new IPEndPoint(IPAddress.Any, MulticastPort));
-			int num = MulticastPort;
-			Logger.LogInfo(string.Format("Multicast socket created on port {0}", num.ToString()));
+			Logger.LogInfo(string.Format("Multicast socket created on port {0}", MulticastPort.ToString()));
 			return true;
 		}
 		catch (Exception ec)

@@ -87,8 +87,8 @@ unsafe partial class OpcDaConnection2
                 if (!serverIsMissing)
                 {
                     group.Active = false;
-                    int num = group.Remove( false );
-                    qualeliaLogger.DebugFormat("Removed data acquisition group (result = {0})", num.ToString("X8" ));
+                    int hr = group.Remove( false );
+                    qualeliaLogger.DebugFormat("Removed data acquisition group (result = {0})", hr.ToString("X8" ));
                 }
             }
             if (this.server != null)
@@ -254,7 +254,7 @@ unsafe partial class OpcDaConnection2
         string name;
         int hr;
         OPCItemDef[] allDefs;
-        bool flag;
+        bool itemsMissing;
         OpcGroup group;
 
         // The update rate never falls below minTimebase: a timebase of 50 with a minimum of 100
@@ -281,7 +281,7 @@ unsafe partial class OpcDaConnection2
         // setting applies to every item in the group.
         bool ignoreUnavailableTags = (this.machine.GetChannels()[0].ModuleLink.link.Interface as OpcDaLink).IgnoreUnavailableTags;
 
-        flag = false;
+        itemsMissing = false;
         allDefs = this.itemDefs;
         this.serverHandles = new int[allDefs.Length];
         batchStart = 0;
@@ -314,7 +314,7 @@ unsafe partial class OpcDaConnection2
                             }
                             qualeliaLogger.DebugFormat("Error adding OPC item {0} to OPC server {1}: {2}", def[index].ItemID, this.machine.GetServerName(), ErrorText2.resultToString(resultArray[index].Error));
                             this.serverHandles[index + batchStart] = -1;
-                            flag = true;
+                            itemsMissing = true;
                         }
                         else
                         {
@@ -328,7 +328,7 @@ unsafe partial class OpcDaConnection2
             }
             while (batchStart < this.itemDefs.Length);
 
-            if (flag)
+            if (itemsMissing)
             {
                 qualeliaLogger.Log(qualelia.Logging.Level.Warning, ResourceText.GetFormatted2("OPCMissingItems", this.machine.GetServerName(), this.machine.GetMachineName()));
             }
@@ -349,7 +349,7 @@ unsafe partial class OpcDaConnection2
     /// </summary>
     internal void ReadData()
     {
-        int num;
+        int hr;
         OpcGroup group;
         OPCItemState[] stateArray = null;
         Exception exception;
@@ -359,14 +359,14 @@ unsafe partial class OpcDaConnection2
             group = this.group;
             if ((group != null) && group.Active)
             {
-                num = this.group.Read( OPCDATASOURCE.OPC_DS_CACHE, this.serverHandles, out stateArray );
-                if (HRESULTS.Succeeded(num))
+                hr = this.group.Read( OPCDATASOURCE.OPC_DS_CACHE, this.serverHandles, out stateArray );
+                if (HRESULTS.Succeeded(hr))
                 {
                     this.ProcessStates(stateArray);
                 }
                 else
                 {
-                    qualeliaLogger.Log(qualelia.Logging.Level.Debug, "Error reading OPC data : " + ErrorText2.resultToString(num));
+                    qualeliaLogger.Log(qualelia.Logging.Level.Debug, "Error reading OPC data : " + ErrorText2.resultToString(hr));
                 }
             }
         }

@@ -108,16 +108,16 @@ internal partial class OpcDiagnoseProvider : MarshalByRefObject, IOPCDiagnosePro
 		}
 		using (LockScope scope = new LockScope(syncRoot))
 		{
-			int num = 0;
+			int i = 0;
 			if (0 < connections.Count)
 			{
 				do
 				{
-					IDisposable disposable = (IDisposable)connections[num];
+					IDisposable disposable = (IDisposable)connections[i];
 					disposable?.Dispose();
-					num++;
+					i++;
 				}
-				while (num < connections.Count);
+				while (i < connections.Count);
 			}
 			connections.Clear();
 			scope.Exit();

@@ -404,13 +404,13 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 		qualelia.ClientInfo[] result;
 		try
 		{
-			ClientInfo[] array = new ClientInfo[clients.Count];
+			ClientInfo[] clientInfos = new ClientInfo[clients.Count];
 			for (int i = 0; i < clients.Count; i++)
 			{
 				PdaServer2 client = (PdaServer2)clients[i];
-				array[i] = client.GetClientInfo();
+				clientInfos[i] = client.GetClientInfo();
 			}
-			result = array;
+			result = clientInfos;
 		}
 		finally
 		{
