@@ -537,7 +537,7 @@ internal partial class OPCServerProxy : MarshalByRefObject, IOPCServerProxy, IDi
 	protected void OnShutdownRequested(object sender, ShutdownRequestEventArgs args)
 	{
 		// Only shutdown requests from this proxy's own server are handled.
-		if (sender == (object)Server)
+		if (sender == Server)
 		{
 			try
 			{

@@ -17,7 +17,7 @@ internal partial class ProjectLoader
 {
   public bool QueueProjectLoad(qualelia.XPactLoadProjectArgs args)
   {
-    return args != null && ThreadPool.QueueUserWorkItem(new WaitCallback(this.LoadProject), (object) args);
+    return args != null && ThreadPool.QueueUserWorkItem(new WaitCallback(this.LoadProject), args);
   }
 
   public string DownloadProjectIni(DaqServerConfig settings)
@@ -44,7 +44,7 @@ internal partial class ProjectLoader
     catch (FtpClient.FtpException ex)
     {
       if (ex.Message == "ConnectError")
-        throw new Exception(ResourceText.GetFormatted1("FtpConnectError", (object) settings.FtpIpAddr));
+        throw new Exception(ResourceText.GetFormatted1("FtpConnectError", settings.FtpIpAddr));
       throw ex;
     }
     return File.ReadAllText(path, Encoding.GetEncoding(1252));
@@ -76,9 +76,9 @@ internal partial class ProjectLoader
       tracker.ReportStep(ResourceText.GetString("XPactOpeningProject"), 5f);
       flag1 = this.ConnectShares(source);
       if (!File.Exists(source.HardwareDb))
-        throw new Exception(ResourceText.GetFormatted1("FileDoesNotExist", (object) source.HardwareDb));
+        throw new Exception(ResourceText.GetFormatted1("FileDoesNotExist", source.HardwareDb));
       if (!File.Exists(source.ProjectDb))
-        throw new Exception(ResourceText.GetFormatted1("FileDoesNotExist", (object) source.ProjectDb));
+        throw new Exception(ResourceText.GetFormatted1("FileDoesNotExist", source.ProjectDb));
       using (ProjectDbAccess db = new ProjectDbAccess(progress))
       {
         db.Connect(source.ProjectDb);
@@ -111,7 +111,7 @@ internal partial class ProjectLoader
         string str;
         try
         {
-          str = string.Format("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=\"{0}\"", (object) source.HardwareDb);
+          str = string.Format("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=\"{0}\"", source.HardwareDb);
           if (Environment.OSVersion.Platform != PlatformID.Win32NT) // Mono has no OleDb: a connection it makes throws from its finalizer and ends the server
             throw new PlatformNotSupportedException("Jet OLE DB");
           using (OleDbConnection oleDbConnection = new OleDbConnection(str))
@@ -123,32 +123,32 @@ internal partial class ProjectLoader
         }
         catch (Exception ex)
         {
-          throw new Exception(ResourceText.GetFormatted2("XPactErrorHWDB", (object) source.HardwareDb, (object) ex.Message), ex);
+          throw new Exception(ResourceText.GetFormatted2("XPactErrorHWDB", source.HardwareDb, ex.Message), ex);
         }
         int num1 = 0;
         int rfmOffset = BoardInstance.RfmPositionOffset;
         for (int index = 0; index < recordList.Count; ++index)
         {
-          tracker.ReportStep(ResourceText.GetFormatted1("XPactLoadingHW", (object) recordList[index].Name), (float) (5.0 / (float) recordList.Count));
+          tracker.ReportStep(ResourceText.GetFormatted1("XPactLoadingHW", recordList[index].Name), (float) (5.0 / (float) recordList.Count));
           recordList[index].LoadHardware(db, ref num1, ref rfmOffset);
         }
         tracker.ReportStep(ResourceText.GetString("XPactLoadingGlobalVariables"), 20f);
         StringPairMap map = new StringPairMap(db);
         for (int index = 0; index < recordList.Count; ++index)
         {
-          tracker.ReportStep(ResourceText.GetFormatted1("XPactCreatingAddressbook", (object) recordList[index].Name), (float) (65.0 / (float) recordList.Count));
+          tracker.ReportStep(ResourceText.GetFormatted1("XPactCreatingAddressbook", recordList[index].Name), (float) (65.0 / (float) recordList.Count));
           recordList[index].CreateAddressBook(db, map, dataSet, tracker);
         }
-        progress.Completed((object) source, (Exception) null);
+        progress.Completed(source, (Exception) null);
       }
     }
     catch (Exception ex)
     {
       try
       {
-        qualeliaLogger.DebugFormat("Error during load of X-Pact project: {0}", (object) ex.ToString());
+        qualeliaLogger.DebugFormat("Error during load of X-Pact project: {0}", ex.ToString());
         progress.ReportError(ex.Message);
-        progress.Completed((object) source, ex);
+        progress.Completed(source, ex);
       }
       catch (Exception)
       {
@@ -182,7 +182,7 @@ internal partial class ProjectLoader
       {
         for (int connected = 0; connected < index; ++connected)
           Shares.DisconnectFromComputer(stringList[connected], false);
-        throw new Exception(ResourceText.GetFormatted2("SharesError", (object) machineName, (object) new Win32Exception(error).Message));
+        throw new Exception(ResourceText.GetFormatted2("SharesError", machineName, new Win32Exception(error).Message));
       }
     }
     return true;
