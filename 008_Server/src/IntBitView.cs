@@ -106,7 +106,7 @@ internal class IntBitView : IPointOperation
 			{
 				byte *p = GetSamplePointer();
 
-				return (double) ((*(int*)p & m_value) == 0 ? 0 : 1);
+				return (*(int*)p & m_value) == 0 ? 0 : 1;
 			}
 		}
 	}
@@ -118,7 +118,7 @@ internal class IntBitView : IPointOperation
 			{
 				byte *p = GetSamplePointer();
 
-				return (long) ((*(int*)p & m_value) == 0 ? 0 : 1);
+				return (*(int*)p & m_value) == 0 ? 0 : 1;
 			}
 		}
 	}

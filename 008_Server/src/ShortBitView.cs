@@ -96,7 +96,7 @@ internal class ShortBitView : IPointOperation
 			{
 				byte *p = GetSamplePointer();
 
-				return (double) ((*(ushort*)p & m_value) == 0 ? 0 : 1);
+				return (*(ushort*)p & m_value) == 0 ? 0 : 1;
 			}
 		}
 	}
@@ -108,7 +108,7 @@ internal class ShortBitView : IPointOperation
 			{
 				byte *p = GetSamplePointer();
 
-				return (long) ((*(ushort*)p & m_value) == 0 ? 0 : 1);
+				return (*(ushort*)p & m_value) == 0 ? 0 : 1;
 			}
 		}
 	}
