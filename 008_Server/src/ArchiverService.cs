@@ -63,7 +63,7 @@ internal partial class ArchiverService
 		bool success = true;
 
 		if (ioConfig.GetTimeSyncSource() == TimeSource.None && !config.UseSystemTime)
-			messages.aa(qualeliaMessageType.Warning, ResourceText.GetString("WarningUseSystemTime"));
+			messages.Report(qualeliaMessageType.Warning, ResourceText.GetString("WarningUseSystemTime"));
 
 		if (config.FileNaming == FileNamingEnum.Date ||
 		    config.FileNaming == FileNamingEnum.DateTime)
@@ -76,7 +76,7 @@ internal partial class ArchiverService
 			success = false;
 			char invalidChar = config.BaseFileName[invalidCharIndex];
 			string message = ResourceText.GetFormatted2("ArchiveInvalidFileName", config.BaseFileName, invalidChar.ToString());
-			messages.aa(qualeliaMessageType.Error, message);
+			messages.Report(qualeliaMessageType.Error, message);
 		}
 
 		//check technostring
@@ -85,7 +85,7 @@ internal partial class ArchiverService
 		{
 			success = false;
 			string message = ResourceText.GetFormatted1("UnknownTechnostring", config.TechnoFileName);
-			messages.aa(qualeliaMessageType.Error, message);
+			messages.Report(qualeliaMessageType.Error, message);
 		}
 
 		config.BackupDirectory = config.BackupDirectory.Trim();
@@ -115,14 +115,14 @@ internal partial class ArchiverService
 			success = false;
 			ok = false;						
 			string message = ResourceText.GetFormatted1("ArchiveDirectoryNotAbsolutePath", backupPath);
-			messages.aa(qualeliaMessageType.Error, message);
+			messages.Report(qualeliaMessageType.Error, message);
 		}
 		else if (!AppPaths.IsLocalRootedPath(backupPath))
 		{
 			success = false;
 			ok = false;
 			string message = ResourceText.GetFormatted1("BackupDirectoryNotLocal", config.BackupDirectory);
-			messages.aa(qualeliaMessageType.Error, message);
+			messages.Report(qualeliaMessageType.Error, message);
 		}
 		else
 		{
@@ -132,7 +132,7 @@ internal partial class ArchiverService
 				success = false;
 				ok = false;
 				string message = ResourceText.GetFormatted2("ArchiveDirectoryCreateError", config.BackupDirectory, exceptionString);
-				messages.aa(qualeliaMessageType.Error, message);
+				messages.Report(qualeliaMessageType.Error, message);
 			}
 			else
 			{
@@ -145,14 +145,14 @@ internal partial class ArchiverService
 						success = false;
 						ok = false;
 						string message = ResourceText.GetFormatted2("BaseDirIsSubdirOfBackup", config.BaseDirectory, config.BackupDirectory);
-						messages.aa(qualeliaMessageType.Error, message);
+						messages.Report(qualeliaMessageType.Error, message);
 					}
 					else if (backupuc.StartsWith(baseuc))
 					{
 						success = false;
 						ok = false;
 						string message = ResourceText.GetFormatted2("BackupIsSubdirOfBaseDir", config.BackupDirectory, config.BaseDirectory);
-						messages.aa(qualeliaMessageType.Error, message);
+						messages.Report(qualeliaMessageType.Error, message);
 					}
 				}
 			}
@@ -162,7 +162,7 @@ internal partial class ArchiverService
 		{
 			success = false;
 			string message = ResourceText.GetFormatted1("ArchiveDirectoryNotAbsolutePath", config.BaseDirectory);
-			messages.aa(qualeliaMessageType.Error, message);
+			messages.Report(qualeliaMessageType.Error, message);
 		}
 		else
 		{	
@@ -175,16 +175,16 @@ internal partial class ArchiverService
 				{
 					// must be a connection error => give a warning and switch automatically to the backup directory during runtime
 					string message = ResourceText.GetFormatted2("ArchiveDirectoryCreateError", config.BaseDirectory, exceptionString);
-					messages.aa(qualeliaMessageType.Warning, message);
+					messages.Report(qualeliaMessageType.Warning, message);
 
 					// give a warning so the user knows the archive switches automatically during runtime to the backup path
-					messages.aa(qualeliaMessageType.Warning, ResourceText.GetFormatted2("ArchiverLevelSwitchToBackup", levelName, config.BackupDirectory));
+					messages.Report(qualeliaMessageType.Warning, ResourceText.GetFormatted2("ArchiverLevelSwitchToBackup", levelName, config.BackupDirectory));
 				}
 				else
 				{
 					success = false;
 					string message = ResourceText.GetFormatted2("ArchiveDirectoryCreateError", config.BaseDirectory, exceptionString);
-					messages.aa(qualeliaMessageType.Error, message);
+					messages.Report(qualeliaMessageType.Error, message);
 				}
 			}
 			if (success)
@@ -203,7 +203,7 @@ internal partial class ArchiverService
 					{
 						success = false;
 						string message = ResourceText.GetFormatted1("ArchiverLevelSubDir", level.First);
-						messages.aa(qualeliaMessageType.Error, message);
+						messages.Report(qualeliaMessageType.Error, message);
 						break;
 					}
 				}
@@ -219,7 +219,7 @@ internal partial class ArchiverService
 				config.InfoFields.RemoveAt(i);
 
 				string message = ResourceText.GetFormatted1("UnknownTechnostring", s);
-				messages.aa(qualeliaMessageType.Warning, message);
+				messages.Report(qualeliaMessageType.Warning, message);
 			}
 		}
 
@@ -238,7 +238,7 @@ internal partial class ArchiverService
 						{
 							success = false;
 							string message = ResourceText.GetFormatted1("ArchiverLevelDriveLimit", checkPath);
-							messages.aa(qualeliaMessageType.Error, message);
+							messages.Report(qualeliaMessageType.Error, message);
 							break;
 						}
 					}
@@ -253,7 +253,7 @@ internal partial class ArchiverService
 					success = false;
 					int max = config.MaxFiles;
 					int min = config.MinFiles;
-					messages.aa(qualeliaMessageType.Error, ResourceText.GetFormatted2("ArchiverLevelMinFilesTooLarge", min.ToString(), max.ToString()));
+					messages.Report(qualeliaMessageType.Error, ResourceText.GetFormatted2("ArchiverLevelMinFilesTooLarge", min.ToString(), max.ToString()));
 				}
 			}
 		}
@@ -657,7 +657,7 @@ internal partial class ArchiverService
 			AnalogChannel2 sig = ioConfig.FindSignal(sid) as AnalogChannel2;
 			if (sig == null || !sig.Active || sig.ModuleLink.module.GetModuleType() != DeviceType.TriggerMod)
 			{
-				messages.aa(qualeliaMessageType.Warning, ResourceText.GetFormatted1("TriggerPoolUnavailableSignal", sid));
+				messages.Report(qualeliaMessageType.Warning, ResourceText.GetFormatted1("TriggerPoolUnavailableSignal", sid));
 			}
 		}
 	}	

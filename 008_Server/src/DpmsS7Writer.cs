@@ -91,7 +91,7 @@ internal partial class DpmsS7Writer : IDisposable
 		byte* response = (byte*)ResponseBuffer.GetBufferHandle(this.SharedMemory);
 		if (*(ushort*)(response + 8) != 0)
 		{
-			error.aa(qualelia.qualeliaMessageType.Error, GetErrorMessage(Module1.b(*(ushort*)(response + 8))));
+			error.Report(qualelia.qualeliaMessageType.Error, GetErrorMessage(Module1.b(*(ushort*)(response + 8))));
 			return false;
 		}
 		S7RequestResult* result = (S7RequestResult*)(response + 16);
@@ -99,7 +99,7 @@ internal partial class DpmsS7Writer : IDisposable
 		int received = Module1.b(*(ushort*)result) + analogReceived;
 		if (received != total)
 		{
-			error.aa(qualelia.qualeliaMessageType.Warning, ResourceText.GetFormatted2("ErrDpmsS7NumberChannelMismatch", total, received));
+			error.Report(qualelia.qualeliaMessageType.Warning, ResourceText.GetFormatted2("ErrDpmsS7NumberChannelMismatch", total, received));
 		}
 		bool failed = false;
 		sbyte* codes = (sbyte*)((byte*)result + 4);
@@ -110,7 +110,7 @@ internal partial class DpmsS7Writer : IDisposable
 			if (code != 0)
 			{
 				string text = AnalyzerGroup.GetErrorText((int)code);
-				error.aa(qualelia.qualeliaMessageType.Error, string.Concat(new string[]
+				error.Report(qualelia.qualeliaMessageType.Error, string.Concat(new string[]
 				{
 					requested[k].Name,
 					" : ",
@@ -223,14 +223,14 @@ internal partial class DpmsS7Writer : IDisposable
 			}
 			if (Module1.b(*(ushort*)(ptr + 28)) != applicationData.SlaveNr)
 			{
-				error.aa(qualelia.qualeliaMessageType.Error, ResourceText.GetFormatted2("DpmsS7SlaveNrMismatch", Module1.b(*(ushort*)(ptr + 28)), applicationData.SlaveNr));
+				error.Report(qualelia.qualeliaMessageType.Error, ResourceText.GetFormatted2("DpmsS7SlaveNrMismatch", Module1.b(*(ushort*)(ptr + 28)), applicationData.SlaveNr));
 				return false;
 			}
 			ushort available = Module1.b(*(ushort*)(ptr + 32));
 			ushort requested = applicationData.CountRequestedChannels();
 			if (requested > available)
 			{
-				error.aa(qualelia.qualeliaMessageType.Error, ResourceText.GetFormatted2("DpmsS7NotEnoughSpace", requested, available));
+				error.Report(qualelia.qualeliaMessageType.Error, ResourceText.GetFormatted2("DpmsS7NotEnoughSpace", requested, available));
 				return false;
 			}
 		}

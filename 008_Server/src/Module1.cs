@@ -224,7 +224,7 @@ internal class SignalRegistry
 			}
 			catch (ArgumentException)
 			{
-				client.aa(qualeliaMessageType.Error, ResourceText.GetFormatted1("OPCErrorDuplicateItem", text));
+				client.Report(qualeliaMessageType.Error, ResourceText.GetFormatted1("OPCErrorDuplicateItem", text));
 				result = false;
 				return result;
 			}
@@ -336,7 +336,7 @@ internal class SignalRegistry
 			string renamedItemId = text + newName;
 			if (!this.silent && this.client != null)
 			{
-				this.client.aa(qualeliaMessageType.Warning, ResourceText.GetFormatted2("OPCWarningDuplicateItem", itemId, renamedItemId));
+				this.client.Report(qualeliaMessageType.Warning, ResourceText.GetFormatted2("OPCWarningDuplicateItem", itemId, renamedItemId));
 			}
 			entry.Name = newName;
 			itemId = renamedItemId;

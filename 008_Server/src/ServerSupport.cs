@@ -230,8 +230,6 @@ internal interface IMessageSink
 
 	void Report(qualeliaMessageType type, string message);
 
-	void aa(qualeliaMessageType type, string message);
-
 	bool SupportsProfibusValidation();
 
 	ContinueModeEnum ValidateProfibus(IProfibusInfoProvider provider);
@@ -338,11 +336,6 @@ internal abstract class ValidationLogBase : IMessageSink
 	}
 
 	public void Report(qualeliaMessageType type, string message)
-	{
-		AddMessage(type, message, -1, false);
-	}
-
-	public void aa(qualeliaMessageType type, string message)
 	{
 		AddMessage(type, message, -1, false);
 	}
