@@ -58,7 +58,7 @@ internal class FallbackReader : IDisposable
 /// <summary>The counter of the acquisition groups: each group takes the next number as its handle (and default name).</summary>
 internal static class GroupCounter
 {
-	internal static int FlushTimeoutMs;
+	internal static int NextGroupId;
 }
 
 /// <summary>The OPC module (IO configuration) an acquisition group is for: its server, group and signals.</summary>

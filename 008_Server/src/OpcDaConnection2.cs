@@ -266,10 +266,10 @@ unsafe partial class OpcDaConnection2
         {
             // The counter value read here is also the one taken as the group handle below, before
             // the increment, so the default name carries the group's own handle.
-            name = string.Concat("PDA Acquisition group ", GroupCounter.FlushTimeoutMs.ToString() );
+            name = string.Concat("PDA Acquisition group ", GroupCounter.NextGroupId.ToString() );
         }
 
-        int groupID = GroupCounter.FlushTimeoutMs++;
+        int groupID = GroupCounter.NextGroupId++;
 
         // The group is created inactive and stays so until Subscribe, so no updates arrive while
         // items are still being added.
