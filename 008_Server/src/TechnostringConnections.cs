@@ -334,18 +334,18 @@ internal class TcpIpConnection : IInterfaceController
     protected void OnReceive(IAsyncResult ar)
     {
         ReceiveState data = (ReceiveState)ar.AsyncState;
-        Socket obj = data.Socket;
+        Socket socket = data.Socket;
 
         try
         {
-            int nBufferCount = obj.EndReceive(ar);
+            int nBufferCount = socket.EndReceive(ar);
 
             if (nBufferCount <= 0)
             {
                 // client closed connection
-                obj.Close();
+                socket.Close();
                 
-                if (obj == ClientSocket)
+                if (socket == ClientSocket)
                 {
                     ClientSocket = null;
                     if (!Active)
@@ -364,20 +364,20 @@ internal class TcpIpConnection : IInterfaceController
 
 
             // start receiving Again, if client is not out of date
-            if (obj == ClientSocket)
+            if (socket == ClientSocket)
             {
                 byte[] buffer = data.Buffer;
-                obj.BeginReceive(buffer, 0, buffer.Length, SocketFlags.None, OnReceive, data);
+                socket.BeginReceive(buffer, 0, buffer.Length, SocketFlags.None, OnReceive, data);
             }
             else
             {
-                obj.Close();
+                socket.Close();
             }
         }
         catch (SocketException sockEx)
         {
             qualeliaLogger.DebugFormat("TCP/IP technostring error at OnRead : {0}\r\n{1}", sockEx.Message, sockEx.StackTrace);
-            obj.Close();
+            socket.Close();
             if (Active)
             {
                 if (IsStarted)
@@ -387,7 +387,7 @@ internal class TcpIpConnection : IInterfaceController
                     ClientSocket = null;
                 }
             }
-            else if (obj == ClientSocket)
+            else if (socket == ClientSocket)
             {
                 ClientSocket = null;
                 StatusText = ResourceText.GetString("TcpIpListeningNotConnected");
@@ -396,7 +396,7 @@ internal class TcpIpConnection : IInterfaceController
         catch (Exception anyEx)
         {
             qualeliaLogger.DebugFormat("TCP/IP technostring error at OnRead : {0}\r\n{1}", anyEx.Message, anyEx.StackTrace);
-            obj.Close();
+            socket.Close();
             if (Active)
             {
                 if (IsStarted)
@@ -406,7 +406,7 @@ internal class TcpIpConnection : IInterfaceController
                     ClientSocket = null;
                 }
             }
-            else if (obj == ClientSocket)
+            else if (socket == ClientSocket)
             {
                 ClientSocket = null;
                 StatusText = ResourceText.GetString("TcpIpListeningNotConnected");
