@@ -170,12 +170,12 @@ internal partial class ChannelSequence
         if (bytes.Length < 6)
             return;
 
-        int address = Module1.b(BitConverter.ToUInt16(bytes, 2));
+        int address = Module1.SwapBytes16(BitConverter.ToUInt16(bytes, 2));
 
         if (bytes[1] == 0x02)
             address += 0x2000;
 
-        int portCount = Module1.b(BitConverter.ToUInt16(bytes, 4));
+        int portCount = Module1.SwapBytes16(BitConverter.ToUInt16(bytes, 4));
         //  First byte of the response holds the byte count,
         //  rest holds the actual data.
         byte[] resdata = slave.ReadCoils(address, portCount);
@@ -193,12 +193,12 @@ internal partial class ChannelSequence
         if (bytes.Length < 6)
             return;
 
-        int address = Module1.b(BitConverter.ToUInt16(bytes, 2));
+        int address = Module1.SwapBytes16(BitConverter.ToUInt16(bytes, 2));
 
         if (bytes[1] == 0x04)
             address += 0x10000;
 
-        int count = Module1.b(BitConverter.ToUInt16(bytes, 4));
+        int count = Module1.SwapBytes16(BitConverter.ToUInt16(bytes, 4));
         byte[] resdata = slave.ReadRegisters(address << 1, count << 1);
 
         byte[] resmessage = new byte[resdata.Length + 3];
@@ -219,8 +219,8 @@ internal partial class ChannelSequence
             return;
 
         byte[] responsebytes;
-        int startaddress = Module1.b(BitConverter.ToUInt16(bytes, 2));
-        int count = Module1.b(BitConverter.ToUInt16(bytes, 4));
+        int startaddress = Module1.SwapBytes16(BitConverter.ToUInt16(bytes, 2));
+        int count = Module1.SwapBytes16(BitConverter.ToUInt16(bytes, 4));
         int offset = 7;
 
         if (bytes[1] == 0x05)
@@ -244,8 +244,8 @@ internal partial class ChannelSequence
             return;
 
         byte[] responsebytes;
-        int startaddress = Module1.b(BitConverter.ToUInt16(bytes, 2)) << 1;
-        int length = Module1.b(BitConverter.ToUInt16(bytes, 4)) << 1;
+        int startaddress = Module1.SwapBytes16(BitConverter.ToUInt16(bytes, 2)) << 1;
+        int length = Module1.SwapBytes16(BitConverter.ToUInt16(bytes, 4)) << 1;
         int offset = 7;
 
         if (bytes[1] == 0x06)

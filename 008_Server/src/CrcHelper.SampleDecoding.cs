@@ -73,16 +73,16 @@ internal static class ByteOrder
 {
     public static ushort Reverse(ushort value)
     {
-        return Module1.b(value);
+        return Module1.SwapBytes16(value);
     }
 
     public static uint Reverse(uint value)
     {
-        return Module1.c(value);
+        return Module1.SwapBytes32(value);
     }
 
     public static ulong Reverse(ulong value)
     {
-        return (ulong)Module1.c((uint)value) << 32 | Module1.c((uint)(value >> 32));
+        return (ulong)Module1.SwapBytes32((uint)value) << 32 | Module1.SwapBytes32((uint)(value >> 32));
     }
 }

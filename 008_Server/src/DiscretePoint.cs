@@ -3,7 +3,7 @@
  * 64-bit integer from ReadInt64 and converts it to each numeric property its base declares. The
  * three ScaledIntView types share one address computation and read 32 bits at that address. They
  * differ only in what they do with those bits before the signed scaling: pass them through
- * Module1.c, swap their 16-bit halves, or pass them through CrcHelper.ByteSwapped. Every type's AtIndex
+ * Module1.SwapBytes32, swap their 16-bit halves, or pass them through CrcHelper.ByteSwapped. Every type's AtIndex
  * compares the index with ts to choose between a new cursor of its own type and a
  * ReplicatedSampleCursor.
  */
@@ -98,9 +98,9 @@ internal class Scaled16Signal : ScaledIntView
             int offs = stride * (position % nInDbl);
             byteOffsetInBuf = IPointOperation.BlockSize * (position / nInDbl) + (long)baseAddress + offs;
         }
-        // The sum above is used directly as an address; the 32 bits there go through Module1.c,
+        // The sum above is used directly as an address; the 32 bits there go through Module1.SwapBytes32,
         // are reinterpreted as signed, then scaled.
-        return (float)((int)Module1.c(*(uint*)byteOffsetInBuf) * 1.52587890625e-05);
+        return (float)((int)Module1.SwapBytes32(*(uint*)byteOffsetInBuf) * 1.52587890625e-05);
     }
 };
 

@@ -7,8 +7,8 @@ internal partial class DpmsS7Writer : IDisposable
 	public unsafe void SendStartCommand()
 	{
 		byte* header = (byte*)RequestBuffer.GetBufferHandle(this.Buffer);
-		*(ushort*)header = Module1.b((ushort)16);
-		*(ushort*)(header + 4) = Module1.b((ushort)1);
+		*(ushort*)header = Module1.SwapBytes16((ushort)16);
+		*(ushort*)(header + 4) = Module1.SwapBytes16((ushort)1);
 		*(short*)(header + 6) = 0;
 		*(short*)(header + 8) = 0;
 		this.SendRequest();
@@ -18,8 +18,8 @@ internal partial class DpmsS7Writer : IDisposable
 	public unsafe void SendStopCommand()
 	{
 		byte* header = (byte*)RequestBuffer.GetBufferHandle(this.Buffer);
-		*(ushort*)header = Module1.b((ushort)16);
-		*(ushort*)(header + 4) = Module1.b((ushort)2);
+		*(ushort*)header = Module1.SwapBytes16((ushort)16);
+		*(ushort*)(header + 4) = Module1.SwapBytes16((ushort)2);
 		*(short*)(header + 6) = 0;
 		*(short*)(header + 8) = 0;
 		this.SendRequest();
@@ -34,11 +34,11 @@ internal partial class DpmsS7Writer : IDisposable
 			return false;
 		}
 		byte* header = (byte*)RequestBuffer.GetBufferHandle(this.Buffer);
-		*(ushort*)(header + 4) = Module1.b((ushort)4);
+		*(ushort*)(header + 4) = Module1.SwapBytes16((ushort)4);
 		*(short*)(header + 6) = 0;
-		*(ushort*)(header + 8) = Module1.b((ushort)applicationData.SlaveNr);
+		*(ushort*)(header + 8) = Module1.SwapBytes16((ushort)applicationData.SlaveNr);
 		S7RequestHeader* request = (S7RequestHeader*)(header + 16);
-		*(int*)request = (int)Module1.c((uint)(applicationData.Timebase / 10000L));
+		*(int*)request = (int)Module1.SwapBytes32((uint)(applicationData.Timebase / 10000L));
 		S7OperandEntry* entry = (S7OperandEntry*)((byte*)request + 12);
 		int digitalCount = 0;
 		int analogCount = 0;
@@ -79,24 +79,24 @@ internal partial class DpmsS7Writer : IDisposable
 			}
 		}
 		ushort digital = (ushort)digitalCount;
-		*(ushort*)((byte*)request + 4) = Module1.b(digital);
-		*(ushort*)((byte*)request + 8) = Module1.b(digital);
+		*(ushort*)((byte*)request + 4) = Module1.SwapBytes16(digital);
+		*(ushort*)((byte*)request + 8) = Module1.SwapBytes16(digital);
 		ushort analog = (ushort)analogCount;
-		*(ushort*)((byte*)request + 6) = Module1.b(analog);
-		*(ushort*)((byte*)request + 10) = Module1.b(analog);
+		*(ushort*)((byte*)request + 6) = Module1.SwapBytes16(analog);
+		*(ushort*)((byte*)request + 10) = Module1.SwapBytes16(analog);
 		int total = digitalCount + analogCount;
-		*(ushort*)header = Module1.b((ushort)(total * 8 + 28));
+		*(ushort*)header = Module1.SwapBytes16((ushort)(total * 8 + 28));
 		this.SendRequest();
 		this.WaitForResponse(10);
 		byte* response = (byte*)ResponseBuffer.GetBufferHandle(this.SharedMemory);
 		if (*(ushort*)(response + 8) != 0)
 		{
-			error.Report(qualelia.qualeliaMessageType.Error, GetErrorMessage(Module1.b(*(ushort*)(response + 8))));
+			error.Report(qualelia.qualeliaMessageType.Error, GetErrorMessage(Module1.SwapBytes16(*(ushort*)(response + 8))));
 			return false;
 		}
 		S7RequestResult* result = (S7RequestResult*)(response + 16);
-		int analogReceived = Module1.b(*(ushort*)((byte*)result + 2));
-		int received = Module1.b(*(ushort*)result) + analogReceived;
+		int analogReceived = Module1.SwapBytes16(*(ushort*)((byte*)result + 2));
+		int received = Module1.SwapBytes16(*(ushort*)result) + analogReceived;
 		if (received != total)
 		{
 			error.Report(qualelia.qualeliaMessageType.Warning, ResourceText.GetFormatted2("ErrDpmsS7NumberChannelMismatch", total, received));
@@ -202,12 +202,12 @@ internal partial class DpmsS7Writer : IDisposable
 		*(sbyte*)(v + 3) = 0;
 		if (S7Tables.OperandTypes[dbOperand.GetOperandTypeIndex()].parent != null)
 		{
-			*(ushort*)(v + 4) = Module1.b((ushort)dbOperand.GetOffset(0));
-			*(ushort*)(v + 6) = Module1.b((ushort)dbOperand.GetOffset(1));
+			*(ushort*)(v + 4) = Module1.SwapBytes16((ushort)dbOperand.GetOffset(0));
+			*(ushort*)(v + 6) = Module1.SwapBytes16((ushort)dbOperand.GetOffset(1));
 			return;
 		}
 		*(short*)(v + 4) = 0;
-		*(ushort*)(v + 6) = Module1.b((ushort)dbOperand.GetOffset(0));
+		*(ushort*)(v + 6) = Module1.SwapBytes16((ushort)dbOperand.GetOffset(0));
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -221,12 +221,12 @@ internal partial class DpmsS7Writer : IDisposable
 			{
 				return true;
 			}
-			if (Module1.b(*(ushort*)(ptr + 28)) != applicationData.SlaveNr)
+			if (Module1.SwapBytes16(*(ushort*)(ptr + 28)) != applicationData.SlaveNr)
 			{
-				error.Report(qualelia.qualeliaMessageType.Error, ResourceText.GetFormatted2("DpmsS7SlaveNrMismatch", Module1.b(*(ushort*)(ptr + 28)), applicationData.SlaveNr));
+				error.Report(qualelia.qualeliaMessageType.Error, ResourceText.GetFormatted2("DpmsS7SlaveNrMismatch", Module1.SwapBytes16(*(ushort*)(ptr + 28)), applicationData.SlaveNr));
 				return false;
 			}
-			ushort available = Module1.b(*(ushort*)(ptr + 32));
+			ushort available = Module1.SwapBytes16(*(ushort*)(ptr + 32));
 			ushort requested = applicationData.CountRequestedChannels();
 			if (requested > available)
 			{

@@ -427,7 +427,7 @@ internal static partial class CrcHelper
 {
 	public static int SwapBytes(int value)
 	{
-		return (int)Module1.c((uint)value);
+		return (int)Module1.SwapBytes32((uint)value);
 	}
 }
 

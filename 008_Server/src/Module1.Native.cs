@@ -31,13 +31,13 @@ internal static unsafe partial class Module1
 	}
 
 	/// <summary>Swaps the byte order of a 16-bit value (network/PLC order).</summary>
-	public static ushort b(ushort value)
+	public static ushort SwapBytes16(ushort value)
 	{
 		return (ushort)((value >> 8) | (value << 8));
 	}
 
 	/// <summary>Swaps the byte order of a 32-bit value.</summary>
-	public static uint c(uint value)
+	public static uint SwapBytes32(uint value)
 	{
 		return (value >> 24) | ((value >> 8) & 0xFF00u) | ((value << 8) & 0xFF0000u) | (value << 24);
 	}

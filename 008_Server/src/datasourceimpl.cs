@@ -836,7 +836,7 @@ internal class ByteSwappedShortReader : ShortScaledReader
 
 	protected override unsafe short ReadInt16()
 	{
-		ushort swapped = Module1.b(*(ushort*)this.GetElementAddress());
+		ushort swapped = Module1.SwapBytes16(*(ushort*)this.GetElementAddress());
 		return (short)swapped;
 	}
 }
@@ -1024,7 +1024,7 @@ internal class ByteSwappedUnsignedShortReader : UnsignedShortScaledReader
 
 	protected override unsafe ushort ReadUInt16()
 	{
-		return Module1.b(*(ushort*)this.GetElementAddress());
+		return Module1.SwapBytes16(*(ushort*)this.GetElementAddress());
 	}
 }
 
@@ -1141,7 +1141,7 @@ internal class ReversedIntReader : IntScaledReader
 
 	protected override unsafe int ReadInt32()
 	{
-		return (int)Module1.c(*(uint*)this.GetElementAddress());
+		return (int)Module1.SwapBytes32(*(uint*)this.GetElementAddress());
 	}
 }
 
@@ -1325,7 +1325,7 @@ internal class ReversedUnsignedIntReader : UnsignedIntScaledReader
 
 	protected override unsafe uint ReadUInt32()
 	{
-		return Module1.c(*(uint*)this.GetElementAddress());
+		return Module1.SwapBytes32(*(uint*)this.GetElementAddress());
 	}
 }
 
