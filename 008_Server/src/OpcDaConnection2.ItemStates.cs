@@ -84,7 +84,7 @@ internal partial class MachineHelper
 			: server.Connect(module.UserAccount, module.OPCServerName);
 		if (HRESULTS.Failed(result))
 		{
-			throw new ServerException("OPCConnectFailed", module.OPCServerName, module.ComputerName, ErrorText2.resultToString(result));
+			throw new ServerException("OPCConnectFailed", module.OPCServerName, module.ComputerName, OpcResultText.resultToString(result));
 		}
 		return server;
 	}

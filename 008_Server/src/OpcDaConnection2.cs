@@ -296,7 +296,7 @@ unsafe partial class OpcDaConnection2
                 // ignoreUnavailableTags says.
                 if (HRESULTS.Failed(hr))
                 {
-                    throw new ServerException("OPCAddingItemsFailed", this.machine.GetServerName(), this.machine.GetMachineName(), ErrorText2.resultToString(hr));
+                    throw new ServerException("OPCAddingItemsFailed", this.machine.GetServerName(), this.machine.GetMachineName(), OpcResultText.resultToString(hr));
                 }
                 index = 0;
                 if (0 < resultArray.Length)
@@ -310,9 +310,9 @@ unsafe partial class OpcDaConnection2
                             // single warning after all batches are done.
                             if (!ignoreUnavailableTags)
                             {
-                                throw new ServerException("OPCAddingItemsFailed", this.machine.GetServerName(), this.machine.GetMachineName(), ErrorText2.resultToString(resultArray[index].Error));
+                                throw new ServerException("OPCAddingItemsFailed", this.machine.GetServerName(), this.machine.GetMachineName(), OpcResultText.resultToString(resultArray[index].Error));
                             }
-                            qualeliaLogger.DebugFormat("Error adding OPC item {0} to OPC server {1}: {2}", def[index].ItemID, this.machine.GetServerName(), ErrorText2.resultToString(resultArray[index].Error));
+                            qualeliaLogger.DebugFormat("Error adding OPC item {0} to OPC server {1}: {2}", def[index].ItemID, this.machine.GetServerName(), OpcResultText.resultToString(resultArray[index].Error));
                             this.serverHandles[index + batchStart] = -1;
                             itemsMissing = true;
                         }
@@ -366,7 +366,7 @@ unsafe partial class OpcDaConnection2
                 }
                 else
                 {
-                    qualeliaLogger.Log(qualelia.Logging.Level.Debug, "Error reading OPC data : " + ErrorText2.resultToString(hr));
+                    qualeliaLogger.Log(qualelia.Logging.Level.Debug, "Error reading OPC data : " + OpcResultText.resultToString(hr));
                 }
             }
         }

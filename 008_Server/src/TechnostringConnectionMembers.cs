@@ -6,7 +6,7 @@ using System.Threading;
 using OPCDA.NET;
 
 /// <summary>Text of an OPC result code.</summary>
-internal static class ErrorText2
+internal static class OpcResultText
 {
     public static string resultToString(int result)
     {

@@ -852,7 +852,7 @@ internal partial class OpcDaConnection : IInterfaceController
 
             if (HRESULTS.Failed(err))
             {
-                StatusText = ResourceText.GetFormatted3("OPCConnectFailed", OpcSettings.OPCServerId, OpcSettings.ComputerName, ErrorText2.resultToString(err));
+                StatusText = ResourceText.GetFormatted3("OPCConnectFailed", OpcSettings.OPCServerId, OpcSettings.ComputerName, OpcResultText.resultToString(err));
                 InError = true;
                 return;
             }
@@ -862,7 +862,7 @@ internal partial class OpcDaConnection : IInterfaceController
         catch (Exception anyexc)
         {
             this.Server = null;
-            StatusText = ResourceText.GetFormatted3("OPCConnectFailed", OpcSettings.OPCServerId, OpcSettings.ComputerName, ErrorText2.resultToString(anyexc.Message));
+            StatusText = ResourceText.GetFormatted3("OPCConnectFailed", OpcSettings.OPCServerId, OpcSettings.ComputerName, OpcResultText.resultToString(anyexc.Message));
             InError = true;
             return;
         }
@@ -877,7 +877,7 @@ internal partial class OpcDaConnection : IInterfaceController
 
             if (HRESULTS.Failed(result))
             {
-                StatusText = ResourceText.GetFormatted2("OPCItemError", this.ItemName, ErrorText2.resultToString(result));
+                StatusText = ResourceText.GetFormatted2("OPCItemError", this.ItemName, OpcResultText.resultToString(result));
                 InError = true;
                 this.Group = null;
                 this.Server.Disconnect();
