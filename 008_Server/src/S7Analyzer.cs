@@ -162,7 +162,7 @@ internal partial class AnalyzerGroup
 
 internal partial class S7Analyzer
 {
-	private DeviceBase2 device;
+	private S7DeviceModule device;
 	private AnalyzerGroup group;
 	private int deviceNr;
 	private int hardwareNr;
@@ -186,7 +186,7 @@ internal partial class S7Analyzer
 	private S7ReadResult[] digitalOperands;
 	private DataRequest[] digitalRequests;
 
-	public unsafe S7Analyzer(DeviceBase2 device, AnalyzerGroup group)
+	public unsafe S7Analyzer(S7DeviceModule device, AnalyzerGroup group)
 	{
 		this.device = device;
 		this.group = group;
@@ -318,7 +318,7 @@ internal partial class S7Analyzer
 		}
 	}
 
-	public DeviceBase2 Device
+	public S7DeviceModule Device
 	{
 		get
 		{

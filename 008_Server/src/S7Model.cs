@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 using qualelia;
 
 /// <summary>An S7 device module of the configuration.</summary>
-internal interface DeviceBase2
+internal interface S7DeviceModule
 {
 	int GetDeviceNr();
 
