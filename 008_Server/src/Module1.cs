@@ -614,7 +614,7 @@ internal partial class DigitalSignalChannel : IBlockWriter
 		this.signalId = in_signalId;
 		this.data = pInitStruct;
 		this.iterator = null;
-		Module1.ClearTimeStamp((ChannelHeader2*)((byte*)pInitStruct + 22));
+		Module1.ClearTimeStamp((ItemTimeStamp*)((byte*)pInitStruct + 22));
 		this.Initialize();
 	}
 
@@ -653,7 +653,7 @@ internal partial class AnalogChannelGroup : IBlockWriter
 		*(int*)((byte*)pInitStruct + 32) = 1;
 		*(short*)((byte*)pInitStruct + 30) = 28;
 		*(int*)((byte*)pInitStruct + 12) = 0;
-		Module1.ClearTimeStamp((ChannelHeader2*)((byte*)pInitStruct + 22));
+		Module1.ClearTimeStamp((ItemTimeStamp*)((byte*)pInitStruct + 22));
 		this.CreateValueArray(in_offset);
 	}
 }
@@ -671,7 +671,7 @@ internal partial class StringChannel : IBlockWriter
 		this.data = pInitStruct;
 		this.lastStamp = -1L;
 		this.binding = null;
-		Module1.ClearTimeStamp((ChannelHeader2*)((byte*)pInitStruct + 22));
+		Module1.ClearTimeStamp((ItemTimeStamp*)((byte*)pInitStruct + 22));
 		*(int*)((byte*)pInitStruct + 12) = 0;
 		this.BindSection();
 	}
@@ -686,7 +686,7 @@ internal partial class DigitalSignalStatus : IRecordWriter
 	{
 		this.signalId = in_signalId;
 		this.data = pInitStruct;
-		Module1.ClearTimeStamp((ChannelHeader2*)((byte*)pInitStruct + 22));
+		Module1.ClearTimeStamp((ItemTimeStamp*)((byte*)pInitStruct + 22));
 		this.UpdateState(true);
 	}
 
@@ -736,7 +736,7 @@ internal partial class AnalogSignalStatus : IRecordWriter
 		this.data = pInitStruct;
 		this.channelOffset = in_offset;
 		*(int*)((byte*)pInitStruct + 12) = 0;
-		Module1.ClearTimeStamp((ChannelHeader2*)((byte*)pInitStruct + 22));
+		Module1.ClearTimeStamp((ItemTimeStamp*)((byte*)pInitStruct + 22));
 		this.UpdateState(true);
 	}
 

@@ -1,6 +1,6 @@
 // The rest of the OPC DA item model of the server (Module1.cs: SignalRegistry, its entries and the channel
 // writers that fill an item's value), written from their callers. An item's value lives in a native item
-// block (ChannelData): the VARIANT of the value, its canonical type, the time stamp (ChannelHeader2), the
+// block (ChannelData): the VARIANT of the value, its canonical type, the time stamp (ItemTimeStamp), the
 // OPC quality and the update state. Arrays of module values are kept as managed arrays behind a handle.
 using System;
 using System.Collections.Generic;
@@ -34,7 +34,7 @@ internal struct ChannelData
 
 /// <summary>The time stamp of an OPC item (a FILETIME, UTC).</summary>
 [StructLayout(LayoutKind.Sequential, Pack = 2)]
-internal struct ChannelHeader2
+internal struct ItemTimeStamp
 {
 	public long Time;
 }
@@ -53,7 +53,7 @@ internal static unsafe partial class Module1
 	private static int nextArray = 1;
 
 	/// <summary>Clears the time stamp of an item.</summary>
-	public static void ClearTimeStamp(ChannelHeader2* header)
+	public static void ClearTimeStamp(ItemTimeStamp* header)
 	{
 		header->Time = 0L;
 	}
@@ -104,7 +104,7 @@ internal static unsafe partial class Module1
 	internal static void Stamp(ChannelData* data, bool good)
 	{
 		data->Quality = (short)(good ? 192 : 4);
-		((ChannelHeader2*)((byte*)data + 22))->Time = DateTime.UtcNow.ToFileTimeUtc();
+		((ItemTimeStamp*)((byte*)data + 22))->Time = DateTime.UtcNow.ToFileTimeUtc();
 	}
 }
 
@@ -188,7 +188,7 @@ internal partial class DigitalSignalChannel
 	/// <summary>Stamps the item's time (0: now).</summary>
 	public virtual unsafe void WriteRaw(void* pvalue, long channel_no)
 	{
-		((ChannelHeader2*)pvalue)->Time = channel_no != 0L ? channel_no : DateTime.UtcNow.ToFileTimeUtc();
+		((ItemTimeStamp*)pvalue)->Time = channel_no != 0L ? channel_no : DateTime.UtcNow.ToFileTimeUtc();
 	}
 }
 
@@ -241,7 +241,7 @@ internal partial class AnalogChannelGroup
 
 	public virtual unsafe void WriteRaw(void* pvalue, long channel_no)
 	{
-		((ChannelHeader2*)pvalue)->Time = channel_no != 0L ? channel_no : DateTime.UtcNow.ToFileTimeUtc();
+		((ItemTimeStamp*)pvalue)->Time = channel_no != 0L ? channel_no : DateTime.UtcNow.ToFileTimeUtc();
 	}
 }
 
@@ -278,7 +278,7 @@ internal partial class StringChannel
 
 	public virtual unsafe void WriteRaw(void* pvalue, long channel_no)
 	{
-		((ChannelHeader2*)pvalue)->Time = channel_no != 0L ? channel_no : DateTime.UtcNow.ToFileTimeUtc();
+		((ItemTimeStamp*)pvalue)->Time = channel_no != 0L ? channel_no : DateTime.UtcNow.ToFileTimeUtc();
 	}
 }
 
@@ -286,7 +286,7 @@ internal partial class DigitalSignalStatus
 {
 	public virtual unsafe void WriteRaw(void* pvalue, long channel_no)
 	{
-		((ChannelHeader2*)pvalue)->Time = channel_no != 0L ? channel_no : DateTime.UtcNow.ToFileTimeUtc();
+		((ItemTimeStamp*)pvalue)->Time = channel_no != 0L ? channel_no : DateTime.UtcNow.ToFileTimeUtc();
 	}
 
 	/// <summary>A status item takes no records: the state alone is its value.</summary>
@@ -300,7 +300,7 @@ internal partial class AnalogSignalStatus
 {
 	public virtual unsafe void WriteRaw(void* pvalue, long channel_no)
 	{
-		((ChannelHeader2*)pvalue)->Time = channel_no != 0L ? channel_no : DateTime.UtcNow.ToFileTimeUtc();
+		((ItemTimeStamp*)pvalue)->Time = channel_no != 0L ? channel_no : DateTime.UtcNow.ToFileTimeUtc();
 	}
 
 	public virtual unsafe bool TryWriteRecord(NativeRecord* record, void* pvalue, NativeRecordInfo* info)
