@@ -82,7 +82,7 @@ internal class SignalRegistry
 		this.accessLock.AcquireWriterLock(-1);
 		this.client = client;
 		this.silent = silent;
-		string text = string.Empty;
+		string itemId = string.Empty;
 		string nodePath = null;
 		bool result;
 		try
@@ -167,16 +167,16 @@ internal class SignalRegistry
 					{
 						nodePath = moduleNode.GetPath();
 						ModuleEntry analogEntry = new ModuleEntry("analogs", CModule, false);
-						text = nodePath + analogEntry.Name;
-						this.entries.Add(text, analogEntry);
+						itemId = nodePath + analogEntry.Name;
+						this.entries.Add(itemId, analogEntry);
 						moduleNode.Entries.Add(analogEntry);
 					}
 					if (CModule.Digital.Length > 0)
 					{
 						nodePath = moduleNode.GetPath();
 						ModuleEntry digitalEntry = new ModuleEntry("digitals", CModule, true);
-						text = nodePath + digitalEntry.Name;
-						this.entries.Add(text, digitalEntry);
+						itemId = nodePath + digitalEntry.Name;
+						this.entries.Add(itemId, digitalEntry);
 						moduleNode.Entries.Add(digitalEntry);
 					}
 					num++;
@@ -214,8 +214,8 @@ internal class SignalRegistry
 					{
 						CTechnostringConfig.CTechnostringSection section = (CTechnostringConfig.CTechnostringSection)technostring.Sections[sectionIndex];
 						TechnostringSectionEntry sectionEntry = new TechnostringSectionEntry(section.Name, technostring.Name + "." + section.Name);
-						text = nodePath + sectionEntry.Name;
-						this.entries.Add(text, sectionEntry);
+						itemId = nodePath + sectionEntry.Name;
+						this.entries.Add(itemId, sectionEntry);
 						technostringNode.Entries.Add(sectionEntry);
 						sectionIndex++;
 					}
@@ -224,7 +224,7 @@ internal class SignalRegistry
 			}
 			catch (ArgumentException)
 			{
-				client.Report(qualeliaMessageType.Error, ResourceText.GetFormatted1("OPCErrorDuplicateItem", text));
+				client.Report(qualeliaMessageType.Error, ResourceText.GetFormatted1("OPCErrorDuplicateItem", itemId));
 				result = false;
 				return result;
 			}
@@ -300,7 +300,7 @@ internal class SignalRegistry
 		return moduleNr2.ToString() + " " + cModule.Name.Replace('.', '_');
 	}
 
-	private void AddSignalToGroup(SignalNode node, CSignal CSignal, string text, [MarshalAs(UnmanagedType.U1)] bool bDisplayInLowerCase)
+	private void AddSignalToGroup(SignalNode node, CSignal CSignal, string nodePath, [MarshalAs(UnmanagedType.U1)] bool bDisplayInLowerCase)
 	{
 		SignalEntry entry;
 		if (bDisplayInLowerCase)
@@ -329,11 +329,11 @@ internal class SignalRegistry
 			}
 			entry = new SignalItem(signalName.Replace('.', '_'), CSignal);
 		}
-		string itemId = text + entry.Name;
+		string itemId = nodePath + entry.Name;
 		if (this.entries.Contains(itemId))
 		{
 			string newName = (entry.Name + " " + CSignal.Id.ToString()).Replace('.', '_');
-			string renamedItemId = text + newName;
+			string renamedItemId = nodePath + newName;
 			if (!this.silent && this.client != null)
 			{
 				this.client.Report(qualeliaMessageType.Warning, ResourceText.GetFormatted2("OPCWarningDuplicateItem", itemId, renamedItemId));
@@ -433,28 +433,28 @@ internal class SignalNode
 
 	public unsafe void CollectEntries(ArrayList ipStringsArray, SignalFilter* ipItemTrackArray)
 	{
-		string text;
+		string path;
 		if (this.Parent != null)
 		{
-			text = this.Parent.GetPath() + this.Name + ".";
+			path = this.Parent.GetPath() + this.Name + ".";
 		}
 		else
 		{
-			text = string.Empty;
+			path = string.Empty;
 		}
-		int num = 0;
+		int entryIndex = 0;
 		if (0 < this.Entries.Count)
 		{
 			do
 			{
-				SignalEntry entry = (SignalEntry)this.Entries[num];
+				SignalEntry entry = (SignalEntry)this.Entries[entryIndex];
 				if (Module1.PassesFilter(ipItemTrackArray, entry) != 0)
 				{
-					ipStringsArray.Add(text + entry.Name);
+					ipStringsArray.Add(path + entry.Name);
 				}
-				num++;
+				entryIndex++;
 			}
-			while (num < this.Entries.Count);
+			while (entryIndex < this.Entries.Count);
 		}
 		int childIndex = 0;
 		if (0 < this.Children.Count)
@@ -470,30 +470,30 @@ internal class SignalNode
 
 	private SignalNode FindChild(string node)
 	{
-		int num = 0;
-		while (num < this.Children.Count)
+		int childIndex = 0;
+		while (childIndex < this.Children.Count)
 		{
-			SignalNode child = (SignalNode)this.Children[num];
+			SignalNode child = (SignalNode)this.Children[childIndex];
 			if (string.Compare(child.Name, node) == 0)
 			{
 				return child;
 			}
-			num++;
+			childIndex++;
 		}
 		return null;
 	}
 
 	private SignalEntry FindEntry(string node)
 	{
-		int num = 0;
-		while (num < this.Entries.Count)
+		int entryIndex = 0;
+		while (entryIndex < this.Entries.Count)
 		{
-			SignalEntry entry = (SignalEntry)this.Entries[num];
+			SignalEntry entry = (SignalEntry)this.Entries[entryIndex];
 			if (string.Compare(entry.Name, node) == 0)
 			{
 				return entry;
 			}
-			num++;
+			entryIndex++;
 		}
 		return null;
 	}
