@@ -116,8 +116,8 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 		catch (Exception e)
 		{
 			applyContext = null;
-			string text = ResourceText.GetFormatted1("ErrorLoadDriver", e.Message);
-			qualeliaLogger.Log(Level.Exception, text);
+			string message = ResourceText.GetFormatted1("ErrorLoadDriver", e.Message);
+			qualeliaLogger.Log(Level.Exception, message);
 		}
 		boards = CreateDefaultConfiguration();
 		boards.InitializeModules();
@@ -149,12 +149,12 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 
 	public virtual IFileDownload DownloadInstaller(out string fileName, out long fileSize)
 	{
-		string text = AppPaths.GetPath("installer");
-		if (!Directory.Exists(text))
+		string installerFolder = AppPaths.GetPath("installer");
+		if (!Directory.Exists(installerFolder))
 		{
 			throw new Exception(ResourceText.GetString("ErrInstallerNotFound"));
 		}
-		string[] files = Directory.GetFiles(text, "*.exe");
+		string[] files = Directory.GetFiles(installerFolder, "*.exe");
 		if (files.Length <= 0 || !File.Exists(files[0]))
 		{
 			throw new Exception(ResourceText.GetString("ErrInstallerNotFound"));
@@ -245,8 +245,8 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 			}
 			else if (extension == ".zip")
 			{
-				string text = AppPaths.GetPath("Projects\\" + Path.GetFileName(projectName));
-				File.Copy(projectName, text, true);
+				string projectCopy = AppPaths.GetPath("Projects\\" + Path.GetFileName(projectName));
+				File.Copy(projectName, projectCopy, true);
 				LoadProject(Path.GetFileNameWithoutExtension(projectName), "Remote config");
 				result = StartMeasurement("Remote config");
 			}
@@ -1467,18 +1467,18 @@ public partial class PdaServer : MarshalByRefObject, IPdaServer4
 	{
 		try
 		{
-			string text;
+			string senderName;
 			if (sender != null)
 			{
-				text = sender.ToString();
+				senderName = sender.ToString();
 			}
 			else
 			{
-				text = "NULL";
+				senderName = "NULL";
 			}
 			qualeliaLogger.LogFormat(Level.Exception, "Unhandled exception occured: sender={0} exception={1}", new object[]
 			{
-				text,
+				senderName,
 				e.ExceptionObject.ToString()
 			});
 			if (e.IsTerminating)

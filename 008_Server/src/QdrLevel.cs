@@ -202,8 +202,7 @@ internal partial class QdrLevel
 		mainFileTag = string.Empty;
 		if (fileConfig.BaseDirectory.StartsWith("\\\\"))
 		{
-			bool flag = !ArchiverService.TryAccessDirectory(fileConfig.BaseDirectory, fileConfig.DriveUserName, fileConfig.DrivePassword, true, true, ref mainError);
-			mainOnShare = flag;
+			mainOnShare = !ArchiverService.TryAccessDirectory(fileConfig.BaseDirectory, fileConfig.DriveUserName, fileConfig.DrivePassword, true, true, ref mainError);
 		}
 		else
 		{
@@ -375,37 +374,37 @@ internal partial class QdrLevel
 	protected void BuildMainFileName()
 	{
 		mainFile.Refresh();
-		string text = mainFile.GetTrimmedDisplayValue();
+		string fileName = mainFile.GetTrimmedDisplayValue();
 		if (levelConfiguration.FileConfig.AddDate)
 		{
 			string cutTime = mainRecord.CutTime.ToString("yyyy-MM-dd_HH.mm.ss");
-			if (text.Length > 0)
+			if (fileName.Length > 0)
 			{
-				text = text + "_" + cutTime;
+				fileName = fileName + "_" + cutTime;
 			}
 			else
 			{
-				text = cutTime;
+				fileName = cutTime;
 			}
 		}
 		if (levelConfiguration.FileConfig.TrimAll)
 		{
-			text = StringHelper.RemoveAllBlanks(text);
+			fileName = StringHelper.RemoveAllBlanks(fileName);
 		}
 		else if (levelConfiguration.FileConfig.TrimAtEnd)
 		{
-			text = text.TrimEnd();
+			fileName = fileName.TrimEnd();
 		}
-		mainRecord.CoilName = text;
+		mainRecord.CoilName = fileName;
 	}
 
 	protected void BuildEntryFileName()
 	{
-		int num = (int)Math.Log10(levelConfiguration.EntryProductFileConfig.MaxFileNumber - 1) + 1;
-		string format = $"d{num}";
+		int digits = (int)Math.Log10(levelConfiguration.EntryProductFileConfig.MaxFileNumber - 1) + 1;
+		string format = $"d{digits}";
 		QdrLevelConfiguration configuration = levelConfiguration;
-		string text = ArchiverLevel.BuildFileName(mainRecord.CutTime, configuration.EntryProductFileConfig, entryOnShare, format, ref entryFileTag);
-		text = Path.GetFileNameWithoutExtension(text);
+		string fileName = ArchiverLevel.BuildFileName(mainRecord.CutTime, configuration.EntryProductFileConfig, entryOnShare, format, ref entryFileTag);
+		fileName = Path.GetFileNameWithoutExtension(fileName);
 		string coilName = "";
 		if (levelConfiguration.EntryProductFileConfig.AddBase || levelConfiguration.EntryProductFileConfig.AddIndex)
 		{
@@ -417,11 +416,11 @@ internal partial class QdrLevel
 			{
 				if (levelConfiguration.EntryProductFileConfig.AddBase)
 				{
-					coilName = text;
+					coilName = fileName;
 				}
 				else
 				{
-					coilName = text.Remove(0, levelConfiguration.EntryProductFileConfig.BaseFileName.Length);
+					coilName = fileName.Remove(0, levelConfiguration.EntryProductFileConfig.BaseFileName.Length);
 				}
 			}
 		}
@@ -463,7 +462,7 @@ internal partial class QdrLevel
 		}
 		if (coilName.Length == 0)
 		{
-			coilName = text;
+			coilName = fileName;
 		}
 		entryRecord.CoilName = coilName;
 	}
