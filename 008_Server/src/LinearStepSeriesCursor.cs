@@ -14,8 +14,8 @@ internal class LinearStepSeriesCursor : StepSeriesCursor
 		{
 			while (this.SegmentIndex < this.Segments.Count)
 			{
-				float[] array = this.Segments[this.SegmentIndex];
-				if ((double)limit >= (double)(array.Length - this.SampleIndex) * (double)this.Interval + (double)this.NextTime)
+				float[] segment = this.Segments[this.SegmentIndex];
+				if ((double)limit >= (double)(segment.Length - this.SampleIndex) * (double)this.Interval + (double)this.NextTime)
 				{
 					this.SegmentIndex++;
 					if (this.SegmentIndex < this.Segments.Count)
@@ -24,7 +24,7 @@ internal class LinearStepSeriesCursor : StepSeriesCursor
 					}
 					else
 					{
-						this.NextTime = (float)((double)(array.Length - this.SampleIndex) * (double)this.Interval + (double)this.NextTime);
+						this.NextTime = (float)((double)(segment.Length - this.SampleIndex) * (double)this.Interval + (double)this.NextTime);
 					}
 					this.SampleIndex = 0;
 				}
@@ -37,15 +37,15 @@ internal class LinearStepSeriesCursor : StepSeriesCursor
 					this.NextTime = gridTime;
 					if ((double)gridTime == (double)limit)
 					{
-						this.CurrentValue = array[index];
+						this.CurrentValue = segment[index];
 						return;
 					}
-					float lower = array[index];
+					float lower = segment[index];
 					float span = this.Interval;
 					float upper;
-					if (index + 1 < array.Length)
+					if (index + 1 < segment.Length)
 					{
-						upper = array[index + 1];
+						upper = segment[index + 1];
 					}
 					else
 					{
@@ -68,7 +68,7 @@ internal class LinearStepSeriesCursor : StepSeriesCursor
 							int sampleIndex = this.SampleIndex;
 							if (sampleIndex > 0)
 							{
-								upper = array[sampleIndex - 1];
+								upper = segment[sampleIndex - 1];
 								span *= -1f;
 							}
 							else

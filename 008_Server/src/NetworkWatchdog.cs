@@ -167,14 +167,14 @@ internal partial class NetworkWatchdog
 			bool reconnect = false;
 			if (connected && sockets.Count > 0)
 			{
-				byte[] array;
+				byte[] payload;
 				if (config.Binary)
 				{
-					array = BuildBinaryPayload();
+					payload = BuildBinaryPayload();
 				}
 				else
 				{
-					array = BuildTextPayload();
+					payload = BuildTextPayload();
 				}
 				LockScope newScope = new LockScope(syncLock);
 				try
@@ -186,7 +186,7 @@ internal partial class NetworkWatchdog
 						try
 						{
 							scope.Exit();
-							socket.Send(array);
+							socket.Send(payload);
 							while (socket.Available > 0)
 							{
 								socket.Receive(buffer);
@@ -297,18 +297,18 @@ internal partial class NetworkWatchdog
 			}
 			if (udpClient != null)
 			{
-				byte[] array;
+				byte[] payload;
 				if (config.Binary)
 				{
-					array = BuildBinaryPayload();
+					payload = BuildBinaryPayload();
 				}
 				else
 				{
-					array = BuildTextPayload();
+					payload = BuildTextPayload();
 				}
 				try
 				{
-					udpClient.Send(array, array.Length);
+					udpClient.Send(payload, payload.Length);
 					statusText = ResourceText.GetFormatted1("UdpConnected", config.Address);
 					while (udpClient.Available > 0)
 					{

@@ -40,16 +40,16 @@ internal class StepSeriesCursor : ILimitRange
 		{
 			while (this.SegmentIndex < this.Segments.Count)
 			{
-				float[] array = this.Segments[this.SegmentIndex];
-				if (array != null)
+				float[] segment = this.Segments[this.SegmentIndex];
+				if (segment != null)
 				{
-					if (!((double)limit >= (double)(array.Length - this.SampleIndex) * (double)this.Interval + (double)this.NextTime))
+					if (!((double)limit >= (double)(segment.Length - this.SampleIndex) * (double)this.Interval + (double)this.NextTime))
 					{
 						int steps = (int)(((double)limit - (double)this.NextTime) / (double)this.Interval);
 						int index = steps + this.SampleIndex;
 						this.SampleIndex = index;
 						this.NextTime = (float)((double)this.Interval * (double)steps + (double)this.NextTime);
-						this.CurrentValue = array[index];
+						this.CurrentValue = segment[index];
 						return;
 					}
 					this.SegmentIndex++;
@@ -59,7 +59,7 @@ internal class StepSeriesCursor : ILimitRange
 					}
 					else
 					{
-						this.NextTime = (float)((double)(array.Length - this.SampleIndex) * (double)this.Interval + (double)this.NextTime);
+						this.NextTime = (float)((double)(segment.Length - this.SampleIndex) * (double)this.Interval + (double)this.NextTime);
 					}
 					this.SampleIndex = 0;
 				}

@@ -13,18 +13,18 @@ internal class SumSquareRmsBlock : ICalculationBlock
 	public virtual double Update()
 	{
 		double partialSum = this.inputB.LastValue + this.inputA.LastValue;
-		double num = this.inputC.LastValue + partialSum;
-		this.sum += num * num;
+		double sample = this.inputC.LastValue + partialSum;
+		this.sum += sample * sample;
 		this.count++;
 		return this.result;
 	}
 
 	public virtual double Evaluate()
 	{
-		double num = Math.Sqrt(this.sum / (double)this.count);
-		this.result = num;
+		double rms = Math.Sqrt(this.sum / (double)this.count);
+		this.result = rms;
 		this.sum = 0.0;
 		this.count = 0;
-		return num;
+		return rms;
 	}
 }
