@@ -67,14 +67,14 @@ internal partial class ProjectLoader
     ProjectData source = (ProjectData) xpactLoadProjectArgs.Project;
     ProjectLoader.CurrentProject = source;
     qualelia.IXPactProgressReporter progress = xpactLoadProjectArgs.Progress;
-    bool flag1 = false;
+    bool sharesConnected = false;
     try
     {
       List<ProjectConfiguration> configurations1 = source.Configurations;
       source.Configurations = new List<ProjectConfiguration>(configurations1.Count);
       ProgressTracker tracker = new ProgressTracker(progress);
       tracker.ReportStep(ResourceText.GetString("XPactOpeningProject"), 5f);
-      flag1 = this.ConnectShares(source);
+      sharesConnected = this.ConnectShares(source);
       if (!File.Exists(source.HardwareDb))
         throw new Exception(ResourceText.GetFormatted1("FileDoesNotExist", source.HardwareDb));
       if (!File.Exists(source.ProjectDb))
@@ -125,12 +125,12 @@ internal partial class ProjectLoader
         {
           throw new Exception(ResourceText.GetFormatted2("XPactErrorHWDB", source.HardwareDb, ex.Message), ex);
         }
-        int num1 = 0;
+        int boardIndex = 0;
         int rfmOffset = BoardInstance.RfmPositionOffset;
         for (int index = 0; index < recordList.Count; ++index)
         {
           tracker.ReportStep(ResourceText.GetFormatted1("XPactLoadingHW", recordList[index].Name), (float) (5.0 / (float) recordList.Count));
-          recordList[index].LoadHardware(db, ref num1, ref rfmOffset);
+          recordList[index].LoadHardware(db, ref boardIndex, ref rfmOffset);
         }
         tracker.ReportStep(ResourceText.GetString("XPactLoadingGlobalVariables"), 20f);
         StringPairMap map = new StringPairMap(db);
@@ -156,7 +156,7 @@ internal partial class ProjectLoader
     }
     finally
     {
-      if (flag1)
+      if (sharesConnected)
         this.DisconnectShares(source);
     }
   }

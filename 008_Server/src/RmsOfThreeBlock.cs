@@ -15,10 +15,10 @@ internal class RmsOfThreeBlock : ICalculationBlock
 
 	public virtual double Evaluate()
 	{
-		double num = this.inputB.LastValue * this.inputB.LastValue;
-		double num2 = this.inputA.LastValue * this.inputA.LastValue + num;
-		double num3 = Math.Sqrt((this.inputC.LastValue * this.inputC.LastValue + num2) / 3.0);
-		this.result = num3;
-		return num3;
+		double squareB = this.inputB.LastValue * this.inputB.LastValue;
+		double squaresAB = this.inputA.LastValue * this.inputA.LastValue + squareB;
+		double rms = Math.Sqrt((this.inputC.LastValue * this.inputC.LastValue + squaresAB) / 3.0);
+		this.result = rms;
+		return rms;
 	}
 }

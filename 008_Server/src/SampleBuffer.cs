@@ -34,15 +34,15 @@ internal class SampleBuffer
 			Array.Copy(this.Samples, 0, csArray, 0, length);
 			this.Samples = csArray;
 		}
-		long num = this.Interval;
-		if (num > (long)0)
+		long interval = this.Interval;
+		if (interval > (long)0)
 		{
-			long num1 = rec.Time;
-			if (num1 - this.LastTime < num)
+			long time = rec.Time;
+			if (time - this.LastTime < interval)
 			{
 				return;
 			}
-			this.LastTime = num1;
+			this.LastTime = time;
 		}
 		this.Samples[this.Count] = rec;
 		this.Count = this.Count + 1;

@@ -14,9 +14,9 @@ internal class SqrtDifferenceBlock : ICalculationBlock
 
 	public virtual double Evaluate()
 	{
-		double num = this.inputB.LastValue * this.inputB.LastValue;
-		double num2 = Math.Sqrt(num - this.inputA.LastValue * this.inputA.LastValue);
-		this.result = num2;
-		return num2;
+		double squareB = this.inputB.LastValue * this.inputB.LastValue;
+		double root = Math.Sqrt(squareB - this.inputA.LastValue * this.inputA.LastValue);
+		this.result = root;
+		return root;
 	}
 }

@@ -80,8 +80,7 @@ internal class ThresholdTrigger : IEventSink
 					{
 						if (this.Cursor.CurrentDouble < this.Threshold)
 						{
-							long num = this.Cursor.CurrentX;
-							buffer.Append(new SamplePoint(num));
+							buffer.Append(new SamplePoint(this.Cursor.CurrentX));
 							this.IsArmed = false;
 						}
 					}
@@ -100,8 +99,7 @@ internal class ThresholdTrigger : IEventSink
 				{
 					if (this.Cursor.CurrentDouble >= this.Threshold)
 					{
-						long num1 = this.Cursor.CurrentX;
-						buffer.Append(new SamplePoint(num1));
+						buffer.Append(new SamplePoint(this.Cursor.CurrentX));
 					}
 					this.Cursor.Next();
 				}
@@ -118,8 +116,7 @@ internal class ThresholdTrigger : IEventSink
 				{
 					if (this.Cursor.CurrentDouble <= this.Threshold)
 					{
-						long num2 = this.Cursor.CurrentX;
-						buffer.Append(new SamplePoint(num2));
+						buffer.Append(new SamplePoint(this.Cursor.CurrentX));
 					}
 					this.Cursor.Next();
 				}

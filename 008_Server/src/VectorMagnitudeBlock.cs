@@ -15,10 +15,10 @@ internal class VectorMagnitudeBlock : ICalculationBlock
 
 	public virtual double Evaluate()
 	{
-		double num = this.inputB.LastValue * this.inputB.LastValue;
-		double num2 = this.inputA.LastValue * this.inputA.LastValue + num;
-		double num3 = Math.Sqrt(this.inputC.LastValue * this.inputC.LastValue + num2);
-		this.result = num3;
-		return num3;
+		double squareB = this.inputB.LastValue * this.inputB.LastValue;
+		double squaresAB = this.inputA.LastValue * this.inputA.LastValue + squareB;
+		double magnitude = Math.Sqrt(this.inputC.LastValue * this.inputC.LastValue + squaresAB);
+		this.result = magnitude;
+		return magnitude;
 	}
 }
