@@ -2,5 +2,5 @@ using qualelia;
 
 internal interface ITimeRangeExporter
 {
-	unsafe byte[] ExportTimeRange(TimeRange* tr2);
+	unsafe byte[] ExportTimeRange(TimeRange* range);
 }

@@ -76,13 +76,13 @@ internal partial class OpcDiagnoseProvider : MarshalByRefObject, IOPCDiagnosePro
 		host.Domain = userAccount.Domain;
 		host.UserName = userAccount.UserName;
 		host.Password = userAccount.Password;
-		OPCServerProxy hb = new OPCServerProxy(opcServerName, host, this);
-		hb.Connect(timeout);
+		OPCServerProxy proxy = new OPCServerProxy(opcServerName, host, this);
+		proxy.Connect(timeout);
 		using (new LockScope(syncRoot))
 		{
-			connections.Add(hb);
+			connections.Add(proxy);
 		}
-		return hb;
+		return proxy;
 	}
 
 	public virtual IOPCServerProxy Connect(string opcServerName, string computerName, UserAccount userAccount)

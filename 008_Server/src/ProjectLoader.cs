@@ -70,8 +70,8 @@ internal partial class ProjectLoader
     bool sharesConnected = false;
     try
     {
-      List<ProjectConfiguration> configurations1 = source.Configurations;
-      source.Configurations = new List<ProjectConfiguration>(configurations1.Count);
+      List<ProjectConfiguration> previousConfigurations = source.Configurations;
+      source.Configurations = new List<ProjectConfiguration>(previousConfigurations.Count);
       ProgressTracker tracker = new ProgressTracker(progress);
       tracker.ReportStep(ResourceText.GetString("XPactOpeningProject"), 5f);
       sharesConnected = this.ConnectShares(source);
@@ -86,20 +86,20 @@ internal partial class ProjectLoader
         ResultSet resultSet = db.GetConfigurations();
         while (resultSet.MoveNext())
         {
-          string b1 = resultSet.GetString(1);
-          ProjectConfiguration configuration = (ProjectConfiguration) null;
-          for (int index = 0; index < configurations1.Count; ++index)
+          string configName = resultSet.GetString(1);
+          ProjectConfiguration configuration = null;
+          for (int index = 0; index < previousConfigurations.Count; ++index)
           {
-            if (configurations1[index].Name == b1)
+            if (previousConfigurations[index].Name == configName)
             {
-              configuration = configurations1[index];
+              configuration = previousConfigurations[index];
               break;
             }
           }
           if (configuration != null)
             configuration.Boards.Clear();
           else
-            configuration = new ProjectConfiguration(b1);
+            configuration = new ProjectConfiguration(configName);
           source.Configurations.Add(configuration);
           DeviceRecord record = new DeviceRecord(configuration, resultSet.GetInt(0));
           record.LoadResources(db);
@@ -108,13 +108,13 @@ internal partial class ProjectLoader
         }
         tracker.ReportStep(ResourceText.GetString("XPactLoadingHWDB"), 5f);
         DataSet dataSet = new DataSet();
-        string str;
+        string connectionString;
         try
         {
-          str = string.Format("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=\"{0}\"", source.HardwareDb);
+          connectionString = string.Format("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=\"{0}\"", source.HardwareDb);
           if (Environment.OSVersion.Platform != PlatformID.Win32NT) // Mono has no OleDb: a connection it makes throws from its finalizer and ends the server
             throw new PlatformNotSupportedException("Jet OLE DB");
-          using (OleDbConnection oleDbConnection = new OleDbConnection(str))
+          using (OleDbConnection oleDbConnection = new OleDbConnection(connectionString))
           {
             oleDbConnection.Open();
             OleDbCommand selectCommand = new OleDbCommand("SELECT block_num, mem_type, type FROM shm_comp WHERE block_num > 0", oleDbConnection);
