@@ -1,4 +1,4 @@
-// The rest of the OPC DA item model of the server (Module1.cs: SignalRegistry, its entries and the channel
+// The rest of the OPC DA item model of the server (SignalRegistry.cs: SignalRegistry, its entries and the channel
 // writers that fill an item's value), written from their callers. An item's value lives in a native item
 // block (ChannelData): the VARIANT of the value, its canonical type, the time stamp (ItemTimeStamp), the
 // OPC quality and the update state. Arrays of module values are kept as managed arrays behind a handle.
