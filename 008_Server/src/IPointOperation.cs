@@ -119,7 +119,7 @@ internal abstract partial class IPointOperation: IChannelIterator, System.ICompa
         err = m_nIndex;
         deltaBuffer = m_nSampleStride * (err % vecIndex);
 
-        return (byte*)((s_nVectorCapacity * (err / vecIndex)) + m_pActive + deltaBuffer);
+        return (s_nVectorCapacity * (err / vecIndex)) + m_pActive + deltaBuffer;
     }
 
     protected virtual unsafe float ReadSingle() { return *(float*)GetSamplePointer(); }

@@ -75,18 +75,18 @@ internal partial class LegacyDeviceController : ControllerBase
                 {
                     var slotInfo = new qualelia.IoConfiguration.CPNCtrlSlot();
                     slotInfo.Input = (pFbInfo->SELECT == 0);
-                    slotInfo.LogicalAddress = (uint)pFbInfo->FBNR;
-                    slotInfo.Length = (uint)pFbInfo->FBLAENGE;
-                    slotInfo.Offset = (uint)pFbInfo->EINGDRIP;
+                    slotInfo.LogicalAddress = pFbInfo->FBNR;
+                    slotInfo.Length = pFbInfo->FBLAENGE;
+                    slotInfo.Offset = pFbInfo->EINGDRIP;
                     slotInfo.Irt = (pFbInfo->FBNRIP == 1);
                     slotInfo.Dx = (pFbInfo->STATION == 1);
-                    slotInfo.Api = (uint)pFbInfo->APINUM;
-                    slotInfo.Reduc = (uint)pFbInfo->REDUZALG;
-                    slotInfo.Phase = (uint)pFbInfo->PHASE;
-                    slotInfo.CycleTime = (uint)pFbInfo->ABGRTE;
-                    slotInfo.Station = (uint)pFbInfo->PNNR;
-                    slotInfo.Slot = (uint)pFbInfo->DAPNR;
-                    slotInfo.Subslot = (uint)pFbInfo->UDAPNR;
+                    slotInfo.Api = pFbInfo->APINUM;
+                    slotInfo.Reduc = pFbInfo->REDUZALG;
+                    slotInfo.Phase = pFbInfo->PHASE;
+                    slotInfo.CycleTime = pFbInfo->ABGRTE;
+                    slotInfo.Station = pFbInfo->PNNR;
+                    slotInfo.Slot = pFbInfo->DAPNR;
+                    slotInfo.Subslot = pFbInfo->UDAPNR;
                     slotInfo.Good = false;
                     slotInfo.Value = new byte[slotInfo.Length];
                     Info.Slots.Add(slotInfo);

@@ -17,6 +17,6 @@ class LinkModuleComparer : IComparer
 		AnalogChannel2 xLink = x as AnalogChannel2;
         AnalogChannel2 yLink = y as AnalogChannel2;
 
-        return (int)(xLink.ModuleLink.module.ModuleNr - yLink.ModuleLink.module.ModuleNr);
+        return xLink.ModuleLink.module.ModuleNr - yLink.ModuleLink.module.ModuleNr;
     }
 }

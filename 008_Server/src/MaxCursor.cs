@@ -20,7 +20,7 @@ internal class MaxCursor : FilterCursor
 
 	public override void Next()
 	{
-		long windowEnd = (long)this.timebase + this.position;
+		long windowEnd = this.timebase + this.position;
 		if (!this.source.IsEob())
 		{
 			while (this.source.CurrentX <= windowEnd)

@@ -32,14 +32,14 @@ internal class ModbusEncoder
         byte hi;
         byte mi = msg[index];
         if (mi > (byte)'9')
-            hi = (byte)(mi - (byte)('A' - 10));
+            hi = (byte)(mi - ('A' - 10));
         else
             hi = (byte)(mi - (byte)'0');
 
         byte lo = msg[index + 1];
         byte li;
         if (lo > (byte)'9')
-            li = (byte)(lo - (byte)('A' - 10));
+            li = (byte)(lo - ('A' - 10));
         else
             li = (byte)(lo - (byte)'0');
 
@@ -51,7 +51,7 @@ internal class ModbusEncoder
         byte h = (byte)(si >> 4);
         byte hi;
         if (h > 9)
-            hi = (byte)(h + (byte)('A' - 10));
+            hi = (byte)(h + ('A' - 10));
         else
             hi = (byte)(h + (byte)'0');
         msg[index] = hi;
@@ -60,7 +60,7 @@ internal class ModbusEncoder
         byte l = (byte)(si & 0xF);
         byte li;
         if (l > 9)
-            li = (byte)(l + (byte)('A' - 10));
+            li = (byte)(l + ('A' - 10));
         else
             li = (byte)(l + (byte)'0');
         msg[index + 1] = li;

@@ -61,7 +61,7 @@ internal partial class ModbusMaster
             if (request == null || request.IsDigital != digital)
                 return;
 
-            int byteCount = Math.Min((int)frame[2], frame.Length - 3);
+            int byteCount = Math.Min(frame[2], frame.Length - 3);
             if (digital)
             {
                 int address = request.Address;

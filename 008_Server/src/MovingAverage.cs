@@ -25,7 +25,7 @@ internal class MovingAverage
 	public float Add(float next)
 	{
 		float[] valueArray;
-		this.sum -= (double)this.values[this.index];
+		this.sum -= this.values[this.index];
 		double previousSum = this.sum;
 		valueArray = this.values;
 		this.sum = previousSum + (double)next;
@@ -38,7 +38,7 @@ internal class MovingAverage
 		{
 			this.index = 0;
 		}
-		return (float)(this.sum / (double)newCount);
+		return (float)(this.sum / newCount);
 	}
 
 	public void Reset()

@@ -226,7 +226,7 @@ internal partial class NetworkWatchdog
 				{
 					if (scope != null)
 					{
-						((IDisposable)scope).Dispose();
+						scope.Dispose();
 					}
 				}
 			}
@@ -386,7 +386,7 @@ internal partial class NetworkWatchdog
 			{
 				if (scope != null)
 				{
-					((IDisposable)scope).Dispose();
+					scope.Dispose();
 				}
 			}
 		}
@@ -430,7 +430,7 @@ internal partial class NetworkWatchdog
 			{
 				if (scope != null)
 				{
-					((IDisposable)scope).Dispose();
+					scope.Dispose();
 				}
 			}
 		}

@@ -467,7 +467,7 @@ internal partial class OPCServerProxy : MarshalByRefObject, IOPCServerProxy, IDi
 				{
 					// The interval is the group's revised update rate. AutoReset is false, so each
 					// tick runs once and the handler restarts the timer, and reads never overlap.
-					UpdateTimer = new System.Timers.Timer((double)ItemGroup.UpdateRate);
+					UpdateTimer = new System.Timers.Timer(ItemGroup.UpdateRate);
 					UpdateTimer.AutoReset = false;
 					UpdateTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnUpdateTimerElapsed);
 					UpdateTimer.Start();
@@ -485,7 +485,7 @@ internal partial class OPCServerProxy : MarshalByRefObject, IOPCServerProxy, IDi
 					{
 						ItemGroup.DataChanged -= new DataChangeEventHandler(OnDataChanged);
 						UseTimer = true;
-						UpdateTimer = new System.Timers.Timer((double)ItemGroup.UpdateRate);
+						UpdateTimer = new System.Timers.Timer(ItemGroup.UpdateRate);
 						UpdateTimer.AutoReset = false;
 						UpdateTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnUpdateTimerElapsed);
 						UpdateTimer.Start();

@@ -17,9 +17,9 @@ class OpcItemBinding
     public void AddConsumer(ItemConsumer consumer)
     {
         ItemConsumer[] current = this.consumers;
-        ItemConsumer[] extended = new ItemConsumer[(int)current.Length + 1];
+        ItemConsumer[] extended = new ItemConsumer[current.Length + 1];
         current.CopyTo(extended, 0);
-        extended[((int)extended.Length) - 1] = consumer;
+        extended[extended.Length - 1] = consumer;
         this.consumers = extended;
     }
 }

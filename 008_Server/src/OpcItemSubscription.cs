@@ -20,9 +20,9 @@ class OpcItemSubscription
     public void AddCallback(ItemCallback callback)
     {
         ItemCallback[] current = this.callbacks;
-        ItemCallback[] extended = new ItemCallback[(int)current.Length + 1];
+        ItemCallback[] extended = new ItemCallback[current.Length + 1];
         current.CopyTo(extended, 0);
-        extended[((int)extended.Length) - 1] = callback;
+        extended[extended.Length - 1] = callback;
         this.callbacks = extended;
     }
 }

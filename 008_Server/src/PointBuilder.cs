@@ -29,7 +29,7 @@ internal class PointBuilder
 
             // The number of 18-byte blocks
             int nrTraceDataBlockRegisters = (int)((uint)*(int*)((byte*)c + 14) / (uint)nrOfModbusSlaves);
-            NativeMethods.AddMapEntry(c, (ushort)99, traceDataBlocks, unchecked((ushort)bytesPerModbusSlave), 0, 0, 0, (uint)nrTraceDataBlockRegisters, 0, 0);
+            NativeMethods.AddMapEntry(c, 99, traceDataBlocks, unchecked((ushort)bytesPerModbusSlave), 0, 0, 0, (uint)nrTraceDataBlockRegisters, 0, 0);
             c->RecordSize = c->RecordSize + (nrTraceDataBlockRegisters - 1) * unchecked((int)(0xffffffff & bytesPerModbusSlave));
 
             qualelia.SignalId cudNoUnit = new qualelia.SignalId(0, 0, false);

@@ -139,7 +139,7 @@ internal partial class ProjectLoader
           tracker.ReportStep(ResourceText.GetFormatted1("XPactCreatingAddressbook", recordList[index].Name), (float) (65.0 / (float) recordList.Count));
           recordList[index].CreateAddressBook(db, map, dataSet, tracker);
         }
-        progress.Completed(source, (Exception) null);
+        progress.Completed(source, null);
       }
     }
     catch (Exception ex)
@@ -217,8 +217,8 @@ internal partial class ProjectLoader
   {
     for (int index = 0; index < entries.Count; ++index)
     {
-      BoardHolder holder = entries[index].GetBoard() as BoardHolder;
-      if (((ModuleBase) holder).GetChannelCount() != 0 && (!skipMemory || ((ModuleBase) holder).GetModuleType() != DeviceType.XPactData))
+      BoardHolder holder = entries[index].GetBoard();
+      if (holder.GetChannelCount() != 0 && (!skipMemory || holder.GetModuleType() != DeviceType.XPactData))
       {
         BoardInstance instance = holder.GetInstance();
         if (instance != null && instance.Board.Configuration == configuration)

@@ -41,7 +41,7 @@ internal partial class ReplicatedSampleCursor : IChannelIterator, IComparable
 	{
 		get
 		{
-			return m_inner.CurrentX + (long) m_xBase * (long) m_count;
+			return m_inner.CurrentX + (long) m_xBase * m_count;
 		}
 	}
 

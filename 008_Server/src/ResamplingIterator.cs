@@ -93,7 +93,7 @@ internal partial class ResamplingIterator : IChannelIterator, IComparable
 	{
 		get
 		{
-			long offset = (long) m_channel.interval * (long) m_index;
+			long offset = (long) m_channel.interval * m_index;
 			return TimeBounds.Start + offset;
 		}
 	}

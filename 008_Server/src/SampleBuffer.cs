@@ -21,8 +21,8 @@ internal class SampleBuffer
 	{
 		this.Samples = new SamplePoint[4];
 		this.Count = 0;
-		this.Interval = (long)0;
-		this.LastTime = (long)0;
+		this.Interval = 0;
+		this.LastTime = 0;
 	}
 
 	public void Append(SamplePoint rec)
@@ -35,7 +35,7 @@ internal class SampleBuffer
 			this.Samples = csArray;
 		}
 		long interval = this.Interval;
-		if (interval > (long)0)
+		if (interval > 0)
 		{
 			long time = rec.Time;
 			if (time - this.LastTime < interval)

@@ -19,7 +19,7 @@ internal class SampleCursor : FilterCursor
 
 	public override void Next()
 	{
-		long num = (long)this.timebase + this.position;
+		long num = this.timebase + this.position;
 		this.source.NextX(num);
 		if (!this.source.IsEob())
 		{

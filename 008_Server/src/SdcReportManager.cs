@@ -551,7 +551,7 @@ internal partial class SdcReportManager
         for (int mask_id = 0; mask_id < module.Nodes.Count; mask_id++)
         {
             SdcAcknowledgeChannel mask = (SdcAcknowledgeChannel)module.Nodes[mask_id];
-            int channelNumber = ((SdcChannelBase)mask).Index;
+            int channelNumber = mask.Index;
             bool thereExistsAMaskBit = ((1L << channelNumber) & (long)ackBitmask) != 0;
 
 
@@ -561,7 +561,7 @@ internal partial class SdcReportManager
 
                 if (!mask.IsActive())     // if the mask is no longer needed
                 {
-                    finishedBitmask = finishedBitmask & ~(1UL << ((SdcChannelBase)mask).Index);
+                    finishedBitmask = finishedBitmask & ~(1UL << mask.Index);
                     finishedCounter = (short)(finishedCounter - 1);
                 }
             }

@@ -49,7 +49,7 @@ internal partial class SignalCursor : IChannelIterator, IComparable
 
 	public virtual void Next()
 	{
-		this.position += (long)this.timebase;
+		this.position += this.timebase;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]

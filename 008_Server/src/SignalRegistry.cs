@@ -767,13 +767,13 @@ internal partial class AnalogSignalStatus : IRecordWriter
 		{
 			*(short*)((byte*)this.data + 20) = 8203;
 			*(short*)((byte*)this.data + 4) = 8203;
-			*(int*)((byte*)this.data + 12) = Module1.CreateArray((ushort)11, 0, (uint)this.channelOffset);
+			*(int*)((byte*)this.data + 12) = Module1.CreateArray(11, 0, (uint)this.channelOffset);
 		}
 		else
 		{
 			*(short*)((byte*)this.data + 20) = 8196;
 			*(short*)((byte*)this.data + 4) = 8196;
-			*(int*)((byte*)this.data + 12) = Module1.CreateArray((ushort)4, 0, (uint)this.channelOffset);
+			*(int*)((byte*)this.data + 12) = Module1.CreateArray(4, 0, (uint)this.channelOffset);
 		}
 		this.WriteRaw((void*)((byte*)this.data + 22), 0L);
 	}

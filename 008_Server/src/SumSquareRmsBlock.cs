@@ -21,7 +21,7 @@ internal class SumSquareRmsBlock : ICalculationBlock
 
 	public virtual double Evaluate()
 	{
-		double rms = Math.Sqrt(this.sum / (double)this.count);
+		double rms = Math.Sqrt(this.sum / this.count);
 		this.result = rms;
 		this.sum = 0.0;
 		this.count = 0;

@@ -557,7 +557,7 @@ internal class ComPortConnection : CommBase, IInterfaceController
         var timer = SpacingTimer;
         if (timer != null)
         {
-            ((IDisposable)timer).Dispose();
+            timer.Dispose();
             SpacingTimer = null;
         }
     }
@@ -673,7 +673,7 @@ internal class ComPortConnection : CommBase, IInterfaceController
             System.Threading.Timer timer = this.SpacingTimer;
             if (timer != null)
             {
-                ((IDisposable)timer).Dispose();
+                timer.Dispose();
             }
             this.SpacingTimer = null;
             this.CharBuffer[0] = (byte)this.Config.Terminator;

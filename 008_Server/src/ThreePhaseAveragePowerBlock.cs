@@ -25,7 +25,7 @@ internal class ThreePhaseAveragePowerBlock : ICalculationBlock
 
 	public virtual double Evaluate()
 	{
-		double num = (double)this.count;
+		double num = this.count;
 		this.result = this.sumB / num + this.sumA / num + this.sumC / num;
 		this.sumC = 0.0;
 		this.sumB = 0.0;

@@ -44,7 +44,7 @@ internal class TriggerScanner : IEventSink
 		List<TriggerEntry> list = new List<TriggerEntry>(configuration.Signals.Count);
 		foreach (SignalId signal in configuration.Signals)
 		{
-			SignalBase trigger = boards.FindSignal(signal) as SignalBase;
+			SignalBase trigger = boards.FindSignal(signal);
 			if (trigger != null && trigger.Active && trigger.ModuleLink.module.GetModuleType() == DeviceType.TriggerModule)
 			{
 				IChannelIterator cursor = signals.GetChannel(signal);

@@ -42,7 +42,7 @@ internal class UIntPoint: IPointOperation
 
     public override uint CurrentUInt32
     {
-        get { return (uint)ReadUInt32(); }
+        get { return ReadUInt32(); }
     }
 
     public override double CurrentDouble
