@@ -181,7 +181,7 @@ internal partial class DigitalSignalChannel
 		{
 			*(float*)((byte*)this.data + 12) = (float)this.iterator.CurrentDouble;
 		}
-		this.WriteRaw((void*)((byte*)this.data + 22), 0L);
+		this.WriteRaw((byte*)this.data + 22, 0L);
 		Module1.Stamp(this.data, bState);
 	}
 
@@ -235,7 +235,7 @@ internal partial class AnalogChannelGroup
 				((float[])values)[i] = (float)this.iterators[i].CurrentDouble;
 			}
 		}
-		this.WriteRaw((void*)((byte*)this.data + 22), 0L);
+		this.WriteRaw((byte*)this.data + 22, 0L);
 		Module1.Stamp(this.data, bState);
 	}
 
@@ -272,7 +272,7 @@ internal partial class StringChannel
 			Marshal.FreeBSTR(*text);
 		}
 		*text = Marshal.StringToBSTR(this.binding.Label ?? string.Empty);
-		this.WriteRaw((void*)((byte*)this.data + 22), 0L);
+		this.WriteRaw((byte*)this.data + 22, 0L);
 		Module1.Stamp(this.data, bState);
 	}
 

@@ -718,7 +718,7 @@ internal partial class DigitalSignalStatus : IRecordWriter
 			*(short*)((byte*)this.data + 20) = 4;
 			*(short*)((byte*)this.data + 4) = 4;
 		}
-		this.WriteRaw((void*)((byte*)this.data + 22), 0L);
+		this.WriteRaw((byte*)this.data + 22, 0L);
 	}
 }
 
@@ -775,6 +775,6 @@ internal partial class AnalogSignalStatus : IRecordWriter
 			*(short*)((byte*)this.data + 4) = 8196;
 			*(int*)((byte*)this.data + 12) = Module1.CreateArray(4, 0, (uint)this.channelOffset);
 		}
-		this.WriteRaw((void*)((byte*)this.data + 22), 0L);
+		this.WriteRaw((byte*)this.data + 22, 0L);
 	}
 }
