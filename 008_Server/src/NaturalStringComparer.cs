@@ -8,14 +8,14 @@ internal partial class NaturalStringComparer : IComparer
 
 	public virtual int Compare(object x, object y)
 	{
-		string str;
-		string str1 = x as string;
-		str = y as string;
-		if (str1 == null || str == null)
+		string right;
+		string left = x as string;
+		right = y as string;
+		if (left == null || right == null)
 		{
 			return -1;
 		}
-		return NaturalStringComparer.CompareStrings(str1, str);
+		return NaturalStringComparer.CompareStrings(left, right);
 	}
 
 	private unsafe static void ScanNumber(string text, int start, int* end, int* numberStart)

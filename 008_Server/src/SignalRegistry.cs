@@ -293,11 +293,9 @@ internal class SignalRegistry
 	{
 		if (cModule.Name.Length == 0)
 		{
-			int moduleNr = cModule.ModuleNr;
-			return ResourceText.GetFormatted1("StrModuleNr", moduleNr.ToString());
+			return ResourceText.GetFormatted1("StrModuleNr", cModule.ModuleNr.ToString());
 		}
-		int moduleNr2 = cModule.ModuleNr;
-		return moduleNr2.ToString() + " " + cModule.Name.Replace('.', '_');
+		return cModule.ModuleNr.ToString() + " " + cModule.Name.Replace('.', '_');
 	}
 
 	private void AddSignalToGroup(SignalNode node, CSignal CSignal, string nodePath, [MarshalAs(UnmanagedType.U1)] bool bDisplayInLowerCase)
