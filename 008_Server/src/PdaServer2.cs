@@ -178,8 +178,8 @@ public partial class PdaServer2 : MarshalByRefObject, ISponsor, IPdaServerManage
 	{
 		DateTime now = DateTime.Now;
 		this.creationTime = now;
-		int num = Interlocked.Increment(ref PdaServer2.instanceCount) - 1;
-		sessionName = $"{domain} {num}";
+		int sessionNumber = Interlocked.Increment(ref PdaServer2.instanceCount) - 1;
+		sessionName = $"{domain} {sessionNumber}";
 		this.useUserAccount = useUserAccount;
 		this.isGroupMember = isGroupMember;
 		this.loggedInUser = loggedInUser;
@@ -516,9 +516,9 @@ public partial class PdaServer2 : MarshalByRefObject, ISponsor, IPdaServerManage
 
 	public int NextSequence()
 	{
-		int num = sequence + 1;
-		sequence = num;
-		return num;
+		int next = sequence + 1;
+		sequence = next;
+		return next;
 	}
 
 	internal EventDispatcher Dispatcher => dispatcher;

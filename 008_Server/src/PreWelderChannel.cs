@@ -34,8 +34,8 @@ internal partial class PreWelderChannel
 	public bool ReadBoolAt(long time)
 	{
 		cursor.GotoX(time);
-		bool flag = cursor.CurrentBool;
-		currentState = flag;
-		return flag;
+		bool state = cursor.CurrentBool;
+		currentState = state;
+		return state;
 	}
 }

@@ -13,8 +13,8 @@ internal class ProductBlock : ICalculationBlock
 
 	public virtual double Evaluate()
 	{
-		double num = this.inputB.LastValue * this.inputA.LastValue;
-		this.result = num;
-		return num;
+		double product = this.inputB.LastValue * this.inputA.LastValue;
+		this.result = product;
+		return product;
 	}
 }

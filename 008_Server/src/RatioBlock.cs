@@ -13,8 +13,8 @@ internal class RatioBlock : ICalculationBlock
 
 	public virtual double Evaluate()
 	{
-		double num = this.numerator.LastValue / this.denominator.LastValue;
-		this.result = num;
-		return num;
+		double ratio = this.numerator.LastValue / this.denominator.LastValue;
+		this.result = ratio;
+		return ratio;
 	}
 }

@@ -17,7 +17,7 @@ internal class ServerExceptionLocalizer : Belikov.GenuineChannels.IGenuineExcept
 	public virtual string Localize(string errorId, object[] messageParameters)
 	{
 		ResourceManager resourceManager;
-		string str;
+		string format;
 		resourceManager = (ResourceManager)this.resourceManagerRef.Target;
 		if (resourceManager == null)
 		{
@@ -25,12 +25,12 @@ internal class ServerExceptionLocalizer : Belikov.GenuineChannels.IGenuineExcept
 			resourceManager = new ResourceManager("qualeliaPDAServer.ServerResources", assemblyFromHandle);
 			this.resourceManagerRef = new WeakReference(resourceManager);
 		}
-		str = resourceManager.GetString(errorId);
-		if (string.IsNullOrEmpty(str))
+		format = resourceManager.GetString(errorId);
+		if (string.IsNullOrEmpty(format))
 		{
 			return null;
 		}
-		return string.Format(str, messageParameters);
+		return string.Format(format, messageParameters);
 	}
 
 	private ResourceManager CreateResourceManager()

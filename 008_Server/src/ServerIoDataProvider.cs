@@ -178,16 +178,16 @@ public partial class ServerIoDataProvider : MarshalByRefObject, IIoDataProvider,
 
 	private int IndexOf(qualelia.SignalId signalId, ArrayList idMap)
 	{
-		int num = -1;
+		int index = -1;
 		for (int i = 0; i < idMap.Count; i++)
 		{
 			if (signalId.Equals(((ExportEntry)idMap[i]).Id))
 			{
-				num = i;
+				index = i;
 				break;
 			}
 		}
-		return num;
+		return index;
 	}
 
 	private ArrayList BuildExportList()
