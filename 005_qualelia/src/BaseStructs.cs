@@ -32,7 +32,7 @@ public class DebugDevice : InterfaceNode
         IoMap admx = IoConfig.SharedKeyProvider;
 		if (admx == null)
 			return;
-		admx.b(ConnectionType.DebugItf, 0);
+		admx.CheckFreeMask(ConnectionType.DebugItf, 0);
 	}
 
 	public override bool Validate(ValidationContext gravity, bool fullAllowed)

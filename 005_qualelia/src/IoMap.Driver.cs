@@ -105,11 +105,6 @@ public unsafe partial class IoMap
         return IsPortAvailable(type, index);
     }
 
-    public bool b(ConnectionType type, int index)
-    {
-        return CheckFreeMask(type, index);
-    }
-
     public byte* GetStatusBuffer(int board)
     {
         if (board < 0 || board >= 4)
