@@ -13,29 +13,29 @@ public partial class StatusError : ConfigException
 	public StatusError(string message, uint code, object arg1, object arg2) : base(message, arg1, arg2)
 	{
 		errorCode = (int)code;
-		fcq = string.Format("{0} : {1}", fcq, GetErrorText(code));
-		IoMap.LastMessage = fcq;
+		errorText = string.Format("{0} : {1}", errorText, GetErrorText(code));
+		IoMap.LastMessage = errorText;
 	}
 
 	public StatusError(string message, uint code, object arg1) : base(message, arg1)
 	{
 		errorCode = (int)code;
-		fcq = string.Format("{0} : {1}", fcq, GetErrorText(code));
-		IoMap.LastMessage = fcq;
+		errorText = string.Format("{0} : {1}", errorText, GetErrorText(code));
+		IoMap.LastMessage = errorText;
 	}
 
 	public StatusError(string message, uint code) : base(message)
 	{
 		errorCode = (int)code;
-		fcq = string.Format("{0} : {1}", fcq, GetErrorText(code));
-		IoMap.LastMessage = fcq;
+		errorText = string.Format("{0} : {1}", errorText, GetErrorText(code));
+		IoMap.LastMessage = errorText;
 	}
 
 	public StatusError(uint code)
 	{
 		errorCode = (int)code;
-		fcq = GetErrorText(code);
-		IoMap.LastMessage = fcq;
+		errorText = GetErrorText(code);
+		IoMap.LastMessage = errorText;
 	}
 
    public int ErrorCode

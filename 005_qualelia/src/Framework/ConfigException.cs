@@ -1,5 +1,5 @@
 /*
- * ConfigException: an error of the IO configuration, named by a resource key with arguments; fcq
+ * ConfigException: an error of the IO configuration, named by a resource key with arguments; errorText
  * holds the text (derived errors add to it).
  */
 using System;
@@ -8,23 +8,23 @@ using System;
 public class ConfigException : Exception
 {
     private string key;
-    protected string fcq;
+    protected string errorText;
 
     protected ConfigException()
     {
-        fcq = string.Empty;
+        errorText = string.Empty;
     }
 
     public ConfigException(string key, params object[] args)
     {
         this.key = key;
-        fcq = Localizer.GetString(key, args);
+        errorText = Localizer.GetString(key, args);
     }
 
     protected ConfigException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
         : base(info, context)
     {
-        fcq = base.Message;
+        errorText = base.Message;
     }
 
     public string Key
@@ -34,11 +34,11 @@ public class ConfigException : Exception
 
     public override string Message
     {
-        get { return fcq; }
+        get { return errorText; }
     }
 
     public string GetErrorText()
     {
-        return fcq;
+        return errorText;
     }
 }
