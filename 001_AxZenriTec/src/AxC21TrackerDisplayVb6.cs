@@ -1119,7 +1119,7 @@ namespace AxZenriTec
             {
                 throw new AxHost.InvalidActiveXStateException("GetSequenceList", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            object[] sequenceList = (object[])ocx.GetSequenceList(search);
+            object[] sequenceList = ocx.GetSequenceList(search);
             return sequenceList;
         }
 
@@ -1222,7 +1222,7 @@ namespace AxZenriTec
             {
                 throw new AxHost.InvalidActiveXStateException("GetSequenceBetweenList", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            object[] sequenceBetweenList = (object[])ocx.GetSequenceBetweenList(search, timeStart, timeEnd);
+            object[] sequenceBetweenList = ocx.GetSequenceBetweenList(search, timeStart, timeEnd);
             return sequenceBetweenList;
         }
 
