@@ -214,7 +214,7 @@ namespace ZenriTec
                         _IC21TrackerDisplayEvents3_SinkHelper helper = (_IC21TrackerDisplayEvents3_SinkHelper)m_aEventSinkHelpers[index];
                         // Matches by delegate equality, so only the first helper holding an equal
                         // handler is removed.
-                        if (helper.m_NewJpegDelegate != null && ((Delegate)helper.m_NewJpegDelegate).Equals(value))
+                        if (helper.m_NewJpegDelegate != null && helper.m_NewJpegDelegate.Equals(value))
                         {
                             m_aEventSinkHelpers.RemoveAt(index);
                             m_ConnectionPoint.Unadvise(helper.m_dwCookie);

@@ -80,7 +80,7 @@ namespace ZenriTec {
             // assigned, the caller's finally still releases the lock, and the next add_ tries Init
             // again.
             this.m_ConnectionPointContainer.FindConnectionPoint(ref tempGUID, out tempConnectionPoint);
-            this.m_ConnectionPoint = ((global::System.Runtime.InteropServices.ComTypes.IConnectionPoint)(tempConnectionPoint));
+            this.m_ConnectionPoint = tempConnectionPoint;
             // Always a fresh list, because Init runs only when m_ConnectionPoint is null, and the
             // remove_ methods null the list at the same moment as the connection point.
             this.m_aEventSinkHelpers = new global::System.Collections.ArrayList();

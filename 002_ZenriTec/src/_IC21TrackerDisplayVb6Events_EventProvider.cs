@@ -504,7 +504,7 @@ namespace ZenriTec
             this.m_ConnectionPointContainer.FindConnectionPoint(ref riid, out pCP);
             // The out value is already typed IConnectionPoint; the cast only restates that type
             // before it is stored.
-            this.m_ConnectionPoint = (IConnectionPoint) pCP;
+            this.m_ConnectionPoint = pCP;
             // Created after the lookup succeeds, so a failed lookup leaves the list null and both
             // fields stay consistent.
             this.m_aEventSinkHelpers = new ArrayList();
