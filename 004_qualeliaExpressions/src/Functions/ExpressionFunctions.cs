@@ -437,7 +437,7 @@ namespace qualelia.Expressions.Functions
                 return;
             }
 
-            ins.Add((double)Math.Sign(a));
+            ins.Add(Math.Sign(a));
         }
     }
 
@@ -567,7 +567,7 @@ namespace qualelia.Expressions.Functions
             if (tmp > 0)
             {
                 timeConstant = TimeSpan.TicksPerSecond / tmp;
-                timeConstant = (double)inserter.xBase / (inserter.xBase + timeConstant);
+                timeConstant = inserter.xBase / (inserter.xBase + timeConstant);
             }
             else timeConstant = -1;
             filtered = 0.0;
@@ -608,7 +608,7 @@ namespace qualelia.Expressions.Functions
             if (tmp > 0)
             {
                 timeConstant = TimeSpan.TicksPerSecond / tmp ;
-                timeConstant = (double)inserter.xBase / (inserter.xBase + timeConstant);
+                timeConstant = inserter.xBase / (inserter.xBase + timeConstant);
             }
             else timeConstant = -1;
             filtered = 0.0;
@@ -1044,7 +1044,7 @@ namespace qualelia.Expressions.Functions
 
             uint value = (uint)(ushort)b << 16 | (ushort)a;
 
-            ins.Add((double)value);
+            ins.Add(value);
         }
     }
 
@@ -1061,7 +1061,7 @@ namespace qualelia.Expressions.Functions
 
             interval = TimeSpan.FromSeconds(Math.Abs(GetFirstVal(1, arguments, xBegin))).Ticks;
 
-            interval = Math.Max(interval, (long)inserter.xBase);
+            interval = Math.Max(interval, inserter.xBase);
             nextX = xBegin;
 
             base.OnInitialize(xBegin, inserter, arguments);
@@ -1105,7 +1105,7 @@ namespace qualelia.Expressions.Functions
 
             interval = TimeSpan.FromSeconds(Math.Abs(GetFirstVal(1, arguments, xBegin))).Ticks;
 
-            interval = Math.Max(interval, (long)inserter.xBase);
+            interval = Math.Max(interval, inserter.xBase);
             nextX = xBegin;
 
             base.OnInitialize(xBegin, inserter, arguments);
@@ -1149,7 +1149,7 @@ namespace qualelia.Expressions.Functions
 
             interval = TimeSpan.FromSeconds(Math.Abs(GetFirstVal(1, arguments, xBegin))).Ticks;
 
-            interval = Math.Max(interval, (long)inserter.xBase);
+            interval = Math.Max(interval, inserter.xBase);
             nextX = xBegin;
 
             base.OnInitialize(xBegin, inserter, arguments);
@@ -1200,7 +1200,7 @@ namespace qualelia.Expressions.Functions
 
             interval = TimeSpan.FromSeconds(Math.Abs(GetFirstVal(1, arguments, xBegin))).Ticks;
 
-            interval = Math.Max(interval, (long)inserter.xBase);
+            interval = Math.Max(interval, inserter.xBase);
             nextX = xBegin;
 
             base.OnInitialize(xBegin, inserter, arguments);
@@ -1297,7 +1297,7 @@ namespace qualelia.Expressions.Functions
 
             sum = sum + em - old;
 
-            ins.Add(sum / (double)values.Length);
+            ins.Add(sum / values.Length);
         }
     }
 
