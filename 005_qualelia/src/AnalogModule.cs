@@ -34,7 +34,7 @@ using qualelia.Utility;
 				int amount = links[0].Analog.Length - value;
 				if (amount > 0)
 					for (int i = 0; i <config.Groups.Count; ++i)
-						((SignalGroup)config.Groups[i]).RemoveSignals((SignalBase[])links[0].Analog, value, amount);
+						((SignalGroup)config.Groups[i]).RemoveSignals(links[0].Analog, value, amount);
 				else
 					for (int i = links[0].Analog.Length; i < newAnas.Length; ++i)
 						newAnas[i] = new ScaledSignal(links[0], i);

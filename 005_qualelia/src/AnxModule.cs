@@ -35,7 +35,7 @@ public partial class AnxModule : ModuleBase, IConfigurable, ISignalModule, IPers
             {
                 for (j = 0; j < config.Groups.Count; j++)
                 {
-                    ((SignalGroup)config.Groups[j]).RemoveSignalRange((SignalBase[])links[0].Analog, value, nr);
+                    ((SignalGroup)config.Groups[j]).RemoveSignalRange(links[0].Analog, value, nr);
                 }
             }
             else

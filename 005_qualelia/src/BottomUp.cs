@@ -213,7 +213,7 @@ public partial class ModbusSlaveModule : ModuleBase, ISignalModule, IConfigurabl
             if (incr > 0)
             {
                 for (int i = 0; i < config.Groups.Count; i++)
-                    ((SignalGroup)config.Groups[i]).RemoveSignalRange((SignalBase[])links[0].Analog, value, incr);
+                    ((SignalGroup)config.Groups[i]).RemoveSignalRange(links[0].Analog, value, incr);
             }
             else
             {

@@ -51,12 +51,12 @@ public class ChannelConfig : ModuleBase
             // Each analog channel is bound to the link with its index 0 to 3 and then typed as
             // LWORD.
             analogSigDesc[i] = new AnalogChannel4(XX, i);
-            ((SignalBase)analogSigDesc[i]).Type = IoDataType.LWORD;
+            analogSigDesc[i].Type = IoDataType.LWORD;
         }
         var signDigDesc = new SignalBase[8];
         // The digital signals use indexes 0 to 7 on the same link.
         for (int i = 0; i < signDigDesc.Length; ++i)
-            signDigDesc[i] = new SignalBase((SignalLink)XX, i);
+            signDigDesc[i] = new SignalBase(XX, i);
         XX.linkMode = qualelia.IoConfiguration.FobLinkModeEnum.Integer;
         XX.modSignals = 32;
         XX.Analog = analogSigDesc;

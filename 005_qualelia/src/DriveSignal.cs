@@ -16,7 +16,7 @@ public class DriveSignal : SignalBase
 		{
 			int i;
 
-			i = (int)((uint)signalId.SignalNr / 8);
+			i = (int)(signalId.SignalNr / 8);
 			return i;
 		}
 	}

@@ -41,7 +41,7 @@ public class EthernetIpModule : ModuleBase, IConfigurable, ISignalModule
             if (difference > 0)
             {
                 for (int i = 0; i < config.Groups.Count; ++i)
-                    ((SignalGroup)config.Groups[i]).RemoveSignalRange((SignalBase[])links[0].Analog, value, difference);
+                    ((SignalGroup)config.Groups[i]).RemoveSignalRange(links[0].Analog, value, difference);
             }
             else
             {

@@ -25,7 +25,7 @@ public class FirmwareLoader
          if (board > 4)
             return false;
 
-         byte* memory = (byte*) map.GetStatusBuffer(board);
+         byte* memory = map.GetStatusBuffer(board);
          if (memory == null)
          {
             map.FirmwareLoaded[board] = false;
@@ -38,10 +38,10 @@ public class FirmwareLoader
          file = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read);
          LogInfo("File was opened successfully");
          map.FirmwareLoaded[board] = false;
-         map.WritePort((ushort) board, (ushort) 0, (byte) 0);
-         map.WritePort((ushort) board, (ushort) 2, (byte) 0);
-         map.WritePort((ushort) board, (ushort) 1, (byte) 0);
-         if (map.ReadPort((ushort) board, (ushort) 3) != 224)
+         map.WritePort((ushort) board, 0, 0);
+         map.WritePort((ushort) board, 2, 0);
+         map.WritePort((ushort) board, 1, 0);
+         if (map.ReadPort((ushort) board, 3) != 224)
          {
             LogError("PcLink not found: JTAG port not found!!");
             return false;
@@ -50,19 +50,19 @@ public class FirmwareLoader
          LogInfo("PCI Card detected by JTAG....");
 
          byte bank = 128;
-         map.WritePort((ushort) board, (ushort) 1, bank);
+         map.WritePort((ushort) board, 1, bank);
          *memory = 243;
-         map.WritePort((ushort) board, (ushort) 1, (byte) (bank | 1));
+         map.WritePort((ushort) board, 1, (byte) (bank | 1));
          *memory = 165;
-         map.WritePort((ushort) board, (ushort) 1, bank);
+         map.WritePort((ushort) board, 1, bank);
          if (*memory != 243)
          {
             LogError("Bad Port and/or Memory address , bank switching failed");
-            map.WritePort((ushort) board, (ushort) 1, (byte) 0);
+            map.WritePort((ushort) board, 1, 0);
             return false;
          }
 
-         map.WritePort((ushort) board, (ushort) 0, (byte) 0);
+         map.WritePort((ushort) board, 0, 0);
          byte* cursor = memory;
          LogInfo("Copying module ....");
          int data = file.ReadByte();
@@ -76,14 +76,14 @@ public class FirmwareLoader
             {
                int errorAddress = (int) (cursor - 1);
                LogError(string.Format("Card Memory Direct Error at 0x{0}!\n", errorAddress.ToString("X8")));
-               map.WritePort((ushort) board, (ushort) 1, (byte) 0);
+               map.WritePort((ushort) board, 1, 0);
                return false;
             }
 
             if (cursor == memory + 16384)
             {
                cursor = memory;
-               map.WritePort((ushort) board, (ushort) 1, (byte) (bank | 1));
+               map.WritePort((ushort) board, 1, (byte) (bank | 1));
                Module1.Sleep(100U);
             }
 
@@ -92,7 +92,7 @@ public class FirmwareLoader
 
          LogInfo("Verifying module ....");
          file.Seek(0L, SeekOrigin.Begin);
-         map.WritePort((ushort) board, (ushort) 1, bank);
+         map.WritePort((ushort) board, 1, bank);
          cursor = memory;
          data = file.ReadByte();
          while (data != -1)
@@ -105,14 +105,14 @@ public class FirmwareLoader
             {
                int errorAddress = (int) (cursor - 1);
                LogError(string.Format("Card Memory Secondary Error at 0x{0}!\n", errorAddress.ToString("X8")));
-               map.WritePort((ushort) board, (ushort) 1, (byte) 0);
+               map.WritePort((ushort) board, 1, 0);
                return false;
             }
 
             if (cursor == memory + 16384)
             {
                cursor = memory;
-               map.WritePort((ushort) board, (ushort) 1, (byte) (bank | 1));
+               map.WritePort((ushort) board, 1, (byte) (bank | 1));
                Module1.Sleep(100U);
             }
 
@@ -130,9 +130,9 @@ public class FirmwareLoader
             mailbox[i] = 0;
 
          Module1.Sleep(500U);
-         map.WritePort((ushort) board, (ushort) 0, (byte) 128);
+         map.WritePort((ushort) board, 0, 128);
          Module1.Sleep(1000U);
-         map.WritePort((ushort) board, (ushort) 0, (byte) 129);
+         map.WritePort((ushort) board, 0, 129);
          byte received = 0;
          int retries = 100;
          while (received != 128)
@@ -141,20 +141,20 @@ public class FirmwareLoader
             if (retries == 0)
                break;
 
-            received = map.ReadPort((ushort) board, (ushort) 0);
+            received = map.ReadPort((ushort) board, 0);
             Module1.Sleep(200U);
          }
 
          if (retries == 0)
          {
             LogError("Boot Code Timed out, Application Program Did Not Run!");
-            map.WritePort((ushort) board, (ushort) 0, (byte) 0);
-            map.WritePort((ushort) board, (ushort) 1, (byte) 0);
+            map.WritePort((ushort) board, 0, 0);
+            map.WritePort((ushort) board, 1, 0);
             return false;
          }
 
-         map.WritePort((ushort) board, (ushort) 2, (byte) 0);
-         map.WritePort((ushort) board, (ushort) 1, (byte) (bank | 3));
+         map.WritePort((ushort) board, 2, 0);
+         map.WritePort((ushort) board, 1, (byte) (bank | 3));
          Module1.Sleep(100U);
          retries = 200;
          while (received != 27 && retries != 0)
@@ -174,15 +174,15 @@ public class FirmwareLoader
          if (received != 27)
          {
             LogError("Application Program Did Not Run!");
-            map.WritePort((ushort) board, (ushort) 1, (byte) 0);
-            map.WritePort((ushort) board, (ushort) 0, (byte) 0);
+            map.WritePort((ushort) board, 1, 0);
+            map.WritePort((ushort) board, 0, 0);
             return false;
          }
 
          LogInfo("Installation S U C C E S S F U L L !!");
          LogInfo("--------------------------------------");
-         map.WritePort((ushort) board, (ushort) 1, (byte) (bank | 2));
-         map.WritePort((ushort) board, (ushort) 0, (byte) 208);
+         map.WritePort((ushort) board, 1, (byte) (bank | 2));
+         map.WritePort((ushort) board, 0, 208);
          LogInfo("Word Access Enabled");
 
          map.FirmwareLoaded[board] = true;
@@ -209,7 +209,7 @@ public class FirmwareLoader
       if (LoadFirmware(job.BoardIndex, map, job.FileName))
       {
          IoMap.GetSetting("PCLink_FW" + job.BoardIndex.ToString()).str = job.FileName;
-         byte* status = (byte*) map.GetStatusBuffer(job.BoardIndex);
+         byte* status = map.GetStatusBuffer(job.BoardIndex);
          if (status != null)
          {
             *(short*) (status + 40) = (short) job.ControlOffset;
@@ -244,19 +244,19 @@ public class FirmwareLoader
       if (map.GetStatusBuffer(board) == null)
          return false;
 
-      byte original = map.ReadPort((ushort) board, (ushort) 0);
+      byte original = map.ReadPort((ushort) board, 0);
       byte control = original;
       for (int i = 0; i < 20; ++i)
       {
          control = (byte) (control & 239);
-         map.WritePort((ushort) board, (ushort) 0, control);
+         map.WritePort((ushort) board, 0, control);
          Module1.Sleep(500U);
          control = (byte) (control | 16);
-         map.WritePort((ushort) board, (ushort) 0, control);
+         map.WritePort((ushort) board, 0, control);
          Module1.Sleep(500U);
       }
 
-      map.WritePort((ushort) board, (ushort) 0, original);
+      map.WritePort((ushort) board, 0, original);
       return true;
 	}
 

@@ -441,7 +441,7 @@ public partial class FirmwareLoader2 {
             this.ioMap.WriteSlotRegister((uint) slot, 0x88, dwReg136);
 
             dwReg136 = WaitNotBusy();
-            uint dwValue = (uint) ((dwReg136 >> 8) & 0xFF);
+            uint dwValue = (dwReg136 >> 8) & 0xFF;
 
             return dwValue;
         }

@@ -74,6 +74,6 @@ public partial class FobDevice2 : ComponentBase, IStartStop
 
 	public virtual void ClearLinks()
 	{
-		this.RemoveLinkModules((ValidationContext)null, true);
+		this.RemoveLinkModules(null, true);
 	}
 }

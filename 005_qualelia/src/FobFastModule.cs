@@ -27,7 +27,7 @@ public class SignalTableBuilder
         source.CobNr = cobNr;
         source.Access = (SignalAccess)access;
         source.Address = address;
-        ((SignalBase)source).Type = signal.Type;
+        source.Type = signal.Type;
         source.DefaultValue = defaultValue;
         source.Name = signal.IdString + ": " + signal.Name;
         source.Unit = signal.Unit;

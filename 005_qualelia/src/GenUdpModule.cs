@@ -230,7 +230,7 @@ public class GenUdpModule : ModuleBase, IConfigurable, ISignalModule
             digitalSignals = (DigitalSignal2[])this.links[0].Digital;
             int i = Array.IndexOf(digitalSignals, signal);
             if (i < 0) return;
-            DigitalSignal2 changedSignal = ((DigitalSignal2)digitalSignals[i]);
+            DigitalSignal2 changedSignal = digitalSignals[i];
             int curBitNr = changedSignal.BitNr;
             int curAddress = changedSignal.Address;
             for (int j = i + 1; j < digitalSignals.Length; j++)
@@ -300,7 +300,7 @@ public class GenUdpModule : ModuleBase, IConfigurable, ISignalModule
         for (int i = 0; i < sigArr.Length; i++)
         {
             sig = (AnalogSignal4)sigArr.GetValue(i);
-            sig.offset = connOffset + (int)sig.Address;
+            sig.offset = connOffset + sig.Address;
         }
 
 
@@ -313,7 +313,7 @@ public class GenUdpModule : ModuleBase, IConfigurable, ISignalModule
         for (int i = 0; i < digArr.Length; i++)
         {
             dSig = (DigitalSignal2)digArr.GetValue(i);
-            dSig.offset = connOffset + (int)dSig.Address;
+            dSig.offset = connOffset + dSig.Address;
         }
     }
 

@@ -62,7 +62,7 @@ public class AnalogSignal5 : ScaledSignal, ISignalItem, IPersistable
                 inputChannel = otherSignal as AnalogInputChannel;
                 // The factor is the second range over the first, e.g. PhysicalRange2 20 and
                 // PhysicalRange 10 give 2.0.
-                rangeFactor = inputChannel.PhysicalRange2 / ((AnalogChannel3)inputChannel).PhysicalRange;
+                rangeFactor = inputChannel.PhysicalRange2 / inputChannel.PhysicalRange;
                 break;
             default:
                 rangeFactor = 1.0;

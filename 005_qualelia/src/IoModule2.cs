@@ -370,7 +370,7 @@ public class IoModule2 : AnalogModule, ISignalModule, IConfigurable
 					return;
 
 				actDig = dig5050List[index] as DigitalSignal2;
-				int actBit = (int)actDig.BitNr;
+				int actBit = actDig.BitNr;
 				oldAddress = actDig.Address;
 
 				const int MaxBit = 31;

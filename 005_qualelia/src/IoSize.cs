@@ -37,8 +37,8 @@ public struct IoSize
     {
         int theoreticalFobSize = fobSize * 17;
 
-        if ((digitalIn + analogIn > (float) theoreticalFobSize)
-            || (digitalOut + analogOut > (float) theoreticalFobSize))
+        if ((digitalIn + analogIn > theoreticalFobSize)
+            || (digitalOut + analogOut > theoreticalFobSize))
         {
             return false;
         }
@@ -54,7 +54,7 @@ public struct IoSize
 
         if (input)
         {
-            if ((digitalIn + analogIn < (float) theoreticalFobSize) && (analogIn <= 64))
+            if ((digitalIn + analogIn < theoreticalFobSize) && (analogIn <= 64))
             {
                 return true;
             }
@@ -65,7 +65,7 @@ public struct IoSize
         }
         else
         {
-            if ((digitalOut + analogOut < (float) theoreticalFobSize) && (analogOut <= 64))
+            if ((digitalOut + analogOut < theoreticalFobSize) && (analogOut <= 64))
             {
                 return true;
             }

@@ -103,7 +103,7 @@ public class MmcSignal : ScaledSignal, ISymbolBinder
         {
             this.Symbol = sSymbol;
             this.mmcAddress = symbol.GetAbsoluteAddress();
-            this.type = SignalTypes.Types[(int)symbol.Type].DataType;
+            this.type = SignalTypes.Types[symbol.Type].DataType;
         }
     }
     #endregion Public functions

@@ -103,7 +103,7 @@ public class PaduSitCpuModule : LinkedModuleBase
     SignalBase[] allSignals = new DebouncedDigitalInput[8];
 
     for(int i = 0; i < allSignals.Length; i++)
-      allSignals[i] = new DebouncedDigitalInput((SignalLink)link, i);
+      allSignals[i] = new DebouncedDigitalInput(link, i);
 
     link.Digital = allSignals;
 

@@ -120,7 +120,7 @@ public class PnControllerModule : ModuleBase, IControllerModule, ISignalModule, 
          if (removed > 0)
          {
             for (int i = 0; i < config.Groups.Count; ++i)
-               ((SignalGroup) config.Groups[i]).RemoveSignals((SignalBase[]) links[0].Analog, value, removed);
+               ((SignalGroup) config.Groups[i]).RemoveSignals(links[0].Analog, value, removed);
          }
          else
          {

@@ -35,7 +35,7 @@ public class ProjectConfiguration
         NetworkAddresses = XmlHelper.LoadElementStringList(node, "NetworkAddresses");
 
         Boards = new List<ProjectBoard>(4);
-        node2 = (XmlElement)node["Boards"];
+        node2 = node["Boards"];
         list = node2.ChildNodes;
         for (int count = 0; count < list.Count; count++)
             Boards.Add(new ProjectBoard(this, list[count]));
@@ -105,7 +105,7 @@ public class ProjectBoard : IComparable<ProjectBoard>
         IsRfm = XmlHelper.LoadElementBool(node, "IsRfm", false);
 
         Links = new List<ModuleLink5>(4);
-        node2 = (XmlElement)node["Links"];
+        node2 = node["Links"];
         list = node2.ChildNodes;
         for (int count = 0; count < list.Count; count++)
             Links.Add(new ModuleLink5(this, list[count]));

@@ -35,7 +35,7 @@ public class ProjectModule : InterfaceNode
         ret = base.ToXml(doc, flag);
 
         //insert at right position
-        linksNode = (XmlNode)ret.SelectSingleNode("child::Links");
+        linksNode = ret.SelectSingleNode("child::Links");
         xProject = project.ToXml(doc);
         ret.InsertBefore(xProject, linksNode);
 

@@ -31,7 +31,7 @@ public class RawEthModule : ModuleBase, IConfigurable, ISignalModule
 			if (diff > 0)
 				//delete signals
 				for (int i=0 ; i<config.Groups.Count ; i++)
-					((SignalGroup)config.Groups[i]).RemoveSignalRange((SignalBase[])links[0].Analog, value , diff);
+					((SignalGroup)config.Groups[i]).RemoveSignalRange(links[0].Analog, value , diff);
 			else // add signals
 			{
 				offset = 0;
@@ -105,7 +105,7 @@ public class RawEthModule : ModuleBase, IConfigurable, ISignalModule
 			ScaledSignal sig;
 			for(int i=0 ; i<links[0].Analog.Length ; i++ )
 			{
-				sig = (ScaledSignal)links[0].Analog[i];
+				sig = links[0].Analog[i];
 				if (sig.Type == IoDataType.tFloat || sig.Type == IoDataType.tFloatMeasureX)
 					sig.Type = type;
 			}

@@ -81,7 +81,7 @@ public partial class S7AnalogSignal : ScaledSignal, IOperand
     public virtual BrowseDisplayType S7DisplayType
     {
         get { return displayType; }
-        set { displayType = (BrowseDisplayType)value; }
+        set { displayType = value; }
     }
 
     public virtual S7Operand Operand

@@ -45,7 +45,7 @@ public class S7Operand
         OpAdr[0] = db;
         OpAdr[1] = -1;
 
-        if ((int)dataType == 0)
+        if (dataType == 0)
         {
             // create input or output bit operand
 

@@ -270,7 +270,7 @@ public class AsyncTaskReport
     public unsafe AsyncTaskReport(void* memory, int tickerTime)
     {
         byte* ptr = (byte*)memory;
-        double microsecondsPerTick = 1000000.0 / (double)(*(long*)(ptr + 4));
+        double microsecondsPerTick = 1000000.0 / *(long*)(ptr + 4);
         MinCopyTime = (uint)(int)(*(int*)(ptr + 12) * microsecondsPerTick);
         MaxCopyTime = (uint)(int)(*(int*)(ptr + 16) * microsecondsPerTick);
         AverageCopyTime = (uint)(int)(*(int*)(ptr + 20) * microsecondsPerTick);
@@ -337,7 +337,7 @@ public class DmaReport
     public unsafe DmaReport(void* memory, int tickerTime)
     {
         byte* ptr = (byte*)memory;
-        double microsecondsPerTick = 1000000.0 / (double)(*(long*)(ptr + 4));
+        double microsecondsPerTick = 1000000.0 / *(long*)(ptr + 4);
         MinCopyTime = (uint)(int)(*(int*)(ptr + 12) * microsecondsPerTick);
         MaxCopyTime = (uint)(int)(*(int*)(ptr + 16) * microsecondsPerTick);
         AverageCopyTime = (uint)(int)(*(int*)(ptr + 20) * microsecondsPerTick);

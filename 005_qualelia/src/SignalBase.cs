@@ -311,14 +311,14 @@ public partial class SignalBase
 		}
 		float f;
 
-		int i = (int) BitConverter.ToInt32(measurement, index);
+		int i = BitConverter.ToInt32(measurement, index);
 		if (((i & mask) != 0) )
 		{
-			f = (float) 1;
+			f = 1;
 		} 
 		else 
 		{
-			f = (float) 0;
+			f = 0;
 		}
 		rawValue = f;
 	}

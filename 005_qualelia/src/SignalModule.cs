@@ -41,7 +41,7 @@ public partial class SignalModule : ModuleBase
     public override PropertyDescriptorCollection GetProperties(Attribute[] attributes)
     {
         PropertyDescriptorCollection pdc = null;
-        pdc = TypeDescriptor.GetProperties(this, attributes, true) as PropertyDescriptorCollection;
+        pdc = TypeDescriptor.GetProperties(this, attributes, true);
         
         pdc = base.GetProperties(attributes);
         // The DataLink descriptor is added to the collection that the base returns.

@@ -50,7 +50,7 @@ public partial class SignalSet : ModuleBase, IConfigurable
                 // example, going from 40 to 32 removes indices 32..39, a range starting at 32 of
                 // length 8.
                 for (int i = 0; i < config.Groups.Count; i++)
-                    ((SignalGroup)config.Groups[i]).RemoveSignalRange((SignalBase[])links[0].Analog, value, diff);
+                    ((SignalGroup)config.Groups[i]).RemoveSignalRange(links[0].Analog, value, diff);
             }
             //add channels
             else

@@ -16,7 +16,7 @@ public class SlaveSignal : SignalBase
 		{
 			int i;
 
-			i = (int)((uint)signalId.SignalNr / 32);
+			i = (int)(signalId.SignalNr / 32);
 			return i;
 		}
 	}

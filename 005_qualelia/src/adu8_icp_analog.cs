@@ -131,7 +131,7 @@ public class GainChannel : ScaledSignal
 	{
 		get
 		{
-			return (double)sensitivity;
+			return sensitivity;
 		}
 		set
 		{
@@ -146,7 +146,7 @@ public class GainChannel : ScaledSignal
 	{
 		get
 		{
-			double tempSens = (double)sensitivity;
+			double tempSens = sensitivity;
 			string tempUnit = unit;
 			return (tempSens.ToString() + " mV/" + tempUnit);
 		}
@@ -185,7 +185,7 @@ public class GainChannel : ScaledSignal
 	{
 		XmlElement el = base.CreateXmlElement (doc, saveConfiguration);
 		
-		double val = (double)sensitivity;
+		double val = sensitivity;
 		
         XmlHelper.AddElement(el, "Sensitivity", val);
         XmlHelper.AddElement(el, "Gain",        Gain);
@@ -223,8 +223,8 @@ public class GainChannel : ScaledSignal
 		base.SerializeSettings (load, mem);
 		float gain = Gain;
 		float filt = Filter;
-		mem.Exchange(load, 0x5b, ref gain , gain,(float)Single.MinValue, (float)Single.MaxValue);
-		mem.Exchange(load, 0x5c, ref filt , filt,(float)Single.MinValue, (float)Single.MaxValue);
+		mem.Exchange(load, 0x5b, ref gain , gain, float.MinValue, float.MaxValue);
+		mem.Exchange(load, 0x5c, ref filt , filt, float.MinValue, float.MaxValue);
 		mem.Exchange(load, 0x79, ref sensitivity, sensitivity, double.NegativeInfinity, double.PositiveInfinity);
 		
 		if (load)

@@ -22,14 +22,14 @@ public class DefaultAnalogSignal : ScaledSignal
 	public override XmlElement CreateXmlElement(XmlDocument doc, bool bComplete)
 	{
 		XmlElement el = base.CreateXmlElement(doc, bComplete);
-		XmlHelper.AddElement(el, "DefaultValue", (double)defValue);
+		XmlHelper.AddElement(el, "DefaultValue", defValue);
 		return el;
 	}
 
 	public override void LoadXml(XmlNode node, int nVersion, bool bComplete)
 	{
 		base.LoadXml(node, nVersion, bComplete);
-		defValue = (float)XmlHelper.LoadElementDouble(node, "DefaultValue", (double)defValue);
+		defValue = (float)XmlHelper.LoadElementDouble(node, "DefaultValue", defValue);
 	}
 
 	internal override void SerializeSettings(bool bstoring, SignalSerializer serializer)
@@ -58,14 +58,14 @@ public class DefaultDigitalSignal : SignalBase
 	public override XmlElement CreateXmlElement(XmlDocument doc, bool bComplete)
 	{
 		XmlElement el = base.CreateXmlElement(doc, bComplete);
-		XmlHelper.AddElement(el, "DefaultValue", (double)defValue);
+		XmlHelper.AddElement(el, "DefaultValue", defValue);
 		return el;
 	}
 
 	public override void LoadXml(XmlNode node, int nVersion, bool bComplete)
 	{
 		base.LoadXml(node, nVersion, bComplete);
-		float loaded = (float)XmlHelper.LoadElementDouble(node, "DefaultValue", (double)defValue);
+		float loaded = (float)XmlHelper.LoadElementDouble(node, "DefaultValue", defValue);
 		defValue = Math.Max(0f, Math.Min(1f, loaded));
 	}
 

@@ -293,7 +293,7 @@ public abstract class ModuleBase : ICustomTypeDescriptor, IComparable
             SignalLink link = links[l];
             if (link == null)
                 continue;
-            SignalBase[] sigs = id.Digital ? link.Digital : (SignalBase[])link.Analog;
+            SignalBase[] sigs = id.Digital ? link.Digital : link.Analog;
             for (int i = 0; i < sigs.Length; i++)
                 if (sigs[i] != null && sigs[i].signalId == id)
                     return sigs[i];

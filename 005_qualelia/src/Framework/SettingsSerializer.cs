@@ -35,7 +35,7 @@ public class SettingsSerializer
     // keys are numbers; enum keys count by their value
     private static object Norm(object key)
     {
-        return key is Enum || key is int ? (object)Convert.ToInt32(key, CultureInfo.InvariantCulture) : key;
+        return key is Enum || key is int ? Convert.ToInt32(key, CultureInfo.InvariantCulture) : key;
     }
 
     private void Put(object key, object value)
@@ -110,7 +110,7 @@ public class SettingsSerializer
     public void Exchange(bool load, object key, ref ushort value, ushort def, int min, int max)
     {
         int v = value;
-        Exchange(load, key, ref v, (int)def, min, Math.Min(max, ushort.MaxValue));
+        Exchange(load, key, ref v, def, min, Math.Min(max, ushort.MaxValue));
         value = (ushort)v;
     }
 
@@ -153,7 +153,7 @@ public class SettingsSerializer
         foreach (string k in header.Split('\t'))
         {
             int n;
-            keys.Add(int.TryParse(k, NumberStyles.Integer, CultureInfo.InvariantCulture, out n) ? (object)n : k);
+            keys.Add(int.TryParse(k, NumberStyles.Integer, CultureInfo.InvariantCulture, out n) ? n : k);
         }
     }
 

@@ -582,7 +582,7 @@ namespace qualelia.IoConfiguration
             XmlHelper.AddElement(elem, "BusNr", this.busNr);
             XmlHelper.AddElement(elem, "CobId", this.cobId);
             XmlHelper.AddElement(elem, "Extended", this.extended);
-            XmlHelper.AddElement(elem, "Timeout", (int) this.timeout);
+            XmlHelper.AddElement(elem, "Timeout", timeout);
             return elem;
         }
     }

@@ -52,7 +52,7 @@ namespace qualelia.IoConfiguration
                         validItems = true;
                     }
                     else
-                        editor.Items.Add((string)Localizer.GetString("NoAddressbookLoaded"));
+                        editor.Items.Add(Localizer.GetString("NoAddressbookLoaded"));
 
                     ListBoxHelper.AdjustHeight(editor);
 

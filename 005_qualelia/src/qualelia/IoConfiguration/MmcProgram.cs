@@ -14,7 +14,7 @@ namespace qualelia.IoConfiguration
         private string[] files;
         private DateTime[] fileTimes;
 
-        public MmcProgram(ConfigurationHost configuration, string name) : base((MmcSymbol) null, name)
+        public MmcProgram(ConfigurationHost configuration, string name) : base(null, name)
         {
             this.configuration = configuration;
             this.isLoaded = false;
