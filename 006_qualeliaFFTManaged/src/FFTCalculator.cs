@@ -180,7 +180,7 @@ namespace qualelia.FFT.Managed
             if(newSettings.InputMode == FFTInputMode.Time) // in time mode, we need specific settings constraints
             {
                 // conversion length * overlap should be 50 samples minimum
-                int tbLength = (int)(Math.Floor((double)newSettings.TbData * (double)newSettings.ResData  / 10000.0));
+                int tbLength = (int)(Math.Floor(newSettings.TbData * (double)newSettings.ResData  / 10000.0));
                 int overlapLength = (int)(tbLength * (1.0f - newSettings.Overlap));
                 if (overlapLength < 50)
                 {
