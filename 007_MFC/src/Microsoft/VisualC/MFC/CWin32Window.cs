@@ -18,7 +18,7 @@ namespace Microsoft.VisualC.MFC
       get
       {
         // A null handle yields IntPtr.Zero.
-        return new IntPtr((void*)this.m_hWnd);
+        return new IntPtr(m_hWnd);
       }
     }
 
