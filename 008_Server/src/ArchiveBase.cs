@@ -56,7 +56,7 @@ internal partial class ArchiveBase
 	{
 		get
 		{
-			return this.Interval.Ticks * (long)this.Multiplier;
+			return this.Interval.Ticks * Multiplier;
 		}
 	}
 

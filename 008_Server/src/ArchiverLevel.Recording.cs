@@ -212,12 +212,12 @@ internal partial class ArchiverLevel
 			}
 			else if (config.CleanupMode == CleanupModeEnum.Quota)
 			{
-				remove = config.Quota > 0 && total > (long)config.Quota * 1048576L;
+				remove = config.Quota > 0 && total > config.Quota * 1048576L;
 			}
 			else
 			{
 				DriveInfo drive = new DriveInfo(Path.GetPathRoot(Path.GetFullPath(config.BaseDirectory)));
-				remove = drive.AvailableFreeSpace < (long)config.MinFreespace * 1048576L;
+				remove = drive.AvailableFreeSpace < config.MinFreespace * 1048576L;
 			}
 			if (!remove)
 			{

@@ -120,7 +120,7 @@ internal partial class ArrayCursor : IChannelIterator
 	{
 		get
 		{
-			return (double)this.values[this.index];
+			return this.values[this.index];
 		}
 	}
 
@@ -136,7 +136,7 @@ internal partial class ArrayCursor : IChannelIterator
 	{
 		this.start = timeRange.Begin;
 		TimeSpan range = timeRange.Range;
-		int sampleCount = (int)(range.Ticks / (long)this.timebase);
+		int sampleCount = (int)(range.Ticks / timebase);
 		this.count = sampleCount;
 		this.index = 0;
 		if (this.values.Length < sampleCount)

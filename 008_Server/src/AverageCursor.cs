@@ -21,7 +21,7 @@ internal class AverageCursor : FilterCursor
 
 	public override void Next()
 	{
-		long windowEnd = (long)this.timebase + this.position;
+		long windowEnd = timebase + this.position;
 		if (!this.source.IsEob())
 		{
 			while (this.source.CurrentX <= windowEnd)
@@ -39,11 +39,11 @@ internal class AverageCursor : FilterCursor
 		{
 			if (this.precision == 0.0)
 			{
-				this.currentValue = this.sum / (double)this.count;
+				this.currentValue = this.sum / count;
 			}
 			else
 			{
-				double mean = this.sum / (double)this.count;
+				double mean = this.sum / count;
 				double value = Math.Abs(mean - this.currentValue);
 				if (value > this.precision)
 				{
@@ -78,11 +78,11 @@ internal class AverageCursor : FilterCursor
 			{
 				if (this.precision == 0.0)
 				{
-					this.currentValue = this.sum / (double)this.count;
+					this.currentValue = this.sum / count;
 				}
 				else
 				{
-					double mean = this.sum / (double)this.count;
+					double mean = this.sum / count;
 					double value = Math.Abs(mean - this.currentValue);
 					if (value > this.precision)
 					{

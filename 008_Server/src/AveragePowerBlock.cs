@@ -20,7 +20,7 @@ internal class AveragePowerBlock : ICalculationBlock
 
 	public virtual double Evaluate()
 	{
-		this.result = this.sum / (double)this.count;
+		this.result = this.sum / count;
 		this.sum = 0.0;
 		this.count = 0;
 		return this.result;

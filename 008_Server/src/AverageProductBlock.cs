@@ -17,7 +17,7 @@ internal class AverageProductBlock : ICalculationBlock
 
 	public virtual double Evaluate()
 	{
-		this.result = this.sum / (double)this.count;
+		this.result = this.sum / count;
 		this.sum = 0.0;
 		this.count = 0;
 		return this.result;

@@ -93,7 +93,7 @@ internal partial class BitResamplingIterator : IChannelIterator, IComparable
 	{
 		get
 		{
-			long offset = (long) m_channel.interval * (long) m_index;
+			long offset = m_channel.interval * (long) m_index;
 			return TimeBounds.Start + offset;
 		}
 	}
@@ -118,7 +118,7 @@ internal partial class BitResamplingIterator : IChannelIterator, IComparable
 	public virtual IChannelIterator AtIndex(int no)
 	{
 		DigitalChannel channel = m_channel;
-		return no>=channel.interval ? (IChannelIterator) new BitResamplingIterator(channel, no) : (IChannelIterator) new ReplicatedSampleCursor(this, no);
+		return no>=channel.interval ? new BitResamplingIterator(channel, no) : new ReplicatedSampleCursor(this, no);
 	}
 
 	private DigitalChannel m_channel;

@@ -15,9 +15,9 @@ internal partial class BoolRleSeries : RleSeriesBase
 
   protected void AddSample(float value)
   {
-    if ((double) this.samples[this.head % this.bufferSize].Value == (double) value && (int) this.samples[this.head % this.bufferSize].Count < 16383)
+    if ((double) this.samples[this.head % this.bufferSize].Value == (double) value && samples[head % bufferSize].Count < 16383)
     {
-      int num = (int) this.samples[this.head % this.bufferSize].Count + 1;
+      int num = samples[head % bufferSize].Count + 1;
       this.samples[this.head % this.bufferSize].Count = (short) num;
     }
     else
@@ -27,14 +27,14 @@ internal partial class BoolRleSeries : RleSeriesBase
       int size = this.bufferSize;
       if (next >= size)
       {
-        this.startTime = (long) this.samples[next % size].Count * (long) this.interval + this.startTime;
+        this.startTime = samples[next % size].Count * (long) this.interval + this.startTime;
         int current = this.head;
         int wrapAt = size << 1;
         if (current == wrapAt)
           this.head = current - size;
       }
       this.samples[this.head % size].Value = value;
-      this.samples[this.head % this.bufferSize].Count = (short) 1;
+      this.samples[this.head % this.bufferSize].Count = 1;
     }
   }
 
@@ -61,7 +61,7 @@ internal partial class BoolRleSeries : RleSeriesBase
     {
       while (true)
       {
-        remaining -= (int) this.samples[slot].Count;
+        remaining -= samples[slot].Count;
         if (remaining <= 0)
           break;
         ++slot;
@@ -77,7 +77,7 @@ internal partial class BoolRleSeries : RleSeriesBase
         *count = 1;
       }
       else
-        *count = remaining + (int) this.samples[slot].Count + 1;
+        *count = remaining + samples[slot].Count + 1;
     }
     return slot;
   }
@@ -86,12 +86,12 @@ internal partial class BoolRleSeries : RleSeriesBase
   {
     int slot = this.head % this.bufferSize;
     int remaining = (int) ((this.endTime - time) / this.interval) - 1;
-    *count = (int) this.samples[slot].Count;
+    *count = samples[slot].Count;
     if (remaining > 0)
     {
       while (true)
       {
-        remaining -= (int) this.samples[slot].Count;
+        remaining -= samples[slot].Count;
         if (remaining <= 0)
           break;
         if (slot == 0)
@@ -105,7 +105,7 @@ internal partial class BoolRleSeries : RleSeriesBase
           slot = this.bufferSize - 1;
         else
           --slot;
-        *count = (int) this.samples[slot].Count;
+        *count = samples[slot].Count;
       }
       else
         *count = -remaining;

@@ -90,7 +90,7 @@ internal partial class BufferCursor : IChannelIterator, IComparable
 	{
 		if (this.timebase != this.iterator.xBase)
 		{
-			this.iterator.NextX(this.iterator.CurrentX + (long)this.timebase);
+			this.iterator.NextX(this.iterator.CurrentX + timebase);
 			return;
 		}
 		this.iterator.Next();

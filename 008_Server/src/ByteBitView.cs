@@ -96,7 +96,7 @@ internal class ByteBitView : IPointOperation
 			{
 				byte *p = GetSamplePointer();
 
-				return (double) ((byte) (*p & m_value) == 0 ? 0 : 1);
+				return (byte)(*p & m_value) == 0 ? 0 : 1;
 			}
 		}
 	}
@@ -108,14 +108,14 @@ internal class ByteBitView : IPointOperation
 			{
 				byte *p = GetSamplePointer();
 
-				return (long) ((byte) (*p & m_value) == 0 ? 0 : 1);
+				return (byte)(*p & m_value) == 0 ? 0 : 1;
 			}
 		}
 	}
 
 	public override IChannelIterator AtIndex(int no)
 	{
-		return no>=m_Length ? (IChannelIterator) new ByteBitView(this, no) : (IChannelIterator) new ReplicatedSampleCursor(this, no);
+		return no>=m_Length ? new ByteBitView(this, no) : new ReplicatedSampleCursor(this, no);
 	}
 
 	private byte m_value;

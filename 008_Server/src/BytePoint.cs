@@ -57,7 +57,7 @@ internal class BytePoint: IPointOperation
             unsafe
             {
                 byte* p = GetSamplePointer();
-                return (m_scale * (uint)(*p) + m_offset) != 0;
+                return (m_scale * *p + m_offset) != 0;
             }
         }
     }
@@ -69,7 +69,7 @@ internal class BytePoint: IPointOperation
             unsafe
             {
                 byte* p = GetSamplePointer();
-                return (uint)(m_scale * (uint)(*p) + m_offset);
+                return (uint)(m_scale * *p + m_offset);
             }
         }
     }
@@ -81,7 +81,7 @@ internal class BytePoint: IPointOperation
             unsafe
             {
                 byte* p = GetSamplePointer();
-                return (double)(m_scale * (uint)(*p) + m_offset);
+                return (double)(m_scale * *p + m_offset);
             }
         }
     }
@@ -93,7 +93,7 @@ internal class BytePoint: IPointOperation
             unsafe
             {
                 byte* p = GetSamplePointer();
-                return (long)(m_scale * (uint)(*p) + m_offset);
+                return (long)(m_scale * *p + m_offset);
             }
         }
     }

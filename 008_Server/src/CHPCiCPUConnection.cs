@@ -578,7 +578,7 @@ partial class CpuConnection2 : IDisposable
         {
             int bufSize = *(int*)mcmsg_ptr;
             byte[] buffer = new byte[bufSize];
-            IntPtr ptr = new IntPtr((void*)mcmsg_ptr);
+            IntPtr ptr = new IntPtr(mcmsg_ptr);
             Marshal.Copy(ptr, buffer, 0, bufSize);
             responseFrame = buffer;
         }            

@@ -21,7 +21,7 @@ internal static class CaptureDeviceItems
 		int count = 0;
 		foreach (SignalLink link in device.Links)
 		{
-			SignalBase[] signals = filter == ItemFilter.Digital ? link.Digital : (SignalBase[])link.Analog;
+			SignalBase[] signals = filter == ItemFilter.Digital ? link.Digital : link.Analog;
 			if (signals == null)
 			{
 				continue;

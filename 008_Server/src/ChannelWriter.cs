@@ -70,29 +70,29 @@ internal partial class ChannelWriter : IBufferCursor
 					times.Add(position);
 					for (int j = 1; j < buckets.Count; j++)
 					{
-						position = (float)((double)buckets[j - 1].Length * (double)this.Interval + (double)position);
+						position = (float)(buckets[j - 1].Length * (double)this.Interval + (double)position);
 						times.Add(position);
 					}
 				}
 				else
 				{
-					float limit = (float)((double)coil.Length + (double)position - (double)coil.Duration);
-					if ((double)coil.Length == (double)coil.Cutoff)
+					float limit = (float)((double)coil.Length + (double)position - coil.Duration);
+					if ((double)coil.Length == coil.Cutoff)
 					{
 						limit += this.Interval;
 					}
 					else
 					{
-						limit = (float)(Math.Ceiling((double)limit / (double)this.Interval) * (double)this.Interval);
+						limit = (float)(Math.Ceiling((double)limit / Interval) * Interval);
 					}
 					for (int k = 0; k < buckets.Count; k++)
 					{
 						float[] array = buckets[k];
 						int length = array.Length;
-						float end = (float)((double)this.Interval * (double)length + (double)position);
+						float end = (float)(Interval * (double)length + (double)position);
 						if ((double)end > (double)limit)
 						{
-							int excess = (int)(((double)end - (double)limit) / (double)this.Interval);
+							int excess = (int)(((double)end - (double)limit) / Interval);
 							if (excess >= length)
 							{
 								break;
@@ -102,7 +102,7 @@ internal partial class ChannelWriter : IBufferCursor
 								float[] trimmed = new float[length - excess];
 								Array.Copy(array, trimmed, trimmed.Length);
 								array = trimmed;
-								end = (float)((double)end - (double)this.Interval * (double)excess);
+								end = (float)((double)end - Interval * (double)excess);
 							}
 						}
 						segments.Add(array);
@@ -116,7 +116,7 @@ internal partial class ChannelWriter : IBufferCursor
 				segments.Add(null);
 				times.Add(position);
 			}
-			position = (float)((double)coil.Length + (double)coilStart - (double)coil.Duration);
+			position = (float)((double)coil.Length + (double)coilStart - coil.Duration);
 		}
 		ILimitRange series = new StepSeriesCursor(segments, times, this.Interval);
 		float upperLimit = 0f;

@@ -34,15 +34,15 @@ internal class ConcatenatedSeriesCursor : CursorBase
 			this.Gaps.Add(gap);
 			if (coilIndex == coils.Count - 1)
 			{
-				this.EndPosition = (float)((double)position + (double)length - (double)coil.Duration);
+				this.EndPosition = (float)((double)position + (double)length - coil.Duration);
 			}
 			for (int i = 1; i < buckets.Count; i++)
 			{
-				position = (float)((double)buckets[i - 1].Length * (double)interval + (double)position);
+				position = (float)(buckets[i - 1].Length * (double)interval + (double)position);
 				this.Times.Add(position);
 				this.Gaps.Add(0f);
 			}
-			position = (float)((double)coil.Length + (double)coilStart - (double)coil.Duration);
+			position = (float)((double)coil.Length + (double)coilStart - coil.Duration);
 			coilIndex++;
 		}
 		this.SegmentIndex = 0;
@@ -69,18 +69,18 @@ internal class ConcatenatedSeriesCursor : CursorBase
 
 	public virtual void Seek(float position)
 	{
-		if ((double)position > (double)this.EndPosition)
+		if ((double)position > EndPosition)
 		{
 			this.Finished = true;
 			return;
 		}
 		double target = (double)position;
-		if ((double)this.NextTime <= target)
+		if (NextTime <= target)
 		{
 			while (this.SegmentIndex < this.Segments.Count)
 			{
 				float[] array = this.Segments[this.SegmentIndex];
-				if ((double)position >= (double)(array.Length - this.SampleIndex) * (double)this.Interval + (double)this.NextTime)
+				if ((double)position >= (array.Length - this.SampleIndex) * (double)this.Interval + NextTime)
 				{
 					this.SegmentIndex++;
 					if (this.SegmentIndex < this.Segments.Count)
@@ -88,22 +88,22 @@ internal class ConcatenatedSeriesCursor : CursorBase
 						this.NextTime = this.Times[this.SegmentIndex];
 						if (this.Gaps[this.SegmentIndex] != 0f)
 						{
-							this.AccumulatedGap = (float)((double)this.Gaps[this.SegmentIndex] + (double)this.AccumulatedGap - (double)this.PendingGap);
+							this.AccumulatedGap = (float)((double)this.Gaps[this.SegmentIndex] + AccumulatedGap - PendingGap);
 							this.PendingGap = 0f;
 						}
 					}
 					else
 					{
-						this.NextTime = (float)((double)(array.Length - this.SampleIndex) * (double)this.Interval + (double)this.NextTime);
+						this.NextTime = (float)((array.Length - this.SampleIndex) * (double)this.Interval + NextTime);
 					}
 					this.SampleIndex = 0;
 				}
 				else
 				{
-					int steps = (int)(((double)position - (double)this.NextTime) / (double)this.Interval);
+					int steps = (int)(((double)position - NextTime) / Interval);
 					int index = steps + this.SampleIndex;
 					this.SampleIndex = index;
-					float gridTime = (float)((double)this.Interval * (double)steps + (double)this.NextTime);
+					float gridTime = (float)(Interval * (double)steps + NextTime);
 					this.NextTime = gridTime;
 					if ((double)gridTime == (double)position)
 					{
@@ -134,24 +134,24 @@ internal class ConcatenatedSeriesCursor : CursorBase
 									this.SampleIndex = 0;
 									if (this.Gaps[nextSegment] != 0f)
 									{
-										this.AccumulatedGap = (float)((double)this.Gaps[this.SegmentIndex] + (double)this.AccumulatedGap - (double)this.PendingGap);
+										this.AccumulatedGap = (float)((double)this.Gaps[this.SegmentIndex] + AccumulatedGap - PendingGap);
 										this.PendingGap = 0f;
 									}
 									continue;
 								}
-								span = (float)((double)nextTime - (double)this.NextTime);
+								span = (float)((double)nextTime - NextTime);
 							}
 							else
 							{
 								upper = lower;
 							}
 						}
-						this.CurrentValue = (float)(((double)position - (double)this.NextTime) * ((double)upper - (double)lower) / (double)span + (double)lower);
+						this.CurrentValue = (float)(((double)position - NextTime) * ((double)upper - (double)lower) / (double)span + (double)lower);
 					}
-					this.CurrentValue = (float)((double)this.CurrentValue + (double)this.AccumulatedGap - (double)this.PendingGap);
+					this.CurrentValue = (float)(CurrentValue + (double)this.AccumulatedGap - PendingGap);
 					return;
 				}
-				if ((double)this.NextTime > target)
+				if (NextTime > target)
 				{
 					return;
 				}

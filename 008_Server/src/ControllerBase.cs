@@ -202,7 +202,7 @@ internal abstract partial class ControllerBase
 	{
 		if (first.ModuleLink.module.ModuleNr != second.ModuleLink.module.ModuleNr)
 		{
-			return (int)(first.ModuleLink.module.ModuleNr - second.ModuleLink.module.ModuleNr);
+			return first.ModuleLink.module.ModuleNr - second.ModuleLink.module.ModuleNr;
 		}
 		int num = first.offset;
 		int num2 = second.offset;

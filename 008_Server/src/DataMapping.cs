@@ -48,7 +48,7 @@ class DataMapping
                 case DataType.UINT32:
                     uint _u = CrcHelper.SwapUInt32((uint) *(int*) _ptr);
 
-                    value = (float)_u;
+                    value = _u;
                     signal.Value = value;
                     break;
 
@@ -64,7 +64,7 @@ class DataMapping
                 case DataType.INT32:
                     int _i = CrcHelper.SwapInt32(*(int*)_ptr);
 
-                    signal.Value = (float)_i;
+                    signal.Value = _i;
                     break;
 
                 default:

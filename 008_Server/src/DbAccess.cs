@@ -356,7 +356,7 @@ using qualelia.Logging;
                 progressReporter.ReportError(s);
 			}
 			
-			return new object[0] as Array;
+			return new object[0];
 		}
 
 		/// <summary>

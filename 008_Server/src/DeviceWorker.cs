@@ -140,7 +140,7 @@ partial class DeviceWorker
             cycle_ms_avg = 0.0f;
             cycle_ms_min = 0.0f;
             cycle_ms_max = 0.0f;
-            read_errors = (uint)0;
+            read_errors = 0;
         }
     }
     /// <summary>
@@ -166,7 +166,7 @@ partial class DeviceWorker
         {
             for (int _counter = 0; _counter < tol_mappings_.Length; _counter++)
             {
-                tol_mappings_[_counter].ReadValue((sbyte*)(response_vector_ + response_buffer_offset_));
+                tol_mappings_[_counter].ReadValue(response_vector_ + response_buffer_offset_);
             }
 
             return tolerant_;
@@ -174,7 +174,7 @@ partial class DeviceWorker
 
         for (int _counter = 0; _counter < intol_mappings_.Length; _counter++)
         {
-            intol_mappings_[_counter].ReadValue((sbyte*)(response_vector_ + response_buffer_offset_));
+            intol_mappings_[_counter].ReadValue(response_vector_ + response_buffer_offset_);
         }
 
         return intolerant_;

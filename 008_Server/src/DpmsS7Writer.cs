@@ -7,8 +7,8 @@ internal partial class DpmsS7Writer : IDisposable
 	public unsafe void SendStartCommand()
 	{
 		byte* header = (byte*)RequestBuffer.GetBufferHandle(this.Buffer);
-		*(ushort*)header = Module1.SwapBytes16((ushort)16);
-		*(ushort*)(header + 4) = Module1.SwapBytes16((ushort)1);
+		*(ushort*)header = Module1.SwapBytes16(16);
+		*(ushort*)(header + 4) = Module1.SwapBytes16(1);
 		*(short*)(header + 6) = 0;
 		*(short*)(header + 8) = 0;
 		this.SendRequest();
@@ -18,8 +18,8 @@ internal partial class DpmsS7Writer : IDisposable
 	public unsafe void SendStopCommand()
 	{
 		byte* header = (byte*)RequestBuffer.GetBufferHandle(this.Buffer);
-		*(ushort*)header = Module1.SwapBytes16((ushort)16);
-		*(ushort*)(header + 4) = Module1.SwapBytes16((ushort)2);
+		*(ushort*)header = Module1.SwapBytes16(16);
+		*(ushort*)(header + 4) = Module1.SwapBytes16(2);
 		*(short*)(header + 6) = 0;
 		*(short*)(header + 8) = 0;
 		this.SendRequest();
@@ -34,7 +34,7 @@ internal partial class DpmsS7Writer : IDisposable
 			return false;
 		}
 		byte* header = (byte*)RequestBuffer.GetBufferHandle(this.Buffer);
-		*(ushort*)(header + 4) = Module1.SwapBytes16((ushort)4);
+		*(ushort*)(header + 4) = Module1.SwapBytes16(4);
 		*(short*)(header + 6) = 0;
 		*(ushort*)(header + 8) = Module1.SwapBytes16((ushort)applicationData.SlaveNr);
 		S7RequestHeader* request = (S7RequestHeader*)(header + 16);
@@ -109,7 +109,7 @@ internal partial class DpmsS7Writer : IDisposable
 			sbyte code = codes[k];
 			if (code != 0)
 			{
-				string text = AnalyzerGroup.GetErrorText((int)code);
+				string text = AnalyzerGroup.GetErrorText(code);
 				error.Report(qualelia.qualeliaMessageType.Error, string.Concat(new string[]
 				{
 					requested[k].Name,

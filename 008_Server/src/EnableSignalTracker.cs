@@ -90,7 +90,7 @@ internal class EnableSignalTracker
 							member.TempDisabled = disabled;
 						}
 						string arg = (!cursor.CurrentBool) ? "FALSE" : "TRUE";
-						AcquisitionLog.Info("The enable signal of {0} has changed to {1} --> the QDR datastore will be restarted with the new configuration", ((ArchiverLevelConfiguration)item.Members[0]).Name, arg);
+						AcquisitionLog.Info("The enable signal of {0} has changed to {1} --> the QDR datastore will be restarted with the new configuration", item.Members[0].Name, arg);
 						break;
 					}
 				}

@@ -90,7 +90,7 @@ internal partial class EntryCoilData
         }
         else
         {
-            Remaining = (float)(Remaining - (writer.GetOutput() as HistoryCursor).FindTime(Offset));
+            Remaining = Remaining - (writer.GetOutput() as HistoryCursor).FindTime(Offset);
 
             // drop the samples behind the new cut position
             int count = (int)((oldCutoff - Cutoff) / step);

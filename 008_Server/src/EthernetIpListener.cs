@@ -188,7 +188,7 @@ internal class EthernetIpListener
 				{
 					if (scope != null)
 					{
-						((IDisposable)scope).Dispose();
+                        scope.Dispose();
 					}
 				}
 			}
@@ -228,7 +228,7 @@ internal class EthernetIpListener
 		{
 			if (scope != null)
 			{
-				((IDisposable)scope).Dispose();
+                scope.Dispose();
 			}
 		}
 	}

@@ -161,7 +161,7 @@ internal partial class ExpressionChannel : IChannelIterator, IComparable
 
 	public virtual IChannelIterator AtIndex(int no)
 	{
-		return no>=m_xBase ? (IChannelIterator) new ExpressionChannel(this, no) : (IChannelIterator) new ReplicatedSampleCursor(this, no);
+		return no>=m_xBase ? new ExpressionChannel(this, no) : new ReplicatedSampleCursor(this, no);
 	}
 
 	private SignalId m_id;

@@ -21,7 +21,7 @@ internal class BigEndianFloatSeries : ColumnBase
     /// Encoding. The source reader and the index go straight to the ColumnBase copy constructor.
     /// </summary>
     protected BigEndianFloatSeries(BigEndianFloatSeries other, int index)
-        : base((ColumnBase)other, index)
+        : base(other, index)
     {
 
     }
@@ -55,7 +55,7 @@ internal class BigEndianFloatSeries : ColumnBase
 internal class WordSwappedFloatSeries : ColumnBase
 {
     protected WordSwappedFloatSeries(WordSwappedFloatSeries other, int index)
-        : base((ColumnBase)other, index)
+        : base(other, index)
     {
 
     }
@@ -83,7 +83,7 @@ internal class WordSwappedFloatSeries : ColumnBase
 internal class ByteSwappedFloatSeries : ColumnBase
 {
     protected ByteSwappedFloatSeries(ByteSwappedFloatSeries other, int index)
-        : base((ColumnBase)other, index)
+        : base(other, index)
     {
 
     }
@@ -108,7 +108,7 @@ internal class ByteSwappedFloatSeries : ColumnBase
 internal class Float32RawSeries : ColumnBase
 {
     protected Float32RawSeries(Float32RawSeries other, int index)
-        : base((ColumnBase)other, index)
+        : base(other, index)
     {
 
     }
@@ -147,7 +147,7 @@ internal class Float32RawSeries : ColumnBase
 internal class Float32Series : ColumnBase
 {
     protected Float32Series(Float32Series other, int index)
-        : base((ColumnBase)other, index)
+        : base(other, index)
     {
 
     }
@@ -181,7 +181,7 @@ internal class Float32Series : ColumnBase
 internal class Float64Series : ColumnBase
 {
     protected Float64Series(Float64Series other, int index)
-        : base((ColumnBase)other, index)
+        : base(other, index)
     {
 
     }
@@ -215,7 +215,7 @@ internal class Float64Series : ColumnBase
 internal class Float32AltSeries : ColumnBase
 {
     protected Float32AltSeries(Float32AltSeries other, int index)
-        : base((ColumnBase)other, index)
+        : base(other, index)
     {
 
     }
@@ -246,7 +246,7 @@ internal class Float32AltSeries : ColumnBase
 internal class Float64AltSeries : ColumnBase
 {
     protected Float64AltSeries(Float64AltSeries other, int index)
-        : base((ColumnBase)other, index)
+        : base(other, index)
     {
 
     }
@@ -278,7 +278,7 @@ internal class Float64AltSeries : ColumnBase
 internal class Float32BitsSeries : ColumnBase
 {
     protected Float32BitsSeries(Float32BitsSeries other, int index)
-        : base((ColumnBase)other, index)
+        : base(other, index)
     {
 
     }
@@ -309,7 +309,7 @@ internal class Float32BitsSeries : ColumnBase
 internal class Float64BitsSeries : ColumnBase
 {
     protected Float64BitsSeries(Float64BitsSeries other, int index)
-        : base((ColumnBase)other, index)
+        : base(other, index)
     {
 
     }
@@ -345,7 +345,7 @@ internal class Float64BitsSeries : ColumnBase
 internal class BlockCursor : IPointOperation
 {
     protected BlockCursor(BlockCursor other, int index)
-        : base((IPointOperation)other, index)
+        : base(other, index)
     {
 
     }
@@ -403,7 +403,7 @@ internal class BlockCursor : IPointOperation
 internal class BigEndianBlockCursor : BlockCursor
 {
     protected BigEndianBlockCursor(BigEndianBlockCursor other, int index)
-        : base((BlockCursor)other, index)
+        : base(other, index)
     {
 
     }
@@ -431,7 +431,7 @@ internal class BigEndianBlockCursor : BlockCursor
 internal class WordSwappedBlockCursor : BlockCursor
 {
     protected WordSwappedBlockCursor(WordSwappedBlockCursor other, int index)
-        : base((BlockCursor)other, index)
+        : base(other, index)
     {
 
     }

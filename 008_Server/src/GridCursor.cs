@@ -17,7 +17,7 @@ internal class GridCursor : CursorBase
 
 	public virtual void Seek(float position)
 	{
-		position = (float)((double)position - (double)this.Origin);
+		position = (float)((double)position - Origin);
 		UniformGrid grid = this.Grid;
 		float spacing = grid.Spacing;
 		System.Collections.Generic.List<float> points = grid.Points;
@@ -25,7 +25,7 @@ internal class GridCursor : CursorBase
 		int index = this.Index;
 		if (index >= 0 && index < points.Count)
 		{
-			float gridPosition = (float)((double)index * (double)spacing);
+			float gridPosition = (float)(index * (double)spacing);
 			if ((double)gridPosition == (double)position)
 			{
 				this.Value = points[index];

@@ -62,7 +62,7 @@ internal partial class HardwareAddressRegistry
       this.registryMonitor.Stop();
       this.registryMonitor.RegChanged -= new EventHandler(this.OnRegistryChanged);
     }
-    this.registryMonitor = (qualelia.Utility.RegistryMonitor) null;
+    this.registryMonitor = null;
   }
 
   public static void AssignAddresses(IoConfig container)

@@ -60,7 +60,7 @@ internal partial class HistoryCursor : IChannelIterator
 	public virtual void GotoX(long x)
 	{
 		long rangeStart = this.start;
-		long rangeEnd = (long)this.timebase * (long)this.count + rangeStart;
+		long rangeEnd = timebase * (long)this.count + rangeStart;
 		if (x < rangeStart || x > rangeEnd || (x == rangeEnd && x != TimeBounds.End))
 		{
 			this.Load(TimeBounds.Start);
@@ -82,7 +82,7 @@ internal partial class HistoryCursor : IChannelIterator
 	{
 		get
 		{
-			return TimeBounds.Start + (long)this.timebase * (long)this.index;
+			return TimeBounds.Start + timebase * (long)this.index;
 		}
 	}
 
@@ -90,7 +90,7 @@ internal partial class HistoryCursor : IChannelIterator
 	{
 		get
 		{
-			return TimeBounds.Start + (long)this.timebase * (long)this.count;
+			return TimeBounds.Start + timebase * (long)this.count;
 		}
 	}
 
@@ -139,7 +139,7 @@ internal partial class HistoryCursor : IChannelIterator
 	{
 		get
 		{
-			return (double)this.values[this.index];
+			return this.values[this.index];
 		}
 	}
 

@@ -12,7 +12,7 @@ internal class HoldLastCursor : ArrayCursor
 	{
 		long slotTime = 0L;
 		int slot = this.index;
-		slotTime = (long)this.timebase * (long)slot + this.start;
+		slotTime = timebase * (long)slot + this.start;
 		if (time == slotTime)
 		{
 			this.values[slot] = value;
@@ -27,7 +27,7 @@ internal class HoldLastCursor : ArrayCursor
 				{
 					array[this.index] = this.lastValue;
 					this.index++;
-					slotTime += (long)this.timebase;
+					slotTime += timebase;
 					if (time <= slotTime)
 					{
 						break;

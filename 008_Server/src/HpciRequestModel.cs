@@ -77,7 +77,7 @@ internal static class IoConfigItems
 	/// <summary>A new request item of the kind (analog or digital signal source).</summary>
 	public static ModuleBase CreateItem(this IoConfig config, ModuleType kind)
 	{
-		return kind == ModuleType.Digital ? (ModuleBase)new DigitalSignalItem(config) : new AnalogSignalItem(config);
+		return kind == ModuleType.Digital ? new DigitalSignalItem(config) : new AnalogSignalItem(config);
 	}
 
 	/// <summary>The SDC device that owns a channel id.</summary>

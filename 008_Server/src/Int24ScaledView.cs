@@ -44,7 +44,7 @@ internal class Int24ScaledView : IPointOperation
 
 	public override IChannelIterator AtIndex(int no)
 	{
-		return no>=m_Length ? (IChannelIterator) new Int24ScaledView(this, no) : new ReplicatedSampleCursor(this, no);
+		return no>=m_Length ? new Int24ScaledView(this, no) : new ReplicatedSampleCursor(this, no);
 	}
 
 	private double m_scale;

@@ -125,7 +125,7 @@ internal class IntBitView : IPointOperation
 
 	public override IChannelIterator AtIndex(int no)
 	{
-		return no>=m_Length ? (IChannelIterator) new IntBitView(this, no) : new ReplicatedSampleCursor(this, no);
+		return no>=m_Length ? new IntBitView(this, no) : new ReplicatedSampleCursor(this, no);
 	}
 
 	private int m_value;

@@ -15,7 +15,7 @@ using DoubleColumn = DoublePoint;
 internal class Int16Series : AnalogPoint
 {
     protected Int16Series(Int16Series other, int index)
-        : base((AnalogPoint)other, index)
+        : base(other, index)
     { }
 
     public Int16Series(SignalId id, int baseIndex, int step, double start, double delta)
@@ -59,7 +59,7 @@ internal class Int16Series : AnalogPoint
 internal class UInt16Series : UShortColumn
 {
     protected UInt16Series(UInt16Series other, int index)
-        : base((UShortColumn)other, index)
+        : base(other, index)
     { }
 
     public UInt16Series(SignalId id, int baseIndex, int step, double start, double delta)
@@ -92,7 +92,7 @@ internal class UInt16Series : UShortColumn
 internal class Int32Series : IntColumn
 {
     protected Int32Series(Int32Series other, int index)
-        : base((IntColumn)other, index)
+        : base(other, index)
     { }
 
     public Int32Series(SignalId id, int baseIndex, int step, double start, double delta)
@@ -126,7 +126,7 @@ internal class Int32Series : IntColumn
 internal class Int32SwappedSeries : IntColumn
 {
     protected Int32SwappedSeries(Int32SwappedSeries other, int index)
-        : base((IntColumn)other, index)
+        : base(other, index)
     { }
 
     public Int32SwappedSeries(SignalId id, int baseIndex, int step, double start, double delta)
@@ -158,7 +158,7 @@ internal class Int32SwappedSeries : IntColumn
 internal class Int32AltSeries : IntColumn
 {
     protected Int32AltSeries(Int32AltSeries other, int index)
-        : base((IntColumn)other, index)
+        : base(other, index)
     { }
 
     public Int32AltSeries(SignalId id, int baseIndex, int step, double start, double delta)
@@ -191,7 +191,7 @@ internal class Int32AltSeries : IntColumn
 internal class UInt32Series : UIntColumn
 {
     protected UInt32Series(UInt32Series other, int index)
-        : base((UIntColumn)other, index)
+        : base(other, index)
     { }
 
     public UInt32Series(SignalId id, int baseIndex, int step, double start, double delta)
@@ -220,7 +220,7 @@ internal class UInt32Series : UIntColumn
 internal class UInt32SwappedSeries : UIntColumn
 {
     protected UInt32SwappedSeries(UInt32SwappedSeries other, int index)
-        : base((UIntColumn)other, index)
+        : base(other, index)
     { }
 
     public UInt32SwappedSeries(SignalId id, int baseIndex, int step, double start, double delta)
@@ -254,7 +254,7 @@ internal class UInt32SwappedSeries : UIntColumn
 internal class UInt32AltSeries : UIntColumn
 {
     protected UInt32AltSeries(UInt32AltSeries other, int index)
-        : base((UIntColumn)other, index)
+        : base(other, index)
     { }
 
     public UInt32AltSeries(SignalId id, int baseIndex, int step, double start, double delta)
@@ -287,7 +287,7 @@ internal class UInt32AltSeries : UIntColumn
 internal class DoubleSeries : DoubleColumn
 {
     protected DoubleSeries(DoubleSeries other, int index)
-        : base((DoubleColumn)other, index)
+        : base(other, index)
     { }
 
     public DoubleSeries(SignalId id, int baseIndex, int step, double start, double delta)
@@ -318,7 +318,7 @@ internal class DoubleSeries : DoubleColumn
 internal class DoubleAltSeries : DoubleColumn
 {
     protected DoubleAltSeries(DoubleAltSeries other, int index)
-        : base((DoubleColumn)other, index)
+        : base(other, index)
     { }
 
     public DoubleAltSeries(SignalId id, int baseIndex, int step, double start, double delta)
@@ -348,7 +348,7 @@ internal class DoubleAltSeries : DoubleColumn
 internal class DoubleByteSwappedSeries : DoubleColumn
 {
     protected DoubleByteSwappedSeries(DoubleByteSwappedSeries other, int index)
-        : base((DoubleColumn)other, index)
+        : base(other, index)
     { }
 
     public DoubleByteSwappedSeries(SignalId id, int baseIndex, int step, double start, double delta)

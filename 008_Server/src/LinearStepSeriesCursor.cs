@@ -10,12 +10,12 @@ internal class LinearStepSeriesCursor : StepSeriesCursor
 	public override void SetUpperLimit(float limit)
 	{
 		double target = (double)limit;
-		if ((double)this.NextTime <= target)
+		if (NextTime <= target)
 		{
 			while (this.SegmentIndex < this.Segments.Count)
 			{
 				float[] segment = this.Segments[this.SegmentIndex];
-				if ((double)limit >= (double)(segment.Length - this.SampleIndex) * (double)this.Interval + (double)this.NextTime)
+				if ((double)limit >= (segment.Length - this.SampleIndex) * (double)this.Interval + NextTime)
 				{
 					this.SegmentIndex++;
 					if (this.SegmentIndex < this.Segments.Count)
@@ -24,16 +24,16 @@ internal class LinearStepSeriesCursor : StepSeriesCursor
 					}
 					else
 					{
-						this.NextTime = (float)((double)(segment.Length - this.SampleIndex) * (double)this.Interval + (double)this.NextTime);
+						this.NextTime = (float)((segment.Length - this.SampleIndex) * (double)this.Interval + NextTime);
 					}
 					this.SampleIndex = 0;
 				}
 				else
 				{
-					int steps = (int)(((double)limit - (double)this.NextTime) / (double)this.Interval);
+					int steps = (int)(((double)limit - NextTime) / Interval);
 					int index = steps + this.SampleIndex;
 					this.SampleIndex = index;
-					float gridTime = (float)((double)this.Interval * (double)steps + (double)this.NextTime);
+					float gridTime = (float)(Interval * (double)steps + NextTime);
 					this.NextTime = gridTime;
 					if ((double)gridTime == (double)limit)
 					{
@@ -61,7 +61,7 @@ internal class LinearStepSeriesCursor : StepSeriesCursor
 								this.SampleIndex = 0;
 								continue;
 							}
-							span = (float)((double)nextTime - (double)this.NextTime);
+							span = (float)((double)nextTime - NextTime);
 						}
 						else
 						{
@@ -95,10 +95,10 @@ internal class LinearStepSeriesCursor : StepSeriesCursor
 							}
 						}
 					}
-					this.CurrentValue = (float)(((double)limit - (double)this.NextTime) * ((double)upper - (double)lower) / (double)span + (double)lower);
+					this.CurrentValue = (float)(((double)limit - NextTime) * ((double)upper - (double)lower) / (double)span + (double)lower);
 					return;
 				}
-				if ((double)this.NextTime > target)
+				if (NextTime > target)
 				{
 					return;
 				}

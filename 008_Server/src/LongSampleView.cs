@@ -17,7 +17,7 @@ internal class LongSampleView : DiscretePoint
 
 	public override IChannelIterator AtIndex(int no)
 	{
-		return no>=m_Length ? (IChannelIterator) new LongSampleView(this, no) : new ReplicatedSampleCursor(this, no);
+		return no>=m_Length ? new LongSampleView(this, no) : new ReplicatedSampleCursor(this, no);
 	}
 
 	protected override unsafe long ReadInt64()

@@ -61,7 +61,7 @@ internal static unsafe partial class Module1
 	/// <summary>Creates an array of count values of the VARIANT type vt (VT_BOOL: bool, else float); returns its handle.</summary>
 	public static int CreateArray(ushort vt, int lowerBound, uint count)
 	{
-		Array values = vt == 11 ? (Array)new bool[count] : new float[count];
+		Array values = vt == 11 ? (new bool[count]) : new float[count];
 		lock (valueArrays)
 		{
 			int handle = nextArray++;

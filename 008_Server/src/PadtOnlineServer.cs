@@ -352,7 +352,7 @@ internal partial class PcsOnlineSession : IDisposable
 			if( m_timer != null )
 			{
 				m_timer.Tick -= new EventHandler(update_timer_tick);
-				IDisposable dispose_item = m_timer as IDisposable;
+				IDisposable dispose_item = m_timer;
 				if( dispose_item != null )
 					dispose_item.Dispose();
 				m_timer = null;
@@ -461,7 +461,7 @@ internal class HistoryBlock : IDisposable
 		this.channelIndex	= channelIndex;
 		this.byteLength		= byteLength;
 		this.sampleRate		= sampleRate;
-		this.nativeBuffer	= (Byte*)Module1.qualeliaPdaPIAlloc( (UInt32)byteLength );
+		this.nativeBuffer	= Module1.qualeliaPdaPIAlloc((UInt32)byteLength);
 	}
 
 	private unsafe void free_buffer()

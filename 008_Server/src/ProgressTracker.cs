@@ -24,6 +24,6 @@ internal class ProgressTracker
 
   public void ReportStepProgress(float percent)
   {
-    this.reporter.ReportProgress((int) (float) ((double) this.stepWeight * ((double) percent / 100.0) + (double) this.completed), this.stepText);
+    this.reporter.ReportProgress((int) (float) (stepWeight * ((double) percent / 100.0) + completed), this.stepText);
   }
 }

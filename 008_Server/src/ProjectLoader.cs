@@ -129,14 +129,14 @@ internal partial class ProjectLoader
         int rfmOffset = BoardInstance.RfmPositionOffset;
         for (int index = 0; index < recordList.Count; ++index)
         {
-          tracker.ReportStep(ResourceText.GetFormatted1("XPactLoadingHW", recordList[index].Name), (float) (5.0 / (float) recordList.Count));
+          tracker.ReportStep(ResourceText.GetFormatted1("XPactLoadingHW", recordList[index].Name), (float) (5.0 / recordList.Count));
           recordList[index].LoadHardware(db, ref boardIndex, ref rfmOffset);
         }
         tracker.ReportStep(ResourceText.GetString("XPactLoadingGlobalVariables"), 20f);
         StringPairMap map = new StringPairMap(db);
         for (int index = 0; index < recordList.Count; ++index)
         {
-          tracker.ReportStep(ResourceText.GetFormatted1("XPactCreatingAddressbook", recordList[index].Name), (float) (65.0 / (float) recordList.Count));
+          tracker.ReportStep(ResourceText.GetFormatted1("XPactCreatingAddressbook", recordList[index].Name), (float) (65.0 / recordList.Count));
           recordList[index].CreateAddressBook(db, map, dataSet, tracker);
         }
         progress.Completed(source, null);
@@ -205,7 +205,7 @@ internal partial class ProjectLoader
 
   private void RemoveXPactBoards(IoConfig container)
   {
-    for (int index = ((List<ModuleBase>) container.Modules).Count - 1; index >= 0; --index)
+    for (int index = container.Modules.Count - 1; index >= 0; --index)
     {
       ModuleBase board = ((List<ModuleBase>) container.Modules)[index];
       if (board.GetModuleType() == DeviceType.XPact || board.GetModuleType() == DeviceType.XPactRfm)

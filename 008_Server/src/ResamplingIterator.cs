@@ -157,7 +157,7 @@ internal partial class ResamplingIterator : IChannelIterator, IComparable
 	public virtual IChannelIterator AtIndex(int no)
 	{
 		AnalogChannel channel = m_channel;
-		return no>=channel.interval ? (IChannelIterator) new ResamplingIterator(channel, no) : new ReplicatedSampleCursor(this, no);
+		return no>=channel.interval ? new ResamplingIterator(channel, no) : new ReplicatedSampleCursor(this, no);
 	}
 
 	private AnalogChannel m_channel;

@@ -414,47 +414,47 @@ internal partial class S7Analyzer
 				tagBuf[0] = i.ToString();
 				switch ((*(ushort*)request))
 				{
-					case (ushort)0 :
+					case 0:
 						tagBuf[1] = ("IN ");
 						break;
 
-					case (ushort)1 :
+					case 1:
 						tagBuf[1] = ("OUT");
 						break;
 
-					case (ushort)2 :
+					case 2:
 						tagBuf[1] = ("FLAG");
 						break;
 
-					case (ushort)3 :
+					case 3:
 						tagBuf[1] = ("DATA");
 						break;
 
-					case (ushort)4 :
+					case 4:
 						tagBuf[1] = ("TIMER");
 						break;
 
-					case (ushort)5 :
+					case 5:
 						tagBuf[1] = ("COUNTER");
 						break;
 
-					case (ushort)6 :
+					case 6:
 						tagBuf[1] = ("SFLAG");
 						break;
 
-					case (ushort)7 :
+					case 7:
 						tagBuf[1] = ("VAR");
 						break;
 
-					case (ushort)8 :
+					case 8:
 						tagBuf[1] = ("TIMER_200");
 						break;
 
-					case (ushort)9 :
+					case 9:
 						tagBuf[1] = ("COUNTER_200");
 						break;
 
-					case (ushort)10 :
+					case 10:
 						tagBuf[1] = ("PERIPHERIE");
 						break;
 
@@ -464,17 +464,17 @@ internal partial class S7Analyzer
 				}
 				switch ((*(ushort*)((byte*)request+2)))
 				{
-					case (ushort)0 :
+					case 0:
 						tagBuf[2] = ("BIT");
 						break;
 
-					case (ushort)1 :
+					case 1:
 						tagBuf[2] = ("BYTE");
 						break;
-					case (ushort)2 :
+					case 2:
 						tagBuf[2] = ("WORD");
 						break;
-					case (ushort)3 :
+					case 3:
 						tagBuf[2] = ("DWORD");
 						break;
 					default:

@@ -74,7 +74,7 @@ internal class ScaledIntView : IPointOperation
 
 	public override IChannelIterator AtIndex(int no)
 	{
-		return no>=m_Length ? (IChannelIterator) new ScaledIntView(this, no) : new ReplicatedSampleCursor(this, no);
+		return no>=m_Length ? new ScaledIntView(this, no) : new ReplicatedSampleCursor(this, no);
 	}
 
 	protected override unsafe float ReadSingle()

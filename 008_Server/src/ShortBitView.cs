@@ -115,7 +115,7 @@ internal class ShortBitView : IPointOperation
 
 	public override IChannelIterator AtIndex(int no)
 	{
-		return no>=m_Length ? (IChannelIterator) new ShortBitView(this, no) : new ReplicatedSampleCursor(this, no);
+		return no>=m_Length ? new ShortBitView(this, no) : new ReplicatedSampleCursor(this, no);
 	}
 
 	private int m_value;

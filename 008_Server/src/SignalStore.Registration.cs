@@ -19,8 +19,8 @@ internal partial class SignalStore
 			if (entry == null)
 			{
 				RleSeriesBase series = id.Digital
-					? (RleSeriesBase)new BoolRleSeries((int)TimeBounds.CycleTime, BufferRuns)
-					: new RealRleSeries((int)TimeBounds.CycleTime, BufferRuns);
+					? new BoolRleSeries((int)TimeBounds.CycleTime, BufferRuns)
+                    : new RealRleSeries((int)TimeBounds.CycleTime, BufferRuns);
 				entry = new StoreEntry(id, series);
 				signalTable[id] = entry;
 				if (signalCountCounter != null)

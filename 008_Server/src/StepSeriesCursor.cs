@@ -36,19 +36,19 @@ internal class StepSeriesCursor : ILimitRange
 	public virtual void SetUpperLimit(float limit)
 	{
 		double target = (double)limit;
-		if ((double)this.NextTime <= target)
+		if (NextTime <= target)
 		{
 			while (this.SegmentIndex < this.Segments.Count)
 			{
 				float[] segment = this.Segments[this.SegmentIndex];
 				if (segment != null)
 				{
-					if (!((double)limit >= (double)(segment.Length - this.SampleIndex) * (double)this.Interval + (double)this.NextTime))
+					if (!((double)limit >= (segment.Length - this.SampleIndex) * (double)this.Interval + NextTime))
 					{
-						int steps = (int)(((double)limit - (double)this.NextTime) / (double)this.Interval);
+						int steps = (int)(((double)limit - NextTime) / Interval);
 						int index = steps + this.SampleIndex;
 						this.SampleIndex = index;
-						this.NextTime = (float)((double)this.Interval * (double)steps + (double)this.NextTime);
+						this.NextTime = (float)(Interval * (double)steps + NextTime);
 						this.CurrentValue = segment[index];
 						return;
 					}
@@ -59,7 +59,7 @@ internal class StepSeriesCursor : ILimitRange
 					}
 					else
 					{
-						this.NextTime = (float)((double)(segment.Length - this.SampleIndex) * (double)this.Interval + (double)this.NextTime);
+						this.NextTime = (float)((segment.Length - this.SampleIndex) * (double)this.Interval + NextTime);
 					}
 					this.SampleIndex = 0;
 				}
@@ -74,7 +74,7 @@ internal class StepSeriesCursor : ILimitRange
 					this.CurrentValue = float.NaN;
 					return;
 				}
-				if ((double)this.NextTime > target)
+				if (NextTime > target)
 				{
 					return;
 				}

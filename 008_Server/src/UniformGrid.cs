@@ -9,7 +9,7 @@ internal class UniformGrid
 		this.Points = new List<float>(count);
 		for (int i = 0; i < count; i++)
 		{
-			this.Points.Add((float)((double)this.Spacing * (double)i));
+			this.Points.Add((float)(Spacing * (double)i));
 		}
 		this.Length = length;
 		this.Capacity = length;
@@ -22,8 +22,8 @@ internal class UniformGrid
 
 	public void Rescale(float factor)
 	{
-		this.Spacing = (float)((double)this.Spacing / (double)factor);
-		this.Length = (float)((double)this.Length / (double)factor);
+		this.Spacing = (float)(Spacing / (double)factor);
+		this.Length = (float)(Length / (double)factor);
 	}
 
 	internal List<float> Points;
