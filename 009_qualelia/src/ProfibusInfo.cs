@@ -71,7 +71,7 @@ namespace qualelia
 
         public int Count
         {
-            get { return (int)(data & 0x3FFF); }
+            get { return data & 0x3FFF; }
             set
             {
                 // Keeps the two flag bits and replaces only the low 14 bits, so a count above

@@ -38,9 +38,9 @@ namespace qualelia
 		public SignalId(int module, int signal, bool digital)
 		{
 			compactNr = (1UL << AssignedShift)
-				| (((ulong)(uint)module & ModuleMask) << ModuleShift)
+				| (((uint)module & ModuleMask) << ModuleShift)
 				| ((digital ? 1UL : 0UL) << DigitalShift)
-				| (((ulong)(uint)signal & SignalMask) << SignalShift);
+				| (((uint)signal & SignalMask) << SignalShift);
 		}
 
 		public ulong CompactNr
