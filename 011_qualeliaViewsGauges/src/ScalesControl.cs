@@ -51,7 +51,7 @@ namespace qualelia.Views.Gauges
 					// NumericUpDown throws when Value falls outside its Minimum and Maximum, so
 					// each scale value must lie in its box's range, e.g. -1000000 to 1000000 for
 					// the range boxes.
-					udRangeMin.Minimum = b.Logarithmic ? (decimal) 0 : (decimal)-1000000;
+					udRangeMin.Minimum = b.Logarithmic ? 0 : -1000000;
 					this.udRangeMin.Value = (decimal)b.Minimum;
 					udRangeMax.Value = (decimal)b.Maximum;
 
@@ -94,7 +94,7 @@ namespace qualelia.Views.Gauges
 					// writes. An empty string means 0; otherwise the text after the first
 					// character is parsed, so "F3" gives 3.
 					if (label.FormatString == "")
-						udDecimals.Value = (decimal) 0;				
+						udDecimals.Value = 0;				
 					else
 						udDecimals.Value = Int32.Parse(label.FormatString.Substring(1, label.FormatString.Length - 1));
 
@@ -120,7 +120,7 @@ namespace qualelia.Views.Gauges
 					btnMajBorder.SelectedColor = major.BorderColor;
 					udMajWidth.Value = (decimal) major.Width;
 					udMajLength.Value= (decimal) major.Length;
-					udMajBorderWidth.Value = (decimal) major.BorderWidth;
+					udMajBorderWidth.Value = major.BorderWidth;
 					udMajOffset.Value  = (decimal) major.DistanceFromScale;
 					// Placement and shape are shown with the enum value as the combo index,
 					// matching the casts in comboMaj_SelectedIndexChanged.
@@ -155,7 +155,7 @@ namespace qualelia.Views.Gauges
 					btnMinBorder.SelectedColor = minor.BorderColor;
 					udMinWidth.Value = (decimal) minor.Width;
 					udMinLength.Value= (decimal) minor.Length;
-					udMinBorderWidth.Value = (decimal) minor.BorderWidth;
+					udMinBorderWidth.Value = minor.BorderWidth;
 					udMinOffset.Value  = (decimal) minor.DistanceFromScale;
 					comboMinPlace.SelectedIndex = (int) minor.Placement;
 					comboMinShape.SelectedIndex = (int) minor.Shape;
@@ -194,7 +194,7 @@ namespace qualelia.Views.Gauges
 					LinearLabelStyle label = l.LabelStyle;
 
 					if (label.FormatString == "")
-						udDecimals.Value = (decimal) 0;				
+						udDecimals.Value = 0;				
 					else
 						udDecimals.Value = Int32.Parse(label.FormatString.Substring(1, label.FormatString.Length - 1));
 
@@ -217,7 +217,7 @@ namespace qualelia.Views.Gauges
 					btnMajBorder.SelectedColor = major.BorderColor;
 					udMajWidth.Value = (decimal) major.Width;
 					udMajLength.Value= (decimal) major.Length;
-					udMajBorderWidth.Value = (decimal) major.BorderWidth;
+					udMajBorderWidth.Value = major.BorderWidth;
 					udMajOffset.Value  = (decimal) major.DistanceFromScale;
 					comboMajPlace.SelectedIndex = (int) major.Placement;
 					comboMajShape.SelectedIndex = (int) major.Shape;
@@ -243,7 +243,7 @@ namespace qualelia.Views.Gauges
 					btnMinBorder.SelectedColor = minor.BorderColor;
 					udMinWidth.Value = (decimal) minor.Width;
 					udMinLength.Value= (decimal) minor.Length;
-					udMinBorderWidth.Value = (decimal) minor.BorderWidth;
+					udMinBorderWidth.Value = minor.BorderWidth;
 					udMinOffset.Value  = (decimal) minor.DistanceFromScale;
 					comboMinPlace.SelectedIndex = (int) minor.Placement;
 					comboMinShape.SelectedIndex = (int) minor.Shape;
@@ -485,7 +485,7 @@ namespace qualelia.Views.Gauges
 			// In logarithmic mode the minimum box's lower bound becomes 0. NumericUpDown raises a
 			// smaller Value up to a new Minimum, which fires udRangeAppearance_Changed and writes
 			// the clipped minimum to the scale.
-			udRangeMin.Minimum = checkRangeLog.Checked ? (decimal) 0 : (decimal)-1000000;
+			udRangeMin.Minimum = checkRangeLog.Checked ? 0 : -1000000;
 			// Logarithmic mode forces automatic intervals. Checking the auto radios fires the tick
 			// handlers, which set both intervals to NaN, and the custom radios and boxes are
 			// disabled.
@@ -1360,7 +1360,7 @@ namespace qualelia.Views.Gauges
 			this.btnFillStop.ColorDialog = null;
 			resources.ApplyResources(this.btnFillStop, "btnFillStop");
 			this.btnFillStop.Name = "btnFillStop";
-			this.btnFillStop.SelectedColor = System.Drawing.Color.FromArgb(((System.Byte)(255)), ((System.Byte)(255)), ((System.Byte)(255)));
+			this.btnFillStop.SelectedColor = System.Drawing.Color.FromArgb(255, 255, 255);
 			this.btnFillStop.UseVisualStyleBackColor = true;
 			this.btnFillStop.Click += new System.EventHandler(this.btnAppearance_Click);
 			// 
@@ -1375,7 +1375,7 @@ namespace qualelia.Views.Gauges
 			this.btnBorder.ColorDialog = null;
 			resources.ApplyResources(this.btnBorder, "btnBorder");
 			this.btnBorder.Name = "btnBorder";
-			this.btnBorder.SelectedColor = System.Drawing.Color.FromArgb(((System.Byte)(255)), ((System.Byte)(255)), ((System.Byte)(255)));
+			this.btnBorder.SelectedColor = System.Drawing.Color.FromArgb(255, 255, 255);
 			this.btnBorder.UseVisualStyleBackColor = true;
 			this.btnBorder.Click += new System.EventHandler(this.btnAppearance_Click);
 			// 
@@ -1417,7 +1417,7 @@ namespace qualelia.Views.Gauges
 			this.btnFillStart.ColorDialog = null;
 			resources.ApplyResources(this.btnFillStart, "btnFillStart");
 			this.btnFillStart.Name = "btnFillStart";
-			this.btnFillStart.SelectedColor = System.Drawing.Color.FromArgb(((System.Byte)(255)), ((System.Byte)(255)), ((System.Byte)(255)));
+			this.btnFillStart.SelectedColor = System.Drawing.Color.FromArgb(255, 255, 255);
 			this.btnFillStart.UseVisualStyleBackColor = true;
 			this.btnFillStart.Click += new System.EventHandler(this.btnAppearance_Click);
 			// 
@@ -1584,7 +1584,7 @@ namespace qualelia.Views.Gauges
 			resources.ApplyResources(this.btnFontColor, "btnFontColor");
 			this.btnFontColor.ColorDialog = null;
 			this.btnFontColor.Name = "btnFontColor";
-			this.btnFontColor.SelectedColor = System.Drawing.Color.FromArgb(((System.Byte)(255)), ((System.Byte)(255)), ((System.Byte)(255)));
+			this.btnFontColor.SelectedColor = System.Drawing.Color.FromArgb(255, 255, 255);
 			this.btnFontColor.UseVisualStyleBackColor = true;
 			this.btnFontColor.Click += new System.EventHandler(this.LabelFont_Changed);
 			// 
@@ -1662,7 +1662,7 @@ namespace qualelia.Views.Gauges
 			this.btnMajBorder.ColorDialog = null;
 			resources.ApplyResources(this.btnMajBorder, "btnMajBorder");
 			this.btnMajBorder.Name = "btnMajBorder";
-			this.btnMajBorder.SelectedColor = System.Drawing.Color.FromArgb(((System.Byte)(255)), ((System.Byte)(255)), ((System.Byte)(255)));
+			this.btnMajBorder.SelectedColor = System.Drawing.Color.FromArgb(255, 255, 255);
 			this.btnMajBorder.UseVisualStyleBackColor = true;
 			this.btnMajBorder.Click += new System.EventHandler(this.btnMajBorder_Click);
 			// 
@@ -1677,7 +1677,7 @@ namespace qualelia.Views.Gauges
 			this.btnMajFill.ColorDialog = null;
 			resources.ApplyResources(this.btnMajFill, "btnMajFill");
 			this.btnMajFill.Name = "btnMajFill";
-			this.btnMajFill.SelectedColor = System.Drawing.Color.FromArgb(((System.Byte)(255)), ((System.Byte)(255)), ((System.Byte)(255)));
+			this.btnMajFill.SelectedColor = System.Drawing.Color.FromArgb(255, 255, 255);
 			this.btnMajFill.UseVisualStyleBackColor = true;
 			this.btnMajFill.Click += new System.EventHandler(this.btnMajBorder_Click);
 			// 
@@ -1866,7 +1866,7 @@ namespace qualelia.Views.Gauges
 			this.btnMinBorder.ColorDialog = null;
 			resources.ApplyResources(this.btnMinBorder, "btnMinBorder");
 			this.btnMinBorder.Name = "btnMinBorder";
-			this.btnMinBorder.SelectedColor = System.Drawing.Color.FromArgb(((System.Byte)(255)), ((System.Byte)(255)), ((System.Byte)(255)));
+			this.btnMinBorder.SelectedColor = System.Drawing.Color.FromArgb(255, 255, 255);
 			this.btnMinBorder.UseVisualStyleBackColor = true;
 			this.btnMinBorder.Click += new System.EventHandler(this.btnMinBorder_Click);
 			// 
@@ -1881,7 +1881,7 @@ namespace qualelia.Views.Gauges
 			this.btnMinFill.ColorDialog = null;
 			resources.ApplyResources(this.btnMinFill, "btnMinFill");
 			this.btnMinFill.Name = "btnMinFill";
-			this.btnMinFill.SelectedColor = System.Drawing.Color.FromArgb(((System.Byte)(255)), ((System.Byte)(255)), ((System.Byte)(255)));
+			this.btnMinFill.SelectedColor = System.Drawing.Color.FromArgb(255, 255, 255);
 			this.btnMinFill.UseVisualStyleBackColor = true;
 			this.btnMinFill.Click += new System.EventHandler(this.btnMinBorder_Click);
 			// 
