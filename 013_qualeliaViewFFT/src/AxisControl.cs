@@ -516,7 +516,7 @@ namespace qualelia.View.FFT
                 Point pos = this.PointToClient(Cursor.Position);
                 int a = PixelMin;
                 int b = (Parent.Layout.Align == Alignment.Horizontal) ? pos.X : pos.Y;
-                double fctCenter = ((double)System.Math.Max(a, b) - System.Math.Min(a, b)) / (double)PixelRange;
+                double fctCenter = ((double)System.Math.Max(a, b) - System.Math.Min(a, b)) / PixelRange;
                 float fct = delta < 0 ? 0.9F : 10F / 9F;
                 DoCenterZoom(fctCenter, fct);
             }

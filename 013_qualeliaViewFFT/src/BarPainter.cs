@@ -158,7 +158,7 @@ namespace qualelia.View.FFT
                 }
             }
 
-            colRectSet.FinishAdd(curve.FillStyle == FillStyle.Trans, ((CustomPrintControlBase)manager.View).Printing);
+            colRectSet.FinishAdd(curve.FillStyle == FillStyle.Trans, manager.View.Printing);
             this.zData.Add(colRectSet);
         }
 
@@ -227,7 +227,7 @@ namespace qualelia.View.FFT
                 ColorRectSet colRectSet = zData[zIndex];
                 try
                 {
-                    if (((CustomPrintControlBase)manager.View).Printing)
+                    if (manager.View.Printing)
                         PaintPlus(gfx, colRectSet, true);
                     else if (curve.FillStyle == FillStyle.Trans)
                         PaintPlus(gfx, colRectSet, false);
@@ -248,7 +248,7 @@ namespace qualelia.View.FFT
             if (curve.IsActive() && zIndex >= 0 && zIndex < zData.Count)
             {
                 ColorRectSet colRectSet = zData[zIndex];
-                if (!((CustomPrintControlBase)manager.View).Printing)
+                if (!manager.View.Printing)
                     PaintGdi(hdc, colRectSet, curve.FillStyle != FillStyle.Opaque);
             }
         }

@@ -53,7 +53,7 @@ namespace qualelia.View.FFT
 
         private double Bartlett(int j, int m)
         {
-            return 1 - Math.Abs((double)(2 * j - m) / (double)m);
+            return 1 - Math.Abs((2 * j - m) / (double)m);
         }
 
         private double Blackmann(int j, int m)

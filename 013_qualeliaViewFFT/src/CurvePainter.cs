@@ -480,8 +480,8 @@ namespace qualelia.View.FFT
                 }
             }
 
-            colPolySet.FinishAdd(curve.FillStyle == FillStyle.Trans || ((CustomPrintControlBase)manager.View).Printing);
-            colRectSet.FinishAdd(curve.FillStyle == FillStyle.Trans, ((CustomPrintControlBase)manager.View).Printing);
+            colPolySet.FinishAdd(curve.FillStyle == FillStyle.Trans || manager.View.Printing);
+            colRectSet.FinishAdd(curve.FillStyle == FillStyle.Trans, manager.View.Printing);
 
             zDataPoly.Add(colPolySet);
             zDataRect.Add(colRectSet);
@@ -609,7 +609,7 @@ namespace qualelia.View.FFT
                 ColorRectSet colRectSet = zDataRect[zIndex];
                 try
                 {
-                    if (((CustomPrintControlBase)manager.View).Printing)
+                    if (manager.View.Printing)
                     {
                         PaintPlus(gfx, colPolySet, colRectSet, true);
                     }
@@ -645,7 +645,7 @@ namespace qualelia.View.FFT
             {
                 ColorPolySet colPolySet = zDataPoly[zIndex];
                 ColorRectSet colRectSet = zDataRect[zIndex];
-                if (!((CustomPrintControlBase)manager.View).Printing)
+                if (!manager.View.Printing)
                 {
                     PaintGdi(hdc, colPolySet, colRectSet, curve.FillStyle != FillStyle.Opaque);
                 }

@@ -79,7 +79,7 @@ namespace qualelia.View.FFT
             cs.colorIndex = colorIndex;
             cs.calcSettings.InputMode = mode;
             Profiler p = ViewPlugin.Profiler;
-            cs.calcSettings.ResData = (int)p.ReadProfileInt(CurveSettings.section, "resData", cs.calcSettings.ResData);
+            cs.calcSettings.ResData = p.ReadProfileInt(CurveSettings.section, "resData", cs.calcSettings.ResData);
             cs.calcSettings.ResLength = p.ReadProfileDouble(CurveSettings.section, "resLength", cs.calcSettings.ResLength);
             cs.calcSettings.Window = (FFTWindow)p.ReadProfileInt(CurveSettings.section, "window", (int)cs.calcSettings.Window);
             cs.calcSettings.Component = (FFTComponent)p.ReadProfileInt(CurveSettings.section, "component", (int)cs.calcSettings.Component);
@@ -91,7 +91,7 @@ namespace qualelia.View.FFT
             cs.curveStyle = (CurveStyle)p.ReadProfileInt(CurveSettings.section, "style", (int)CurveStyle.Curve);
             cs.fillStyle = (FillStyle)p.ReadProfileInt(CurveSettings.section, "fill", (int)FillStyle.None);
             cs.enableAveraging = p.ReadProfileBool(CurveSettings.section, "averaging", false);
-            cs.averageCount = (int)p.ReadProfileInt(CurveSettings.section, "averageCount", 3);
+            cs.averageCount = p.ReadProfileInt(CurveSettings.section, "averageCount", 3);
             return cs;
         }
 

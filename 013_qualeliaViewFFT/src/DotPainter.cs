@@ -190,7 +190,7 @@ namespace qualelia.View.FFT
                 }
             }
 
-            colRectSet.FinishAdd(curve.FillStyle == FillStyle.Trans, ((CustomPrintControlBase)manager.View).Printing);
+            colRectSet.FinishAdd(curve.FillStyle == FillStyle.Trans, manager.View.Printing);
 
             zData.Add(colRectSet);
         }
@@ -257,7 +257,7 @@ namespace qualelia.View.FFT
             if (curve.IsActive() && zIndex >= 0 && zIndex < zData.Count)
             {
                 ColorRectSet colRectSet = zData[zIndex];
-                if (((CustomPrintControlBase)manager.View).Printing)
+                if (manager.View.Printing)
                 {
                     PaintPlus(gfx, colRectSet, true);
                 }
@@ -276,7 +276,7 @@ namespace qualelia.View.FFT
             if (curve.IsActive() && zIndex >= 0 && zIndex < zData.Count)
             {
                 ColorRectSet colRectSet = zData[zIndex];
-                if (!((CustomPrintControlBase)manager.View).Printing)
+                if (!manager.View.Printing)
                 {
                     PaintGdi(hdc, colRectSet, curve.FillStyle != FillStyle.Opaque);
                 }

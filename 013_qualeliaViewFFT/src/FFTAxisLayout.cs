@@ -320,7 +320,7 @@ namespace qualelia.View.FFT
                             if (tick.text.Length > 0)
                             {
                                 Matrix tickMatrix = rotation.Clone();
-                                tickMatrix.Translate(left + font.Height + 2, (float)(top + CalcTextPos(tick.pos, (int)(gfx.MeasureString(tick.text, font).Width))), MatrixOrder.Append);
+                                tickMatrix.Translate(left + font.Height + 2, top + CalcTextPos(tick.pos, (int)(gfx.MeasureString(tick.text, font).Width)), MatrixOrder.Append);
                                 gfx.Transform = tickMatrix;
                                 gfx.DrawString(tick.text, font, foreBrush, 0f, 0f);
                                 gfx.Transform = oldMatrix;
@@ -355,7 +355,7 @@ namespace qualelia.View.FFT
                             if (tick.text.Length > 0)
                             {
                                 Matrix tickMatrix = rotation.Clone();
-                                tickMatrix.Translate(left + font.Height + tickSize + 2, (float)(top + CalcTextPos(tick.pos, (int)(gfx.MeasureString(tick.text, font).Width))), MatrixOrder.Append);
+                                tickMatrix.Translate(left + font.Height + tickSize + 2, top + CalcTextPos(tick.pos, (int)(gfx.MeasureString(tick.text, font).Width)), MatrixOrder.Append);
                                 gfx.Transform = tickMatrix;
                                 gfx.DrawString(tick.text, font, foreBrush, 0f, 0f);
                                 gfx.Transform = oldMatrix;

@@ -154,8 +154,8 @@ namespace qualelia.View.FFT
             pChart.Y = Math.Min(szChart.Height - ymin, Math.Max(ymin, pChart.Y)); 
 
             // calculate fraction
-            settings.fctBackPlaneCenterH = (double)pChart.X / (double)szChart.Width;
-            settings.fctBackPlaneCenterV = (double)pChart.Y / (double)szChart.Height;
+            settings.fctBackPlaneCenterH = pChart.X / (double)szChart.Width;
+            settings.fctBackPlaneCenterV = pChart.Y / (double)szChart.Height;
 
             // recalc position
             this.UpdateHorPlaneData(szChart.Width);
@@ -170,7 +170,7 @@ namespace qualelia.View.FFT
                 int side = Math.Min(backPlaneCenter.X, width - backPlaneCenter.X);
                 backPlaneOrigin.X = backPlaneCenter.X - side;
                 planeSize.Width = side * 2;
-                planeOffset.Width = ((float)(width - planeSize.Width) /
+                planeOffset.Width = ((width - planeSize.Width) /
                     (float)(PlaneCount - 1)) * (settings.fctBackPlaneCenterH < 0.5 ? 1 : -1);
             }
             else
@@ -188,7 +188,7 @@ namespace qualelia.View.FFT
                 int side = Math.Min(backPlaneCenter.Y, height - backPlaneCenter.Y);
                 backPlaneOrigin.Y = backPlaneCenter.Y - side;
                 planeSize.Height = side * 2;
-                planeOffset.Height = ((float)(height - planeSize.Height) /
+                planeOffset.Height = ((height - planeSize.Height) /
                     (float)(PlaneCount - 1)) * (settings.fctBackPlaneCenterV < 0.5 ? 1 : -1); 
             }
             else

@@ -155,7 +155,7 @@ namespace qualelia.View.FFT
                 }
             }
 
-            colRectSet.FinishAdd(((CustomPrintControlBase)manager.View).Printing, ((CustomPrintControlBase)manager.View).Printing);
+            colRectSet.FinishAdd(manager.View.Printing, manager.View.Printing);
             this.zData.Add(colRectSet);
         }
 
@@ -212,7 +212,7 @@ namespace qualelia.View.FFT
             if (curve.IsActive() && zIndex >= 0 && zIndex < zData.Count)
             {
                 ColorRectSet colRectSet = zData[zIndex];
-                if (((CustomPrintControlBase)manager.View).Printing)
+                if (manager.View.Printing)
                     PaintPlus(gfx, colRectSet);
             }
         }
@@ -223,7 +223,7 @@ namespace qualelia.View.FFT
             if (curve.IsActive() && zIndex >= 0 && zIndex < zData.Count)
             {
                 ColorRectSet colRectSet = zData[zIndex];
-                if (!((CustomPrintControlBase)manager.View).Printing)
+                if (!manager.View.Printing)
                     PaintGdi(hdc, colRectSet);
             }
         }

@@ -20,7 +20,7 @@ namespace qualelia.View.FFT
 
         public static ScaleDouble Create(ScaleType type, double minExtreme, double maxExtreme, double min, double max)
         {
-            ScaleDouble s = type == ScaleType.Logarithmic ? (ScaleDouble)new ScaleLog() : new ScaleLin();
+            ScaleDouble s = type == ScaleType.Logarithmic ? new ScaleLog() : new ScaleLin();
             s.SetExtremeRange(minExtreme, maxExtreme);
             s.SetRange(min, max);
             return s;

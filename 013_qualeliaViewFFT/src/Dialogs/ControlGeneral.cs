@@ -66,7 +66,7 @@ namespace qualelia.View.FFT.Dialogs
             checkSyncPlane.Checked      = settings.generalSettings.modeZ == 1;
             // Clamps into the spinner's range before assigning. For example, a planeCount of 3
             // with Minimum 5 becomes Max(5, 3) = 5.
-            udPlaneCount.Value          = Math.Min(udPlaneCount.Maximum, Math.Max(udPlaneCount.Minimum, (decimal)settings.layoutSettings.planeCount));
+            udPlaneCount.Value          = Math.Min(udPlaneCount.Maximum, Math.Max(udPlaneCount.Minimum, settings.layoutSettings.planeCount));
             // Harmonics and Sidebands
             checkShowHarmonic.Checked   = settings.markerSettings.showBaseLabels;
             // With Maximum 10, a stored harmonicAbove of 12 shows as Min(10, 12) = 10.
