@@ -128,7 +128,7 @@ namespace qualelia.View.GraphMan
 			// 
 			// gridView
 			// 
-			this.gridView.Appearance.FocusedRow.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(225)))), ((int)(((byte)(225)))), ((int)(((byte)(225)))));
+			this.gridView.Appearance.FocusedRow.BackColor = System.Drawing.Color.FromArgb(((byte)(225)), ((byte)(225)), ((byte)(225)));
 			this.gridView.Appearance.FocusedRow.Options.UseBackColor = true;
 			this.gridView.BorderStyle = DevExpress.XtraEditors.Controls.BorderStyles.NoBorder;
 			this.gridView.Columns.AddRange(new DevExpress.XtraGrid.Columns.GridColumn[] {
@@ -660,7 +660,7 @@ namespace qualelia.View.GraphMan
 
             try
             {
-            GridViewInfo viewInfo = gridView.GetViewInfo() as GridViewInfo;
+            GridViewInfo viewInfo = gridView.GetViewInfo();
 
             Rectangle headerRect = viewInfo.ViewRects.ColumnPanel;
             Rectangle scaledHeader = layout.GetRectangle(headerRect);
