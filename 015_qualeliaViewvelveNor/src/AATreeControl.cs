@@ -327,7 +327,7 @@ namespace qualelia.View.velveNor
             root.DeleteEmptyGroups();
             
             AAGroup target = dragDestination == null ? root : dragDestination.ParentGroup;
-            AANode dragNode = dragDestination == null ? root as AANode : dragDestination;
+            AANode dragNode = dragDestination == null ? root : dragDestination;
 
             AAGroup r = target.Insert(dragSource, dragNode, side );
             if (r != null)
@@ -373,7 +373,7 @@ namespace qualelia.View.velveNor
             leafs.Add(lalaaf);
             Controls.Add(lalaaf.Container);
             AAGroup target = sideDestination == null ? root : sideDestination.ParentGroup;
-            AANode dragNode = sideDestination == null ? root as AANode : sideDestination;
+            AANode dragNode = sideDestination == null ? root : sideDestination;
             AAGroup r = target.Insert( lalaaf, dragNode, side );
             if (r != null)
                 root = r;

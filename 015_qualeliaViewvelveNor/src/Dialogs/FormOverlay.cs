@@ -109,7 +109,7 @@ namespace qualelia.View.velveNor.Dialogs
 			resources.ApplyResources(this.btnColorFore, "btnColorFore");
 			this.btnColorFore.ColorDialog = null;
 			this.btnColorFore.Name = "btnColorFore";
-			this.btnColorFore.SelectedColor = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(255)))), ((int)(((byte)(255)))));
+			this.btnColorFore.SelectedColor = System.Drawing.Color.FromArgb(((byte)(255)), ((byte)(255)), ((byte)(255)));
 			this.btnColorFore.UseVisualStyleBackColor = true;
 			// 
 			// label2
@@ -123,7 +123,7 @@ namespace qualelia.View.velveNor.Dialogs
 			resources.ApplyResources(this.btnColorBack, "btnColorBack");
 			this.btnColorBack.ColorDialog = null;
 			this.btnColorBack.Name = "btnColorBack";
-			this.btnColorBack.SelectedColor = System.Drawing.Color.FromArgb(((int)(((byte)(255)))), ((int)(((byte)(255)))), ((int)(((byte)(255)))));
+			this.btnColorBack.SelectedColor = System.Drawing.Color.FromArgb(((byte)(255)), ((byte)(255)), ((byte)(255)));
 			this.toolTip1.SetToolTip(this.btnColorBack, resources.GetString("btnColorBack.ToolTip"));
 			this.btnColorBack.UseVisualStyleBackColor = true;
 			// 
