@@ -30,7 +30,7 @@ namespace qualelia.Client.XPactAdb
         {
             connected = false;
             dsName = "PDA";
-            pInit = new PBObjectDBAccess() as IPBProjectDBInit;
+            pInit = new PBObjectDBAccess();
         }
 
         #region Dispose
