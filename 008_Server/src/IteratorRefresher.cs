@@ -60,11 +60,11 @@ internal class IteratorRefresher
 				{
 				}
 			}
-			foreach (IoEventIterator item2 in eventIterators)
+			foreach (IoEventIterator eventIterator in eventIterators)
 			{
 				try
 				{
-					item2.Close();
+					eventIterator.Close();
 				}
 				catch (Exception)
 				{
@@ -90,17 +90,16 @@ internal class IteratorRefresher
 				item.Complete();
 			}
 		}
-		foreach (IoEventIterator item2 in eventIterators)
+		foreach (IoEventIterator eventIterator in eventIterators)
 		{
-			if (item2.IsComplete)
+			if (eventIterator.IsComplete)
 			{
-				item2.Complete();
+				eventIterator.Complete();
 			}
 		}
 		if (eventIterators.Count + iterators.Count > 0)
 		{
-			Timer timer = new Timer();
-			refreshTimer = timer;
+			refreshTimer = new Timer();
 			refreshTimer.AutoReset = false;
 			refreshTimer.Interval = 10000.0;
 			refreshTimer.Elapsed += OnTimerElapsed;
@@ -118,18 +117,18 @@ internal class IteratorRefresher
 			{
 				item.Refresh();
 			}
-			foreach (IoIterator item2 in iterators)
+			foreach (IoIterator item in iterators)
 			{
-				if (!item2.IsComplete)
+				if (!item.IsComplete)
 				{
-					item2.Update();
+					item.Update();
 				}
 			}
-			foreach (IoEventIterator item3 in eventIterators)
+			foreach (IoEventIterator eventIterator in eventIterators)
 			{
-				if (!item3.IsComplete)
+				if (!eventIterator.IsComplete)
 				{
-					item3.Update();
+					eventIterator.Update();
 				}
 			}
 			if (refreshTimer != null)
