@@ -212,12 +212,12 @@ internal abstract partial class ControllerBase
 		}
 		if ((first.Direction == LinkDirection.O) != (second.Direction == LinkDirection.O))
 		{
-			int num3 = 1;
+			int order = 1;
 			if (first.Direction != LinkDirection.O)
 			{
-				num3 = -num3;
+				order = -order;
 			}
-			return num3;
+			return order;
 		}
 		int num4 = AnalogChannel2.Incr[(int)first.Type];
 		num = AnalogChannel2.Incr[(int)second.Type];

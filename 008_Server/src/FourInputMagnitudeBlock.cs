@@ -16,11 +16,11 @@ internal class FourInputMagnitudeBlock : ICalculationBlock
 
 	public virtual double Evaluate()
 	{
-		double num = this.inputB.LastValue * this.inputB.LastValue;
-		double num2 = this.inputA.LastValue * this.inputA.LastValue + num;
-		double num3 = this.inputC.LastValue * this.inputC.LastValue + num2;
-		double num4 = Math.Sqrt(this.inputD.LastValue * this.inputD.LastValue + num3);
-		this.result = num4;
-		return num4;
+		double squareB = this.inputB.LastValue * this.inputB.LastValue;
+		double squaresAB = this.inputA.LastValue * this.inputA.LastValue + squareB;
+		double squaresABC = this.inputC.LastValue * this.inputC.LastValue + squaresAB;
+		double magnitude = Math.Sqrt(this.inputD.LastValue * this.inputD.LastValue + squaresABC);
+		this.result = magnitude;
+		return magnitude;
 	}
 }

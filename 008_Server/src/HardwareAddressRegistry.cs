@@ -118,8 +118,7 @@ internal partial class HardwareAddressRegistry
           {
             this.boardStates[subKeyNames[index]] = boardState;
             changed = true;
-            int num3 = boardState == 1 ? 1 : 0;
-            *boardOk = num3 != 0;
+            *boardOk = boardState == 1;
           }
         }
       }
