@@ -13,9 +13,9 @@ public class ModuleLinkEntry : LinkBase
   }
 
   //no modules allowed on a pca
-  public override bool ValidateModule(SignalLink r3, ref string c4)
+  public override bool ValidateModule(SignalLink mod, ref string message)
   {
-    return this.HasRoomForModule(r3, 0, ref c4);
+    return this.HasRoomForModule(mod, 0, ref message);
   }
 
   public override bool IsHardwareLink
