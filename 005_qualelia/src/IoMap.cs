@@ -283,17 +283,17 @@ public unsafe partial class IoMap : System.IDisposable
 
     public DeviceRecord GetVersionInfo()
     {
-        DeviceRecord npgsqlVersion;
+        DeviceRecord versionRecord;
 
         if (cachedRecord != null)
         {
-            npgsqlVersion = cachedRecord;
+            versionRecord = cachedRecord;
         }
         else
         {
-            npgsqlVersion = ReadVersionRecord();
+            versionRecord = ReadVersionRecord();
         }
-        return npgsqlVersion;
+        return versionRecord;
     }
 
     public unsafe ConfigEntry GetPcLinkInfo(int card)
