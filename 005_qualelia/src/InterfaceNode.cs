@@ -77,19 +77,19 @@ public abstract partial class InterfaceNode : ComponentBase2, IComparable
   public bool HasAnyActiveLink()
   {
 
-    LinkBase lr1 = null, lr2 = null;
+    LinkBase inputLink = null, outputLink = null;
 
     for (int i = 0; i < links.Count; i++)
     {
-      lr1 = (LinkBase)links[i];
-      if (lr1.IsInUse())
+      inputLink = (LinkBase)links[i];
+      if (inputLink.IsInUse())
         return true;
     }
 
     for (int i = 0; i < outputLinks.Count; i++)
     {
-      lr2 = (LinkBase)outputLinks[i];
-      if (lr2.IsInUse())
+      outputLink = (LinkBase)outputLinks[i];
+      if (outputLink.IsInUse())
         return true;
     }
 
