@@ -91,7 +91,7 @@ public class LinkModule : LinkBase
 
 	public override DeviceType[] GetModuleTypes(int tNr)
 	{
-		List<DeviceType> v = null;
+		List<DeviceType> moduleTypes = null;
 		DeviceType[] linkArray;
 		DeviceType[] linkTypes = null;
 
@@ -99,7 +99,7 @@ public class LinkModule : LinkBase
 		if (bitmask[tNr])
 			return null;
 
-		v = new List<DeviceType>();
+		moduleTypes = new List<DeviceType>();
 		int lastBitNr;
 		int i;
 
@@ -121,104 +121,104 @@ public class LinkModule : LinkBase
 		{
 			case 0:
 			{
-				v.Add(DeviceType.Padu8);
-				v.Add(DeviceType.Padu8I);
-				v.Add(DeviceType.Wago);
-				v.Add(DeviceType.Dig40);
-				v.Add(DeviceType.Paco4);
+				moduleTypes.Add(DeviceType.Padu8);
+				moduleTypes.Add(DeviceType.Padu8I);
+				moduleTypes.Add(DeviceType.Wago);
+				moduleTypes.Add(DeviceType.Dig40);
+				moduleTypes.Add(DeviceType.Paco4);
 			}
 				break;
 			case 1:
 			{
-				v.Add(DeviceType.Padu8);
-				v.Add(DeviceType.Padu8I);
-				v.Add(DeviceType.Padu16);
-				v.Add(DeviceType.Wago);
-				v.Add(DeviceType.Dig40);
-				v.Add(DeviceType.Paco4);
+				moduleTypes.Add(DeviceType.Padu8);
+				moduleTypes.Add(DeviceType.Padu8I);
+				moduleTypes.Add(DeviceType.Padu16);
+				moduleTypes.Add(DeviceType.Wago);
+				moduleTypes.Add(DeviceType.Dig40);
+				moduleTypes.Add(DeviceType.Paco4);
 
 			}
 				break;
 			case 2:
 			{
-				v.Add(DeviceType.Padu8);
-				v.Add(DeviceType.Padu8I);
-				v.Add(DeviceType.Padu16);
-				v.Add(DeviceType.Wago);
-				v.Add(DeviceType.Dig40);
-				v.Add(DeviceType.Paco4);
+				moduleTypes.Add(DeviceType.Padu8);
+				moduleTypes.Add(DeviceType.Padu8I);
+				moduleTypes.Add(DeviceType.Padu16);
+				moduleTypes.Add(DeviceType.Wago);
+				moduleTypes.Add(DeviceType.Dig40);
+				moduleTypes.Add(DeviceType.Paco4);
 			}
 				break;
 			case 3:
 			{
-				v.Add(DeviceType.Padu8);
-				v.Add(DeviceType.Padu8I);
+				moduleTypes.Add(DeviceType.Padu8);
+				moduleTypes.Add(DeviceType.Padu8I);
 
-				v.Add(DeviceType.Padu16);
-				v.Add(DeviceType.Padu32);
-				v.Add(DeviceType.Wago);
-				v.Add(DeviceType.Dig40);
-				v.Add(DeviceType.Paco4);
+				moduleTypes.Add(DeviceType.Padu16);
+				moduleTypes.Add(DeviceType.Padu32);
+				moduleTypes.Add(DeviceType.Wago);
+				moduleTypes.Add(DeviceType.Dig40);
+				moduleTypes.Add(DeviceType.Paco4);
 
 			}
 				break;
 			case 4:
 			{
-				v.Add(DeviceType.Padu8);
-				v.Add(DeviceType.Padu8I);
+				moduleTypes.Add(DeviceType.Padu8);
+				moduleTypes.Add(DeviceType.Padu8I);
 
-				v.Add(DeviceType.Padu16);
-				v.Add(DeviceType.Padu32);
-				v.Add(DeviceType.Wago);
-				v.Add(DeviceType.Dig40);
-				v.Add(DeviceType.Paco4);
+				moduleTypes.Add(DeviceType.Padu16);
+				moduleTypes.Add(DeviceType.Padu32);
+				moduleTypes.Add(DeviceType.Wago);
+				moduleTypes.Add(DeviceType.Dig40);
+				moduleTypes.Add(DeviceType.Paco4);
 			}
 				break;
 			case 5:
 			{
-				v.Add(DeviceType.Padu8);
-				v.Add(DeviceType.Padu8I);
+				moduleTypes.Add(DeviceType.Padu8);
+				moduleTypes.Add(DeviceType.Padu8I);
 
-				v.Add(DeviceType.Padu16);
-				v.Add(DeviceType.Padu32);
-				v.Add(DeviceType.Wago);
-				v.Add(DeviceType.Dig40);
-				v.Add(DeviceType.Paco4);
+				moduleTypes.Add(DeviceType.Padu16);
+				moduleTypes.Add(DeviceType.Padu32);
+				moduleTypes.Add(DeviceType.Wago);
+				moduleTypes.Add(DeviceType.Dig40);
+				moduleTypes.Add(DeviceType.Paco4);
 			}
 				break;
 			case 6:
 			{
-				v.Add(DeviceType.Padu8);
-				v.Add(DeviceType.Padu8I);
+				moduleTypes.Add(DeviceType.Padu8);
+				moduleTypes.Add(DeviceType.Padu8I);
 
-				v.Add(DeviceType.Padu16);
-				v.Add(DeviceType.Padu32);
-				v.Add(DeviceType.Wago);
-				v.Add(DeviceType.Dig40);
-				v.Add(DeviceType.Paco4);
+				moduleTypes.Add(DeviceType.Padu16);
+				moduleTypes.Add(DeviceType.Padu32);
+				moduleTypes.Add(DeviceType.Wago);
+				moduleTypes.Add(DeviceType.Dig40);
+				moduleTypes.Add(DeviceType.Paco4);
 			}
 				break;
 			case 7:
 			{
-				v.Add(DeviceType.Padu8);
-				v.Add(DeviceType.Padu8I);
-				v.Add(DeviceType.Padu16);
-				v.Add(DeviceType.Padu32);
-				v.Add(DeviceType.Sm64);
-				v.Add(DeviceType.Wago);
-				v.Add(DeviceType.Dig40);
-				v.Add(DeviceType.Sm64_SD16);
-				v.Add(DeviceType.DDCSM);
-				v.Add(DeviceType.DPM64);
-				v.Add(DeviceType.SM128);
-				v.Add(DeviceType.Simolink);
-				v.Add(DeviceType.Paco4);
-				v.Add(DeviceType.FobDig512);
+				moduleTypes.Add(DeviceType.Padu8);
+				moduleTypes.Add(DeviceType.Padu8I);
+				moduleTypes.Add(DeviceType.Padu16);
+				moduleTypes.Add(DeviceType.Padu32);
+				moduleTypes.Add(DeviceType.Sm64);
+				moduleTypes.Add(DeviceType.Wago);
+				moduleTypes.Add(DeviceType.Dig40);
+				moduleTypes.Add(DeviceType.Sm64_SD16);
+				moduleTypes.Add(DeviceType.DDCSM);
+				moduleTypes.Add(DeviceType.DPM64);
+				moduleTypes.Add(DeviceType.SM128);
+				moduleTypes.Add(DeviceType.Simolink);
+				moduleTypes.Add(DeviceType.Paco4);
+				moduleTypes.Add(DeviceType.FobDig512);
 				break;
 			}
 		}
 
-		linkTypes = LinkBase.ToDeviceTypeArray(v);
+		linkTypes = LinkBase.ToDeviceTypeArray(moduleTypes);
 		linkArray = linkTypes;
 		return linkArray;
 	}
