@@ -63,15 +63,15 @@ public class ReflectiveMemoryModule2 : ModuleBase, ISignalModule
     /// </summary>
     public override ColumnDescriptor[] GetAnalogColumns(LinkDirection direction)
     {
-        ColumnDescriptor[] dd = null;
-            dd = new ColumnDescriptor[6];
-            dd[0] = new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.34f);
-            dd[1] = new ColumnDescriptor("Unit", "Unit", EditorKind.TextEdit, 0.06f);
-            dd[2] = new ColumnDescriptor("ScaleGain", "Gain", EditorKind.GainOffsetEdit, 0.10f);
-            dd[3] = new ColumnDescriptor("ScaleOffset", "Offset", EditorKind.GainOffsetEdit, 0.10f);
-            dd[4] = new ColumnDescriptor("Symbol", "Symbol", EditorKind.SimadynSymbolEdit, 0.34f);
-            dd[5] = new ColumnDescriptor("Active", "Active", EditorKind.CheckEdit, 0.06f);
-        return dd;
+        ColumnDescriptor[] columns = null;
+            columns = new ColumnDescriptor[6];
+            columns[0] = new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.34f);
+            columns[1] = new ColumnDescriptor("Unit", "Unit", EditorKind.TextEdit, 0.06f);
+            columns[2] = new ColumnDescriptor("ScaleGain", "Gain", EditorKind.GainOffsetEdit, 0.10f);
+            columns[3] = new ColumnDescriptor("ScaleOffset", "Offset", EditorKind.GainOffsetEdit, 0.10f);
+            columns[4] = new ColumnDescriptor("Symbol", "Symbol", EditorKind.SimadynSymbolEdit, 0.34f);
+            columns[5] = new ColumnDescriptor("Active", "Active", EditorKind.CheckEdit, 0.06f);
+        return columns;
     }
 
     /// <summary>
@@ -80,12 +80,12 @@ public class ReflectiveMemoryModule2 : ModuleBase, ISignalModule
     /// </summary>
     public override ColumnDescriptor[] GetDigitalColumns(LinkDirection direction)
     {
-        ColumnDescriptor[] dd = null;
-        dd = new ColumnDescriptor[3];
-        dd[0] = new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.47f);
-        dd[1] = new ColumnDescriptor("Symbol", "Symbol", EditorKind.SimadynSymbolEdit, 0.47f);
-        dd[2] = new ColumnDescriptor("Active", "Active", EditorKind.CheckEdit, 0.06f);
-        return dd;
+        ColumnDescriptor[] columns = null;
+        columns = new ColumnDescriptor[3];
+        columns[0] = new ColumnDescriptor("Name", "Name", EditorKind.NameCommentEdit, 0.47f);
+        columns[1] = new ColumnDescriptor("Symbol", "Symbol", EditorKind.SimadynSymbolEdit, 0.47f);
+        columns[2] = new ColumnDescriptor("Active", "Active", EditorKind.CheckEdit, 0.06f);
+        return columns;
     }
 
     #endregion
