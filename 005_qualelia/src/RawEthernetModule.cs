@@ -75,7 +75,7 @@ public class RawEthernetModule : InterfaceNode
             node.InsertBefore(elem, list);
 
             elem = d.CreateElement("RE_NdisAdapter" + i);
-            elem.InnerText = GetMulticastAddress(i);
+            elem.InnerText = config.Find("RE" + i.ToString() + "_NdisAdapter").str;
             node.InsertBefore(elem, list);
         }
         return node;
@@ -92,7 +92,7 @@ public class RawEthernetModule : InterfaceNode
         {
             SetActive(i, XmlHelper.LoadElementBool(node, "RE_Active" + i, GetActive(i)));
             SetMulticastAddress(i, XmlHelper.LoadElementString(node, "RE_MulticastAddress" + i, GetMulticastAddress(i)));
-            SetMulticastAddress(i, XmlHelper.LoadElementString(node, "RE_NdisAdapter" + i, GetMulticastAddress(i)));
+            config.Find("RE" + i.ToString() + "_NdisAdapter").str = XmlHelper.LoadElementString(node, "RE_NdisAdapter" + i, config.Find("RE" + i.ToString() + "_NdisAdapter").str);
         }
 
     }

@@ -86,6 +86,22 @@ namespace qualelia.Tests.IoConfig
         }
 
         [Fact]
+        public void RawEthernetInterface_KeepsAdapterAndMulticastAddressApart()
+        {
+            global::IoConfig cfg = new global::IoConfig();
+            RawEthernetModule itf = (RawEthernetModule)cfg.AddInterface(ConnectionType.RawEthernet);
+            itf.SetMulticastAddress(0, "01005E000001");
+            cfg.Find("RE0_NdisAdapter").str = "eth1";
+
+            string xml = cfg.ToXmlString();
+            Assert.Contains("<RE_NdisAdapter0>eth1</RE_NdisAdapter0>", xml);
+            global::IoConfig back = global::IoConfig.FromXmlString(xml);
+            RawEthernetModule loaded = (RawEthernetModule)back.FindInterface(ModuleKeyFactory.Create(ConnectionType.RawEthernet, 0));
+            Assert.Equal("01005E000001", loaded.GetMulticastAddress(0));
+            Assert.Equal("eth1", back.Find("RE0_NdisAdapter").str);
+        }
+
+        [Fact]
         public void ImportCsv_SetsSignalTextsAndCanSwitchOffTheOthers()
         {
             ModuleBase sm64, opc;
