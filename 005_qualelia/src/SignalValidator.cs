@@ -124,7 +124,8 @@ public partial class SignalValidator : ModuleBase, ISignalModule
         {
             analogSignals = this.AnalogSignals(LinkDirection.Primary, true);
             index = System.Array.IndexOf(analogSignals, value);
-            config.AddSignalToGroups(value);
+            foreach (SignalGroup group in config.Groups)
+                group.RemoveSignal(value);
             // Removing the last remaining signal leaves an empty array. It is never null, so the
             // Length reads elsewhere keep working.
             if (analogSignals.Length == 1)

@@ -74,6 +74,21 @@ namespace qualelia.Tests.IoConfig
             Assert.Equal("[0:1] > 5", ((IExpressionSignal)b.Links[0].Digital[0]).GetExpression());
         }
 
+        [Fact]
+        public void VirtualModule_RemovedAnalogSignalLeavesTheGroups()
+        {
+            global::IoConfig cfg = new global::IoConfig();
+            SignalValidator v = (SignalValidator)cfg.CreateModule(DeviceType.Virtual);
+            SignalBase first = (SignalBase)v.AddSignal(true);
+            SignalBase second = (SignalBase)v.AddSignal(true);
+            cfg.Groups.Add(new SignalGroup("Calc"));
+            cfg.AddSignalsToGroups(new[] { first, second });
+
+            v.RemoveSignal(first);
+
+            Assert.Same(second, Assert.Single(((SignalGroup)cfg.Groups[0]).Signals));
+        }
+
         [Theory]
         [InlineData("DB10.DBW20", "DB 10.DBW 20", "WORD", 10, 20, -1)]
         [InlineData("M 2.5", "M 2.5", "BOOL", 2, -1, 5)]
