@@ -155,7 +155,8 @@ public partial class SignalValidator : ModuleBase, ISignalModule
         {
             digitalSignals = this.DigitalSignals(LinkDirection.Primary, true);
             index = System.Array.IndexOf(digitalSignals, value);
-            config.AddSignalToGroups(value);
+            foreach (SignalGroup group in config.Groups)
+                group.RemoveSignal(value);
             if (digitalSignals.Length == 1)
             {
                 // now, empty is empty is empty, just delete array

@@ -89,6 +89,21 @@ namespace qualelia.Tests.IoConfig
             Assert.Same(second, Assert.Single(((SignalGroup)cfg.Groups[0]).Signals));
         }
 
+        [Fact]
+        public void VirtualModule_RemovedDigitalSignalLeavesTheGroups()
+        {
+            global::IoConfig cfg = new global::IoConfig();
+            SignalValidator v = (SignalValidator)cfg.CreateModule(DeviceType.Virtual);
+            SignalBase first = (SignalBase)v.AddSignal(false);
+            SignalBase second = (SignalBase)v.AddSignal(false);
+            cfg.Groups.Add(new SignalGroup("Alarms"));
+            cfg.AddSignalsToGroups(new[] { first, second });
+
+            v.RemoveSignal(second);
+
+            Assert.Same(first, Assert.Single(((SignalGroup)cfg.Groups[0]).Signals));
+        }
+
         [Theory]
         [InlineData("DB10.DBW20", "DB 10.DBW 20", "WORD", 10, 20, -1)]
         [InlineData("M 2.5", "M 2.5", "BOOL", 2, -1, 5)]
