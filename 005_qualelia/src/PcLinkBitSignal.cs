@@ -62,6 +62,9 @@ public class PcLinkBitSignal : BitRegisterSignal, IBindingBase {
         serializer.Exchange(bRead, 20, ref this.symbol, this.symbol, 1000);
         int iType = ((int)(this.type));
         serializer.Exchange(bRead, 102, ref iType, iType, "BOOL;INT;FLOAT;DWORD;BYTE;WORD;DINT");
+        if (bRead) {
+            this.type = ((IoDataType)(iType));
+        }
         base.SerializeSettings(bRead, serializer);
     }
 }
