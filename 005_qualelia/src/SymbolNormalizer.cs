@@ -220,13 +220,13 @@ public class SymbolNormalizer
 
         // Middle segments are walked as nested blocks and the last segment is the variable, so at
         // least four segments are needed; for Cfg.Res.Var the loop never runs and the lookup
-        // fails. The walk stops at the first unmatched block, and the variable is then sought in
-        // the deepest matched one.
+        // fails. The lookup also fails at the first unmatched block, with outBlock left at the
+        // deepest matched one.
         for (Int32 count = 2; count < hierarchy.Length - 1; count++)
         {
             block = FindBlock(hierarchy[count], blocks2);
             if (block == null)
-                break;
+                return false;
             outBlock = block;
             blocks2 = block.Blocks;
         }

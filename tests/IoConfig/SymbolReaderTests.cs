@@ -85,6 +85,16 @@ namespace qualelia.Tests.IoConfig
         }
 
         [Fact]
+        public void XPactAdvAddressBookFindsNestedVariableOnlyUnderItsOwnBlocks()
+        {
+            Place("toc.ini", "XPactAdv");
+            Place("CFG1-RES1.adr", "XPactAdv");
+            Assert.True(SymbolNormalizer.Instance.Load(true));
+            Assert.Equal(12, SymbolNormalizer.Instance.GetVar("CFG1.RES1.Main.Sub.Speed").Offset);
+            Assert.Null(SymbolNormalizer.Instance.GetVar("CFG1.RES1.Main.Sbu.Speed"));
+        }
+
+        [Fact]
         public void MmcProgramFindsArrayElementWithItsAddress()
         {
             MmcProgram program = new MmcProgram(new ConfigurationHost(Data("mmc")), "prog1");
