@@ -25,7 +25,7 @@ namespace qualelia.Expressions
             if (op >= 0)
             {
                 ParseArgument(ref p);
-                op = ParseOperation(ref p, op);
+                op = ParseOperation(ref p, op, 0);
                 function = FunctionTable.CreateFunction(FunctionTable.Operators[op]);
             }
         }
@@ -291,8 +291,8 @@ namespace qualelia.Expressions
             }
         }
 
-        //recursive, parse forever until no more operators
-        protected unsafe int ParseOperation(ref char* p, int iPreviousOperator)
+        //recursive, parse until no more operators, or up to one of precedence iFloor or lower (left unread)
+        protected unsafe int ParseOperation(ref char* p, int iPreviousOperator, int iFloor)
         {
             if (*p ==0)
                 return iPreviousOperator;
@@ -300,11 +300,18 @@ namespace qualelia.Expressions
             iOperator = ParseOperator(ref p);
             if (iOperator < 0)
                 return iPreviousOperator;
+            if (FunctionTable.Operators[iOperator].Precedence <= iFloor)
+            {
+                p -= FunctionTable.Operators[iOperator].LowerName.Length;
+                return iPreviousOperator;
+            }
             //if current op has higher precedence (larger prec value) take previous operator
             //so 1+2*3  with * codes 1 2*3 to 1+6 and then finally 7
             if (FunctionTable.Operators[iOperator].Precedence > FunctionTable.Operators[iPreviousOperator].Precedence)
             {
                 ParseArgument(ref p);
+                //operators of still higher precedence take the new argument first, so 1<2+3*4 is 1<(2+(3*4))
+                iOperator = ParseOperation(ref p, iOperator, FunctionTable.Operators[iOperator].Precedence);
                 ArrayList subitems=new ArrayList(2);
                 int index = items.Count - 2;
                 subitems.Add(items[index]);
@@ -312,7 +319,7 @@ namespace qualelia.Expressions
                 items.RemoveRange(index, 2);
                 IExpressionFunction func = FunctionTable.CreateFunction(FunctionTable.Operators[iOperator]);
                 items.Add(new Expression(manager, subitems, func));
-                return ParseOperation(ref p, iPreviousOperator);
+                return ParseOperation(ref p, iPreviousOperator, iFloor);
             }
             else
             {
@@ -325,7 +332,7 @@ namespace qualelia.Expressions
                 IExpressionFunction func = FunctionTable.CreateFunction(FunctionTable.Operators[iPreviousOperator]);
                 items.Add(new Expression(manager, subitems, func));
                 ParseArgument(ref p);
-                return ParseOperation(ref p, iOperator);
+                return ParseOperation(ref p, iOperator, iFloor);
             }
         }
         protected unsafe int ParseOperator(ref char* p)

@@ -109,6 +109,7 @@ namespace qualelia.Tests.Expressions
 		[InlineData("TriggerLevel([A], 3, 1, 0)", new double[] { 0, 0, 0, 1, 1, 1, 0, 0 })]        // alarms and triggers
 		[InlineData("-[A] + 1", new double[] { 0, -1, -2, -3, -4, -3, -2, -1 })]                   // slip: unary minus was lost
 		[InlineData("Count([A], 2.5)", new double[] { 0, 0, 1, 1, 1, 1, 1, 2 })]                   // slip: threw IndexOutOfRange
+		[InlineData("[A] > 6 - [A] * 2", new double[] { 0, 0, 1, 1, 1, 1, 1, 0 })]                 // slip: grouped as [A] > (6 - [A]) * 2
 		[InlineData("MaxInTime(If([A] >= 5, Sqrt(-1), [A]), 0.002) - MinInTime(If([A] >= 5, Sqrt(-1), [A]), 0.002)", new double[] { 0, 0, 1, 1, 1, 1, 0, 0 })] // a missing sample starts an interval
 		[InlineData("AvgInTime(If([A] >= 5, Sqrt(-1), [A]), 0.002)", new double[] { 1, 1, 1.5, 1.5, 3.5, 3.5, 4, 4 })]
 		[InlineData("StddevInTime(If([A] >= 5, Sqrt(-1), [A]), 0.002)", new double[] { 0, 0, 0.707106781, 0.707106781, 0.707106781, 0.707106781, 0, 0 })]
