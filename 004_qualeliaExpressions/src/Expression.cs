@@ -405,7 +405,7 @@ namespace qualelia.Expressions
                 TimeRange buffRange = channelData.AvailableTime;
                 TimeRange re = range;
                 re.Intersect(buffRange);
-                if (re != buffRange)//not convered by buffer->regenerate
+                if (re != range)//not convered by buffer->regenerate
                 {
                     TimeRange r2 = range;
                     DataBuffer buffer = (DataBuffer)channelData;

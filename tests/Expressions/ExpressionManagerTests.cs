@@ -119,6 +119,23 @@ namespace qualelia.Tests.Expressions
 		}
 
 		[Fact]
+		public void ALongerRangeRecalculatesTheSubexpressions()
+		{
+			IExpressionItem item = new ExpressionManager(new Store()).Compile("([A] + 1) * 2");
+			item.xBase = XB;
+			AnalogDataBuffer buffer = new AnalogDataBuffer("out", XB);
+			foreach (int samples in new[] { 4, 8 }) // the second range covers the first and more
+			{
+				buffer.Initialize(Range(samples));
+				item.CreateRange(Range(samples), buffer.CreateInserter());
+			}
+			List<double> result = new List<double>();
+			for (IChannelDataIterator it = buffer.CreateIterator(Range(A.Length)); !it.IsEob(); it.Next())
+				result.Add(it.CurrentDouble);
+			Assert.Equal(new double[] { 4, 6, 8, 10, 12, 10, 8, 6 }, result.ToArray());
+		}
+
+		[Fact]
 		public void TechnostringLookUpGoesThroughTheStore()
 		{
 			Store store = new Store();
