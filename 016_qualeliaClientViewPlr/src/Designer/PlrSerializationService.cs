@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Design.Serialization;
 using System.ComponentModel;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml;
 using System.Windows.Forms;
@@ -29,6 +30,7 @@ namespace qualelia.Client.View.Plr.Designer
                 this.serviceProvider = serviceProvider;
 
                 BinaryFormatter bf = new BinaryFormatter();
+                bf.Binder = new StoredTypesBinder();
                 views = bf.Deserialize(stream) as List<PlrViewCopy>;
             }
 
@@ -84,6 +86,21 @@ namespace qualelia.Client.View.Plr.Designer
                 }
 
                 return null;
+            }
+        }
+
+        // Binds only the types that Save writes: the list of view copies and what a copy holds
+        class StoredTypesBinder : SerializationBinder
+        {
+            static readonly Type[] storedTypes = { typeof(List<PlrViewCopy>), typeof(PlrViewCopy[]), typeof(PlrViewCopy),
+                typeof(System.Drawing.Point), typeof(System.Drawing.Size) };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                foreach (Type type in storedTypes)
+                    if (type.FullName == typeName)
+                        return type;
+                throw new SerializationException("A designer store holds no " + typeName);
             }
         }
 
