@@ -111,6 +111,37 @@ namespace qualelia.Tests.FFT
         }
 
         [Fact]
+        public void GeneralDefaultsPageSetsTheMarkersOfNewViews()
+        {
+            FakeHost host = SineHost();
+            IViewPlugin2 plugin = host.Plugin(typeof(IObservedFFT).Assembly);
+            Func<string> harmonicsOfNewView = () =>
+            {
+                using (IView view = CreateView(host))
+                    return FakeHost.Node(FakeHost.Save(view)).SelectSingleNode("//Markers/harmonicAbove").InnerText;
+            };
+            Action<int> setDefault = above =>
+            {
+                IViewPreferences prefs = plugin.GetPreferences(host);
+                prefs.LoadPreferences();
+                Control general = prefs.Nodes[0].PreferencesControl;
+                ((NumericUpDown)general.Controls.Find("udHarmAbove", true)[0]).Value = above;
+                prefs.SavePreferences();
+                prefs.Dispose();
+            };
+            int old = int.Parse(harmonicsOfNewView());
+            try
+            {
+                setDefault(old == 3 ? 4 : 3);
+                Assert.Equal(old == 3 ? "4" : "3", harmonicsOfNewView());
+            }
+            finally
+            {
+                setDefault(old);
+            }
+        }
+
+        [Fact]
         public void OldFormatLayoutLoads()
         {
             FakeHost host = SineHost();

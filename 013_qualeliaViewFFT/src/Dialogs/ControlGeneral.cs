@@ -125,11 +125,11 @@ namespace qualelia.View.FFT.Dialogs
             // Only save settings when they need to be saved as default (= active for the whole program)
             if (showingDefaults)
             {
-                // Only these three groups are written to the registry. Marker and axis settings
+                // The three groups this page edits are written to the registry. Axis settings
                 // change only in memory here.
                 settings.generalSettings.SaveToRegistry();
                 settings.layoutSettings.SaveToRegistry();
-                settings.resourceSettings.SaveToRegistry();
+                settings.markerSettings.SaveToRegistry();
             }
         }
 
