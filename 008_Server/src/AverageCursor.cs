@@ -60,7 +60,7 @@ internal class AverageCursor : FilterCursor
 	{
 		if (x == this.position)
 		{
-			this.source.GotoX(TimeBounds.Start);
+			this.source.GotoX(this.source.CurrentX);
 			if (!this.source.IsEob())
 			{
 				while (this.source.CurrentX <= x)

@@ -278,6 +278,48 @@ namespace qualelia.Tests.Server
 		}
 
 		[Fact]
+		public void AverageProfileAveragesOnlyTheSamplesOfEachWindow()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				SetInput(manager, server);
+				string folder = ConfigureLevel(manager, (config, level) =>
+				{
+					Profile average = new Profile("Average100", true);
+					average.AbsoluteTimebase = true;
+					average.Timebase = 1000000;
+					average.FilterMode = FilteringMode.Average;
+					config.Profiles.Add(average);
+					((ArchiverSignal)level.Signals[0]).Profile = average;
+				});
+				// 1:0 reads 0 for a second of acquisition, then 5 from before the file starts: every 100 ms average is 5
+				File.WriteAllText(server.BoardFile, "1:0 = 0\n");
+				IArchiver archiver = (IArchiver)manager;
+				Assert.True(manager.Start(null));
+				Thread.Sleep(1000);
+				File.WriteAllText(server.BoardFile, "1:0 = 5\n");
+				Thread.Sleep(500);
+				archiver.ManualTrigger(0, true);
+				Thread.Sleep(1000);
+				archiver.ManualTrigger(0, false);
+				manager.Stop();
+
+				IPdaDatFileReader reader = (IPdaDatFileReader)((IIoManager2)manager).CreateProvider(typeof(IPdaDatFileReader));
+				reader.Open(Directory.GetFiles(folder, "*.dat")[0], "", "");
+				long timebase, offset;
+				float[] values = reader.ReadSignal("1:0", out timebase, out offset);
+				reader.Close();
+				Assert.InRange(values.Length, 7, 13);
+				Assert.All(values, v => Assert.Equal(5f, v));
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
+		[Fact]
 		public void DiagnosisCountsTheCyclesOfTheRunningAcquisition()
 		{
 			IPdaServerManager4 manager = server.Connect("admin", "");
