@@ -68,7 +68,7 @@ internal partial class CamConnection
       videoConnectionSocket = null;
 
       if (dispose)
-        ResetThread();
+        Disconnect();
     }
     return false;
   }

@@ -479,6 +479,46 @@ namespace qualelia.Tests.Server
 				manager.Disconnect();
 			}
 		}
+
+		[Fact]
+		public void CameraConnectionThatFailsWithDisposeLeavesNoThreadRunning()
+		{
+			// a qualeliaCapture-CAM server that answers the status request, then resets the connection: the stream setup fails
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			Thread camServer = new Thread(() =>
+			{
+				using (Socket socket = listener.AcceptSocket())
+				{
+					byte[] request = new byte[10];
+					for (int read = 0; read < request.Length; )
+					{
+						read += socket.Receive(request, read, request.Length - read, SocketFlags.None);
+					}
+					byte[] status = System.Text.Encoding.UTF8.GetBytes("camera 0");
+					socket.Send(BitConverter.GetBytes(status.Length));
+					socket.Send(status);
+					socket.LingerState = new LingerOption(true, 0);
+				}
+			});
+			camServer.Start();
+			global::IoConfig io = new global::IoConfig();
+			VideoServerConnection module = (VideoServerConnection)io.CreateModule(DeviceType.qualeliaCaptureCAM);
+			module.VideoServerAddress = "127.0.0.1";
+			module.VideoServerPortNr = ((IPEndPoint)listener.LocalEndpoint).Port;
+			Type type = typeof(DeviceSubsystem).Assembly.GetType("CamConnection");
+			object connection = Activator.CreateInstance(type, new object[] { module });
+			try
+			{
+				Assert.False((bool)type.GetMethod("Connect").Invoke(connection, new object[] { null, true, null }));
+				Assert.Null(type.GetField("videoDataThread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(connection));
+			}
+			finally
+			{
+				camServer.Join();
+				listener.Stop();
+			}
+		}
 	}
 
 	/// <summary>Receives the live data messages of the server.</summary>
