@@ -494,10 +494,10 @@ partial class CpuConnection2 : IDisposable
                 switch (pcsi.DiscoveryKind)
                 {
                     case DiscoveryType.DataForm:
-                        SetDataFormParameter(pcsi, *(int*)((byte*)NativeRegion.ReadRegion(nativeRegion) + 24));
+                        SetDataFormParameter(pcsi, *(int*)((byte*)pinfo + 24));
                         break;
                     case DiscoveryType.MeasurementInfo:
-                        SetMeasurementOffsetParameter(pcsi, *(int*)((byte*)NativeRegion.ReadRegion(nativeRegion) + 24));
+                        SetMeasurementOffsetParameter(pcsi, *(int*)((byte*)pinfo + 24));
                         break;
                 }
             }
