@@ -56,7 +56,7 @@ internal class MaxCursor : FilterCursor
 	{
 		if (x == this.position)
 		{
-			this.source.GotoX(TimeBounds.Start);
+			this.source.GotoX(this.source.CurrentX);
 			if (!this.source.IsEob())
 			{
 				while (this.source.CurrentX <= x)
@@ -69,7 +69,7 @@ internal class MaxCursor : FilterCursor
 					}
 				}
 			}
-			if (this.source.CurrentX >= x && x < TimeBounds.End)
+			if (this.source.CurrentX >= x && x < TimeBounds.End && this.maximum != double.MinValue)
 			{
 				if (this.precision == 0.0)
 				{

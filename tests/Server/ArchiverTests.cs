@@ -277,8 +277,11 @@ namespace qualelia.Tests.Server
 			}
 		}
 
-		[Fact]
-		public void AverageProfileAveragesOnlyTheSamplesOfEachWindow()
+		[Theory]
+		[InlineData(FilteringMode.Average, 0, 5)]
+		[InlineData(FilteringMode.Min, 0, 5)]
+		[InlineData(FilteringMode.Max, 5, 0)]
+		public void FilterProfileTakesOnlyTheSamplesOfEachWindow(FilteringMode mode, int before, int after)
 		{
 			IPdaServerManager4 manager = server.Connect("admin", "");
 			try
@@ -286,19 +289,19 @@ namespace qualelia.Tests.Server
 				SetInput(manager, server);
 				string folder = ConfigureLevel(manager, (config, level) =>
 				{
-					Profile average = new Profile("Average100", true);
+					Profile average = new Profile("Filter100", true);
 					average.AbsoluteTimebase = true;
 					average.Timebase = 1000000;
-					average.FilterMode = FilteringMode.Average;
+					average.FilterMode = mode;
 					config.Profiles.Add(average);
 					((ArchiverSignal)level.Signals[0]).Profile = average;
 				});
-				// 1:0 reads 0 for a second of acquisition, then 5 from before the file starts: every 100 ms average is 5
-				File.WriteAllText(server.BoardFile, "1:0 = 0\n");
+				// 1:0 reads one value for a second of acquisition, then another from before the file starts: every 100 ms window holds only the second
+				File.WriteAllText(server.BoardFile, "1:0 = " + before + "\n");
 				IArchiver archiver = (IArchiver)manager;
 				Assert.True(manager.Start(null));
 				Thread.Sleep(1000);
-				File.WriteAllText(server.BoardFile, "1:0 = 5\n");
+				File.WriteAllText(server.BoardFile, "1:0 = " + after + "\n");
 				Thread.Sleep(500);
 				archiver.ManualTrigger(0, true);
 				Thread.Sleep(1000);
@@ -311,7 +314,7 @@ namespace qualelia.Tests.Server
 				float[] values = reader.ReadSignal("1:0", out timebase, out offset);
 				reader.Close();
 				Assert.InRange(values.Length, 7, 13);
-				Assert.All(values, v => Assert.Equal(5f, v));
+				Assert.All(values, v => Assert.Equal((float)after, v));
 			}
 			finally
 			{
