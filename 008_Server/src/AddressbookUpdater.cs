@@ -91,11 +91,13 @@ public class AddressbookUpdater
 						if (result != 0)
 						{
 							AppLog.LogError("Error occurred when creating addressbook for " + sourceFile + " " + result);
+							continue;
 						}
 					}
 					catch (Exception ex2)
 					{
 						AppLog.LogError("Generating addressbook {0} from {1} failed: {2}", targetFile, sourceFile, ex2.ToString());
+						continue;
 					}
 					finally
 					{

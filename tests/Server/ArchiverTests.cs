@@ -385,6 +385,33 @@ namespace qualelia.Tests.Server
 			}
 		}
 
+		[Fact]
+		public void MmcAddressbooksThatFailToGenerateAreTriedAgain()
+		{
+			// the addressbook generator is not here, so each generation fails: a.adr (older than a.loc) and b.adr (none) stay out of date
+			string symbols = Path.Combine(Path.GetTempPath(), "mmc" + Guid.NewGuid().ToString("N"));
+			string mmc = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MMC");
+			Directory.CreateDirectory(Path.Combine(symbols, "cpu1"));
+			Directory.CreateDirectory(Path.Combine(mmc, "cpu1"));
+			File.WriteAllText(Path.Combine(symbols, "cpu1", "a.loc"), "");
+			File.WriteAllText(Path.Combine(symbols, "cpu1", "b.loc"), "");
+			File.WriteAllText(Path.Combine(mmc, "cpu1", "a.adr"), "");
+			File.SetLastWriteTimeUtc(Path.Combine(symbols, "cpu1", "a.loc"), new DateTime(2020, 1, 2, 0, 0, 0, DateTimeKind.Utc));
+			File.SetLastWriteTimeUtc(Path.Combine(mmc, "cpu1", "a.adr"), new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+			MmcSettings settings = new MmcSettings();
+			settings.AddressbookPath = symbols;
+			try
+			{
+				Assert.True(AddressbookUpdater.UpdateAddressbooks(settings, true));
+				Assert.True(AddressbookUpdater.UpdateAddressbooks(settings, true));
+			}
+			finally
+			{
+				Directory.Delete(mmc, true);
+				Directory.Delete(symbols, true);
+			}
+		}
+
 		private static string Here([System.Runtime.CompilerServices.CallerFilePath] string file = "")
 		{
 			return Path.GetDirectoryName(file);
