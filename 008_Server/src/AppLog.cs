@@ -2,7 +2,7 @@ using qualelia.Logging;
 
 internal class AppLog
 {
-	private static Logger logger;
+	private static Logger logger = qualeliaLogger.Logger;
 
 	public static void LogInfo(string format, object arg0, object arg1, object arg2, object arg3, object arg4)
 	{

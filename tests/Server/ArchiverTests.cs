@@ -412,6 +412,29 @@ namespace qualelia.Tests.Server
 			}
 		}
 
+		[Fact]
+		public void OpenPcsAddressbookCommandWritesTheServerLog()
+		{
+			IPdaServerManager4 manager = server.Connect("admin", "");
+			try
+			{
+				IDiagnoseProvider3 diagnosis = (IDiagnoseProvider3)((IIoManager)manager).CreateDiagnoseProvider();
+				// no OpenPCS session is here: the command answers the session's error, and the server's log keeps both steps
+				string error = (string)diagnosis.DoCommandEx(DiagCommandType.CreateOpenPcsAdb, "plc1");
+				Assert.False(string.IsNullOrEmpty(error));
+				using (StreamReader reader = new StreamReader(new FileStream(Path.Combine(server.DataFolder, "log", "server.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+				{
+					string log = reader.ReadToEnd();
+					Assert.Contains("Creating addressbook", log);
+					Assert.Contains("**** ERROR **** : " + error, log);
+				}
+			}
+			finally
+			{
+				manager.Disconnect();
+			}
+		}
+
 		private static string Here([System.Runtime.CompilerServices.CallerFilePath] string file = "")
 		{
 			return Path.GetDirectoryName(file);
