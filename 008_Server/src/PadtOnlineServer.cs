@@ -56,7 +56,8 @@ internal partial class PcsOnlineSession : IDisposable
 	{
 		if( m_evt_handler != null )
 		{
-			// the form may not be connected yet
+			// the thread's message loop ends only when its window closes: wait until it has made one
+			m_evt_window_created.WaitOne();
 			if( m_evt_window != null )
 			{
 				m_evt_window.Invoke( new MethodInvoker( m_evt_window.Close ) );
