@@ -173,7 +173,7 @@ internal partial class ChannelSequence
         int address = Module1.SwapBytes16(BitConverter.ToUInt16(bytes, 2));
 
         if (bytes[1] == 0x02)
-            address += 0x2000;
+            address += 0x10000;
 
         int portCount = Module1.SwapBytes16(BitConverter.ToUInt16(bytes, 4));
         //  First byte of the response holds the byte count,
