@@ -501,7 +501,7 @@ namespace qualelia.View.selleTro
             {
               if (iterator.vFrom <= triggerVal && triggerVal <= iterator.vTo)
               {
-                triggeredTick = iterator.oTo + (long)((iterator.vTo - triggerVal) / (iterator.vTo - iterator.vFrom) * iterator.Timebase);
+                triggeredTick = iterator.oTo + (iterator.vTo == triggerVal ? 0 : (long)((iterator.vTo - triggerVal) / (iterator.vTo - iterator.vFrom) * iterator.Timebase));
                 newState = TriggerState.Triggered;
                 alternating = 2;
               }
@@ -513,7 +513,7 @@ namespace qualelia.View.selleTro
             {
               if (iterator.vFrom >= triggerVal && triggerVal >= iterator.vTo)
               {
-                triggeredTick = iterator.oFrom - (long)((iterator.vFrom - triggerVal) / (iterator.vFrom - iterator.vTo) * iterator.Timebase);
+                triggeredTick = iterator.oFrom - (iterator.vFrom == triggerVal ? 0 : (long)((iterator.vFrom - triggerVal) / (iterator.vFrom - iterator.vTo) * iterator.Timebase));
                 newState = TriggerState.Triggered;
                 alternating = 1;
               }
@@ -526,12 +526,12 @@ namespace qualelia.View.selleTro
             {
               if (iterator.vFrom <= triggerVal && triggerVal <= iterator.vTo)
               {
-                triggeredTick = iterator.oTo + (long)((iterator.vTo - triggerVal) / (iterator.vTo - iterator.vFrom) * iterator.Timebase);
+                triggeredTick = iterator.oTo + (iterator.vTo == triggerVal ? 0 : (long)((iterator.vTo - triggerVal) / (iterator.vTo - iterator.vFrom) * iterator.Timebase));
                 newState = TriggerState.Triggered;
               }
               else if (iterator.vFrom >= triggerVal && triggerVal >= iterator.vTo)
               {
-                triggeredTick = iterator.oFrom - (long)((iterator.vFrom - triggerVal) / (iterator.vFrom - iterator.vTo) * iterator.Timebase);
+                triggeredTick = iterator.oFrom - (iterator.vFrom == triggerVal ? 0 : (long)((iterator.vFrom - triggerVal) / (iterator.vFrom - iterator.vTo) * iterator.Timebase));
                 newState = TriggerState.Triggered;
               }
               iterator.Next();

@@ -98,12 +98,13 @@ namespace qualelia.Tests.Scope
         }
 
         [Theory]
-        [InlineData("0", false)]   // Rising: the ramp fires the single shot, which stops the scope
-        [InlineData("1", true)]    // Falling: the rising ramp does not fire, the scope keeps running
-        public void SingleModeStopsAfterACrossingOfItsSlope(string slope, bool running)
+        [InlineData("0", 1f, false)]     // Rising: the ramp fires the single shot, which stops the scope
+        [InlineData("1", 1f, true)]      // Falling: the rising ramp does not fire, the scope keeps running
+        [InlineData("0", 0.5f, false)]   // a ramp that stops at the level and stays flat there fires too
+        public void SingleModeStopsAfterACrossingOfItsSlope(string slope, float top, bool running)
         {
             var host = new FakeHost();
-            host.Functions["sig"] = Ramp;
+            host.Functions["sig"] = t => Math.Min(top, Ramp(t));
             using (var form = new Form { Size = new Size(800, 600) })
             using (IView view = Scope(host, form, doc =>
             {
