@@ -382,6 +382,7 @@ internal partial class PcsOnlineSession : IDisposable
 				}
 				catch( Exception ef )
 				{
+					clear_pending			= false;
 					AppLog.LogError( "Error retrieving historical data: " + ef.Message );
 				}
 				m_timer.Enabled				= true;
