@@ -158,7 +158,7 @@ internal partial class PcsOnlineSession : IDisposable
 			if( m_frames_in_hist_query <= 0 )
 				return TimeSpan.FromTicks( 0 );
 			return TimeSpan.FromTicks(
-				m_frame_ticks * m_frames_in_hist_query -
+				(Int64)m_frame_ticks * m_frames_in_hist_query -
 				m_start + m_start_tmp );
 		}
 	}
